@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UI;
+
+public class ActivityMainDlg : Dialog
+{
+    public IconGroup group;
+    public UIScrollView scrollView;
+    public LoopAD loop;
+    public UILabel title;
+    List<ActivityADItem> totalAdItems = new List<ActivityADItem>();
+
+    private List<ActivityBaseUIData> activityData = new List<ActivityBaseUIData>();
+
+    private List<ActivityBaseUIData> _adActivityData = new List<ActivityBaseUIData>();
+
+    public ActivityFestivalShopPopup festivalShop;
+    public ActivityFestivalShopEntrancePopup festivalEntrance;
+
+    /// <summary>
+    /// Rebuilds both lists from scratch. activityData feeds the icon list; _adActivityData feeds
+    /// the rotating banner, and kingdom war is the only entry it leaves out.
+    /// </summary>
+    private void CreateUIData()
+    {
+        activityData.Clear();
+
+        _adActivityData.Clear();
+        ActivityBaseUIData aud = null;
+
+        
+
+        if (!ActivityManager.Intance.kingdomWarData.IsEmpty())
+        {
+            aud = new KingdomWarActivityUIData();
+            aud.Data = ActivityManager.Intance.kingdomWarData;
+            activityData.Add(aud);
+        }
+
+        //火盾城
+        if (ActivityManager.Intance.pitData.IsActivityShouldOpen)
+        {
+            aud = new PitActivityUIData();
+            aud.Data = ActivityManager.Intance.pitData;
+            activityData.Add(aud);
+            _adActivityData.Add(aud);
+        }
+        if (!ActivityManager.Intance.dkArenaActivity.IsEmpty())
+        {
+            aud = new DKArenaActivityUIData();
+            aud.Data = ActivityManager.Intance.dkArenaActivity;
+            activityData.Add(aud);
+            _adActivityData.Add(aud);
+        }
+        if (!ActivityManager.Intance.worldBoss.IsEmpty())
+        {
+            aud = new WorldBossActivityUIData();
+            aud.Data = ActivityManager.Intance.worldBoss;
+            activityData.Add(aud);
+            _adActivityData.Add(aud);
+        }
+
+        if (!ActivityManager.Intance.personalData.IsEmpty())
+        {
+            aud = new PersonalActivityUIData();
+            aud.Data = ActivityManager.Intance.personalData;
+            // Personal and knight data can exist after finishing; finished ones are dropped from
+            // both lists.
+            if (!aud.IsFinish())
+            {
+                activityData.Add(aud);
+                _adActivityData.Add(aud);
+            }
+        }
+
+        //4.活动中心-联盟战神像
+        if (ActivityManager.Intance.isPortalExist)
+        {
+            aud = new AllianceBossActivityUIData();
+            activityData.Add(aud);
+            _adActivityData.Add(aud);
+        }
+
+        if (ActivityManager.Intance.HadAllianceActivity())
+        {
+            aud = new AllianceActivityUIData();
+            aud.Data = ActivityManager.Intance.GetRoundData(ActivityBaseData.ActivityType.AllianceActivity);
+            activityData.Add(aud);
+            _adActivityData.Add(aud);
+        }
+
+        if (ActivityManager.Intance.HadTimeLimitActivity())
+        {
+            aud = new TimeLimtActivityUIData();
+            aud.Data = ActivityManager.Intance.GetRoundData(ActivityBaseData.ActivityType.TimeLimit);
+            activityData.Add(aud);
+            _adActivityData.Add(aud);
+        }
+        for (int i = 0; i < ActivityManager.Intance.festivals.Count; i++)
+        {
+            aud = new FestivalActivityUIData();
+            aud.Data = ActivityManager.Intance.festivals[i];
+            activityData.Add(aud);
+            _adActivityData.Add(aud);
+        }
+        if (ActivityManager.Intance.knightData.isContainActivity)
+        {
+            aud = new KnightActivityUIData();
+            aud.Data = ActivityManager.Intance.knightData;
+            if (!aud.IsFinish())
+            {
+                activityData.Add(aud);
+                _adActivityData.Add(aud);
+            }
+        }
+        // Both lists use the same order so banner positions follow the list ordering.
+        activityData.Sort(Compare);
+        _adActivityData.Sort(Compare);
+    }
+
+    /// <summary>
+    /// Lower priority value first; ties go to the earlier end time.
+    /// </summary>
+    int Compare(ActivityBaseUIData a, ActivityBaseUIData b)
+    {
+        int ap = ConfigManager.inst.DB_ActivityPriority.GetPriority(a.EventKey);
+        int bp = ConfigManager.inst.DB_ActivityPriority.GetPriority(b.EventKey);
+        if(ap != bp)
+        {
+            return ap.CompareTo(bp);
+        }
+        return a.EndTime.CompareTo(b.EndTime);
+    }
+
+    public override void OnOpen(UIControler.UIParameter orgParam)
+    {
+        base.OnOpen(orgParam);
+        UpdateUI();
+        // The flag is cleared because UpdateUI has just rebuilt everything.
+        WorldBossActivityPayload.Instance.NeedToRefreshActivityMainDlg = false;
+    }
+
+    public override void OnShow(UIControler.UIParameter orgParam)
+    {
+        base.OnShow(orgParam);
+
+        if(_adActivityData.Count > 0)
+        {
+            NGUITools.SetActive(loop.gameObject, true);
+            loop.StartPlay();
+        } else
+        {
+            NGUITools.SetActive(loop.gameObject, false);
+        }
+
+        if(WorldBossActivityPayload.Instance.NeedToRefreshActivityMainDlg)
+        {
+            OnRefreshHandler();
+            WorldBossActivityPayload.Instance.NeedToRefreshActivityMainDlg = false;
+        }
+
+        // Delayed by a frame-ish interval so the scroll view resets after the grid has laid out
+        // its new icons.
+        Utils.ExecuteInSecs(0.001f, () => { scrollView.ResetPosition(); });
+    }
+
+    void UpdateUI()
+    {
+        // With no activity left the dialog closes instead of showing an empty list.
+        if (!ActivityManager.Intance.isActivityExist)
+        {
+            UIManager.inst.CloseDlg();
+            return;
+        }
+        CreateUIData();
+        title.text = I2.Loc.ScriptLocalization.Get("event_center_name", true);
+
+        loop.minIndex = 0;
+        // With no banner entries this becomes -1; OnShow then hides the loop.
+        loop.maxIndex = _adActivityData.Count - 1;
+        group.CreateIcon(GetIconData());
+        Utils.ExecuteInSecs(0.001f, () => {
+            scrollView.ResetPosition();
+            // Toggling the scroll view off and on forces NGUI to recompute its bounds after the
+            // reset.
+            scrollView.gameObject.SetActive(false);
+            scrollView.gameObject.SetActive(true);
+        });
+        AddEventHandler();
+        group.gameObject.SetActive(true);
+        // Returns from any festival sub-page to the main list.
+        festivalEntrance.Hide();
+        festivalShop.Hide();
+    }
+
+
+    public void ShowFestivalEntrance(int activityId)
+    {
+        // Stays -1 when the activity has no banner entry; that value is passed on to SetSelected.
+        int index = -1;
+        for (int i = 0; i < _adActivityData.Count; i++)
+        {
+            if (_adActivityData[i].ActivityID == activityId)
+            {
+                index = i;
+                break;
+            }
+        }
+        festivalEntrance.Show(activityId);
+        loop.SetSelected(index);
+        festivalShop.Hide();
+        group.gameObject.SetActive(false);
+    }
+
+    public void ShowFestvialShop(int activityId)
+    {
+        festivalShop.Show(activityId);
+        festivalEntrance.Hide();
+        group.gameObject.SetActive(false);
+    }
+
+    void OnAdItemInit(GameObject go, int index)
+    {
+        ActivityADItem item = go.GetComponent<ActivityADItem>();
+        // Banner items are recycled by the loop, so each is recorded once for clearing on close.
+        if (!totalAdItems.Contains(item))
+        {
+            totalAdItems.Add(item);
+        }
+        // The loop can ask for an index past the data after the list shrinks; such items keep old
+        // content.
+        if (index < _adActivityData.Count)
+        {
+            item.SetData(_adActivityData[index]);
+        }
+    }
+
+    List<IconData> GetIconData()
+    {
+        List<IconData> list = new List<IconData>();
+        for (int i = 0; i < activityData.Count; i++)
+        {
+            IconData icdata = activityData[i].GetNormalIconData();
+            if(icdata != null)
+            {
+                list.Add(activityData[i].GetNormalIconData());
+            }
+        }
+        return list;
+    }
+
+    bool init = false;
+    private void AddEventHandler()
+    {
+        // init makes repeated UpdateUI calls subscribe only once; RemoveEventHandler clears it on
+        // close.
+        if (!init)
+        {
+            loop.OnItemInHandler += OnAdItemInit;
+            ActivityManager.Intance.OnTimeLimitActivityFinish += OnFinishHandler;
+            // Detached while open and reattached on close, so activity refreshes reach this
+            // handler only while the dialog is closed.
+            ActivityManager.Intance.OnActivtyRefresh -= OnRefreshHandler;
+            init = true;
+        }
+        
+    }
+
+    private void OnFinishHandler()
+    {
+        ActivityManager.Intance.LoadTimeLimitActivityData(UpdateUI);
+    }
+
+    private void OnNewRoundHandler()
+    {
+    }
+
+    private void OnRefreshHandler()
+    {
+        // When no activity remains, the dialog returns to the previous one instead of reloading.
+        if (!ActivityManager.Intance.isActivityExist)
+        {
+            UIManager.inst.BackToPreDlg();
+            return;
+        }
+        ActivityManager.Intance.LoadTimeLimitActivityData(UpdateUI);
+    }
+
+    private void RemoveEventHandler()
+    {
+        init = false;
+        loop.OnItemInHandler -= OnAdItemInit;
+        ActivityManager.Intance.OnTimeLimitActivityFinish -= OnFinishHandler;
+        ActivityManager.Intance.OnActivtyRefresh += OnRefreshHandler;
+    }
+
+    public void OnCloseHandler()
+    {
+        UIManager.inst.CloseDlg();
+    }
+
+    private void Clear()
+    {
+        group.Dispose();
+        loop.Stop();
+    }
+
+    public override void OnClose(UIControler.UIParameter orgParam)
+    {
+        base.OnClose(orgParam);
+        RemoveEventHandler();
+        Clear();
+        for (int i = 0; i < totalAdItems.Count; i++)
+        {
+            totalAdItems[i].Clear();
+        }
+        totalAdItems.Clear();
+        // Closing after a finished Dragon Knight battle covers the screen with clouds and switches
+        // back to city mode behind them.
+        if(GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.DragonKnight &&
+           BattleManager.Instance.IsFinish)
+        {
+            UIManager.inst.Cloud.CoverCloud(() =>
+            {
+                GameEngine.Instance.CurrentGameMode = GameEngine.GameMode.CityMode;
+            });
+        }
+    }
+
+    static System.Action apm;
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+/// <summary>
+/// Reinforce march: the owner is on the left and the reinforced fortress on the right.
+/// </summary>
+public class AllianceWar_MainDlg_Fortress_March_Reinforce : AllianceWar_MainDlg_March_Slot
+{
+    public override void Setup(long marchId)
+    {
+        DB.MarchData marchData = DB.DBManager.inst.DB_March.Get(marchId);
+        if (marchData != null)
+        {
+            data.marchId = marchId;
+            var userData1 = DB.DBManager.inst.DB_User.Get(marchData.ownerUid);
+            var userData2 = DB.DBManager.inst.DB_User.Get(marchData.targetUid);
+            SetLeftItems(marchData, userData1, marchData.ownerLocation);
+            SetRightItems(marchData, userData2, marchData.targetLocation);
+
+            OnSecond(NetServerTime.inst.ServerTimestamp);
+        }
+    }
+
+    protected override void SetRightItems(DB.MarchData marchData, DB.UserData userData, Coordinate location)
+    {
+        // A fortress model is always built, even when the coordinate holds some other building or
+        // none at all.
+        var path = string.Format("{0}{1}", "Prefab/Tiles/", "tiles_alliance_fortress");
+        GameObject go = UnityEngine.Object.Instantiate<GameObject>(AssetManager.Instance.HandyLoad(path, null) as GameObject);
+        if (go != null)
+        {
+            go.name = "fortress";
+            // Every child must be on SmallViewport to be drawn by the small preview camera.
+            Transform[] objs = go.GetComponentsInChildren<Transform>();
+            for (int i = 0; objs != null && i < objs.Length; ++i)
+            {
+                objs[i].gameObject.layer = LayerMask.NameToLayer("SmallViewport");
+            }
+            
+            go.transform.parent = panel.rightIcon.transform;
+            go.transform.localPosition = Vector3.zero;
+            go.transform.localScale = Vector3.one;
+        }
+            
+        DB.AllianceFortressData allianceWarPointData = DB.DBManager.inst.DB_AllianceFortress.GetDataByCoordinate(location);
+        // The lookup dereferences the fortress record before the null check below, so an empty
+        // coordinate throws here.
+        AllianceBuildingStaticInfo allianceData = ConfigManager.inst.DB_AllianceBuildings.Get(allianceWarPointData.ConfigId);
+        if (allianceWarPointData != null && !string.IsNullOrEmpty(allianceWarPointData.Name))
+        {
+            panel.rightName.text = allianceWarPointData.Name;
+        }
+        else
+        {
+            panel.rightName.text = allianceData.LocalName;
+        }
+        panel.rightLocation.text = string.Format("X:{0}, Y:{1}", location.X, location.Y);
+        data.rightLocation = location;
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Card indices 0–8, matching the nine-card depth shuffle in the dialog.
+/// </summary>
+public class CasinoRewardItemIndex : MonoBehaviour
+{
+    public int clickIndex0 = 0;
+    public int clickIndex1 = 1;
+    public int clickIndex2 = 2;
+    public int clickIndex3 = 3;
+    public int clickIndex4 = 4;
+    public int clickIndex5 = 5;
+    public int clickIndex6 = 6;
+    public int clickIndex7 = 7;
+    public int clickIndex8 = 8;
+}

@@ -1,0 +1,47 @@
+namespace DB
+{
+	public class AllianceTradeData : BaseData
+	{
+		public static class Params
+		{
+			public const string KEY = "alliance_trade";
+
+			public const string EXPIRE_TIME = "expire_time";
+
+			public const string CLASS = "class";
+		}
+
+		public AllianceJobID identifier;
+
+		public long expireTime;
+
+		public string resourceClass;
+
+		public AllianceTradeData()
+		{
+		}
+
+		public bool Decode(object orgData, long updateTime)
+		{
+			// Rejected updates stop here before any field is touched.
+			if (!this.CheckAndResetUpdateTime(updateTime))
+			{
+				return false;
+			}
+			if (orgData == null)
+			{
+				return false;
+			}
+			System.Collections.Hashtable hashtable = orgData as System.Collections.Hashtable;
+			if (null == hashtable)
+			{
+				return false;
+			}
+			// True when any field changed, so the caller can tell a no-op update from a real one.
+			bool flag = false;
+			flag |= identifier.Decode(hashtable);
+			flag |= DatabaseTools.UpdateData(hashtable, "expire_time", ref expireTime);
+			return flag | DatabaseTools.UpdateData(hashtable, "class", ref resourceClass);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Empty component; it has no behaviour of its own.
+/// </summary>
+public class DebugTrigger : MonoBehaviour
+{
+}

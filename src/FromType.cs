@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether an item arrived normally or through sharing.
+/// </summary>
+public enum FromType
+{
+    Normal,
+    Share
+}

@@ -1,0 +1,9 @@
+using DragonBones;
+using UnityEngine;
+
+/// <summary>
+/// Item tip benefits UI info.
+/// </summary>
+public class ItemTipBenefitsUIInfo : MonoBehaviour
+{
+}

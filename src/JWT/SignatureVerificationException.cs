@@ -1,0 +1,11 @@
+namespace JWT
+{
+    using System;
+
+    public class SignatureVerificationException : Exception
+    {
+        public SignatureVerificationException(string message) : base(message)
+        {
+        }
+    }
+}

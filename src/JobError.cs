@@ -1,0 +1,7 @@
+/// <summary>
+/// Errors reported by job handling.
+/// </summary>
+public enum JobError
+{
+	RemoveNonExistJob
+}

@@ -1,0 +1,13 @@
+public class QuestAllaincePresent : BasePresent
+{
+    public QuestAllaincePresent()
+    {
+    }
+
+    public override int IconType
+    {
+        get{
+            return ICON_UISPRITE;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+public class QuestLegendPresent : BasePresent
+{
+    public QuestLegendPresent()
+    {
+    }
+
+	public override int IconType
+	{
+		get{
+			return ICON_UISPRITE;
+		}
+	}
+}

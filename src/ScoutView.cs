@@ -1,0 +1,7 @@
+using UnityEngine;
+/// <summary>
+/// Uses the base scout walk model unchanged.
+/// </summary>
+public class ScoutView : MarchView
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SystemMegaphoneTest : MonoBehaviour {
+	
+	/// <summary>
+	/// Holds text for a test component; nothing else uses it here.
+	/// </summary>
+	private string text = string.Empty;
+}

@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Rank tier for time-limited events read from six fixed reward slots.
+/// </summary>
+public class TimeLimitRankRewardUIData : RoundActivityRankRewardUIBaseData
+{
+	private ActivityRankRewardInfo _rewardInfo;
+	public TimeLimitRankRewardUIData ()
+	{
+	}
+
+	private ActivityRankRewardInfo RewardInfo
+	{
+		get 
+		{
+			if(_rewardInfo == null)
+			{
+				_rewardInfo = Data as ActivityRankRewardInfo;
+			}
+			return _rewardInfo;
+		}
+	}
+	
+	public override int MinRank
+	{
+		get 
+		{
+			return RewardInfo.MinRank;
+		}
+	}
+	public override int MaxRank
+	{
+		get 
+		{
+			return RewardInfo.MaxRank;
+		}
+	}
+
+	/// <summary>
+	/// Slots with an ID or amount of zero or less are skipped; a duplicate ID keeps its first
+	/// amount.
+	/// </summary>
+	public override Dictionary<int, int> CurrentRewardItems 
+	{
+		get 
+		{
+			Dictionary<int, int> tmp = new Dictionary<int, int>();
+			AddDict(tmp, RewardInfo.ItemRewardID_1, RewardInfo.ItemRewardValue_1);
+			AddDict(tmp, RewardInfo.ItemRewardID_2, RewardInfo.ItemRewardValue_2);
+			AddDict(tmp, RewardInfo.ItemRewardID_3, RewardInfo.ItemRewardValue_3);
+			AddDict(tmp, RewardInfo.ItemRewardID_4, RewardInfo.ItemRewardValue_4);
+			AddDict(tmp, RewardInfo.ItemRewardID_5, RewardInfo.ItemRewardValue_5);
+			AddDict(tmp, RewardInfo.ItemRewardID_6, RewardInfo.ItemRewardValue_6);
+			
+			return tmp;
+		}
+	}
+	
+	public override List<int> CurrentItems
+	{
+		get
+		{
+			List<int> tmp = new List<int>();
+			AddList(tmp, RewardInfo.ItemRewardID_1);
+			AddList(tmp, RewardInfo.ItemRewardID_2);
+			AddList(tmp, RewardInfo.ItemRewardID_3);
+			AddList(tmp, RewardInfo.ItemRewardID_4);
+			AddList(tmp, RewardInfo.ItemRewardID_5);
+			AddList(tmp, RewardInfo.ItemRewardID_6);
+			return tmp;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+public class UseStatsPresent : BasePresent
+{
+    public UseStatsPresent()
+    {
+    }
+
+    public override void Refresh()
+    {
+        UseStats();
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members, so attaching it adds no behaviour.
+/// </summary>
+public class VersionPrinter : MonoBehaviour
+{
+}
