@@ -45,6 +45,8 @@ public class MarchAllocDlg : Dialog
         dig = 23,
         digAttack = 24,
         merlinTrialsAttack = 25,
+        allianceMineBuild = 26,
+        allianceMineReinforce = 27,
     }
 
     public class Parameter : DialogParameter
