@@ -345,8 +345,8 @@ namespace DB
 
 			bool ret = false;
 			ret |= DatabaseTools.UpdateData(data, Params.MARCH_ID, ref marchId);
-			ret |= DecodeEnum(data, Params.TYPE, ref type);
-			ret |= DecodeEnum(data, Params.STATE, ref state);
+			ret |= DatabaseTools.UpdateData(data, Params.TYPE, ref type);
+			ret |= DatabaseTools.UpdateData(data, Params.STATE, ref state);
 			ret |= DatabaseTools.UpdateData(data, Params.WORLD_ID, ref worldId);
 			ret |= DatabaseTools.UpdateData(data, Params.OWNER_UID, ref ownerUid);
 			ret |= DatabaseTools.UpdateData(data, Params.OWNER_ALLIANCE_ID, ref ownerAllianceId);
@@ -412,17 +412,6 @@ namespace DB
 				troopsInfo.troops[unitId] = new Unit(unitId, count);
 				troopsInfo.totalCount += count;
 			}
-		}
-
-		private static bool DecodeEnum<T>(Hashtable data, string key, ref T value) where T : struct
-		{
-			if (!data.ContainsKey(key) || data[key] == null)
-				return false;
-			T parsed;
-			if (!Enum.TryParse(data[key].ToString(), out parsed) || parsed.Equals(value))
-				return false;
-			value = parsed;
-			return true;
 		}
 
 		/// <summary>
