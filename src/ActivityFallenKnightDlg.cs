@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using I2.Loc;
-using DG.Tweening;
 using System;
 using UI;
 

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using UI;
 using UnityEngine;
 using System.Text;

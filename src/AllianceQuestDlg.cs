@@ -1,7 +1,6 @@
 using UnityEngine;
 using DB;
 using UI;
-using SimpleJSON;
 using System.Collections.Generic;
 using ProtocolBuffer;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using I2.Loc;
-using DG.Tweening;
 using UI;
 using DB;
 

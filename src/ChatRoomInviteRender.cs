@@ -1,6 +1,5 @@
 using UnityEngine;
 using I2.Loc;
-using DG.Tweening;
 using DB;
 using UI;
 

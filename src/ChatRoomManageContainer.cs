@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using I2.Loc;
 using System.Collections.Generic;
-using DG.Tweening;
 using DB;
 using UI;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DarkTonic.MasterAudio;
 
 public class DungeonRewardItemRenderer : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using I2.Loc;
 using UnityEngine;
 

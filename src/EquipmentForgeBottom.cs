@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using I2.Loc;
 using UnityEngine;
 using UI;

@@ -1,4 +1,3 @@
-using DragonBones;
 using UnityEngine;
 
 /// <summary>

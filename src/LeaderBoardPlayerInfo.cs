@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using UI;
 using System.Collections.Generic;
 using DB;

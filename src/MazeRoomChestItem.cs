@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UI;
-using MarchingBytes;
 
 /// <summary>
 /// Handles a room's chest event: shows the first chest, plays its open animation on click, then

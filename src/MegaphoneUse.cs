@@ -1,6 +1,5 @@
 using Table;
 
-using SimpleJSON;
 //扩音器 使用方式，到消息发送界面
 public class MegaphoneUse : ItemBaseUse {
 

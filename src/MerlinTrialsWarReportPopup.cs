@@ -1,5 +1,4 @@
 using System.Collections;
-using BestHTTP.JSON;
 using UnityEngine;
 using UI;
 

@@ -1,4 +1,3 @@
-using BestHTTP.JSON;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;

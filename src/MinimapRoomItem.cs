@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using SimpleJSON;
-using MarchingBytes;
 using UI;
 using I2.Loc;
 using DB;

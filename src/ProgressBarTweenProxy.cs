@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DG.Tweening;
 
 /// <summary>
 /// Animates a progress bar at a speed that rises every second along a fixed table, moving in

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ProtoBuf;
-using SimpleJSON;
 using System.Collections;
 using DB;
-using MiniJSON;
 
 /// <summary>
 /// The player's quest records, keyed by quest id. It offers filtered views (recommended, branch and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiniJSON;
 using System.Collections.Generic;
 using I2.Loc;
 using DB;

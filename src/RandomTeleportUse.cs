@@ -1,7 +1,6 @@
 using Table;
 
 using I2.Loc;
-using SimpleJSON;
 
 public class RandomTeleportUse : ItemBaseUse {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJson;
 using System;
 using System.Xml.Serialization;
 using Ixnelix.Internal;

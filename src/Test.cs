@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UI;
-using SWS;
 
 /// <summary>
 /// Holds one owner's per-troop-type counts from a battle report, keyed by unit id with numeric

@@ -4,7 +4,6 @@ using UI;
 using UnityEngine;
 using System.Text.RegularExpressions;
 using I2.Loc;
-using DG.Tweening;
 
 /// <summary>
 /// Popup that checks a real name, national ID, phone number and a six-digit text code, then asks

@@ -1,5 +1,4 @@
 using System.Collections;
-using SWS;
 using UnityEngine;
 
 public class WarReportDetailPage : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using  SimpleJson;
 using UI;
 using I2.Loc;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using Core;
 using System;
 
