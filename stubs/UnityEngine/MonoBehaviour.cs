@@ -1,0 +1,63 @@
+// Stand-in for the Unity engine (UnityEngine): MonoBehaviour, the base of scripts (coroutines, Invoke, print).
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        // Where the script is in its life (kept by EngineCore).
+        [NonSerialized] internal bool m_Awoken;
+        [NonSerialized] internal bool m_Started;
+        [NonSerialized] internal bool m_StartQueued;
+        [NonSerialized] internal bool m_OnEnableCalled;
+
+        public bool useGUILayout { get; set; } = true;
+
+        public static void print(object message) { Debug.Log(message); }
+
+        // ---- Coroutines ----
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            return Coroutines.Start(this, routine, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            IEnumerator routine = Messages.CallForEnumerator(this, methodName, value);
+            if (routine == null)
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
+            return Coroutines.Start(this, routine, methodName);
+        }
+
+        [Obsolete("StartCoroutine_Auto has been deprecated. Use StartCoroutine instead (UnityUpgradable) -> StartCoroutine([mscorlib] System.Collections.IEnumerator)", false)]
+        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
+
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
+        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
+        public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
+        public void StopAllCoroutines() { Coroutines.StopAll(this); }
+
+        // ---- Invoke ----
+
+        public void Invoke(string methodName, float time) { Invoker.Add(this, methodName, time, -1f); }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            if (repeatRate <= 1E-05f && repeatRate != 0f) throw new UnityException("Invoke repeat rate has to be larger than 0.00001F)");
+            Invoker.Add(this, methodName, time, repeatRate);
+        }
+
+        public void CancelInvoke() { Invoker.Cancel(this, null); }
+        public void CancelInvoke(string methodName) { Invoker.Cancel(this, methodName); }
+        public bool IsInvoking() { return Invoker.IsInvoking(this, null); }
+        public bool IsInvoking(string methodName) { return Invoker.IsInvoking(this, methodName); }
+    }
+}
