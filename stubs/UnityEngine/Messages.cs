@@ -97,6 +97,50 @@ namespace UnityEngine
             return received;
         }
 
+        /// <summary>SendMessage with an argument given as text, turned into the type the receiving method takes.</summary>
+        internal static bool SendText(GameObject go, string name, string text)
+        {
+            bool received = false;
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                var mb = c as MonoBehaviour;
+                if (mb == null || mb.m_Destroyed) continue;
+                MethodInfo chosen = null;
+                object arg = null;
+                foreach (MethodInfo m in Find(mb.GetType(), name))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (text == null && ps.Length == 0) { chosen = m; break; }
+                    if (text != null && ps.Length == 1 && TryConvert(text, ps[0].ParameterType, out arg)) { chosen = m; break; }
+                }
+                if (chosen == null && text != null)
+                    foreach (MethodInfo m in Find(mb.GetType(), name))
+                        if (m.GetParameters().Length == 0) { chosen = m; break; }
+                if (chosen == null) continue;
+                received = true;
+                Call(mb, chosen, arg);
+            }
+            return received;
+        }
+
+        private static bool TryConvert(string text, Type t, out object value)
+        {
+            value = null;
+            try
+            {
+                if (t == typeof(string) || t == typeof(object)) { value = text; return true; }
+                if (t.IsEnum) { value = Enum.Parse(t, text, true); return true; }
+                if (t == typeof(bool)) { value = bool.Parse(text); return true; }
+                if (t.IsPrimitive || t == typeof(decimal))
+                {
+                    value = Convert.ChangeType(text, t, System.Globalization.CultureInfo.InvariantCulture);
+                    return true;
+                }
+            }
+            catch (Exception) { }
+            return false;
+        }
+
         /// <summary>Invoke: calls a parameterless method by name.</summary>
         internal static void Invoke(MonoBehaviour target, string name)
         {
