@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UI;
+using I2.Loc;
 using UnityEngine;
 
 /// <summary>

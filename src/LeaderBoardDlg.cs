@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UI;
+using I2.Loc;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UI;
+using I2.Loc;
 using System.Collections.Generic;
 using DB;
 

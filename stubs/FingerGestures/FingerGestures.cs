@@ -86,16 +86,16 @@ public class PinchRecognizer : GestureRecognizerTS<PinchGesture>
 public class FingerHoverEvent
 {
     public FingerHoverPhase Phase { get; set; }
-    public GameObject Selection { get; set; }
+    public UnityEngine.GameObject Selection { get; set; }
 }
 
 public class FingerHoverDetector : MonoBehaviour
 {
     public event FingerEventHandler<FingerHoverEvent> OnFingerHover;
 
-    private GameObject hovered;
+    private UnityEngine.GameObject hovered;
 
-    public void Hover(GameObject selection)
+    public void Hover(UnityEngine.GameObject selection)
     {
         if (selection == hovered)
             return;
@@ -106,7 +106,7 @@ public class FingerHoverDetector : MonoBehaviour
             Raise(FingerHoverPhase.Enter, selection);
     }
 
-    private void Raise(FingerHoverPhase phase, GameObject selection)
+    private void Raise(FingerHoverPhase phase, UnityEngine.GameObject selection)
     {
         if (OnFingerHover != null)
             OnFingerHover(new FingerHoverEvent { Phase = phase, Selection = selection });

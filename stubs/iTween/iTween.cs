@@ -56,18 +56,18 @@ public class iTween : MonoBehaviour
         return table;
     }
 
-    public static void MoveTo(GameObject target, Hashtable args)
+    public static void MoveTo(UnityEngine.GameObject target, Hashtable args)
     {
         Launch(target, args, Kind.Move);
     }
 
-    public static void ScaleTo(GameObject target, Hashtable args)
+    public static void ScaleTo(UnityEngine.GameObject target, Hashtable args)
     {
         Launch(target, args, Kind.Scale);
     }
 
     // Puts the object at the given scale at once, then takes it back to the scale it had.
-    public static void ScaleFrom(GameObject target, Hashtable args)
+    public static void ScaleFrom(UnityEngine.GameObject target, Hashtable args)
     {
         args = CleanArgs(args);
         Vector3 original = target.transform.localScale;
@@ -79,18 +79,18 @@ public class iTween : MonoBehaviour
         Launch(target, args, Kind.Scale);
     }
 
-    public static void ValueTo(GameObject target, Hashtable args)
+    public static void ValueTo(UnityEngine.GameObject target, Hashtable args)
     {
         Launch(target, args, Kind.Value);
     }
 
-    public static void Stop(GameObject target)
+    public static void Stop(UnityEngine.GameObject target)
     {
         foreach (iTween tween in target.GetComponents<iTween>())
             tween.Dispose();
     }
 
-    private static void Launch(GameObject target, Hashtable args, Kind kind)
+    private static void Launch(UnityEngine.GameObject target, Hashtable args, Kind kind)
     {
         args = CleanArgs(args);
         foreach (iTween other in target.GetComponents<iTween>())
@@ -245,7 +245,7 @@ public class iTween : MonoBehaviour
     {
         if (!args.Contains(callbackType) || !(args[callbackType] is string method))
             return;
-        GameObject target = args[callbackType + "target"] as GameObject ?? gameObject;
+        UnityEngine.GameObject target = args[callbackType + "target"] as UnityEngine.GameObject ?? gameObject;
         object parameter = kind == Kind.Value && callbackType == "onupdate" ? CurrentValue() : args[callbackType + "params"];
         target.SendMessage(method, parameter, SendMessageOptions.DontRequireReceiver);
     }

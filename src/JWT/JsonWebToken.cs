@@ -1,20 +1,15 @@
-// Stand-in for the JWT library (JWT.JsonWebToken): DecodeToObject splits a token, checks its HMAC signature
-// (HS256, HS384, HS512, as the header's "alg" names) against the key when asked to, and hands back the payload
-// as a Hashtable (objects as Hashtable, arrays as ArrayList, whole numbers as long, other numbers as double).
-using System;
-using System.Collections;
-using System.Security.Cryptography;
-using System.Text;
-using Newtonsoft.Json.Linq;
-
+// The JWT library's JsonWebToken, missing beside its SignatureVerificationException: DecodeToObject splits a
+// token, checks its HMAC signature (HS256, HS384, HS512, as the header's "alg" names) against the key when asked
+// to, and hands back the payload as a Hashtable (objects as Hashtable, arrays as ArrayList, whole numbers as long,
+// other numbers as double). JSON parsing by Newtonsoft.Json.
 namespace JWT
 {
-    public class SignatureVerificationException : Exception
-    {
-        public SignatureVerificationException(string message) : base(message)
-        {
-        }
-    }
+    using System;
+    using System.Collections;
+    using System.IO;
+    using System.Security.Cryptography;
+    using System.Text;
+    using Newtonsoft.Json.Linq;
 
     public static class JsonWebToken
     {
@@ -24,7 +19,7 @@ namespace JWT
             if (parts.Length != 3)
                 throw new ArgumentException("Token must consist from 3 delimited by dot parts");
 
-            JObject header = JObject.Parse(Encoding.UTF8.GetString(Base64UrlDecode(parts[0])));
+            JToken header = Parse(Encoding.UTF8.GetString(Base64UrlDecode(parts[0])));
             string payloadJson = Encoding.UTF8.GetString(Base64UrlDecode(parts[1]));
 
             if (verify)
@@ -46,8 +41,13 @@ namespace JWT
                         Convert.ToBase64String(expected), Convert.ToBase64String(given)));
             }
 
-            using (var reader = new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(payloadJson)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
-                return ToPlain(JToken.ReadFrom(reader));
+            return ToPlain(Parse(payloadJson));
+        }
+
+        private static JToken Parse(string json)
+        {
+            using (var reader = new Newtonsoft.Json.JsonTextReader(new StringReader(json)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
+                return JToken.ReadFrom(reader);
         }
 
         private static byte[] Base64UrlDecode(string input)
