@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using UI;
+using I2.Loc;
 using UnityEngine;
 
 /// <summary>
