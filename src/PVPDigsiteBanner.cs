@@ -70,7 +70,7 @@ public class PVPDigsiteBanner : SpriteBanner
 				// Keeps the displayed time from going below zero once the dig has overrun.
 				timeLeft = Math.Max(0,timeLeft);
 				m_Slider.SetProgress(progress);
-				m_TextTime.text = Logic.Utils.FormatTime1((int)timeLeft);
+				m_TextTime.text = Utils.FormatTime1((int)timeLeft);
 			}
 			else
 			{

@@ -39,7 +39,7 @@ public class PVPFortressBanner : SpriteBanner
 			}
 			else
 			{
-				nameText += string.IsNullOrEmpty(fortressData.Name) ? Logic.Utils.XLAT("alliance_fortress_name") : fortressData.Name;
+				nameText += string.IsNullOrEmpty(fortressData.Name) ? Utils.XLAT("alliance_fortress_name") : fortressData.Name;
 				m_RootNode.transform.localPosition = new Vector3(0, -140, 0);
 			}
 		}
@@ -57,19 +57,19 @@ public class PVPFortressBanner : SpriteBanner
 		switch (state)
 		{
 		case "unComplete":
-			return Logic.Utils.XLAT("alliance_fort_status_unfinished");
+			return Utils.XLAT("alliance_fort_status_unfinished");
 		case "building":
-			return Logic.Utils.XLAT("alliance_fort_status_under_construction");
+			return Utils.XLAT("alliance_fort_status_under_construction");
 		case "unDefend":
-			return Logic.Utils.XLAT("alliance_fort_status_not_garrisoned");
+			return Utils.XLAT("alliance_fort_status_not_garrisoned");
 		case "defending":
-			return Logic.Utils.XLAT("alliance_fort_status_garrisoned");
+			return Utils.XLAT("alliance_fort_status_garrisoned");
 		case "broken":
-			return Logic.Utils.XLAT("alliance_fort_status_damaged");
+			return Utils.XLAT("alliance_fort_status_damaged");
 		case "repairing":
-			return Logic.Utils.XLAT("alliance_fort_status_repair");
+			return Utils.XLAT("alliance_fort_status_repair");
 		case "demolishing":
-			return Logic.Utils.XLAT("alliance_fort_status_demolishing");
+			return Utils.XLAT("alliance_fort_status_demolishing");
 		default:
 			return string.Empty;
 		}

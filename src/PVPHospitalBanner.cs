@@ -40,7 +40,7 @@ public class PVPHospitalBanner : SpriteBanner
 			// bar.
 			m_JobID = hospitalData.MyJobId;
 
-			m_Healing.text = string.Format("{0} {1}", Logic.Utils.XLAT("alliance_hospital_status_healing"), hospitalData.GetMyHealingTroopCount());
+			m_Healing.text = string.Format("{0} {1}", Utils.XLAT("alliance_hospital_status_healing"), hospitalData.GetMyHealingTroopCount());
 		}
 
 		m_Progress.gameObject.SetActive (m_JobID != 0);
@@ -74,10 +74,10 @@ public class PVPHospitalBanner : SpriteBanner
 			var progress = (float)elapsedTime / (float)duration;
 
 			m_Progress.SetProgress(progress);
-			m_Timer.text = Logic.Utils.FormatTime(leftTime, false, false);
+			m_Timer.text = Utils.FormatTime(leftTime, false, false);
 		} else {
 			m_Progress.SetProgress(1f);
-			m_Timer.text = Logic.Utils.FormatTime(0, false, false);
+			m_Timer.text = Utils.FormatTime(0, false, false);
 		}
 	}
 	
@@ -86,18 +86,18 @@ public class PVPHospitalBanner : SpriteBanner
 		switch (hospitalData.CurrentState)
 		{
 		case AllianceHospitalData.State.UNCOMPLETE:
-			return Logic.Utils.XLAT("alliance_fort_status_unfinished");
+			return Utils.XLAT("alliance_fort_status_unfinished");
 		case AllianceHospitalData.State.BUILDING:
-			return Logic.Utils.XLAT("alliance_fort_status_under_construction");
+			return Utils.XLAT("alliance_fort_status_under_construction");
 		case AllianceHospitalData.State.COMPLETE:
 			// A complete hospital with no injured members shows the same inactive label as a
 			// frozen one.
 			if(hospitalData.GetInjuredMemberCount() <= 0)
-				return Logic.Utils.XLAT("alliance_hospital_inactive_status");
+				return Utils.XLAT("alliance_hospital_inactive_status");
 
-			return Logic.Utils.XLAT("alliance_hospital_active_status");
+			return Utils.XLAT("alliance_hospital_active_status");
 		case AllianceHospitalData.State.FREEZE:
-			return Logic.Utils.XLAT("alliance_hospital_inactive_status");
+			return Utils.XLAT("alliance_hospital_inactive_status");
 		default:
 			return string.Empty;
 		}

@@ -80,7 +80,7 @@ public class PVPKingSkillBannerPart : MonoBehaviour
                         if (timeLeft > 0)
                         {
                             m_SkillIcon.sprite = m_SpriteCreator.CreateSprite(info.ImagePath);
-                            m_LeftTime.text = Logic.Utils.FormatTime((int)timeLeft, false, false);
+                            m_LeftTime.text = Utils.FormatTime((int)timeLeft, false, false);
                             // The bar shrinks as time runs out: SkillParam1 is taken as hours, so
                             // with 2 hours and 1800 seconds left progress is 0.25.
                             float progress = timeLeft / (info.SkillParam1 * 3600f);

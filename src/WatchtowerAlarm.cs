@@ -1,3 +1,4 @@
+using WatchtowerType = WatchType;
 using UI;
 using UnityEngine;
 

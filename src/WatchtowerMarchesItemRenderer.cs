@@ -1,3 +1,4 @@
+using WatchEntityType = WatchType;
 using UnityEngine;
 using System;
 using System.Collections;

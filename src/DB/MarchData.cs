@@ -366,8 +366,12 @@ namespace DB
 
 			if (data.ContainsKey(Params.TROOPS))
 			{
-				DecodeTroops(data[Params.TROOPS] as Hashtable);
-				ret = true;
+				TroopsInfo troops = new TroopsInfo();
+				if (troops.Decode(data[Params.TROOPS]))
+				{
+					troopsInfo = troops;
+					ret = true;
+				}
 			}
 			if (data.ContainsKey(Params.DRAGON))
 			{
@@ -389,29 +393,6 @@ namespace DB
 				ret = true;
 			}
 			return ret;
-		}
-
-		/// <summary>
-		/// The troop payload maps unit ids to counts; it replaces the troops the march had.
-		/// </summary>
-		private void DecodeTroops(Hashtable troops)
-		{
-			troopsInfo = new TroopsInfo();
-			troopsInfo.troops = new Dictionary<string, Unit>();
-			troopsInfo.totalCount = 0;
-			if (troops == null)
-				return;
-			foreach (DictionaryEntry entry in troops)
-			{
-				int count = 0;
-				if (entry.Value == null || !int.TryParse(entry.Value.ToString(), out count) || count <= 0)
-					continue;
-				string unitId = entry.Key.ToString();
-				if (ConfigManager.inst.DB_Unit_Statistics.GetData(unitId) == null)
-					continue;
-				troopsInfo.troops[unitId] = new Unit(unitId, count);
-				troopsInfo.totalCount += count;
-			}
 		}
 
 		/// <summary>
