@@ -379,7 +379,7 @@ public class KingdomAllotResDlg : UI.Dialog
     {
         int myCityLv = PlayerData.inst.playerCityData.level;
 
-        WonderData pcd = DBManager.inst.DB_Wonder.Get(PlayerData.inst.userData.world_id);
+        DB.WonderData pcd = DBManager.inst.DB_Wonder.Get(PlayerData.inst.userData.world_id);
 
         // City level clamped to a valid prefab index: level 1 and below map to 0.
         int level = Mathf.Min(Mathf.Max(0, myCityLv - 1), MapUtils.CityPrefabNames.Length - 1);

@@ -312,7 +312,7 @@ public class KingdomWarMarchPopup : Popup
     /// Only a throne tile reacts; an empty garrison closes the popup instead of showing an empty
     /// list.
     /// </summary>
-    private void OnWonderDataUpdated(WonderData wonderData)
+    private void OnWonderDataUpdated(DB.WonderData wonderData)
     {
         if (tileData != null && wonderData != null && tileData.TileType == TileType.Wonder)
         {

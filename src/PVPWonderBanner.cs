@@ -70,7 +70,7 @@ public class PVPWonderBanner : SpriteBanner
         this.m_remainTime.text = this.GetStateLeftTime(tile.WonderData);
     }
 
-    protected string GetStateString(WonderData wonderData)
+    protected string GetStateString(DB.WonderData wonderData)
     {
         string state = string.Empty;
 
@@ -90,7 +90,7 @@ public class PVPWonderBanner : SpriteBanner
         return state;
     }
 
-    protected string GetStateLeftTime(WonderData wonderData)
+    protected string GetStateLeftTime(DB.WonderData wonderData)
     {
         string lt = string.Empty;
 

@@ -1,0 +1,5 @@
+public class XYComponentData : IComponentData
+{
+    public int x;
+    public int y;
+}
