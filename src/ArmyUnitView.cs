@@ -24,6 +24,9 @@ public class ArmyUnitView : MonoBehaviour
     private Animator _animator;
     private Renderer[] _renderers;
     private ArmyView.LODLEVEL _lod = ArmyView.LODLEVEL.none;
+    private Vector3 _dir = Vector3.right;
+    private Vector3 _showPosition;
+    private bool _waitingToShow;
 
     public void Setup(ArmyFormationData formationData, Param param)
     {
@@ -73,6 +76,7 @@ public class ArmyUnitView : MonoBehaviour
     public void Show(float delay)
     {
         CancelInvoke();
+        _waitingToShow = false;
         if (delay > 0f)
         {
             Invoke("ShowNow", delay);
@@ -84,28 +88,41 @@ public class ArmyUnitView : MonoBehaviour
     }
 
     /// <summary>
-    /// Appears once the column reaches the point where it comes into view: a unit already past
-    /// that point, looking from the march direction, shows at once.
+    /// Appears once it has marched past the point where the column comes into view.
     /// </summary>
     public void Show(Vector3 showPosition)
     {
         CancelInvoke();
-        Vector3 fromShowPoint = transform.position - showPosition;
-        Vector3 forward = transform.parent != null ? transform.parent.TransformDirection(Vector3.right) : Vector3.right;
-        if (Vector3.Dot(fromShowPoint, forward) >= 0f)
+        _showPosition = showPosition;
+        _waitingToShow = true;
+        CheckShow();
+    }
+
+    private void Update()
+    {
+        if (_waitingToShow)
         {
+            CheckShow();
+        }
+    }
+
+    private void CheckShow()
+    {
+        if (Vector3.Dot(transform.position - _showPosition, _dir) >= 0f)
+        {
+            _waitingToShow = false;
             ShowNow();
         }
         else
         {
             SetVisible(false);
-            Invoke("ShowNow", 0f);
         }
     }
 
     public void Hide(float delay)
     {
         CancelInvoke();
+        _waitingToShow = false;
         if (delay > 0f)
         {
             Invoke("HideNow", delay);
@@ -123,6 +140,7 @@ public class ArmyUnitView : MonoBehaviour
 
     public void Rotate(Vector3 dir)
     {
+        _dir = dir;
         if (_animator == null)
         {
             return;
@@ -201,6 +219,7 @@ public class ArmyUnitView : MonoBehaviour
     public void Dispose()
     {
         CancelInvoke();
+        _waitingToShow = false;
         SetVisible(false);
     }
 }
