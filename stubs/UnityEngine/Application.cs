@@ -161,6 +161,12 @@ namespace UnityEngine
         /// <summary>Opens nothing: says what it would open.</summary>
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
+        [Obsolete("Use SceneManager.LoadScene")]
+        public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
+
+        [Obsolete("Use SceneManager.LoadScene")]
+        public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
+
         internal static bool quitRequested;
 
         /// <summary>Ends the loop after this frame (OnApplicationQuit is sent then).</summary>

@@ -283,6 +283,7 @@ namespace UnityEngine
             MainThread.RunPosted();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
+            SceneManagement.SceneManager.RunPending();
         }
 
         /// <summary>Tells every script the application quits, as Unity does on exit.</summary>

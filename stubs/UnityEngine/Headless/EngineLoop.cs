@@ -80,6 +80,13 @@ namespace UnityEngine.Headless
             PlayerPrefs.Save();
         }
 
+        /// <summary>The player leaves or comes back to the app: OnApplicationPause(paused) and OnApplicationFocus(!paused) to every script.</summary>
+        public static void SetPaused(bool paused)
+        {
+            EngineCore.BroadcastAll("OnApplicationPause", paused, true);
+            EngineCore.BroadcastAll("OnApplicationFocus", !paused, true);
+        }
+
         /// <summary>Reads commands until quit or the end of the input, writes each one's answer and "ok" or "error: ...".</summary>
         public static void Run(TextReader input, TextWriter output)
         {
