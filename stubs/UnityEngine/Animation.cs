@@ -175,6 +175,17 @@ namespace UnityEngine
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
     }
 
+    /// <summary>A clip's playing state on an Animation component.</summary>
+    public sealed class AnimationState
+    {
+        internal AnimationClip clip;
+
+        public float time { get; set; }
+        public float speed { get; set; } = 1f;
+        public string name { get { return clip.name; } }
+        public float length { get { return clip.length; } }
+    }
+
     /// <summary>The legacy animation component: plays its clips on the loop's clock.</summary>
     public sealed class Animation : Behaviour
     {
@@ -184,7 +195,23 @@ namespace UnityEngine
         private AnimationClip playing;
         private float playStart;
 
+        private readonly Dictionary<AnimationClip, AnimationState> states = new Dictionary<AnimationClip, AnimationState>();
+
         public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
+
+        /// <summary>The state of the clip of that name, or null when the component has no such clip.</summary>
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationClip c = GetClip(name);
+                if (c == null) return null;
+                AnimationState s;
+                if (!states.TryGetValue(c, out s)) { s = new AnimationState { clip = c }; states[c] = s; }
+                return s;
+            }
+        }
+
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
         public bool isPlaying

@@ -39,7 +39,29 @@ namespace UnityEngine
         public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
         public bool Contains(Vector3 point) { return Contains((Vector2)point); }
 
+        /// <summary>With allowInverse, a rect of negative width or height counts as the rect it spans.</summary>
+        public bool Contains(Vector3 point, bool allowInverse)
+        {
+            if (!allowInverse) return Contains(point);
+            return (width < 0f ? point.x <= xMin && point.x > xMax : point.x >= xMin && point.x < xMax)
+                && (height < 0f ? point.y <= yMin && point.y > yMax : point.y >= yMin && point.y < yMax);
+        }
+
         public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
+
+        public bool Overlaps(Rect other, bool allowInverse)
+        {
+            Rect a = this;
+            if (allowInverse) { a = Normalized(a); other = Normalized(other); }
+            return a.Overlaps(other);
+        }
+
+        private static Rect Normalized(Rect r)
+        {
+            if (r.width < 0f) { r.x += r.width; r.width = -r.width; }
+            if (r.height < 0f) { r.y += r.height; r.height = -r.height; }
+            return r;
+        }
 
         public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
         public static bool operator !=(Rect a, Rect b) { return !(a == b); }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using System.Reflection;
 
 namespace UnityEngine
@@ -68,11 +69,51 @@ namespace UnityEngine
             }
         }
 
+        private static readonly Dictionary<KeyValuePair<Type, string>, Func<MonoBehaviour, object>> compiled = new Dictionary<KeyValuePair<Type, string>, Func<MonoBehaviour, object>>();
+
+        /// <summary>A compiled call of the parameterless method of that name (null when there is none): messages sent every frame stay cheap.</summary>
+        private static Func<MonoBehaviour, object> Compiled(Type type, string name)
+        {
+            var key = new KeyValuePair<Type, string>(type, name);
+            Func<MonoBehaviour, object> f;
+            lock (compiled)
+            {
+                if (compiled.TryGetValue(key, out f)) return f;
+            }
+            MethodInfo m = null;
+            foreach (MethodInfo c in Find(type, name))
+                if (c.GetParameters().Length == 0 && !c.ContainsGenericParameters) { m = c; break; }
+            if (m != null)
+            {
+                ParameterExpression p = Expression.Parameter(typeof(MonoBehaviour), "target");
+                Expression call = Expression.Call(Expression.Convert(p, m.DeclaringType), m);
+                Expression body = m.ReturnType == typeof(void)
+                    ? (Expression)Expression.Block(call, Expression.Constant(null, typeof(object)))
+                    : Expression.Convert(call, typeof(object));
+                f = Expression.Lambda<Func<MonoBehaviour, object>>(body, p).Compile();
+            }
+            lock (compiled) compiled[key] = f;
+            return f;
+        }
+
         /// <summary>Sends one of Unity's messages (Awake, Update, ...) to a script if it has that method.</summary>
         internal static void Message(MonoBehaviour target, string name)
         {
-            MethodInfo m = Pick(target.GetType(), name, null, false);
-            if (m != null) Call(target, m, null);
+            Func<MonoBehaviour, object> f = Compiled(target.GetType(), name);
+            if (f == null) return;
+            object result;
+            try
+            {
+                result = f(target);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e, target);
+                return;
+            }
+            var routine = result as IEnumerator;
+            if (routine != null && target.m_GameObject != null && target.m_GameObject.IsLive)
+                Coroutines.Start(target, routine, name);
         }
 
         internal static void Message(MonoBehaviour target, string name, object arg)

@@ -53,6 +53,20 @@ namespace UnityEngine
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { }
         public bool IsAlive() { return isPlaying; }
+
+        /// <summary>Moves the system t seconds on (it plays from there, paused, as Unity leaves it).</summary>
+        public void Simulate(float t) { Simulate(t, true, true); }
+        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
+
+        public void Simulate(float t, bool withChildren, bool restart)
+        {
+            foreach (ParticleSystem p in Systems(withChildren))
+            {
+                p.startedAt = (restart || !p.playing ? Time.time : p.startedAt) - t;
+                p.playing = true;
+                p.paused = true;
+            }
+        }
     }
 
     public sealed class ParticleSystemRenderer : Renderer
