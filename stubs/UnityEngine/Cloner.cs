@@ -204,6 +204,12 @@ namespace UnityEngine
             {
                 EngineCore.SetAsset(root, false);
                 EngineCore.AddRoot(root);
+                if (!position.HasValue && sourceRoot.transform.m_Parent != null)
+                {
+                    // A copy at the root stands where the original stands in the world.
+                    rt.m_LocalPosition = sourceRoot.transform.position;
+                    rt.m_LocalRotation = sourceRoot.transform.rotation;
+                }
             }
             if (position.HasValue) rt.position = position.Value;
             if (rotation.HasValue) rt.rotation = rotation.Value;

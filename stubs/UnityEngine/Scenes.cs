@@ -86,6 +86,12 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
+        private static void Raise(Action a)
+        {
+            try { a(); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+
         /// <summary>End of frame: carries out the loads asked for.</summary>
         internal static void RunPending()
         {
@@ -102,13 +108,13 @@ namespace UnityEngine.SceneManagement
                     EngineCore.UnloadScene();
                     active = scene;
                     Time.LevelLoaded();
-                    if (sceneUnloaded != null) sceneUnloaded(old);
+                    Raise(() => { if (sceneUnloaded != null) sceneUnloaded(old); });
                 }
                 op.SetDone();
-                if (sceneLoaded != null) sceneLoaded(scene, mode);
+                Raise(() => { if (sceneLoaded != null) sceneLoaded(scene, mode); });
                 if (mode == LoadSceneMode.Single)
                 {
-                    if (activeSceneChanged != null) activeSceneChanged(old, scene);
+                    Raise(() => { if (activeSceneChanged != null) activeSceneChanged(old, scene); });
                     EngineCore.BroadcastAll("OnLevelWasLoaded", scene.buildIndex, true);
                 }
             }

@@ -95,7 +95,9 @@ namespace UnityEngine.Headless
             {
                 line = line.Trim();
                 if (line.Length == 0) continue;
-                string error = Execute(line, output);
+                string error;
+                try { error = Execute(line, output); }
+                catch (Exception e) { Debug.LogException(e); error = e.GetType().Name + ": " + e.Message; }
                 output.WriteLine(error == null ? "ok" : "error: " + error);
                 output.Flush();
             }
