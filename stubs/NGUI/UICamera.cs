@@ -1,0 +1,236 @@
+// Stand-in for the NGUI interface kit: UICamera, which turns touches into OnPress, OnClick and OnSelect messages; headless the touches come from the loop's click and type commands.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Headless;
+
+public class UICamera : MonoBehaviour
+{
+	public enum ClickNotification
+	{
+		None,
+		Always,
+		BasedOnDelta,
+	}
+
+	/// <summary>One touch or mouse button: where it is and what it pressed.</summary>
+	public class MouseOrTouch
+	{
+		public Vector2 pos;
+		public Vector2 lastPos;
+		public Vector2 delta;
+		public Vector2 totalDelta;
+		/// <summary>Object under the touch.</summary>
+		public GameObject current;
+		/// <summary>Object the touch went down on.</summary>
+		public GameObject pressed;
+		/// <summary>Object being dragged by the touch.</summary>
+		public GameObject dragged;
+		public float pressTime = 0f;
+		/// <summary>Whether letting go counts as a click (a handler may set None to cancel it).</summary>
+		public ClickNotification clickNotification = ClickNotification.Always;
+	}
+
+	public delegate void VoidDelegate(GameObject go);
+	public delegate void VectorDelegate(GameObject go, Vector2 delta);
+
+	/// <summary>Enabled interface cameras.</summary>
+	internal static readonly List<UICamera> list = new List<UICamera>();
+
+	/// <summary>Called for every click, before the clicked object's OnClick message.</summary>
+	public static VoidDelegate onClick;
+	/// <summary>Called for every drag.</summary>
+	public static VectorDelegate onDrag;
+
+	/// <summary>The camera handling the current event.</summary>
+	public static UICamera current;
+	public static Camera currentCamera;
+	/// <summary>The current touch's id: -1 to -3 for mouse buttons, 0 and up for fingers, -100 when none.</summary>
+	public static int currentTouchID = -100;
+	public static MouseOrTouch currentTouch;
+	public static Vector2 lastTouchPosition = Vector2.zero;
+	/// <summary>The object last found under a touch or a ray.</summary>
+	public static GameObject hoveredObject;
+
+	static readonly MouseOrTouch[] mMouse = { new MouseOrTouch(), new MouseOrTouch(), new MouseOrTouch() };
+	static readonly Dictionary<int, MouseOrTouch> mTouches = new Dictionary<int, MouseOrTouch>();
+	static GameObject mSelected;
+
+	/// <summary>Layers whose objects this camera sends events to (of those it draws).</summary>
+	public LayerMask eventReceiverMask = -1;
+
+	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
+
+	void OnEnable() { if (!list.Contains(this)) list.Add(this); }
+
+	void OnDisable() { list.Remove(this); }
+
+	/// <summary>The object that has the focus; changing it sends OnSelect(false) to the old one and OnSelect(true) to the new.</summary>
+	public static GameObject selectedObject
+	{
+		get
+		{
+			if (mSelected != null && !mSelected) mSelected = null;
+			return mSelected;
+		}
+		set
+		{
+			GameObject old = selectedObject;
+			if (old == value) return;
+			mSelected = value;
+			if (old != null) Notify(old, "OnSelect", false);
+			if (value != null) Notify(value, "OnSelect", true);
+		}
+	}
+
+	/// <summary>Whether a touch or mouse button is holding the object down.</summary>
+	public static bool IsPressed(GameObject go)
+	{
+		if (go == null) return false;
+		foreach (MouseOrTouch m in mMouse) if (m.pressed == go) return true;
+		foreach (MouseOrTouch t in mTouches.Values) if (t.pressed == go) return true;
+		return false;
+	}
+
+	/// <summary>A finger's touch, or null when that finger is not down.</summary>
+	public static MouseOrTouch GetTouch(int id)
+	{
+		MouseOrTouch t;
+		return mTouches.TryGetValue(id, out t) ? t : null;
+	}
+
+	/// <summary>A mouse button's state (0 left, 1 right, 2 middle).</summary>
+	public static MouseOrTouch GetMouse(int button) { return mMouse[button]; }
+
+	/// <summary>
+	/// Looks for an object to touch at the screen position, through each interface camera, among
+	/// the layers it draws and sends events to; the first found becomes hoveredObject.
+	/// </summary>
+	public static bool Raycast(Vector3 inPos)
+	{
+		foreach (UICamera uc in list.ToArray())
+		{
+			Camera cam = uc.cachedCamera;
+			if (cam == null || !uc.enabled || !uc.gameObject.activeInHierarchy) continue;
+			Vector3 vp = cam.ScreenToViewportPoint(inPos);
+			if (vp.x < 0f || vp.x > 1f || vp.y < 0f || vp.y > 1f) continue;
+			int mask = cam.cullingMask & (int)uc.eventReceiverMask;
+			RaycastHit hit;
+			if (Physics.Raycast(cam.ScreenPointToRay(inPos), out hit, cam.farClipPlane - cam.nearClipPlane, mask) && hit.collider != null)
+			{
+				hoveredObject = hit.collider.gameObject;
+				current = uc;
+				currentCamera = cam;
+				return true;
+			}
+		}
+		hoveredObject = null;
+		return false;
+	}
+
+	static void Notify(GameObject go, string funcName, object obj)
+	{
+		if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>
+	/// The interface camera that would deliver a touch to the object: one that draws its layer.
+	/// Found is false when there are such cameras but none sends events to that layer (input
+	/// blocked, as the tutorial does); with no interface camera at all the touch goes through.
+	/// </summary>
+	static UICamera CameraFor(GameObject go, out bool blocked)
+	{
+		int bit = 1 << go.layer;
+		bool drawn = false;
+		foreach (UICamera uc in list)
+		{
+			if (uc == null || !uc.enabled || !uc.gameObject.activeInHierarchy) continue;
+			Camera cam = uc.cachedCamera;
+			if (cam != null && (cam.cullingMask & bit) == 0) continue;
+			drawn = true;
+			if (((int)uc.eventReceiverMask & bit) != 0) { blocked = false; return uc; }
+		}
+		blocked = drawn;
+		return null;
+	}
+
+	/// <summary>
+	/// A tap on the object, as a finger gives it: OnPress(true), the focus, OnPress(false), then,
+	/// unless a handler cancelled it, onClick and the OnClick message. False when the touch could
+	/// not reach it (inactive, its collider off, or its layer taking no events).
+	/// </summary>
+	internal static bool Tap(GameObject go)
+	{
+		if (go == null || !go.activeInHierarchy) return false;
+		Collider col = go.GetComponent<Collider>();
+		if (col != null && !col.enabled) return false;
+		bool blocked;
+		UICamera uc = CameraFor(go, out blocked);
+		if (blocked) return false;
+
+		current = uc;
+		currentCamera = uc != null ? uc.cachedCamera : null;
+		Vector2 pos = Vector2.zero;
+		if (currentCamera != null)
+		{
+			Vector3 sp = currentCamera.WorldToScreenPoint(go.transform.position);
+			pos = new Vector2(sp.x, sp.y);
+		}
+
+		MouseOrTouch touch = new MouseOrTouch();
+		touch.pos = touch.lastPos = pos;
+		touch.current = go;
+		touch.pressed = go;
+		touch.pressTime = Time.unscaledTime;
+		mTouches[0] = touch;
+		currentTouchID = 0;
+		currentTouch = touch;
+		lastTouchPosition = pos;
+		hoveredObject = go;
+
+		try
+		{
+			Notify(go, "OnPress", true);
+			selectedObject = go;
+			currentTouch = touch;
+			Notify(go, "OnPress", false);
+			if (touch.clickNotification != ClickNotification.None && touch.pressed == go)
+			{
+				if (onClick != null) onClick(go);
+				currentTouch = touch;
+				Notify(go, "OnClick", null);
+			}
+		}
+		finally
+		{
+			touch.pressed = null;
+			mTouches.Remove(0);
+			currentTouch = null;
+			currentTouchID = -100;
+			current = null;
+		}
+		return true;
+	}
+
+	/// <summary>Typing into the input on the object (or the first one under it); false when there is none active.</summary>
+	internal static bool TypeInto(GameObject go, string text)
+	{
+		if (go == null) return false;
+		UIInput input = go.GetComponent<UIInput>();
+		if (input == null) input = go.GetComponentInChildren<UIInput>();
+		if (input == null || !NGUITools.GetActive(input)) return false;
+		input.Type(text);
+		return true;
+	}
+}
+
+/// <summary>Hands the loop's click and type commands to UICamera.</summary>
+static class NGUIInputHooks
+{
+#pragma warning disable CA2255 // registering with the engine when the assembly loads is the point
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void Register()
+	{
+		EngineLoop.ClickHook = UICamera.Tap;
+		EngineLoop.TypeHook = UICamera.TypeInto;
+	}
+}
