@@ -163,6 +163,9 @@ public class UICamera : MonoBehaviour
 		if (go == null || !go.activeInHierarchy) return false;
 		Collider col = go.GetComponent<Collider>();
 		if (col != null && !col.enabled) return false;
+		// A disabled button turns its collider off; without a collider it blocks the touch itself.
+		foreach (UIButton b in go.GetComponents<UIButton>())
+			if (b.enabled && !b.isEnabled) return false;
 		bool blocked;
 		UICamera uc = CameraFor(go, out blocked);
 		if (blocked) return false;

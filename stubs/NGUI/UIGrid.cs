@@ -154,7 +154,7 @@ public class UIGrid : MonoBehaviour
 				int column = arrangement == Arrangement.Horizontal ? along : across;
 				int row = arrangement == Arrangement.Horizontal ? across : along;
 				pos.x = cellWidth * column;
-				pos.y = -cellHeight * row;
+				pos.y = 0f - cellHeight * row;
 				lastColumn = Mathf.Max(lastColumn, column);
 				lastRow = Mathf.Max(lastRow, row);
 			}
