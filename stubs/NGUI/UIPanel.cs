@@ -77,7 +77,7 @@ public class UIPanel : UIRect
 		{
 			if (mClipping != UIDrawCall.Clipping.None)
 				return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w);
-			Vector2 size = GetViewSize();
+			Vector2 size = GetWindowSize();
 			return new Vector4(mClipOffset.x, mClipOffset.y, size.x, size.y);
 		}
 	}
@@ -86,8 +86,8 @@ public class UIPanel : UIRect
 
 	public float height { get { return finalClipRegion.w; } }
 
-	/// <summary>Size of the virtual screen: the UIRoot's, else the screen's.</summary>
-	Vector2 GetViewSize()
+	/// <summary>Size of the window in virtual pixels: the UIRoot's height at the screen's aspect, else the screen's size.</summary>
+	public Vector2 GetWindowSize()
 	{
 		UIRoot root = NGUITools.FindInParents<UIRoot>(gameObject);
 		if (root != null) return new Vector2(root.activeWidth, root.activeHeight);
@@ -163,17 +163,20 @@ public class UIPanel : UIRect
 	/// <summary>Headless nothing is drawn, so there is nothing to rebuild.</summary>
 	public void Invalidate(bool includeChildren) { }
 
+	/// <summary>The clip region takes the anchored edges (given in the parent's space).</summary>
 	protected override void OnAnchor(float left, float bottom, float right, float top)
 	{
-		SetRect(left, bottom, right - left, top - bottom);
+		Vector3 local = transform.localPosition;
+		float cx = (left + right) * 0.5f - local.x - mClipOffset.x;
+		float cy = (bottom + top) * 0.5f - local.y - mClipOffset.y;
+		mClipRange = new Vector4(Mathf.Round(cx), Mathf.Round(cy), Mathf.Round(right - left), Mathf.Round(top - bottom));
 	}
 
-	/// <summary>Sets the clip region to the rectangle at x, y (bottom left, in the parent's space) of the given size.</summary>
+	/// <summary>Sets the clip region: centred at x, y in the panel's space, width by height (kept even, at least 2).</summary>
 	public override void SetRect(float x, float y, float width, float height)
 	{
-		Vector3 local = transform.parent != null ? transform.localPosition : transform.position;
-		float cx = x + width * 0.5f - local.x - mClipOffset.x;
-		float cy = y + height * 0.5f - local.y - mClipOffset.y;
-		mClipRange = new Vector4(Mathf.Round(cx), Mathf.Round(cy), Mathf.Round(width), Mathf.Round(height));
+		int w = Mathf.Max(2, (Mathf.FloorToInt(width + 0.5f) >> 1) << 1);
+		int h = Mathf.Max(2, (Mathf.FloorToInt(height + 0.5f) >> 1) << 1);
+		mClipRange = new Vector4(Mathf.Floor(x + 0.5f), Mathf.Floor(y + 0.5f), w, h);
 	}
 }

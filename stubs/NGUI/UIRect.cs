@@ -111,7 +111,7 @@ public abstract class UIRect : MonoBehaviour
 	/// <summary>Places the rectangle on the given edges (in the parent's space).</summary>
 	protected abstract void OnAnchor(float left, float bottom, float right, float top);
 
-	/// <summary>Places the rectangle at x, y (bottom left, in the parent's space) with the given size.</summary>
+	/// <summary>Sets the rectangle: a widget by its bottom left corner in its parent's space, a panel by its clip region's centre.</summary>
 	public abstract void SetRect(float x, float y, float width, float height);
 
 	protected virtual void Awake() { }

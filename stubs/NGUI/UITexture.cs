@@ -5,11 +5,19 @@ using UnityEngine.Headless;
 public class UITexture : UIBasicSprite, IDescribe
 {
 	[SerializeField] Texture mTexture;
+	[SerializeField] Rect mRect = new Rect(0f, 0f, 1f, 1f);
 
 	public Texture mainTexture
 	{
 		get { return mTexture; }
 		set { mTexture = value; }
+	}
+
+	/// <summary>The part of the texture shown, in UV space (all of it by default).</summary>
+	public Rect uvRect
+	{
+		get { return mRect; }
+		set { mRect = value; }
 	}
 
 	/// <summary>Takes the size of its texture.</summary>
