@@ -1,3 +1,4 @@
+using UnityEngine;
 using I2.Loc;
 using System.Collections.Generic;
 using Pathfinding.Serialization.JsonFx;

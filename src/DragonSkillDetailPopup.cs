@@ -1,3 +1,4 @@
+using UnityEngine;
 using UI;
 using DB;
 using NUIDragDrop;

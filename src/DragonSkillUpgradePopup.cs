@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UI;
 using UnityEngine;
 using DB;
-using NGUITools = NGUITools;
 
 /// <summary>
 /// Popup for one dragon skill group: shows the next level's requirements and bonus, and offers

@@ -1,3 +1,4 @@
+using UnityEngine;
 using System.Collections.Generic;
 using Pathfinding.Serialization.JsonFx;
 using I2.Loc;

@@ -109,7 +109,7 @@ public class UIDiv : UITable
 		}
 		// For any pivot other than top-left, shifts every child by a fraction of the total bounds;
 		// spring targets are moved instead of positions so animations end aligned.
-		if (pivot != Pivot.TopLeft)
+		if (pivot != UIWidget.Pivot.TopLeft)
 		{
 			pivotOffset = NGUIMath.GetPivotOffset(pivot);
 			
