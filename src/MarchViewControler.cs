@@ -89,7 +89,7 @@ public class MarchViewControler : MonoBehaviour
         public bool isInit;
         public MarchData marchData;
         public MarchData.MarchType marchType;
-        public TroopsInfo troops;
+        public DB.TroopsInfo troops;
         public bool isDragonIn;
         public MarchData.MarchState marchState;
         public long ownerUid;
@@ -477,9 +477,9 @@ public class MarchViewControler : MonoBehaviour
         return data;
     }
 
-    private TroopsInfo CloneTroopsInfo(MarchData inMarchData)
+    private DB.TroopsInfo CloneTroopsInfo(MarchData inMarchData)
     {
-        TroopsInfo info = new TroopsInfo();
+        DB.TroopsInfo info = new DB.TroopsInfo();
         info.totalCount = inMarchData.troopsInfo.totalCount;
         info.troops = new Dictionary<string, Unit>();
         Dictionary<string, Unit>.Enumerator it = inMarchData.troopsInfo.troops.GetEnumerator();

@@ -614,7 +614,7 @@ public class PVPMap : MonoBehaviour
 	/// <summary>
 	/// If the target kingdom cannot be reached, a toast is shown and nothing moves.
 	/// </summary>
-	public void GotoLocation(Coordinate location, bool smoothTranslation)
+	public void GotoLocation(Coordinate location, bool smoothTranslation = false)
 	{
 		//target is not in current kingdom, can not go.
 		if (!MapUtils.CanGotoTarget (location.K)) {
@@ -884,7 +884,7 @@ public class PVPMap : MonoBehaviour
 				// The selection is shown whenever the condition is met. CanSpellToTargetTile only
 				// decides whether it is coloured green or false.
 				bool ableToSpell = Utils.CanSpellToTargetTile (skillInfo, tileData, ref tips);
-				tileData.CurrentSpellAbleState = ableToSpell ? TileData.SpellAbleState.SpellAbleGreen : TileData.SpellAbleState.SpellAbleFalse;
+				tileData.CurrentSpellAbleState = ableToSpell ? TileData.SpellAbleState.SpellAbleTrue : TileData.SpellAbleState.SpellAbleFalse;
 				// The marked tile is remembered so the next tap or a mode exit can reset its
 				// state.
 				m_PreviousSpellTileData = tileData;
@@ -923,7 +923,7 @@ public class PVPMap : MonoBehaviour
 
 				string tips = string.Empty;
 				bool ableToSpell = Utils.CanSpellToTargetTile (skillInfo, tileData, ref tips);
-				tileData.CurrentSpellAbleState = ableToSpell ? TileData.SpellAbleState.SpellAbleGreen : TileData.SpellAbleState.SpellAbleFalse;
+				tileData.CurrentSpellAbleState = ableToSpell ? TileData.SpellAbleState.SpellAbleTrue : TileData.SpellAbleState.SpellAbleFalse;
 				m_PreviousSpellTileData = tileData;
 			}
 		}

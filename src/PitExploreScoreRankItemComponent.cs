@@ -61,7 +61,7 @@ public class PitExploreScoreRankItemComponentData : IComponentData
     public PitScoreRankData rankData;
 }
 
-[SerializeField]
+[System.Serializable]
 public class PitScoreRankData
 {
     public int world_id;

@@ -165,6 +165,14 @@ public class ScoutBenefitComparisonPopup : Popup
 
     public class TypeStatus
     {
+        /// <summary>
+        /// A section whose status is hide is left out of the comparison.
+        /// </summary>
+        public enum Status
+        {
+            hide = 1,
+        }
+
         public int talentStatus;
         public int equipmentStatus;
         public int researchStatus;

@@ -68,9 +68,10 @@ namespace DB
 			for (int i = 0; i < list.Count; i++)
 			{
 				long fortressId;
+				if (list[i] == null || !long.TryParse(list[i].ToString(), out fortressId))
+					continue;
 				ZoneBorderData data;
-				if (list[i] != null && long.TryParse(list[i].ToString(), out fortressId)
-					&& _datas.TryGetValue(fortressId, out data) && data.CheckUpdateTime(updateTime))
+				if (_datas.TryGetValue(fortressId, out data) && data.CheckUpdateTime(updateTime))
 					_datas.Remove(fortressId);
 			}
 		}
