@@ -1,4 +1,3 @@
-using Data;
 using System;
 
 public class KingdomBossPayload

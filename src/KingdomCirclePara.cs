@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using KingdomMap;
 using I2.Loc;
 
 /// <summary>

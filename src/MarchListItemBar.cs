@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using DB;
 using UI;
-using Datas;
 
 /// <summary>
 /// One list row for a single march. It redraws from the march record every second while enabled.

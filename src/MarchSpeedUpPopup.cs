@@ -1,5 +1,4 @@
 using DB;
-using Datas;
 using March;
 using UI;
 using System.Collections;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DB;
-using Kingdom;
 using March.View;
 using UnityEngine;
 

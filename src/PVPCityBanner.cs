@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DB;
-using Datas;
-using Skin;
 
 public class PVPCityBanner : SpriteBanner
 {

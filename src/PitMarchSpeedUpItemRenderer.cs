@@ -1,4 +1,3 @@
-using Datas;
 using System;
 using UnityEngine;
 

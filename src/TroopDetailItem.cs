@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using HeroController;
 
 /// <summary>
 /// Builds one side's troop list top-down from hidden template rows, and tracks every spawned row in

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Mail;
 
 /// <summary>
 /// This class wraps up the player info we display on the WarReport.

@@ -1,4 +1,3 @@
-using Activity.LostTemple;
 using UI;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using I2.Loc;
 using DB;
 using System.Collections.Generic;
-using Data;
 using UnityEngine;
 
 /// <summary>
