@@ -115,8 +115,8 @@ public class TeleportManager
     }
 
     /// <summary>
-    /// A city that the server cleared off the map cannot be shown in city mode; the teleport that
-    /// places it again is started instead.
+    /// A city that the server cleared off the map cannot be shown in city mode; once the city
+    /// has loaded, the teleport that places it again is started behind a cloud cover.
     /// </summary>
     public void CheckCityState()
     {
@@ -125,21 +125,24 @@ public class TeleportManager
         {
             return;
         }
-        switch (city.clearAway)
+        UIManager.inst.Cloud.CoverCloud(delegate ()
         {
-            case ClearAwayType.InKingdom:
-                OnKingdomTeleport(TeleportMode.WORLD_TELEPORT, city.cityLocation, false);
-                break;
-            case ClearAwayType.FirstEnterPit:
-                RequestTeleport_FirstEnterPit(TeleportMode.ENTER_PIT_TELEPORT);
-                break;
-            case ClearAwayType.BackToArea:
-                EnterPit(TeleportMode.ENTER_PIT_TELEPORT, true);
-                break;
-            case ClearAwayType.BackToPit:
-                LeavePit(TeleportMode.LEAVE_PIT_TELEPORT, true);
-                break;
-        }
+            switch (city.clearAway)
+            {
+                case ClearAwayType.InKingdom:
+                    OnKingdomTeleport(TeleportMode.WORLD_TELEPORT, city.cityLocation, false);
+                    break;
+                case ClearAwayType.FirstEnterPit:
+                    RequestTeleport_FirstEnterPit(TeleportMode.ENTER_PIT_TELEPORT);
+                    break;
+                case ClearAwayType.BackToArea:
+                    EnterPit(TeleportMode.ENTER_PIT_TELEPORT, false);
+                    break;
+                case ClearAwayType.BackToPit:
+                    LeavePit(TeleportMode.LEAVE_PIT_TELEPORT, false);
+                    break;
+            }
+        });
     }
 
     private static GameEngine.GameMode ModeOf(Coordinate location)

@@ -346,6 +346,10 @@ namespace DB
 			bool ret = false;
 			ret |= DatabaseTools.UpdateData(data, Params.MARCH_ID, ref marchId);
 			ret |= DatabaseTools.UpdateData(data, Params.TYPE, ref type);
+			// The type indexes the march table's per-type lists, so a march of a kind this client
+			// does not know is refused.
+			if (type >= MarchType.ShowCount)
+				return false;
 			ret |= DatabaseTools.UpdateData(data, Params.STATE, ref state);
 			ret |= DatabaseTools.UpdateData(data, Params.WORLD_ID, ref worldId);
 			ret |= DatabaseTools.UpdateData(data, Params.OWNER_UID, ref ownerUid);
