@@ -26,6 +26,7 @@ public class GameEngine : MonoBehaviour
 
     public enum LoadMode
     {
+        None,
         Lite,
         Deep,
     }

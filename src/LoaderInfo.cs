@@ -7,6 +7,23 @@ using System.Collections.Generic;
 /// </summary>
 public class LoaderInfo
 {
+    /// <summary>
+    /// The loader type of a plain download (LoaderManager.TYPE_OTHER): sent as it is, encrypted
+    /// only when ForceEncrypt is set.
+    /// </summary>
+    public static class FileType
+    {
+        public const int Normal = LoaderManager.TYPE_OTHER;
+    }
+
+    /// <summary>
+    /// The loader type whose body and headers are sent raw (LoaderManager.TYPE_NLP).
+    /// </summary>
+    public static class eLoadType
+    {
+        public const int Raw = LoaderManager.TYPE_NLP;
+    }
+
     private string _url;
     private string _action;
     private string _errorMsg;

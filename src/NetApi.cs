@@ -138,7 +138,9 @@ public class NetApi
 
     public void BuildFinalServerURL()
     {
-        DefaultServerURL = Server_Ip;
+        // The server chosen in the debug menu (PlayerPrefs "ServerURL", a ".../api/" URL) wins over
+        // the manifest's server list and the built-in domains.
+        DefaultServerURL = PlayerPrefs.HasKey(ServerUrlField) ? PlayerPrefs.GetString(ServerUrlField) : Server_Ip;
         if (DefaultServerURL == null)
         {
             DefaultServerURL = BuildDefaultServerURL();

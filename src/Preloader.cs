@@ -22,7 +22,7 @@ public class Preloader
     GatewayState gateway;
     InitializeState initState;
     GameVersionState gameVersionState;
-    StartUpIxneLixSDKState sdkState;
+    StartUpFunPlusSDKState sdkState;
     ConfigFilesVerListState configFilsState;
     BundleInfoListStateNew bundleInfoState;
     LoadBundlesState cacheBunldState;
@@ -68,7 +68,7 @@ public class Preloader
         _stateMachine.AddState(gameVersionState = new GameVersionState(stateid++));
         _stateMachine.AddState(gateway = new GatewayState(stateid++));
         _stateMachine.AddState(initState = new InitializeState(stateid++));
-        _stateMachine.AddState(sdkState = new StartUpIxneLixSDKState(stateid++));
+        _stateMachine.AddState(sdkState = new StartUpFunPlusSDKState(stateid++));
         _stateMachine.AddState(configFilsState = new ConfigFilesVerListState(stateid++));
         _stateMachine.AddState(bundleInfoState = new BundleInfoListStateNew(stateid++));
         _stateMachine.AddState(cacheBunldState = new LoadBundlesState(stateid++));
@@ -146,7 +146,7 @@ public class Preloader
         }
     }
 
-    public void OnStartUpIxneLixSDKFinish()
+    public void OnStartUpFunPlusSDKFinish()
     {
         if(!_isRestart)
         {
