@@ -18,6 +18,8 @@ namespace DB
         /// </summary>
         public const string DELETE_KEY = "delete";
 
+        public const string JOB_KEY = "job";
+
         public delegate void DataHandler(object orgDatas, long updateTime);
 
         private class Table
@@ -66,6 +68,9 @@ namespace DB
             RegisterTable(StatsDB.KEY, DB_Stats.UpdateDatas, DB_Stats.RemoveDatas);
             DB_UserTreasureChest = new UserTreasureChestDB();
             RegisterTable(UserTreasureChestDB.KEY, DB_UserTreasureChest.UpdateDatas, DB_UserTreasureChest.RemoveDatas);
+            // The server's jobs (rows {"job_id", "c_job_id", "uid", "event_type", "time_start",
+            // "time_end", "trace"}): timers of building, training, research, marches and boosts.
+            RegisterTable(JOB_KEY, JobManager.Instance.UpdateServerJobData, (orgDatas, updateTime) => JobManager.Instance.RemoveServerJobData(orgDatas));
         }
 
         partial void InitConfigTables();
