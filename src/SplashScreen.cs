@@ -265,9 +265,9 @@ public class SplashScreen : MonoBehaviour {
     public void SetMessage(string text) {
 
         if (progressMessage != null) {
-            // In SCENE reload mode the caller's text is replaced by a fixed localized sync
+            // In a Lite reload the caller's text is replaced by a fixed localized sync
             // message.
-            if (GameEngine.ReloadMode != ReloadMode.SCENE) {
+            if (GameEngine.ReloadMode != GameEngine.LoadMode.Lite) {
                 progressMessage.text = text;
             }
             else {
