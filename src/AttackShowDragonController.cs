@@ -117,7 +117,7 @@ public class AttackShowDragonController : MonoBehaviour
         md = new MarchViewControler.Data();
 
         #region 兵团
-        TroopsInfo ti = new TroopsInfo();
+        DB.TroopsInfo ti = new DB.TroopsInfo();
         ti.troops = new Dictionary<string, Unit>();
         // Param must already be set by Startup; a null Param throws here.
         var troops = AttackShowManager.Instance.Param.troops;

@@ -162,7 +162,7 @@ None,
 
         #region 兵团
         //不必要的拷贝开销
-        TroopsInfo ti = new TroopsInfo();
+        DB.TroopsInfo ti = new DB.TroopsInfo();
         ti.troops = new Dictionary<string, Unit>();
         var troops = AttackShowManager.Instance.Param.troops;
         if (troops != null)

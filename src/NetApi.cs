@@ -11,6 +11,11 @@ public class NetApi
     public const string ServerUrlField = "ServerURL";
     public const string ServerToolUrlFiled = "ServerToolURL";
     public const string SERVER_IP = "server_ip";
+    // Request keys of a tile's coordinates and of a player.
+    public const string k = "k";
+    public const string x = "x";
+    public const string y = "y";
+    public const string uid = "uid";
     private bool UseRandomUrl = false;
     public static string DefaultServerURL = "http://dw-us.game.example/api/";
     public static string DefaultToolServerURL = "http://tools-global.game.example:8080/";
