@@ -59,6 +59,7 @@ namespace DB
         public StatsDB DB_Stats { get; private set; }
         public UserTreasureChestDB DB_UserTreasureChest { get; private set; }
         public LocalBenefitDB DB_Local_Benefit { get; private set; }
+        public LocalMagicStoreDB DB_Local_MagicStore { get; private set; }
 
         /// <summary>
         /// The tables of the core part.
@@ -71,6 +72,8 @@ namespace DB
             RegisterTable(UserTreasureChestDB.KEY, DB_UserTreasureChest.UpdateDatas, DB_UserTreasureChest.RemoveDatas);
             DB_Local_Benefit = new LocalBenefitDB();
             RegisterTable(LocalBenefitDB.KEY, DB_Local_Benefit.UpdateDatas);
+            // Filled by the magic store's own replies.
+            DB_Local_MagicStore = new LocalMagicStoreDB();
             // The server's jobs (rows {"job_id", "c_job_id", "uid", "event_type", "time_start",
             // "time_end", "trace"}): timers of building, training, research, marches and boosts.
             RegisterTable(JOB_KEY, JobManager.Instance.UpdateServerJobData, (orgDatas, updateTime) => JobManager.Instance.RemoveServerJobData(orgDatas));
