@@ -1,6 +1,6 @@
 using UnityEngine;
-using DG.Tweening;
 using UI;
+using I2.Loc;
 using System.Collections.Generic;
 using DB;
 
