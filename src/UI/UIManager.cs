@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DB;
 using UnityEngine;
 
 namespace UI
@@ -410,6 +411,27 @@ namespace UI
             return _popupStack.Exists(p => p != null && p.popupType == popupType);
         }
 
+        public Popup GetPopup(int id)
+        {
+            return _popupStack.Find(p => p != null && p.ID == id);
+        }
+
+        /// <summary>
+        /// The highest popup still shown other than exceptId.
+        /// </summary>
+        public Popup GetTopShownPopup(int exceptId)
+        {
+            for (int i = _popupStack.Count - 1; i >= 0; i--)
+            {
+                Popup p = _popupStack[i];
+                if (p != null && p.ID != exceptId && p.gameObject.activeSelf)
+                {
+                    return p;
+                }
+            }
+            return null;
+        }
+
         Popup TopPopup
         {
             get { return _popupStack.Count > 0 ? _popupStack[_popupStack.Count - 1] : null; }
@@ -705,7 +727,7 @@ namespace UI
         /// </summary>
         public void OpenKingdomArmyCircle(long marchId, Transform parent = null)
         {
-            DB.MarchData marchData = DB.DBManager.inst.DB_March.Get(marchId);
+            MarchData marchData = DBManager.inst.DB_March.Get(marchId);
             if (marchData == null)
             {
                 return;
