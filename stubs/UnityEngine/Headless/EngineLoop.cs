@@ -80,6 +80,13 @@ namespace UnityEngine.Headless
             PlayerPrefs.Save();
         }
 
+        /// <summary>The player leaves or comes back to the app: OnApplicationPause(paused) and OnApplicationFocus(!paused) to every script.</summary>
+        public static void SetPaused(bool paused)
+        {
+            EngineCore.BroadcastAll("OnApplicationPause", paused, true);
+            EngineCore.BroadcastAll("OnApplicationFocus", !paused, true);
+        }
+
         /// <summary>Reads commands until quit or the end of the input, writes each one's answer and "ok" or "error: ...".</summary>
         public static void Run(TextReader input, TextWriter output)
         {
@@ -88,7 +95,9 @@ namespace UnityEngine.Headless
             {
                 line = line.Trim();
                 if (line.Length == 0) continue;
-                string error = Execute(line, output);
+                string error;
+                try { error = Execute(line, output); }
+                catch (Exception e) { Debug.LogException(e); error = e.GetType().Name + ": " + e.Message; }
                 output.WriteLine(error == null ? "ok" : "error: " + error);
                 output.Flush();
             }
