@@ -42,7 +42,7 @@ namespace March
         private const string MISSILE_PATH = "Prefab/Missiles/";
         private const string RECALL_DIALOG = "MarchCallbackDlg";
 
-        public Dictionary<long, March> marches = new Dictionary<long, March>();
+        public Dictionary<long, global::March.March> marches = new Dictionary<long, global::March.March>();
 
         private bool _isReady;
 
@@ -99,7 +99,7 @@ namespace March
         public void ExitScene()
         {
             _isReady = false;
-            List<March> list = new List<March>(marches.Values);
+            List<global::March.March> list = new List<global::March.March>(marches.Values);
             for (int i = 0; i < list.Count; i++)
             {
                 list[i].DeleteView();
@@ -123,7 +123,7 @@ namespace March
         {
             if (!_isReady || marches.ContainsKey(marchId))
                 return;
-            March march = new March(marchId);
+            global::March.March march = new global::March.March(marchId);
             if (march.marchData == null)
                 return;
             marches.Add(marchId, march);
@@ -139,7 +139,7 @@ namespace March
         {
             if (!_isReady)
                 return;
-            March march;
+            global::March.March march;
             if (!marches.TryGetValue(marchId, out march))
             {
                 AddMarch(marchId);
@@ -156,7 +156,7 @@ namespace March
 
         private void OnMarchRemove(long marchId)
         {
-            March march;
+            global::March.March march;
             if (marches.TryGetValue(marchId, out march))
             {
                 march.Dispose();
@@ -177,10 +177,10 @@ namespace March
         /// </summary>
         public void MarchDoneHandler(long rallyId, List<long> rallyJoinMarchId)
         {
-            List<March> list = new List<March>(marches.Values);
+            List<global::March.March> list = new List<global::March.March>(marches.Values);
             for (int i = 0; i < list.Count; i++)
             {
-                March march = list[i];
+                global::March.March march = list[i];
                 if (march.marchData == null)
                     continue;
                 if ((rallyId > 0 && march.marchData.rallyId == rallyId)
@@ -198,7 +198,7 @@ namespace March
         {
             if (rallyId <= 0)
                 return false;
-            foreach (March march in marches.Values)
+            foreach (global::March.March march in marches.Values)
             {
                 MarchData data = march.marchData;
                 if (data != null && data.rallyId == rallyId && IsRallyAttackType(data.type))
@@ -527,7 +527,7 @@ namespace March
 
         private void OnRecalled(long marchId)
         {
-            March march;
+            global::March.March march;
             if (marches.TryGetValue(marchId, out march))
             {
                 march.Recall();
