@@ -67,7 +67,7 @@ public class ConfigProperties
 					
 					PropertyDefinition.FormatType format = PropertyDefinition.ParseFormatType(ConfigManager.GetString(val, type_index));
 					// Rows with an unknown format type are logged and dropped rather than added.
-					if (format == PropertyDefinition.FormatType.FORMAT_NONE)
+					if (format == PropertyDefinition.FormatType.Invalid)
 					{
 						D.error("Bad game data. Invalid type assigned to property {0}: '{1}'", (string)ConfigManager.GetString(val, id_index), ConfigManager.GetString(val, type_index));
 					}

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DB;
-using KingdomDefinitions = ConfigKingdomDefinitions.Definition;
+using KingdomDefinitions = KingdomDefinition;
 
 /// <summary>
 /// Stronghold info dialog. Show rebuilds every generated row each time it runs, so all duplicated
