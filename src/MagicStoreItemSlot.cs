@@ -206,7 +206,7 @@ public class MagicStoreItemSlot : DynamicReplaceItem
             var btn_go_to_text = ScriptLocalization.Get("id_uppercase_go_to",true);
             var btn_cancel_text = ScriptLocalization.Get("id_uppercase_cancel",true);
             UIManager.inst.ShowConfirmationBox(title, content, btn_go_to_text, btn_cancel_text,
-                ChooseConfirmationBox.ButtonState.Cancel_Confirm, OpenMagicSelter, null, null);
+                ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, OpenMagicSelter, null, null);
         }
     }
 

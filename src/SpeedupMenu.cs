@@ -458,7 +458,7 @@ public class SpeedupMenu : Dialog
 
     public void OnBuyCoinPressed()
     {
-        UI.Utils.PopUpCommingSoon();
+        Utils.PopUpCommingSoon();
     }
 
     public void OnClosePressed()

@@ -467,20 +467,23 @@ namespace UI
         }
 
         /// <summary>
-        /// Asks the player to choose; the first handler answers the confirm (right or centre)
-        /// button, the second the left one, the third the close button.
+        /// Asks the player to choose. The first label goes on the left (yes) and the centre (ok)
+        /// buttons, the second on the right one. confirm answers the left button, or the centre one
+        /// when it is the only button; other answers the right one; close the close button. (The
+        /// box runs noHandler_left for its left button and yesOrOkHandler_right for the others.)
         /// </summary>
-        public void ShowConfirmationBox(string title, string message, string yesOrOkLabel, string noLabel, ChooseConfirmationBox.ButtonState buttonState = ChooseConfirmationBox.ButtonState.OK_CENTER, Action yesOrOkHandler = null, Action noHandler = null, Action closeHandler = null)
+        public void ShowConfirmationBox(string title, string message, string yesOrOkLabel, string noLabel = null, ChooseConfirmationBox.ButtonState buttonState = ChooseConfirmationBox.ButtonState.OK_CENTER, Action confirm = null, Action other = null, Action close = null)
         {
+            bool centreOnly = (buttonState & (ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT)) == 0;
             ChooseConfirmationBox.Parameter param = new ChooseConfirmationBox.Parameter();
             param.title = title;
             param.message = message;
             param.yesOrOklabel_left = yesOrOkLabel;
             param.nolabel_right = noLabel;
             param.buttonState = buttonState;
-            param.yesOrOkHandler_right = yesOrOkHandler;
-            param.noHandler_left = noHandler;
-            param.closeHandler = closeHandler;
+            param.noHandler_left = confirm;
+            param.yesOrOkHandler_right = centreOnly ? confirm : other;
+            param.closeHandler = close;
             OpenPopup("ChooseConfirmationBox", param);
         }
 
@@ -560,17 +563,21 @@ namespace UI
             return null;
         }
 
-        public void ShowNetErrorBox(string title, string message, string yesOrOkLabel, string noLabel, NetErrorBlocker.ButtonState buttonState, Action yesOrOkHandler, Action noHandler, Action closeHandler)
+        /// <summary>
+        /// The network error box, its buttons and answers laid out as ShowConfirmationBox lays them.
+        /// </summary>
+        public void ShowNetErrorBox(string title, string message, string yesOrOkLabel, string noLabel, NetErrorBlocker.ButtonState buttonState, Action confirm, Action other, Action close)
         {
+            bool centreOnly = (buttonState & (NetErrorBlocker.ButtonState.YES_LEFT | NetErrorBlocker.ButtonState.NO_RIGHT)) == 0;
             NetErrorBlocker.Parameter param = new NetErrorBlocker.Parameter();
             param.title = title;
             param.message = message;
             param.yesOrOklabel_left = yesOrOkLabel;
             param.nolabel_right = noLabel;
             param.buttonState = buttonState;
-            param.yesOrOkHandler_right = yesOrOkHandler;
-            param.noHandler_left = noHandler;
-            param.closeHandler = closeHandler;
+            param.noHandler_left = confirm;
+            param.yesOrOkHandler_right = centreOnly ? confirm : other;
+            param.closeHandler = close;
             ShowSystemBlocker("NetErrorBlocker", param);
         }
 
@@ -700,11 +707,11 @@ namespace UI
 
         void SetUI2DInput(bool enable)
         {
+            // The 2D camera's event system takes no touch or click while switched off.
             UICamera uiCamera = ui2DCamera.GetComponent<UICamera>();
             if (uiCamera != null)
             {
-                uiCamera.useTouch = enable;
-                uiCamera.useMouse = enable;
+                uiCamera.enabled = enable;
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the immediate-mode GUI (OnGUI is never called headless; the calls answer as with no input), Gizmos, Handheld, TouchScreenKeyboard and Profiler.
+// Stand-in for the Unity engine (UnityEngine): the immediate-mode GUI (OnGUI is never called headless; the calls answer as with no input), the clipboard (GUIUtility, in memory), Gizmos, Handheld, TouchScreenKeyboard and Profiler.
 using System;
 
 namespace UnityEngine
@@ -40,6 +40,12 @@ namespace UnityEngine
         public static void Label(Rect position, string text) { }
         public static string TextField(Rect position, string text) { return text; }
         public static string TextField(Rect position, string text, int maxLength) { return text; }
+    }
+
+    /// <summary>The system clipboard, kept in memory headless.</summary>
+    public class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     public class GUILayout
