@@ -9,8 +9,11 @@ namespace UI
     /// Sits on the scene's "UIManager" object. Opens dialogs, popups and system blockers by prefab
     /// path, keeps the dialog stack (the top one is focused, the ones below hidden) and the popup
     /// stack (all shown, the top one focused), and hands out the scene's cameras, atlases and
-    /// HUDs. The public HUD is made by Init when the game starts.
+    /// HUDs. The public HUD is made by Init when the game starts. The object also carries the
+    /// builder of widget images, the toast queue and the hover detector that the UI reaches
+    /// through it.
     /// </summary>
+    [RequireComponent(typeof(BuilderFactory), typeof(ToastManager), typeof(FingerHoverDetector))]
     public class UIManager : MonoBehaviour
     {
         /// <summary>
