@@ -179,7 +179,7 @@ namespace UICompnent
 					else
 					{
 						detail = Utils.ConvertNumberToNormalString((long)need);
-						consReq.SetDetails2(icon, detail, string.Empty);
+						consReq.SetDetails2(icon, detail, string.Empty, false, false, false, string.Empty);
 					}
 					break;
               
@@ -219,7 +219,7 @@ namespace UICompnent
 					else
                     {
                         itemCountInfo = Utils.ConvertNumberToNormalString((long)need);
-						consReq.SetDetails2(icon, itemCountInfo, string.Empty);
+						consReq.SetDetails2(icon, itemCountInfo, string.Empty, false, false, false, string.Empty);
                     }
                     break;
 					
@@ -249,7 +249,7 @@ namespace UICompnent
 						else
 						{
 							scrollCountInfo = Utils.ConvertNumberToNormalString((long)need);
-							consReq.SetDetails2(icon, scrollCountInfo, string.Empty);
+							consReq.SetDetails2(icon, scrollCountInfo, string.Empty, false, false, false, string.Empty);
 						}
 						break;
             }
