@@ -5,7 +5,6 @@ using System.Diagnostics;
 using Pathfinding.Serialization.JsonFx;
 using System;
 using UI;
-using UI.Dialog;
 using DB;
 using I2.Loc;
 
