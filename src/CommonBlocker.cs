@@ -122,6 +122,23 @@ public class CommonBlocker : UI.SystemBlocker {
         public const string defaultTitle_Choice = "Confirmation";
     }
 
+    /// <summary>
+    /// Ready displayType masks of the error layout.
+    /// </summary>
+    public struct TypeDisplay {
+        public const int exclude_icon = PanelChangeType.title | PanelChangeType.errorWarningTitle | PanelChangeType.errorWarningDescription;
+        public const int exclude_title_icon = PanelChangeType.errorWarningTitle | PanelChangeType.errorWarningDescription;
+    }
+
+    /// <summary>
+    /// Ready displayType masks by layout and buttons.
+    /// </summary>
+    public struct ButtonDisplayType {
+        public struct ConfirmationType {
+            public const int one_button = PanelChangeType.title | PanelChangeType.confirmationDescription | PanelChangeType.confirmationButton | PanelChangeType.confirmationButtonText;
+        }
+    }
+
     [Serializable]
     protected class Panel {
         public UILabel title;
