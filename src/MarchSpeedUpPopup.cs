@@ -152,7 +152,7 @@ public class MarchSpeedUpPopup : Popup
 				return;
 			}
 			
-			int userCurrency = PlayerData.inst.hostPlayer.Currency;
+			long userCurrency = PlayerData.inst.hostPlayer.Currency;
 			int price = ItemBag.Instance.GetShopItemPrice(shopInfo.ID);
 			// Too little gold shows the tip and closes every popup, not only this one.
 			if (price > userCurrency)

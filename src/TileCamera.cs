@@ -105,7 +105,7 @@ public class TileCamera : MonoBehaviour
     /// Moves so the screen centre's plane hit lands on targetPosition; z is zeroed so camera height
     /// never changes.
     /// </summary>
-    public void SetTargetLookPosition(Vector3 targetPosition, bool smoothTranslation)
+    public void SetTargetLookPosition(Vector3 targetPosition, bool smoothTranslation = false)
     {
         Vector3 currentLookPosition = GetLookPosition();
         Vector3 offset = targetPosition - currentLookPosition;

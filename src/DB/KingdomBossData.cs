@@ -18,7 +18,7 @@ namespace DB
 			public const string CURRENT_TROOP_COUNT = "current_troops";
 		}
 
-		public long bossId;
+		public int bossId;
 
 		public int configId;
 

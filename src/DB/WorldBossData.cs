@@ -19,7 +19,7 @@ namespace DB
 			public const string MAX_HP = "max_hp";
 		}
 
-		public long bossId;
+		public int bossId;
 
 		public int configId;
 
