@@ -223,7 +223,7 @@ public class KingdomBossDetailDlg: UI.Dialog {
 	public void AttackHandler()
 	{
 		// Every march slot in use blocks the attack before the attack-count check runs.
-		if (DBManager.inst.DB_March.marchOwner.Count >= PlayerData.inst.playerCityData.marchSlot) {
+		if (DB.DBManager.inst.DB_March.marchOwner.Count >= PlayerData.inst.playerCityData.marchSlot) {
 			GameEngine.Instance.marchSystem.ShowMaxMarchSlotMessage ();
 			return;
 		}

@@ -93,7 +93,7 @@ public class KingdomBuffSubItemRenderer : MonoBehaviour {
 		if (_buffData != null) {
 			var trainBuff = ConfigManager.inst.DB_KingSkill.GetByType("after_war_training");
 			if (trainBuff != null && trainBuff.KingdomBuffId == _buffData.buffId) {
-                var userBenefitData = DBManager.inst.DB_UserBenefitParam.Get(PlayerData.inst.uid);
+                var userBenefitData = DB.DBManager.inst.DB_UserBenefitParam.Get(PlayerData.inst.uid);
                 if (userBenefitData != null) {
                     // Uses already taken today, e.g. total 5 and left 2 gives 3/5; shown in red
                     // when the limit is reached.
