@@ -14,6 +14,8 @@ public partial class ConfigManager
         get { return GetTable<ConfigAnniversaryStrongHoldDisplay>("anniversary_stronghold_display.json", (table, res) => table.BuildDB(res)); }
     }
 
+    public ConfigCasinoRoulette DB_CasinoRoulette { get { return GetTable<ConfigCasinoRoulette>(ConfigConst.str_json_file_casino_roulette, (table, res) => table.BuildDB(res)); } }
+
     public ConfigDailyActivies DB_DailyActivies
     {
         get
