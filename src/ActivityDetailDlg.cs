@@ -1,7 +1,6 @@
 using UI;
 using UnityEngine;
 using System.Collections.Generic;
-using DataLookup;
 using I2.Loc;
 
 /// <summary>

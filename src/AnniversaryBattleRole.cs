@@ -21,7 +21,7 @@ public class AnniversaryBattleRole
     public int killTroopCount;
     public int symbolCode;
     public int worldId;
-    public DragonInfo dragon;
+    public DB.DragonInfo dragon;
 
     public string Name
     {
@@ -57,7 +57,7 @@ public class AnniversaryBattleRole
         if (data != null)
         {
             // The dragon is replaced on every decode, even when the data has no dragon entry.
-            dragon = new DragonInfo();
+            dragon = new DB.DragonInfo();
             string v = string.Empty;
             if (data.ContainsKey("uid") && data["uid"] != null)
             {

@@ -1,4 +1,3 @@
-using CustomLog;
 using DB;
 
 public class QuestHealPresent : BasePresent

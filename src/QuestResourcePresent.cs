@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CustomLog;
 using DB;
 
 public class QuestResourcePresent : BasePresent

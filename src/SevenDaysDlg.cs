@@ -1,7 +1,5 @@
 using DB;
-using Database;
 using I2.Loc;
-using NGUI.UI_Framework_Utility;
 using UI;
 using UnityEngine;
 using System.Collections.Generic;

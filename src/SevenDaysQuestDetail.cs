@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Database;
 using UI;
 
 public class SevenDaysQuestDetail : MonoBehaviour 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Database;
 using I2.Loc;
 using UI;
 using DB;

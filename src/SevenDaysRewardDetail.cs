@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using I2.Loc;
 using UI;
-using Reward;
 
 public class SevenDaysRewardDetail : MonoBehaviour 
 {

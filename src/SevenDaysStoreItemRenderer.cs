@@ -3,8 +3,6 @@ using DB;
 using I2.Loc;
 using UI;
 using System.Collections.Generic;
-using NGUI_HTML;
-using NGUI.UI_Framework_Utility;
 
 public class SevenDaysStoreItemRenderer : MonoBehaviour 
 {

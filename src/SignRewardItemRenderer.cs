@@ -1,5 +1,4 @@
 using UnityEngine;
-using Obsanex.JsonParsers;
 
 /// <summary>
 /// One grid cell of a reward list; the count shown is the drop's MinValue.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Table;
 
 
 //仙女许愿币 使用方式：持有多于1个时弹出数量选择，否则直接使用1个
