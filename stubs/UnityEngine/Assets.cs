@@ -211,10 +211,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>How deep blank children go below the placeholder's own script.</summary>
+        private const int PlaceholderDepth = 6;
+
         /// <summary>
         /// The blank stand-in of a prefab that is not there: a game object named after the asset carrying the
         /// script of that name where one exists, its serialized GameObject and Component fields filled with
-        /// blank children of those types (arrays left empty).
+        /// blank children of those types (arrays left empty), and theirs in turn, down to PlaceholderDepth;
+        /// a field of a type already being filled above it stays empty.
         /// </summary>
         internal static GameObject Placeholder(string name)
         {
@@ -222,20 +226,29 @@ namespace UnityEngine
             Type script = ScriptNamed(name);
             if (script == null) return go;
             Component main = go.AddComponent(script);
-            if (main == null) return go;
-            foreach (FieldInfo f in Cloner.SerializedFields(script))
+            if (main != null) FillBlank(main, new HashSet<Type> { script }, 1);
+            return go;
+        }
+
+        private static void FillBlank(Component owner, HashSet<Type> path, int depth)
+        {
+            foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
             {
                 Type ft = f.FieldType;
                 bool isGo = ft == typeof(GameObject);
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
                 if (!isGo && !isComponent) continue;
-                if (f.GetValue(main) as Object != null) continue;
+                if (path.Contains(ft) || f.GetValue(owner) as Object != null) continue;
                 var child = new GameObject(f.Name, true);
-                child.transform.SetParent(go.transform, false);
+                child.transform.SetParent(owner.transform, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
-                f.SetValue(main, value);
+                f.SetValue(owner, value);
+                var component = value as Component;
+                if (component == null || isGo || ft == typeof(Transform) || depth >= PlaceholderDepth) continue;
+                path.Add(ft);
+                FillBlank(component, path, depth + 1);
+                path.Remove(ft);
             }
-            return go;
         }
 
         internal static void Forget(Object asset)
