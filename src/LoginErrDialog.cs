@@ -98,7 +98,7 @@ public class LoginErrDialog : Popup
     void AgainConfirm()
     {
         string descStr = ScriptLocalization.Get("account_warning_not_bound_reset_description", true);
-        Utils.ShowWarning(descStr, ChooseConfirmationBox.ButtonState.TwoButton, ConfirmSignupGame, null);
+        Utils.ShowWarning(descStr, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmSignupGame, null);
     }
 
     void ConfirmSignupGame()

@@ -108,7 +108,7 @@ public class LotteryDiyPickDlg : UI.Dialog
             string msg = Utils.XLAT("event_lucky_draw_confirm_prize_description");
             string yesText = ScriptLocalization.Get("id_uppercase_confirm", true);
             string noText = ScriptLocalization.Get("id_uppercase_cancel", true);
-            UIManager.inst.ShowConfirmationBox(title, msg, yesText, noText, ChooseConfirmationBox.ButtonState.YESNO, delegate
+            UIManager.inst.ShowConfirmationBox(title, msg, yesText, noText, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, delegate
             {
                 // Only ids are sent, in pick order. The server reply is decoded into LotteryData
                 // before the play dialog opens, so that dialog reads the saved picks.
