@@ -444,7 +444,7 @@ public class CityCircleBtnPara
     /// <param name="active">grey or not</param>
     /// <param name="pta">type of sprite atlas</param>
     /// <param name="textId">null mean cannot click; not null means text hint to the button if button is grey</param>
-	public CityCircleBtnPara(AtlasType pta, string psname, string ptid, EventDelegate ped = null, bool active = true, string textId = null, GameObject attachment = null, CityTouchCircleBtnAttachment.AttachmentData attachmentpara = null, bool showRedPoint = false)
+	public CityCircleBtnPara(AtlasType pta, string psname, string ptid, EventDelegate ped = null, bool active = true, string textId = null, GameObject attachRes = null, CityTouchCircleBtnAttachment.AttachmentData attachResData = null, bool forceEnable = false)
     {
         this.at = pta;
         this.spritename = psname;
@@ -452,9 +452,9 @@ public class CityCircleBtnPara
         this.ed = ped;
         this.isActive = active;
         warnTextId = textId;
-        this.attachment = attachment;
-        this.attachmentpara = attachmentpara;
-        this.showRedPoint = showRedPoint;
+        this.attachment = attachRes;
+        this.attachmentpara = attachResData;
+        this.showRedPoint = forceEnable;
     }
 
     internal void Reset()

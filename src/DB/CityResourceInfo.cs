@@ -59,24 +59,22 @@ namespace DB
             return changed;
         }
 
-        public double GetCurrentResource(ResourceType type)
+        public long GetCurrentResource(ResourceType type)
         {
             switch (type)
             {
                 case ResourceType.FOOD:
-                    if (totalUpkeepsInSecond <= 0 || _countTime <= 0 || NetServerTime.inst == null)
-                        return _food;
                     long elapsed = NetServerTime.inst.ServerTimestamp - _countTime;
-                    if (elapsed <= 0)
-                        return _food;
+                    if (totalUpkeepsInSecond <= 0 || _countTime <= 0 || elapsed <= 0)
+                        return (long)_food;
                     double food = _food - totalUpkeepsInSecond * elapsed;
-                    return food > 0 ? food : 0;
+                    return food > 0 ? (long)food : 0;
                 case ResourceType.WOOD:
-                    return _wood;
+                    return (long)_wood;
                 case ResourceType.ORE:
-                    return _ore;
+                    return (long)_ore;
                 case ResourceType.SILVER:
-                    return _silver;
+                    return (long)_silver;
             }
             return 0;
         }
