@@ -1,4 +1,3 @@
-using Kingdom;
 using System.Collections;
 using UI;
 using UnityEngine;

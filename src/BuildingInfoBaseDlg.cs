@@ -1,4 +1,3 @@
-using Kingdoms.UI.Tooltip;
 using System;
 using System.Collections;
 using System.Collections.Generic;

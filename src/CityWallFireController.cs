@@ -2,7 +2,6 @@ using UnityEngine;
 using DB;
 using UI;
 
-using NewFunctions;
 
 /// <summary>
 /// Each frame, drives the wall fire effect, the burning HUD button and the crack visuals from the

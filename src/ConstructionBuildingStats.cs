@@ -1,5 +1,3 @@
-using gaiaClient;
-using Kingdoms;
 using System;
 using System.Collections;
 using UI;

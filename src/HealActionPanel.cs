@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DB;
 using I2.Loc;
-using Lordofthegame;
 using UI;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using I2.Loc;
 using System.Collections.Generic;
 using DB;
-using Lordofthegame;
 using UI;
 
 /// <summary>

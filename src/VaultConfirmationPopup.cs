@@ -1,4 +1,3 @@
-using NGUI.Function;
 using UnityEngine;
 using UI;
 using DB;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DB;
-using Lordofthegame;
 using UnityEngine;
 
 namespace UI
