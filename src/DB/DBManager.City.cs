@@ -2,7 +2,7 @@ namespace DB
 {
     /// <summary>
     /// The tables of the city part: the cities, their buildings, the player's research, vault,
-    /// month card, benefits and timer chest.
+    /// month card and timer chest.
     /// </summary>
     public partial class DBManager
     {
@@ -11,7 +11,6 @@ namespace DB
         public ResearchDB DB_Research { get; private set; }
         public TreasuryDB DB_Treasury { get; private set; }
         public MonthCardDB DB_MonthCard { get; private set; }
-        public LocalBenefitDB DB_Local_Benefit { get; private set; }
         public LocalTimerChestDB DB_Local_TimerChest { get; private set; }
 
         partial void InitCityTables()
@@ -26,8 +25,6 @@ namespace DB
             RegisterTable(TreasuryDB.KEY, (orgDatas, updateTime) => DB_Treasury.UpdateDatas(orgDatas as System.Collections.Hashtable, updateTime));
             DB_MonthCard = new MonthCardDB();
             RegisterTable(MonthCardDB.KEY, DB_MonthCard.UpdateDatas, DB_MonthCard.RemoveDatas);
-            DB_Local_Benefit = new LocalBenefitDB();
-            RegisterTable(LocalBenefitDB.KEY, DB_Local_Benefit.UpdateDatas);
             DB_Local_TimerChest = new LocalTimerChestDB();
             RegisterTable(LocalTimerChestDB.KEY, DB_Local_TimerChest.UpdateDatas);
         }
