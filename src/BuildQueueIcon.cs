@@ -242,7 +242,7 @@ public class BuildQueueIcon : MonoBehaviour
             {
                 return;
             }
-            ItemBag.Instance.UseFreeSpeedup(id);
+            ItemBag.Instance.UseFreeSpeedup(id, null);
         }
         else if (state == State.BUSY)
         {

@@ -30,9 +30,9 @@ public class ConstructionRequirementBtn : MonoBehaviour
     private string iconName;
 
     /// <summary>
-    /// When bGood is false the row turns red, and Get More shows only if bGetMore is also set.
+    /// When bGood is false the row turns red, and Get More shows only if showCheck is also set.
     /// </summary>
-    public void SetDetails(string iconName, string reqDetails, string reqName, bool bGood, bool bGetMore)
+    public void SetDetails(string iconName, string reqDetails, string reqName, bool bGood, bool showCheck = false)
     {
         if (iconName != null)
         {
@@ -109,13 +109,13 @@ public class ConstructionRequirementBtn : MonoBehaviour
 
         if (!bGood)
         {
-            if (bGetMore)
+            if (showCheck)
             { 
                 SetGetMoreActive(true);
             }
         }
 
-		if (bGetMore && null != mLabel) 
+		if (showCheck && null != mLabel) 
 		{
 			mLabel.text = Utils.XLAT("construction_requirements_get_more");
 		}

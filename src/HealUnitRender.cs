@@ -1,5 +1,6 @@
 using UnityEngine;
 using DB;
+using UI;
 
 /// <summary>
 /// One row per wounded troop type, with a slider for how many to heal.

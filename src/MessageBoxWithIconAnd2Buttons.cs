@@ -17,7 +17,7 @@ public class MessageBoxWithIconAnd2Buttons : MonoBehaviour
     private Action _yesCallback;
     private Action _noCallback;
 
-    public void Initialize(string title, string content, string warning, string yes, string no, Action yesCallback, Action noCallback, string iconPath)
+    public void Initialize(string title, string content, string warning, string yes, string no, Action yesCallback, Action noCallback, string iconPath = null)
     {
         this.title.text = title;
         this.content.text = content;

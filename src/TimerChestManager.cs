@@ -523,7 +523,7 @@ public class TimerChestManager : MonoBehaviour
     {
         if (uid == PlayerData.inst.uid)
         {
-            refreshTime = PlayerData.inst.userData.timeChestUpdateTime;
+            refreshTime = (int)PlayerData.inst.userData.timeChestUpdateTime;
         }
     }
 }

@@ -53,8 +53,8 @@ public class TimerHUDUIItem : MonoBehaviour {
     private ColorMultiplier _colorMultiplier;
     public UIButton speedUpBt;
 
-    public void SetDetails(string targetName, string IPAddrLink, TimerType timerType, double secsRemaining, double totalSeconds, int targetLevel,
-                            UpdateTimerHUDUIItem updater, UpdateTimerHUDUIItem frameUpdater, bool isShowRemain = false)
+    public void SetDetails(string targetName, string IPAddrLink, TimerType timerType, double secsRemaining, double totalSeconds, int targetLevel = 0,
+                            UpdateTimerHUDUIItem updater = null, UpdateTimerHUDUIItem frameUpdater = null, bool isShowRemain = false)
     {
         this.isShowRemain = isShowRemain;
 		mIPAddrLink = IPAddrLink;
