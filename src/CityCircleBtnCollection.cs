@@ -109,6 +109,16 @@ public class CityCircleBtnCollection
         UIManager.inst.OpenDlg("BuildingConstruction", new BuildingConstruction.Parameter { buildingid = item.mType, tarLevel = item.mLevel + 1 }, true, true, true);
     }
 
+    /// <summary>
+    /// The tree of the research running, else the first tree.
+    /// </summary>
+    private static void OpenResearch()
+    {
+        TechLevel current = ResearchManager.inst.CurrentResearch;
+        int tree = current != null ? current.Tech.tree : 1;
+        UIManager.inst.OpenDlg("Research/ResearchTreeDlg", new ResearchTreeDlg.Parameter { tree = tree }, true, true, true);
+    }
+
     private void Add(string key, string sprite, string title, EventDelegate.Callback action)
     {
         circleBtnPair.Add(key, new CityCircleBtnPara(AtlasType.Gui_2, sprite, title, new EventDelegate(action)));
@@ -127,7 +137,7 @@ public class CityCircleBtnCollection
         Add("buildingrally", "icon_rally", "id_rally", () => UIManager.inst.OpenDlg("PopupHallOfWarDlg", null, true, true, true));
         Add("buildingtrade", "icon_trading", "id_trade", () => UIManager.inst.OpenDlg("Alliance/AllianceTradeDlg", null, true, true, true));
         Add("watchtower", "icon_watchtower", "id_watchtower", () => UIManager.inst.OpenDlg("Watchtower/WatchtowerMarchesDialog", null, true, true, true));
-        Add("research", "icon_research_progress", "id_research", () => UIManager.inst.OpenDlg("Research/ResearchTreeDlg", null, true, true, true));
+        Add("research", "icon_research_progress", "id_research", OpenResearch);
         Add("sign", "icon_dally_rewards", "id_daily_reward", () => UIManager.inst.OpenPopup("Sign/SignPopup", null));
         Add("wish", "icon_wish_well", "wish_well", () => UIManager.inst.OpenPopup("WishWell/WishWellPopup", null));
         Add("dk_detail", "icon_dragon_knight", "dragon_knight_chamber", () => UIManager.inst.OpenDlg("DragonKnight/DragonKnightProfileDlg", null, true, true, true));
