@@ -265,7 +265,7 @@ public class BuildingGloryUpgradeDlg : UI.Dialog
                 message = content,
                 yesOrOklabel_left = yesOrOk,
                 nolabel_right = noOrCancel,
-                buttonState = ChooseConfirmationBox.ButtonState.RightTwoButton,
+                buttonState = ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT,
                 yesOrOkHandler_right = GetMorePropsPressed
             };
             // Offered instead of sending a request that could not be paid for; the right button

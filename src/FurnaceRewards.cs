@@ -49,7 +49,7 @@ public class FurnaceRewards : MonoBehaviour
     {
         string description = ScriptLocalization.Get("exchange_magic_store_cauldron_process_confirm_description", true);
         string title = ScriptLocalization.Get("exchange_magic_store_cauldron_process_confirm_title", true);
-        Utils.ShowWarning(description, ChooseConfirmationBox.ButtonState.Cancel_Confirm, StartPlayEffectB, title);
+        Utils.ShowWarning(description, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, StartPlayEffectB, title);
     }
 
     public void CheckButton()
