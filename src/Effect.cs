@@ -1,98 +1,107 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-
-using UnityEngine;
-
-public class EffectInfo
+/// <summary>
+/// What a research level or a VIP level gives: a bonus to a property (by its internal id) of
+/// Modifier, or a privilege (by its internal id), with where it comes from.
+/// </summary>
+public class Effect
 {
-    public enum EffectTarget
+    public enum SourceType
     {
-        SOURCE, 
-        TARGET
-    }
-
-    public int internalId;
-    [Config(Name = "id")]
-    public string ID;
-    [Config(Name = "effecttarget")]
-    public string effectTarget;
-    [Config(Name = "offset")]
-    public string offset;
-    [Config(Name = "lookattarget")]
-    public int lookatTarget;
-    [Config(Name = "duration")]
-    public float duration;
-    [Config(Name = "speedscale")]
-    public float speedScale;
-    [Config(Name = "fxname")]
-    public string fxName;
-
-	/// <summary>
-	/// Reads up to three comma-separated numbers; missing parts become 0, e.g. "1,2" gives (1, 2,
-	/// 0), and a part that is not a number throws.
-	/// </summary>
-	public Vector3 GetOffSet()
-	{
-		string[] strOffset = offset.Split(new string[]{","}, StringSplitOptions.RemoveEmptyEntries);
-		float[] offsetArray = new float[3];
-		for(int i = 0; i < 3; ++i)
-		{
-			if(i < strOffset.Length)
-			{
-				offsetArray[i] = float.Parse(strOffset[i]);
-			}
-			else
-			{
-				offsetArray[i] = 0;
-			}
-		}
-
-		return new Vector3(offsetArray[0], offsetArray[1], offsetArray[2]);
-	}
-}
-
-public class ConfigEffect
-{
-    Dictionary<string, EffectInfo> _effectDatas;
-    Dictionary<int, EffectInfo> _internalEffectDatas;
-    ConfigParse parse = new ConfigParse();
-
-    /// <summary>
-    /// A missing or non-Hashtable resource is logged and the table stays unset.
-    /// </summary>
-    public void BuildDB(object res)
-    {
-        var _res = res as Hashtable;
-        if (_res == null)
-        {
-            D.error("The Config({0}) load error ; res is not a hashtable or not exsit", this.GetType());
-            return;
-        }
-
-        parse.Parse<EffectInfo, string>(_res, "ID", out _effectDatas, out _internalEffectDatas);
+        Research,
+        VIP,
     }
 
     /// <summary>
-    /// Returns null for an unknown number.
+    /// When the bonus counts; all means always.
     /// </summary>
-    public EffectInfo GetEffectInfoByInternalID(int internalID)
+    public enum ConditionType
     {
-        EffectInfo item = null;
-        _internalEffectDatas.TryGetValue(internalID, out item);
-        return item;
+        all,
     }
 
-    public void Clear()
-    {
-        if (_effectDatas != null)
-        {
-            _effectDatas.Clear();
-        }
+    private readonly int _propertyInternalID;
+    private readonly int _privilegeInternalID;
+    private readonly float _modifier;
+    private readonly SourceType _source;
+    private readonly long _sourceID;
 
-        if (_internalEffectDatas != null)
+    /// <summary>
+    /// sourceID is the research or VIP level that gives the effect; target what it applies to
+    /// (0: the player) and condition when it counts.
+    /// </summary>
+    public Effect(int propertyInternalID, int privilegeInternalID, float modifier, SourceType source, long sourceID, long target = 0, ConditionType condition = ConditionType.all)
+    {
+        _propertyInternalID = propertyInternalID;
+        _privilegeInternalID = privilegeInternalID;
+        _modifier = modifier;
+        _source = source;
+        _sourceID = sourceID;
+    }
+
+    public int PropertyInternalID
+    {
+        get { return _propertyInternalID; }
+    }
+
+    public int PrivilegeInternalID
+    {
+        get { return _privilegeInternalID; }
+    }
+
+    public float Modifier
+    {
+        get { return _modifier; }
+    }
+
+    public SourceType Source
+    {
+        get { return _source; }
+    }
+
+    public long SourceID
+    {
+        get { return _sourceID; }
+    }
+
+    /// <summary>
+    /// The property the effect raises, or null for a privilege.
+    /// </summary>
+    public PropertyDefinition Property
+    {
+        get { return _propertyInternalID != 0 ? ConfigManager.inst.DB_Properties[_propertyInternalID] : null; }
+    }
+
+    /// <summary>
+    /// The privilege the effect unlocks, or null for a property.
+    /// </summary>
+    public PrivilegeInfo Privilege
+    {
+        get { return _privilegeInternalID != 0 ? ConfigManager.inst.DB_Privilege.GetData(_privilegeInternalID) : null; }
+    }
+
+    /// <summary>
+    /// The name of the property or of the privilege.
+    /// </summary>
+    public string Name
+    {
+        get
         {
-            _internalEffectDatas.Clear();
+            PropertyDefinition property = Property;
+            if (property != null)
+                return property.Name;
+            PrivilegeInfo privilege = Privilege;
+            return privilege != null ? privilege.Name : string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// The modifier as its property shows values (a percent, seconds, a number).
+    /// </summary>
+    public string FormattedModifier
+    {
+        get
+        {
+            PropertyDefinition property = Property;
+            return property != null ? property.ConvertToDisplayString(_modifier, false) : _modifier.ToString();
         }
     }
 }
