@@ -106,9 +106,12 @@ public class CityManager
         _db = DBManager.inst;
         if (_db == null)
             return;
-        List<CityMapData> rows = _db.DB_CityMap.GetByUid_CityId(PlayerData.inst.uid, GetCityID());
-        for (int i = 0; i < rows.Count; i++)
-            AddOrUpdate(rows[i]);
+        if (PlayerData.inst != null)
+        {
+            List<CityMapData> rows = _db.DB_CityMap.GetByUid_CityId(PlayerData.inst.uid, GetCityID());
+            for (int i = 0; i < rows.Count; i++)
+                AddOrUpdate(rows[i]);
+        }
         _db.DB_CityMap.onDataChanged += OnCityMapChanged;
         _db.DB_City.onDataChanged += OnCityChanged;
     }
@@ -127,7 +130,7 @@ public class CityManager
 
     public CityData MyCityData
     {
-        get { return PlayerData.inst.playerCityData; }
+        get { return PlayerData.inst != null ? PlayerData.inst.playerCityData : null; }
     }
 
     public long GetCityID()

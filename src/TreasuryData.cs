@@ -8,7 +8,7 @@ using DB;
 /// slots are still locked ({"slot_id", "start_time", "end_time", "gold",
 /// "lock_info": {slot id: 1 when locked}}).
 /// </summary>
-public class TreasuryData : BaseData
+public class TreasuryData
 {
     public struct Params
     {
@@ -25,9 +25,9 @@ public class TreasuryData : BaseData
     public int GoldCount;
     public Dictionary<int, bool> VaultLockInfo = new Dictionary<int, bool>();
 
-    public bool Decode(Hashtable data, long updateTime)
+    public bool Decode(Hashtable data)
     {
-        if (data == null || !CheckAndResetUpdateTime(updateTime))
+        if (data == null)
             return false;
         bool changed = false;
         changed |= DatabaseTools.UpdateData(data, Params.SLOT_ID, ref SlotId);

@@ -21,8 +21,9 @@ namespace DB
             RegisterTable(CityMapDB.KEY, DB_CityMap.UpdateDatas, DB_CityMap.RemoveDatas);
             DB_Research = new ResearchDB();
             RegisterTable(ResearchDB.KEY, DB_Research.UpdateDatas, DB_Research.RemoveDatas);
+            // The vault is filled from the bank that "player:loadUserBank" answers with
+            // (VaultFunHelper), not from a reply's data.
             DB_Treasury = new TreasuryDB();
-            RegisterTable(TreasuryDB.KEY, (orgDatas, updateTime) => DB_Treasury.UpdateDatas(orgDatas as System.Collections.Hashtable, updateTime));
             DB_MonthCard = new MonthCardDB();
             RegisterTable(MonthCardDB.KEY, DB_MonthCard.UpdateDatas, DB_MonthCard.RemoveDatas);
             DB_Local_TimerChest = new LocalTimerChestDB();
