@@ -66,7 +66,7 @@ public class ResearchDetailDlg : UI.Dialog
 		base.OnShow(orgParam);
 		
 		//If the last building was destroyed, go back to the main lord
-        List<System.Object> uList =  CityManager.inst.GetBuildingsByType("university");
+        List<CityManager.BuildingItem> uList =  CityManager.inst.GetBuildingsByType("university");
 		// Research needs a university. If the city has none, the dialog closes and the player is
 		// told to build one.
 		if(uList.Count < 1)
