@@ -1,6 +1,5 @@
 using DB;
 using UnityEngine;
-using Boosts;
 using UI;
 
 /// <summary>

@@ -1,6 +1,4 @@
-using Boosts;
 using DB;
-using Kingdom;
 using UnityEngine;
 using UI;
 

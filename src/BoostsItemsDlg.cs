@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DB;
 using UnityEngine;
 using I2.Loc;
-using Boosts;
 using UI;
 
 /// <summary>

@@ -14,7 +14,7 @@ public class ConfigEquipmentGemInfo {
     [Config(Name = "level")]
     public int level;
     [Config(Name = "gem_type")]
-    public int gemType;
+    public GemConstant.GemType gemType;
     [Config(Name = "Benefits", CustomParse=true, CustomType=typeof(Benefits))]
     public Benefits benefits;
     [Config(Name = "exp_req_to_next")]

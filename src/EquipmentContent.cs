@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Benefits;
+using static Benefits;
 using DB;
 using UI;
 using UnityEngine;

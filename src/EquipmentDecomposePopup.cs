@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Benefits;
+using static Benefits;
 using DB;
 using UI;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Benefits;
 using DB;
 using UI;
 using UnityEngine;

@@ -61,11 +61,11 @@ public class GemEnhancePopup : Popup {
         notInlaidGemDataList = DBManager.inst.DB_Gems.GetNotInlaidGemList(slotType, gemId);
         notInlaidGemDataList.Sort(delegate (GemData x, GemData y) {
             //如果x为经验宝石
-            if (x.GemType == DB.GemType.Exp && y.GemType != DB.GemType.Exp) {
+            if (x.GemType == GemConstant.GemType.EXP && y.GemType != GemConstant.GemType.EXP) {
                 return -1;
             }
 
-            if (x.GemType != DB.GemType.Exp && y.GemType == DB.GemType.Exp) {
+            if (x.GemType != GemConstant.GemType.EXP && y.GemType == GemConstant.GemType.EXP) {
                 return 1;
             }
 
@@ -83,7 +83,7 @@ public class GemEnhancePopup : Popup {
             var xExp = xConfModel.expContain + x.Exp;
             var yExp = yConfModel.expContain + y.Exp;
 
-            if (x.GemType == GemType.Exp && y.GemType == GemType.Exp) {
+            if (x.GemType == GemConstant.GemType.EXP && y.GemType == GemConstant.GemType.EXP) {
                 return -xConfModel.expContain.CompareTo(yConfModel.expContain); //越大越好，所以是-xConfModel.expContain 而不是xConfModel.expContain
             }
 

@@ -1,9 +1,7 @@
-using HeroEntityControllerProtocol;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DBDefines;
 
 /// <summary>
 /// One daily package as decoded from the server hashtable, with its base rewards and the extra

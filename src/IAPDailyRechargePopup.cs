@@ -1,5 +1,3 @@
-using DBDefines;
-using Hotfix_LT.UI;
 using System.Collections.Generic;
 using UI;
 using UnityEngine;

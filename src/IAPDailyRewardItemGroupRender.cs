@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Hotfix_LT.UI;
 
 public class IAPDailyRewardItemGroupRender : MonoBehaviour {
 

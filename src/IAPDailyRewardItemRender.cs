@@ -1,5 +1,4 @@
 using UnityEngine;
-using Hotfix_LT.UI;
 
 public class IAPDailyRewardItemRender : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using System;
 using Ixnelix;
 using Ixnelix.Vfx;
-using Kingdom;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DB;
-using Logger;
 using UI;
 using UnityEngine;
 using System;

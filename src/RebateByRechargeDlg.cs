@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using UI;
-using Task;
 
 /// <summary>
 /// Dialog for the top-up rebate event: countdown, paid total, a window of up to five chests over a

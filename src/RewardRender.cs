@@ -1,6 +1,5 @@
 using UnityEngine;
-using Kingdoms;
-using SystemMessage;
+using static SystemMessage;
 
 public class RewardRender : MonoBehaviour
 {

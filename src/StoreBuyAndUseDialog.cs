@@ -1,8 +1,6 @@
 using System;
-using Datas;
 using DB;
 using I2.Loc;
-using SharedActions.Bag;
 using UI;
 using UnityEngine;
 

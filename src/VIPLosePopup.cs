@@ -1,7 +1,6 @@
 using UnityEngine;
 using DB;
 using UI;
-using NGUI.Function;
 
 /// <summary>
 /// Warns that membership is lapsing and lists the non-zero bonuses of the level matching the user's

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DB;
 using System.Collections.Generic;
-using NGUI.Function;
 using UI;
 using I2.Loc;
 
