@@ -117,7 +117,7 @@ public class EquipmentForgeBottom : MonoBehaviour
 
                 timerHUDUIItem.mJobID = forgingJob.GetJobID();
                 timerHUDUIItem.mFreeTimeSecs = freetimeSeconds;
-                timerHUDUIItem.SetDetails("time_bar_forging", string.Empty, GetTimerType(), leftTime, totalTime);
+                timerHUDUIItem.SetDetails("time_bar_forging", string.Empty, GetTimerType(), leftTime, totalTime, 0, null, null);
 
                 timerHUDUIItem.speedUpBt.onClick.Clear();
                 timerHUDUIItem.speedUpBt.onClick.Add(new EventDelegate(OnTimerSpeedUpBtnPressed));
@@ -331,11 +331,11 @@ public class EquipmentForgeBottom : MonoBehaviour
                 // Every non-hero bag type takes the dragon knight chat message path.
                 if (bagType == BagType.Hero)
                 {
-                    ChatMessageManager.SendForgeSuccessMessage(info.LocNameId, info.quality, itemID);
+                    ChatMessageManager.SendForgeSuccessMessage(info.LocNameId, info.quality, itemID, 0);
                 }
                 else
                 {
-                    ChatMessageManager.SendForgeDKSuccessMessage(info.LocNameId, info.quality, itemID);
+                    ChatMessageManager.SendForgeDKSuccessMessage(info.LocNameId, info.quality, itemID, 0);
                 }
                 UIManager.inst.OpenPopup("Equipment/EquipmentForgeSuccessfullyPopup", new EquipmentForgeSuccessfullyPopup.Parameter()
                 {

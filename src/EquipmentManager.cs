@@ -109,11 +109,11 @@ public class EquipmentManager
 				ConfigEquipmentMainInfo data2 = equipmentMain.GetData(num);
 				if (bagType == BagType.Hero)
 				{
-					ChatMessageManager.SendForgeSuccessMessage(data2.LocNameId, data2.quality, num);
+					ChatMessageManager.SendForgeSuccessMessage(data2.LocNameId, data2.quality, num, 0);
 				}
 				else
 				{
-					ChatMessageManager.SendForgeDKSuccessMessage(data2.LocNameId, data2.quality, num);
+					ChatMessageManager.SendForgeDKSuccessMessage(data2.LocNameId, data2.quality, num, 0);
 				}
 			}
 		});

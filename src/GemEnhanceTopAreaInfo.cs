@@ -174,7 +174,7 @@ public class GemEnhanceTopAreaInfo : MonoBehaviour {
         ConfigEquipmentGemInfo newGemConfig = null;
         long newExp = 0;
         bool hasAnyLevelUp = false;
-        bool suceeded = GemManager.Instance.GetLeveledUpGemInfo(gemData, addExp, out newGemConfig, out newExp, out hasAnyLevelUp);
+        bool suceeded = GemManager.Instance.GetLeveledUpGemInfo(gemData, addExp, ref newGemConfig, ref newExp, ref hasAnyLevelUp);
         if (!suceeded) {
             D.error("GemEnhanceTopAreaInfo UpdateUI error. Probably gem config error");
             return;

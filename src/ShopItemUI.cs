@@ -262,6 +262,6 @@ public class ShopItemUI : MonoBehaviour
 
     public void OnBuyAndUse()
     {
-        ItemBag.Instance.BuyAndUseShopItem(ShopStaticInfo.internalId);
+        ItemBag.Instance.BuyAndUseShopItem(ShopStaticInfo.internalId, 1);
     }
 }
