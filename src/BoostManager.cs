@@ -56,7 +56,7 @@ public class BoostManager
             };
             UIManager.inst.OpenPopup("ConfirmWithPeaceShield", new DoubleButtonPopup.Parameter
             {
-                setType = DoubleButtonPopup.SetType.TITLE_ | DoubleButtonPopup.SetType.DESCRIPTION_ | DoubleButtonPopup.SetType.BUTTON_C1_ | DoubleButtonPopup.SetType.BUTTON_C2_ | DoubleButtonPopup.SetType.BUTTON_SUBMIT_,
+                setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
                 title = ScriptLocalization.Get("id_uppercase_confirm", true),
                 description = ScriptLocalization.GetWithPara("peace_shield_break_cooldown_warning",tips,true),
                 leftButtonText = ScriptLocalization.Get("id_uppercase_no", true),

@@ -245,7 +245,7 @@ public class BoostsListItem : MonoBehaviour
 
             DoubleButtonPopup.Parameter dp = new DoubleButtonPopup.Parameter();
 
-            dp.setType = DoubleButtonPopup.SetType.Title | DoubleButtonPopup.SetType.LeftBtn | DoubleButtonPopup.SetType.RightBtn | DoubleButtonPopup.SetType.Description | DoubleButtonPopup.SetType.ButtonAndClose;
+            dp.setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT;
             dp.title = titleText;
             // The label texts are swapped: the left button shows the "no" text and just closes,
             // the right shows "yes" and buys.

@@ -105,7 +105,7 @@ public class EquipmentManager
 				Hashtable hashtable2 = data as Hashtable;
 				// The reply must hold equip_id; int.Parse throws if it is missing or not a number.
 				int num = int.Parse(hashtable2["equip_id"].ToString());
-				ConfigEquipmentMainInfo equipmentMain = ConfigManager.inst.GetEquipmentMain(bagType);
+				ConfigEquipmentMain equipmentMain = ConfigManager.inst.GetEquipmentMain(bagType);
 				ConfigEquipmentMainInfo data2 = equipmentMain.GetData(num);
 				if (bagType == BagType.Hero)
 				{
@@ -147,7 +147,7 @@ public class EquipmentManager
 			{
 				Hashtable hashtable2 = data as Hashtable;
 				int num = int.Parse(hashtable2["equip_id"].ToString());
-				ConfigEquipmentMainInfo equipmentMain = ConfigManager.inst.GetEquipmentMain(bagType);
+				ConfigEquipmentMain equipmentMain = ConfigManager.inst.GetEquipmentMain(bagType);
 				ConfigEquipmentMainInfo configEquipmentMainInfo = equipmentMain.GetData(num);
 				InventoryItemData myItemByItemID = DBManager.inst.GetInventory(bagType).GetMyItemByItemID(equipID);
 				// Builds the coloured item name, with the enhance level appended when above zero,

@@ -150,8 +150,7 @@ public class StoreBuyAndUseDialog : Popup
         string title = ScriptLocalization.Get("boost_replace_title", true);
 
         DoubleButtonPopup.Parameter parameter = new DoubleButtonPopup.Parameter();
-        parameter.setType = DoubleButtonPopup.SetType.BOTH_BTN | DoubleButtonPopup.SetType.TITLE_LABEL | DoubleButtonPopup.SetType.TITLE_LABEL |
-            DoubleButtonPopup.SetType.DESCRIPTION;
+        parameter.setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT;
         parameter.title = title;
         parameter.leftButtonText = leftLabel;
         parameter.leftButtonClickEvent = null;
