@@ -11,6 +11,11 @@ public class NetApi
     public const string ServerUrlField = "ServerURL";
     public const string ServerToolUrlFiled = "ServerToolURL";
     public const string SERVER_IP = "server_ip";
+    // Request keys of a tile's coordinates and of a player.
+    public const string k = "k";
+    public const string x = "x";
+    public const string y = "y";
+    public const string uid = "uid";
     private bool UseRandomUrl = false;
     public static string DefaultServerURL = "http://dw-us.game.example/api/";
     public static string DefaultToolServerURL = "http://tools-global.game.example:8080/";
@@ -138,7 +143,9 @@ public class NetApi
 
     public void BuildFinalServerURL()
     {
-        DefaultServerURL = Server_Ip;
+        // The server chosen in the debug menu (PlayerPrefs "ServerURL", a ".../api/" URL) wins over
+        // the manifest's server list and the built-in domains.
+        DefaultServerURL = PlayerPrefs.HasKey(ServerUrlField) ? PlayerPrefs.GetString(ServerUrlField) : Server_Ip;
         if (DefaultServerURL == null)
         {
             DefaultServerURL = BuildDefaultServerURL();
