@@ -97,7 +97,7 @@ public class AuctionItemRenderer : MonoBehaviour
                                            message,
                                            buttonOK,
                                            buttonCancel,
-                                           ChooseConfirmationBox.ButtonState.TwoButton,
+                                           ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT,
                                            new Action(()=>
                                            {
                                                AuctionBidding();

@@ -3,12 +3,15 @@ using System.Collections;
 namespace DB
 {
     /// <summary>
-    /// The tables of items and equipment: the consumable items, the gems, and the equipment of
-    /// the lord's and the dragon knight's bags. The equipment of both bags comes under one key;
-    /// each row's inventory type says its bag.
+    /// The tables of the items_shop part: the players (user rows), the consumable items, the
+    /// gems, and the equipment of the lord's and the dragon knight's bags. The equipment of both
+    /// bags comes under one key; each row's inventory type says its bag.
     /// </summary>
     public partial class DBManager
     {
+        public const string USER_KEY = "user";
+
+        public UserDB DB_User { get; private set; }
         public Item DB_Item { get; private set; }
         public GemDB DB_Gems { get; private set; }
 
@@ -32,6 +35,8 @@ namespace DB
 
         partial void InitItemsShopTables()
         {
+            DB_User = new UserDB();
+            RegisterTable(USER_KEY, DB_User.UpdateDatas, DB_User.RemoveDatas);
             DB_Item = new Item();
             RegisterTable(Item.KEY, DB_Item.UpdateDatas, DB_Item.RemoveDatas);
             DB_Gems = new GemDB();
