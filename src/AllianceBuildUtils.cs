@@ -5,6 +5,7 @@ using DB;
 using I2.Loc;
 
 using Hashtable = System.Collections.Hashtable;
+using SuperMineData = DB.AllianceSuperMineData;
 using UnityEngine.SocialPlatforms;
 using MapHUDAlliance;
 
