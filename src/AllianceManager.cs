@@ -100,6 +100,8 @@ public class AllianceManager
         AddPush(PortType.PUSH_ALLIANCE_EMPOWER_TEMP_HIGHLORD, data => Raise(onPushEmpowerTempHighlord, data));
         AddPush(PortType.PUSH_ALLIANCE_REVOKE_TEMP_HIGHLORD, data => Raise(onPushRevokeTempHighlord, data));
         AddPush(PortType.PUSH_ALLIANCE_TEMP_HIGHT_LORD_TIMEUP, data => Raise(onPushTempHighlordTimeup, data));
+        // The research list's reply tells whether a donation reward waits.
+        AddPush(PortType.ALLIANCE_TECH_GET_INFO, AllianceUtilities.OnResearchesLoaded);
     }
 
     /// <summary>
