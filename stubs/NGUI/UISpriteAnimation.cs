@@ -19,7 +19,7 @@ public class UISpriteAnimation : MonoBehaviour
 
 	void Start() { RebuildSpriteList(); }
 
-	void RebuildSpriteList()
+	public void RebuildSpriteList()
 	{
 		if (mSprite == null) mSprite = GetComponent<UISprite>();
 		mSpriteNames.Clear();
