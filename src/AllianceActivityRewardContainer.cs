@@ -46,7 +46,7 @@ public class AllianceActivityRewardContainer : MonoBehaviour
 
     GameObject GetStatus (string name)
     {
-        GameObject clone = NGUITools.AddChild(table.gameObject, status);
+        GameObject clone = NGUITools.AddChild(table.gameObject, status.gameObject);
         clone.SetActive(true);
         return clone;
     }

@@ -9,6 +9,9 @@ public class AllianceBossRankRewardInfo
 {
     public int internalId;
 
+    [Config(Name = "id")]
+    public string id;
+
     [Config(Name = "rank")]
     public int rank;
 

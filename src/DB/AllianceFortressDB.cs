@@ -28,6 +28,19 @@ namespace DB
             return data;
         }
 
+        /// <summary>
+        /// Matches X and Y only, ignoring K.
+        /// </summary>
+        public AllianceFortressData Get(int x, int y)
+        {
+            foreach (AllianceFortressData data in _datas.Values)
+            {
+                if (data.Location.X == x && data.Location.Y == y)
+                    return data;
+            }
+            return null;
+        }
+
         public AllianceFortressData GetDataByCoordinate(Coordinate location)
         {
             foreach (AllianceFortressData data in _datas.Values)

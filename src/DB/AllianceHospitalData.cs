@@ -32,6 +32,7 @@ namespace DB
             public const string ALLIANCE_ID = "alliance_id";
             public const string CONFIG_ID = "config_id";
             public const string NAME = "name";
+            public const string TROOPS_COUNT = "troops_count";
             public const string STATE = "state";
             public const string LOCATION = "location";
             public const string CLEAR_AWAY = "clear_away";
@@ -73,6 +74,24 @@ namespace DB
         public List<long> TroopsSort = new List<long>();
 
         public long MaxTroopsCount;
+
+        /// <summary>
+        /// The troops stationed here.
+        /// </summary>
+        public long CurrentTroopsCount;
+
+        /// <summary>
+        /// The player's own march here, or 0.
+        /// </summary>
+        public long MyTroopId
+        {
+            get
+            {
+                long marchId;
+                Troops.TryGetValue(PlayerData.inst.uid, out marchId);
+                return marchId;
+            }
+        }
 
         public Dictionary<long, Dictionary<string, AllianceHospitalHealingData>> InjuredTroops = new Dictionary<long, Dictionary<string, AllianceHospitalHealingData>>();
 
@@ -176,6 +195,7 @@ namespace DB
             ret |= DatabaseTools.UpdateData(data, Params.TIMER_END, ref TimerEnd);
             ret |= DatabaseTools.UpdateData(data, Params.UTIME, ref Utime);
             ret |= AllianceFortressData.DecodeTroops(data, Troops, TroopsSort);
+            ret |= DatabaseTools.UpdateData(data, Params.TROOPS_COUNT, ref CurrentTroopsCount);
             Hashtable injured = data[Params.INJURED_TROOPS] as Hashtable;
             if (injured != null)
             {

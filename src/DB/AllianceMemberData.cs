@@ -22,6 +22,7 @@ namespace DB
             public const string UID = "uid";
             public const string TITLE = "title";
             public const string STATUS = "status";
+            public const string JOIN_TIME = "join_time";
         }
 
         public long allianceId;
@@ -31,6 +32,16 @@ namespace DB
         public int title;
 
         public int status;
+
+        public long joinTime;
+
+        /// <summary>
+        /// R4 and up stock the alliance store from the fund.
+        /// </summary>
+        public bool HasAllianceStoreAccess()
+        {
+            return title >= TITLE_DUKE;
+        }
 
         public bool Decode(object orgData, long updateTime)
         {
@@ -44,6 +55,7 @@ namespace DB
             ret |= DatabaseTools.UpdateData(data, Params.UID, ref uid);
             ret |= DatabaseTools.UpdateData(data, Params.TITLE, ref title);
             ret |= DatabaseTools.UpdateData(data, Params.STATUS, ref status);
+            ret |= DatabaseTools.UpdateData(data, Params.JOIN_TIME, ref joinTime);
             return ret;
         }
     }

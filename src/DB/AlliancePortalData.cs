@@ -41,6 +41,7 @@ namespace DB
             public const string ALLIANCE_ID = "alliance_id";
             public const string CONFIG_ID = "config_id";
             public const string NAME = "name";
+            public const string TROOPS_COUNT = "troops_count";
             public const string STATE = "state";
             public const string LOCATION = "location";
             public const string DURABILITY = "durability";
@@ -74,6 +75,12 @@ namespace DB
         public List<long> TroopsSort = new List<long>();
 
         public long MaxTroopsCount;
+
+        /// <summary>
+        /// The troops stationed here.
+        /// </summary>
+        public long CurrentTroopsCount;
+
 
         /// <summary>
         /// The summoned boss's config id, 0 when none is summoned.
@@ -110,6 +117,7 @@ namespace DB
             ret |= DatabaseTools.UpdateData(data, Params.TIMER_END, ref TimerEnd);
             ret |= DatabaseTools.UpdateData(data, Params.UTIME, ref UTime);
             ret |= AllianceFortressData.DecodeTroops(data, Troops, TroopsSort);
+            ret |= DatabaseTools.UpdateData(data, Params.TROOPS_COUNT, ref CurrentTroopsCount);
             ret |= DatabaseTools.UpdateData(data, Params.BOSS_ID, ref BossId);
             ret |= DatabaseTools.UpdateData(data, Params.CD_TIME, ref CDTime);
             ret |= DatabaseTools.UpdateData(data, Params.ENERGY, ref CurrentEnergy);

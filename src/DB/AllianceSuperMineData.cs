@@ -28,6 +28,7 @@ namespace DB
             public const string ALLIANCE_ID = "alliance_id";
             public const string CONFIG_ID = "config_id";
             public const string NAME = "name";
+            public const string TROOPS_COUNT = "troops_count";
             public const string STATE = "state";
             public const string LOCATION = "location";
             public const string DURABILITY = "durability";
@@ -64,6 +65,12 @@ namespace DB
         public long MaxTroopsCount;
 
         /// <summary>
+        /// The troops stationed here.
+        /// </summary>
+        public long CurrentTroopsCount;
+
+
+        /// <summary>
         /// The resources left at Mtime.
         /// </summary>
         public long Amount;
@@ -79,6 +86,19 @@ namespace DB
         /// The march gathering now.
         /// </summary>
         public long CurrentTroopId;
+
+        /// <summary>
+        /// The type of the building's config row (MapHUDAlliance.SubType: farm, sawmill, mine or
+        /// silver works).
+        /// </summary>
+        public int BuildingType
+        {
+            get
+            {
+                AllianceBuildingStaticInfo info = ConfigManager.inst.DB_AllianceBuildings.Get(ConfigId);
+                return info == null ? 0 : info.type;
+            }
+        }
 
         public bool Decode(object orgData, long updateTime)
         {
@@ -98,6 +118,7 @@ namespace DB
             ret |= DatabaseTools.UpdateData(data, Params.TIMER_END, ref TimerEnd);
             ret |= DatabaseTools.UpdateData(data, Params.UTIME, ref Utime);
             ret |= AllianceFortressData.DecodeTroops(data, Troops, TroopsSort);
+            ret |= DatabaseTools.UpdateData(data, Params.TROOPS_COUNT, ref CurrentTroopsCount);
             ret |= DatabaseTools.UpdateData(data, Params.AMOUNT, ref Amount);
             ret |= DatabaseTools.UpdateData(data, Params.GATHER_RATE, ref GatherRate);
             ret |= DatabaseTools.UpdateData(data, Params.MTIME, ref Mtime);

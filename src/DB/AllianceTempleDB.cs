@@ -183,7 +183,7 @@ namespace DB
 					while (enumerator.MoveNext())
 					{
 						System.Collections.Generic.KeyValuePair<long, AllianceTempleData> current = enumerator.Current;
-						if (current.Value.allianceId == DB.PlayerData.inst.allianceId)
+						if (current.Value.allianceId == PlayerData.inst.allianceId)
 						{
 							return current.Value;
 						}

@@ -17,6 +17,7 @@ namespace DB
             public const string OWNER_ALLIANCE_ID = "owner_alliance_id";
             public const string CONFIG_ID = "config_id";
             public const string NAME = "name";
+            public const string TROOPS_COUNT = "troops_count";
             public const string STATE = "state";
             public const string LOCATION = "location";
             public const string DURABILITY = "durability";
@@ -50,6 +51,32 @@ namespace DB
 
         public long MaxTroopsCount;
 
+        /// <summary>
+        /// The troops stationed here.
+        /// </summary>
+        public long CurrentTroopsCount;
+
+        /// <summary>
+        /// The player's own march here, or 0.
+        /// </summary>
+        public long MyTroopId
+        {
+            get
+            {
+                long marchId;
+                Troops.TryGetValue(PlayerData.inst.uid, out marchId);
+                return marchId;
+            }
+        }
+
+        /// <summary>
+        /// Built: neither waiting for its first builders nor under construction.
+        /// </summary>
+        public bool IsComplete
+        {
+            get { return State != AllianceFortressData.STATE_UNCOMPLETE && State != AllianceFortressData.STATE_BUILDING; }
+        }
+
         public bool HasMarch(long marchId)
         {
             return Troops.ContainsValue(marchId);
@@ -74,6 +101,7 @@ namespace DB
             ret |= DatabaseTools.UpdateData(data, Params.FINISH_TIME, ref FinishTime);
             ret |= DatabaseTools.UpdateData(data, Params.UPDATE_DURATION_TIME, ref UpdateDurationTime);
             ret |= AllianceFortressData.DecodeTroops(data, Troops, TroopsSort);
+            ret |= DatabaseTools.UpdateData(data, Params.TROOPS_COUNT, ref CurrentTroopsCount);
             return ret;
         }
     }
