@@ -1,6 +1,5 @@
 using UnityEngine;
 using DB;
-using Level;
 using UI;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using NetWorkDefine;
 using DB;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using DB;
 using UI;
 using System.Collections.Generic;
-using ProtocolBuffer;
 
 /// <summary>
 /// Alliance timed-quest list. One pooled row per quest from the local timer-quest store, rebuilt

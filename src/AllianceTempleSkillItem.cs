@@ -1,5 +1,4 @@
 using DB;
-using Grand;
 using UnityEngine;
 
 /// <summary>
