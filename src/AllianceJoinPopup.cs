@@ -14,7 +14,7 @@ public class AllianceJoinPopup : Popup {
     /// AllianceJoinDlg.
     /// </summary>
     public static bool Displayed = false;
-    public override void OnOpen(PopupParameter orgParam)
+    public override void OnOpen(UIParameter orgParam)
     {
         base.OnOpen(orgParam);
         
@@ -22,14 +22,14 @@ public class AllianceJoinPopup : Popup {
         BuilderFactory.Instance.Build(m_Banner, "Texture/Alliance/first_join_alliance_banner", null);
     }
 
-    public override void OnClose(PopupParameter orgParam)
+    public override void OnClose(UIParameter orgParam)
     {
         base.OnClose(orgParam);
         BuilderFactory.Instance.Release(m_Girl);
         BuilderFactory.Instance.Release(m_Banner);
     }
 
-    public override void OnShow(PopupParameter orgParam)
+    public override void OnShow(UIParameter orgParam)
     {
         base.OnShow(orgParam);
         // Without a parameter the join button stays hidden, as when opened from the join dialog
@@ -45,7 +45,7 @@ public class AllianceJoinPopup : Popup {
         }
     }
 
-    public override void OnHide(PopupParameter orgParam)
+    public override void OnHide(UIParameter orgParam)
     {
         base.OnHide(orgParam);
     }
