@@ -484,7 +484,7 @@ public class AllianceBuildingConstructDetailDlg : Dialog
 		var title = ScriptLocalization.Get("alliance_buildings_confirm_placement_button" , true);
 		var okButton = ScriptLocalization.Get("id_uppercase_confirm" , true);
 		var cancelButton = ScriptLocalization.Get("id_uppercase_cancel" , true);
-		UIManager.inst.ShowConfirmationBox (title, boxContent, okButton, cancelButton, ChooseConfirmationBox.ButtonState.Two_Button, ConfirmDemolish, null);
+		UIManager.inst.ShowConfirmationBox (title, boxContent, okButton, cancelButton, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmDemolish, null);
 	}
 
 	/// <summary>

@@ -184,7 +184,7 @@ public class AllianceBuildingGatherDetailDlg : Dialog
         string title = I2.Loc.ScriptLocalization.Get("alliance_buildings_confirm_placement_button");
         string buttonOK = I2.Loc.ScriptLocalization.Get("id_uppercase_confirm");
         string buttonCancel = I2.Loc.ScriptLocalization.Get("id_uppercase_cancel");
-        UIManager.inst.ShowConfirmationBox(title, description, buttonOK, buttonCancel, ChooseConfirmationBox.ButtonState.Ok_Cancel, ConfirmDemolish);
+        UIManager.inst.ShowConfirmationBox(title, description, buttonOK, buttonCancel, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmDemolish);
     }
 
     private string GetTitle()

@@ -257,7 +257,7 @@ public class AllianceFortressDetailDlg : Dialog
         var title = ScriptLocalization.Get("alliance_buildings_confirm_placement_button", true);
         var okText = ScriptLocalization.Get("id_uppercase_confirm", true);
         var cancelText = ScriptLocalization.Get("id_uppercase_cancel", true);
-        UIManager.inst.ShowConfirmationBox(title, content, okText, cancelText, ChooseConfirmationBox.ButtonState.OK_CANCAL, ConfirmDemolish, null, null);
+        UIManager.inst.ShowConfirmationBox(title, content, okText, cancelText, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmDemolish, null, null);
     }
 
 

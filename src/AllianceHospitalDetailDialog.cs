@@ -65,7 +65,7 @@ public class AllianceHospitalDetailDialog : Dialog
         var cancelLabel = ScriptLocalization.Get("id_uppercase_cancel", true);
         // Nothing is sent here; the request goes out only if the player picks confirm, through
         // ConfirmDemolish.
-        UIManager.inst.ShowConfirmationBox(title, message, confirmLabel, cancelLabel, ChooseConfirmationBox.ButtonState.DoubleButton, ConfirmDemolish);
+        UIManager.inst.ShowConfirmationBox(title, message, confirmLabel, cancelLabel, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmDemolish);
     }
     
     private void ConfirmDemolish()

@@ -44,7 +44,7 @@ public class AlliancePortalInfoPopup : UI.Popup
         string cancel = ScriptLocalization.Get("id_uppercase_cancel", true);
 
         UIManager.inst.ShowConfirmationBox(
-            title, desc, okay, cancel, ChooseConfirmationBox.ButtonState.BothButtonsActive, ConfirmDemolish, null, null);
+            title, desc, okay, cancel, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmDemolish, null, null);
     }
 
     private void ConfirmDemolish()

@@ -69,7 +69,7 @@ public class AllianceWarehouseDetailDlg : UI.Dialog
 		string YES = I2.Loc.ScriptLocalization.Get("id_uppercase_confirm",true);
 		string NO = I2.Loc.ScriptLocalization.Get("id_uppercase_cancel",true);
 		UIManager.inst.ShowConfirmationBox(title,content,YES,NO
-		             ,ChooseConfirmationBox.ButtonState.BUTTON_BOTH
+		             ,ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT
 		             ,ConfirmDemolish
 		             ,null
 		             ,null);
