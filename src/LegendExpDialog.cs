@@ -3,7 +3,6 @@ using UI;
 using System.Collections;
 using I2.Loc;
 
-using DB = DataBase;
 
 /// <summary>
 /// Single legend's exp dialog

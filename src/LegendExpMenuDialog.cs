@@ -3,7 +3,6 @@ using UI;
 using System.Collections.Generic;
 using I2.Loc;
 
-using DB = DataBase;
 
 /// <summary>
 /// Legend exp menu dialog calss

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DB = DataBase;
 
 /// <summary>
 /// For displaying legend exp info

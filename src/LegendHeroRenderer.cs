@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DB = DataBase;
 
 /// <summary>
 /// Heroes renderer for legend exp dialog

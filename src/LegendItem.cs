@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using DataBase;
+using DB;
 
 /// <summary>
 /// Legend item.
@@ -40,7 +40,7 @@ public class LegendItem : MonoBehaviour
 	{
         NGUITools.SetActive(content, true);
         LegendInfo info = ConfigManager.inst.DB_Legend.GetLegendInfo((int)legendID);
-		DataBase.LegendData data = DataBase.DBManager.inst.DB_Legend.GetLegend(legendID);
+		DB.LegendData data = DB.DBManager.inst.DB_Legend.GetLegend(legendID);
         // The localized "id_lv" prefix is followed by the raw level number.
         legendLevel.text = I2.Loc.ScriptLocalization.Get("id_lv", true) + data.Level.ToString() + "";
         legendPower.text = data.Power.ToString();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UI;
 using UnityEngine;
-using DataBase;
+using DB;
 using I2.Loc;
 //传奇英雄界面
 public class LegendListDlg : Dialog
