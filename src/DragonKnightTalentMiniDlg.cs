@@ -22,7 +22,7 @@ public class DragonKnightTalentMiniDlg : MonoBehaviour
         public UIScrollView scrollView;
 
         ///技能详情界面的提示窗
-        public TalentMiniDetailDlg detailDlg;
+        public DragonKnightTalentMiniDetailDlg detailDlg;
         ///存储所有技能滑动框的列表
         public List<DragonKnightTalentMiniSlot> slots = new List<DragonKnightTalentMiniSlot>();
     }
@@ -143,7 +143,7 @@ public class DragonKnightTalentMiniDlg : MonoBehaviour
         gameObj = transform.Find("BottomList/Slots").gameObject;
         panel.scrollView = gameObj.GetComponent<UIScrollView>();
         gameObj = transform.Find("SkillDetail").gameObject;
-        panel.detailDlg = gameObj.GetComponent<TalentMiniDetailDlg>();
+        panel.detailDlg = gameObj.GetComponent<DragonKnightTalentMiniDetailDlg>();
         panel.detailDlg.Reset();
 
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Binds one server action to a set of listeners and sends requests or loads under that action
 /// name.
 /// </summary>
-public class HubPort
+public class HubPort : IMessageAPI
 {
     private string _action;
 
