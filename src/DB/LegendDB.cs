@@ -106,7 +106,8 @@ namespace DB
         public bool Update(object orgData, long updateTime)
         {
             Hashtable hash;
-            long uid = 0, legendId = 0;
+            long uid = 0;
+            int legendId = 0;
             if (!DatabaseTools.CheckAndParseOrgData(orgData, out hash) || !DatabaseTools.UpdateData(hash, "uid", ref uid)
                 || uid != PlayerData.inst.uid || !DatabaseTools.UpdateData(hash, "legend_id", ref legendId))
                 return false;

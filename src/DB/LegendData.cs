@@ -15,7 +15,7 @@ namespace DB
         /// <summary>
         /// Internal id of the legend's config (LegendInfo).
         /// </summary>
-        public long LegendID;
+        public int LegendID;
 
         public int Level;
         public long Xp;
