@@ -1,4 +1,3 @@
-using CustomLog;
 using System;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,5 @@
 using UI;
 using DB;
-using NUIDragDrop;
 
 /// <summary>
 /// Dialog for putting learned skills into slots. It has one toggle per usability tab, and

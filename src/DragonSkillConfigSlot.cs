@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NUIDragDrop;
 using System.Collections;
 using UI;
 using DB;

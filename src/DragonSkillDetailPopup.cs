@@ -1,7 +1,6 @@
 using UnityEngine;
 using UI;
 using DB;
-using NUIDragDrop;
 
 public delegate void OnDragonSkillUnEquipCallback(int skill_id);
 

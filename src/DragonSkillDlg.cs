@@ -1,5 +1,4 @@
 using UnityEngine;
-using NUIDragDrop;
 using DB;
 using UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NUIDragDrop;
 using DB;
 /// <summary>
 /// One skill slot widget. It shows a skill, an empty category icon, or a lock with its required

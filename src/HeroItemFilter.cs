@@ -1,4 +1,3 @@
-using FilterAbout;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UI;
 using System.Collections;
 using DB;
-using NetServices;
 using I2.Loc;
 /// <summary>
 /// Hero detail screen: skills, history, XP progress, skill point regeneration, dismiss and feed

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UI;
 using DB;
 using I2.Loc;
-using mutantController.core.data;
 
 /// <summary>
 /// Carousel of summonable hero cards. It shows affordable heroes, then one greyed tier at the next

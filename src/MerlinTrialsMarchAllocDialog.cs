@@ -3,7 +3,6 @@ using UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Logic;
 using DB;
 
 /// <summary>
