@@ -455,7 +455,7 @@ public class DragonKnightProfileDlg : Dialog
         bool flag = dragonKnightData != null;
         if (flag)
         {
-            HeroEquipments equipments = dragonKnightData.equipments;
+            DB.HeroEquipments equipments = dragonKnightData.equipments;
             List<int> allEquipments = equipments.GetAllEquipments();
             List<InventoryItemData> list = new List<InventoryItemData>();
             // Inventory lookups are added as returned, so the list is parallel to the equipment

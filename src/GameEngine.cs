@@ -475,6 +475,7 @@ public class GameEngine : MonoBehaviour
         Preloader.inst.Init();
         MessageHub.inst.Init();
         VfxManager.Instance.Startup();
+        SkillEffectManager.Instance.Startup();
         EquipmentManager.Instance.Init();
         GemManager.Instance.Init();
 

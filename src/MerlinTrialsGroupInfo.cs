@@ -28,6 +28,12 @@ public class MerlinTrialsGroupInfo
     public string effect;
 
     /// <summary>
+    /// The effect shown over the trial's picture in its detail popup.
+    /// </summary>
+    [Config(Name = "detail_effect")]
+    public string detailEffect;
+
+    /// <summary>
     /// HTML colour of the trial's backdrop, e.g. "#3A5F8C".
     /// </summary>
     [Config(Name = "background_color")]
@@ -60,5 +66,10 @@ public class MerlinTrialsGroupInfo
     public string EffectPath
     {
         get { return "Prefab/VFX/MerlinTrials/" + effect; }
+    }
+
+    public string DetailEffectPath
+    {
+        get { return "Prefab/VFX/MerlinTrials/" + detailEffect; }
     }
 }

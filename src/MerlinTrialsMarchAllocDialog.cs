@@ -145,7 +145,7 @@ public class MerlinTrialsMarchAllocDialog : Dialog
 
         AttackShowPara para = new AttackShowPara()
         {
-            dragon = new DragonInfo()
+            dragon = new DB.DragonInfo()
             {
                 level = dragonLevel,
                 tendency = tendency

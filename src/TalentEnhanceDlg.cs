@@ -254,7 +254,7 @@ public class TalentEnhanceDlg : UI.Popup
             curBene.width = (int)((float.Parse(curb) / float.Parse(allb)) * processMaxLength);
             incBene.width = (int)(((float.Parse(incb) + float.Parse(curb)) / float.Parse(allb)) * processMaxLength);
 
-            HeroData playerHero = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+            DB.HeroData playerHero = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
             if (playerHero.skill_points < 1)
             {
                 addPointBtn.GetComponent<UIButton>().isEnabled = false;
@@ -345,7 +345,7 @@ public class TalentEnhanceDlg : UI.Popup
     /// </summary>
     public void OnMaxSpendPoint()
     {
-        HeroData playerHero = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+        DB.HeroData playerHero = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         if (playerHero == null)
         {
             return;
