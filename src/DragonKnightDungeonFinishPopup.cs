@@ -54,7 +54,7 @@ public class DragonKnightDungeonFinishPopup : Popup
 
         if (count >= 1)
         {
-            ItemBag.Instance.UseItem(_itemStaticInfo.internalId, 1, null);
+            ItemBag.Instance.UseItem(_itemStaticInfo.internalId, 1, null, null);
             OnCloseBtnPressed();
         }
         else

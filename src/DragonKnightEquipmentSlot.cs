@@ -75,7 +75,7 @@ public class DragonKnightEquipmentSlot : MonoBehaviour
 
 	public void OnItemClick()
 	{
-		Utils.ShowItemTip(_inventoryItem, m_Border);
+		Utils.ShowItemTip(_inventoryItem.equipment.itemID, m_Border, _inventoryItem.itemId, _inventoryItem.uid, _inventoryItem.enhanced);
 	}
 
 	public void OnItemPress()

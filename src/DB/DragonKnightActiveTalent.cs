@@ -16,7 +16,7 @@ namespace DB
             /// <summary>
             /// Server time until which the talent cools down once its effect is over.
             /// </summary>
-            public long ActiveTime;
+            public int ActiveTime;
 
             /// <summary>
             /// The job of the effect while it lasts; 0 when the talent is not in effect.
