@@ -297,10 +297,15 @@ public class RoomManager
                 return;
         }
         IRoomEventProcessor processor;
-        if (_processors.TryGetValue(type, out processor))
-            processor.ProcessRoomEvent(room);
-        else
+        if (!_processors.TryGetValue(type, out processor))
+        {
             CurrentRoomEventCompelted();
+            return;
+        }
+        processor.ProcessRoomEvent(room);
+        // An event the knight may pass by (a chest, a buff) leaves the ways open while it shows.
+        if (type != RoomEventType.EmptyEvent && _processingEventType == type && CurrentRoom == room && processor.IsSkipAble())
+            EnableMoves();
     }
 
     /// <summary>
