@@ -9,11 +9,13 @@ using DB;
 /// who handles it, and which ways it may go next. Searched rooms are sent to the server
 /// (DragonKnight:dungeonGo) before anything that needs the server to know where the knight is;
 /// the stairs lead to the next floor (DragonKnight:toDungeonNextLevel). The HUD listens to its
-/// events to show the floor, the minimap, the timer and the move buttons.
+/// events to show the floor, the minimap, the timer and the move buttons. The floor's maze is the
+/// run's {"x", "y" (where the knight stands), "rooms": [Room rows with their "x" and "y"]}.
 /// </summary>
 public class RoomManager
 {
     public const int FLOOR_SIZE = 4;
+    public const string ROOM_TYPE_ARENA = "arena";
 
     public event Action<bool> OnMoveToNextFloorEnabled;
     public event Action<bool, bool, bool, bool> OnMoveToOtherRoomEnabled;
@@ -69,7 +71,7 @@ public class RoomManager
         if (data.IsArena)
         {
             Room arena = new Room(CurrentFloor, data.LevelId, 0, 0);
-            arena.RoomType = Room.TYPE_ARENA;
+            arena.RoomType = ROOM_TYPE_ARENA;
             arena.AllPlayer.Add(data.ArenaOpponentUid);
             _rooms[0, 0] = arena;
             CurrentRoom = arena;
@@ -209,7 +211,7 @@ public class RoomManager
                 OnBacktoPreviousRoom(room, previous);
             return;
         }
-        if (room != null && room.GetEventType() != RoomEventType.EmptyEvent && _processors.ContainsKey(room.GetEventType()))
+        if (room != null && GetEventType(room) != RoomEventType.EmptyEvent && _processors.ContainsKey(GetEventType(room)))
         {
             ProcessCurrentRoomEvent();
             return;
@@ -281,7 +283,7 @@ public class RoomManager
     private void ProcessCurrentRoomEvent()
     {
         Room room = CurrentRoom;
-        RoomEventType type = room.GetEventType();
+        RoomEventType type = GetEventType(room);
         _processingEventType = type;
         Publish(OnMoveToNextFloorEnabled, false);
         if (OnMoveToOtherRoomEnabled != null)
@@ -314,10 +316,8 @@ public class RoomManager
     /// </summary>
     private void StartBattle(Room room)
     {
-        RoomMonsterGroup group = room.AllMonster.Find(x => x.Type == Room.MONSTER_BOSS);
         bool isBoss = room.ContainsBoss();
-        if (!isBoss)
-            group = room.AllMonster[0];
+        RoomMonsterGroup group = isBoss ? room.AllMonster.Find(x => x.Type == Room.BOSS_TYPE) : room.AllMonster[0];
         UIManager.inst.OpenPopup("DragonKnight/DragonKnightBattleSplashPopup", new DragonKnightBattleSplashPopup.Parameter
         {
             isBoss = isBoss,
@@ -361,6 +361,22 @@ public class RoomManager
                 inDungeon && room.ForwardRoom != null, inDungeon && room.BackwardRoom != null);
         }
         Publish(OnMoveToNextFloorEnabled, inDungeon && room.IsExit);
+    }
+
+    /// <summary>
+    /// The event a room holds now: a duel before a fight before a chest before a buff.
+    /// </summary>
+    private static RoomEventType GetEventType(Room room)
+    {
+        if (room.ContainsPlayer())
+            return room.RoomType == ROOM_TYPE_ARENA ? RoomEventType.ArenaEvent : RoomEventType.PVPEvent;
+        if (room.ContainsBoss() || room.ContainsMonsters())
+            return RoomEventType.BattleEvent;
+        if (room.ContainsChest())
+            return RoomEventType.OpenChestEvent;
+        if (room.ContainsBuff())
+            return RoomEventType.BuffEvent;
+        return RoomEventType.EmptyEvent;
     }
 
     private static bool IsOnFloor(int x, int y)
