@@ -3,7 +3,6 @@ using UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Logic;
 using DB;
 
 /// <summary>
@@ -146,7 +145,7 @@ public class MerlinTrialsMarchAllocDialog : Dialog
 
         AttackShowPara para = new AttackShowPara()
         {
-            dragon = new DragonInfo()
+            dragon = new DB.DragonInfo()
             {
                 level = dragonLevel,
                 tendency = tendency
