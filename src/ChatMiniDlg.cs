@@ -124,7 +124,7 @@ public class ChatMiniDlg : Hud
         {
             // Moderator messages of the language trace type show the plain sender name; all others
             // show the full name.
-            if (message.isMod && message.traceData.type == ChatTrace.Type.LANGUAGE)
+            if (message.isMod && message.traceData.type == ChatTraceData.TraceType.Empty)
                 panel.name1.text = string.Format("{0}:", message.senderName);
             else
                 panel.name1.text = string.Format("{0}:", message.fullName);
@@ -146,7 +146,7 @@ public class ChatMiniDlg : Hud
     {
         if (message != null)
         {
-            if (message.isMod && message.traceData.type == ChatTrace.Type.LANGUAGE)
+            if (message.isMod && message.traceData.type == ChatTraceData.TraceType.Empty)
                 panel.name2.text = string.Format("{0}:", message.senderName);
             else
                 panel.name2.text = string.Format("{0}:", message.fullName);

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using FastBuf;
 
 /// <summary>
 /// Contact lists for the host player, split by relationship status, plus the saved recent list.

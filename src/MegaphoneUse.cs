@@ -1,4 +1,3 @@
-using Table;
 
 //扩音器 使用方式，到消息发送界面
 public class MegaphoneUse : ItemBaseUse {

@@ -1,4 +1,3 @@
-using ConfigDefine;
 using DB;
 using I2.Loc;
 using System.Collections;
