@@ -91,7 +91,7 @@ public class AccountBindItem : MonoBehaviour
         string wContent = I2.Loc.ScriptLocalization.Get("account_warning_unbind_description");
         string wRightLabel = I2.Loc.ScriptLocalization.Get("id_uppercase_cancel");
         string wLeftLabel = I2.Loc.ScriptLocalization.Get("id_uppercase_confirm");
-        ChooseConfirmationBox.ButtonState state = ChooseConfirmationBox.ButtonState.CANCLE_CONFIRM;
+        ChooseConfirmationBox.ButtonState state = ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT;
         // Here the right label is cancel and the left is confirm. UnBindAccount runs only as the
         // box's callback.
         UI.UIManager.inst.ShowConfirmationBox(wTitle, wContent, wRightLabel, wLeftLabel, state, null, UnBindAccount);
@@ -115,7 +115,7 @@ public class AccountBindItem : MonoBehaviour
             string wRightLabel = I2.Loc.ScriptLocalization.Get("id_uppercase_confirm");
             string wLeftLabel = I2.Loc.ScriptLocalization.Get("id_uppercase_cancel");
 
-            UI.UIManager.inst.ShowConfirmationBox(wTitle, wContent, wLeftLabel, wRightLabel, ChooseConfirmationBox.ButtonState.CANCLE_CONFIRM, null, Bind);
+            UI.UIManager.inst.ShowConfirmationBox(wTitle, wContent, wLeftLabel, wRightLabel, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, null, Bind);
         }
         else
         {

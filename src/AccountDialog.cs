@@ -284,12 +284,12 @@ public class AccountDialog : UI.Dialog
         if (AccountManager.Instance.HadBindInfo())
         {
             wContent = I2.Loc.ScriptLocalization.Get("account_warning_bound_new_game_description");
-            Utils.ShowWarning(wContent, ChooseConfirmationBox.ButtonState.CANCLE_CONFIRM, ConfirmSignupGame);
+            Utils.ShowWarning(wContent, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmSignupGame);
         }
         else
         {
             wContent = I2.Loc.ScriptLocalization.Get("account_warning_not_bound_switch_description");
-            Utils.ShowWarning(wContent, ChooseConfirmationBox.ButtonState.CANCLE_CONFIRM, AgainConfirm);
+            Utils.ShowWarning(wContent, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, AgainConfirm);
         }
     }
 
@@ -300,7 +300,7 @@ public class AccountDialog : UI.Dialog
     private void AgainConfirm()
     {
         string wContent = I2.Loc.ScriptLocalization.Get("account_warning_not_bound_reset_description");
-        Utils.ShowWarning(wContent, ChooseConfirmationBox.ButtonState.CANCLE_CONFIRM, ConfirmSignupGame);
+        Utils.ShowWarning(wContent, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmSignupGame);
     }
 
     private void ConfirmSignupGame()

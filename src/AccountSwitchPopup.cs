@@ -88,7 +88,7 @@ public class AccountSwitchPopup : Popup
     void AgainConfirm()
     {
         string descStr = ScriptLocalization.Get("account_warning_not_bound_reset_description", true);
-        Utils.ShowWarning(descStr, ChooseConfirmationBox.ButtonState.TwoButton, delegate
+        Utils.ShowWarning(descStr, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, delegate
         {
             AccountManager.Instance.SwitchAccount(loginType);
         }, null);
@@ -132,7 +132,7 @@ public class AccountSwitchPopup : Popup
         loginType = type;
 
         string descStr = ScriptLocalization.Get("account_warning_not_bound_switch_description", true);
-        Utils.ShowWarning(descStr, ChooseConfirmationBox.ButtonState.TwoButton, AgainConfirm, null);
+        Utils.ShowWarning(descStr, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, AgainConfirm, null);
     }
 
 

@@ -57,7 +57,7 @@ public class KingdomTitleDlg : Dialog
             string holder = title.IsNominated && title.NominatedUser != null ? title.NominatedUser.UserName : string.Empty;
             label.text = string.IsNullOrEmpty(holder) ? title.Name : string.Format("{0}: {1}", title.Name, holder);
             WonderTitleInfo clicked = title;
-            UIEventListener.Get(row).onClick = go => OnTitleClick(clicked);
+            EventDelegate.Add(row.GetComponent<UIButton>().onClick, () => OnTitleClick(clicked));
             _rows.Add(row);
         }
         titleGrid.repositionNow = true;
