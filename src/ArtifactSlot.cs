@@ -22,7 +22,7 @@ public class ArtifactSlot : MonoBehaviour
     public void RefreshForPlayer(long uid)
     {
         _uid = uid;
-        HeroData heroData = DBManager.inst.DB_hero.Get(uid);
+        DB.HeroData heroData = DBManager.inst.DB_hero.Get(uid);
         ArtifactData artifactData = heroData != null ? heroData.GetArtifactBySlotIndex(slotIndex) : null;
         ArtifactInfo artifactInfo = artifactData != null ? ConfigManager.inst.DB_Artifact.Get(artifactData.ArtifactId) : null;
         NGUITools.SetActive(emptyNode, artifactInfo == null);

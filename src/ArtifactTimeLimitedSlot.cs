@@ -19,7 +19,7 @@ public class ArtifactTimeLimitedSlot : MonoBehaviour
     {
         ClearData();
         _isSelf = isSelf;
-        HeroData heroData = DBManager.inst.DB_hero.Get(uid);
+        DB.HeroData heroData = DBManager.inst.DB_hero.Get(uid);
         CityData cityData = DBManager.inst.DB_City.GetByUid(uid);
         if (heroData != null && cityData != null)
             _artifactLimitedData = cityData.GetArtifactLimitedDataByPurchasedId(heroData.GetEquippedArtifactLimitedBuyIndex());

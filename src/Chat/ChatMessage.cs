@@ -293,7 +293,7 @@ namespace Chat
                     senderAllianceTag = string.Empty;
                     _fullName = senderName;
                 }
-                HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+                DB.HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
                 // Slot 2 is the only artifact slot sent with chat. senderArtifactID keeps its old
                 // value when the slot is empty.
                 ArtifactData artifactData = heroData.GetArtifactBySlotIndex(2);
