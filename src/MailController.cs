@@ -111,7 +111,9 @@ public class MailController
             {
                 foreach (AbstractMailEntry entry in StoreMails(payload))
                 {
-                    list.AddMailID(entry.mailID, true);
+                    // A mail goes to its own category's list; the favorites list takes the starred.
+                    MailList target = list.MailCategory == MailCategory.Favorite ? list : GetMailListOfType(entry.category);
+                    target.AddMailID(entry.mailID, true);
                     if (list.LowerMailId == 0 || entry.mailID < list.LowerMailId)
                         list.LowerMailId = entry.mailID;
                 }
