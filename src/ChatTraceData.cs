@@ -31,7 +31,8 @@ public class ChatTraceData
         MagicReport_BeAttack,
         Chat_Member,
         ForgeDK,
-        EquimentEnhanceDK
+        EquimentEnhanceDK,
+        MapPosition
     }
 
     public const int TRACE_TYPE_INDEX = 0;

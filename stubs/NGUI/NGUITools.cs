@@ -39,7 +39,7 @@ public static class NGUITools
 	}
 
 	/// <summary>Instantiates the prefab as a child of parent, at its origin, unrotated, unscaled, on its layer.</summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	public static GameObject AddChild(this GameObject parent, GameObject prefab)
 	{
 		GameObject go = Object.Instantiate(prefab) as GameObject;
 		if (go != null && parent != null)
