@@ -706,7 +706,7 @@ public class MailMainDlg : Dialog
             string no = ScriptLocalization.Get("delete_mail_choice_no", true);
             string yesNo = ScriptLocalization.Get("id_uppercase_confirm", true);
             DoubleButtonPopup.Parameter param = new DoubleButtonPopup.Parameter();
-            param.setType = DoubleButtonPopup.SetType.All;
+            param.setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT;
             param.title = yesNo;
             param.leftButtonText = no;
             param.leftButtonClickEvent = null;
