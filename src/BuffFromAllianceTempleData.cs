@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boosts;
 using System.Collections.Generic;
 using DB;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Boosts;
 using DB;
-using KingdomMapSpace;
 
 /// <summary>
 /// Boost row for an item boost; Data holds its BoostStaticInfo and the timer comes from the

@@ -1,4 +1,3 @@
-using Boosts;
 
 /// <summary>
 /// Base row data for the boost menu; subclasses give the timer, progress and click rules, and the

@@ -1,4 +1,3 @@
-using CustomLog;
 using System.Collections;
 using System.Collections.Generic;
 using Random = UnityEngine.Random;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Priveza;
 
 /// <summary>
 /// One profile statistic row. It lists the benefits or base value that feed the shown number and

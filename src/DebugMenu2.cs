@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Snapshot;
-using SNS;
 
 public class DebugMenu2 : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Snapshot;
 
 public class DebugMenu3 : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using GameDataModel;
 
 public class IconManager
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UI;
-using Logic;
 using I2.Loc;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Priveza;
 
 /// <summary>
 /// Describes one benefit property, including its number format, sign, images, localization key and

@@ -1,4 +1,3 @@
-using Table;
 
 using I2.Loc;
 

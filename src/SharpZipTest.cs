@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.Zip;
 
 public class SharpZipTest : MonoBehaviour {

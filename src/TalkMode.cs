@@ -1,6 +1,5 @@
 using UnityEngine;
 using I2.Loc;
-using GameDataEditor;
 
 public class TalkMode : MonoBehaviour, INPCMode{
     public UILabel content;

@@ -8,8 +8,6 @@ using Ixnelix.Abstract;
 
 using I2.Loc;
 using UI;
-using SBG.NetHelper;
-using SBG.DataManager;
 
 using UnityEngine;
 using HSMiniJSON;

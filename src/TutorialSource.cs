@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using I2.Loc;
-using GameDataEditor;
 
 /// <summary>
 /// One tutorial step: camera, highlight, arrow and mask placement plus NPC dialogue settings.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DeviceInfo;
 using Pathfinding.Serialization.JsonFx;
 using HSMiniJSON;
 
