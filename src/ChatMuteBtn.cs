@@ -14,7 +14,7 @@ public class  ChatMuteBtn : MonoBehaviour
         if (label != null)
         {
             // The label is filled once in Awake, so changing time later does not update it.
-            label.text = I2.Loc.ScriptLocalization.GetWithMultyContents("chat_uppercase_mute_time_button", time.ToString());
+            label.text = I2.Loc.ScriptLocalization.GetWithMultyContents("chat_uppercase_mute_time_button", true, time.ToString());
         }
     }
 }

@@ -35,7 +35,7 @@ public class PlayerProfileChangeMottoPopup : Popup
 	public void InitUI()
 	{
 		closeCallBack = closeCallBack;
-		string motto = DBManager.inst.DB_User.Get(PlayerData.inst.uid).signature;
+		string motto = DB.DBManager.inst.DB_User.Get(PlayerData.inst.uid).signature;
 		inputLabel.value = mottonLabel.text = motto;		
 		inputLabel.onValidate = InputValidator;
 	}

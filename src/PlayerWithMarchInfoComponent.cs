@@ -103,7 +103,7 @@ public class PlayerWithMarchInfoComponent : ComponentRenderBase
 	
 	void OnSecondHandler(int timeStamp)
 	{
-		if (m_Entity.m_Type == WatchEntity.TYPE.MARCH)//行军
+		if (m_Entity.m_Type == WatchType.March)//行军
 		{
 			var towerLevel = WatchtowerUtilities.GetWatchtowerLevel();
 			if (towerLevel >= 3)
@@ -217,7 +217,7 @@ public class PlayerWithMarchInfoComponent : ComponentRenderBase
 	public void SetData(WatchEntity entity)
 	{
 		m_Entity = entity;
-		if (m_Entity.m_Type == WatchEntity.TYPE.MARCH)
+		if (m_Entity.m_Type == WatchType.March)
 		{
 			marchData = DBManager.inst.DB_March.Get(m_Entity.m_Id);
 		}
@@ -250,7 +250,7 @@ public class PlayerWithMarchInfoComponent : ComponentRenderBase
 		{
 			purpose = "Activity";
 		}
-		else if (m_Entity.m_Type == WatchEntity.TYPE.MARCH)
+		else if (m_Entity.m_Type == WatchType.March)
 		{
 			if (marchData.type == MarchData.MarchType.trade)
 			{
