@@ -542,7 +542,7 @@ public class AbstractMailEntry
             return "Texture/Mail/icon_mail_mod";
         }
 
-        if(type == MailType.MAIL_TYPE_PLAYR_MESSAGE)
+        if(type == MailType.MAIL_TYPE_NORMAL)
         {
             return "Texture/Hero/Portrait_Icon/player_portrait_icon_" + from_portrait;
         }
@@ -554,7 +554,7 @@ public class AbstractMailEntry
     }
     public string GetCoustomIcon()
     {
-        if (type == MailType.MAIL_TYPE_PLAYR_MESSAGE)
+        if (type == MailType.MAIL_TYPE_NORMAL)
         {
             return from_icon;
         }

@@ -9,4 +9,13 @@ public class NewTutorialRecord
         currentProcess = new System.Collections.Generic.Dictionary<string, string>();
         return;
     }
+
+    /// <summary>
+    /// Writes each tutorial line's current step to the debug log (TutorialDialog does before it saves the record).
+    /// </summary>
+    public void DebugLog()
+    {
+        foreach (var entry in currentProcess)
+            DebugEx.Log("NewTutorialRecord " + entry.Key + ": " + entry.Value);
+    }
 }

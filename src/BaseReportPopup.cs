@@ -111,7 +111,7 @@ public class BaseReportPopup : Popup
 
         UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter
         {
-            setType = DoubleButtonPopup.SetType.Title | DoubleButtonPopup.SetType.Description | DoubleButtonPopup.SetType.RightButton | DoubleButtonPopup.SetType.LeftButton,
+            setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
             title = confirmStr,
             leftButtonText = noStr,
             leftButtonClickEvent = null,

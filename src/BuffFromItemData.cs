@@ -112,7 +112,7 @@ public class BuffFromItemData : BuffUIData
     }
     JobHandle GetJob(BoostType type)
     {
-        JobEvent k = Boosts.Utils.BoostType2JobEvent(type);
+        JobEvent k = Utils.BoostType2JobEvent(type);
         var singleJob = JobManager.Instance.GetSingleJobByClass(k);
         return singleJob;
     }

@@ -209,6 +209,8 @@ public partial class ConfigManager
         get { return GetTable<ConfigPlayerTalent>(ConfigConst.str_json_file_player_talent, (table, res) => table.BuildDB(res)); }
     }
 
+    public ConfigPrivilege DB_Privilege { get { return GetTable<ConfigPrivilege>("privilege.json", (table, res) => table.BuildDB(res)); } }
+
     public ConfigProperties DB_Properties
     {
         get { return GetTable<ConfigProperties>(ConfigConst.str_json_file_Properties, (table, res) => table.BuildDB(res)); }

@@ -166,6 +166,19 @@ public class ConfigUnit_Statistics
     }
 
     /// <summary>
+    /// The troop of this class (Type: "infantry", "ranged", ...) at this tier, or null.
+    /// </summary>
+    public Unit_StatisticsInfo GetData(string type, int tier)
+    {
+        foreach (Unit_StatisticsInfo info in datas.Values)
+        {
+            if (info.Type == type && info.Troop_Tier == tier)
+                return info;
+        }
+        return null;
+    }
+
+    /// <summary>
     /// The troops that a building of this type unlocks at exactly this level, by internal id.
     /// </summary>
     public List<Unit_StatisticsInfo> GetUnitsUnlockedByBuilding(string buildingType, int level)

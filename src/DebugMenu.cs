@@ -354,7 +354,7 @@ public class DebugMenu : MonoBehaviour
 
         if (GUILayout.Button("Show HelpShift ShowConversation", GUILayout.Width(100.0f), GUILayout.Height(100.0f)))
         {
-            List<Ixnelix.IxnelixProduct> list = PaymentManager.Instance.ProductList;
+            List<Funplus.FunplusProduct> list = PaymentManager.Instance.ProductList;
             string strProduct = string.Empty;
             for (int i = 0; i < list.Count; i++)
             {

@@ -936,8 +936,7 @@ public class GameEngine : MonoBehaviour
                     var title = I2.Loc.ScriptLocalization.Get("exit_game_title", true);
                     UI.UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter()
                             {
-                            setType = (DoubleButtonPopup.SetType.SetTitle | DoubleButtonPopup.SetType.SetLeftButton | 
-                                       DoubleButtonPopup.SetType.SetRightButton | DoubleButtonPopup.SetType.SetDescription),
+                            setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
                             title = title,
                             leftButtonText = cancelLbl,
                             leftButtonClickEvent = null,

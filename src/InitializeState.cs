@@ -340,7 +340,7 @@ public class InitializeState : LoadBaseState
         var no = ScriptLocalization.Get("update_choice_no", true);
         var title = ScriptLocalization.Get("update_title", true);
         // Cancel and the third button both continue the loading.
-        UIManager.inst.ShowConfirmationBox(title, d,yes, no, ChooseConfirmationBox.ButtonState.OK_CANCLE_THIRD, ConfirmUpdateCallBack, Finish, () => Finish());
+        UIManager.inst.ShowConfirmationBox(title, d,yes, no, ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT, ConfirmUpdateCallBack, Finish, () => Finish());
 
     }
     
@@ -361,14 +361,14 @@ public class InitializeState : LoadBaseState
             if (Application.platform == RuntimePlatform.Android)
             {
                 //挪动端弹出两个按钮
-                state = ChooseConfirmationBox.ButtonState.OK_CANCLE_THIRD;
+                state = ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT;
             }    
         }
         else if(NetApi.inst.NeedOfficialUpdate == NetApi.OfficialUpdateState.Normal 
                 && update_time >= 1 && Application.platform == RuntimePlatform.Android)
         {
             //挪动端弹出两个按钮
-            state = ChooseConfirmationBox.ButtonState.OK_CANCLE_THIRD;
+            state = ChooseConfirmationBox.ButtonState.YES_LEFT | ChooseConfirmationBox.ButtonState.NO_RIGHT;
         }
         
         var d = ScriptLocalization.Get("update_no_choice_description", true);

@@ -10,7 +10,7 @@ public class LordBasePresent : BasePresent
     {
         // Reads the hero record every call, so hd must exist for the player's uid or this throws.
         int totalCount = this.Count;
-        HeroData hd = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+        DB.HeroData hd = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         int level = hd.level;
         if( level > totalCount){
             level = totalCount;
@@ -25,7 +25,7 @@ public class LordBasePresent : BasePresent
 	public override bool IsUpgarde{
 		get{
 			int totalCount = this.Count;
-	        HeroData hd = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+	        DB.HeroData hd = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
 	        int level = hd.level;
 	        return totalCount < level;
 		}

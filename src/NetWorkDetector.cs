@@ -760,7 +760,7 @@ public class NetWorkDetector
             string title;
             title = ScriptLocalization.Get("network_error_send_feedback_button", true);
             TutorialManager.Instance.Pause();
-            UIManager.inst.ShowNetErrorBox (bt, content, rightBt, title, NetErrorBlocker.ButtonState.CLOSE_TOP | NetErrorBlocker.ButtonState.OK_BOTTOM, OnTryReconnectConfirm, MarkRestartGame, OnTryReconnectConfirm);
+            UIManager.inst.ShowNetErrorBox (bt, content, rightBt, title, NetErrorBlocker.ButtonState.YES_LEFT | NetErrorBlocker.ButtonState.NO_RIGHT, OnTryReconnectConfirm, MarkRestartGame, OnTryReconnectConfirm);
         }
     }
     /// <summary>

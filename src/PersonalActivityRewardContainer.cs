@@ -40,7 +40,7 @@ public class PersonalActivityRewardContainer : MonoBehaviour
 
     GameObject GetStatus(string name)
     {
-        GameObject status = NGUITools.AddChild(this.table.gameObject, this.status);
+        GameObject status = NGUITools.AddChild(this.table.gameObject, this.status.gameObject);
         status.SetActive(true);
         return status;
     }

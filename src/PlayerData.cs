@@ -42,7 +42,7 @@ public class PlayerData
     public HeroData CurrentHero;
 
     public string Country;
-    public long magicStoreUpdateTime;
+    public int magicStoreUpdateTime;
     public bool ExchangeSwitch;
     public long ServerOpenTime;
     public bool BuildingGloryOpen;

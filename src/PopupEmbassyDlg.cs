@@ -301,8 +301,7 @@ public class PopupEmbassyDlg : Dialog
     {
         UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter()
         {
-            setType = DoubleButtonPopup.SetType.ShowLeft | DoubleButtonPopup.SetType.ShowRight |
-            DoubleButtonPopup.SetType.ShowTitleBar | DoubleButtonPopup.SetType.ShowDescription,
+            setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
             title = Utils.XLAT("id_uppercase_confirm"),
             description = Utils.XLAT("embassy_reinforcement_send_back_description"),
             leftButtonText = Utils.XLAT("id_uppercase_no"),
@@ -327,8 +326,7 @@ public class PopupEmbassyDlg : Dialog
     {
         UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter()
         {
-            setType = DoubleButtonPopup.SetType.ShowLeft | DoubleButtonPopup.SetType.ShowRight |
-            DoubleButtonPopup.SetType.ShowTitleBar | DoubleButtonPopup.SetType.ShowDescription,
+            setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
             title = Utils.XLAT("id_uppercase_confirm"),
             description = Utils.XLAT("embassy_reinforcement_send_back_description"),
             leftButtonText = Utils.XLAT("id_uppercase_no"),

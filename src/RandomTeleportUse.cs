@@ -23,8 +23,7 @@ public class RandomTeleportUse : ItemBaseUse {
         //启动确认框
         UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter
         {
-            setType = DoubleButtonPopup.SetType.UseCancel | DoubleButtonPopup.SetType.Title |
-            DoubleButtonPopup.SetType.Description,
+            setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
             title = messageTitle,
             leftButtonText = No,
             leftButtonClickEvent = null,

@@ -76,7 +76,7 @@ public class ShortCutItemRenderer : MonoBehaviour
         // A single owned unit is used at once; with more, the popup lets the player choose.
         if (itemCount == 1)
         {
-            ItemBag.Instance.UseItem(item_id);
+            ItemBag.Instance.UseItem(item_id, 1, null, null);
         }
         else
         {

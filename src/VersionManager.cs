@@ -178,7 +178,7 @@ public class VersionManager
                    // On a cache miss it downloads the shared "assetsconfig.json" under that
                    // channel's bundle version, keyed by the channel file name, for example
                    // "assetsconfig_r.json".
-                   batch.Add(assetConfigVersions[i], NetApi.inst.BuildBundleUrlByVersion("assetsconfig.json", bundleVersions[i]),null, false, params1:false);
+                   batch.Add(assetConfigVersions[i], NetApi.inst.BuildBundleUrlByVersion("assetsconfig.json", bundleVersions[i]),null, false, forceEncrypt: false);
                }
                else
                {
@@ -186,7 +186,7 @@ public class VersionManager
                    // Cached files are named "version=name", for example "v1=assetsconfig_r.json".
                    var bundleFileName = fileVersion + '=' + assetConfigVersions[i];
                    assetConfigFullNames[i] = AssetConfig.BundleCacheDir + "/" + bundleFileName;
-                   batch.Add(assetConfigVersions[i], NetApi.inst.BuildLocalBundleUrl(bundleFileName), null, false, params1: false);
+                   batch.Add(assetConfigVersions[i], NetApi.inst.BuildLocalBundleUrl(bundleFileName), null, false, forceEncrypt: false);
                }
 
                MarkAssetConfigLoadFromRemote(assetConfigVersions[i], !isCached);
@@ -290,11 +290,11 @@ public class VersionManager
                var isBundleCached = File.Exists(bundleVersionFullFileNames[i]);
                if (!isBundleCached)
                {
-                   batch.Add(bundleVersionFileNames[i], NetApi.inst.BuildBundleUrlByVersion("VersionList.json", bundleVersions[i]),null, false, params1:false);
+                   batch.Add(bundleVersionFileNames[i], NetApi.inst.BuildBundleUrlByVersion("VersionList.json", bundleVersions[i]),null, false, forceEncrypt: false);
                }
                else
                {
-                   batch.Add(bundleVersionFileNames[i], NetApi.inst.BuildLocalBundleUrl(bundleVersions[i] + '=' + bundleVersionFileNames[i]) , null, false, params1: false);
+                   batch.Add(bundleVersionFileNames[i], NetApi.inst.BuildLocalBundleUrl(bundleVersions[i] + '=' + bundleVersionFileNames[i]) , null, false, forceEncrypt: false);
                }
 
                MarkBundleVersionLoadFromRemote(bundleVersionFileNames[i], !isBundleCached);

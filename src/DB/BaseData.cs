@@ -35,9 +35,9 @@ namespace DB
         }
 
         /// <summary>
-        /// Gives the row data as a Hashtable: either the object itself or the JSON text of one.
+        /// Gives the row data as a Hashtable or an ArrayList: either the object itself or the JSON text of one.
         /// </summary>
-        public static bool CheckAndParseOrgData(object orgData, out Hashtable data)
+        public static bool CheckAndParseOrgData<T>(object orgData, out T data) where T : class
         {
             return DatabaseTools.CheckAndParseOrgData(orgData, out data);
         }

@@ -60,6 +60,7 @@ namespace DB
         public UserTreasureChestDB DB_UserTreasureChest { get; private set; }
         public LocalBenefitDB DB_Local_Benefit { get; private set; }
         public LocalMagicStoreDB DB_Local_MagicStore { get; private set; }
+        public HeroDB DB_hero { get; private set; }
 
         /// <summary>
         /// The tables of the core part.
@@ -72,6 +73,8 @@ namespace DB
             RegisterTable(UserTreasureChestDB.KEY, DB_UserTreasureChest.UpdateDatas, DB_UserTreasureChest.RemoveDatas);
             DB_Local_Benefit = new LocalBenefitDB();
             RegisterTable(LocalBenefitDB.KEY, DB_Local_Benefit.UpdateDatas);
+            DB_hero = new HeroDB();
+            RegisterTable(HeroDB.KEY, DB_hero.UpdateDatas, DB_hero.RemoveDatas);
             // Filled by the magic store's own replies.
             DB_Local_MagicStore = new LocalMagicStoreDB();
             // The server's jobs (rows {"job_id", "c_job_id", "uid", "event_type", "time_start",

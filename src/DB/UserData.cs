@@ -62,6 +62,10 @@ namespace DB
         public long timeChestUpdateTime;
         public long CTime;
         public CurrencyData currency = new CurrencyData();
+        /// <summary>
+        /// The daily sign-in row ({"streak", "timestamp"}), read by the sign-in popup.
+        /// </summary>
+        public DailyStreak dailyStreak;
         public Hashtable setting = new Hashtable();
         public List<int> unlockedPortraits = new List<int>();
         public List<long> modList = new List<long>();
@@ -216,6 +220,11 @@ namespace DB
             Hashtable currencyData = data["currency"] as Hashtable;
             if (currencyData != null)
                 changed |= currency.Decode(currencyData);
+            if (data.ContainsKey("daily_streak"))
+            {
+                dailyStreak.Decode(data["daily_streak"]);
+                changed = true;
+            }
             if (setting == null)
                 setting = new Hashtable();
             return changed;

@@ -6,7 +6,7 @@ public class UIRoot : MonoBehaviour
 	/// <summary>Virtual screen height in pixels that the interface is laid out for.</summary>
 	public int manualHeight = 720;
 
-	internal int activeHeight { get { return Mathf.Max(2, manualHeight); } }
+	public int activeHeight { get { return Mathf.Max(2, manualHeight); } }
 
 	/// <summary>Virtual screen width: the active height at the screen's aspect.</summary>
 	internal float activeWidth
