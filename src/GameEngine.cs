@@ -565,6 +565,26 @@ public class GameEngine : MonoBehaviour
         ItemBag.Instance.Initialize();
         WatchtowerUtilities.Init();
         AllianceTreasuryCountManager.Instance.Init();
+        ActivityManager.Intance.Init();
+        OnGameModeReady += ActivityManager.Intance.OnGameModeReady;
+        OnGameModeReady += PlayerData.inst.allianceTechManager.OnGameModeReady;
+        OnGameModeReady += PlayerData.inst.allianceWarManager.OnGameModeReady;
+        IAPStorePackagePayload.Instance.Initialize();
+        IapRebatePayload.Instance.Initialize();
+        IAPDailyRechargePackagePayload.Instance.Initialize();
+        RebateByRechargePayload.Instance.Initialize();
+        JackpotPayload.Instance.Initialize();
+        SuperLoginPayload.Instance.Initialize();
+        LotteryDiyPayload.Instance.Initialize();
+        MarksmanPayload.Instance.Initialize();
+        DicePayload.Instance.Initialize();
+        TradingHallPayload.Instance.Initialize();
+        AnniversaryIapPayload.Instance.Initialize();
+        KingdomBossPayload.Instance.Initialize();
+        MerlinTrialsPayload.Instance.Initialize();
+        AnniversaryManager.Instance.Initialize();
+        UI.UIManager.inst.splashScreen.onSplashScreenHide += AnniversaryManager.Instance.OnGameReady;
+        AuctionHelper.Instance.Initialize();
         GameModeStarted(false);
     }
 
@@ -661,6 +681,7 @@ public class GameEngine : MonoBehaviour
         KingdomBossPayload.Instance.Dispose();
         MerlinTrialsPayload.Instance.Dispose();
         ItemBag.Instance.Dispose();
+        WatchtowerUtilities.Deinit();
         DBManager.Dispose();
         PVPMapData.MapData.ClearListeners();
         PitMapData.MapData.ClearListeners();
@@ -729,6 +750,8 @@ public class GameEngine : MonoBehaviour
         {
             CitadelSystem.inst.Init();
             UI.UIManager.inst.Cloud.PokeCloud(null);
+            UI.UIManager.inst.splashScreen.Hide();
+            GameModeReady();
 
         }));
     }

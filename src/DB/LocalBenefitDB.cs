@@ -53,6 +53,15 @@ namespace DB
             return new BenefitInfo();
         }
 
+        /// <summary>
+        /// The benefit of a property by its internal id.
+        /// </summary>
+        public BenefitInfo Get(int internalId)
+        {
+            PropertyDefinition property = ConfigManager.inst.DB_Properties[internalId];
+            return Get(property != null ? property.ID : null);
+        }
+
         public bool Update(object orgData, long updateTime)
         {
             Hashtable data;

@@ -12,19 +12,10 @@ namespace DB
     {
         public Dictionary<string, Unit> troops = new Dictionary<string, Unit>();
 
-        public int totalCount
-        {
-            get
-            {
-                int total = 0;
-                if (troops != null)
-                {
-                    foreach (var unit in troops.Values)
-                        total += unit.Count;
-                }
-                return total;
-            }
-        }
+        /// <summary>
+        /// The number of troops of every kind, counted when decoded (a copy takes its source's).
+        /// </summary>
+        public int totalCount;
 
         public bool Decode(object orgData)
         {
@@ -32,12 +23,14 @@ namespace DB
             if (!BaseData.CheckAndParseOrgData(orgData, out data))
                 return false;
             troops = new Dictionary<string, Unit>();
+            totalCount = 0;
             foreach (DictionaryEntry entry in data)
             {
                 int count = 0;
                 if (entry.Value == null || !int.TryParse(entry.Value.ToString(), out count) || count <= 0)
                     continue;
                 troops[entry.Key.ToString()] = new Unit(entry.Key.ToString(), count);
+                totalCount += count;
             }
             return true;
         }
