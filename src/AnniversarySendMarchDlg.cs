@@ -341,9 +341,9 @@ public class AnniversarySendMarchDlg : Dialog
 	{
 		if (isDragonIn)
 		{
-			return ConfigBenefitCalc.CalcOption.attackWithDragon;
+			return ConfigBenefitCalc.CalcOption.dragonAttack;
 		}
-		return ConfigBenefitCalc.CalcOption.attackNoDragon;
+		return ConfigBenefitCalc.CalcOption.none;
 	}
 
 	private void CalcTroopLimitCount()

@@ -118,6 +118,23 @@ public class ConfigAllianceTech
         return 0;
     }
 
+    /// <summary>
+    /// The research types of a tier (by tier number), each once, in config order.
+    /// </summary>
+    public List<string> GetResearchTypesByTier(int tier)
+    {
+        List<string> types = new List<string>();
+        if (datas == null)
+            return types;
+        foreach (AllianceTechInfo info in datas.Values)
+        {
+            AllianceTechTier techTier = GetAllianceTechTier(info.TierId);
+            if (techTier != null && techTier.Tier == tier && !types.Contains(info.ResearchType))
+                types.Add(info.ResearchType);
+        }
+        return types;
+    }
+
     public AllianceTechInfo GetTechInfoByTypeAndLevel(string researchType, int level)
     {
         if (datas == null)

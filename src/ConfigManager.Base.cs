@@ -289,6 +289,11 @@ public partial class ConfigManager
         get { return GetTable<ConfigTreasury>(ConfigConst.str_json_file_treasury, (table, res) => table.BuildDB(res)); }
     }
 
+    public ConfigPrivilege DB_Privilege
+    {
+        get { return GetTable<ConfigPrivilege>("privilege.json", (table, res) => table.BuildDB(res)); }
+    }
+
     public ConfigVIP_Level DB_VIP_Level
     {
         get { return GetTable<ConfigVIP_Level>(ConfigConst.str_json_file_VIP_level, (table, res) => table.BuildDB(res)); }

@@ -9,6 +9,16 @@ public partial class ConfigManager
         get { return GetTable<ConfigEquipmentGem>("equipment_gem.json", (table, res) => table.BuildDB(res)); }
     }
 
+    public ConfigEquipmentGemHandbook DB_EquipmentGemHandbook
+    {
+        get { return GetTable<ConfigEquipmentGemHandbook>("equipment_gem_handbook.json", (table, res) => table.BuildDB(res)); }
+    }
+
+    public ConfigEquipmentGemHandbookSort DB_EquipmentGemHandbookSort
+    {
+        get { return GetTable<ConfigEquipmentGemHandbookSort>("equipment_gem_handbook_sort.json", (table, res) => table.BuildDB(res)); }
+    }
+
     public ConfigEquipmentSuitEnhance DB_EquipmentSuitEnhance
     {
         get { return GetTable<ConfigEquipmentSuitEnhance>("equipment_suit_enhance.json", (table, res) => table.BuildDB(res)); }

@@ -26,6 +26,7 @@ namespace DB
         public readonly Source legend = new Source();
         public readonly Source legendSuit = new Source();
         public readonly Source artifact = new Source();
+        public readonly Source title = new Source();
         public readonly Source dkEquipment = new Source();
         public readonly Source dkEquipmentSuit = new Source();
         public readonly Source dkEquipmentSuitEnhance = new Source();
@@ -47,6 +48,7 @@ namespace DB
             _sources.Add("legend", legend);
             _sources.Add("legend_suit", legendSuit);
             _sources.Add("artifact", artifact);
+            _sources.Add("title", title);
             _sources.Add("dk_equipment", dkEquipment);
             _sources.Add("dk_equipment_suit", dkEquipmentSuit);
             _sources.Add("dk_equipment_suit_enhance", dkEquipmentSuitEnhance);

@@ -53,6 +53,16 @@ namespace DB
             return new BenefitInfo();
         }
 
+        /// <summary>
+        /// The benefit of a property by its internal id; zero in every source when the player
+        /// has none or the id names no property.
+        /// </summary>
+        public BenefitInfo Get(int internalId)
+        {
+            PropertyDefinition property = ConfigManager.inst.DB_Properties[internalId];
+            return property == null ? new BenefitInfo() : Get(property.ID);
+        }
+
         public bool Update(object orgData, long updateTime)
         {
             Hashtable data;
