@@ -661,6 +661,7 @@ public class GameEngine : MonoBehaviour
         KingdomBossPayload.Instance.Dispose();
         MerlinTrialsPayload.Instance.Dispose();
         ItemBag.Instance.Dispose();
+        WatchtowerUtilities.Deinit();
         DBManager.Dispose();
         PVPMapData.MapData.ClearListeners();
         PitMapData.MapData.ClearListeners();

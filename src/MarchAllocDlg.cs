@@ -667,7 +667,7 @@ public class MarchAllocDlg : Dialog
 
             int tLoad = panel.list[i].troopInfo.GatherCapacity * panel.list[i].troopCount;
 
-            ConfigBenefitCalc.UnitFinalStruct ufdata = ConfigManager.inst.DB_BenefitCalc.GetUnitFinalData(panel.list[i].troopInfo.ID, ConfigBenefitCalc.UnitCalcType.gather, ConfigBenefitCalc.CalcOption.none);
+            ConfigBenefitCalc.UnitFinalStruct ufdata = ConfigManager.inst.DB_BenefitCalc.GetUnitFinalData(panel.list[i].troopInfo.ID, ConfigBenefitCalc.UnitCalcType.load, ConfigBenefitCalc.CalcOption.none);
             float load = ufdata.load;
 
             loadCount += Mathf.FloorToInt(ConfigManager.inst.DB_BenefitCalc.
@@ -1532,7 +1532,7 @@ public class MarchAllocDlg : Dialog
                     {
                         UIManager.inst.CloseDlg();
                     },
-                    setType = (DoubleButtonPopup.SetType.lb | DoubleButtonPopup.SetType.ti | DoubleButtonPopup.SetType.de),
+                    setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
                     rightButtonClickEvent = delegate ()
                     {
                         MessageHub.inst.GetPortByAction("PVP:startMarch").SendRequest(data, OnStartMarchCallback, true);

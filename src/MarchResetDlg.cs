@@ -361,7 +361,7 @@ public class MarchResetDlg : UI.Dialog
 		int currentPower = 0;
 		for (int i = 0; i < list.Count; ++i)
 		{
-			ConfigBenefitCalc.UnitFinalStruct data = ConfigManager.inst.DB_BenefitCalc.GetUnitFinalData(list[i].troopInfo.ID, ConfigBenefitCalc.UnitCalcType.carryingCapacity | ConfigBenefitCalc.UnitCalcType.power);
+			ConfigBenefitCalc.UnitFinalStruct data = ConfigManager.inst.DB_BenefitCalc.GetUnitFinalData(list[i].troopInfo.ID, ConfigBenefitCalc.UnitCalcType.load);
 
 			currentCount += list[i].troopCount;
 			// Rounded per troop type before summing, so the total can differ slightly from

@@ -16,6 +16,10 @@ public class NetApi
     public const string x = "x";
     public const string y = "y";
     public const string uid = "uid";
+    // Request keys of an alliance, of an alliance building and of a tile's type.
+    public const string alliance_id = "alliance_id";
+    public const string building_id = "building_id";
+    public const string tile_type = "tile_type";
     private bool UseRandomUrl = false;
     public static string DefaultServerURL = "http://dw-us.game.example/api/";
     public static string DefaultToolServerURL = "http://tools-global.game.example:8080/";

@@ -2,7 +2,8 @@ namespace DB
 {
     /// <summary>
     /// The tables of the kingdom map and its marches: marches, thrones and towers, bosses, fortress
-    /// zones, dig sites, the king's hall, watchtower entries, alliance magics and bookmarks.
+    /// zones, dig sites, the king's hall, watchtower entries, alliance magics, bookmarks and the players'
+    /// counters of the kingdom buffs with a daily limit.
     /// </summary>
     public partial class DBManager
     {
@@ -17,6 +18,7 @@ namespace DB
         public WatchTowerDB DB_WatchTower { get; private set; }
         public AllianceMagicDB DB_AllianceMagic { get; private set; }
         public BookmarkDB DB_Bookmark { get; private set; }
+        public UserBenefitParamDB DB_UserBenefitParam { get; private set; }
 
         partial void InitMapMarchTables()
         {
@@ -43,6 +45,8 @@ namespace DB
             RegisterTable(AllianceMagicDB.KEY, DB_AllianceMagic.UpdateDatas, DB_AllianceMagic.RemoveDatas);
             DB_Bookmark = new BookmarkDB();
             RegisterTable(BookmarkDB.KEY, DB_Bookmark.UpdateDatas, DB_Bookmark.RemoveDatas);
+            DB_UserBenefitParam = new UserBenefitParamDB();
+            RegisterTable(UserBenefitParamDB.KEY, DB_UserBenefitParam.UpdateDatas);
         }
     }
 }

@@ -12,10 +12,18 @@ namespace DB
     {
         public Dictionary<string, Unit> troops = new Dictionary<string, Unit>();
 
+        private int _totalCount = -1;
+
+        /// <summary>
+        /// The count set (a copy takes its source's), else the sum of the units.
+        /// </summary>
         public int totalCount
         {
+            set { _totalCount = value; }
             get
             {
+                if (_totalCount >= 0)
+                    return _totalCount;
                 int total = 0;
                 if (troops != null)
                 {

@@ -17,10 +17,10 @@ namespace DB
 		/// </summary>
 		public event System.Action<WonderData> onDataUpdate;
 
-		public WonderData Get(int worldId)
+		public WonderData Get(long worldId)
 		{
 			WonderData data;
-			_datas.TryGetValue(worldId, out data);
+			_datas.TryGetValue((int)worldId, out data);
 			return data;
 		}
 
