@@ -99,6 +99,16 @@ public partial class ConfigManager
         get { return GetTable<ConfigDungeonMain>("dungeon_main.json", (table, res) => table.BuildDB(res)); }
     }
 
+    public ConfigDungeonMonsterGroup DB_DungeonMonsterGroup
+    {
+        get { return GetTable<ConfigDungeonMonsterGroup>("dungeon_monster_group.json", (table, res) => table.BuildDB(res)); }
+    }
+
+    public ConfigDungeonMonsterMain DB_DungeonMonsterMain
+    {
+        get { return GetTable<ConfigDungeonMonsterMain>("dungeon_monster_main.json", (table, res) => table.BuildDB(res)); }
+    }
+
     public ConfigDungeonRankingReward DB_DungeonRankingReward
     {
         get { return GetTable<ConfigDungeonRankingReward>(ConfigConst.str_json_file_dungeon_ranking_reward, (table, res) => table.BuildDB(res)); }
