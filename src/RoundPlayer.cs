@@ -130,17 +130,12 @@ public class RoundPlayer
         get { return _animation; }
     }
 
-    public IRoundPlayerHud Hud
-    {
-        get { return _hud; }
-    }
-
     public bool IsAlive
     {
         get { return _health > 0; }
     }
 
-    public bool IsMyPlayer
+    private bool IsMyPlayer
     {
         get { return _data != null && _data.UserId == PlayerData.inst.uid; }
     }
@@ -158,11 +153,6 @@ public class RoundPlayer
     public int HealthMax
     {
         get { return _healthMax; }
-    }
-
-    public int ManaMax
-    {
-        get { return _manaMax; }
     }
 
     public int Damge
