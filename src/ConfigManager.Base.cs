@@ -209,8 +209,6 @@ public partial class ConfigManager
         get { return GetTable<ConfigPlayerTalent>(ConfigConst.str_json_file_player_talent, (table, res) => table.BuildDB(res)); }
     }
 
-    public ConfigPrivilege DB_Privilege { get { return GetTable<ConfigPrivilege>("privilege.json", (table, res) => table.BuildDB(res)); } }
-
     public ConfigProperties DB_Properties
     {
         get { return GetTable<ConfigProperties>(ConfigConst.str_json_file_Properties, (table, res) => table.BuildDB(res)); }
@@ -289,6 +287,11 @@ public partial class ConfigManager
     public ConfigTreasury DB_Treasury
     {
         get { return GetTable<ConfigTreasury>(ConfigConst.str_json_file_treasury, (table, res) => table.BuildDB(res)); }
+    }
+
+    public ConfigPrivilege DB_Privilege
+    {
+        get { return GetTable<ConfigPrivilege>("privilege.json", (table, res) => table.BuildDB(res)); }
     }
 
     public ConfigVIP_Level DB_VIP_Level

@@ -54,12 +54,13 @@ namespace DB
         }
 
         /// <summary>
-        /// The benefit of a property by its internal id.
+        /// The benefit of a property by its internal id; zero in every source when the player
+        /// has none or the id names no property.
         /// </summary>
         public BenefitInfo Get(int internalId)
         {
             PropertyDefinition property = ConfigManager.inst.DB_Properties[internalId];
-            return Get(property != null ? property.ID : null);
+            return property == null ? new BenefitInfo() : Get(property.ID);
         }
 
         public bool Update(object orgData, long updateTime)

@@ -12,10 +12,27 @@ namespace DB
     {
         public Dictionary<string, Unit> troops = new Dictionary<string, Unit>();
 
+        private int _totalCount = -1;
+
         /// <summary>
-        /// The number of troops of every kind, counted when decoded (a copy takes its source's).
+        /// The count set (a copy takes its source's), else the sum of the units.
         /// </summary>
-        public int totalCount;
+        public int totalCount
+        {
+            set { _totalCount = value; }
+            get
+            {
+                if (_totalCount >= 0)
+                    return _totalCount;
+                int total = 0;
+                if (troops != null)
+                {
+                    foreach (var unit in troops.Values)
+                        total += unit.Count;
+                }
+                return total;
+            }
+        }
 
         public bool Decode(object orgData)
         {
@@ -23,14 +40,12 @@ namespace DB
             if (!BaseData.CheckAndParseOrgData(orgData, out data))
                 return false;
             troops = new Dictionary<string, Unit>();
-            totalCount = 0;
             foreach (DictionaryEntry entry in data)
             {
                 int count = 0;
                 if (entry.Value == null || !int.TryParse(entry.Value.ToString(), out count) || count <= 0)
                     continue;
                 troops[entry.Key.ToString()] = new Unit(entry.Key.ToString(), count);
-                totalCount += count;
             }
             return true;
         }
