@@ -19,6 +19,7 @@ public class PrefabManagerEx : MonoBehaviour
     {
         public PrefabSpawnRequestEx handle;
         public string name;
+        public GameObject prefab;
         public Transform parent;
         public PrefabSpawnRequestCallback callback;
         public object userData;
@@ -124,8 +125,39 @@ public class PrefabManagerEx : MonoBehaviour
         return request.handle;
     }
 
+    /// <summary>
+    /// As SpawnAsync by name, for a prefab already loaded: the copy comes on the next frame.
+    /// </summary>
+    public PrefabSpawnRequestEx SpawnAsync(GameObject prefab, Transform parent, PrefabSpawnRequestCallback callback, object userData = null)
+    {
+        SpawnRequest request = new SpawnRequest();
+        request.handle = new PrefabSpawnRequestEx();
+        request.prefab = prefab;
+        request.parent = parent;
+        request.callback = callback;
+        request.userData = userData;
+        _requests.Add(request);
+        StartCoroutine(RunSpawnRequest(request));
+        return request.handle;
+    }
+
     IEnumerator RunSpawnRequest(SpawnRequest request)
     {
+        if (request.prefab != null)
+        {
+            yield return null;
+            _requests.Remove(request);
+            if (request.handle.cancel || (object)request.parent != null && request.parent == null)
+            {
+                yield break;
+            }
+            GameObject spawned = Spawn(request.prefab, request.parent);
+            if (request.callback != null)
+            {
+                request.callback(spawned, request.userData);
+            }
+            yield break;
+        }
         bool done = false;
         Object loaded = null;
         string path = GetPath(request.name);

@@ -127,12 +127,12 @@ namespace DB
         /// <summary>
         /// Seconds left of the chat silence.
         /// </summary>
-        public long ShutUpLeftTime
+        public int ShutUpLeftTime
         {
             get
             {
                 long left = shutUpTime - NetServerTime.inst.ServerTimestamp;
-                return left > 0 ? left : 0;
+                return left > 0 ? (int)left : 0;
             }
         }
 
