@@ -40,6 +40,12 @@ public class AllianceBuildingStaticInfo
     [Config(Name = "gather_rate")]
     public float GatherRate;
 
+    /// <summary>
+    /// The building's own value: the hospital's capacity, the temple's mana cap.
+    /// </summary>
+    [Config(Name = "param_1")]
+    public float Param1;
+
     public string LocalName
     {
         get { return I2.Loc.ScriptLocalization.Get(BuildName, true); }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DB;
 using UnityEngine.Assertions;
 
 /// <summary>

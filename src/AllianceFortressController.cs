@@ -1,4 +1,5 @@
 using UnityEngine;
+using DB;
 
 /// <summary>
 /// Fortress tile: broken or intact sprite, construction props, and the owning alliance's symbol and

@@ -483,8 +483,8 @@ public class RallyWonderData : RallyBuildingData
     {
     }
 
-    private WonderData _wonder = null;
-    private WonderData Wonder
+    private DB.WonderData _wonder = null;
+    private DB.WonderData Wonder
     {
         get
         {

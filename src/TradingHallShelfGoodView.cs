@@ -47,7 +47,9 @@ public class TradingHallShelfGoodView : MonoBehaviour
             if (icon != null)
                 icon.SetData(info.itemId);
             int itemId = info.itemId;
-            UIEventListener.Get(go).onClick = delegate(GameObject clicked) { OpenSellPopup(itemId); };
+            UIButton button = go.GetComponent<UIButton>();
+            if (button != null)
+                EventDelegate.Set(button.onClick, delegate() { OpenSellPopup(itemId); });
             _items.Add(go);
         }
         NGUITools.SetActive(_noGood2Show, _items.Count <= 0);
