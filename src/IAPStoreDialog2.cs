@@ -176,7 +176,7 @@ public class IAPStoreDialog2 : Dialog
 
     private void UpdateGold()
     {
-        List<IAPGoldInfo> datas = ConfigManager.inst.DB_IAPGold.GetDataList();
+        IAPGoldInfo[] datas = ConfigManager.inst.DB_IAPGold.GetDataList();
 
         foreach (IAPGoldInfo goldInfo in datas)
         {

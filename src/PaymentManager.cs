@@ -259,7 +259,7 @@ public class PaymentManager
 			callBack(success);
 			if (success)
 			{
-				TrackEvent.Instance.Trace("purchase", TrackEvent.Type.PURCHASE);
+				TrackEvent.Instance.Trace("purchase", TrackEvent.Type.Adjust);
 				// The productId and fbParam used here are the ones stored by the last BuyProduct
 				// or BuyIapProduct call.
 				double p = GetRealPrice(productId, string.Empty);

@@ -16,7 +16,7 @@ public class RewardRender : MonoBehaviour
     /// Resource rewards use quality 0 styling. _itemId is not set here, so the tip handlers use
     /// whichever item id was set last, or 0.
     /// </summary>
-    public void Feed(ResourceReward reward)
+    public void Feed(SystemMessage.ResourceReward reward)
     {
         string name = "Texture/BuildingConstruction/" + reward.resourceName + "_icon";
         BuilderFactory.Instance.HandyBuild(texture, name, null);

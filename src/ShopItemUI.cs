@@ -256,7 +256,7 @@ public class ShopItemUI : MonoBehaviour
     {
         if(item != null)
         {
-            ItemBag.Instance.UseItem(item.internalId);
+            ItemBag.Instance.UseItem(item.internalId, 1, null, null);
         }
     }
 

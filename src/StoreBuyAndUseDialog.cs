@@ -166,7 +166,7 @@ public class StoreBuyAndUseDialog : Popup
     /// </summary>
     private void BackConfirm()
     {
-        ItemBag.Instance.UseItem(info.Item_InternalId, 1, null);
+        ItemBag.Instance.UseItem(info.Item_InternalId, 1, null, null);
     }
     #endregion
 

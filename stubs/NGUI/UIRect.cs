@@ -31,6 +31,20 @@ public abstract class UIRect : MonoBehaviour
 
 	public Transform cachedTransform { get { return transform; } }
 
+	/// <summary>The nearest rectangle above this one in the hierarchy, or null.</summary>
+	public UIRect parent
+	{
+		get
+		{
+			for (Transform t = transform.parent; t != null; t = t.parent)
+			{
+				UIRect r = t.GetComponent<UIRect>();
+				if (r != null) return r;
+			}
+			return null;
+		}
+	}
+
 	public abstract float alpha { get; set; }
 
 	/// <summary>Alpha times the alpha of every rectangle above it.</summary>

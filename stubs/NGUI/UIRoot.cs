@@ -6,6 +6,9 @@ public class UIRoot : MonoBehaviour
 	/// <summary>Virtual screen height in pixels that the interface is laid out for.</summary>
 	public int manualHeight = 720;
 
+	/// <summary>Virtual screen width in pixels that the interface is designed for.</summary>
+	public int manualWidth = 1280;
+
 	internal int activeHeight { get { return Mathf.Max(2, manualHeight); } }
 
 	/// <summary>Virtual screen width: the active height at the screen's aspect.</summary>
