@@ -30,7 +30,7 @@ public class CityBuffUse : ItemBaseUse
             string text3 = I2.Loc.ScriptLocalization.Get("shop_buy_useTitle", true);
             UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter
             {
-                setType = DoubleButtonPopup.SetType.HaveTitle | DoubleButtonPopup.SetType.HaveLeftButton | DoubleButtonPopup.SetType.HaveRightButton | DoubleButtonPopup.SetType.HaveText,
+                setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
                 title = text3,
                 leftButtonText = text2,
                 leftButtonClickEvent = null,

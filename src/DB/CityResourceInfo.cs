@@ -38,7 +38,7 @@ namespace DB
         /// <summary>
         /// The food the troops of the city eat each second.
         /// </summary>
-        public double totalUpkeepsInSecond;
+        public long totalUpkeepsInSecond;
 
         /// <summary>
         /// updateTime is the server time of the row in milliseconds.
