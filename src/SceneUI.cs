@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// A piece of UI that stands in the scene over a building or a tile (timer bars, the touch
 /// circle, collection bubbles): opened under the object it belongs to, closed by hiding it.
-/// While open in the city it keeps the size it has on screen however far the camera zooms.
+/// While open it keeps the size it has on screen however far the city or map camera zooms.
 /// </summary>
 public class SceneUI : MonoBehaviour
 {
@@ -34,11 +34,29 @@ public class SceneUI : MonoBehaviour
             return;
         CityCamera cityCamera = UI.UIManager.inst.cityCamera;
         Camera cam = cityCamera.GetComponent<Camera>();
-        if (cam == null || cityCamera.zoomStartDis <= 0)
+        if (cam != null)
+            ScaleWith(cam.orthographicSize, cityCamera.zoomStartDis);
+    }
+
+    /// <summary>
+    /// Scales the UI with the tile camera's zoom on the map, so that it keeps the size it has at
+    /// the camera's normal zoom.
+    /// </summary>
+    protected void ScaleInKingdom()
+    {
+        if (UI.UIManager.inst == null || UI.UIManager.inst.tileCamera == null)
+            return;
+        TileCamera tileCamera = UI.UIManager.inst.tileCamera;
+        ScaleWith(tileCamera.Size, tileCamera.m_NormalSize);
+    }
+
+    private void ScaleWith(float size, float normalSize)
+    {
+        if (normalSize <= 0)
             return;
         if (_baseScale == Vector3.zero)
             _baseScale = transform.localScale;
-        transform.localScale = _baseScale * (cam.orthographicSize / cityCamera.zoomStartDis);
+        transform.localScale = _baseScale * (size / normalSize);
     }
 
     /// <summary>
