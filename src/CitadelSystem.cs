@@ -208,7 +208,8 @@ public class CitadelSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Brings the buildings up to date and starts following the city's changes.
+    /// Brings the buildings up to date and starts following the city's changes; then the city
+    /// is ready (GameEngine.GameModeReady).
     /// </summary>
     public void Init()
     {
@@ -227,6 +228,12 @@ public class CitadelSystem : MonoBehaviour
         _lordLevelShown = GetLordLevel();
         _dragonLevelShown = GetDragonLevel();
         _initialized = true;
+
+        // The city is up: the loading screen goes and the managers waiting for the mode start.
+        SplashScreen splash = UIManager.inst.splashScreen;
+        if (splash != null && splash.gameObject.activeSelf)
+            splash.Hide();
+        GameEngine.Instance.GameModeReady();
     }
 
     public void Hide()
