@@ -750,8 +750,6 @@ public class GameEngine : MonoBehaviour
         {
             CitadelSystem.inst.Init();
             UI.UIManager.inst.Cloud.PokeCloud(null);
-            UI.UIManager.inst.splashScreen.Hide();
-            GameModeReady();
 
         }));
     }
