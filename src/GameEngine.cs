@@ -567,8 +567,6 @@ public class GameEngine : MonoBehaviour
         AllianceTreasuryCountManager.Instance.Init();
         ActivityManager.Intance.Init();
         OnGameModeReady += ActivityManager.Intance.OnGameModeReady;
-        OnGameModeReady += PlayerData.inst.allianceTechManager.OnGameModeReady;
-        OnGameModeReady += PlayerData.inst.allianceWarManager.OnGameModeReady;
         IAPStorePackagePayload.Instance.Initialize();
         IapRebatePayload.Instance.Initialize();
         IAPDailyRechargePackagePayload.Instance.Initialize();

@@ -58,6 +58,7 @@ public class PlayerData
         dragonController = new DragonController(dragonAPI);
         allianceWarManager.Init();
         GameEngine.Instance.OnGameModeReady += allianceTechManager.OnGameModeReady;
+        GameEngine.Instance.OnGameModeReady += allianceWarManager.OnGameModeReady;
     }
 
     /// <summary>
