@@ -14,7 +14,7 @@ public abstract class ComponentRenderBase : MonoBehaviour, IComponentRender
         // The Hashtable goes through JSON so its keys fill the matching public fields of T; T has
         // to implement IComponentData or the cast throws.
         string json = Utils.Object2Json(source);
-        data = (IComponentData)JsonReader.Deserialize<T>(json);
+        data = (IComponentData)(object)JsonReader.Deserialize<T>(json);
         Init();
     }
 
