@@ -42,7 +42,7 @@ public class PlayerData
     public HeroData CurrentHero;
 
     public string Country;
-    public long magicStoreUpdateTime;
+    public int magicStoreUpdateTime;
     public bool ExchangeSwitch;
     public long ServerOpenTime;
     public bool BuildingGloryOpen;
@@ -58,6 +58,7 @@ public class PlayerData
         dragonController = new DragonController(dragonAPI);
         allianceWarManager.Init();
         GameEngine.Instance.OnGameModeReady += allianceTechManager.OnGameModeReady;
+        GameEngine.Instance.OnGameModeReady += allianceWarManager.OnGameModeReady;
     }
 
     /// <summary>
