@@ -67,7 +67,7 @@ public class AllianceRallyJoinedSlotItem : MonoBehaviour
             string path = UserData.GetPortraitIconPath(uData.portrait);
             CustomIconLoader.Instance.requestCustomIcon(playerIcon, path, uData.Icon);
         }
-        HeroData hData = DBManager.inst.DB_hero.Get(marchData.ownerUid);
+        DB.HeroData hData = DBManager.inst.DB_hero.Get(marchData.ownerUid);
         if (playerLevel != null)
         {
             if (hData != null)

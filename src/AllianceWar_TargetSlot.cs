@@ -225,7 +225,7 @@ public class AllianceWar_TargetSlot : MonoBehaviour
 
     public void SetWonderTower(Coordinate loc, float targetOffset = 0.0f, bool setWithOriginOffset = true)
     {
-        uint towerID = WonderUtils.GetWonderTowerID(loc);
+        uint towerID = (uint)WonderUtils.GetWonderTowerID(loc);
         Name = WonderUtils.GetWonderTowerName((int)towerID);
         Location = loc;
         string prefabName = WonderUtils.GetWonderTowerPrefabName((int)towerID);

@@ -105,7 +105,7 @@ public class ArtifactBuyInventoryDlg : UI.Dialog
     {
         // Swaps each equipped limited artifact for the picked one; the server request carries both
         // purchased indexes and both internal ids.
-        HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+        DB.HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         if (heroData != null)
         {
             foreach (int purchasedIndex in heroData.ArtifactsLimited.Values)
@@ -215,7 +215,7 @@ public class ArtifactBuyInventoryDlg : UI.Dialog
             leftArtifactDetailScrollView.ResetPosition();
         });
 
-        HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+        DB.HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         if (heroData == null)
         {
             return;

@@ -85,7 +85,7 @@ public class ArtifactBuyInventoryItemRenderer : MonoBehaviour
             }
         }
 
-        HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
+        DB.HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         if (heroData != null && heroData.IsArtifactLimitedEquiped(_purchasedIndex))
         {
             NGUITools.SetActive(artifactEquipStatusNode, true);

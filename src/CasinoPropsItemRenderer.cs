@@ -82,7 +82,7 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 
 		// A single item is used directly. With more, a popup asks how many to use.
 		if (count == 1) {
-			ItemBag.Instance.UseItem (item_id);
+			ItemBag.Instance.UseItem (item_id, 1, null, null);
 		} else {
 			ItemUseOrBuyPopup.Parameter p = new ItemUseOrBuyPopup.Parameter ();
 			p.item_id = item_id;

@@ -25,11 +25,11 @@ public class ConfigAllianceBossRankReward
     /// <summary>
     /// The row of the rank, or null when no row has it.
     /// </summary>
-    public AllianceBossRankRewardInfo Get(int rank)
+    public AllianceBossRankRewardInfo Get(string rank)
     {
         for (int i = 0; i < sortedList.Count; i++)
         {
-            if (sortedList[i].rank == rank)
+            if (sortedList[i].rank.ToString() == rank)
                 return sortedList[i];
         }
         return null;

@@ -143,7 +143,7 @@ public class ParadeGroundDlg : Dialog
 			allTrapsCount = traps.troopCount;
 			// A negative highest level is treated as 0, so the lookup always targets a row that
 			// exists, "fortress_0" at least.
-			maxTrapsCount = (int)ConfigManager.inst.DB_BenefitCalc.GetFinalData(ConfigManager.inst.DB_Building.GetData("fortress_" + (CityManager.inst.GetHighestBuildingLevelFor("fortress") < 0 ? 0 : CityManager.inst.GetHighestBuildingLevelFor("fortress"))).Benefit_Value_1, "calc_trap_capacity");
+			maxTrapsCount = (int)ConfigManager.inst.DB_BenefitCalc.GetFinalData((int)ConfigManager.inst.DB_Building.GetData("fortress_" + (CityManager.inst.GetHighestBuildingLevelFor("fortress") < 0 ? 0 : CityManager.inst.GetHighestBuildingLevelFor("fortress"))).Benefit_Value_1, "calc_trap_capacity");
 			allInjuredTroopsCount = (int)PlayerData.inst.playerCityData.hospitalTroops.totalTroopsCount;
 			var hospitalLevel = PlayerData.inst.CityData.GetHighestBuildingLevelFor("hospital");
 			maxInjuredTroopsCount = (int)DBManager.inst.DB_Local_Benefit.Get("prop_healing_capacity_base_value").total;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UI;
+using DB;
 
 /// <summary>
 /// Pages through the owned treasure maps for one item, lists the possible rewards, and can discard

@@ -37,7 +37,7 @@ namespace DB
 
 		public string CurrentState = string.Empty;
 
-		public long Donation;
+		public int Donation;
 
 		public long TimerEnd;
 

@@ -27,8 +27,13 @@ namespace DB
 
 		public WonderTowerData Get(long towerId, int worldId)
 		{
+			return Get(GetWonderTowerTableKey(towerId, worldId));
+		}
+
+		public WonderTowerData Get(long key)
+		{
 			WonderTowerData data;
-			_datas.TryGetValue(GetWonderTowerTableKey(towerId, worldId), out data);
+			_datas.TryGetValue(key, out data);
 			return data;
 		}
 
