@@ -256,12 +256,12 @@ public class ShopItemUI : MonoBehaviour
     {
         if(item != null)
         {
-            ItemBag.Instance.UseItem(item.internalId);
+            ItemBag.Instance.UseItem(item.internalId, 1, null, null);
         }
     }
 
     public void OnBuyAndUse()
     {
-        ItemBag.Instance.BuyAndUseShopItem(ShopStaticInfo.internalId);
+        ItemBag.Instance.BuyAndUseShopItem(ShopStaticInfo.internalId, 1);
     }
 }

@@ -1,8 +1,6 @@
 using System;
-using Datas;
 using DB;
 using I2.Loc;
-using SharedActions.Bag;
 using UI;
 using UnityEngine;
 
@@ -152,8 +150,7 @@ public class StoreBuyAndUseDialog : Popup
         string title = ScriptLocalization.Get("boost_replace_title", true);
 
         DoubleButtonPopup.Parameter parameter = new DoubleButtonPopup.Parameter();
-        parameter.setType = DoubleButtonPopup.SetType.BOTH_BTN | DoubleButtonPopup.SetType.TITLE_LABEL | DoubleButtonPopup.SetType.TITLE_LABEL |
-            DoubleButtonPopup.SetType.DESCRIPTION;
+        parameter.setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT;
         parameter.title = title;
         parameter.leftButtonText = leftLabel;
         parameter.leftButtonClickEvent = null;
@@ -169,7 +166,7 @@ public class StoreBuyAndUseDialog : Popup
     /// </summary>
     private void BackConfirm()
     {
-        ItemBag.Instance.UseItem(info.Item_InternalId, 1, null);
+        ItemBag.Instance.UseItem(info.Item_InternalId, 1, null, null);
     }
     #endregion
 

@@ -1,0 +1,32 @@
+using System.Collections;
+
+namespace DB
+{
+    /// <summary>
+    /// The player's vault, from the bank that "player:loadUserBank" answers with.
+    /// </summary>
+    public class TreasuryDB
+    {
+        private TreasuryData _data;
+
+        public event System.Action<TreasuryData> onDataUpdate;
+
+        public TreasuryData GetTreasuryData()
+        {
+            return _data;
+        }
+
+        /// <summary>
+        /// updateTime is the server time of the answer.
+        /// </summary>
+        public void UpdateDatas(Hashtable orgData, long updateTime)
+        {
+            if (orgData == null)
+                return;
+            if (_data == null)
+                _data = new TreasuryData();
+            if (_data.Decode(orgData) && onDataUpdate != null)
+                onDataUpdate(_data);
+        }
+    }
+}
