@@ -236,12 +236,12 @@ public class DKArenaMainDlg : UI.Dialog
             {
                 title = "event_starts_num";
             }
-            remainTime.text = Utils.XLAT(title, p);
+            remainTime.text = I2.Loc.ScriptLocalization.GetWithPara(title, p, true);
             if (!ActivityManager.Intance.dkArenaActivity.IsStart())
             {
                 p.Clear();
                 p.Add("0", timeFormat);
-                var str = Utils.XLAT("dragon_knight_pvp_arena_next_season_start_time", p);
+                var str = I2.Loc.ScriptLocalization.GetWithPara("dragon_knight_pvp_arena_next_season_start_time", p, true);
                 buttonLabel.text = str;
                 freeLabel.text = str;
             }
@@ -299,7 +299,7 @@ public class DKArenaMainDlg : UI.Dialog
             var str = Utils.FormatTime(remainTimeValue, false, true);
             Dictionary<string, string> p = new Dictionary<string, string>();
             p.Add("0", str);
-            str = Utils.XLAT("dragon_knight_pvp_arena_find_opponent_limit_description", p);
+            str = I2.Loc.ScriptLocalization.GetWithPara("dragon_knight_pvp_arena_find_opponent_limit_description", p, true);
             var content = Utils.XLAT("chat_contacts_error_popup_title");
             var cancel = Utils.XLAT("id_uppercase_cancel");
             var confirm = Utils.XLAT("id_uppercase_confirm");

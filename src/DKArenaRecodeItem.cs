@@ -60,6 +60,6 @@ public class DKArenaRecodeItem : MonoBehaviour
         p.Add("d", day > 0 ? day.ToString() + Utils.XLAT("chat_time_day") : string.Empty);
         p.Add("h", hour > 0 ? hour.ToString() + Utils.XLAT("chat_time_hour") : string.Empty);
         p.Add("m", min >= 0 ? min.ToString() + Utils.XLAT("chat_time_min") : string.Empty);
-        return Utils.XLAT("chat_time_display", p);
+        return I2.Loc.ScriptLocalization.GetWithPara("chat_time_display", p, true);
     }
 }

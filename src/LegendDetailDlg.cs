@@ -156,7 +156,7 @@ public class LegendDetailDlg : Dialog
         string cancelLabel = ScriptLocalization.Get("confirm_disband_notlabel", true);
         string title = ScriptLocalization.Get("hero_altar_uppercase_dismiss_hero", true);
         UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter {
-            setType = DoubleButtonPopup.SetType.TITLE | DoubleButtonPopup.SetType.LEFTBUTTON | DoubleButtonPopup.SetType.RIGHTBUTTON | DoubleButtonPopup.SetType.LEFTCLICK | DoubleButtonPopup.SetType.RIGHTCLICK | DoubleButtonPopup.SetType.DESCRIPTION,
+            setType = DoubleButtonPopup.SetType.title | DoubleButtonPopup.SetType.leftButtonText | DoubleButtonPopup.SetType.rightButtonText | DoubleButtonPopup.SetType.leftButtonEvent | DoubleButtonPopup.SetType.rightButtonEvent | DoubleButtonPopup.SetType.description,
 			title = title,
             leftButtonText = cancelLabel,
             leftButtonClickEvent = null,
@@ -211,7 +211,7 @@ public class LegendDetailDlg : Dialog
                 string title = ScriptLocalization.Get("legend_detail_titlelabel", true);
                 UIManager.inst.OpenPopup("SingleButtonPopup", new SingleButtonPopup.Parameter
             {
-                setType = SingleButtonPopup.SetType.TITLE | SingleButtonPopup.SetType.DESCRIPTION | SingleButtonPopup.SetType.BUTTON | SingleButtonPopup.SetType.CLICKEVENT,
+                setType = SingleButtonPopup.SetType.title | SingleButtonPopup.SetType.description | SingleButtonPopup.SetType.buttonText | SingleButtonPopup.SetType.buttonEvent,
                 title = title,
                 buttonText = confirmity,
                 description = description

@@ -122,7 +122,7 @@ public class MerlinTrialsDialog : Dialog
         _eventName.text = info.LocName;
         int complete = MerlinTrialsHelper.inst.GetCompleteNumbers(_curIndex);
         // Progress text uses a fixed "0" first argument and the completed count as the second.
-        _eventCompleteStatus.text = Utils.XLAT("trial_completed_num", "0", complete);
+        _eventCompleteStatus.text = Utils.XLAT("trial_completed_num", "0", complete.ToString());
         _passIcon.SetActive(MerlinTrialsHelper.inst.IsGroupComplete(info.internalId));
         BuilderFactory.Instance.HandyBuild(_textureMerlinCoin, MerlinTrialsPayload.Instance.MerlinCoinImagePath, null, true, true, string.Empty);
     }

@@ -34,7 +34,7 @@ public class MerlinTrialsLevelCompletePopup : Popup
         MerlinTrialsGroupInfo groupInfo = ConfigManager.inst.DB_MerlinTrialsGroup.Get(_groupId);
         // The group config is read without a null check, so the group id must exist in the config
         // table.
-        _descrption.text = Utils.XLAT("trial_challenge_all_complete_description", new object[] { "0", groupInfo.LocName });
+        _descrption.text = Utils.XLAT("trial_challenge_all_complete_description", "0", groupInfo.LocName);
     }
 
     public void OnCloseClick()

@@ -204,7 +204,7 @@ public class MerlinTrialsLevelDialog : Dialog
     {
         MerlinTrialsGroupInfo groupInfo = ConfigManager.inst.DB_MerlinTrialsGroup.Get(this._groupId);
         _title.text = groupInfo.LocName;
-        _floorValue.text = Utils.XLAT("trial_current_stage_level", new object[] { "0", level });
+        _floorValue.text = Utils.XLAT("trial_current_stage_level", "0", level.ToString());
         _passIcon.SetActive(MerlinTrialsHelper.inst.IsGroupComplete(_groupId));
 
         //update background

@@ -52,7 +52,7 @@ public class MerlinTrialsMonsterDetailPopup : Popup
         BuilderFactory.Instance.HandyBuild(_image, trialsInfo.MonsterImagePath);
         // The first placeholder is fixed at "0" and the second is the config's initMarchCapacity,
         // so the text reads as 0 of that capacity.
-        _troops.text = Utils.XLAT("trial_challenge_troops_num", "0", trialsInfo.initMarchCapacity);
+        _troops.text = Utils.XLAT("trial_challenge_troops_num", "0", trialsInfo.initMarchCapacity.ToString());
         _monsterName.text = trialsInfo.LocName;
         MerlinMonsterStatus status = MerlinTrialsHelper.inst.GetMonsterStatus(_battleId);
         // A status outside these three cases leaves the tip text and both buttons as they were
