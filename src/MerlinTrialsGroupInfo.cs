@@ -45,6 +45,14 @@ public class MerlinTrialsGroupInfo
     [Config(Name = "use_dragon")]
     public int useDragon;
 
+    /// <summary>
+    /// The days of the week the trial opens on: its one day.
+    /// </summary>
+    public int[] OpenDays
+    {
+        get { return new[] { day }; }
+    }
+
     public string LocName
     {
         get { return Utils.XLAT(name); }
