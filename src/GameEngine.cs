@@ -565,6 +565,24 @@ public class GameEngine : MonoBehaviour
         ItemBag.Instance.Initialize();
         WatchtowerUtilities.Init();
         AllianceTreasuryCountManager.Instance.Init();
+        ActivityManager.Intance.Init();
+        OnGameModeReady += ActivityManager.Intance.OnGameModeReady;
+        IAPStorePackagePayload.Instance.Initialize();
+        IapRebatePayload.Instance.Initialize();
+        IAPDailyRechargePackagePayload.Instance.Initialize();
+        RebateByRechargePayload.Instance.Initialize();
+        JackpotPayload.Instance.Initialize();
+        SuperLoginPayload.Instance.Initialize();
+        LotteryDiyPayload.Instance.Initialize();
+        MarksmanPayload.Instance.Initialize();
+        DicePayload.Instance.Initialize();
+        TradingHallPayload.Instance.Initialize();
+        AnniversaryIapPayload.Instance.Initialize();
+        KingdomBossPayload.Instance.Initialize();
+        MerlinTrialsPayload.Instance.Initialize();
+        AnniversaryManager.Instance.Initialize();
+        UI.UIManager.inst.splashScreen.onSplashScreenHide += AnniversaryManager.Instance.OnGameReady;
+        AuctionHelper.Instance.Initialize();
         GameModeStarted(false);
     }
 
@@ -937,8 +955,7 @@ public class GameEngine : MonoBehaviour
                     var title = I2.Loc.ScriptLocalization.Get("exit_game_title", true);
                     UI.UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter()
                             {
-                            setType = (DoubleButtonPopup.SetType.SetTitle | DoubleButtonPopup.SetType.SetLeftButton | 
-                                       DoubleButtonPopup.SetType.SetRightButton | DoubleButtonPopup.SetType.SetDescription),
+                            setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
                             title = title,
                             leftButtonText = cancelLbl,
                             leftButtonClickEvent = null,

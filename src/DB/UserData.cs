@@ -62,6 +62,10 @@ namespace DB
         public long timeChestUpdateTime;
         public long CTime;
         public CurrencyData currency = new CurrencyData();
+        /// <summary>
+        /// The daily sign-in row ({"streak", "timestamp"}), read by the sign-in popup.
+        /// </summary>
+        public DailyStreak dailyStreak;
         public Hashtable setting = new Hashtable();
         public List<int> unlockedPortraits = new List<int>();
         public List<long> modList = new List<long>();
@@ -123,12 +127,12 @@ namespace DB
         /// <summary>
         /// Seconds left of the chat silence.
         /// </summary>
-        public long ShutUpLeftTime
+        public int ShutUpLeftTime
         {
             get
             {
                 long left = shutUpTime - NetServerTime.inst.ServerTimestamp;
-                return left > 0 ? left : 0;
+                return left > 0 ? (int)left : 0;
             }
         }
 
@@ -216,6 +220,11 @@ namespace DB
             Hashtable currencyData = data["currency"] as Hashtable;
             if (currencyData != null)
                 changed |= currency.Decode(currencyData);
+            if (data.ContainsKey("daily_streak"))
+            {
+                dailyStreak.Decode(data["daily_streak"]);
+                changed = true;
+            }
             if (setting == null)
                 setting = new Hashtable();
             return changed;

@@ -9,7 +9,7 @@ public class UIRoot : MonoBehaviour
 	/// <summary>Virtual screen width in pixels that the interface is designed for.</summary>
 	public int manualWidth = 1280;
 
-	internal int activeHeight { get { return Mathf.Max(2, manualHeight); } }
+	public int activeHeight { get { return Mathf.Max(2, manualHeight); } }
 
 	/// <summary>Virtual screen width: the active height at the screen's aspect.</summary>
 	internal float activeWidth
