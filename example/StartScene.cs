@@ -29,9 +29,12 @@ public static class StartScene
             if (Script(script) == null) missing.Add(script);
         if (missing.Count > 0) return string.Join(", ", missing);
 
+        LayPrefabs();
+
         // The UI: the UIManager prefab (UI.UIManager and the components it requires), named as the
         // scene names it and its root ("/UIManager/UI Root").
-        GameObject ui = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UIManager"));
+        GameObject uiPrefab = Resources.Load<GameObject>("UIManager");
+        GameObject ui = (GameObject)UnityEngine.Object.Instantiate(uiPrefab);
         ui.name = "UIManager";
         Transform root = ui.transform.Find("uiRoot");
         if (root != null) root.name = "UI Root";
@@ -49,6 +52,37 @@ public static class StartScene
         engine.AddComponent(Script("RequestManager"));
         engine.AddComponent(Script("GameEngine"));
         return null;
+    }
+
+    /// <summary>
+    /// The scripts that the prefabs the start opens hold in the editor and their blank placeholders lack:
+    /// scripts that the code takes from their own objects (GetComponent), or whose parts it reads.
+    /// </summary>
+    static void LayPrefabs()
+    {
+        // The UI's city and tile cameras are cameras; CityCamera drags and pinches with its recognizers.
+        foreach (Type t in new[] { typeof(Camera), typeof(DragRecognizer), typeof(PinchRecognizer) })
+            Prefabs.Lay("UIManager", "cityCamera", t);
+        Prefabs.Lay("UIManager", "tileCamera", typeof(Camera));
+        // The HUD's build queue icons play their states on their animators.
+        Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/normal", typeof(Animator));
+        Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/addition", typeof(Animator));
+        // The city's building prefabs carry their controllers (whose level flag goes under mLevelNr), of
+        // the kind CitadelSystem gives a building of that type.
+        foreach (string building in new[] {
+            "mHouseBuilding:BuildingControllerResource", "mFarmBuilding:BuildingControllerResource",
+            "mLumberMillBuilding:BuildingControllerResource", "mMineBuilding:BuildingControllerResource",
+            "mUniversityBuilding:BuildingControllerResearch", "mWallBuilding:BuildingControllerWall",
+            "mForgeBuilding:BuildingControllerForge", "mWishWellBuilding:BuildingControllerWishWell",
+            "mParadeGround:BuildingControllerParadeGround", "mDragonKnight:BuildingControllerDragonKnight",
+            "mStrongholdBuilding", "mBarracksBuilding", "mRangeBuilding", "mStablesBuilding", "mSanctumBuilding",
+            "mWorkshopBuilding", "mMarketplaceBuilding", "mStorehouseBuilding", "mHospitalBuilding",
+            "mEmbassyBuilding", "mWarRallyBuilding", "mWatchTowerBuilding", "mDragonLairBuilding",
+            "mFortressBuilding", "mMilitaryTentBuildng" })
+        {
+            string[] part = building.Split(':');
+            Prefabs.Lay("Prefab/City/CityMapPrefabs", part[0], Script(part.Length > 1 ? part[1] : "BuildingControllerNew"));
+        }
     }
 
     /// <summary>The game's script of that class name, or null while it is not built.</summary>

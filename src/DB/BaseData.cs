@@ -1,11 +1,14 @@
 using System.Collections;
+using System.Runtime.InteropServices;
 
 namespace DB
 {
     /// <summary>
     /// Base of the data rows the server sends: keeps the time of the update that last wrote the
     /// row, so an older packet that arrives late cannot overwrite or remove newer data.
+    /// Laid out sequentially, as its sequential subclasses (QuestData2) need.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
     public class BaseData
     {
         protected long _updateTime;

@@ -172,7 +172,14 @@ namespace UnityEngine
             }
             if (found == null && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
             {
-                GameObject prefab = Placeholder(name);
+                // One placeholder a path, whatever type it is loaded as, as one prefab is one asset.
+                GameObject prefab;
+                lock (cache)
+                {
+                    Object known;
+                    prefab = cache.TryGetValue(path + "|placeholder", out known) ? known as GameObject : null;
+                    if (prefab == null) cache[path + "|placeholder"] = prefab = Placeholder(name);
+                }
                 found = type == typeof(Object) || type == typeof(GameObject) ? (Object)prefab : PrefabComponent(prefab, type);
             }
             if (found != null) lock (cache) cache[key] = found;
@@ -230,7 +237,7 @@ namespace UnityEngine
             return go;
         }
 
-        private static void FillBlank(Component owner, HashSet<Type> path, int depth)
+        internal static void FillBlank(Component owner, HashSet<Type> path, int depth)
         {
             foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
             {

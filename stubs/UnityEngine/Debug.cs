@@ -22,7 +22,9 @@ namespace UnityEngine
         internal static void Write(LogType type, string message, string stackTrace)
         {
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : type == LogType.Assert ? "Assert: " : "Error: ";
-            lock (Output) Output.WriteLine(prefix + message);
+            // An exception's log carries its stack, as Unity's console shows it.
+            string text = type == LogType.Exception && !string.IsNullOrEmpty(stackTrace) ? prefix + message + "\n" + stackTrace : prefix + message;
+            lock (Output) Output.WriteLine(text);
             Application.RaiseLog(message, stackTrace, type);
         }
 

@@ -14,6 +14,10 @@ namespace UnityEngine
         private static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = true });
 
         private volatile bool done;
+        private static int inFlight;
+
+        /// <summary>How many exchanges are not done yet.</summary>
+        internal static int InFlight { get { return System.Threading.Volatile.Read(ref inFlight); } }
         internal byte[] body = new byte[0];
         internal string error;
         internal long status;
@@ -23,6 +27,7 @@ namespace UnityEngine
 
         internal HttpExchange(string url, string method, byte[] data, IDictionary<string, string> requestHeaders, int timeoutSeconds)
         {
+            System.Threading.Interlocked.Increment(ref inFlight);
             Task.Run(() => Run(url, method, data, requestHeaders, timeoutSeconds));
         }
 
@@ -81,6 +86,7 @@ namespace UnityEngine
             finally
             {
                 done = true;
+                System.Threading.Interlocked.Decrement(ref inFlight);
             }
         }
 

@@ -22,7 +22,9 @@ namespace UnityEngine.Headless
         /// <summary>Seconds of game time a frame moves (1/30 s by default).</summary>
         public static float FrameStep = 1f / 30f;
 
-        /// <summary>When true, frames keep to the wall clock (a frame lasts FrameStep); else they run as fast as they can.</summary>
+        /// <summary>When true, frames keep to the wall clock (a frame lasts FrameStep); else they run as fast as they
+        /// can, but while a web request is out, as on a device game time does not run ahead of the wall clock (the
+        /// game's own timeouts count game time).</summary>
         public static bool Paced;
 
         /// <summary>What NGUI's camera does with a touch on the object (set by the NGUI stand-in). True when it was handled.</summary>
@@ -46,12 +48,13 @@ namespace UnityEngine.Headless
         /// <summary>Runs one frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
         public static void RunFrame()
         {
-            if (Paced)
+            double now = clock.Elapsed.TotalSeconds;
+            if (Paced || HttpExchange.InFlight > 0)
             {
-                double now = clock.Elapsed.TotalSeconds;
                 if (nextFrameAt > now) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(nextFrameAt - now));
                 nextFrameAt = Math.Max(nextFrameAt, now) + FrameStep;
             }
+            else nextFrameAt = now + FrameStep;
             EngineCore.Frame(FrameStep);
         }
 
