@@ -1,8 +1,11 @@
 // Test helper: starts the game's server stand-in and the game as the example does (StartScene), on a
-// device folder of its own, and runs frames until a condition. The engine's state is the process's,
-// so the game tests share one game: mark them [Collection(GameCollection.Name)].
+// device folder of its own, and runs it into the city once. The engine's state is the process's, so the
+// game tests share one game: mark them [Collection(GameCollection.Name)] and take GameFixture in their
+// constructor. Each test starts where the one before left the game.
 using System;
 using System.IO;
+using System.Linq;
+using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
 
@@ -14,9 +17,18 @@ public sealed class GameFixture : IDisposable
     {
         EngineLoop.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Server = GameServer.Start();
-        Server.Log = Console.Error;
+        Server.Log = null;
         string missing = StartScene.Open(Server.ApiUrl);
         if (missing != null) throw new InvalidOperationException("The game cannot start yet: not built: " + missing);
+        if (!RunUntil(InCity)) throw new InvalidOperationException("The start did not reach the city:\n" + Screen());
+    }
+
+    /// <summary>GameEngine in city mode, the public HUD up and the loading screen gone.</summary>
+    public static bool InCity()
+    {
+        PublicHUD hud = UnityEngine.Object.FindObjectOfType<PublicHUD>();
+        return GameEngine.Instance != null && GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode
+            && hud != null && hud.gameObject.activeInHierarchy && !UI.UIManager.inst.splashScreen.gameObject.activeSelf;
     }
 
     /// <summary>Runs frames until the condition holds (true) or maxFrames ran (false).</summary>
@@ -25,12 +37,52 @@ public sealed class GameFixture : IDisposable
         return EngineLoop.RunUntil(condition, maxFrames);
     }
 
-    /// <summary>Runs the start into the city: GameEngine in city mode and the public HUD up.</summary>
-    public bool RunToCity(int maxFrames = 3000)
+    public void RunFrames(int n)
     {
-        return RunUntil(() => GameEngine.Instance != null
-            && GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode
-            && UnityEngine.Object.FindObjectOfType<PublicHUD>() != null, maxFrames);
+        EngineLoop.RunFrames(n);
+    }
+
+    /// <summary>The active object at a `screen` path ("/UIManager/ui2DCamera/PublicHUD(Clone)/mQuestBtn"), or null.</summary>
+    public GameObject Find(string path)
+    {
+        return EngineLoop.FindByPath(path);
+    }
+
+    /// <summary>What the loop's `screen` command shows: every active object, or those under a path.</summary>
+    public string Screen(string path = null)
+    {
+        return path == null ? EngineLoop.DescribeScreen() : EngineLoop.DescribeScreen(Find(path));
+    }
+
+    /// <summary>Taps the active object at the path as NGUI's camera does, then runs a frame; false when
+    /// there is no such object or nothing took the tap.</summary>
+    public bool Click(string path)
+    {
+        GameObject go = Find(path);
+        bool taken = go != null && EngineLoop.Click(go);
+        EngineLoop.RunFrame();
+        return taken;
+    }
+
+    /// <summary>Opens a dialog as the game does (Prefab/UI/Dialogs/&lt;dialogType&gt;) and runs a frame.</summary>
+    public T OpenDialog<T>(string dialogType, UI.UIControler.UIParameter param = null) where T : UI.Dialog
+    {
+        UI.Dialog dialog = UI.UIManager.inst.OpenDlg(dialogType, param);
+        EngineLoop.RunFrame();
+        return dialog as T;
+    }
+
+    /// <summary>The params of each request of that action ("call init", "Class:method") the server took, in order.</summary>
+    public System.Text.Json.Nodes.JsonObject[] Received(string action)
+    {
+        return Server.Received.Where(r => r.Action == action).Select(r => r.Params).ToArray();
+    }
+
+    /// <summary>Runs frames until the server took a request of that action; its params, or null.</summary>
+    public System.Text.Json.Nodes.JsonObject RunUntilReceived(string action, int maxFrames = 300)
+    {
+        int before = Received(action).Length;
+        return RunUntil(() => Received(action).Length > before, maxFrames) ? Received(action).Last() : null;
     }
 
     public void Dispose()

@@ -1,0 +1,67 @@
+// Job 1, the start: from the splash through Preloader's states to GameEngine.StartGame and the city with
+// its HUD, against the server stand-in; and the start's rules the city's data rests on.
+using System.Collections;
+using System.IO;
+using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class StartTests
+{
+    readonly GameFixture game;
+
+    public StartTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    [Fact]
+    public void TheStartSignsInAndOpensTheCityWithTheHud()
+    {
+        Assert.True(GameFixture.InCity());
+        // The login carried the SDK's sign-in; the player's state it answered is the one shown.
+        Assert.NotEmpty((string)game.Received("call init")[0]["token_37"]);
+        Assert.Equal("Player10001", PlayerData.inst.userData.userName);
+
+        PublicHUD hud = UnityEngine.Object.FindObjectOfType<PublicHUD>();
+        Assert.True(hud.mCityPart.activeInHierarchy);
+        Assert.Equal("1,000", hud.mGoldValue.text);
+        Assert.Equal("50K", hud.mFood.mResourceValue.text);
+        Assert.NotNull(game.Find("/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/stronghold"));
+    }
+
+    [Fact]
+    public void TheConfigFilesFetchedAtTheStartFillTheirTables()
+    {
+        // buildings.json row "3002": stronghold level 2 costs 400 food and builds in 40 seconds.
+        BuildingInfo info = ConfigManager.inst.DB_Building.GetData("stronghold", 2);
+        Assert.Equal("stronghold_2", info.ID);
+        Assert.Equal(3002, info.internalId);
+        Assert.Equal(400, info.Food);
+        Assert.Equal(40, info.Build_Time);
+    }
+
+    [Fact]
+    public void AnEncryptedRequestAndItsGzippedReplyRoundTrip()
+    {
+        // The manifest switched encryption on: a commit goes out and comes back as AES-128-CBC with zero key and IV.
+        Assert.True(Encryptor.IsOpen);
+        var info = new LoaderInfo { Type = 1, PostData = new Hashtable { { "class", "call" }, { "method", "commit" } } };
+        using (Aes aes = Aes.Create())
+        {
+            aes.Key = new byte[16];
+            string sent = Encoding.UTF8.GetString(aes.DecryptCbc(Encryptor.LoaderEncode(info), new byte[16]));
+            Assert.Equal(Utils.Object2Json(info.PostData), sent);
+
+            var zipped = new MemoryStream();
+            using (var gz = new GZipStream(zipped, CompressionMode.Compress))
+                gz.Write(Encoding.UTF8.GetBytes("{\"ok\":1,\"payload\":{\"name\":\"城堡\",\"level\":2}}"));
+            info.ResData = aes.EncryptCbc(zipped.ToArray(), new byte[16]);
+        }
+        var payload = (Hashtable)((Hashtable)Utils.Json2Object(Encryptor.LoaderDecode(info), true))["payload"];
+        Assert.Equal("城堡", payload["name"]);
+        Assert.Equal("2", payload["level"].ToString());
+    }
+}
