@@ -89,6 +89,7 @@ public sealed class GameFixture : IDisposable
     {
         EngineLoop.Quit();
         Server.Dispose();
+        try { Directory.Delete(EngineLoop.DataFolder, true); } catch (Exception) { }
     }
 }
 

@@ -46,7 +46,18 @@ namespace UnityEngine
 
         public static void LogException(Exception exception, Object context)
         {
-            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+            // As Unity's console: the innermost exception and its stack, then each outer one as "Rethrow as".
+            Exception inner = exception;
+            while (inner.InnerException != null) inner = inner.InnerException;
+            string stack = inner.StackTrace ?? "";
+            for (Exception e = inner; e != exception; )
+            {
+                Exception outer = exception;
+                while (outer.InnerException != e) outer = outer.InnerException;
+                stack += "\nRethrow as " + outer.GetType().Name + ": " + outer.Message + "\n" + (outer.StackTrace ?? "");
+                e = outer;
+            }
+            Write(LogType.Exception, inner.GetType().Name + ": " + inner.Message, stack);
         }
 
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", Stack()); }
