@@ -22,7 +22,9 @@ namespace UnityEngine
         internal static void Write(LogType type, string message, string stackTrace)
         {
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : type == LogType.Assert ? "Assert: " : "Error: ";
-            lock (Output) Output.WriteLine(prefix + message);
+            // An exception's log carries its stack, as Unity's console shows it.
+            string text = type == LogType.Exception && !string.IsNullOrEmpty(stackTrace) ? prefix + message + "\n" + stackTrace : prefix + message;
+            lock (Output) Output.WriteLine(text);
             Application.RaiseLog(message, stackTrace, type);
         }
 
@@ -44,7 +46,18 @@ namespace UnityEngine
 
         public static void LogException(Exception exception, Object context)
         {
-            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+            // As Unity's console: the innermost exception and its stack, then each outer one as "Rethrow as".
+            Exception inner = exception;
+            while (inner.InnerException != null) inner = inner.InnerException;
+            string stack = inner.StackTrace ?? "";
+            for (Exception e = inner; e != exception; )
+            {
+                Exception outer = exception;
+                while (outer.InnerException != e) outer = outer.InnerException;
+                stack += "\nRethrow as " + outer.GetType().Name + ": " + outer.Message + "\n" + (outer.StackTrace ?? "");
+                e = outer;
+            }
+            Write(LogType.Exception, inner.GetType().Name + ": " + inner.Message, stack);
         }
 
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", Stack()); }
