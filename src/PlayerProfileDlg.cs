@@ -192,7 +192,7 @@ public class PlayerProfileDlg : UI.Dialog
     }
     void UpdateSlider()
     {
-        DB.HeroData profile = DBManager.inst.DB_hero.Get(PlayerData.inst.cityId);
+        DB.HeroData profile = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         if (profile != null)
         {
             // Level 0, an empty level table (MaxLevel 0) or the top level all show a full bar with

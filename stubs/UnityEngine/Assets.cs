@@ -239,15 +239,23 @@ namespace UnityEngine
 
         internal static void FillBlank(Component owner, HashSet<Type> path, int depth)
         {
+            FillBlank(owner, owner.transform, path, depth);
+        }
+
+        /// <summary>A [Serializable] class of the game's that a field holds has its own fields filled too, their blank children under the owner's object.</summary>
+        private static void FillBlank(object owner, Transform under, HashSet<Type> path, int depth)
+        {
             foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
             {
                 Type ft = f.FieldType;
+                object held = f.GetValue(owner);
+                if (held != null && !ft.IsValueType && ft.Assembly != typeof(Object).Assembly && Cloner.IsCustomSerializable(ft) && depth < PlaceholderDepth) FillBlank(held, under, path, depth + 1);
                 bool isGo = ft == typeof(GameObject);
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
                 if (!isGo && !isComponent) continue;
-                if (path.Contains(ft) || f.GetValue(owner) as Object != null) continue;
+                if (path.Contains(ft) || held as Object != null) continue;
                 var child = new GameObject(f.Name, true);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(under, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
                 f.SetValue(owner, value);
                 var component = value as Component;

@@ -1,0 +1,117 @@
+// Jobs 2 (settings and account) and 3 (player profile), from the city, through the game's own dialogs.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class AccountTests
+{
+    readonly GameFixture game;
+
+    public AccountTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    /// <summary>Opens the lord's profile as the city's portrait does and waits for its achievement reply.</summary>
+    internal static PlayerProfileDlg OpenProfile(GameFixture game)
+    {
+        int sent = game.Received("Player:loadUserAchievement").Length;
+        var profile = game.OpenDialog<PlayerProfileDlg>("PlayerProfile/PlayerProfileDlg");
+        Assert.True(game.RunUntil(() => game.Received("Player:loadUserAchievement").Length > sent, 300));
+        game.RunFrames(5);
+        return profile;
+    }
+
+    /// <summary>
+    /// What the settings prefab holds in the editor and its placeholder lacks: the menu's entries under
+    /// buttonsGrid, and the language and translator rows (a toggle with its language's renderer).
+    /// </summary>
+    internal static void LaySettingsPrefab()
+    {
+        const string path = "Prefab/UI/Dialogs/SettingDlg";
+        Transform grid = Resources.Load<GameObject>(path).transform.Find("buttonsGrid");
+        if (grid.Find("settings") != null) return;
+        foreach (string entry in new[] { "settings", "account", "language", "game_help", "game_strategy", "notification",
+            "more_games", "community", "gift_exchange", "real_name_authentication", "term_of_services", "privacy", "logout" })
+            new GameObject(entry).transform.SetParent(grid, false);
+        foreach (string row in new[] { "languageTemplate", "translatorTemplate" })
+        {
+            Prefabs.Lay(path, row, typeof(UIToggle));
+            Prefabs.Lay(path, row, typeof(AllianceLanguageRenderer));
+        }
+    }
+
+    /// <summary>The profile's settings button opens the settings dialog on its menu.</summary>
+    internal static SettingDlg OpenSettings(GameFixture game)
+    {
+        LaySettingsPrefab();
+        OpenProfile(game).OnSettingBtPress();
+        game.RunFrames(2);
+        return Assert.IsType<SettingDlg>(Object.FindObjectOfType<SettingDlg>());
+    }
+
+    static void CloseAll(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    [Fact]
+    public void TheSettingsMenuListsThePackagesEntriesAndSendsTheEquipmentSetting()
+    {
+        try
+        {
+            SettingDlg settings = OpenSettings(game);
+            // The TorlaZo package's menu: terms of service and log out, no account or language entries.
+            Assert.True(game.Find("/UIManager/ui2DCamera/SettingDlg(Clone)/buttonsGrid/term_of_services") != null);
+            Assert.Null(game.Find("/UIManager/ui2DCamera/SettingDlg(Clone)/buttonsGrid/account"));
+            Assert.Null(game.Find("/UIManager/ui2DCamera/SettingDlg(Clone)/buttonsGrid/language"));
+            // One language row a localization, the player's own ("en") chosen.
+            var rows = settings.languageGrid.GetComponentsInChildren<AllianceLanguageRenderer>();
+            Assert.Equal(new[] { "en", "zh-CN" }, rows.Select(r => r.m_Locale).ToArray());
+            Assert.True(rows[0].GetComponent<UIToggle>().value);
+
+            settings.OnTermsOfService();
+            game.RunFrames(2);
+            Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
+            Assert.False(settings.gameObject.activeSelf);
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(2);
+
+            // The settings tab: the player turns the equipment display off; the server takes setting 1 = 0.
+            settings.OnViewSettingHandler();
+            Assert.True(settings.tabSettingContent.activeInHierarchy);
+            settings.equipmentOn.value = false;
+            int before = game.Received("Player:setSetting").Length;
+            settings.OnShowEquipment();
+            Assert.True(game.RunUntil(() => game.Received("Player:setSetting").Length > before, 300));
+            Assert.Equal(0, (int)game.Received("Player:setSetting").Last()["setting"]["1"]);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void TheProfileShowsTheLordsNameKingdomPowerAndLevelProgress()
+    {
+        try
+        {
+            PlayerProfileDlg profile = OpenProfile(game);
+            Assert.Equal("Player10001", profile.info.nameValue.text);
+            Assert.Equal("1", profile.info.kingdomValue.text);
+            Assert.Equal("1200", profile.info.powerValue.text);
+            // The lord (user_hero row, by uid) is level 1 with 0 xp: 0 of the 100 xp to level 2.
+            Assert.Equal("0/100", profile.expSlider.contextLable.text);
+            Assert.Equal("100/100", profile.vitSlider.contextLable.text);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+}
