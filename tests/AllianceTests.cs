@@ -12,26 +12,39 @@ public class AllianceTests
     const long IronWolves = 105001;
     readonly GameFixture game;
 
+    const string Dialogs = "Prefab/UI/Dialogs/";
+    static bool laid;
+
     public AllianceTests(GameFixture game)
     {
         this.game = game;
-        // What the dialogs' prefabs hold that a blank placeholder lacks: the emblems' effects' scaler,
-        // the row templates' scripts and the tab toggles.
+        if (laid) return;
+        laid = true;
+        // What the prefabs hold that a blank placeholder lacks: the emblems' effects' scaler, the
+        // dialogs' scripts, the row templates (their scripts, inactive under their grids) and the tabs.
         foreach (string pattern in AllianceSymbol.PATTERN_SPRITES)
             Prefabs.Lay("Prefab/VFX/fx_" + pattern, "", typeof(ParticleScaler));
-        Prefabs.Lay("Prefab/UI/Dialogs/Alliance/AllianceJoinDlg", "m_AllianceItemPrefab", typeof(AllianceSearchItemRenderer));
-        Prefabs.Lay("Prefab/UI/Dialogs/Alliance/AllianceLeaveDlg", "", typeof(LeaveAllianceDlg));
-        Template(Resources.Load<GameObject>("Prefab/UI/Dialogs/Alliance/AllianceJoinDlg").GetComponent<AllianceJoinDlg>().m_AllianceItemPrefab, "m_Grid");
-        AllianceDlg main = Resources.Load<GameObject>("Prefab/UI/Dialogs/Alliance/AllianceDlg").GetComponent<AllianceDlg>();
-        if (main.mTabs.Length == 0)
-            main.mTabs = new[] { "overview", "members", "manage" }.Select(n => Child(main.gameObject, n).AddComponent<UIToggle>()).ToArray();
+        Prefabs.Lay(Dialogs + "Alliance/AllianceLeaveDlg", "", typeof(LeaveAllianceDlg));
+        Rows("Alliance/AllianceJoinDlg", "m_AllianceItemPrefab", typeof(AllianceSearchItemRenderer), "m_Grid");
+        Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab", typeof(AllianceMemberRankHeader));
+        Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab", typeof(AllianceCandidateRankHeader));
+        Rows("Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
+        Rows("Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
+        AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
+        main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
 
-    /// <summary>A row template as the prefab holds it: inactive, under the grid its rows go to.</summary>
-    static void Template(GameObject template, string grid)
+    /// <summary>A row template as the prefab holds it: with its script, inactive, under the grid its rows go to.</summary>
+    static void Rows(string dialog, string template, System.Type script, string grid)
     {
-        template.SetActive(false);
-        template.transform.parent = template.transform.parent.Find(grid);
+        Transform t = Prefabs.Lay(Dialogs + dialog, template, script).transform;
+        t.gameObject.SetActive(false);
+        t.parent = t.parent.Find(grid);
+    }
+
+    static UIToggle[] Toggles(GameObject parent, params string[] names)
+    {
+        return names.Select(n => Child(parent, n).AddComponent<UIToggle>()).ToArray();
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -39,6 +52,24 @@ public class AllianceTests
         var go = new GameObject(name);
         go.transform.parent = parent.transform;
         return go;
+    }
+
+    /// <summary>Joins Iron Wolves as the join dialog's join button does; the reply makes the player a member.</summary>
+    void JoinIronWolves()
+    {
+        AllianceManager.Instance.JoinAlliance(IronWolves, null);
+        Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == IronWolves, 300));
+    }
+
+    /// <summary>Back to the start's state: no alliance, no dialog or popup.</summary>
+    void LeaveAndCloseAll()
+    {
+        if (PlayerData.inst.allianceId != 0)
+        {
+            AllianceManager.Instance.LeaveAlliance(PlayerData.inst.allianceId, null);
+            game.RunUntil(() => PlayerData.inst.allianceId == 0, 300);
+        }
+        CloseAll();
     }
 
     void CloseAll()
@@ -86,12 +117,38 @@ public class AllianceTests
         }
         finally
         {
-            if (PlayerData.inst.allianceId != 0)
-            {
-                AllianceManager.Instance.LeaveAlliance(PlayerData.inst.allianceId, null);
-                game.RunUntil(() => PlayerData.inst.allianceId == 0, 300);
-            }
-            CloseAll();
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheAllianceDialogShowsTheOverviewAndTheMembersByRank()
+    {
+        try
+        {
+            JoinIronWolves();
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            Assert.True(game.RunUntil(() => main.mOverviewRoot.m_HighlordName.text != "", 300));
+            Assert.Equal("[IWF] Iron Wolves", main.mOverviewRoot.m_AllianceName.text);
+            Assert.Equal("13/50", main.mOverviewRoot.m_MemberCount.text);
+            Assert.Equal("WolfKing", main.mOverviewRoot.m_HighlordName.text);
+            // 1,800 xp at level 3 (from 1,000) of 4 (from 3,000).
+            Assert.Equal("800 / 2,000", main.mOverviewRoot.m_AllianceExpLabel.text);
+
+            // The members tab asks for the member list and shows a header per rank, the high lord's open.
+            main.mTabs[0].Set(false);
+            main.mTabs[1].Set(true);
+            main.OnTabSelected();
+            Assert.False(main.mOverviewRoot.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
+            var headers = main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>();
+            Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
+            Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
+            Assert.False(headers[1].m_Grid.gameObject.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
         }
     }
 }
