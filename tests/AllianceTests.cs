@@ -30,6 +30,9 @@ public class AllianceTests
         Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab", typeof(AllianceCandidateRankHeader));
         Rows("Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
         Rows("Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
+        // The help button opens the prefab AllianceHelpRequestsDlg, whose script is AllianceHelpRequestDlg.
+        Prefabs.Lay(Dialogs + "Alliance/AllianceHelpRequestsDlg", "", typeof(AllianceHelpRequestDlg));
+        Rows("Alliance/AllianceHelpRequestsDlg", "m_HelpRequestItemPrefab", typeof(AllianceHelpRequestItem), "m_Table");
         AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
         main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
@@ -145,6 +148,34 @@ public class AllianceTests
             Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
             Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
             Assert.False(headers[1].m_Grid.gameObject.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheHelpListShowsOwnRequestsFirstAndHelpAllHelpsTheOthers()
+    {
+        try
+        {
+            JoinIronWolves();
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            main.OnMainHelpBtnPressed();
+            var help = UI.UIManager.inst.GetDlg<AllianceHelpRequestDlg>("Alliance/AllianceHelpRequestsDlg");
+            System.Func<AllianceHelpRequestItem[]> rows = () => help.m_Table.GetComponentsInChildren<AllianceHelpRequestItem>();
+            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
+            // The player's own request first, then ShadowFang's that the player has not helped yet.
+            Assert.Equal(new[] { "Player10001", "ShadowFang" }, rows().Select(r => r.m_PlayerName.text));
+            Assert.Equal(new[] { "1/3", "1/4" }, rows().Select(r => r.m_HelpCountLabel.text));
+            Assert.True(help.m_HelpAllButton.activeSelf);
+
+            help.OnHelpAllPressed();
+            Assert.True(game.RunUntil(() => rows().Length == 1, 300));
+            Assert.Equal(IronWolves, (long)game.Received("Alliance:helpMembers").Last()["alliance_id"]);
+            Assert.Equal("Player10001", rows().Single().m_PlayerName.text);
+            Assert.False(help.m_HelpAllButton.activeSelf);
         }
         finally
         {
