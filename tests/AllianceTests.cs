@@ -1,0 +1,185 @@
+// Jobs 25-31, the alliance: join and leave, the alliance and its members, help and chests, tech and
+// store, the alliance buildings, boss, activities and quests, and trade. The start's player has no
+// alliance; a test that joins one (Alliance:joinAlliance's reply) leaves it again before it ends.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class AllianceTests
+{
+    const long IronWolves = 105001;
+    readonly GameFixture game;
+
+    const string Dialogs = "Prefab/UI/Dialogs/";
+    static bool laid;
+
+    public AllianceTests(GameFixture game)
+    {
+        this.game = game;
+        if (laid) return;
+        laid = true;
+        // What the prefabs hold that a blank placeholder lacks: the emblems' effects' scaler, the
+        // dialogs' scripts, the row templates (their scripts, inactive under their grids) and the tabs.
+        foreach (string pattern in AllianceSymbol.PATTERN_SPRITES)
+            Prefabs.Lay("Prefab/VFX/fx_" + pattern, "", typeof(ParticleScaler));
+        Prefabs.Lay(Dialogs + "Alliance/AllianceLeaveDlg", "", typeof(LeaveAllianceDlg));
+        Rows("Alliance/AllianceJoinDlg", "m_AllianceItemPrefab", typeof(AllianceSearchItemRenderer), "m_Grid");
+        Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab", typeof(AllianceMemberRankHeader));
+        Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab", typeof(AllianceCandidateRankHeader));
+        Rows("Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
+        Rows("Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
+        // The help button opens the prefab AllianceHelpRequestsDlg, whose script is AllianceHelpRequestDlg.
+        Prefabs.Lay(Dialogs + "Alliance/AllianceHelpRequestsDlg", "", typeof(AllianceHelpRequestDlg));
+        Rows("Alliance/AllianceHelpRequestsDlg", "m_HelpRequestItemPrefab", typeof(AllianceHelpRequestItem), "m_Table");
+        AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
+        main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
+    }
+
+    /// <summary>A row template as the prefab holds it: with its script, inactive, under the grid its rows go to.</summary>
+    static void Rows(string dialog, string template, System.Type script, string grid)
+    {
+        Transform t = Prefabs.Lay(Dialogs + dialog, template, script).transform;
+        t.gameObject.SetActive(false);
+        t.parent = t.parent.Find(grid);
+    }
+
+    static UIToggle[] Toggles(GameObject parent, params string[] names)
+    {
+        return names.Select(n => Child(parent, n).AddComponent<UIToggle>()).ToArray();
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+
+    /// <summary>Joins Iron Wolves as the join dialog's join button does; the reply makes the player a member.</summary>
+    void JoinIronWolves()
+    {
+        AllianceManager.Instance.JoinAlliance(IronWolves, null);
+        Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == IronWolves, 300));
+    }
+
+    /// <summary>Back to the start's state: no alliance, no dialog or popup.</summary>
+    void LeaveAndCloseAll()
+    {
+        if (PlayerData.inst.allianceId != 0)
+        {
+            AllianceManager.Instance.LeaveAlliance(PlayerData.inst.allianceId, null);
+            game.RunUntil(() => PlayerData.inst.allianceId == 0, 300);
+        }
+        CloseAll();
+    }
+
+    void CloseAll()
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    [Fact]
+    public void ThePlayerJoinsARecommendedAllianceAndLeavesIt()
+    {
+        try
+        {
+            var join = game.OpenDialog<AllianceJoinDlg>("Alliance/AllianceJoinDlg");
+            Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
+            AllianceSearchItemRenderer row = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Single();
+            Assert.Equal("[IWF]Iron Wolves", row.m_AllianceName.text);
+            Assert.Equal("12/50", row.m_AllianceMembers.text);
+            // The invitation of the player's state is counted on the invites button.
+            Assert.Equal("1", join.m_BadgeCount.text);
+
+            row.SendMessage("OnItemClick");
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
+            var detail = UI.UIManager.inst.GetDlg<AllianceJoinAndApplyDialog>("Alliance/AllianceJoinAndApplyDialog");
+            Assert.Equal("WolfKing", detail.m_LeaderName.text);
+            Assert.True(detail.m_JoinButton.gameObject.activeSelf);
+            Assert.False(detail.m_ApplyButton.gameObject.activeSelf);
+
+            detail.SendMessage("OnJoinClick");
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == IronWolves, 300));
+            Assert.Equal(IronWolves, (long)game.Received("Alliance:joinAlliance").Last()["alliance_id"]);
+            Assert.Equal("Iron Wolves", PlayerData.inst.allianceData.allianceName);
+
+            // Leaving: the alliance dialog's leave button, then the two steps of LeaveAllianceDlg.
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            main.OnLeaveAllianceBtnPressed();
+            game.RunFrames(1);
+            LeaveAllianceDlg leave = Object.FindObjectOfType<LeaveAllianceDlg>();
+            leave.OnLeaveAlliancePressed();
+            Assert.True(leave.m_Step2.activeSelf);
+            leave.AreYouSureYes();
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 0 && !UI.UIManager.inst.IsDlgExist("Alliance/AllianceDlg"), 300));
+            Assert.Equal(IronWolves, (long)game.Received("Alliance:leaveAlliance").Last()["alliance_id"]);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheAllianceDialogShowsTheOverviewAndTheMembersByRank()
+    {
+        try
+        {
+            JoinIronWolves();
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            Assert.True(game.RunUntil(() => main.mOverviewRoot.m_HighlordName.text != "", 300));
+            Assert.Equal("[IWF] Iron Wolves", main.mOverviewRoot.m_AllianceName.text);
+            Assert.Equal("13/50", main.mOverviewRoot.m_MemberCount.text);
+            Assert.Equal("WolfKing", main.mOverviewRoot.m_HighlordName.text);
+            // 1,800 xp at level 3 (from 1,000) of 4 (from 3,000).
+            Assert.Equal("800 / 2,000", main.mOverviewRoot.m_AllianceExpLabel.text);
+
+            // The members tab asks for the member list and shows a header per rank, the high lord's open.
+            main.mTabs[0].Set(false);
+            main.mTabs[1].Set(true);
+            main.OnTabSelected();
+            Assert.False(main.mOverviewRoot.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
+            var headers = main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>();
+            Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
+            Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
+            Assert.False(headers[1].m_Grid.gameObject.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheHelpListShowsOwnRequestsFirstAndHelpAllHelpsTheOthers()
+    {
+        try
+        {
+            JoinIronWolves();
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            main.OnMainHelpBtnPressed();
+            var help = UI.UIManager.inst.GetDlg<AllianceHelpRequestDlg>("Alliance/AllianceHelpRequestsDlg");
+            System.Func<AllianceHelpRequestItem[]> rows = () => help.m_Table.GetComponentsInChildren<AllianceHelpRequestItem>();
+            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
+            // The player's own request first, then ShadowFang's that the player has not helped yet.
+            Assert.Equal(new[] { "Player10001", "ShadowFang" }, rows().Select(r => r.m_PlayerName.text));
+            Assert.Equal(new[] { "1/3", "1/4" }, rows().Select(r => r.m_HelpCountLabel.text));
+            Assert.True(help.m_HelpAllButton.activeSelf);
+
+            help.OnHelpAllPressed();
+            Assert.True(game.RunUntil(() => rows().Length == 1, 300));
+            Assert.Equal(IronWolves, (long)game.Received("Alliance:helpMembers").Last()["alliance_id"]);
+            Assert.Equal("Player10001", rows().Single().m_PlayerName.text);
+            Assert.False(help.m_HelpAllButton.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+}
