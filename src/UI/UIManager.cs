@@ -847,7 +847,7 @@ namespace UI
         /// A prefab that is missing from the assets comes back as a blank placeholder carrying the
         /// class named like the asset. Where the asset is named otherwise than its class, the class
         /// is the one the parameter belongs to, or the one named like the asset but for case,
-        /// underscores and Dialog for Dlg; its placeholder is loaded in its stead.
+        /// underscores, Dialog for Dlg and a Dlg after it; its placeholder is loaded in its stead.
         /// </summary>
         GameObject LoadPlaceholderPrefab<T>(string prefabPath, UIControler.UIParameter orgParam) where T : UIControler
         {
@@ -868,7 +868,7 @@ namespace UI
                 string assetName = NormalizeClassName(prefabPath.Substring(prefabPath.LastIndexOf('/') + 1));
                 foreach (Type t in typeof(UIManager).Assembly.GetTypes())
                 {
-                    if (typeof(T).IsAssignableFrom(t) && !t.IsAbstract && NormalizeClassName(t.Name) == assetName)
+                    if (typeof(T).IsAssignableFrom(t) && !t.IsAbstract && (NormalizeClassName(t.Name) == assetName || NormalizeClassName(t.Name) == assetName + "dlg"))
                     {
                         type = t;
                         break;

@@ -1,0 +1,120 @@
+// Jobs 4-8, the city: build and upgrade, speed-ups and boosts, resources, troops, research.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class CityTests
+{
+    readonly GameFixture game;
+    const string Root = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/";
+
+    public CityTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    static List<string> Log()
+    {
+        var log = new List<string>();
+        Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) log.Add(t + ": " + m + "\n" + st); };
+        return log;
+    }
+
+    /// <summary>Taps the round button of the building's touch circle that shows the sprite.</summary>
+    bool ClickCircle(string building, string sprite)
+    {
+        string line = game.Screen(Root + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
+        return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
+    }
+
+    /// <summary>Lays on a blank object of a placeholder prefab (a path of field names below it) the
+    /// components the real prefab holds there, their own object fields given blank children.</summary>
+    static void Dress(string prefab, string path, params Type[] components)
+    {
+        Transform t = Resources.Load<GameObject>(prefab).transform;
+        if (path != "") t = t.Find(path);
+        foreach (Type type in components)
+        {
+            if (t.GetComponent(type) != null) continue;
+            Component c = t.gameObject.AddComponent(type);
+            foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+            {
+                bool go = f.FieldType == typeof(GameObject);
+                if (!go && !(typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) || f.GetValue(c) as UnityEngine.Object != null) continue;
+                var child = new GameObject(f.Name);
+                child.transform.SetParent(t, false);
+                f.SetValue(c, go ? (object)child : child.AddComponent(f.FieldType));
+            }
+        }
+    }
+
+    static void DressConstruction()
+    {
+        const string P = "Prefab/UI/Dialogs/BuildingConstruction";
+        foreach (string req in new[] { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn" })
+        {
+            Dress(P, req, typeof(UIWidget), typeof(ConstructionRequirementBtn));
+            Dress(P, req + "/mGetMoreBtn", typeof(UIButton));
+        }
+        foreach (string reward in new[] { "mRewardHeroXP", "mRewardPower", "mRewardDefault" })
+            Dress(P, reward, typeof(UIWidget), typeof(ConstructionRewardBtn));
+        Dress(P, "mRewardHeader", typeof(UIWidget));
+        Dress("Prefab/UI/BuildingPrefab/ui_building_stronghold_l1", "", typeof(UIWidget));
+    }
+
+    /// <summary>Does what the player does, then runs frames until the server took that action; its params, or null.</summary>
+    System.Text.Json.Nodes.JsonObject Sends(string action, Action act)
+    {
+        int before = game.Received(action).Length;
+        act();
+        return game.RunUntil(() => game.Received(action).Length > before, 300) ? game.Received(action).Last() : null;
+    }
+
+    static void CloseAll(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    [Fact]
+    public void UpgradingAFarmQueuesItsBuildAndCancellingTakesItBack()
+    {
+        DressConstruction();
+        const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)/buildQueueUI/normal/";
+        try
+        {
+            Assert.True(game.Click(Root + "farm"));
+            Assert.True(ClickCircle("farm", "icon_city_upgrade"));
+            var construction = UI.UIManager.inst.GetDlg<BuildingConstruction>("BuildingConstruction");
+            Assert.Equal("1", construction.mCurLevel.text);
+            Assert.Equal("2", construction.mTargetLevel.text);
+            Assert.Equal("40s", construction.mConstructionTimeBoost.text);
+            var sent = Sends("City:upgradeObject", construction.OnBuildPressed);
+            Assert.Equal(30004, (int)sent["building_id"]);
+            Assert.Equal("free", (string)sent["queue"]);
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30004).mBuildingJobID == 101001, 100));
+            Assert.NotEmpty(game.Find(Hud + "time").GetComponent<UILabel>().text);
+            Assert.NotNull(game.Find(Hud + "buildingIconParent/ui_building_farm_l1(Clone)"));
+
+            // The farm's info dialog offers to cancel the upgrade; yes sends the cancel and the queue empties.
+            Assert.True(game.Click(Root + "farm"));
+            Assert.True(ClickCircle("farm", "icon_city_info"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/ResourceBuildingInfoDlg(Clone)/leftBtn"));
+            var box = UnityEngine.Object.FindObjectOfType<MessageBoxWithIconAnd2Buttons>();
+            Assert.NotNull(Sends("City:cancelBuild", box.OnYesButtonClick));
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30004).mBuildingJobID == 0, 100));
+            game.RunFrames(2);
+            Assert.Equal("", game.Find(Hud + "time").GetComponent<UILabel>().text);
+            Assert.Null(JobManager.Instance.GetJob(101001));
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+}
