@@ -1,0 +1,126 @@
+// Jobs 41-45, the events: the events hub and its time-limited activity, quests and achievements, games
+// of chance, the anniversary and festival, the fallen knight, altar, treasure maps, auction and
+// trading halls; opened as the game opens them, against the server stand-in's events data
+// (stubs/GameServer/data/state/events.json, replies/activity_*.json and the events' config rows).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class EventTests
+{
+    readonly GameFixture game;
+
+    public EventTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    /// <summary>The prefab's part given the script the editor's prefab holds there (its blank placeholder
+    /// holds the field's own type); the field is pointed at it.</summary>
+    static T LayScript<T>(string prefab, string child) where T : Component
+    {
+        GameObject part = Resources.Load<GameObject>(prefab).transform.Find(child).gameObject;
+        foreach (Icon blank in part.GetComponents<Icon>().Where(c => !(c is T)))
+            Object.DestroyImmediate(blank);
+        return (T)Prefabs.Lay(prefab, child, typeof(T));
+    }
+
+    /// <summary>Labels the prefab's list holds in the editor, as many as its script reads.</summary>
+    static void LayLabels(string prefab, System.Collections.Generic.List<UILabel> list, int count)
+    {
+        Transform root = Resources.Load<GameObject>(prefab).transform;
+        for (int i = list.Count; i < count; i++)
+        {
+            var go = new GameObject("label" + i);
+            go.transform.parent = root;
+            list.Add(go.AddComponent<UILabel>());
+        }
+    }
+
+    /// <summary>Blank parts for the prefab part's array, as many as its script reads.</summary>
+    static void LayArray(Component owner, string field, int count)
+    {
+        System.Reflection.FieldInfo f = owner.GetType().GetField(field);
+        var array = (System.Array)f.GetValue(owner);
+        if (array.Length >= count) return;
+        System.Type type = f.FieldType.GetElementType();
+        array = System.Array.CreateInstance(type, count);
+        for (int i = 0; i < count; i++)
+        {
+            var go = new GameObject(field + i);
+            go.transform.parent = owner.transform;
+            array.SetValue(go.AddComponent(type), i);
+        }
+        f.SetValue(owner, array);
+    }
+
+    /// <summary>The textures the festival shop's panel holds in the editor.</summary>
+    static void LayPanel(ActivityFestivalShopPopup shop)
+    {
+        object panel = typeof(ActivityFestivalShopPopup).GetField("panel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shop);
+        foreach (string field in new[] { "costIcon", "TT_RefreshIcon" })
+            if (panel.GetType().GetField(field).GetValue(panel) == null)
+            {
+                var go = new GameObject(field);
+                go.transform.parent = shop.transform;
+                panel.GetType().GetField(field).SetValue(panel, go.AddComponent<UITexture>());
+            }
+    }
+
+    static void CloseAll(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    [Fact]
+    public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
+    {
+        const string main = "Prefab/UI/Dialogs/Activity/ActivityMainDlg", detail = "Prefab/UI/Dialogs/Activity/ActivityDetailDlg";
+        Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().group.iconPrefab = LayScript<ActivityItemRenderer>(main, "group/iconPrefab");
+        LayPanel(Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().festivalShop);
+        ActivityDetailDlg detailPrefab = Resources.Load<GameObject>(detail).GetComponent<ActivityDetailDlg>();
+        LayLabels(detail, detailPrefab.tabLabels, 6);
+        detailPrefab.stepReward.transform.parent = detailPrefab.tab1.transform;
+        detailPrefab.stepRequire.transform.parent = detailPrefab.tab1.transform;
+        detailPrefab.stageRank.transform.parent = detailPrefab.tab2.transform;
+        detailPrefab.totalRank.transform.parent = detailPrefab.tab3.transform;
+        TimeLimitActivityRankItem row = Resources.Load<GameObject>("Prefab/UI/Popups/Activity/TimeLimitActivityRankPopup").GetComponent<TimeLimitActivityRankPopup>().containerPrefab.itemPrefab;
+        LayArray(row, "bgs", 2);
+        try
+        {
+            // What the event building does on a tap: the events' state asked again, the hub opened on the reply.
+            ActivityMainDlg hub = null;
+            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
+            Assert.True(game.RunUntil(() => hub != null, 300));
+            game.RunFrames(3);
+            Icon icon = Assert.Single(hub.group.TotalIcons);
+            Assert.IsType<TimeLimtActivityUIData>(((IconData)icon.data).Data);
+
+            icon.SendMessage("OnClickHandler");
+            game.RunFrames(3);
+            ActivityDetailDlg dlg = Object.FindObjectOfType<ActivityDetailDlg>();
+            Assert.NotNull(dlg);
+            Assert.EndsWith(" 250", dlg.tabLabels[0].text);
+            Assert.EndsWith(" 3", dlg.tabLabels[2].text);
+            Assert.EndsWith(" 12", dlg.tabLabels[4].text);
+
+            // The stage ranking: asked of the server, its rows listed under their stage.
+            int asked = game.Received("activity:getStepRank").Length;
+            dlg.OnViewRankHistoryBtClick();
+            Assert.True(game.RunUntil(() => game.Received("activity:getStepRank").Length > asked, 300));
+            game.RunFrames(5);
+            TimeLimitActivityRankPopup popup = Object.FindObjectOfType<TimeLimitActivityRankPopup>();
+            Assert.NotNull(popup);
+            Assert.Equal(new[] { "1 [ASH] Lord Ash", "2 Player10001" }, popup.grid.GetComponentsInChildren<TimeLimitActivityRankItem>()
+                .Where(r => r.rank.text.Length > 0).Select(r => r.rank.text + " " + r.name.text).ToArray());
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+}
