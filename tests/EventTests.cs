@@ -51,7 +51,7 @@ public class EventTests
         {
             var go = new GameObject(field + i);
             go.transform.parent = owner.transform;
-            array.SetValue(go.AddComponent(type), i);
+            array.SetValue(type == typeof(GameObject) ? (object)go : go.AddComponent(type), i);
         }
         f.SetValue(owner, array);
     }
@@ -67,6 +67,20 @@ public class EventTests
                 go.transform.parent = shop.transform;
                 panel.GetType().GetField(field).SetValue(panel, go.AddComponent<UITexture>());
             }
+    }
+
+    /// <summary>The claim's fly-in animator: its prefab is named otherwise than its script.</summary>
+    static void LayRewardsAnimator()
+    {
+        Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
+    }
+
+    /// <summary>What the server took of that action when the player did act (its params), or null.</summary>
+    static System.Text.Json.Nodes.JsonObject Sent(GameFixture game, string action, System.Action act)
+    {
+        int before = game.Received(action).Length;
+        act();
+        return game.RunUntil(() => game.Received(action).Length > before, 300) ? game.Received(action)[before] : null;
     }
 
     static void CloseAll(GameFixture game)
@@ -109,14 +123,43 @@ public class EventTests
             Assert.EndsWith(" 12", dlg.tabLabels[4].text);
 
             // The stage ranking: asked of the server, its rows listed under their stage.
-            int asked = game.Received("activity:getStepRank").Length;
-            dlg.OnViewRankHistoryBtClick();
-            Assert.True(game.RunUntil(() => game.Received("activity:getStepRank").Length > asked, 300));
+            Assert.NotNull(Sent(game, "activity:getStepRank", dlg.OnViewRankHistoryBtClick));
             game.RunFrames(5);
             TimeLimitActivityRankPopup popup = Object.FindObjectOfType<TimeLimitActivityRankPopup>();
             Assert.NotNull(popup);
             Assert.Equal(new[] { "1 [ASH] Lord Ash", "2 Player10001" }, popup.grid.GetComponentsInChildren<TimeLimitActivityRankItem>()
                 .Where(r => r.rank.text.Length > 0).Select(r => r.rank.text + " " + r.name.text).ToArray());
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void AnAchievementDoneIsClaimedAndItsRowMovesOnToTheGroupsNextStar()
+    {
+        LayRewardsAnimator();
+        LayArray(Resources.Load<GameObject>("Prefab/UI/Dialogs/Achievement/AchievementDlg").GetComponent<AchievementDlg>().itemPrefab.stars, "stars", 5);
+        try
+        {
+            // The player's farmer achievement (two farms) is complete: its row offers the claim.
+            AchievementDlg dlg = game.OpenDialog<AchievementDlg>("Achievement/AchievementDlg");
+            game.RunFrames(2);
+            AchievementItemRenderer row = Assert.Single(dlg.container.GetComponentsInChildren<AchievementItemRenderer>(), r => r.AchievementId != 0);
+            Assert.Equal(107201, row.AchievementId);
+            Assert.Equal("2/2", row.progressContent.text);
+            Assert.True(row.claim.gameObject.activeSelf);
+            Assert.Equal(0, row.stars.stars.Count(star => star.activeSelf));
+
+            Assert.Equal("107201", Sent(game, "Achievement:collectReward", () => row.SendMessage("OnClaimHandler"))["achievement_id"].ToString());
+            game.RunFrames(3);
+            // The reply gives the group's next achievement (four farms): the same row shows it, under way.
+            Assert.Null(DB.DBManager.inst.DB_Achievements.Get(107201));
+            Assert.Equal(107202, row.AchievementId);
+            Assert.Equal("2/4", row.progressContent.text);
+            Assert.False(row.claim.gameObject.activeSelf);
+            Assert.Equal(1, row.stars.stars.Count(star => star.activeSelf));
         }
         finally
         {
