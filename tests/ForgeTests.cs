@@ -1,0 +1,107 @@
+// Jobs 9-11: the forge with equipment and gems, the wishing well, and building glory, decorations and
+// rural blocks; opened as the player opens them, from the city's buildings.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class ForgeTests
+{
+    const string Buildings = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/";
+    readonly GameFixture game;
+
+    public ForgeTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    /// <summary>Taps the building, then the button of its touch circle showing that icon.</summary>
+    void TapBuildingButton(string building, string icon)
+    {
+        Assert.True(game.Click(Buildings + building));
+        string circle = Buildings + building + "/CityTouchCircle(Clone)";
+        string button = game.Screen(circle).Split('\n').Select(l => l.Split(" | ")[0]).First(p => p.EndsWith("/" + icon));
+        Assert.True(game.Click(button.Substring(0, button.LastIndexOf('/'))));
+        game.RunFrames(2);
+    }
+
+    /// <summary>Calls the handler a prefab's button calls (the loop's `send`), then runs frames until the
+    /// server took that action; its params.</summary>
+    System.Text.Json.Nodes.JsonObject Send(GameObject target, string method, string action)
+    {
+        int before = game.Received(action).Length;
+        EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null);
+        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
+        game.RunFrames(2);
+        return game.Received(action).Last();
+    }
+
+    static void BackToCity(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        BuildingController.UnselectBuilding();
+        game.RunFrames(2);
+    }
+
+    /// <summary>What the popup's prefab holds in the editor and its blank placeholder lacks: the item
+    /// renderer of each wish under the grid, and the animation shown after a wish.</summary>
+    static void LayWishWellPopup()
+    {
+        const string prefab = "Prefab/UI/Popups/WishWell/WishWellPopup";
+        WishWellPopup popup = Resources.Load<GameObject>(prefab).GetComponent<WishWellPopup>();
+        if (popup.m_WishWellItems.Length > 0) return;
+        new GameObject("food").transform.parent = popup.m_Grid.transform;
+        var food = (WishWellItemRenderer)Prefabs.Lay(prefab, "m_Grid/food", typeof(WishWellItemRenderer));
+        food.m_Type = "food";
+        popup.m_WishWellItems = new[] { food };
+        Prefabs.Lay(prefab, "m_AnimControlPrefab", typeof(WishWellAnimController));
+    }
+
+    [Fact]
+    public void TheWishingWellShowsItsYieldsAndGrantsAWishForGold()
+    {
+        try
+        {
+            TapBuildingButton("wish_well", "icon_city_info");
+            var info = UnityEngine.Object.FindObjectOfType<WishWellBuildingInfoDlg>();
+            Assert.Equal(new[] { "1000", "1000", "250", "100", "3" },
+                new[] { info.valueLabel1, info.valueLabel2, info.valueLabel3, info.valueLabel4, info.valueLabel5 }.Select(l => l.text));
+            // The well's other info dialog, with the well still selected.
+            var more = game.OpenDialog<BuildingInfoWishWellDialog>("BuildingInfo/BuildingInfoWishWellDialog");
+            Assert.Equal("1/30", more.m_Level.text);
+            Assert.EndsWith(": 250", more.m_Ore.text);
+            Assert.EndsWith(": 3", more.m_Gem.text);
+            BackToCity(game);
+
+            TapBuildingButton("wish_well", "icon_wish_well");
+            game.RunFrames(5);
+            var popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
+            Assert.NotNull(popup);
+            LayWishWellPopup();
+            BackToCity(game);
+            TapBuildingButton("wish_well", "icon_wish_well");
+            game.RunFrames(5);
+            popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
+            WishWellItemRenderer food = popup.m_WishWellItems[0];
+            Assert.True(food.gameObject.activeInHierarchy);
+            Assert.Equal("1,000", food.m_Count.text);
+            Assert.Equal("5", food.m_Price.text);
+
+            Assert.Equal("food", (string)Send(food.gameObject, "OnItemClicked", "Wishing:wish")["type"]);
+            game.RunFrames(5);
+            // The second gold wish of food costs the table's second price; the wish shows its double gain.
+            Assert.Equal("10", food.m_Price.text);
+            var anim = popup.m_RootNode.GetComponentInChildren<WishWellAnimController>();
+            Assert.Equal("2,000", anim.m_Quantity.text);
+            Assert.Equal("x2", anim.m_Critical.text);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+}
