@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
@@ -26,17 +27,6 @@ public class ForgeTests
         string button = game.Screen(circle).Split('\n').Select(l => l.Split(" | ")[0]).First(p => p.EndsWith("/" + icon));
         Assert.True(game.Click(button.Substring(0, button.LastIndexOf('/'))));
         game.RunFrames(2);
-    }
-
-    /// <summary>Calls the handler a prefab's button calls (the loop's `send`), then runs frames until the
-    /// server took that action; its params.</summary>
-    System.Text.Json.Nodes.JsonObject Send(GameObject target, string method, string action)
-    {
-        int before = game.Received(action).Length;
-        EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null);
-        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
-        game.RunFrames(2);
-        return game.Received(action).Last();
     }
 
     static void BackToCity(GameFixture game)
@@ -91,7 +81,7 @@ public class ForgeTests
             Assert.Equal("1,000", food.m_Count.text);
             Assert.Equal("5", food.m_Price.text);
 
-            Assert.Equal("food", (string)Send(food.gameObject, "OnItemClicked", "Wishing:wish")["type"]);
+            Assert.Equal("food", (string)PrefabParts.Send(game, food.gameObject, "OnItemClicked", "Wishing:wish")["type"]);
             game.RunFrames(5);
             // The second gold wish of food costs the table's second price; the wish shows its double gain.
             Assert.Equal("10", food.m_Price.text);
@@ -103,5 +93,45 @@ public class ForgeTests
         {
             BackToCity(game);
         }
+    }
+}
+
+/// <summary>What a prefab holds in the editor and its blank placeholder (Prefabs.Lay) lacks, laid by the
+/// tests of ForgeTests and ShopTests before the prefab is first opened.</summary>
+static class PrefabParts
+{
+    /// <summary>The script on the object at childPath ("" for the prefab's own) of the prefab.</summary>
+    public static T Script<T>(string prefab, string childPath = "") where T : Component
+    {
+        return (T)Prefabs.Lay(prefab, childPath, typeof(T));
+    }
+
+    /// <summary>Fills the empty array field of the script of type owner at ownerPath with count blank
+    /// children carrying the element type (named field + index).</summary>
+    public static void Array(string prefab, string ownerPath, Type owner, string field, int count)
+    {
+        Component script = Prefabs.Lay(prefab, ownerPath, owner);
+        FieldInfo f = owner.GetField(field);
+        if (((System.Array)f.GetValue(script)).Length > 0) return;
+        Type element = f.FieldType.GetElementType();
+        System.Array parts = System.Array.CreateInstance(element, count);
+        for (int i = 0; i < count; i++)
+        {
+            new GameObject(field + i).transform.SetParent(script.transform, false);
+            string path = (ownerPath.Length > 0 ? ownerPath + "/" : "") + field + i;
+            parts.SetValue(element == typeof(GameObject) ? (object)script.transform.Find(field + i).gameObject : Prefabs.Lay(prefab, path, element), i);
+        }
+        f.SetValue(script, parts);
+    }
+
+    /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's
+    /// `send`), then runs frames until the server took that action; its params.</summary>
+    public static System.Text.Json.Nodes.JsonObject Send(GameFixture game, GameObject target, string method, string action)
+    {
+        int before = game.Received(action).Length;
+        EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null);
+        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
+        game.RunFrames(2);
+        return game.Received(action).Last();
     }
 }

@@ -1,0 +1,78 @@
+// Jobs 12-15: the inventory and the use of items, the item stores, the in-app store and its packages
+// (payments answer unpaid), and VIP.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class ShopTests
+{
+    readonly GameFixture game;
+
+    public ShopTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    static void BackToCity(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    /// <summary>Taps the button and runs frames until the server took that action; its params.</summary>
+    System.Text.Json.Nodes.JsonObject ClickUntilReceived(Component button, string action)
+    {
+        int before = game.Received(action).Length;
+        Assert.True(game.Click(EngineLoop.PathOf(button.gameObject)), "nothing took the tap");
+        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
+        game.RunFrames(2);
+        return game.Received(action).Last();
+    }
+
+    [Fact]
+    public void VipShowsThePointsToTheNextLevelAndUsesAVipPointItem()
+    {
+        try
+        {
+            PrefabParts.Script<VIPLevelUIEntry>("Prefab/UI/Dialogs/VIP/VIPDlg", "vipLevelTemplate");
+            PrefabParts.Script<VIPStatEntry>("Prefab/UI/Dialogs/VIP/VIPDlg", "statBonusTemplate");
+            var vip = game.OpenDialog<VIPDlg>("VIP/VIPDlg");
+            Assert.Equal("0 / 100", vip.xpProgressLabel.text);
+            Assert.Equal("1", vip.streakCount.text);
+
+            var points = game.OpenDialog<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
+            game.RunFrames(2);
+            VIPListItem row = points.items[0];
+            Assert.Equal("x2", row.ownNum.text);
+            Assert.True(row.useBtn.gameObject.activeInHierarchy);
+            Assert.False(row.buyBtn.gameObject.activeInHierarchy);
+            Assert.True(game.Click(EngineLoop.PathOf(row.useBtn.gameObject)));
+            var popup = UnityEngine.Object.FindObjectOfType<ItemUseOrBuyPopup>();
+            var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
+            Assert.Equal(102001, (int)used["item_id"]);
+            game.RunFrames(2);
+            // The server's answer closes the popup (its toast shown).
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>(), p => p.gameObject.activeInHierarchy);
+
+            // A VIP time item not owned is bought and used at its shop price.
+            var times = game.OpenDialog<VIPItemsDlg>("VIP/VIPItemsDlg");
+            game.RunFrames(2);
+            row = times.items[0];
+            Assert.Equal("x0", row.ownNum.text);
+            Assert.Equal("200", row.itemPrice.text);
+            Assert.True(game.Click(EngineLoop.PathOf(row.buyBtn.gameObject)));
+            popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyAndUseItem", "Item:buyAndUseConsumableGoods");
+            Assert.Equal(102102, (int)bought["goods_id"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+}
