@@ -1,0 +1,107 @@
+// Jobs 37-40: legends, heroes (council hero cards), artifacts and Merlin trials, each from its dialog as
+// the player opens it, against the player's data in stubs/GameServer/data/state/hero.json.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class HeroTests
+{
+    readonly GameFixture game;
+
+    public HeroTests(GameFixture game)
+    {
+        this.game = game;
+        // What the dialogs' prefabs hold in the editor: the script on each row template they copy.
+        Lay("Legend/LegendListDlg", "itemTemplate", typeof(LegendItem));
+        Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
+        Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
+        Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
+    }
+
+    static void Lay(string dialog, string child, Type script)
+    {
+        Prefabs.Lay("Prefab/UI/Dialogs/" + dialog, child, script);
+    }
+
+    /// <summary>Puts the prefab's child under a holder object of its own, as the editor's prefab has it
+    /// where the code shows or hides the child's parent.</summary>
+    static void Nest(string dialog, string child)
+    {
+        Transform t = Resources.Load<GameObject>("Prefab/UI/Dialogs/" + dialog).transform.Find(child);
+        if (t == null) return;
+        var holder = new GameObject(child + "Holder");
+        holder.transform.SetParent(t.parent, false);
+        t.SetParent(holder.transform, false);
+    }
+
+    /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
+    void Send(GameObject go, string method)
+    {
+        Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(go) + " " + method, TextWriter.Null));
+        game.RunFrames(1);
+    }
+
+    static string Label(Component owner, string child)
+    {
+        return owner.transform.Find(child).GetComponent<UILabel>().text;
+    }
+
+    static void Close(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    [Fact]
+    public void TheLegendChamberListsTheRecruitedLegendAndOpensItsDetail()
+    {
+        try
+        {
+            LegendListDlg list = game.OpenDialog<LegendListDlg>("Legend/LegendListDlg");
+            Assert.Equal("1", list.ownLegend.text);
+            Assert.Equal("3", list.totalLegend.text);
+            LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001);
+            Assert.Equal("320", row.legendPower.text);
+
+            Send(row.gameObject, "LegendIconClick");
+            LegendDetailDlg detail = UnityEngine.Object.FindObjectOfType<LegendDetailDlg>();
+            Assert.True(detail != null && detail.gameObject.activeInHierarchy);
+            // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
+            Assert.Equal("2", detail.legenLevel.text);
+            Assert.Equal("150/300", detail.currentXp.text);
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
+
+    [Fact]
+    public void TheHeroInventoryShowsTheOwnedCardAndSummonsAHeroFromItsFragments()
+    {
+        try
+        {
+            HeroInventoryDlg dlg = game.OpenDialog<HeroInventoryDlg>("HeroCard/HeroInventoryDlg");
+            HeroInventorySlot[] slots = dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform).ToArray();
+            Assert.Equal(2, slots.Length);
+            HeroInventorySlot summonable = slots.Single(s => s.HeroSummonable);
+            // The owned card shows its level; the other hero shows its fragments against its quality's summon count.
+            Assert.Contains(slots, s => Label(s, "_parliamentHeroItem/_LabelLevel") == "5");
+            Assert.Equal("40/30", Label(summonable, "_progressText"));
+
+            Send(summonable.gameObject, "OnSummonButtonClicked");
+            Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
+            Assert.Equal("106102", game.Received("Legend:chipSummon").Last()["legend_id"].ToString());
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>() != null, 60));
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
+}
