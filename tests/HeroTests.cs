@@ -104,4 +104,30 @@ public class HeroTests
             Close(game);
         }
     }
+
+    [Fact]
+    public void TheArtifactSlotListsTheKingdomsArtifactAndEquipsIt()
+    {
+        try
+        {
+            var dlg = game.OpenDialog<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, new PlayerArtifactDialog.Parameter { ArtifactSlotIndex = 1 });
+            ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
+            Assert.Equal(106201, item.ArtifactData.ArtifactId);
+
+            Send(item.gameObject, "OnButtonClicked");
+            GameObject use = dlg.transform.Find("_buttonUse").gameObject;
+            Assert.True(use.activeSelf);
+            Send(dlg.gameObject, "OnButtonUseClicked");
+            Assert.True(game.RunUntil(() => game.Received("Artifact:equip").Length > 0, 60));
+            Assert.Equal("106201", game.Received("Artifact:equip").Last()["artifact_id"].ToString());
+            // The reply puts the artifact in the hero's slot 1: the dialog offers to remove it.
+            Assert.True(game.RunUntil(() => dlg.transform.Find("_buttonRemove").gameObject.activeSelf, 60));
+            Assert.Equal(106201, PlayerData.inst.heroData.GetArtifactBySlotIndex(1).ArtifactId);
+            Assert.False(use.activeSelf);
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
 }
