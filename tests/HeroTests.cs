@@ -19,6 +19,9 @@ public class HeroTests
         Lay("Legend/LegendListDlg", "itemTemplate", typeof(LegendItem));
         Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
+        Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
+        Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
+        Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
     }
 
@@ -124,6 +127,38 @@ public class HeroTests
             Assert.True(game.RunUntil(() => dlg.transform.Find("_buttonRemove").gameObject.activeSelf, 60));
             Assert.Equal(106201, PlayerData.inst.heroData.GetArtifactBySlotIndex(1).ArtifactId);
             Assert.False(use.activeSelf);
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
+
+    [Fact]
+    public void MerlinsTrialsShowTheWeekAndTheExchangeStoreBuysWithMerlinCoins()
+    {
+        try
+        {
+            var dlg = game.OpenDialog<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
+            // Merlin:getStatus: day 0 is on, one battle of it done and its daily chest waiting.
+            Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
+            MerlinTrialElement today = dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0];
+            Assert.True(today._dailyChest.activeSelf);
+            Assert.False(today._maskGO.activeSelf);
+            Assert.Equal(1, MerlinTrialsHelper.inst.GetCompleteNumbers(0));
+            Assert.Equal("500", dlg._merlinCoinValue.text);
+
+            Send(dlg.gameObject, "OnRedeemClick");
+            var store = UnityEngine.Object.FindObjectOfType<MerlinExchangeStoreDlg>();
+            MerlinExchangeSlot[] slots = store.GetComponentsInChildren<MerlinExchangeSlot>().Where(s => s.transform.parent != store.transform).ToArray();
+            Assert.Equal(2, slots.Length);
+            Send(slots[0].gameObject, "OnExchangePressed");
+            var popup = UnityEngine.Object.FindObjectOfType<MerlinExchangePopup>();
+            Assert.NotNull(popup);
+            Send(popup.gameObject, "OnExchangePressed");
+            Assert.True(game.RunUntil(() => game.Received("Merlin:buy").Length > 0, 60));
+            Assert.Equal("91701", game.Received("Merlin:buy").Last()["shopId"].ToString());
+            Assert.True(game.RunUntil(() => Label(store, "_labelMerlinCoinCount") == "450", 60));
         }
         finally
         {
