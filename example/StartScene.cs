@@ -63,10 +63,20 @@ public static class StartScene
         // The UI's city and tile cameras are cameras; CityCamera drags and pinches with its recognizers.
         foreach (Type t in new[] { typeof(Camera), typeof(DragRecognizer), typeof(PinchRecognizer) })
             Prefabs.Lay("UIManager", "cityCamera", t);
-        Prefabs.Lay("UIManager", "tileCamera", typeof(Camera));
+        // The tile camera looks at the map plane (z = 0) straight on, orthographic, from in front of it; taps on it select tiles.
+        var tileCamera = (Camera)Prefabs.Lay("UIManager", "tileCamera", typeof(Camera));
+        tileCamera.orthographic = true;
+        tileCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
+        Prefabs.Lay("UIManager", "tileCamera", typeof(TapRecognizer));
         // The HUD's build queue icons play their states on their animators.
         Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/normal", typeof(Animator));
         Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/addition", typeof(Animator));
+        // The kingdom map's root carries its controller (PVPSystem takes it from the root).
+        Prefabs.Lay("Prefab/Kingdom/PVPSystem", "", Script("PVPController"));
+        // The HUD's city marker on the map holds its two arrows: to the right, then to the left.
+        LayArray("Prefab/UI/HUD/PublicHUD", "CityLocationMarker", typeof(DistanceMarker), "m_Arrow", 2);
+        // A bookmark's three kinds to pick from.
+        LayArray("Prefab/UI/Popups/Bookmark/BookmarkCreatePopup", "", typeof(BookmarkCreatePopup), "m_Toggles", 3);
         // The city's building prefabs carry their controllers (whose level flag goes under mLevelNr), of
         // the kind CitadelSystem gives a building of that type.
         foreach (string building in new[] {
@@ -83,6 +93,23 @@ public static class StartScene
             string[] part = building.Split(':');
             Prefabs.Lay("Prefab/City/CityMapPrefabs", part[0], Script(part.Length > 1 ? part[1] : "BuildingControllerNew"));
         }
+    }
+
+    /// <summary>
+    /// Lays the script on the prefab's object at path and fills its array field with count blank
+    /// children ("field0", ...) carrying the array's element script, as the prefab in the editor holds them.
+    /// </summary>
+    static void LayArray(string prefab, string path, Type script, string field, int count)
+    {
+        Component owner = Prefabs.Lay(prefab, path, script);
+        FieldInfo f = script.GetField(field);
+        Array items = Array.CreateInstance(f.FieldType.GetElementType(), count);
+        for (int i = 0; i < count; i++)
+        {
+            new GameObject(field + i).transform.SetParent(owner.transform, false);
+            items.SetValue(Prefabs.Lay(prefab, (path.Length > 0 ? path + "/" : "") + field + i, f.FieldType.GetElementType()), i);
+        }
+        f.SetValue(owner, items);
     }
 
     /// <summary>The game's script of that class name, or null while it is not built.</summary>

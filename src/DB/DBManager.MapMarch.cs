@@ -1,3 +1,5 @@
+using System.Collections;
+
 namespace DB
 {
     /// <summary>
@@ -47,6 +49,28 @@ namespace DB
             RegisterTable(BookmarkDB.KEY, DB_Bookmark.UpdateDatas, DB_Bookmark.RemoveDatas);
             DB_UserBenefitParam = new UserBenefitParamDB();
             RegisterTable(UserBenefitParamDB.KEY, DB_UserBenefitParam.UpdateDatas);
+        }
+
+        /// <summary>
+        /// Rows of "kingdom_map" ({"world_id", "map_x", "map_y", "owner_id", "city_id", "resource_type", ...}):
+        /// each goes to its tile on the map shown, when that tile's block is loaded.
+        /// </summary>
+        void UpdateTiles(object orgDatas, long updateTime)
+        {
+            ArrayList list = orgDatas as ArrayList;
+            if (list == null || !PVPSystem.Instance.IsAvailable)
+                return;
+            DynamicMapData mapData = GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PitMode ? PitMapData.MapData : PVPMapData.MapData;
+            for (int i = 0; i < list.Count; i++)
+            {
+                Hashtable row = list[i] as Hashtable;
+                Coordinate location = new Coordinate();
+                if (row == null || !location.Decode(row[CityData.Params.WORLD_ID], row[CityData.Params.MAP_X], row[CityData.Params.MAP_Y]))
+                    continue;
+                TileData tile = mapData.GetTileAt(location);
+                if (tile != null)
+                    tile.UpdateServerData(row);
+            }
         }
     }
 }

@@ -54,6 +54,8 @@ namespace DB
             InitItemsShopTables();
             InitActivityTables();
             InitSocialTables();
+            // The kingdom map's tiles come last: they read the users and cities of the same reply.
+            RegisterTable(TileData.TILE_KEY, UpdateTiles);
         }
 
         public StatsDB DB_Stats { get; private set; }

@@ -91,11 +91,12 @@ public class UICamera : MonoBehaviour
 		return false;
 	}
 
-	/// <summary>A finger's touch, or null when that finger is not down.</summary>
+	/// <summary>A finger's touch; as NGUI does, one is made for a finger not seen yet (touching nothing).</summary>
 	public static MouseOrTouch GetTouch(int id)
 	{
 		MouseOrTouch t;
-		return mTouches.TryGetValue(id, out t) ? t : null;
+		if (!mTouches.TryGetValue(id, out t)) mTouches[id] = t = new MouseOrTouch();
+		return t;
 	}
 
 	/// <summary>A mouse button's state (0 left, 1 right, 2 middle).</summary>

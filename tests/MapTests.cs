@@ -1,0 +1,102 @@
+// Jobs 16-20, the world: the kingdom map (tiles, their circle, search by coordinates, bookmarks, mini map),
+// marches, rallies and war, scouting and reports, teleport. Each test that goes to the map comes back to
+// the city before it ends.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class MapTests
+{
+    const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
+    readonly GameFixture game;
+
+    public MapTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    /// <summary>The HUD's map button (wired to PublicHUD.OnKingdomMapBtnPressed in its prefab), then
+    /// frames until the map's blocks came in.</summary>
+    void EnterKingdom()
+    {
+        Assert.True(UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", Console.Out) == null);
+        Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+            && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    /// <summary>Closes what is open and takes the map button back to the city.</summary>
+    void BackToCity()
+    {
+        UI.UIManager.inst.CloseKingdomTouchCircle();
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+            UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", Console.Out);
+        Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
+    }
+
+    /// <summary>A tap on the screen's centre, where the map looks.</summary>
+    void TapCentre()
+    {
+        FingerGestures.Tap(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+        game.RunFrames(2);
+    }
+
+    /// <summary>Clears the input and types into it as the player does.</summary>
+    static void Type(UIInput input, string text)
+    {
+        input.value = "";
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("type " + UnityEngine.Headless.EngineLoop.PathOf(input.gameObject) + " " + text, Console.Out));
+    }
+
+    [Fact]
+    public void TheKingdomMapGoesToSearchedCoordinatesAndBookmarksTheTile()
+    {
+        try
+        {
+            EnterKingdom();
+            PublicHUD hud = UI.UIManager.inst.publicHUD;
+            Assert.True(hud.mKingdomPart.activeInHierarchy);
+            Assert.Equal("K: 1 X: 100 Y: 100", hud.mKingdomCoordinate.text);
+            Assert.NotEmpty(game.Received("Map:enterKingdomBlock"));
+            TileData city = PVPMapData.MapData.GetTileAt(1, 100, 100);
+            Assert.Equal(TileType.City, city.TileType);
+            Assert.Equal("Player10001", city.OwnerName);
+
+            var search = game.OpenDialog<PopupSearchCoordinates>("PopupSearchCoordinates");
+            Assert.Equal("100", search.XInput.value);
+            Type(search.XInput, "98");
+            search.OnXInputChanged();
+            Type(search.YInput, "102");
+            search.OnYInputChanged();
+            search.OnGotoButtonPressed();
+            game.RunFrames(3);
+            Assert.Equal("K: 1 X: 98 Y: 102", hud.mKingdomCoordinate.text);
+
+            TapCentre();
+            Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
+            Assert.Equal(TileType.Resource1, KingdomTouchCircle.Instance.Para.tData.TileType);
+            KingdomTouchCircle.Instance.OnBookmarkButtonPressed();
+            game.RunFrames(2);
+            var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
+            Assert.Equal("98", create.m_X.text);
+            Type(create.m_Input, "Farm");
+            create.m_Toggles[1].Set(true);
+            create.OnToggleChanged();
+            create.OnCreatePressed();
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 98, 102)) != null));
+            var sent = game.Received("Player:addBookmark").Last();
+            Assert.Equal("Farm", (string)sent["name"]);
+            Assert.Equal(98, (int)sent["x"]);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+}
