@@ -364,7 +364,7 @@ public class ClientMailStorage : IMailStorage
         Utils.SerializeString(SanitizeString(mailEntry.subject), builder);
         string filteredSubjectString = builder.ToString();
 
-		var status = mailEntry.status;
+		var status = (int)mailEntry.status;
 		string updateQuery = string.Empty;
 		if (insert)
 		{

@@ -1,0 +1,170 @@
+// Jobs 32-34, social: chat (rooms, channels, sending and receiving), mail (writing, reading) and the
+// leaderboards, from their dialogs as the player opens them, against the server stand-in.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class SocialTests
+{
+    readonly GameFixture game;
+
+    public SocialTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    [Fact]
+    public void TheRealmChatSendsWhatThePlayerTypesAndShowsIt()
+    {
+        try
+        {
+            var dlg = game.OpenDialog<Chat.ChatDlg>("ChatDlg", new Chat.ChatDlg.Parameter { channelType = Chat.ChatDlg.Parameter.ChannelType.kingdom });
+            Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
+            Assert.Same(realm, dlg.chatScrollView.channel);
+
+            Assert.True(Parts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
+            game.RunFrames(2);
+            Parts.Send(dlg.gameObject, "OnSendClick");
+            game.RunFrames(5);
+
+            Assert.Equal("hello realm", realm.messages.Last().chatText);
+            Assert.Equal(PlayerData.inst.userData.userName, realm.messages.Last().senderName);
+            Assert.Equal("", dlg.inputContainer.normalInput.value);
+        }
+        finally
+        {
+            Parts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void AMailToAPlayerGoesToTheUidTheServerNamesForHim()
+    {
+        Parts.Lay("Prefab/UI/Dialogs/Mail/MailComposeDlg", "recipientEntry/inputLabel", typeof(BoxCollider));
+        Parts.Nest("Prefab/UI/Dialogs/Mail/MailComposeDlg", "selectItemTexture", "itemFrame");
+        var prefab = Resources.Load<GameObject>("Prefab/UI/Dialogs/Mail/MailComposeDlg").GetComponent<MailComposeDlg>();
+        prefab.mailContentInputLabel.label = prefab.contentLabel;
+        try
+        {
+            var param = new MailComposeDlg.Parameter();
+            param.recipents.Add("Friend104001");
+            var dlg = game.OpenDialog<MailComposeDlg>("Mail/MailComposeDlg", param);
+            Assert.Equal("Friend104001", dlg.recipientParent.GetComponentsInChildren<RecipientEntry>().Last().recipient.text);
+
+            Assert.True(Parts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
+            game.RunFrames(2);
+            int before = game.Received("Mail:sendMail").Length;
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject)));
+
+            Assert.True(game.RunUntil(() => game.Received("Mail:sendMail").Length > before, 300));
+            Assert.Equal("Friend104001", (string)game.Received("Mail:validateRecipient").Last()["names"][0]);
+            var sent = game.Received("Mail:sendMail").Last();
+            Assert.Equal(104001, (long)sent["to_uids"][0]);
+            Assert.Equal("see you at the wonder", (string)sent["content"]);
+            // The reply's mail is kept, and the dialog goes back.
+            Assert.True(game.RunUntil(() => PlayerData.inst.mail.mailsById.ContainsKey(104501), 100));
+            Assert.True(game.RunUntil(() => dlg == null, 10));
+        }
+        finally
+        {
+            Parts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void TheLeaderboardShowsEachCategorysLeaderAndOpensItsList()
+    {
+        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "", typeof(RankBoardDlg));
+        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "leftBar/bar", typeof(UITexture));
+        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "itemTemplate", typeof(RankEntranceItem));
+        Parts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
+        try
+        {
+            var dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom });
+            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard"));
+            game.RunFrames(3);
+
+            RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
+            Assert.Equal(RankEntranceItem.CATEGORY_MAX, rows.Length);
+            Assert.Equal("[LNS]Lions", rows[RankEntranceItem.CATEGORY_ALLIANCE_POWER].nameText.text);
+            Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
+            Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
+
+            rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked();
+            var list = game.RunUntilReceived("Player:loadUserLeaderboard");
+            Assert.Equal("power", (string)list["category"]);
+        }
+        finally
+        {
+            Parts.Done(game);
+        }
+    }
+}
+
+/// <summary>
+/// What the tests of this part share: the parts of the prefabs their dialogs hold in the editor that
+/// the blank placeholders lack, typing and handler calls as the loop's commands do them, and the
+/// clean-up back to the city.
+/// </summary>
+static class Parts
+{
+    /// <summary>Gives the object at that path in the prefab (made if missing) the component.</summary>
+    public static Component Lay(string prefab, string path, Type component)
+    {
+        Transform at = Resources.Load<GameObject>(prefab).transform;
+        if (path.Length > 0)
+            foreach (string name in path.Split('/'))
+            {
+                Transform child = at.Find(name);
+                if (child == null)
+                {
+                    child = new GameObject(name).transform;
+                    child.SetParent(at, false);
+                }
+                at = child;
+            }
+        return Prefabs.Lay(prefab, path, component);
+    }
+
+    /// <summary>Puts the prefab's child under a new child of that name, where the editor's prefab nests it.</summary>
+    public static void Nest(string prefab, string child, string parent)
+    {
+        Transform root = Resources.Load<GameObject>(prefab).transform;
+        Transform c = root.Find(child);
+        if (c == null) return;
+        var p = new GameObject(parent).transform;
+        p.SetParent(root, false);
+        c.SetParent(p, false);
+    }
+
+    public static bool Type(GameObject input, string text)
+    {
+        return EngineLoop.Execute("type " + EngineLoop.PathOf(input) + " " + text, TextWriter.Null) == null;
+    }
+
+    public static void Send(GameObject go, string method, string arg = null)
+    {
+        string error = EngineLoop.Execute("send " + EngineLoop.PathOf(go) + " " + method + (arg != null ? " " + arg : ""), TextWriter.Null);
+        Assert.Null(error);
+        EngineLoop.RunFrame();
+    }
+
+    /// <summary>Back in the city, no dialog or popup open.</summary>
+    public static void Done(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+        {
+            GameEngine.Instance.CurrentGameMode = GameEngine.GameMode.CityMode;
+            game.RunUntil(GameFixture.InCity, 600);
+        }
+    }
+}
+
