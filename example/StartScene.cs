@@ -77,6 +77,10 @@ public static class StartScene
         LayArray("Prefab/UI/HUD/PublicHUD", "CityLocationMarker", typeof(DistanceMarker), "m_Arrow", 2);
         // A bookmark's three kinds to pick from.
         LayArray("Prefab/UI/Popups/Bookmark/BookmarkCreatePopup", "", typeof(BookmarkCreatePopup), "m_Toggles", 3);
+        // The city's parade ground shows its troops on its 31 slots (ParadeGroundManager.PARADE_GROUND_SLOT_COUNT).
+        Prefabs.LayArray(Prefabs.Lay("Prefab/City/CitadelSystem", "paradeGroundManager", Script("ParadeGroundManager")), "slots", 31);
+        foreach (string soldier in new[] { "InfantryParadeGround", "Ranged", "Cavalry", "ArtyClose", "ArtyFar" })
+            Prefabs.Lay("Prefab/ParadeGround/" + soldier, "", typeof(SpriteRenderer));
         // The city's building prefabs carry their controllers (whose level flag goes under mLevelNr), of
         // the kind CitadelSystem gives a building of that type.
         foreach (string building in new[] {

@@ -85,8 +85,9 @@ public class SocialTests
         Parts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
         try
         {
+            int sent = game.Received("player:loadAllLeaderboard").Length;
             var dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom });
-            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard"));
+            Assert.True(game.RunUntil(() => game.Received("player:loadAllLeaderboard").Length > sent, 300));
             game.RunFrames(3);
 
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();

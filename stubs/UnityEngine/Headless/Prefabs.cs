@@ -22,5 +22,26 @@ namespace UnityEngine.Headless
             if (c != null) AssetStore.FillBlank(c, new System.Collections.Generic.HashSet<Type> { component }, 1);
             return c;
         }
+
+        /// <summary>
+        /// Fills the owner's serialized array field of components with that many blank children, each
+        /// holding the array's element component, as the prefab in the editor lists them.
+        /// </summary>
+        public static void LayArray(Component owner, string field, int count)
+        {
+            var f = owner == null ? null : owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (f == null || !(f.GetValue(owner) is Array held) || held.Length >= count) return;
+            Type element = f.FieldType.GetElementType();
+            Array items = Array.CreateInstance(element, count);
+            for (int i = 0; i < count; i++)
+            {
+                var child = new GameObject(field + i, true);
+                child.transform.SetParent(owner.transform, false);
+                Component c = child.AddComponent(element);
+                AssetStore.FillBlank(c, new System.Collections.Generic.HashSet<Type> { element }, 1);
+                items.SetValue(c, i);
+            }
+            f.SetValue(owner, items);
+        }
     }
 }
