@@ -64,6 +64,13 @@ public static class StartScene
         foreach (Type t in new[] { typeof(Camera), typeof(DragRecognizer), typeof(PinchRecognizer) })
             Prefabs.Lay("UIManager", "cityCamera", t);
         Prefabs.Lay("UIManager", "tileCamera", typeof(Camera));
+        // The UI's cameras are NGUI's event cameras, whose event masks the tutorial and building moves set.
+        foreach (string camera in new[] { "ui2DCamera", "ui2DOverlayCamera", "cityCamera", "tileCamera" })
+            Prefabs.Lay("UIManager", camera, typeof(UICamera));
+        // The toast rests hidden, its background too, until one shows.
+        Transform toast = Resources.Load<GameObject>("UIManager").transform.Find("toast");
+        toast.Find("background").gameObject.SetActive(false);
+        toast.gameObject.SetActive(false);
         // The HUD's build queue icons play their states on their animators.
         Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/normal", typeof(Animator));
         Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/addition", typeof(Animator));

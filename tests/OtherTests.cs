@@ -1,0 +1,85 @@
+// Jobs 46 (tutorial), 47 (notifications and toasts) and 48 (debug menu and console), through the game's own classes.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class OtherTests
+{
+    readonly GameFixture game;
+
+    public OtherTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    static void CloseAll(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    [Fact]
+    public void ChangingTheTapPreferenceShowsAToastThatGoesAfterItsSeconds()
+    {
+        bool before = SettingManager.Instance.IsPrioritySelectionOff;
+        try
+        {
+            SettingDlg settings = AccountTests.OpenSettings(game);
+            settings.OnViewSettingHandler();
+            settings.prioritySelectionOff.value = !before;
+            settings.OnPrioritySelection();
+            game.RunFrames(2);
+            Toast toast = UI.UIManager.inst.toast;
+            Assert.True(toast.gameObject.activeInHierarchy && toast.background.gameObject.activeSelf);
+            Assert.Equal(!before, SettingManager.Instance.IsPrioritySelectionOff);
+            // It fades in, stays four seconds and goes.
+            game.RunFrames(60);
+            Assert.True(toast.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => !toast.gameObject.activeSelf, 300));
+        }
+        finally
+        {
+            SettingManager.Instance.IsPrioritySelectionOff = before;
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void ATutorialStepTalksBlocksTheCityAndRecordsItsPipelineFinishedWhenTapped()
+    {
+        // What the tutorial prefab holds in the editor: its dialog script, and the NPC's talk box.
+        Prefabs.Lay("Prefab/UI/Dialogs/Tutorial/TutorialB", "", typeof(TutorialDialog));
+        Prefabs.Lay("Prefab/UI/Dialogs/Tutorial/TutorialB", "npcGroup", typeof(TalkMode));
+        TutorialManager tutorial = TutorialManager.Instance;
+        UICamera hudCamera = UI.UIManager.inst.ui2DCamera.GetComponent<UICamera>();
+        int hudMask = hudCamera.eventReceiverMask;
+        try
+        {
+            // The source's own pipeline "test" has one step, "testi", an NPC talk (mode 0).
+            tutorial.DataQueue = new List<TutorialData> { new TutorialData { name = "testi", mode = 0, npcText = "tutorial_talk" } };
+            tutorial.Startup();
+            game.RunFrames(2);
+            Assert.True(tutorial.IsRunning);
+            TutorialDialog dialog = tutorial.TutorialDialogObj;
+            Assert.True(dialog.npcGroup.activeInHierarchy);
+            Assert.False(dialog.clickGroup.activeSelf);
+            Assert.Equal(0, (int)hudCamera.eventReceiverMask);
+
+            int sent = game.Received("Player:setTutorial").Length;
+            dialog.OnNPCGroupClicked();
+            Assert.True(game.RunUntil(() => !tutorial.IsRunning, 300));
+            Assert.True(game.RunUntil(() => game.Received("Player:setTutorial").Length > sent, 300));
+            Assert.Equal("{\"test\":\"finished\"}", (string)game.Received("Player:setTutorial")[sent]["tutorial"]);
+            Assert.Equal(hudMask, (int)hudCamera.eventReceiverMask);
+            Assert.Null(tutorial.TutorialDialogObj);
+        }
+        finally
+        {
+            tutorial.Terminate();
+            CloseAll(game);
+        }
+    }
+}
