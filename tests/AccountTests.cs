@@ -1,4 +1,4 @@
-// Jobs 2 (settings and account) and 3 (player profile), from the city, through the game's own dialogs.
+// Jobs 2 (settings and account) and 3 (player profile: the profile, its portrait change), through the game's own dialogs.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -89,6 +89,48 @@ public class AccountTests
             settings.OnShowEquipment();
             Assert.True(game.RunUntil(() => game.Received("Player:setSetting").Length > before, 300));
             Assert.Equal(0, (int)game.Received("Player:setSetting").Last()["setting"]["1"]);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void ThePlayerPicksAnotherPortraitAndBuysTheChangeWithGold()
+    {
+        // What the portrait dialog's prefab holds in the editor: each gallery entry's render script, and
+        // the centring of the gallery inside the scroll view's panel.
+        const string path = "Prefab/UI/Dialogs/PlayerProfile/PlayerProfileChangePortraitDlg";
+        Prefabs.Lay("Prefab/UI/Dialogs/PlayerProfile/GalleryRender", "", typeof(PlayerProfilePortaitRender));
+        Prefabs.Lay(path, "scrollView", typeof(UIPanel));
+        Transform prefab = Resources.Load<GameObject>(path).transform;
+        if (prefab.Find("uiCenterOnChild") != null) prefab.Find("uiCenterOnChild").SetParent(prefab.Find("scrollView"), false);
+        try
+        {
+            // The profile's details open it; one entry a hero_profile row (portraits 1 and 2).
+            var dialog = game.OpenDialog<PlayerProfileChangePortraitDlg>("PlayerProfile/PlayerProfileChangePortraitDlg");
+            Assert.Equal(new[] { "1", "2" }, dialog.galleryGrid.GetComponentsInChildren<PlayerProfilePortaitRender>().Select(r => r.name).ToArray());
+            // The player holds no change item: buying one costs the shop item's 200 gold.
+            Assert.Equal("200", dialog.mGetAndUseBtnValue.text);
+            Assert.False(dialog.mGetAndUseBtn.isEnabled);
+
+            // The player swipes portrait 2 to the centre.
+            dialog.uiCenterOnChild.CenterOn(dialog.galleryGrid.transform.Find("2"));
+            game.RunFrames(60);
+            Assert.True(dialog.mGetAndUseBtn.isEnabled);
+            dialog.OnGetAndUseBtnPressed();
+            game.RunFrames(2);
+            var confirm = Object.FindObjectOfType<GoldConsumePopup>();
+            int sent = game.Received("Item:buyAndUseConsumableGoods").Length;
+            confirm.OnButtonClick();
+            Assert.True(game.RunUntil(() => game.Received("Item:buyAndUseConsumableGoods").Length > sent, 300));
+            var request = game.Received("Item:buyAndUseConsumableGoods")[sent];
+            Assert.Equal(100003, (int)request["goods_id"]);
+            Assert.Equal(2, (int)request["portrait"]);
+            // On the reply the dialog goes back, and the item's use is toasted.
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PlayerProfileChangePortraitDlg>() == null, 300));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
         }
         finally
         {
