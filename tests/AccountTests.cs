@@ -108,8 +108,20 @@ public class AccountTests
         if (prefab.Find("uiCenterOnChild") != null) prefab.Find("uiCenterOnChild").SetParent(prefab.Find("scrollView"), false);
         try
         {
-            // The profile's details open it; one entry a hero_profile row (portraits 1 and 2).
-            var dialog = game.OpenDialog<PlayerProfileChangePortraitDlg>("PlayerProfile/PlayerProfileChangePortraitDlg");
+            // The profile's more-info opens the details: one row a category's player_profile rows
+            // under its title, the kills from the player's profile reply.
+            int loads = game.Received("player:loadUserProfile").Length;
+            OpenProfile(game).OnMoreInfoClick();
+            Assert.True(game.RunUntil(() => game.Received("player:loadUserProfile").Length > loads, 300));
+            game.RunFrames(5);
+            var details = Object.FindObjectOfType<PlayerProfileDlgDetail>();
+            Assert.Equal(12, details.detailTableSelf.transform.childCount);
+            Assert.Equal("0", details.info.killValue.text);
+
+            // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
+            details.OnChangePortraitClick();
+            game.RunFrames(2);
+            var dialog = Object.FindObjectOfType<PlayerProfileChangePortraitDlg>();
             Assert.Equal(new[] { "1", "2" }, dialog.galleryGrid.GetComponentsInChildren<PlayerProfilePortaitRender>().Select(r => r.name).ToArray());
             // The player holds no change item: buying one costs the shop item's 200 gold.
             Assert.Equal("200", dialog.mGetAndUseBtnValue.text);
@@ -128,8 +140,9 @@ public class AccountTests
             var request = game.Received("Item:buyAndUseConsumableGoods")[sent];
             Assert.Equal(100003, (int)request["goods_id"]);
             Assert.Equal(2, (int)request["portrait"]);
-            // On the reply the dialog goes back, and the item's use is toasted.
+            // On the reply the dialog goes back to the details, and the item's use is toasted.
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PlayerProfileChangePortraitDlg>() == null, 300));
+            Assert.True(details.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
         }
         finally
