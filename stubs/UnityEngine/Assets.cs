@@ -249,7 +249,11 @@ namespace UnityEngine
             {
                 Type ft = f.FieldType;
                 object held = f.GetValue(owner);
-                if (held != null && !ft.IsValueType && ft.Assembly != typeof(Object).Assembly && Cloner.IsCustomSerializable(ft) && depth < PlaceholderDepth) FillBlank(held, under, path, depth + 1);
+                if (held != null && !ft.IsValueType && ft.Assembly != typeof(Object).Assembly && Cloner.IsCustomSerializable(ft))
+                {
+                    if (depth < PlaceholderDepth) FillBlank(held, under, path, depth + 1);
+                    continue;
+                }
                 bool isGo = ft == typeof(GameObject);
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
                 if (!isGo && !isComponent) continue;
