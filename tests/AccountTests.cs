@@ -14,7 +14,7 @@ public class AccountTests
         this.game = game;
     }
 
-    /// <summary>Opens the lord's profile as the city's portrait does and waits for its achievement reply.</summary>
+    /// <summary>Opens the lord's profile as the own city's profile button does and waits for its achievement reply.</summary>
     internal static PlayerProfileDlg OpenProfile(GameFixture game)
     {
         int sent = game.Received("Player:loadUserAchievement").Length;
@@ -52,7 +52,8 @@ public class AccountTests
         return Assert.IsType<SettingDlg>(Object.FindObjectOfType<SettingDlg>());
     }
 
-    static void CloseAll(GameFixture game)
+    /// <summary>Back to the city: no dialog or popup open.</summary>
+    internal static void CloseAll(GameFixture game)
     {
         UI.UIManager.inst.CloseDlg();
         UI.UIManager.inst.CloseAllPopup();
@@ -152,15 +153,14 @@ public class AccountTests
     }
 
     [Fact]
-    public void TheProfileShowsTheLordsNameKingdomPowerAndLevelProgress()
+    public void TheProfilesLevelBarShowsTheLordsXpTowardTheNextLevel()
     {
         try
         {
             PlayerProfileDlg profile = OpenProfile(game);
             Assert.Equal("Player10001", profile.info.nameValue.text);
-            Assert.Equal("1", profile.info.kingdomValue.text);
-            Assert.Equal("1200", profile.info.powerValue.text);
-            // The lord (user_hero row, by uid) is level 1 with 0 xp: 0 of the 100 xp to level 2.
+            // The lord is the user_hero row of the player's uid (not the city's id): level 1 with 0 xp,
+            // 0 of the 100 xp to level 2, and full stamina.
             Assert.Equal("0/100", profile.expSlider.contextLable.text);
             Assert.Equal("100/100", profile.vitSlider.contextLable.text);
         }

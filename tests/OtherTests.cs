@@ -14,13 +14,6 @@ public class OtherTests
         this.game = game;
     }
 
-    static void CloseAll(GameFixture game)
-    {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
-    }
-
     [Fact]
     public void ChangingTheTapPreferenceShowsAToastThatGoesAfterItsSeconds()
     {
@@ -43,7 +36,7 @@ public class OtherTests
         finally
         {
             SettingManager.Instance.IsPrioritySelectionOff = before;
-            CloseAll(game);
+            AccountTests.CloseAll(game);
         }
     }
 
@@ -79,7 +72,7 @@ public class OtherTests
         finally
         {
             tutorial.Terminate();
-            CloseAll(game);
+            AccountTests.CloseAll(game);
         }
     }
 
