@@ -15,13 +15,37 @@ public class OtherTests
     }
 
     [Fact]
-    public void ChangingTheTapPreferenceShowsAToastThatGoesAfterItsSeconds()
+    public void TappingABuildingsNotificationBringsThePlayerToThatBuilding()
+    {
+        // What the hint prefab holds in the editor: its script.
+        Prefabs.Lay("Prefab/City/Hint", "", typeof(HintPrefab));
+        try
+        {
+            // The device hands the game the tapped notification (a building finished: farm 30004).
+            GameEngine.Instance.ReceiveLocalNotificaitonData(
+                "{\"notification_id\":\"build_finish\",\"data\":{\"classname\":\"LPFocusSpecificBuilding\",\"id\":\"30004\",\"buildingType\":\"farm\"}}");
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<HintPrefab>() != null, 60));
+            Transform farm = CitadelSystem.inst.GetBuildControllerFromBuildingID(30004).transform;
+            Assert.Same(farm, Object.FindObjectOfType<HintPrefab>().transform.parent);
+        }
+        finally
+        {
+            // Gone as when the player drags the city away.
+            LinkerHub.Instance.DisposeHintAnyway();
+            UI.UIManager.inst.cityCamera.PopArg();
+            AccountTests.CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void AToastShowsOnlyWhenNoneIsShowingAndGoesAfterItsSeconds()
     {
         bool before = SettingManager.Instance.IsPrioritySelectionOff;
         try
         {
             SettingDlg settings = AccountTests.OpenSettings(game);
             settings.OnViewSettingHandler();
+            // The toast rests hidden: the settings change shows it.
             settings.prioritySelectionOff.value = !before;
             settings.OnPrioritySelection();
             game.RunFrames(2);
