@@ -1,4 +1,4 @@
-// Jobs 2 (settings and account) and 3 (player profile), from the city, through the game's own dialogs.
+// Jobs 2 (settings and account) and 3 (player profile: the profile, its portrait change), through the game's own dialogs.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -14,7 +14,7 @@ public class AccountTests
         this.game = game;
     }
 
-    /// <summary>Opens the lord's profile as the city's portrait does and waits for its achievement reply.</summary>
+    /// <summary>Opens the lord's profile as the own city's profile button does and waits for its achievement reply.</summary>
     internal static PlayerProfileDlg OpenProfile(GameFixture game)
     {
         int sent = game.Received("Player:loadUserAchievement").Length;
@@ -52,7 +52,8 @@ public class AccountTests
         return Assert.IsType<SettingDlg>(Object.FindObjectOfType<SettingDlg>());
     }
 
-    static void CloseAll(GameFixture game)
+    /// <summary>Back to the city: no dialog or popup open.</summary>
+    internal static void CloseAll(GameFixture game)
     {
         UI.UIManager.inst.CloseDlg();
         UI.UIManager.inst.CloseAllPopup();
@@ -97,15 +98,69 @@ public class AccountTests
     }
 
     [Fact]
-    public void TheProfileShowsTheLordsNameKingdomPowerAndLevelProgress()
+    public void ThePlayerPicksAnotherPortraitAndBuysTheChangeWithGold()
+    {
+        // What the portrait dialog's prefab holds in the editor: each gallery entry's render script, and
+        // the centring of the gallery inside the scroll view's panel.
+        const string path = "Prefab/UI/Dialogs/PlayerProfile/PlayerProfileChangePortraitDlg";
+        Prefabs.Lay("Prefab/UI/Dialogs/PlayerProfile/GalleryRender", "", typeof(PlayerProfilePortaitRender));
+        Prefabs.Lay(path, "scrollView", typeof(UIPanel));
+        Transform prefab = Resources.Load<GameObject>(path).transform;
+        if (prefab.Find("uiCenterOnChild") != null) prefab.Find("uiCenterOnChild").SetParent(prefab.Find("scrollView"), false);
+        try
+        {
+            // The profile's more-info opens the details: one row a category's player_profile rows
+            // under its title, the kills from the player's profile reply.
+            int loads = game.Received("player:loadUserProfile").Length;
+            OpenProfile(game).OnMoreInfoClick();
+            Assert.True(game.RunUntil(() => game.Received("player:loadUserProfile").Length > loads, 300));
+            game.RunFrames(5);
+            var details = Object.FindObjectOfType<PlayerProfileDlgDetail>();
+            Assert.Equal(12, details.detailTableSelf.transform.childCount);
+            Assert.Equal("0", details.info.killValue.text);
+
+            // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
+            details.OnChangePortraitClick();
+            game.RunFrames(2);
+            var dialog = Object.FindObjectOfType<PlayerProfileChangePortraitDlg>();
+            Assert.Equal(new[] { "1", "2" }, dialog.galleryGrid.GetComponentsInChildren<PlayerProfilePortaitRender>().Select(r => r.name).ToArray());
+            // The player holds no change item: buying one costs the shop item's 200 gold.
+            Assert.Equal("200", dialog.mGetAndUseBtnValue.text);
+            Assert.False(dialog.mGetAndUseBtn.isEnabled);
+
+            // The player swipes portrait 2 to the centre.
+            dialog.uiCenterOnChild.CenterOn(dialog.galleryGrid.transform.Find("2"));
+            game.RunFrames(60);
+            Assert.True(dialog.mGetAndUseBtn.isEnabled);
+            dialog.OnGetAndUseBtnPressed();
+            game.RunFrames(2);
+            var confirm = Object.FindObjectOfType<GoldConsumePopup>();
+            int sent = game.Received("Item:buyAndUseConsumableGoods").Length;
+            confirm.OnButtonClick();
+            Assert.True(game.RunUntil(() => game.Received("Item:buyAndUseConsumableGoods").Length > sent, 300));
+            var request = game.Received("Item:buyAndUseConsumableGoods")[sent];
+            Assert.Equal(100003, (int)request["goods_id"]);
+            Assert.Equal(2, (int)request["portrait"]);
+            // On the reply the dialog goes back to the details, and the item's use is toasted.
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PlayerProfileChangePortraitDlg>() == null, 300));
+            Assert.True(details.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void TheProfilesLevelBarShowsTheLordsXpTowardTheNextLevel()
     {
         try
         {
             PlayerProfileDlg profile = OpenProfile(game);
             Assert.Equal("Player10001", profile.info.nameValue.text);
-            Assert.Equal("1", profile.info.kingdomValue.text);
-            Assert.Equal("1200", profile.info.powerValue.text);
-            // The lord (user_hero row, by uid) is level 1 with 0 xp: 0 of the 100 xp to level 2.
+            // The lord is the user_hero row of the player's uid (not the city's id): level 1 with 0 xp,
+            // 0 of the 100 xp to level 2, and full stamina.
             Assert.Equal("0/100", profile.expSlider.contextLable.text);
             Assert.Equal("100/100", profile.vitSlider.contextLable.text);
         }

@@ -1,0 +1,126 @@
+// Jobs 46 (tutorial), 47 (notifications and toasts) and 48 (debug menu and console), through the game's own classes.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class OtherTests
+{
+    readonly GameFixture game;
+
+    public OtherTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    [Fact]
+    public void TappingABuildingsNotificationBringsThePlayerToThatBuilding()
+    {
+        // What the hint prefab holds in the editor: its script.
+        Prefabs.Lay("Prefab/City/Hint", "", typeof(HintPrefab));
+        try
+        {
+            // The device hands the game the tapped notification (a building finished: farm 30004).
+            GameEngine.Instance.ReceiveLocalNotificaitonData(
+                "{\"notification_id\":\"build_finish\",\"data\":{\"classname\":\"LPFocusSpecificBuilding\",\"id\":\"30004\",\"buildingType\":\"farm\"}}");
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<HintPrefab>() != null, 60));
+            Transform farm = CitadelSystem.inst.GetBuildControllerFromBuildingID(30004).transform;
+            Assert.Same(farm, Object.FindObjectOfType<HintPrefab>().transform.parent);
+        }
+        finally
+        {
+            // Gone as when the player drags the city away.
+            LinkerHub.Instance.DisposeHintAnyway();
+            UI.UIManager.inst.cityCamera.PopArg();
+            AccountTests.CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void AToastShowsOnlyWhenNoneIsShowingAndGoesAfterItsSeconds()
+    {
+        bool before = SettingManager.Instance.IsPrioritySelectionOff;
+        try
+        {
+            SettingDlg settings = AccountTests.OpenSettings(game);
+            settings.OnViewSettingHandler();
+            // The toast rests hidden: the settings change shows it.
+            settings.prioritySelectionOff.value = !before;
+            settings.OnPrioritySelection();
+            game.RunFrames(2);
+            Toast toast = UI.UIManager.inst.toast;
+            Assert.True(toast.gameObject.activeInHierarchy && toast.background.gameObject.activeSelf);
+            Assert.Equal(!before, SettingManager.Instance.IsPrioritySelectionOff);
+            // It fades in, stays four seconds and goes.
+            game.RunFrames(60);
+            Assert.True(toast.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => !toast.gameObject.activeSelf, 300));
+        }
+        finally
+        {
+            SettingManager.Instance.IsPrioritySelectionOff = before;
+            AccountTests.CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void ATutorialStepTalksBlocksTheCityAndRecordsItsPipelineFinishedWhenTapped()
+    {
+        // What the tutorial prefab holds in the editor: its dialog script, and the NPC's talk box.
+        Prefabs.Lay("Prefab/UI/Dialogs/Tutorial/TutorialB", "", typeof(TutorialDialog));
+        Prefabs.Lay("Prefab/UI/Dialogs/Tutorial/TutorialB", "npcGroup", typeof(TalkMode));
+        TutorialManager tutorial = TutorialManager.Instance;
+        UICamera hudCamera = UI.UIManager.inst.ui2DCamera.GetComponent<UICamera>();
+        int hudMask = hudCamera.eventReceiverMask;
+        try
+        {
+            // The source's own pipeline "test" has one step, "testi", an NPC talk (mode 0).
+            tutorial.DataQueue = new List<TutorialData> { new TutorialData { name = "testi", mode = 0, npcText = "tutorial_talk" } };
+            tutorial.Startup();
+            game.RunFrames(2);
+            Assert.True(tutorial.IsRunning);
+            TutorialDialog dialog = tutorial.TutorialDialogObj;
+            Assert.True(dialog.npcGroup.activeInHierarchy);
+            Assert.False(dialog.clickGroup.activeSelf);
+            Assert.Equal(0, (int)hudCamera.eventReceiverMask);
+
+            int sent = game.Received("Player:setTutorial").Length;
+            dialog.OnNPCGroupClicked();
+            Assert.True(game.RunUntil(() => !tutorial.IsRunning, 300));
+            Assert.True(game.RunUntil(() => game.Received("Player:setTutorial").Length > sent, 300));
+            Assert.Equal("{\"test\":\"finished\"}", (string)game.Received("Player:setTutorial")[sent]["tutorial"]);
+            Assert.Equal(hudMask, (int)hudCamera.eventReceiverMask);
+            Assert.Null(tutorial.TutorialDialogObj);
+        }
+        finally
+        {
+            tutorial.Terminate();
+            AccountTests.CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void TheDebugConsoleRunsItsEquipmentCommandAgainstTheServer()
+    {
+        // The debug object of a developers' scene: the menu and its console (none in the start scene).
+        var debug = new GameObject("DebugMenu");
+        debug.AddComponent<DebugMenu>();
+        DebugConsole console = debug.AddComponent<DebugConsole>();
+        try
+        {
+            int sent = game.Received("Item:setInventoryItem").Length;
+            console.EnterCommand("-spi EQUIP_BOOTS_SCOUT_White");
+            Assert.True(game.RunUntil(() => game.Received("Item:setInventoryItem").Length > sent, 300));
+            var request = game.Received("Item:setInventoryItem")[sent];
+            Assert.Equal(100001, (int)request["item_property_id"]);
+            Assert.Equal(10001, (long)request["uid"]);
+            Assert.Equal("-spi EQUIP_BOOTS_SCOUT_White", console.PreviousCommand());
+        }
+        finally
+        {
+            Object.DestroyImmediate(debug);
+            game.RunFrames(2);
+        }
+    }
+}
