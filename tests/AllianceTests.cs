@@ -33,6 +33,9 @@ public class AllianceTests
         // The help button opens the prefab AllianceHelpRequestsDlg, whose script is AllianceHelpRequestDlg.
         Prefabs.Lay(Dialogs + "Alliance/AllianceHelpRequestsDlg", "", typeof(AllianceHelpRequestDlg));
         Rows("Alliance/AllianceHelpRequestsDlg", "m_HelpRequestItemPrefab", typeof(AllianceHelpRequestItem), "m_Table");
+        Prefabs.Lay(Dialogs + "Alliance/AllianceStore", "m_HonorPanel/m_ItemPrefab", typeof(AllianceStoreHonorItem));
+        AllianceStore store = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceStore").GetComponent<AllianceStore>();
+        store.m_Toggles = Toggles(store.gameObject, "honor", "fund");
         AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
         main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
@@ -176,6 +179,37 @@ public class AllianceTests
             Assert.Equal(IronWolves, (long)game.Received("Alliance:helpMembers").Last()["alliance_id"]);
             Assert.Equal("Player10001", rows().Single().m_PlayerName.text);
             Assert.False(help.m_HelpAllButton.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheHonorStoreListsTheAlliancesStockAtItsHonorPrices()
+    {
+        try
+        {
+            JoinIronWolves();
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            main.OnMainShopBtnPressed();
+            var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
+            store.OnToggleValueChanged();
+            System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
+            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
+            Assert.NotEmpty(game.Received("AllianceStore:getAllianceStoreItems"));
+            Assert.Equal(new[] { 4002, 4008 }, rows().Select(r => r._itemId).OrderBy(i => i));
+            AllianceStoreHonorItem speedup = rows().Single(r => r._itemId == 4002);
+            Assert.Equal("50", speedup.m_ItemPrice.text);
+            Assert.Equal("5", speedup.m_ItemQuantity.text);
+            Assert.False(store.m_HonorPanel.m_EmptyTip.activeSelf);
+
+            // The player has no honor: the price is red and the item does not open the buy window.
+            Assert.Equal(Color.red, speedup.m_ItemPrice.color);
+            speedup.OnItemClick();
+            game.RunFrames(1);
+            Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
         }
         finally
         {
