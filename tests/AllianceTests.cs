@@ -216,4 +216,28 @@ public class AllianceTests
             LeaveAndCloseAll();
         }
     }
+
+    [Fact]
+    public void TheBossPortalShowsItsEnergyAndAsksForDonationsUntilFull()
+    {
+        try
+        {
+            JoinIronWolves();
+            // The alliance boss entry of the activity list opens the portal's details.
+            new AllianceBossActivityUIData().DisplayActivityDetail();
+            game.RunFrames(1);
+            var boss = UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
+            // The portal of the join's reply holds 4 of the 10 energy (alliance_boss_donate_energy_max).
+            Assert.Equal("4/10", boss.transform.Find("donateSliderText").GetComponent<UILabel>().text);
+            Assert.Equal(0.4f, boss.transform.Find("donateSlider").GetComponent<UISlider>().value, 3);
+
+            boss.OnRightButtonClick();
+            game.RunFrames(1);
+            Assert.True(UI.UIManager.inst.IsPopupExist("Alliance/AllianceBossDonatePopup"));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
 }

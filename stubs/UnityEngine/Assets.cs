@@ -239,15 +239,27 @@ namespace UnityEngine
 
         internal static void FillBlank(Component owner, HashSet<Type> path, int depth)
         {
+            FillBlank(owner, owner.transform, path, depth);
+        }
+
+        /// <summary>The blanks of a script's fields, or of a [Serializable] class's fields that a script holds
+        /// (children of the script's object).</summary>
+        static void FillBlank(object owner, Transform parent, HashSet<Type> path, int depth)
+        {
             foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
             {
                 Type ft = f.FieldType;
                 bool isGo = ft == typeof(GameObject);
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
-                if (!isGo && !isComponent) continue;
+                if (!isGo && !isComponent)
+                {
+                    object inner = Cloner.IsCustomSerializable(ft) && !ft.IsValueType && depth < PlaceholderDepth ? f.GetValue(owner) : null;
+                    if (inner != null) FillBlank(inner, parent, path, depth + 1);
+                    continue;
+                }
                 if (path.Contains(ft) || f.GetValue(owner) as Object != null) continue;
                 var child = new GameObject(f.Name, true);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(parent, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
                 f.SetValue(owner, value);
                 var component = value as Component;
