@@ -36,16 +36,19 @@ public class AllianceTests
         Prefabs.Lay(Dialogs + "Alliance/AllianceStore", "m_HonorPanel/m_ItemPrefab", typeof(AllianceStoreHonorItem));
         AllianceStore store = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceStore").GetComponent<AllianceStore>();
         store.m_Toggles = Toggles(store.gameObject, "honor", "fund");
+        var slot = (AllianceStorageSlotItem)Rows("Alliance/AllianceWarehouseDetailDlg", "m_slotContainer/m_itemTemplate", typeof(AllianceStorageSlotItem), "m_resourceTable");
+        slot.m_backgroundHeight = new[] { 100, 220 };
         AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
         main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
 
     /// <summary>A row template as the prefab holds it: with its script, inactive, under the grid its rows go to.</summary>
-    static void Rows(string dialog, string template, System.Type script, string grid)
+    static Component Rows(string dialog, string template, System.Type script, string grid)
     {
-        Transform t = Prefabs.Lay(Dialogs + dialog, template, script).transform;
-        t.gameObject.SetActive(false);
-        t.parent = t.parent.Find(grid);
+        Component row = Prefabs.Lay(Dialogs + dialog, template, script);
+        row.gameObject.SetActive(false);
+        row.transform.parent = row.transform.parent.Find(grid);
+        return row;
     }
 
     static UIToggle[] Toggles(GameObject parent, params string[] names)
@@ -234,6 +237,30 @@ public class AllianceTests
             boss.OnRightButtonClick();
             game.RunFrames(1);
             Assert.True(UI.UIManager.inst.IsPopupExist("Alliance/AllianceBossDonatePopup"));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheWarehouseDetailsWeighEachMembersStoredResources()
+    {
+        try
+        {
+            JoinIronWolves();
+            // The map's warehouse menu opens its details for the building's config row.
+            var warehouse = game.OpenDialog<AllianceWarehouseDetailDlg>("Alliance/AllianceWarehouseDetailDlg",
+                new AllianceWarehouseDetailDlg.Parameter { warehouesConfigId = 105601 });
+            // A unit weighs its resource's load (food 1, wood 1, ore 4, silver 10): 1,500 for the
+            // player's food and wood, 600 for WolfKing's ore and silver.
+            Assert.Equal("2.1K", warehouse.m_totalStoredWeightLabel.text);
+            Assert.Equal("2", warehouse.m_totalStoredPeopleLabel.text);
+            var slots = warehouse.m_slotContainer.m_resourceTable.GetComponentsInChildren<AllianceStorageSlotItem>();
+            Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
+            // Only R4 and R5 may demolish it; the player is R1.
+            Assert.False(warehouse.m_demolishButton.isEnabled);
         }
         finally
         {
