@@ -83,6 +83,10 @@ public static class StartScene
             string[] part = building.Split(':');
             Prefabs.Lay("Prefab/City/CityMapPrefabs", part[0], Script(part.Length > 1 ? part[1] : "BuildingControllerNew"));
         }
+        // The marketplace's menu offers trade, not training.
+        var market = (BuildingController)Prefabs.Lay("Prefab/City/CityMapPrefabs", "mMarketplaceBuilding", Script("BuildingControllerNew"));
+        market.CanTrainTroops = false;
+        market.CanTrade = true;
     }
 
     /// <summary>The game's script of that class name, or null while it is not built.</summary>

@@ -38,6 +38,10 @@ public class AllianceTests
         store.m_Toggles = Toggles(store.gameObject, "honor", "fund");
         var slot = (AllianceStorageSlotItem)Rows("Alliance/AllianceWarehouseDetailDlg", "m_slotContainer/m_itemTemplate", typeof(AllianceStorageSlotItem), "m_resourceTable");
         slot.m_backgroundHeight = new[] { 100, 220 };
+        Rows("Alliance/AllianceTradeDlg", "mRequestItem", typeof(AllianceTradeRequestItem), "mRequestTable");
+        AllianceTradeDlg trade = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTradeDlg").GetComponent<AllianceTradeDlg>();
+        TabButtons(trade.mTabs, 2);
+        TabButtons(trade.mRequestType, 4);
         AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
         main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
@@ -54,6 +58,15 @@ public class AllianceTests
     static UIToggle[] Toggles(GameObject parent, params string[] names)
     {
         return names.Select(n => Child(parent, n).AddComponent<UIToggle>()).ToArray();
+    }
+
+    static void TabButtons(PageTabsMonitor tabs, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            GameObject tab = Child(tabs.gameObject, "tab" + i);
+            tabs.mTabs.Add(new PageTabsMonitor.TabButton { mID = i, mNormal = Child(tab, "normal"), mSelected = Child(tab, "selected"), mDisabled = Child(tab, "disabled") });
+        }
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -261,6 +274,43 @@ public class AllianceTests
             Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
             // Only R4 and R5 may demolish it; the player is R1.
             Assert.False(warehouse.m_demolishButton.isEnabled);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheTradeDialogListsTheMembersRequestsAndSendsThePlayersOwn()
+    {
+        try
+        {
+            JoinIronWolves();
+            // The marketplace of the player's state: its circle menu's trade button opens the requests.
+            const string market = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/marketplace";
+            Assert.True(game.Click(market));
+            Transform tradeButton = game.Find(market + "/CityTouchCircle(Clone)").GetComponentsInChildren<Transform>().Single(t => t.name == "icon_trading").parent;
+            Assert.True(EngineLoop.Click(tradeButton.gameObject));
+            game.RunFrames(1);
+            var trade = UI.UIManager.inst.GetDlg<AllianceTradeDlg>("Alliance/AllianceTradeDlg");
+            System.Func<AllianceTradeRequestItem[]> rows = () => trade.mRequestTable.GetComponentsInChildren<AllianceTradeRequestItem>();
+            Assert.True(game.RunUntil(() => rows().Length == 1, 300));
+            Assert.True(trade.mRequestsPage.activeSelf);
+            Assert.Equal("ShadowFang", rows()[0].mPlayerName.text);
+            Assert.Equal("wood_icon", rows()[0].mNeedIcon.spriteName);
+            Assert.True(trade.mRequestBadge.activeSelf);
+            Assert.True(trade.mRequestBoxNormal.activeSelf);
+
+            // The player asks for food; the request joins the list and the request box shows it is used.
+            trade.mRequestType.SetCurrentTab(0, false);
+            trade.OnRequestBtnPressed();
+            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
+            Assert.Equal("food", (string)game.Received("Alliance:askForTradeHelp").Last()["class"]);
+            Assert.True(trade.mRequestBoxUsed.activeSelf);
+            Assert.False(trade.mRequestBoxNormal.activeSelf);
+            CloseAll();
+            Assert.Null(game.Find(market + "/CityTouchCircle(Clone)"));
         }
         finally
         {
