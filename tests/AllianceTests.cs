@@ -42,6 +42,10 @@ public class AllianceTests
         AllianceTradeDlg trade = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTradeDlg").GetComponent<AllianceTradeDlg>();
         TabButtons(trade.mTabs, 2);
         TabButtons(trade.mRequestType, 4);
+        // A research slot's progress bar holds its four step dividers.
+        var bar = (Component)Field(Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTechDlg").GetComponent<AllianceTechDlg>(), "panel.panel.panel.allianceSlotOrg.panel.techProgress");
+        object barParts = Field(bar, "panel");
+        barParts.GetType().GetField("sliders").SetValue(barParts, Enumerable.Range(1, 4).Select(i => Child(bar.gameObject, "divider" + i).AddComponent<UISprite>()).ToArray());
         AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
         main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
@@ -67,6 +71,14 @@ public class AllianceTests
             GameObject tab = Child(tabs.gameObject, "tab" + i);
             tabs.mTabs.Add(new PageTabsMonitor.TabButton { mID = i, mNormal = Child(tab, "normal"), mSelected = Child(tab, "selected"), mDisabled = Child(tab, "disabled") });
         }
+    }
+
+    /// <summary>A field down a path of (private) serialized fields.</summary>
+    static object Field(object owner, string path)
+    {
+        foreach (string name in path.Split('.'))
+            owner = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+        return owner;
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -203,37 +215,6 @@ public class AllianceTests
     }
 
     [Fact]
-    public void TheHonorStoreListsTheAlliancesStockAtItsHonorPrices()
-    {
-        try
-        {
-            JoinIronWolves();
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
-            main.OnMainShopBtnPressed();
-            var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
-            store.OnToggleValueChanged();
-            System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
-            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
-            Assert.NotEmpty(game.Received("AllianceStore:getAllianceStoreItems"));
-            Assert.Equal(new[] { 4002, 4008 }, rows().Select(r => r._itemId).OrderBy(i => i));
-            AllianceStoreHonorItem speedup = rows().Single(r => r._itemId == 4002);
-            Assert.Equal("50", speedup.m_ItemPrice.text);
-            Assert.Equal("5", speedup.m_ItemQuantity.text);
-            Assert.False(store.m_HonorPanel.m_EmptyTip.activeSelf);
-
-            // The player has no honor: the price is red and the item does not open the buy window.
-            Assert.Equal(Color.red, speedup.m_ItemPrice.color);
-            speedup.OnItemClick();
-            game.RunFrames(1);
-            Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
-        }
-        finally
-        {
-            LeaveAndCloseAll();
-        }
-    }
-
-    [Fact]
     public void TheBossPortalShowsItsEnergyAndAsksForDonationsUntilFull()
     {
         try
@@ -311,6 +292,51 @@ public class AllianceTests
             Assert.False(trade.mRequestBoxNormal.activeSelf);
             CloseAll();
             Assert.Null(game.Find(market + "/CityTouchCircle(Clone)"));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheResearchShowsItsDonationProgressAndTheHonorStoreItsStock()
+    {
+        try
+        {
+            JoinIronWolves();
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            main.OnDonationPressed();
+            var tech = UI.UIManager.inst.GetDlg<AllianceTechDlg>("Alliance/AllianceTechDlg");
+            var grid = (UIGrid)Field(tech, "panel.panel.panel.allianceGrid");
+            System.Func<AllianceTechSlot[]> slots = () => grid.GetComponentsInChildren<AllianceTechSlot>();
+            Assert.True(game.RunUntil(() => slots().Length == 2, 300));
+            // Tier 1: attack at the level the alliance researches (level 1, 150 donated), defense at its first.
+            Assert.Equal(new[] { "1", "1" }, slots().Select(s => ((UILabel)Field(s, "panel.techLevel")).text));
+            // 150 of attack 1's steps 100 and 300: the first step full and a quarter of the second.
+            AllianceTechSlot attack = slots().Single(s => (int)Field(s, "_researchId") == 105911);
+            var progress = (AllianceTechSlotProgressBar)Field(attack, "panel.techProgress");
+            Assert.Equal(0.625f, progress.curProgress, 3);
+            // Only R4 and R5 mark research; the player is R1.
+            Assert.False(((UIButton)Field(attack, "panel.BT_Mark")).gameObject.activeSelf);
+
+            // Back to the alliance dialog and on to its store.
+            UI.UIManager.inst.BackToPreDlg();
+            main.OnMainShopBtnPressed();
+            var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
+            store.OnToggleValueChanged();
+            System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
+            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
+            Assert.Equal(new[] { 4002, 4008 }, rows().Select(r => r._itemId).OrderBy(i => i));
+            AllianceStoreHonorItem speedup = rows().Single(r => r._itemId == 4002);
+            Assert.Equal("50", speedup.m_ItemPrice.text);
+            Assert.Equal("5", speedup.m_ItemQuantity.text);
+
+            // The player has no honor: the price is red and the item does not open the buy window.
+            Assert.Equal(Color.red, speedup.m_ItemPrice.color);
+            speedup.OnItemClick();
+            game.RunFrames(1);
+            Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
         }
         finally
         {

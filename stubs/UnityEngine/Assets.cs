@@ -253,8 +253,8 @@ namespace UnityEngine
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
                 if (!isGo && !isComponent)
                 {
-                    object inner = Cloner.IsCustomSerializable(ft) && !ft.IsValueType && depth < PlaceholderDepth ? f.GetValue(owner) : null;
-                    if (inner != null) FillBlank(inner, parent, path, depth + 1);
+                    object inner = Cloner.IsCustomSerializable(ft) && !ft.IsValueType ? f.GetValue(owner) : null;
+                    if (inner != null) FillBlank(inner, parent, path, depth);
                     continue;
                 }
                 if (path.Contains(ft) || f.GetValue(owner) as Object != null) continue;
