@@ -26,6 +26,13 @@ public class AllianceTests
             Prefabs.Lay("Prefab/VFX/fx_" + pattern, "", typeof(ParticleScaler));
         Prefabs.Lay(Dialogs + "Alliance/AllianceLeaveDlg", "", typeof(LeaveAllianceDlg));
         Rows("Alliance/AllianceJoinDlg", "m_AllianceItemPrefab", typeof(AllianceSearchItemRenderer), "m_Grid");
+        var invites = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceMoreInvitesApplicantsDlg").GetComponent<AllianceMoreInvitesApplicantsDlg>();
+        TabButtons(Child(invites.gameObject, "tabs").AddComponent<PageTabsMonitor>(), 2);
+        var invite = (AllianceInvitesPanel)Prefabs.Lay(Dialogs + "Alliance/AllianceMoreInvitesApplicantsDlg", "mAllianceInvitesItemPrefab", typeof(AllianceInvitesPanel));
+        invite.gameObject.SetActive(false);
+        invite.transform.parent = invites.mAllianceInvitesPage.mItemsTable.transform;
+        foreach (GameObject badge in new[] { invites.mAllianceInvitesPage.mBadge, invites.mApplicationsSentPage.mBadge })
+            badge.AddComponent<LabelBinder>().mLabels = new[] { Child(badge, "count").AddComponent<UILabel>() };
         Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab", typeof(AllianceMemberRankHeader));
         Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab", typeof(AllianceCandidateRankHeader));
         Rows("Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
@@ -125,6 +132,12 @@ public class AllianceTests
             Assert.Equal("12/50", row.m_AllianceMembers.text);
             // The invitation of the player's state is counted on the invites button.
             Assert.Equal("1", join.m_BadgeCount.text);
+            // It lists Silver Hawks' invitation.
+            join.OnInviteApply();
+            var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
+            Assert.Equal(new[] { "Silver Hawks" }, invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Select(i => i.mAllianceName.text));
+            Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
+            UI.UIManager.inst.BackToPreDlg();
 
             row.SendMessage("OnItemClick");
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
