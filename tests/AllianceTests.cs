@@ -200,7 +200,7 @@ public class AllianceTests
     }
 
     [Fact]
-    public void TheHelpListShowsOwnRequestsFirstAndHelpAllHelpsTheOthers()
+    public void TheHelpListHelpsTheOthersAndTheChestPageShowsTheAlliancesChests()
     {
         try
         {
@@ -220,6 +220,19 @@ public class AllianceTests
             Assert.Equal(IronWolves, (long)game.Received("Alliance:helpMembers").Last()["alliance_id"]);
             Assert.Equal("Player10001", rows().Single().m_PlayerName.text);
             Assert.False(help.m_HelpAllButton.activeSelf);
+
+            // The chests: 2 to send today, and the 200 points so far earn 2 for tomorrow (100 earns
+            // 2, 300 earns 3); the bar stands halfway between those marks, a fifth of it apart.
+            UI.UIManager.inst.BackToPreDlg();
+            main.OnButtonAllianceChestClicked();
+            var page = (AllianceChestPage)Field(UI.UIManager.inst.GetDlg<AllianceChestDialog>("AllianceChest/AllianceChestDialog"), "_AllianceChestPage");
+            Assert.True(game.RunUntil(() => ((UILabel)Field(page, "_LabelCurrentScore")).text == "200", 300));
+            Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSend")).text);
+            Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSendTomorrow")).text);
+            Assert.Equal(0.3f, ((UISlider)Field(page, "_SliderCurrentProgress")).value, 3);
+            // Only R4 and R5 send them: the player sees the grey button.
+            Assert.True(((UIButton)Field(page, "_ButtonSendGrey")).gameObject.activeSelf);
+            Assert.False(((UIButton)Field(page, "_ButtonSend")).gameObject.activeSelf);
         }
         finally
         {
