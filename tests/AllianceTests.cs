@@ -13,13 +13,12 @@ public class AllianceTests
     readonly GameFixture game;
 
     const string Dialogs = "Prefab/UI/Dialogs/";
-    static bool laid;
 
     public AllianceTests(GameFixture game)
     {
         this.game = game;
-        if (laid) return;
-        laid = true;
+        AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
+        if (main.mTabs.Length > 0) return;
         // What the prefabs hold that a blank placeholder lacks: the emblems' effects' scaler, the
         // dialogs' scripts, the row templates (their scripts, inactive under their grids) and the tabs.
         foreach (string pattern in AllianceSymbol.PATTERN_SPRITES)
@@ -53,7 +52,6 @@ public class AllianceTests
         var bar = (Component)Field(Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTechDlg").GetComponent<AllianceTechDlg>(), "panel.panel.panel.allianceSlotOrg.panel.techProgress");
         object barParts = Field(bar, "panel");
         barParts.GetType().GetField("sliders").SetValue(barParts, Enumerable.Range(1, 4).Select(i => Child(bar.gameObject, "divider" + i).AddComponent<UISprite>()).ToArray());
-        AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
         main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
 
@@ -189,6 +187,7 @@ public class AllianceTests
             Assert.False(main.mOverviewRoot.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
             var headers = main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>();
+            Assert.Equal(new[] { "R5", "R4", "R3", "R2", "R1" }, headers.Select(h => h.m_RankLevel.text));
             Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
             Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
             Assert.False(headers[1].m_Grid.gameObject.activeSelf);
