@@ -13,19 +13,25 @@ public class AllianceTests
     readonly GameFixture game;
 
     const string Dialogs = "Prefab/UI/Dialogs/";
-    static bool laid;
 
     public AllianceTests(GameFixture game)
     {
         this.game = game;
-        if (laid) return;
-        laid = true;
+        AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
+        if (main.mTabs.Length > 0) return;
         // What the prefabs hold that a blank placeholder lacks: the emblems' effects' scaler, the
         // dialogs' scripts, the row templates (their scripts, inactive under their grids) and the tabs.
         foreach (string pattern in AllianceSymbol.PATTERN_SPRITES)
             Prefabs.Lay("Prefab/VFX/fx_" + pattern, "", typeof(ParticleScaler));
         Prefabs.Lay(Dialogs + "Alliance/AllianceLeaveDlg", "", typeof(LeaveAllianceDlg));
         Rows("Alliance/AllianceJoinDlg", "m_AllianceItemPrefab", typeof(AllianceSearchItemRenderer), "m_Grid");
+        var invites = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceMoreInvitesApplicantsDlg").GetComponent<AllianceMoreInvitesApplicantsDlg>();
+        TabButtons(Child(invites.gameObject, "tabs").AddComponent<PageTabsMonitor>(), 2);
+        var invite = (AllianceInvitesPanel)Prefabs.Lay(Dialogs + "Alliance/AllianceMoreInvitesApplicantsDlg", "mAllianceInvitesItemPrefab", typeof(AllianceInvitesPanel));
+        invite.gameObject.SetActive(false);
+        invite.transform.parent = invites.mAllianceInvitesPage.mItemsTable.transform;
+        foreach (GameObject badge in new[] { invites.mAllianceInvitesPage.mBadge, invites.mApplicationsSentPage.mBadge })
+            badge.AddComponent<LabelBinder>().mLabels = new[] { Child(badge, "count").AddComponent<UILabel>() };
         Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab", typeof(AllianceMemberRankHeader));
         Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab", typeof(AllianceCandidateRankHeader));
         Rows("Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
@@ -33,21 +39,51 @@ public class AllianceTests
         // The help button opens the prefab AllianceHelpRequestsDlg, whose script is AllianceHelpRequestDlg.
         Prefabs.Lay(Dialogs + "Alliance/AllianceHelpRequestsDlg", "", typeof(AllianceHelpRequestDlg));
         Rows("Alliance/AllianceHelpRequestsDlg", "m_HelpRequestItemPrefab", typeof(AllianceHelpRequestItem), "m_Table");
-        AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
+        Prefabs.Lay(Dialogs + "Alliance/AllianceStore", "m_HonorPanel/m_ItemPrefab", typeof(AllianceStoreHonorItem));
+        AllianceStore store = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceStore").GetComponent<AllianceStore>();
+        store.m_Toggles = Toggles(store.gameObject, "honor", "fund");
+        var slot = (AllianceStorageSlotItem)Rows("Alliance/AllianceWarehouseDetailDlg", "m_slotContainer/m_itemTemplate", typeof(AllianceStorageSlotItem), "m_resourceTable");
+        slot.m_backgroundHeight = new[] { 100, 220 };
+        Rows("Alliance/AllianceTradeDlg", "mRequestItem", typeof(AllianceTradeRequestItem), "mRequestTable");
+        AllianceTradeDlg trade = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTradeDlg").GetComponent<AllianceTradeDlg>();
+        TabButtons(trade.mTabs, 2);
+        TabButtons(trade.mRequestType, 4);
+        // A research slot's progress bar holds its four step dividers.
+        var bar = (Component)Field(Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTechDlg").GetComponent<AllianceTechDlg>(), "panel.panel.panel.allianceSlotOrg.panel.techProgress");
+        object barParts = Field(bar, "panel");
+        barParts.GetType().GetField("sliders").SetValue(barParts, Enumerable.Range(1, 4).Select(i => Child(bar.gameObject, "divider" + i).AddComponent<UISprite>()).ToArray());
         main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
     }
 
     /// <summary>A row template as the prefab holds it: with its script, inactive, under the grid its rows go to.</summary>
-    static void Rows(string dialog, string template, System.Type script, string grid)
+    static Component Rows(string dialog, string template, System.Type script, string grid)
     {
-        Transform t = Prefabs.Lay(Dialogs + dialog, template, script).transform;
-        t.gameObject.SetActive(false);
-        t.parent = t.parent.Find(grid);
+        Component row = Prefabs.Lay(Dialogs + dialog, template, script);
+        row.gameObject.SetActive(false);
+        row.transform.parent = row.transform.parent.Find(grid);
+        return row;
     }
 
     static UIToggle[] Toggles(GameObject parent, params string[] names)
     {
         return names.Select(n => Child(parent, n).AddComponent<UIToggle>()).ToArray();
+    }
+
+    static void TabButtons(PageTabsMonitor tabs, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            GameObject tab = Child(tabs.gameObject, "tab" + i);
+            tabs.mTabs.Add(new PageTabsMonitor.TabButton { mID = i, mNormal = Child(tab, "normal"), mSelected = Child(tab, "selected"), mDisabled = Child(tab, "disabled") });
+        }
+    }
+
+    /// <summary>A field down a path of (private) serialized fields.</summary>
+    static object Field(object owner, string path)
+    {
+        foreach (string name in path.Split('.'))
+            owner = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+        return owner;
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -94,6 +130,12 @@ public class AllianceTests
             Assert.Equal("12/50", row.m_AllianceMembers.text);
             // The invitation of the player's state is counted on the invites button.
             Assert.Equal("1", join.m_BadgeCount.text);
+            // It lists Silver Hawks' invitation.
+            join.OnInviteApply();
+            var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
+            Assert.Equal(new[] { "Silver Hawks" }, invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Select(i => i.mAllianceName.text));
+            Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
+            UI.UIManager.inst.BackToPreDlg();
 
             row.SendMessage("OnItemClick");
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
@@ -145,6 +187,7 @@ public class AllianceTests
             Assert.False(main.mOverviewRoot.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
             var headers = main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>();
+            Assert.Equal(new[] { "R5", "R4", "R3", "R2", "R1" }, headers.Select(h => h.m_RankLevel.text));
             Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
             Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
             Assert.False(headers[1].m_Grid.gameObject.activeSelf);
@@ -156,7 +199,7 @@ public class AllianceTests
     }
 
     [Fact]
-    public void TheHelpListShowsOwnRequestsFirstAndHelpAllHelpsTheOthers()
+    public void TheHelpListHelpsTheOthersAndTheChestPageShowsTheAlliancesChests()
     {
         try
         {
@@ -176,6 +219,149 @@ public class AllianceTests
             Assert.Equal(IronWolves, (long)game.Received("Alliance:helpMembers").Last()["alliance_id"]);
             Assert.Equal("Player10001", rows().Single().m_PlayerName.text);
             Assert.False(help.m_HelpAllButton.activeSelf);
+
+            // The chests: 2 to send today, and the 200 points so far earn 2 for tomorrow (100 earns
+            // 2, 300 earns 3); the bar stands halfway between those marks, a fifth of it apart.
+            UI.UIManager.inst.BackToPreDlg();
+            main.OnButtonAllianceChestClicked();
+            var page = (AllianceChestPage)Field(UI.UIManager.inst.GetDlg<AllianceChestDialog>("AllianceChest/AllianceChestDialog"), "_AllianceChestPage");
+            Assert.True(game.RunUntil(() => ((UILabel)Field(page, "_LabelCurrentScore")).text == "200", 300));
+            Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSend")).text);
+            Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSendTomorrow")).text);
+            Assert.Equal(0.3f, ((UISlider)Field(page, "_SliderCurrentProgress")).value, 3);
+            // Only R4 and R5 send them: the player sees the grey button.
+            Assert.True(((UIButton)Field(page, "_ButtonSendGrey")).gameObject.activeSelf);
+            Assert.False(((UIButton)Field(page, "_ButtonSend")).gameObject.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheBossPortalShowsItsEnergyAndAsksForDonationsUntilFull()
+    {
+        try
+        {
+            JoinIronWolves();
+            // The alliance boss entry of the activity list opens the portal's details.
+            new AllianceBossActivityUIData().DisplayActivityDetail();
+            game.RunFrames(1);
+            var boss = UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
+            // The portal of the join's reply holds 4 of the 10 energy (alliance_boss_donate_energy_max).
+            Assert.Equal("4/10", boss.transform.Find("donateSliderText").GetComponent<UILabel>().text);
+            Assert.Equal(0.4f, boss.transform.Find("donateSlider").GetComponent<UISlider>().value, 3);
+
+            boss.OnRightButtonClick();
+            game.RunFrames(1);
+            Assert.True(UI.UIManager.inst.IsPopupExist("Alliance/AllianceBossDonatePopup"));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheWarehouseDetailsWeighEachMembersStoredResources()
+    {
+        try
+        {
+            JoinIronWolves();
+            // The map's warehouse menu opens its details for the building's config row.
+            var warehouse = game.OpenDialog<AllianceWarehouseDetailDlg>("Alliance/AllianceWarehouseDetailDlg",
+                new AllianceWarehouseDetailDlg.Parameter { warehouesConfigId = 105601 });
+            // A unit weighs its resource's load (food 1, wood 1, ore 4, silver 10): 1,500 for the
+            // player's food and wood, 600 for WolfKing's ore and silver.
+            Assert.Equal("2.1K", warehouse.m_totalStoredWeightLabel.text);
+            Assert.Equal("2", warehouse.m_totalStoredPeopleLabel.text);
+            var slots = warehouse.m_slotContainer.m_resourceTable.GetComponentsInChildren<AllianceStorageSlotItem>();
+            Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
+            // Only R4 and R5 may demolish it; the player is R1.
+            Assert.False(warehouse.m_demolishButton.isEnabled);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheTradeDialogListsTheMembersRequestsAndSendsThePlayersOwn()
+    {
+        try
+        {
+            JoinIronWolves();
+            // The marketplace of the player's state: its circle menu's trade button opens the requests.
+            const string market = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/marketplace";
+            Assert.True(game.Click(market));
+            Transform tradeButton = game.Find(market + "/CityTouchCircle(Clone)").GetComponentsInChildren<Transform>().Single(t => t.name == "icon_trading").parent;
+            Assert.True(EngineLoop.Click(tradeButton.gameObject));
+            game.RunFrames(1);
+            var trade = UI.UIManager.inst.GetDlg<AllianceTradeDlg>("Alliance/AllianceTradeDlg");
+            System.Func<AllianceTradeRequestItem[]> rows = () => trade.mRequestTable.GetComponentsInChildren<AllianceTradeRequestItem>();
+            Assert.True(game.RunUntil(() => rows().Length == 1, 300));
+            Assert.True(trade.mRequestsPage.activeSelf);
+            Assert.Equal("ShadowFang", rows()[0].mPlayerName.text);
+            Assert.Equal("wood_icon", rows()[0].mNeedIcon.spriteName);
+            Assert.True(trade.mRequestBadge.activeSelf);
+            Assert.True(trade.mRequestBoxNormal.activeSelf);
+
+            // The player asks for food; the request joins the list and the request box shows it is used.
+            trade.mRequestType.SetCurrentTab(0, false);
+            trade.OnRequestBtnPressed();
+            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
+            Assert.Equal("food", (string)game.Received("Alliance:askForTradeHelp").Last()["class"]);
+            Assert.True(trade.mRequestBoxUsed.activeSelf);
+            Assert.False(trade.mRequestBoxNormal.activeSelf);
+            CloseAll();
+            Assert.Null(game.Find(market + "/CityTouchCircle(Clone)"));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheResearchShowsItsDonationProgressAndTheHonorStoreItsStock()
+    {
+        try
+        {
+            JoinIronWolves();
+            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            main.OnDonationPressed();
+            var tech = UI.UIManager.inst.GetDlg<AllianceTechDlg>("Alliance/AllianceTechDlg");
+            var grid = (UIGrid)Field(tech, "panel.panel.panel.allianceGrid");
+            System.Func<AllianceTechSlot[]> slots = () => grid.GetComponentsInChildren<AllianceTechSlot>();
+            Assert.True(game.RunUntil(() => slots().Length == 2, 300));
+            // Tier 1: attack at the level the alliance researches (level 1, 150 donated), defense at its first.
+            Assert.Equal(new[] { "1", "1" }, slots().Select(s => ((UILabel)Field(s, "panel.techLevel")).text));
+            // 150 of attack 1's steps 100 and 300: the first step full and a quarter of the second.
+            AllianceTechSlot attack = slots().Single(s => (int)Field(s, "_researchId") == 105911);
+            var progress = (AllianceTechSlotProgressBar)Field(attack, "panel.techProgress");
+            Assert.Equal(0.625f, progress.curProgress, 3);
+            // Only R4 and R5 mark research; the player is R1.
+            Assert.False(((UIButton)Field(attack, "panel.BT_Mark")).gameObject.activeSelf);
+
+            // Back to the alliance dialog and on to its store.
+            UI.UIManager.inst.BackToPreDlg();
+            main.OnMainShopBtnPressed();
+            var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
+            store.OnToggleValueChanged();
+            System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
+            Assert.True(game.RunUntil(() => rows().Length == 2, 300));
+            Assert.Equal(new[] { 4002, 4008 }, rows().Select(r => r._itemId).OrderBy(i => i));
+            AllianceStoreHonorItem speedup = rows().Single(r => r._itemId == 4002);
+            Assert.Equal("50", speedup.m_ItemPrice.text);
+            Assert.Equal("5", speedup.m_ItemQuantity.text);
+
+            // The player has no honor: the price is red and the item does not open the buy window.
+            Assert.Equal(Color.red, speedup.m_ItemPrice.color);
+            speedup.OnItemClick();
+            game.RunFrames(1);
+            Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
         }
         finally
         {

@@ -251,7 +251,7 @@ namespace UnityEngine
                 object held = f.GetValue(owner);
                 if (held != null && !ft.IsValueType && ft.Assembly != typeof(Object).Assembly && Cloner.IsCustomSerializable(ft))
                 {
-                    if (depth < PlaceholderDepth) FillBlank(held, under, path, depth + 1);
+                    FillBlank(held, under, path, depth);
                     continue;
                 }
                 bool isGo = ft == typeof(GameObject);
