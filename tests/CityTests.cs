@@ -33,26 +33,46 @@ public class CityTests
 
     /// <summary>Lays on a blank object of a placeholder prefab (a path of field names below it) the
     /// components the real prefab holds there, their own object fields given blank children.</summary>
-    static void Dress(string prefab, string path, params Type[] components)
+    internal static void Dress(string prefab, string path, params Type[] components)
     {
         Transform t = Resources.Load<GameObject>(prefab).transform;
         if (path != "") t = t.Find(path);
         foreach (Type type in components)
-        {
-            if (t.GetComponent(type) != null) continue;
-            Component c = t.gameObject.AddComponent(type);
-            foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
-            {
-                bool go = f.FieldType == typeof(GameObject);
-                if (!go && !(typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) || f.GetValue(c) as UnityEngine.Object != null) continue;
-                var child = new GameObject(f.Name);
-                child.transform.SetParent(t, false);
-                f.SetValue(c, go ? (object)child : child.AddComponent(f.FieldType));
-            }
-        }
+            if (t.GetComponent(type) == null) AddBlank(t.gameObject, type);
     }
 
-    static void DressConstruction()
+    /// <summary>Where the real prefab's template (the field at the path) is of a class derived from the
+    /// field's: puts one of that class on the blank object in the stead of the blank base.</summary>
+    internal static void DressTemplate(string prefab, string path, Type type)
+    {
+        Transform t = Resources.Load<GameObject>(prefab).transform;
+        int slash = path.LastIndexOf('/');
+        if (slash > 0) t = t.Find(path.Substring(0, slash));
+        string field = path.Substring(slash + 1);
+        Component owner = t.GetComponents<Component>().First(c => c.GetType().GetField(field) != null);
+        var f = owner.GetType().GetField(field);
+        var old = (Component)f.GetValue(owner);
+        if (old.GetType() == type) return;
+        GameObject go = old.gameObject;
+        UnityEngine.Object.DestroyImmediate(old);
+        f.SetValue(owner, AddBlank(go, type));
+    }
+
+    static Component AddBlank(GameObject go, Type type)
+    {
+        Component c = go.AddComponent(type);
+        foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+        {
+            bool isGo = f.FieldType == typeof(GameObject);
+            if (!isGo && !(typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) || f.GetValue(c) as UnityEngine.Object != null) continue;
+            var child = new GameObject(f.Name);
+            child.transform.SetParent(go.transform, false);
+            f.SetValue(c, isGo ? (object)child : child.AddComponent(f.FieldType));
+        }
+        return c;
+    }
+
+    internal static void DressConstruction()
     {
         const string P = "Prefab/UI/Dialogs/BuildingConstruction";
         foreach (string req in new[] { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn" })
@@ -115,6 +135,33 @@ public class CityTests
         finally
         {
             CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void SpeedingUpAnUpgradeSpendsTheChosenSpeedUpItemsOnItsJob()
+    {
+        DressTemplate("Prefab/UI/Popups/SpeedUpPopUp", "group/iconPrefab", typeof(SpeedUpItem));
+        try
+        {
+            Assert.NotNull(Sends("City:upgradeObject", () => CityManager.inst.UpgradeBuilding(30004, false, 0, 0)));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101001) != null, 100));
+            Assert.True(game.Click(Root + "farm"));
+            Assert.True(ClickCircle("farm", "icon_city_speedup"));
+            var popup = UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>();
+            // The ten 1-minute speed-ups held are offered first, all of them: ten minutes off.
+            Assert.Equal("10", popup.inputLabel.value);
+            Assert.Equal("00:10:00", popup.normalTime.text);
+            var sent = Sends("Item:useConsumableItem", popup.UseItem);
+            Assert.Equal(4001, (int)sent["item_id"]);
+            Assert.Equal(10, (int)sent["amount"]);
+            Assert.Equal(101001, (int)sent["job_id"]);
+        }
+        finally
+        {
+            CloseAll(game);
+            Sends("City:cancelBuild", () => CityManager.inst.CancelBuild(30004, null));
+            game.RunUntil(() => JobManager.Instance.GetJob(101001) == null, 100);
         }
     }
 }
