@@ -164,4 +164,28 @@ public class CityTests
             game.RunUntil(() => JobManager.Instance.GetJob(101001) == null, 100);
         }
     }
+
+    [Fact]
+    public void TappingAFullLumberMillCollectsItsWood()
+    {
+        // The second lumber mill (state/city.json) last collected long ago: its collect bubble is up.
+        const string Mill = Root + "lumber_mill[1]";
+        Dress(HUDResource.ASSET_PATH, "", typeof(ResourceCollection));
+        try
+        {
+            Assert.True(game.RunUntil(() => game.Find(Mill + "/CollectionResUI") != null, 100));
+            Assert.Equal("wood_icon", game.Find(Mill + "/CollectionResUI/useUS").GetComponent<UISprite>().spriteName);
+            var sent = Sends("City:collectResource", () =>
+            {
+                Assert.True(game.Click(Mill + "/CollectionResUI"));
+                // What the mill held, its storage of 1,000, rises from it.
+                Assert.Equal("+1000", game.Find(Mill + "/Resourcecollection(Clone)").GetComponent<ResourceCollection>().content.text);
+            });
+            Assert.Equal(101002, (int)sent["building_ids"][0]);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
 }
