@@ -188,4 +188,30 @@ public class CityTests
             CloseAll(game);
         }
     }
+
+    [Fact]
+    public void HealingTheWoundedQueuesThemAllAndTheHospitalClosesTheDialog()
+    {
+        const string Dlg = "/UIManager/ui2DCamera/HospitalHealDlg(Clone)/";
+        try
+        {
+            var heal = game.OpenDialog<UI.HospitalHealDlg>("HospitalHealDlg");
+            // The wounded of state/city.json, 30 infantry and 10 archers, one row each, all chosen.
+            var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
+            Assert.Equal(2, rows.Count());
+            Assert.Equal("40", heal.actionPanel.selectedCount.text);
+            var sent = Sends("City:healTroops", heal.actionPanel.OnHealPressed);
+            Assert.Equal("30010", (string)sent["building_id"]);
+            Assert.Equal(30, (int)sent["troops"]["infantry_t1"]);
+            Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
+            Assert.True(game.RunUntil(() => !UI.UIManager.inst.IsDlgExist("HospitalHealDlg"), 100));
+            Assert.Equal(101011, CityManager.inst.GetBuildingFromID(30010).mTrainingJobID);
+        }
+        finally
+        {
+            CloseAll(game);
+            Sends("City:cancelHealing", () => MessageHub.inst.GetPortByAction("City:cancelHealing").SendRequest(Utils.Hash("city_id", 20001, "building_id", "30010", "job_id", 101011), null, true));
+            game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100);
+        }
+    }
 }
