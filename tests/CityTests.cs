@@ -72,18 +72,36 @@ public class CityTests
         return c;
     }
 
+    /// <summary>The build dialogs' requirement and reward rows, copied from their templates under the path.</summary>
+    static void DressRows(string prefab, string path, params string[] templates)
+    {
+        foreach (string row in templates)
+        {
+            bool requirement = row.EndsWith("ReqBtn");
+            Dress(prefab, path + row, typeof(UIWidget), requirement ? typeof(ConstructionRequirementBtn) : typeof(ConstructionRewardBtn));
+            if (requirement) Dress(prefab, path + row + "/mGetMoreBtn", typeof(UIButton));
+        }
+    }
+
+    static readonly string[] Rows = { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn", "mRewardHeroXP", "mRewardPower", "mRewardDefault" };
+
     internal static void DressConstruction()
     {
         const string P = "Prefab/UI/Dialogs/BuildingConstruction";
-        foreach (string req in new[] { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn" })
-        {
-            Dress(P, req, typeof(UIWidget), typeof(ConstructionRequirementBtn));
-            Dress(P, req + "/mGetMoreBtn", typeof(UIButton));
-        }
-        foreach (string reward in new[] { "mRewardHeroXP", "mRewardPower", "mRewardDefault" })
-            Dress(P, reward, typeof(UIWidget), typeof(ConstructionRewardBtn));
+        DressRows(P, "", Rows);
         Dress(P, "mRewardHeader", typeof(UIWidget));
         Dress("Prefab/UI/BuildingPrefab/ui_building_stronghold_l1", "", typeof(UIWidget));
+    }
+
+    internal static void DressResearch()
+    {
+        const string Tree = "Prefab/UI/Dialogs/Research/ResearchTreeDlg", Detail = "Prefab/UI/Dialogs/Research/ResearchDetailDlg";
+        Dress(Tree, "ResearchTreeSlot", typeof(TechSlot), typeof(UIDragScrollView));
+        Dress(Tree, "LinePrefab", typeof(UISprite), typeof(SlotLine));
+        Dress(Tree, "CirclePrefab", typeof(SlotCircle));
+        Dress(Detail, "mBuildingInfoDlg", typeof(ConstructionResearchDetailStats));
+        DressRows(Detail, "mBuildingInfoDlg/", Rows.Concat(new[] { "mTechReqBtn" }).ToArray());
+        Dress("Prefab/UI/BuildingPrefab/ui_building_university_l1", "", typeof(UIWidget));
     }
 
     /// <summary>Does what the player does, then runs frames until the server took that action; its params, or null.</summary>
@@ -212,6 +230,38 @@ public class CityTests
             CloseAll(game);
             Sends("City:cancelHealing", () => MessageHub.inst.GetPortByAction("City:cancelHealing").SendRequest(Utils.Hash("city_id", 20001, "building_id", "30010", "job_id", 101011), null, true));
             game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void StartingAResearchFromTheUniversityTreeMakesItTheCurrentOne()
+    {
+        DressResearch();
+        const string Tree = "/UIManager/ui2DCamera/ResearchTreeDlg(Clone)/GridParent/", Detail = "/UIManager/ui2DCamera/ResearchDetailDlg(Clone)/mBuildingInfoDlg/";
+        try
+        {
+            Assert.True(game.Click(Root + "university"));
+            Assert.True(ClickCircle("university", "icon_research_progress"));
+            // tech.json's tree 1: farming, then logging that needs it, joined by a line.
+            TechSlot farming = game.Find(Tree + "slot_1_1").GetComponent<TechSlot>();
+            Assert.Equal("0/2", farming.rankLabel.text);
+            Assert.NotNull(game.Find(Tree + "slot_1_2"));
+            Assert.Contains(game.Screen(Tree.TrimEnd('/')).Split('\n'), l => l.StartsWith(Tree + "line_"));
+            farming.OnButtonPressed();
+            Assert.Equal("1m 0s", game.Find(Detail + "mConstructionTimeNormal").GetComponent<UILabel>().text);
+            Assert.Equal("50,000/100", game.Find(Detail + "mFoodReqBtn[1]/mRequirementLabel").GetComponent<UILabel>().text);
+            var sent = Sends("Research:startResearch", UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>().OnBuildPressed);
+            Assert.Equal(101111, (int)sent["research_id"]);
+            Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch != null, 100));
+            Assert.Equal(101111, ResearchManager.inst.CurrentResearch.InternalID);
+            Assert.False(UI.UIManager.inst.IsDlgExist("Research/ResearchDetailDlg"));
+        }
+        finally
+        {
+            CloseAll(game);
+            CloseAll(game);
+            Sends("Research:cancelResearch", () => MessageHub.inst.GetPortByAction("Research:cancelResearch").SendRequest(Utils.Hash("uid", 10001, "city_id", 20001, "research_id", 101111), null, true));
+            game.RunUntil(() => ResearchManager.inst.CurrentResearch == null, 100);
         }
     }
 }
