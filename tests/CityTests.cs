@@ -33,37 +33,75 @@ public class CityTests
 
     /// <summary>Lays on a blank object of a placeholder prefab (a path of field names below it) the
     /// components the real prefab holds there, their own object fields given blank children.</summary>
-    static void Dress(string prefab, string path, params Type[] components)
+    internal static void Dress(string prefab, string path, params Type[] components)
     {
         Transform t = Resources.Load<GameObject>(prefab).transform;
         if (path != "") t = t.Find(path);
         foreach (Type type in components)
+            if (t.GetComponent(type) == null) AddBlank(t.gameObject, type);
+    }
+
+    /// <summary>Where the real prefab's template (the field at the path) is of a class derived from the
+    /// field's: puts one of that class on the blank object in the stead of the blank base.</summary>
+    internal static void DressTemplate(string prefab, string path, Type type)
+    {
+        Transform t = Resources.Load<GameObject>(prefab).transform;
+        int slash = path.LastIndexOf('/');
+        if (slash > 0) t = t.Find(path.Substring(0, slash));
+        string field = path.Substring(slash + 1);
+        Component owner = t.GetComponents<Component>().First(c => c.GetType().GetField(field) != null);
+        var f = owner.GetType().GetField(field);
+        var old = (Component)f.GetValue(owner);
+        if (old.GetType() == type) return;
+        GameObject go = old.gameObject;
+        UnityEngine.Object.DestroyImmediate(old);
+        f.SetValue(owner, AddBlank(go, type));
+    }
+
+    static Component AddBlank(GameObject go, Type type)
+    {
+        Component c = go.AddComponent(type);
+        foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
         {
-            if (t.GetComponent(type) != null) continue;
-            Component c = t.gameObject.AddComponent(type);
-            foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
-            {
-                bool go = f.FieldType == typeof(GameObject);
-                if (!go && !(typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) || f.GetValue(c) as UnityEngine.Object != null) continue;
-                var child = new GameObject(f.Name);
-                child.transform.SetParent(t, false);
-                f.SetValue(c, go ? (object)child : child.AddComponent(f.FieldType));
-            }
+            bool isGo = f.FieldType == typeof(GameObject);
+            if (!isGo && !(typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) || f.GetValue(c) as UnityEngine.Object != null) continue;
+            var child = new GameObject(f.Name);
+            child.transform.SetParent(go.transform, false);
+            f.SetValue(c, isGo ? (object)child : child.AddComponent(f.FieldType));
+        }
+        return c;
+    }
+
+    /// <summary>The build dialogs' requirement and reward rows, copied from their templates under the path.</summary>
+    static void DressRows(string prefab, string path, params string[] templates)
+    {
+        foreach (string row in templates)
+        {
+            bool requirement = row.EndsWith("ReqBtn");
+            Dress(prefab, path + row, typeof(UIWidget), requirement ? typeof(ConstructionRequirementBtn) : typeof(ConstructionRewardBtn));
+            if (requirement) Dress(prefab, path + row + "/mGetMoreBtn", typeof(UIButton));
         }
     }
 
-    static void DressConstruction()
+    static readonly string[] Rows = { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn", "mRewardHeroXP", "mRewardPower", "mRewardDefault" };
+
+    internal static void DressConstruction()
     {
         const string P = "Prefab/UI/Dialogs/BuildingConstruction";
-        foreach (string req in new[] { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn" })
-        {
-            Dress(P, req, typeof(UIWidget), typeof(ConstructionRequirementBtn));
-            Dress(P, req + "/mGetMoreBtn", typeof(UIButton));
-        }
-        foreach (string reward in new[] { "mRewardHeroXP", "mRewardPower", "mRewardDefault" })
-            Dress(P, reward, typeof(UIWidget), typeof(ConstructionRewardBtn));
+        DressRows(P, "", Rows);
         Dress(P, "mRewardHeader", typeof(UIWidget));
         Dress("Prefab/UI/BuildingPrefab/ui_building_stronghold_l1", "", typeof(UIWidget));
+    }
+
+    internal static void DressResearch()
+    {
+        const string Tree = "Prefab/UI/Dialogs/Research/ResearchTreeDlg", Detail = "Prefab/UI/Dialogs/Research/ResearchDetailDlg";
+        Dress(Tree, "ResearchTreeSlot", typeof(TechSlot), typeof(UIDragScrollView));
+        Dress(Tree, "LinePrefab", typeof(UISprite), typeof(SlotLine));
+        Dress(Tree, "CirclePrefab", typeof(SlotCircle));
+        Dress(Detail, "mBuildingInfoDlg", typeof(ConstructionResearchDetailStats));
+        DressRows(Detail, "mBuildingInfoDlg/", Rows.Concat(new[] { "mTechReqBtn" }).ToArray());
+        Dress("Prefab/UI/BuildingPrefab/ui_building_university_l1", "", typeof(UIWidget));
     }
 
     /// <summary>Does what the player does, then runs frames until the server took that action; its params, or null.</summary>
@@ -115,6 +153,115 @@ public class CityTests
         finally
         {
             CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void SpeedingUpAnUpgradeSpendsTheChosenSpeedUpItemsOnItsJob()
+    {
+        DressTemplate("Prefab/UI/Popups/SpeedUpPopUp", "group/iconPrefab", typeof(SpeedUpItem));
+        try
+        {
+            Assert.NotNull(Sends("City:upgradeObject", () => CityManager.inst.UpgradeBuilding(30004, false, 0, 0)));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101001) != null, 100));
+            Assert.True(game.Click(Root + "farm"));
+            Assert.True(ClickCircle("farm", "icon_city_speedup"));
+            var popup = UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>();
+            // The ten 1-minute speed-ups held are offered first, all of them: ten minutes off.
+            Assert.Equal("10", popup.inputLabel.value);
+            Assert.Equal("00:10:00", popup.normalTime.text);
+            var sent = Sends("Item:useConsumableItem", popup.UseItem);
+            Assert.Equal(4001, (int)sent["item_id"]);
+            Assert.Equal(10, (int)sent["amount"]);
+            Assert.Equal(101001, (int)sent["job_id"]);
+        }
+        finally
+        {
+            CloseAll(game);
+            Sends("City:cancelBuild", () => CityManager.inst.CancelBuild(30004, null));
+            game.RunUntil(() => JobManager.Instance.GetJob(101001) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void TappingAFullLumberMillCollectsItsWood()
+    {
+        // The second lumber mill (state/city.json) last collected long ago: its collect bubble is up.
+        const string Mill = Root + "lumber_mill[1]";
+        Dress(HUDResource.ASSET_PATH, "", typeof(ResourceCollection));
+        try
+        {
+            Assert.True(game.RunUntil(() => game.Find(Mill + "/CollectionResUI") != null, 100));
+            Assert.Equal("wood_icon", game.Find(Mill + "/CollectionResUI/useUS").GetComponent<UISprite>().spriteName);
+            var sent = Sends("City:collectResource", () =>
+            {
+                Assert.True(game.Click(Mill + "/CollectionResUI"));
+                // What the mill held, its storage of 1,000, rises from it.
+                Assert.Equal("+1000", game.Find(Mill + "/Resourcecollection(Clone)").GetComponent<ResourceCollection>().content.text);
+            });
+            Assert.Equal(101002, (int)sent["building_ids"][0]);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void HealingTheWoundedQueuesThemAllAndTheHospitalClosesTheDialog()
+    {
+        const string Dlg = "/UIManager/ui2DCamera/HospitalHealDlg(Clone)/";
+        try
+        {
+            var heal = game.OpenDialog<UI.HospitalHealDlg>("HospitalHealDlg");
+            // The wounded of state/city.json, 30 infantry and 10 archers, one row each, all chosen.
+            var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
+            Assert.Equal(2, rows.Count());
+            Assert.Equal("40", heal.actionPanel.selectedCount.text);
+            var sent = Sends("City:healTroops", heal.actionPanel.OnHealPressed);
+            Assert.Equal("30010", (string)sent["building_id"]);
+            Assert.Equal(30, (int)sent["troops"]["infantry_t1"]);
+            Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
+            Assert.True(game.RunUntil(() => !UI.UIManager.inst.IsDlgExist("HospitalHealDlg"), 100));
+            Assert.Equal(101011, CityManager.inst.GetBuildingFromID(30010).mTrainingJobID);
+        }
+        finally
+        {
+            CloseAll(game);
+            Sends("City:cancelHealing", () => MessageHub.inst.GetPortByAction("City:cancelHealing").SendRequest(Utils.Hash("city_id", 20001, "building_id", "30010", "job_id", 101011), null, true));
+            game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void StartingAResearchFromTheUniversityTreeMakesItTheCurrentOne()
+    {
+        DressResearch();
+        const string Tree = "/UIManager/ui2DCamera/ResearchTreeDlg(Clone)/GridParent/", Detail = "/UIManager/ui2DCamera/ResearchDetailDlg(Clone)/mBuildingInfoDlg/";
+        try
+        {
+            Assert.True(game.Click(Root + "university"));
+            Assert.True(ClickCircle("university", "icon_research_progress"));
+            // tech.json's tree 1: farming, then logging that needs it, joined by a line.
+            TechSlot farming = game.Find(Tree + "slot_1_1").GetComponent<TechSlot>();
+            Assert.Equal("0/2", farming.rankLabel.text);
+            Assert.NotNull(game.Find(Tree + "slot_1_2"));
+            Assert.Contains(game.Screen(Tree.TrimEnd('/')).Split('\n'), l => l.StartsWith(Tree + "line_"));
+            farming.OnButtonPressed();
+            Assert.Equal("1m 0s", game.Find(Detail + "mConstructionTimeNormal").GetComponent<UILabel>().text);
+            Assert.Equal("50,000/100", game.Find(Detail + "mFoodReqBtn[1]/mRequirementLabel").GetComponent<UILabel>().text);
+            var sent = Sends("Research:startResearch", UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>().OnBuildPressed);
+            Assert.Equal(101111, (int)sent["research_id"]);
+            Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch != null, 100));
+            Assert.Equal(101111, ResearchManager.inst.CurrentResearch.InternalID);
+            Assert.False(UI.UIManager.inst.IsDlgExist("Research/ResearchDetailDlg"));
+        }
+        finally
+        {
+            CloseAll(game);
+            CloseAll(game);
+            Sends("Research:cancelResearch", () => MessageHub.inst.GetPortByAction("Research:cancelResearch").SendRequest(Utils.Hash("uid", 10001, "city_id", 20001, "research_id", 101111), null, true));
+            game.RunUntil(() => ResearchManager.inst.CurrentResearch == null, 100);
         }
     }
 }
