@@ -73,6 +73,10 @@ public class EventTests
     static void LayRewardsAnimator()
     {
         Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
+        foreach (System.Type part in new[] { typeof(ItemRewardInfo), typeof(Animator) })
+            Prefabs.Lay("Prefab/UI/Common/CollectedItem", "", part);
+        foreach (System.Type part in new[] { typeof(ResRewardsInfo), typeof(Animator) })
+            Prefabs.Lay("Prefab/UI/Common/CollectedResource", "", part);
     }
 
     /// <summary>What the server took of that action when the player did act (its params), or null.</summary>
@@ -160,6 +164,34 @@ public class EventTests
             Assert.Equal("2/4", row.progressContent.text);
             Assert.False(row.claim.gameObject.activeSelf);
             Assert.Equal(1, row.stars.stars.Count(star => star.activeSelf));
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void TheCasinoWheelSpinsFreeOnceADayAndStopsOnTheSlotTheServerDrew()
+    {
+        const string casino = "Prefab/UI/Dialogs/Casino/CasinoDlg";
+        CasinoDlg prefab = Resources.Load<GameObject>(casino).GetComponent<CasinoDlg>();
+        LayArray(prefab, "itemTextures", 8);
+        Prefabs.Lay(casino, "turntable", typeof(TweenRotation));
+        LayRewardsAnimator();
+        try
+        {
+            CasinoDlg dlg = game.OpenDialog<CasinoDlg>("Casino/CasinoDlg");
+            game.RunFrames(2);
+            // No spin yet today: the spin is free, and the wheel shows its eight slots.
+            Assert.Equal(8, dlg.itemTextures.Length);
+            Assert.Equal(Color.white, dlg.spinCostLabel.color);
+
+            Assert.NotNull(Sent(game, "casino:play", dlg.SpinButtonPressed));
+            Assert.False(dlg.spinButton.enabled);
+            // The server drew slot 4 (ore): after its turns the wheel rests there, 3 slots of 45 degrees on.
+            Assert.True(game.RunUntil(() => dlg.spinButton.enabled, 400));
+            Assert.Equal(135f, dlg.turntable.transform.localEulerAngles.z, 1);
         }
         finally
         {
