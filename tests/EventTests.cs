@@ -198,4 +198,27 @@ public class EventTests
             CloseAll(game);
         }
     }
+
+    [Fact]
+    public void TheAnniversaryListsItsPackageSectionWhichShowsTheFreePropsTheTopUpsEarned()
+    {
+        Prefabs.Lay("Prefab/UI/Dialogs/Anniversary/AnniversaryMainDlg", "_catalogItemPrefab", typeof(AnniversaryCatalog));
+        try
+        {
+            // In the anniversary's time (its game configs), the package section is listed.
+            AnniversaryMainDlg dlg = game.OpenDialog<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg");
+            game.RunFrames(2);
+            AnniversaryCatalog package = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>(),
+                c => c.gameObject.activeInHierarchy && c.CurrentCatalogType == AnniversaryCatalog.CatalogType.IAP_PACKAGE);
+
+            // Its package view opens on the server's answer: 2,500 gold topped up, 4 props taken, more to take.
+            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => package.SendMessage("OnCatalogClicked")));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps") != null, 300));
+            Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
 }
