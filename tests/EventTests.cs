@@ -221,4 +221,37 @@ public class EventTests
             CloseAll(game);
         }
     }
+
+    [Fact]
+    public void AtTheAuctionTheLotsAreListedAndABidAboveTheLeadTakesIt()
+    {
+        Prefabs.Lay("Prefab/UI/Dialogs/Auction/AuctionHallDlg", "itemAuctionPrefab", typeof(AuctionItemRenderer));
+        try
+        {
+            // What the black market's auction button does: the lots asked for, the hall opened on the reply.
+            Assert.Equal("0", Sent(game, "auction:getAuction", () => AuctionHelper.Instance.ShowAuctionScene(AuctionHelper.AuctionType.PUBLIC_AUCTION))["type"].ToString());
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AuctionHallDlg>() != null, 300));
+            game.RunFrames(2);
+            AuctionItemRenderer lot = Assert.Single(Object.FindObjectOfType<AuctionHallDlg>().table.GetComponentsInChildren<AuctionItemRenderer>());
+            Assert.Equal("1,000", lot.curPriceText.text);
+            Assert.Equal("x5", lot.curItemCount.text);
+
+            // The player offers 1,100 (the lead plus at least 50) and confirms.
+            lot.curBiddingInput.value = "1100";
+            lot.OnBiddingAmountInputChange();
+            lot.OnBidButtonPressed();
+            game.RunFrames(2);
+            ChooseConfirmationBox confirm = Object.FindObjectOfType<ChooseConfirmationBox>();
+            var bid = Sent(game, "auction:bid", () => confirm.OnYesHandler());
+            Assert.Equal("107401", bid["auction_id"].ToString());
+            Assert.Equal("1100", bid["price"].ToString());
+            // The reply makes the player the leader at 1,100.
+            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,100"), 300));
+            Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
 }
