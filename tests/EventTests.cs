@@ -102,6 +102,15 @@ public class EventTests
         LayPanel(Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().festivalShop);
         ActivityDetailDlg detailPrefab = Resources.Load<GameObject>(detail).GetComponent<ActivityDetailDlg>();
         LayLabels(detail, detailPrefab.tabLabels, 6);
+        if (detailPrefab.transform.Find("Tab_0") == null)
+        {
+            // The rewards tab, on at the start.
+            var tab = new GameObject("Tab_0");
+            tab.transform.parent = detailPrefab.transform;
+            UIToggle toggle = tab.AddComponent<UIToggle>();
+            toggle.group = 5;
+            toggle.startsActive = true;
+        }
         detailPrefab.stepReward.transform.parent = detailPrefab.tab1.transform;
         detailPrefab.stepRequire.transform.parent = detailPrefab.tab1.transform;
         detailPrefab.stageRank.transform.parent = detailPrefab.tab2.transform;
@@ -125,6 +134,11 @@ public class EventTests
             Assert.EndsWith(" 250", dlg.tabLabels[0].text);
             Assert.EndsWith(" 3", dlg.tabLabels[2].text);
             Assert.EndsWith(" 12", dlg.tabLabels[4].text);
+            // The rewards tab: 250 points of the stage's 100/300/600 targets, and the three rewards by target.
+            Assert.True(dlg.tab1.activeSelf);
+            Assert.Equal((1 + 150f / 200) / 3, dlg.stepReward.progressSlider.value, 3);
+            Assert.Equal(new[] { "100 X1", "300 X2", "600 X3" }, new[] { dlg.stepReward.stepReward1, dlg.stepReward.stepReward2, dlg.stepReward.stepReward3 }
+                .Select(r => ((IconData)r.data).contents[1] + " " + ((IconData)r.data).contents[2]).ToArray());
 
             // The stage ranking: asked of the server, its rows listed under their stage.
             Assert.NotNull(Sent(game, "activity:getStepRank", dlg.OnViewRankHistoryBtClick));
