@@ -219,15 +219,21 @@ public class EventTests
         Prefabs.Lay("Prefab/UI/Dialogs/Anniversary/AnniversaryMainDlg", "_catalogItemPrefab", typeof(AnniversaryCatalog));
         try
         {
-            // In the anniversary's time (its game configs), the package section is listed.
-            AnniversaryMainDlg dlg = game.OpenDialog<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg");
-            game.RunFrames(2);
-            AnniversaryCatalog package = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>(),
-                c => c.gameObject.activeInHierarchy && c.CurrentCatalogType == AnniversaryCatalog.CatalogType.IAP_PACKAGE);
+            // In the anniversary's time (its game configs) the package and tournament sections are listed; the
+            // package one, chosen at the start, opens its view on the server's answer: 2,500 gold topped up,
+            // 4 props taken, more to take.
+            const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
+            AnniversaryMainDlg dlg = null;
+            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => dlg = game.OpenDialog<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
+            Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
+            AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
+            Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
 
-            // Its package view opens on the server's answer: 2,500 gold topped up, 4 props taken, more to take.
-            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => package.SendMessage("OnCatalogClicked")));
-            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps") != null, 300));
+            // The tournament tab hides the package view; the package tab asks again and shows it.
+            sections[1].SendMessage("OnCatalogClicked");
+            Assert.Null(game.Find(freeProps));
+            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => sections[0].SendMessage("OnCatalogClicked")));
+            Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
             Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
         }
         finally
