@@ -73,6 +73,10 @@ public class EventTests
     static void LayRewardsAnimator()
     {
         Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
+        foreach (System.Type part in new[] { typeof(ItemRewardInfo), typeof(Animator) })
+            Prefabs.Lay("Prefab/UI/Common/CollectedItem", "", part);
+        foreach (System.Type part in new[] { typeof(ResRewardsInfo), typeof(Animator) })
+            Prefabs.Lay("Prefab/UI/Common/CollectedResource", "", part);
     }
 
     /// <summary>What the server took of that action when the player did act (its params), or null.</summary>
@@ -98,6 +102,15 @@ public class EventTests
         LayPanel(Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().festivalShop);
         ActivityDetailDlg detailPrefab = Resources.Load<GameObject>(detail).GetComponent<ActivityDetailDlg>();
         LayLabels(detail, detailPrefab.tabLabels, 6);
+        if (detailPrefab.transform.Find("Tab_0") == null)
+        {
+            // The rewards tab, on at the start.
+            var tab = new GameObject("Tab_0");
+            tab.transform.parent = detailPrefab.transform;
+            UIToggle toggle = tab.AddComponent<UIToggle>();
+            toggle.group = 5;
+            toggle.startsActive = true;
+        }
         detailPrefab.stepReward.transform.parent = detailPrefab.tab1.transform;
         detailPrefab.stepRequire.transform.parent = detailPrefab.tab1.transform;
         detailPrefab.stageRank.transform.parent = detailPrefab.tab2.transform;
@@ -121,6 +134,11 @@ public class EventTests
             Assert.EndsWith(" 250", dlg.tabLabels[0].text);
             Assert.EndsWith(" 3", dlg.tabLabels[2].text);
             Assert.EndsWith(" 12", dlg.tabLabels[4].text);
+            // The rewards tab: 250 points of the stage's 100/300/600 targets, and the three rewards by target.
+            Assert.True(dlg.tab1.activeSelf);
+            Assert.Equal((1 + 150f / 200) / 3, dlg.stepReward.progressSlider.value, 3);
+            Assert.Equal(new[] { "100 X1", "300 X2", "600 X3" }, new[] { dlg.stepReward.stepReward1, dlg.stepReward.stepReward2, dlg.stepReward.stepReward3 }
+                .Select(r => ((IconData)r.data).contents[1] + " " + ((IconData)r.data).contents[2]).ToArray());
 
             // The stage ranking: asked of the server, its rows listed under their stage.
             Assert.NotNull(Sent(game, "activity:getStepRank", dlg.OnViewRankHistoryBtClick));
@@ -160,6 +178,96 @@ public class EventTests
             Assert.Equal("2/4", row.progressContent.text);
             Assert.False(row.claim.gameObject.activeSelf);
             Assert.Equal(1, row.stars.stars.Count(star => star.activeSelf));
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void TheCasinoWheelSpinsFreeOnceADayAndStopsOnTheSlotTheServerDrew()
+    {
+        const string casino = "Prefab/UI/Dialogs/Casino/CasinoDlg";
+        CasinoDlg prefab = Resources.Load<GameObject>(casino).GetComponent<CasinoDlg>();
+        LayArray(prefab, "itemTextures", 8);
+        Prefabs.Lay(casino, "turntable", typeof(TweenRotation));
+        LayRewardsAnimator();
+        try
+        {
+            CasinoDlg dlg = game.OpenDialog<CasinoDlg>("Casino/CasinoDlg");
+            game.RunFrames(2);
+            // No spin yet today: the spin is free, and the wheel shows its eight slots.
+            Assert.Equal(8, dlg.itemTextures.Length);
+            Assert.Equal(Color.white, dlg.spinCostLabel.color);
+
+            Assert.NotNull(Sent(game, "casino:play", dlg.SpinButtonPressed));
+            Assert.False(dlg.spinButton.enabled);
+            // The server drew slot 4 (ore): after its turns the wheel rests there, 3 slots of 45 degrees on.
+            Assert.True(game.RunUntil(() => dlg.spinButton.enabled, 400));
+            Assert.Equal(135f, dlg.turntable.transform.localEulerAngles.z, 1);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void TheAnniversaryListsItsPackageSectionWhichShowsTheFreePropsTheTopUpsEarned()
+    {
+        Prefabs.Lay("Prefab/UI/Dialogs/Anniversary/AnniversaryMainDlg", "_catalogItemPrefab", typeof(AnniversaryCatalog));
+        try
+        {
+            // In the anniversary's time (its game configs) the package and tournament sections are listed; the
+            // package one, chosen at the start, opens its view on the server's answer: 2,500 gold topped up,
+            // 4 props taken, more to take.
+            const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
+            AnniversaryMainDlg dlg = null;
+            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => dlg = game.OpenDialog<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
+            Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
+            AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
+            Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
+
+            // The tournament tab hides the package view; the package tab asks again and shows it.
+            sections[1].SendMessage("OnCatalogClicked");
+            Assert.Null(game.Find(freeProps));
+            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => sections[0].SendMessage("OnCatalogClicked")));
+            Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
+            Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
+        }
+        finally
+        {
+            CloseAll(game);
+        }
+    }
+
+    [Fact]
+    public void AtTheAuctionTheLotsAreListedAndABidAboveTheLeadTakesIt()
+    {
+        Prefabs.Lay("Prefab/UI/Dialogs/Auction/AuctionHallDlg", "itemAuctionPrefab", typeof(AuctionItemRenderer));
+        try
+        {
+            // What the black market's auction button does: the lots asked for, the hall opened on the reply.
+            Assert.Equal("0", Sent(game, "auction:getAuction", () => AuctionHelper.Instance.ShowAuctionScene(AuctionHelper.AuctionType.PUBLIC_AUCTION))["type"].ToString());
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AuctionHallDlg>() != null, 300));
+            game.RunFrames(2);
+            AuctionItemRenderer lot = Assert.Single(Object.FindObjectOfType<AuctionHallDlg>().table.GetComponentsInChildren<AuctionItemRenderer>());
+            Assert.Equal("1,000", lot.curPriceText.text);
+            Assert.Equal("x5", lot.curItemCount.text);
+
+            // The player offers 1,100 (the lead plus at least 50) and confirms.
+            lot.curBiddingInput.value = "1100";
+            lot.OnBiddingAmountInputChange();
+            lot.OnBidButtonPressed();
+            game.RunFrames(2);
+            ChooseConfirmationBox confirm = Object.FindObjectOfType<ChooseConfirmationBox>();
+            var bid = Sent(game, "auction:bid", () => confirm.OnYesHandler());
+            Assert.Equal("107401", bid["auction_id"].ToString());
+            Assert.Equal("1100", bid["price"].ToString());
+            // The reply makes the player the leader at 1,100.
+            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,100"), 300));
+            Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
         }
         finally
         {
