@@ -125,12 +125,24 @@ static class PrefabParts
     }
 
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's
-    /// `send`), then runs frames until the server took that action; its params.</summary>
+    /// `send`), then runs frames until the server took that action (if one is named); its params.</summary>
     public static System.Text.Json.Nodes.JsonObject Send(GameFixture game, GameObject target, string method, string action)
     {
-        int before = game.Received(action).Length;
-        EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null);
-        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
+        int before = action == null ? 0 : game.Received(action).Length;
+        string errors = "";
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors += "\n" + text + "\n" + stack; };
+        Application.logMessageReceived += log;
+        try
+        {
+            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null));
+            game.RunFrames(1);
+            if (action == null) return null;
+            Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent" + errors);
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
         game.RunFrames(2);
         return game.Received(action).Last();
     }

@@ -75,4 +75,60 @@ public class ShopTests
             BackToCity(game);
         }
     }
+
+    const string ItemStore = "Prefab/UI/Dialogs/ItemStore/ItemStoreDlg";
+
+    /// <summary>The store's prefab: the dialog with its two tabs, the shop's and the bag's.</summary>
+    static void LayItemStore()
+    {
+        PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
+        // The reward fly-in that buying and composing start.
+        PrefabParts.Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
+        PrefabParts.Array(ItemStore, "buttonBar", typeof(UIButtonBar), "buttons", 4);
+        PrefabParts.Array(ItemStore, "itemStore/groupPrefab", typeof(ItemGroupRenderer), "bgs", 4);
+        PrefabParts.Array(ItemStore, "itemStore/groupPrefab", typeof(ItemGroupRenderer), "itemRenderers", 4);
+        PrefabParts.Array(ItemStore, "itemStore/buttonBar", typeof(UIButtonBar), "buttons", 12);
+    }
+
+    [Fact]
+    public void TheBagListsTheItemsHeldUsesOneAndComposesAnother()
+    {
+        try
+        {
+            LayItemStore();
+            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            game.RunFrames(2);
+            Assert.Equal("1,000", store.gold.text);
+            ItemRenderer steel = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102003);
+            PrefabParts.Send(game, steel.gameObject, "OnItemClickHandler", null);
+            var group = steel.GetComponentInParent<ItemGroupRenderer>();
+            Assert.True(group.detailContent.activeSelf);
+            Assert.True(group.useBt.gameObject.activeSelf);
+            // Three held: the count to use is asked first.
+            PrefabParts.Send(game, group.gameObject, "OnUseItem", null);
+            var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal("/3", popup.maxCountLabel.text);
+            var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
+            Assert.Equal(102003, (int)used["item_id"]);
+            Assert.Equal(1, (int)used["amount"]);
+            game.RunFrames(2);
+
+            // Ten chips make two of what five compose.
+            ItemRenderer chip = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102005);
+            PrefabParts.Send(game, chip.gameObject, "OnItemClickHandler", null);
+            group = chip.GetComponentInParent<ItemGroupRenderer>();
+            Assert.True(group.composeBt.gameObject.activeSelf);
+            PrefabParts.Send(game, group.gameObject, "OnComposeItem", null);
+            var compose = UnityEngine.Object.FindObjectsOfType<ItemComposePopup>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal("2", compose.tarNum.text);
+            PrefabParts.Send(game, compose.spb.gameObject, "OnAdd", null);
+            var composed = PrefabParts.Send(game, compose.gameObject, "OnComposeBtnPressed", "Item:compose");
+            Assert.Equal(102301, (int)composed["compose_id"]);
+            Assert.Equal(1, (int)composed["amount"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
 }
