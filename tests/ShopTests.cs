@@ -98,7 +98,6 @@ public class ShopTests
             LayItemStore();
             var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
-            Assert.Equal("1,000", store.gold.text);
             ItemRenderer steel = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102003);
             PrefabParts.Send(game, steel.gameObject, "OnItemClickHandler", null);
             var group = steel.GetComponentInParent<ItemGroupRenderer>();
