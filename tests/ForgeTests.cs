@@ -106,22 +106,25 @@ static class PrefabParts
         return (T)Prefabs.Lay(prefab, childPath, typeof(T));
     }
 
-    /// <summary>Fills the empty array field of the script of type owner at ownerPath with count blank
-    /// children carrying the element type (named field + index).</summary>
-    public static void Array(string prefab, string ownerPath, Type owner, string field, int count)
+    /// <summary>Fills the empty array field of a script in the prefab with count blank children carrying
+    /// the element type (named field + index).</summary>
+    public static void Array(string prefab, Component owner, string field, int count)
     {
-        Component script = Prefabs.Lay(prefab, ownerPath, owner);
-        FieldInfo f = owner.GetField(field);
-        if (((System.Array)f.GetValue(script)).Length > 0) return;
+        FieldInfo f = owner.GetType().GetField(field);
+        if (((System.Array)f.GetValue(owner)).Length > 0) return;
         Type element = f.FieldType.GetElementType();
+        Transform root = Resources.Load<GameObject>(prefab).transform;
         System.Array parts = System.Array.CreateInstance(element, count);
         for (int i = 0; i < count; i++)
         {
-            new GameObject(field + i).transform.SetParent(script.transform, false);
-            string path = (ownerPath.Length > 0 ? ownerPath + "/" : "") + field + i;
-            parts.SetValue(element == typeof(GameObject) ? (object)script.transform.Find(field + i).gameObject : Prefabs.Lay(prefab, path, element), i);
+            // Laid at the prefab's top under a name of its own, then moved under its owner.
+            var part = new GameObject("~" + field + i);
+            part.transform.SetParent(root, false);
+            parts.SetValue(element == typeof(GameObject) ? (object)part : Prefabs.Lay(prefab, part.name, element), i);
+            part.name = field + i;
+            part.transform.SetParent(owner.transform, false);
         }
-        f.SetValue(script, parts);
+        f.SetValue(owner, parts);
     }
 
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's

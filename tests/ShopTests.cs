@@ -81,13 +81,21 @@ public class ShopTests
     /// <summary>The store's prefab: the dialog with its two tabs, the shop's and the bag's.</summary>
     static void LayItemStore()
     {
-        PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
+        var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
         // The reward fly-in that buying and composing start.
         PrefabParts.Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
-        PrefabParts.Array(ItemStore, "buttonBar", typeof(UIButtonBar), "buttons", 4);
-        PrefabParts.Array(ItemStore, "itemStore/groupPrefab", typeof(ItemGroupRenderer), "bgs", 4);
-        PrefabParts.Array(ItemStore, "itemStore/groupPrefab", typeof(ItemGroupRenderer), "itemRenderers", 4);
-        PrefabParts.Array(ItemStore, "itemStore/buttonBar", typeof(UIButtonBar), "buttons", 12);
+        PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
+        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
+        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "itemRenderers", 4);
+        PrefabParts.Array(ItemStore, store.itemStore.buttonBar, "buttons", 12);
+        PrefabParts.Array(ItemStore, store.shop.buttonBar, "buttons", 12);
+        PrefabParts.Array(ItemStore, store.shop, "scrollViews", 6);
+        PrefabParts.Array(ItemStore, store.shop, "contents", 6);
+        PrefabParts.Array(ItemStore, store.shop.groupPrefab, "renderers", 2);
+        foreach (ShopItemRenderer renderer in store.shop.groupPrefab.renderers)
+            PrefabParts.Array(ItemStore, renderer, "labels", 2);
+        if (store.shop.groupPrefab.GetComponent<UIDragScrollView>() == null)
+            store.shop.groupPrefab.gameObject.AddComponent<UIDragScrollView>().scrollView = store.shop.group.GetComponentInParent<UIScrollView>();
     }
 
     [Fact]
@@ -124,6 +132,33 @@ public class ShopTests
             var composed = PrefabParts.Send(game, compose.gameObject, "OnComposeBtnPressed", "Item:compose");
             Assert.Equal(102301, (int)composed["compose_id"]);
             Assert.Equal(1, (int)composed["amount"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    [Fact]
+    public void TheShopTabSellsAnItemAtItsPrice()
+    {
+        try
+        {
+            LayItemStore();
+            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            // The shop's tab, as its button calls the bar.
+            store.buttonBar.OnClickHandler(store.buttonBar.buttons[2]);
+            game.RunFrames(2);
+            Assert.True(store.shop.gameObject.activeSelf);
+            Assert.False(store.itemStore.gameObject.activeSelf);
+
+            ShopItemRenderer food = store.shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102104);
+            Assert.Equal("20", food.priceLabel.text);
+            PrefabParts.Send(game, food.gameObject, "OnBuyHandler", null);
+            var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyItem", "Item:buyConsumableGoods");
+            Assert.Equal(102104, (int)bought["goods_id"]);
+            Assert.Equal(1, (int)bought["amount"]);
         }
         finally
         {
