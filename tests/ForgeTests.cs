@@ -94,6 +94,37 @@ public class ForgeTests
             BackToCity(game);
         }
     }
+
+    [Fact]
+    public void ALockedRuralBlockShowsWhatItCostsAndUnlocks()
+    {
+        const string dialog = "Prefab/UI/Dialogs/RuralBlock/RuralBlockUnlockDialog";
+        PrefabParts.Script<UIWidget>(dialog, "btntemplate");
+        PrefabParts.Script<UIButton>(dialog, "btntemplate/mGetMoreBtn");
+        // The city map's first locked block (rural_unblock.json: stronghold 2, 1,000 food and wood).
+        var block = new GameObject("ruralBlock1").AddComponent<RuralBlock>();
+        block.transform.SetParent(game.Find(Buildings.Replace("BuildingRoot/", "mRuralPlots")).transform, false);
+        block.id = "rural_block_1";
+        try
+        {
+            block.Init();
+            Assert.True(game.Click(EngineLoop.PathOf(block.gameObject)));
+            var unlock = UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>();
+            Assert.Equal(new[] { "50,000/1,000", "50,000/1,000" },
+                unlock.GetComponentsInChildren<ConstructionRequirementBtn>().Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text));
+            var sent = PrefabParts.Send(game, unlock.gameObject, "OnUnlockPressed", "City:blockUnlock");
+            Assert.Equal(7401, (int)sent["block_id"]);
+            Assert.False((bool)sent["instant"]);
+            // The answer closes the dialog and the block falls, then leaves the map.
+            Assert.True(game.RunUntil(() => !block.gameObject.activeSelf, 600));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>());
+        }
+        finally
+        {
+            UnityEngine.Object.Destroy(block.gameObject);
+            BackToCity(game);
+        }
+    }
 }
 
 /// <summary>What a prefab holds in the editor and its blank placeholder (Prefabs.Lay) lacks, laid by the
