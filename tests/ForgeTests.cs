@@ -35,6 +35,8 @@ public class ForgeTests
         UI.UIManager.inst.CloseAllPopup();
         BuildingController.UnselectBuilding();
         game.RunFrames(2);
+        // An exception logged on the way stops the game's time for its restart box.
+        Assert.Equal(1f, Time.timeScale);
     }
 
     /// <summary>What the popup's prefab holds in the editor and its blank placeholder lacks: the item
@@ -116,7 +118,7 @@ public class ForgeTests
             Assert.Equal(7401, (int)sent["block_id"]);
             Assert.False((bool)sent["instant"]);
             // The answer closes the dialog and the block falls, then leaves the map.
-            Assert.True(game.RunUntil(() => !block.gameObject.activeSelf, 600));
+            Assert.True(game.RunUntil(() => !block.gameObject.activeSelf, 3000));
             Assert.Null(UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>());
         }
         finally

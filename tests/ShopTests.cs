@@ -22,6 +22,8 @@ public class ShopTests
         UI.UIManager.inst.CloseDlg();
         UI.UIManager.inst.CloseAllPopup();
         game.RunFrames(2);
+        // An exception logged on the way stops the game's time for its restart box.
+        Assert.Equal(1f, Time.timeScale);
     }
 
     /// <summary>Taps the button and runs frames until the server took that action; its params.</summary>
@@ -82,8 +84,11 @@ public class ShopTests
     static void LayItemStore()
     {
         var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
-        // The reward fly-in that buying and composing start.
+        // The reward fly-in that buying and composing start, and the scroll view's clipping panel.
         PrefabParts.Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
+        PrefabParts.Script<ItemRewardInfo>("Prefab/UI/Common/CollectedItem");
+        PrefabParts.Script<Animator>("Prefab/UI/Common/CollectedItem");
+        PrefabParts.Script<UIPanel>(ItemStore, "itemStore/scrollView");
         PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
         PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
         PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "itemRenderers", 4);
