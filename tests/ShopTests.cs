@@ -170,4 +170,34 @@ public class ShopTests
             BackToCity(game);
         }
     }
+
+    [Fact]
+    public void TheInAppStoreOffersGoldAndAnUnpaidPurchaseGivesNone()
+    {
+        const string store = "Prefab/UI/Dialogs/IAP/IAPStoreDialog";
+        PrefabParts.Script<IAPStoreGoldRenderer>(store, "m_GoldPrefab");
+        PrefabParts.Script<IAPStorePackageRenderer>(store, "m_PackagePrefab");
+        try
+        {
+            var iap = game.OpenDialog<IAPStoreDialog>(UI.UIManager.DialogType.IAPStoreDialog);
+            game.RunFrames(2);
+            Assert.Equal("1,000", iap.m_GoldCount.text);
+            var gold = iap.m_Table.GetComponentsInChildren<IAPStoreGoldRenderer>().Single(r => r.GoldInfo.id == "gold_pack_1");
+            Assert.Equal("500", gold.m_Quantity.text);
+            Assert.Equal("+100", gold.m_Addition.text);
+            Assert.True(gold.m_GoodButton.gameObject.activeSelf);
+            Assert.Equal("$4.99", gold.m_GoodPrice.text);
+
+            PrefabParts.Send(game, gold.gameObject, "OnBuy", null);
+            game.RunFrames(5);
+            // The store answers unpaid: the blocker lifts and the gold stays.
+            Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
+            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
+            Assert.Equal("1,000", iap.m_GoldCount.text);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
 }
