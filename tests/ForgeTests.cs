@@ -54,6 +54,42 @@ public class ForgeTests
     }
 
     [Fact]
+    public void TheForgeShowsItsLevelLeadsAnEmptySlotToForgingAndUsesSteel()
+    {
+        try
+        {
+            TapBuildingButton("forge", "icon_city_info");
+            var info = UnityEngine.Object.FindObjectOfType<ForgeBuildingInfoDlg>();
+            Assert.Equal("LV 1[aaaaaa]/3", info.levelLabel.text);
+            BackToCity(game);
+
+            // The hero's weapon slot holds nothing yet: the forge (built) is offered in place of the armory.
+            const string equipment = "Prefab/UI/Dialogs/PlayerProfile/PlayerEquipmentDlg";
+            PrefabParts.Script<PlayerEquipmentDialog>(equipment);
+            var slot = game.OpenDialog<PlayerEquipmentDialog>("PlayerProfile/PlayerEquipmentDlg",
+                new PlayerEquipmentDialog.Parameter { equipmentType = HeroItemType.WEAPON, bagType = BagType.Hero });
+            var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
+            Assert.True(forge.gameObject.activeSelf);
+            Assert.True(forge.isEnabled);
+            PrefabParts.Send(game, slot.gameObject, "OnGotoForge", null);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
+            BackToCity(game);
+
+            // The steel shortcut: the three steel items held are used by count.
+            var steel = game.OpenDialog<SteelItemsDlg>("Equipment/SteelItemsDlg");
+            ShortCutItemRenderer row = steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
+            Assert.Equal("3", row.count.text);
+            PrefabParts.Send(game, row.gameObject, "OnUseItem", null);
+            var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal(102003, (int)PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem")["item_id"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    [Fact]
     public void TheWishingWellShowsItsYieldsAndGrantsAWishForGold()
     {
         try
