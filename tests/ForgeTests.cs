@@ -134,8 +134,24 @@ public class ForgeTests
     }
 
     [Fact]
-    public void ALockedRuralBlockShowsWhatItCostsAndUnlocks()
+    public void ABuildingsGloryRisesWithItsStonesAndALockedRuralBlockUnlocks()
     {
+        try
+        {
+            // The forge's glory: level 0 to 1 takes two of the three stones held.
+            TapBuildingButton("forge", "icon_glory_upgrade");
+            var glory = UnityEngine.Object.FindObjectOfType<BuildingGloryUpgradeDlg>();
+            Func<string, string> label = name => ((UILabel)typeof(BuildingGloryUpgradeDlg).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).text;
+            Assert.Equal("2", label("_labelButtonPropsCount"));
+            Assert.Equal("3", label("_labelPropsCount"));
+            var sent = PrefabParts.Send(game, glory.gameObject, "UpgradeBuildingGloryPressed", "City:upgradeGlory");
+            Assert.Equal(102001, (long)sent["building_id"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+
         const string dialog = "Prefab/UI/Dialogs/RuralBlock/RuralBlockUnlockDialog";
         PrefabParts.Script<UIWidget>(dialog, "btntemplate");
         PrefabParts.Script<UIButton>(dialog, "btntemplate/mGetMoreBtn");
