@@ -35,6 +35,8 @@ public class ForgeTests
         UI.UIManager.inst.CloseAllPopup();
         BuildingController.UnselectBuilding();
         game.RunFrames(2);
+        // An exception logged on the way stops the game's time for its restart box.
+        Assert.Equal(1f, Time.timeScale);
     }
 
     /// <summary>What the popup's prefab holds in the editor and its blank placeholder lacks: the item
@@ -49,6 +51,42 @@ public class ForgeTests
         food.m_Type = "food";
         popup.m_WishWellItems = new[] { food };
         Prefabs.Lay(prefab, "m_AnimControlPrefab", typeof(WishWellAnimController));
+    }
+
+    [Fact]
+    public void TheForgeShowsItsLevelLeadsAnEmptySlotToForgingAndUsesSteel()
+    {
+        try
+        {
+            TapBuildingButton("forge", "icon_city_info");
+            var info = UnityEngine.Object.FindObjectOfType<ForgeBuildingInfoDlg>();
+            Assert.Equal("LV 1[aaaaaa]/3", info.levelLabel.text);
+            BackToCity(game);
+
+            // The hero's weapon slot holds nothing yet: the forge (built) is offered in place of the armory.
+            const string equipment = "Prefab/UI/Dialogs/PlayerProfile/PlayerEquipmentDlg";
+            PrefabParts.Script<PlayerEquipmentDialog>(equipment);
+            var slot = game.OpenDialog<PlayerEquipmentDialog>("PlayerProfile/PlayerEquipmentDlg",
+                new PlayerEquipmentDialog.Parameter { equipmentType = HeroItemType.WEAPON, bagType = BagType.Hero });
+            var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
+            Assert.True(forge.gameObject.activeSelf);
+            Assert.True(forge.isEnabled);
+            PrefabParts.Send(game, slot.gameObject, "OnGotoForge", null);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
+            BackToCity(game);
+
+            // The steel shortcut: the three steel items held are used by count.
+            var steel = game.OpenDialog<SteelItemsDlg>("Equipment/SteelItemsDlg");
+            ShortCutItemRenderer row = steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
+            Assert.Equal("3", row.count.text);
+            PrefabParts.Send(game, row.gameObject, "OnUseItem", null);
+            var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal(102003, (int)PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem")["item_id"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
     }
 
     [Fact]
@@ -94,6 +132,53 @@ public class ForgeTests
             BackToCity(game);
         }
     }
+
+    [Fact]
+    public void ABuildingsGloryRisesWithItsStonesAndALockedRuralBlockUnlocks()
+    {
+        try
+        {
+            // The forge's glory: level 0 to 1 takes two of the three stones held.
+            TapBuildingButton("forge", "icon_glory_upgrade");
+            var glory = UnityEngine.Object.FindObjectOfType<BuildingGloryUpgradeDlg>();
+            Func<string, string> label = name => ((UILabel)typeof(BuildingGloryUpgradeDlg).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).text;
+            Assert.Equal("2", label("_labelButtonPropsCount"));
+            Assert.Equal("3", label("_labelPropsCount"));
+            var sent = PrefabParts.Send(game, glory.gameObject, "UpgradeBuildingGloryPressed", "City:upgradeGlory");
+            Assert.Equal(102001, (long)sent["building_id"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+
+        const string dialog = "Prefab/UI/Dialogs/RuralBlock/RuralBlockUnlockDialog";
+        PrefabParts.Script<UIWidget>(dialog, "btntemplate");
+        PrefabParts.Script<UIButton>(dialog, "btntemplate/mGetMoreBtn");
+        // The city map's first locked block (rural_unblock.json: stronghold 2, 1,000 food and wood).
+        var block = new GameObject("ruralBlock1").AddComponent<RuralBlock>();
+        block.transform.SetParent(game.Find(Buildings.Replace("BuildingRoot/", "mRuralPlots")).transform, false);
+        block.id = "rural_block_1";
+        try
+        {
+            block.Init();
+            Assert.True(game.Click(EngineLoop.PathOf(block.gameObject)));
+            var unlock = UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>();
+            Assert.Equal(new[] { "50,000/1,000", "50,000/1,000" },
+                unlock.GetComponentsInChildren<ConstructionRequirementBtn>().Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text));
+            var sent = PrefabParts.Send(game, unlock.gameObject, "OnUnlockPressed", "City:blockUnlock");
+            Assert.Equal(7401, (int)sent["block_id"]);
+            Assert.False((bool)sent["instant"]);
+            // The answer closes the dialog and the block falls, then leaves the map.
+            Assert.True(game.RunUntil(() => !block.gameObject.activeSelf, 3000));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>());
+        }
+        finally
+        {
+            UnityEngine.Object.Destroy(block.gameObject);
+            BackToCity(game);
+        }
+    }
 }
 
 /// <summary>What a prefab holds in the editor and its blank placeholder (Prefabs.Lay) lacks, laid by the
@@ -106,31 +191,46 @@ static class PrefabParts
         return (T)Prefabs.Lay(prefab, childPath, typeof(T));
     }
 
-    /// <summary>Fills the empty array field of the script of type owner at ownerPath with count blank
-    /// children carrying the element type (named field + index).</summary>
-    public static void Array(string prefab, string ownerPath, Type owner, string field, int count)
+    /// <summary>Fills the empty array field of a script in the prefab with count blank children carrying
+    /// the element type (named field + index).</summary>
+    public static void Array(string prefab, Component owner, string field, int count)
     {
-        Component script = Prefabs.Lay(prefab, ownerPath, owner);
-        FieldInfo f = owner.GetField(field);
-        if (((System.Array)f.GetValue(script)).Length > 0) return;
+        FieldInfo f = owner.GetType().GetField(field);
+        if (((System.Array)f.GetValue(owner)).Length > 0) return;
         Type element = f.FieldType.GetElementType();
+        Transform root = Resources.Load<GameObject>(prefab).transform;
         System.Array parts = System.Array.CreateInstance(element, count);
         for (int i = 0; i < count; i++)
         {
-            new GameObject(field + i).transform.SetParent(script.transform, false);
-            string path = (ownerPath.Length > 0 ? ownerPath + "/" : "") + field + i;
-            parts.SetValue(element == typeof(GameObject) ? (object)script.transform.Find(field + i).gameObject : Prefabs.Lay(prefab, path, element), i);
+            // Laid at the prefab's top under a name of its own, then moved under its owner.
+            var part = new GameObject("~" + field + i);
+            part.transform.SetParent(root, false);
+            parts.SetValue(element == typeof(GameObject) ? (object)part : Prefabs.Lay(prefab, part.name, element), i);
+            part.name = field + i;
+            part.transform.SetParent(owner.transform, false);
         }
-        f.SetValue(script, parts);
+        f.SetValue(owner, parts);
     }
 
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's
-    /// `send`), then runs frames until the server took that action; its params.</summary>
+    /// `send`), then runs frames until the server took that action (if one is named); its params.</summary>
     public static System.Text.Json.Nodes.JsonObject Send(GameFixture game, GameObject target, string method, string action)
     {
-        int before = game.Received(action).Length;
-        EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null);
-        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
+        int before = action == null ? 0 : game.Received(action).Length;
+        string errors = "";
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors += "\n" + text + "\n" + stack; };
+        Application.logMessageReceived += log;
+        try
+        {
+            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null));
+            game.RunFrames(1);
+            if (action == null) return null;
+            Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent" + errors);
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
         game.RunFrames(2);
         return game.Received(action).Last();
     }

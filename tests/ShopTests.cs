@@ -22,6 +22,8 @@ public class ShopTests
         UI.UIManager.inst.CloseDlg();
         UI.UIManager.inst.CloseAllPopup();
         game.RunFrames(2);
+        // An exception logged on the way stops the game's time for its restart box.
+        Assert.Equal(1f, Time.timeScale);
     }
 
     /// <summary>Taps the button and runs frames until the server took that action; its params.</summary>
@@ -69,6 +71,129 @@ public class ShopTests
             popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyAndUseItem", "Item:buyAndUseConsumableGoods");
             Assert.Equal(102102, (int)bought["goods_id"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    const string ItemStore = "Prefab/UI/Dialogs/ItemStore/ItemStoreDlg";
+
+    /// <summary>The store's prefab: the dialog with its two tabs, the shop's and the bag's.</summary>
+    static void LayItemStore()
+    {
+        var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
+        // The reward fly-in that buying and composing start, and the scroll view's clipping panel.
+        PrefabParts.Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
+        PrefabParts.Script<ItemRewardInfo>("Prefab/UI/Common/CollectedItem");
+        PrefabParts.Script<Animator>("Prefab/UI/Common/CollectedItem");
+        PrefabParts.Script<UIPanel>(ItemStore, "itemStore/scrollView");
+        PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
+        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
+        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "itemRenderers", 4);
+        PrefabParts.Array(ItemStore, store.itemStore.buttonBar, "buttons", 12);
+        PrefabParts.Array(ItemStore, store.shop.buttonBar, "buttons", 12);
+        PrefabParts.Array(ItemStore, store.shop, "scrollViews", 6);
+        PrefabParts.Array(ItemStore, store.shop, "contents", 6);
+        PrefabParts.Array(ItemStore, store.shop.groupPrefab, "renderers", 2);
+        foreach (ShopItemRenderer renderer in store.shop.groupPrefab.renderers)
+            PrefabParts.Array(ItemStore, renderer, "labels", 2);
+        if (store.shop.groupPrefab.GetComponent<UIDragScrollView>() == null)
+            store.shop.groupPrefab.gameObject.AddComponent<UIDragScrollView>().scrollView = store.shop.group.GetComponentInParent<UIScrollView>();
+    }
+
+    [Fact]
+    public void TheBagListsTheItemsHeldUsesOneAndComposesAnother()
+    {
+        try
+        {
+            LayItemStore();
+            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            game.RunFrames(2);
+            ItemRenderer steel = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102003);
+            PrefabParts.Send(game, steel.gameObject, "OnItemClickHandler", null);
+            var group = steel.GetComponentInParent<ItemGroupRenderer>();
+            Assert.True(group.detailContent.activeSelf);
+            Assert.True(group.useBt.gameObject.activeSelf);
+            // Three held: the count to use is asked first.
+            PrefabParts.Send(game, group.gameObject, "OnUseItem", null);
+            var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal("/3", popup.maxCountLabel.text);
+            var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
+            Assert.Equal(102003, (int)used["item_id"]);
+            Assert.Equal(1, (int)used["amount"]);
+            game.RunFrames(2);
+
+            // Ten chips make two of what five compose.
+            ItemRenderer chip = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102005);
+            PrefabParts.Send(game, chip.gameObject, "OnItemClickHandler", null);
+            group = chip.GetComponentInParent<ItemGroupRenderer>();
+            Assert.True(group.composeBt.gameObject.activeSelf);
+            PrefabParts.Send(game, group.gameObject, "OnComposeItem", null);
+            var compose = UnityEngine.Object.FindObjectsOfType<ItemComposePopup>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal("2", compose.tarNum.text);
+            PrefabParts.Send(game, compose.spb.gameObject, "OnAdd", null);
+            var composed = PrefabParts.Send(game, compose.gameObject, "OnComposeBtnPressed", "Item:compose");
+            Assert.Equal(102301, (int)composed["compose_id"]);
+            Assert.Equal(1, (int)composed["amount"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    [Fact]
+    public void TheShopTabSellsAnItemAtItsPrice()
+    {
+        try
+        {
+            LayItemStore();
+            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            // The shop's tab, as its button calls the bar.
+            store.buttonBar.OnClickHandler(store.buttonBar.buttons[2]);
+            game.RunFrames(2);
+            Assert.True(store.shop.gameObject.activeSelf);
+            Assert.False(store.itemStore.gameObject.activeSelf);
+
+            ShopItemRenderer food = store.shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102104);
+            Assert.Equal("20", food.priceLabel.text);
+            PrefabParts.Send(game, food.gameObject, "OnBuyHandler", null);
+            var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyItem", "Item:buyConsumableGoods");
+            Assert.Equal(102104, (int)bought["goods_id"]);
+            Assert.Equal(1, (int)bought["amount"]);
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    [Fact]
+    public void TheInAppStoreOffersGoldAndAnUnpaidPurchaseGivesNone()
+    {
+        const string store = "Prefab/UI/Dialogs/IAP/IAPStoreDialog";
+        PrefabParts.Script<IAPStoreGoldRenderer>(store, "m_GoldPrefab");
+        PrefabParts.Script<IAPStorePackageRenderer>(store, "m_PackagePrefab");
+        try
+        {
+            var iap = game.OpenDialog<IAPStoreDialog>(UI.UIManager.DialogType.IAPStoreDialog);
+            game.RunFrames(2);
+            Assert.Equal("1,000", iap.m_GoldCount.text);
+            var gold = iap.m_Table.GetComponentsInChildren<IAPStoreGoldRenderer>().Single(r => r.GoldInfo.id == "gold_pack_1");
+            Assert.Equal("500", gold.m_Quantity.text);
+            Assert.Equal("+100", gold.m_Addition.text);
+            Assert.True(gold.m_GoodButton.gameObject.activeSelf);
+            Assert.Equal("$4.99", gold.m_GoodPrice.text);
+
+            PrefabParts.Send(game, gold.gameObject, "OnBuy", null);
+            game.RunFrames(5);
+            // The store answers unpaid: the blocker lifts and the gold stays.
+            Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
+            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
+            Assert.Equal("1,000", iap.m_GoldCount.text);
         }
         finally
         {
