@@ -7,6 +7,7 @@ using UnityEngine;
 /// region stays on screen. Headless nothing drags it; the code moves it, resets it and keeps it
 /// within its bounds, and springs and momentum run over the loop's time.
 /// </summary>
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
 	public enum Movement

@@ -239,15 +239,28 @@ namespace UnityEngine
 
         internal static void FillBlank(Component owner, HashSet<Type> path, int depth)
         {
+            FillBlank(owner, owner.transform, path, depth);
+        }
+
+        /// <summary>The fields of a script, or of a [Serializable] class it holds inline as Unity keeps it, filled
+        /// with blank children of the script's object.</summary>
+        private static void FillBlank(object owner, Transform under, HashSet<Type> path, int depth)
+        {
             foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
             {
                 Type ft = f.FieldType;
+                if (!ft.IsValueType && Cloner.IsCustomSerializable(ft))
+                {
+                    object inner = f.GetValue(owner);
+                    if (inner != null && depth < PlaceholderDepth) FillBlank(inner, under, path, depth + 1);
+                    continue;
+                }
                 bool isGo = ft == typeof(GameObject);
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
                 if (!isGo && !isComponent) continue;
                 if (path.Contains(ft) || f.GetValue(owner) as Object != null) continue;
                 var child = new GameObject(f.Name, true);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(under, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
                 f.SetValue(owner, value);
                 var component = value as Component;
