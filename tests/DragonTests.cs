@@ -1,0 +1,92 @@
+// Jobs 35-36: the dragon and the dragon knight, from their dialogs as the player opens them, against the
+// player's data in stubs/GameServer/data/state/hero.json.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class DragonTests
+{
+    readonly GameFixture game;
+
+    public DragonTests(GameFixture game)
+    {
+        this.game = game;
+        // What the dialogs' prefabs hold in the editor: the script on each row template they copy.
+        Prefabs.Lay("Prefab/UI/Dialogs/Dragon/DragonPropertyDlg", "tendencySkillBar/m_ItemPrefab", typeof(DragonTendencySkillItemRenderer));
+        Prefabs.Lay("Prefab/UI/Dialogs/DragonKnight/DragonKnightSkillDlg", "itemPrefab", typeof(DragonKnightSkillStageRenderer));
+        Prefabs.Lay("Prefab/UI/Dialogs/DragonKnight/DragonKnightSkillDlg", "itemPrefab/itemPrefab", typeof(DragonKnightSkillItemRenderer));
+    }
+
+    static void Close(GameFixture game)
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        game.RunFrames(2);
+    }
+
+    [Fact]
+    public void TheDragonsPropertiesShowItsPowerExperienceAndTendency()
+    {
+        try
+        {
+            var dlg = game.OpenDialog<DragonPropertyDlg>("Dragon/DragonPropertyDlg");
+            Assert.Equal("2500", dlg.powerItem.power.text);
+            // 150 xp between the level-2 (100) and level-3 (300) totals of dragon.json.
+            Assert.Equal(0.25f, dlg.powerItem.expBar.value, 3);
+            // Tendency 1 (pure): the first light background and the light_1 tendency skill lit.
+            Assert.True(dlg.light_01_bg.activeSelf);
+            Assert.False(dlg.nomarlBg.activeSelf);
+            DragonTendencySkillItemRenderer[] skills = dlg.tendencySkillBar.GetComponentsInChildren<DragonTendencySkillItemRenderer>()
+                .Where(r => r.tendencyBoost != null).ToArray();
+            Assert.Equal(5, skills.Length);
+            Assert.Equal("light_1", skills.Single(r => r.m_Active.activeSelf).tendencyBoost.ID);
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
+
+    [Fact]
+    public void TheDragonKnightsProfileShowsItsLevelAndItsSkillStages()
+    {
+        try
+        {
+            var profile = game.OpenDialog<DragonKnightProfileDlg>(DragonKnightProfileDlg.DIALOG_TYPE);
+            Assert.True(profile.summoned.activeSelf);
+            Assert.False(profile.unSummon.activeSelf);
+            Assert.Equal("2", profile.dragonKnightLevel.text);
+            // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
+            Assert.Equal("50/200", Label(profile, "xpValue"));
+            Send(profile.gameObject, "OnSkillBtnClick");
+            var skills = UnityEngine.Object.FindObjectOfType<DragonKnightSkillDlg>();
+            // Stage 1 (to level 1) is mastered, stage 2 open at level 2, stage 3 (from level 6) locked,
+            // and no stage after a locked one is shown.
+            DragonKnightSkillStageRenderer[] stages = skills.grid.GetComponentsInChildren<DragonKnightSkillStageRenderer>();
+            Assert.Equal(3, stages.Length);
+            Assert.Equal(new[] { true, false, false }, stages.Select(r => r.masteredNode.activeSelf));
+            Assert.Equal(new[] { false, false, true }, stages.Select(r => r.lockedNode.activeSelf));
+            Assert.Single(stages[1].grid.GetComponentsInChildren<DragonKnightSkillItemRenderer>());
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
+
+    /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
+    void Send(GameObject go, string method)
+    {
+        Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(go) + " " + method, TextWriter.Null));
+        game.RunFrames(1);
+    }
+
+    static string Label(Component owner, string name)
+    {
+        return owner.GetComponentsInChildren<UILabel>(true).Single(l => l.name == name).text;
+    }
+}
