@@ -109,7 +109,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheArtifactSlotListsTheKingdomsArtifactAndEquipsIt()
+    public void TheArtifactSlotListsTheKingdomsArtifactEquipsAndRemovesIt()
     {
         try
         {
@@ -127,6 +127,31 @@ public class HeroTests
             Assert.True(game.RunUntil(() => dlg.transform.Find("_buttonRemove").gameObject.activeSelf, 60));
             Assert.Equal(106201, PlayerData.inst.heroData.GetArtifactBySlotIndex(1).ArtifactId);
             Assert.False(use.activeSelf);
+
+            // Taking it off empties the slot again and offers to use it.
+            Send(dlg.gameObject, "OnButtonRemoveClicked");
+            Assert.True(game.RunUntil(() => game.Received("Artifact:unequip").Length > 0, 60));
+            Assert.True(game.RunUntil(() => use.activeSelf, 60));
+            Assert.Null(PlayerData.inst.heroData.GetArtifactBySlotIndex(1));
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
+
+    [Fact]
+    public void AnArtifactWhoseProtectionAndCooldownAreOverShowsNeitherTimer()
+    {
+        try
+        {
+            // The kingdom's artifact row ended both at time 0.
+            var dlg = game.OpenDialog<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, new PlayerArtifactDialog.Parameter { ArtifactSlotIndex = 1 });
+            ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
+            Send(item.gameObject, "OnButtonClicked");
+            Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
+            Assert.False(dlg.transform.Find("_rootLeftProtectedTime").gameObject.activeSelf);
+            Assert.False(dlg.transform.Find("_labelLeftCdTime").gameObject.activeSelf);
         }
         finally
         {

@@ -27,7 +27,8 @@ namespace DB
         public long CooldownEndTime;
 
         /// <summary>
-        /// Seconds of protection left; 0 when none.
+        /// Seconds of protection left; 0 or less once it is over (the artifact dialog hides its
+        /// timer on a negative time).
         /// </summary>
         public int ProtectedLeftTime
         {
@@ -35,7 +36,7 @@ namespace DB
         }
 
         /// <summary>
-        /// Seconds of cooldown left; 0 when the effect can be used.
+        /// Seconds of cooldown left; 0 or less when the effect can be used.
         /// </summary>
         public int CooldownLeftTime
         {
@@ -49,8 +50,7 @@ namespace DB
 
         private static int LeftTime(long endTime)
         {
-            long left = endTime - NetServerTime.inst.ServerTimestamp;
-            return left > 0 ? (int)left : 0;
+            return (int)(endTime - NetServerTime.inst.ServerTimestamp);
         }
 
         public bool Decode(Hashtable data, long updateTime)
