@@ -29,7 +29,7 @@ public class DragonTests
     }
 
     [Fact]
-    public void TheDragonsPropertiesShowItsPowerExperienceAndTendency()
+    public void TheDragonsPropertiesShowItsPowerAndTendencyAndASkillGroupTakesAStar()
     {
         try
         {
@@ -44,6 +44,26 @@ public class DragonTests
                 .Where(r => r.tendencyBoost != null).ToArray();
             Assert.Equal(5, skills.Length);
             Assert.Equal("light_1", skills.Single(r => r.m_Active.activeSelf).tendencyBoost.ID);
+            Close(game);
+
+            // Skill enhancement: the dark group learned at dragon level 1 is picked first, its next
+            // star costs 2 of the 3 scrolls held; the other group wants dragon level 5 and stays locked.
+            var enhance = game.OpenDialog<DragonSkillEnhanceDlg>("Dragon/DragonSkillEnhanceDlg");
+            game.RunFrames(1);
+            DragonSkillEnhanceItem[] groups = enhance.transform.Find("_table").GetComponentsInChildren<DragonSkillEnhanceItem>();
+            Assert.Equal(new[] { 106511, 106512 }, groups.Select(g => g.SkillId));
+            Assert.Equal(new[] { true, false }, groups.Select(g => g.transform.Find("_rootUnlocked").gameObject.activeSelf));
+            Assert.Equal("0%", Label(enhance, "_labelCurrentBonus"));
+            Assert.Equal("5%", Label(enhance, "_labelNextBounus"));
+            Assert.Equal("[ffffffff]3/2", Label(enhance, "_labelCostItemCount"));
+
+            Send(enhance.gameObject, "OnButtonEnhanceSkillClicked");
+            Assert.True(game.RunUntil(() => game.Received("Dragon:upgradeSkillStar").Length > 0, 60));
+            Assert.Equal("106511", game.Received("Dragon:upgradeSkillStar").Last()["skill_id"].ToString());
+            // The reply gives the group its first star: 5% now, 10% next for 4 scrolls, too few held.
+            Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "5%", 60));
+            Assert.Equal("[ff0000ff]3[ffffffff]/4", Label(enhance, "_labelCostItemCount"));
+            Assert.False(enhance.transform.Find("_buttonEnhance").GetComponent<UIButton>().isEnabled);
         }
         finally
         {
