@@ -19,7 +19,26 @@ public class DragonTests
         Prefabs.Lay("Prefab/UI/Dialogs/Dragon/DragonPropertyDlg", "tendencySkillBar/m_ItemPrefab", typeof(DragonTendencySkillItemRenderer));
         Prefabs.Lay("Prefab/UI/Dialogs/DragonKnight/DragonKnightSkillDlg", "itemPrefab", typeof(DragonKnightSkillStageRenderer));
         Prefabs.Lay("Prefab/UI/Dialogs/DragonKnight/DragonKnightSkillDlg", "itemPrefab/itemPrefab", typeof(DragonKnightSkillItemRenderer));
+        var rankRow = (DungeonRankItemRenderer)Prefabs.Lay(DungeonEntry, "itemPrefab", typeof(DungeonRankItemRenderer));
+        if (rankRow != null && rankRow.rankFrames.Length == 0)
+        {
+            // The row's frames for the first three ranks; the dungeon's end time sits on a panel of its own.
+            rankRow.rankFrames = Enumerable.Range(1, 3).Select(i => NewSprite(rankRow, "rankFrame" + i)).ToArray();
+            Transform endTime = rankRow.transform.parent.Find("dungeonEndTime");
+            var holder = new GameObject("dungeonEndTimePanel");
+            holder.transform.SetParent(endTime.parent, false);
+            endTime.SetParent(holder.transform, false);
+        }
     }
+
+    static UISprite NewSprite(Component parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<UISprite>();
+    }
+
+    const string DungeonEntry = "Prefab/UI/Popups/DragonKnight/DragonKnightDungeonEntryPopup";
 
     static void Close(GameFixture game)
     {
@@ -72,7 +91,7 @@ public class DragonTests
     }
 
     [Fact]
-    public void TheDragonKnightsProfileShowsItsLevelAndItsSkillStages()
+    public void TheDragonKnightsProfileSkillStagesAndDungeonEntryShowTheKnight()
     {
         try
         {
@@ -91,6 +110,18 @@ public class DragonTests
             Assert.Equal(new[] { true, false, false }, stages.Select(r => r.masteredNode.activeSelf));
             Assert.Equal(new[] { false, false, true }, stages.Select(r => r.lockedNode.activeSelf));
             Assert.Single(stages[1].grid.GetComponentsInChildren<DragonKnightSkillItemRenderer>());
+            Close(game);
+
+            // The dungeon's entry (what the knight's cave does on a tap): the knight's full stamina,
+            // the player's rank and the explorers' ranking.
+            DragonKnightUtils.ShowDungeonScene();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<DragonKnightDungeonEntryPopup>() != null, 60));
+            var entry = UnityEngine.Object.FindObjectOfType<DragonKnightDungeonEntryPopup>();
+            Assert.Equal("110/110", entry.dungeonSpirit.text);
+            Assert.EndsWith("3", entry.dungeonYourRank.text);
+            DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
+            Assert.Equal(new[] { "(RT)Gawain", "Morgan" }, ranks.Select(r => r.playerName.text));
+            Assert.True(entry.dungeonEnterButton.gameObject.activeSelf);
         }
         finally
         {
