@@ -61,7 +61,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheLegendChamberListsTheRecruitedLegendAndOpensItsDetail()
+    public void TheLegendChamberListsTheRecruitedLegendItsDetailAndTheTowerSetsItToDefend()
     {
         try
         {
@@ -77,6 +77,23 @@ public class HeroTests
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
+            Close(game);
+
+            // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
+            var tower = game.OpenDialog<LegendTowerDlg>("Legend/LegendTowerDlg");
+            LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
+            Send(slot.gameObject, "OnSlotClick");
+            var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
+            Assert.Equal("Lv. 2", Label(defender, "level"));
+            Assert.Equal("320", Label(defender, "power"));
+            UIButton confirm = tower.transform.Find("BT_Confirm").GetComponent<UIButton>();
+            Assert.True(confirm.isEnabled);
+            Send(tower.gameObject, "OnConfirmClick");
+            Assert.True(game.RunUntil(() => game.Received("Legend:defendAltar").Length > 0, 60));
+            Assert.Equal("106001", game.Received("Legend:defendAltar").Last()["legend"].ToString());
+            // The reply sets it defending: nothing is left to confirm.
+            Assert.True(game.RunUntil(() => !confirm.isEnabled, 60));
+            Assert.True(DB.DBManager.inst.DB_Legend.GetLegend(106001).Status == (int)LEGEND_STATUS.Defend);
         }
         finally
         {

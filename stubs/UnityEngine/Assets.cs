@@ -223,8 +223,9 @@ namespace UnityEngine
 
         /// <summary>
         /// The blank stand-in of a prefab that is not there: a game object named after the asset carrying the
-        /// script of that name where one exists, its serialized GameObject and Component fields filled with
-        /// blank children of those types (arrays left empty), and theirs in turn, down to PlaceholderDepth;
+        /// script of that name where one exists, its serialized GameObject and Component fields (those of the
+        /// [Serializable] classes it holds too) filled with blank children of those types (arrays left empty,
+        /// but for the places of an array its initializer sized), and theirs in turn, down to PlaceholderDepth;
         /// a field of a type already being filled above it stays empty.
         /// </summary>
         internal static GameObject Placeholder(string name)
@@ -249,6 +250,22 @@ namespace UnityEngine
             foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
             {
                 Type ft = f.FieldType;
+                if (ft.IsArray && f.GetValue(owner) is Array items)
+                {
+                    // An array the script's initializer sized: its empty places get blank children too.
+                    Type et = ft.GetElementType();
+                    if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et) && !et.IsAbstract && et != typeof(Transform))
+                        for (int i = 0; i < items.Length; i++)
+                            if (items.GetValue(i) as Object == null)
+                            {
+                                var slot = new GameObject(f.Name + i, true);
+                                slot.transform.SetParent(under, false);
+                                Object element = et == typeof(GameObject) ? (Object)slot : slot.AddComponent(et);
+                                items.SetValue(element, i);
+                                if (element is Component c && depth < PlaceholderDepth && !path.Contains(et)) FillBlank(c, path, depth + 1);
+                            }
+                    continue;
+                }
                 if (!ft.IsValueType && Cloner.IsCustomSerializable(ft))
                 {
                     object inner = f.GetValue(owner);
