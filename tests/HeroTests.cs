@@ -20,6 +20,7 @@ public class HeroTests
         Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
         Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
+        Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
         Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
         Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
@@ -46,6 +47,11 @@ public class HeroTests
     {
         Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(go) + " " + method, TextWriter.Null));
         game.RunFrames(1);
+    }
+
+    static MerlinTrialsRankSlot[] RankRows(MerlinTrialsRankDlg rank)
+    {
+        return rank.transform.Find("_table").GetComponentsInChildren<MerlinTrialsRankSlot>();
     }
 
     static string Label(Component owner, string child)
@@ -177,7 +183,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void MerlinsTrialsShowTheWeekAndTheExchangeStoreBuysWithMerlinCoins()
+    public void MerlinsTrialsShowTheWeekTheRankingAndTheExchangeStoreBuysWithMerlinCoins()
     {
         try
         {
@@ -189,6 +195,19 @@ public class HeroTests
             Assert.False(today._maskGO.activeSelf);
             Assert.Equal(1, MerlinTrialsHelper.inst.GetCompleteNumbers(0));
             Assert.Equal("500", dlg._merlinCoinValue.text);
+
+            // The total ranking: 12 players, ten a page, and the player's own rank.
+            Send(dlg.gameObject, "OnTotalRankClick");
+            var rank = UnityEngine.Object.FindObjectOfType<MerlinTrialsRankDlg>();
+            Assert.True(game.RunUntil(() => Label(rank, "_labelRankPageText") == "1/2", 60));
+            Assert.Equal("total", game.Received("Merlin:getLeaderBoard").Last()["groupId"].ToString());
+            Assert.Equal("14", Label(rank, "_labelYourRank"));
+            Assert.Equal(10, RankRows(rank).Length);
+            Send(rank.gameObject, "OnNextClick");
+            Assert.Equal("2/2", Label(rank, "_labelRankPageText"));
+            Assert.Equal(new[] { "Knight11", "Knight12" }, RankRows(rank).Select(r => Label(r, "_labelPlayerName")));
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
 
             Send(dlg.gameObject, "OnRedeemClick");
             var store = UnityEngine.Object.FindObjectOfType<MerlinExchangeStoreDlg>();
