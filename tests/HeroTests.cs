@@ -20,6 +20,7 @@ public class HeroTests
         Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
         Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
+        Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
         Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
         Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
@@ -48,6 +49,11 @@ public class HeroTests
         game.RunFrames(1);
     }
 
+    static MerlinTrialsRankSlot[] RankRows(MerlinTrialsRankDlg rank)
+    {
+        return rank.transform.Find("_table").GetComponentsInChildren<MerlinTrialsRankSlot>();
+    }
+
     static string Label(Component owner, string child)
     {
         return owner.transform.Find(child).GetComponent<UILabel>().text;
@@ -61,7 +67,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheLegendChamberListsTheRecruitedLegendAndOpensItsDetail()
+    public void TheLegendChamberListsTheRecruitedLegendItsDetailAndTheTowerSetsItToDefend()
     {
         try
         {
@@ -77,6 +83,23 @@ public class HeroTests
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
+            Close(game);
+
+            // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
+            var tower = game.OpenDialog<LegendTowerDlg>("Legend/LegendTowerDlg");
+            LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
+            Send(slot.gameObject, "OnSlotClick");
+            var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
+            Assert.Equal("Lv. 2", Label(defender, "level"));
+            Assert.Equal("320", Label(defender, "power"));
+            UIButton confirm = tower.transform.Find("BT_Confirm").GetComponent<UIButton>();
+            Assert.True(confirm.isEnabled);
+            Send(tower.gameObject, "OnConfirmClick");
+            Assert.True(game.RunUntil(() => game.Received("Legend:defendAltar").Length > 0, 60));
+            Assert.Equal("106001", game.Received("Legend:defendAltar").Last()["legend"].ToString());
+            // The reply sets it defending: nothing is left to confirm.
+            Assert.True(game.RunUntil(() => !confirm.isEnabled, 60));
+            Assert.True(DB.DBManager.inst.DB_Legend.GetLegend(106001).Status == (int)LEGEND_STATUS.Defend);
         }
         finally
         {
@@ -109,7 +132,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheArtifactSlotListsTheKingdomsArtifactAndEquipsIt()
+    public void TheArtifactSlotListsTheKingdomsArtifactEquipsAndRemovesIt()
     {
         try
         {
@@ -127,6 +150,12 @@ public class HeroTests
             Assert.True(game.RunUntil(() => dlg.transform.Find("_buttonRemove").gameObject.activeSelf, 60));
             Assert.Equal(106201, PlayerData.inst.heroData.GetArtifactBySlotIndex(1).ArtifactId);
             Assert.False(use.activeSelf);
+
+            // Taking it off empties the slot again and offers to use it.
+            Send(dlg.gameObject, "OnButtonRemoveClicked");
+            Assert.True(game.RunUntil(() => game.Received("Artifact:unequip").Length > 0, 60));
+            Assert.True(game.RunUntil(() => use.activeSelf, 60));
+            Assert.Null(PlayerData.inst.heroData.GetArtifactBySlotIndex(1));
         }
         finally
         {
@@ -135,7 +164,26 @@ public class HeroTests
     }
 
     [Fact]
-    public void MerlinsTrialsShowTheWeekAndTheExchangeStoreBuysWithMerlinCoins()
+    public void AnArtifactWhoseProtectionAndCooldownAreOverShowsNeitherTimer()
+    {
+        try
+        {
+            // The kingdom's artifact row ended both at time 0.
+            var dlg = game.OpenDialog<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, new PlayerArtifactDialog.Parameter { ArtifactSlotIndex = 1 });
+            ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
+            Send(item.gameObject, "OnButtonClicked");
+            Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
+            Assert.False(dlg.transform.Find("_rootLeftProtectedTime").gameObject.activeSelf);
+            Assert.False(dlg.transform.Find("_labelLeftCdTime").gameObject.activeSelf);
+        }
+        finally
+        {
+            Close(game);
+        }
+    }
+
+    [Fact]
+    public void MerlinsTrialsShowTheWeekTheRankingAndTheExchangeStoreBuysWithMerlinCoins()
     {
         try
         {
@@ -147,6 +195,19 @@ public class HeroTests
             Assert.False(today._maskGO.activeSelf);
             Assert.Equal(1, MerlinTrialsHelper.inst.GetCompleteNumbers(0));
             Assert.Equal("500", dlg._merlinCoinValue.text);
+
+            // The total ranking: 12 players, ten a page, and the player's own rank.
+            Send(dlg.gameObject, "OnTotalRankClick");
+            var rank = UnityEngine.Object.FindObjectOfType<MerlinTrialsRankDlg>();
+            Assert.True(game.RunUntil(() => Label(rank, "_labelRankPageText") == "1/2", 60));
+            Assert.Equal("total", game.Received("Merlin:getLeaderBoard").Last()["groupId"].ToString());
+            Assert.Equal("14", Label(rank, "_labelYourRank"));
+            Assert.Equal(10, RankRows(rank).Length);
+            Send(rank.gameObject, "OnNextClick");
+            Assert.Equal("2/2", Label(rank, "_labelRankPageText"));
+            Assert.Equal(new[] { "Knight11", "Knight12" }, RankRows(rank).Select(r => Label(r, "_labelPlayerName")));
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
 
             Send(dlg.gameObject, "OnRedeemClick");
             var store = UnityEngine.Object.FindObjectOfType<MerlinExchangeStoreDlg>();
