@@ -73,6 +73,12 @@ public static class StartScene
         Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/addition", typeof(Animator));
         // The kingdom map's root carries its controller (PVPSystem takes it from the root).
         Prefabs.Lay("Prefab/Kingdom/PVPSystem", "", Script("PVPController"));
+        // A march's view on the map carries its controller.
+        Prefabs.Lay("Prefab/TroopModels/TroopView", "", Script("MarchViewControler"));
+        // A march's path on the map: a renderer and its scroll, of the player's, an enemy's or an ally's march.
+        foreach (string path in new[] { "MarchPathPlayer", "MarchPathEnemy", "PathEnemyDalton", "MarchPathAlly" })
+            foreach (Type t in new[] { typeof(MeshRenderer), Script("MarchPathScroll") })
+                Prefabs.Lay("Prefab/Kingdom/" + path, "", t);
         // The HUD's city marker on the map holds its two arrows: to the right, then to the left.
         LayArray("Prefab/UI/HUD/PublicHUD", "CityLocationMarker", typeof(DistanceMarker), "m_Arrow", 2);
         // A bookmark's three kinds to pick from.

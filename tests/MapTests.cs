@@ -99,4 +99,67 @@ public class MapTests
             BackToCity();
         }
     }
+
+    /// <summary>Moves the map to the tile (as PopupSearchCoordinates' Goto does) and taps it.</summary>
+    void TapTile(int x, int y)
+    {
+        PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
+        game.RunFrames(3);
+        TapCentre();
+        Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
+    }
+
+    /// <summary>Does what the player does and runs frames until the server took that action; its params.</summary>
+    System.Text.Json.Nodes.JsonObject Sent(string action, Action act)
+    {
+        int before = game.Received(action).Length;
+        act();
+        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
+        return game.Received(action).Last();
+    }
+
+    const string Circle = "/PVPSystem(Clone)/Map/KingdomCircleMenu/KingdomTouchCircle(Clone)/";
+
+    [Fact]
+    public void AGatherMarchGoesOutShowsInTheMarchListAndIsRecalled()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(98, 102);
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)[1]"));   // occupy
+            var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
+            // The gather fills the march from the city's 170 troops, within the march capacity of 1,000.
+            Assert.Equal("170 / 1,000", game.Find("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/troopCount").GetComponent<UILabel>().text);
+            alloc.OnMarchButtonClick();
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) != null));
+            var sent = game.Received("PVP:startMarch").Last();
+            Assert.Equal("gather", (string)sent["march_type"]);
+            Assert.Equal(102, (int)sent["y"]);
+            Assert.Equal(100, (int)sent["troops"]["infantry_t1"]);
+
+            var list = game.OpenDialog<PopupMarchList>("PopupMarchList");
+            game.RunFrames(35);
+            var row = list.GetComponentInChildren<MarchListItemBar>();
+            Assert.Equal("Gathering", row.transform.Find("marchType").GetComponent<UILabel>().text);
+            Assert.Equal("170", row.transform.Find("troopsCount").GetComponent<UILabel>().text);
+            row.PressInfoButton();
+            game.RunFrames(2);
+            Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
+            UI.UIManager.inst.CloseAllPopup();
+
+            // On its way out the march comes back with the recall item, which the player buys for 100 gold.
+            row.PressCancleButton();
+            game.RunFrames(2);
+            var recall = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
+            Assert.Equal("100", recall.transform.Find("itemPrice").GetComponent<UILabel>().text);
+            var bought = Sent("Item:buyAndUseConsumableGoods", recall.OnBuyButtonClick);
+            Assert.Equal(103201, (int)bought["goods_id"]);
+            Assert.Equal(103100, (long)bought["march_id"]);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }

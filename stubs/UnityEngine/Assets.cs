@@ -224,7 +224,7 @@ namespace UnityEngine
         /// <summary>
         /// The blank stand-in of a prefab that is not there: a game object named after the asset carrying the
         /// script of that name where one exists, its serialized GameObject and Component fields filled with
-        /// blank children of those types (arrays left empty), and theirs in turn, down to PlaceholderDepth;
+        /// blank children of those types (arrays left empty; those of its serializable classes too), and theirs in turn, down to PlaceholderDepth;
         /// a field of a type already being filled above it stays empty.
         /// </summary>
         internal static GameObject Placeholder(string name)
@@ -239,17 +239,33 @@ namespace UnityEngine
 
         internal static void FillBlank(Component owner, HashSet<Type> path, int depth)
         {
-            foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
+            FillBlank(owner, owner, path, depth);
+        }
+
+        /// <summary>Fills the fields of target, the owner itself or a serializable class of the game's that it
+        /// holds (whose blank children go under the owner too).</summary>
+        private static void FillBlank(object target, Component owner, HashSet<Type> path, int depth)
+        {
+            foreach (FieldInfo f in Cloner.SerializedFields(target.GetType()))
             {
                 Type ft = f.FieldType;
+                if (!ft.IsValueType && Cloner.IsCustomSerializable(ft) && ft.Assembly != typeof(Object).Assembly)
+                {
+                    object inner = f.GetValue(target);
+                    if (inner == null || path.Contains(ft)) continue;
+                    path.Add(ft);
+                    FillBlank(inner, owner, path, depth);
+                    path.Remove(ft);
+                    continue;
+                }
                 bool isGo = ft == typeof(GameObject);
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
                 if (!isGo && !isComponent) continue;
-                if (path.Contains(ft) || f.GetValue(owner) as Object != null) continue;
+                if (path.Contains(ft) || f.GetValue(target) as Object != null) continue;
                 var child = new GameObject(f.Name, true);
                 child.transform.SetParent(owner.transform, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
-                f.SetValue(owner, value);
+                f.SetValue(target, value);
                 var component = value as Component;
                 if (component == null || isGo || ft == typeof(Transform) || depth >= PlaceholderDepth) continue;
                 path.Add(ft);
