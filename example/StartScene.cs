@@ -73,6 +73,9 @@ public static class StartScene
         Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/addition", typeof(Animator));
         // The kingdom map's root carries its controller (PVPSystem takes it from the root).
         Prefabs.Lay("Prefab/Kingdom/PVPSystem", "", Script("PVPController"));
+        // The teleport marker that the map places where the city would go, with the sprites of its four tiles in two rows.
+        LayArray("Prefab/Kingdom/TELEPORT_HIGHLIGHT", "", Script("TeleportHighlight"), "Row1", 2);
+        LayArray("Prefab/Kingdom/TELEPORT_HIGHLIGHT", "", Script("TeleportHighlight"), "Row2", 2);
         // A march's view on the map carries its controller.
         Prefabs.Lay("Prefab/TroopModels/TroopView", "", Script("MarchViewControler"));
         // A march's path on the map: a renderer and its scroll, of the player's, an enemy's or an ally's march.

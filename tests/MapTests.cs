@@ -162,4 +162,33 @@ public class MapTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void TheCityTeleportsToAnEmptyTileWithTheBoughtTeleport()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(96, 104);
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)"));   // teleport
+            // The marker stands on the tile; with no teleport item the player may buy one for 200 gold.
+            var marker = UnityEngine.Object.FindObjectOfType<TeleportHighlight>();
+            Assert.True(marker.BuyAndUseTeleport.gameObject.activeSelf);
+            Assert.True(marker.BuyAndUseTeleport.isEnabled);
+            Assert.Equal("200", marker.Price.text);
+            marker.OnConfirmPressed();
+            game.RunFrames(2);
+            var confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
+            var sent = Sent("Item:buyAndUseConsumableGoods", confirm.OnButtonClick);
+            Assert.Equal(103202, (int)sent["goods_id"]);
+            Assert.Equal(96, (int)sent["map_x"]);
+            Assert.Equal(104, (int)sent["map_y"]);
+            Assert.Equal(1, (int)sent["kingdom_id"]);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TeleportHighlight>());
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
