@@ -156,6 +156,7 @@ public class MapTests
             var bought = Sent("Item:buyAndUseConsumableGoods", recall.OnBuyButtonClick);
             Assert.Equal(103201, (int)bought["goods_id"]);
             Assert.Equal(103100, (long)bought["march_id"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) == null));
         }
         finally
         {
