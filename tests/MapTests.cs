@@ -192,4 +192,27 @@ public class MapTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void AnEnemyCityIsScouted()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(104, 104);
+            Assert.Equal("Enemy103001", KingdomTouchCircle.Instance.Para.tData.OwnerName);
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)[1]"));   // scout
+            var confirm = UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>();
+            Assert.Equal("104", confirm.transform.Find("coordinateX").GetComponent<UILabel>().text);
+            Assert.Equal("100", confirm.transform.Find("cost").GetComponent<UILabel>().text);
+            var sent = Sent("PVP:startScout", confirm.OnScoutButtonPressed);
+            Assert.Equal(104, (int)sent["x"]);
+            Assert.Equal(104, (int)sent["y"]);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>());
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
