@@ -215,4 +215,25 @@ public class MapTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void ARallyOnAnEnemyCityIsRefusedWithoutAnAlliance()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(104, 104);
+            int before = game.Received("Rally:startRally").Length;
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)[2]"));   // rally
+            // The player has no alliance (nor a war rally building): a warning instead of the march dialog.
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
+            Assert.Null(UnityEngine.Object.FindObjectOfType<MarchAllocDlg>());
+            game.RunFrames(5);
+            Assert.Equal(before, game.Received("Rally:startRally").Length);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
