@@ -80,12 +80,21 @@ public static class StartScene
         Prefabs.Lay("Prefab/UI/HUD/PublicHUD", "buildQueueUI/addition", typeof(Animator));
         // The kingdom map's root carries its controller (PVPSystem takes it from the root).
         Prefabs.Lay("Prefab/Kingdom/PVPSystem", "", Script("PVPController"));
+        // The teleport marker that the map places where the city would go, with the sprites of its four tiles in two rows.
+        LayArray("Prefab/Kingdom/TELEPORT_HIGHLIGHT", "", Script("TeleportHighlight"), "Row1", 2);
+        LayArray("Prefab/Kingdom/TELEPORT_HIGHLIGHT", "", Script("TeleportHighlight"), "Row2", 2);
+        // A march's view on the map carries its controller.
+        Prefabs.Lay("Prefab/TroopModels/TroopView", "", Script("MarchViewControler"));
+        // A march's path on the map: a renderer and its scroll, of the player's, an enemy's or an ally's march.
+        foreach (string path in new[] { "MarchPathPlayer", "MarchPathEnemy", "PathEnemyDalton", "MarchPathAlly" })
+            foreach (Type t in new[] { typeof(MeshRenderer), Script("MarchPathScroll") })
+                Prefabs.Lay("Prefab/Kingdom/" + path, "", t);
         // The HUD's city marker on the map holds its two arrows: to the right, then to the left.
         LayArray("Prefab/UI/HUD/PublicHUD", "CityLocationMarker", typeof(DistanceMarker), "m_Arrow", 2);
         // A bookmark's three kinds to pick from.
         LayArray("Prefab/UI/Popups/Bookmark/BookmarkCreatePopup", "", typeof(BookmarkCreatePopup), "m_Toggles", 3);
         // The city's parade ground shows its troops on its 31 slots (ParadeGroundManager.PARADE_GROUND_SLOT_COUNT).
-        Prefabs.LayArray(Prefabs.Lay("Prefab/City/CitadelSystem", "paradeGroundManager", Script("ParadeGroundManager")), "slots", 31);
+        LayArray("Prefab/City/CitadelSystem", "paradeGroundManager", Script("ParadeGroundManager"), "slots", 31);
         foreach (string soldier in new[] { "InfantryParadeGround", "Ranged", "Cavalry", "ArtyClose", "ArtyFar" })
             Prefabs.Lay("Prefab/ParadeGround/" + soldier, "", typeof(SpriteRenderer));
         // The city's building prefabs carry their controllers (whose level flag goes under mLevelNr), of

@@ -99,4 +99,141 @@ public class MapTests
             BackToCity();
         }
     }
+
+    /// <summary>Moves the map to the tile (as PopupSearchCoordinates' Goto does) and taps it.</summary>
+    void TapTile(int x, int y)
+    {
+        PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
+        game.RunFrames(3);
+        TapCentre();
+        Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
+    }
+
+    /// <summary>Does what the player does and runs frames until the server took that action; its params.</summary>
+    System.Text.Json.Nodes.JsonObject Sent(string action, Action act)
+    {
+        int before = game.Received(action).Length;
+        act();
+        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
+        return game.Received(action).Last();
+    }
+
+    const string Circle = "/PVPSystem(Clone)/Map/KingdomCircleMenu/KingdomTouchCircle(Clone)/";
+
+    [Fact]
+    public void AGatherMarchGoesOutShowsInTheMarchListAndIsRecalled()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(98, 102);
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)[1]"));   // occupy
+            var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
+            // The gather fills the march from the city's 170 troops, within the march capacity of 1,000.
+            Assert.Equal("170 / 1,000", game.Find("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/troopCount").GetComponent<UILabel>().text);
+            alloc.OnMarchButtonClick();
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) != null));
+            var sent = game.Received("PVP:startMarch").Last();
+            Assert.Equal("gather", (string)sent["march_type"]);
+            Assert.Equal(102, (int)sent["y"]);
+            Assert.Equal(100, (int)sent["troops"]["infantry_t1"]);
+
+            var list = game.OpenDialog<PopupMarchList>("PopupMarchList");
+            game.RunFrames(35);
+            var row = list.GetComponentInChildren<MarchListItemBar>();
+            Assert.Equal("Gathering", row.transform.Find("marchType").GetComponent<UILabel>().text);
+            Assert.Equal("170", row.transform.Find("troopsCount").GetComponent<UILabel>().text);
+            row.PressInfoButton();
+            game.RunFrames(2);
+            Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
+            UI.UIManager.inst.CloseAllPopup();
+
+            // On its way out the march comes back with the recall item, which the player buys for 100 gold.
+            row.PressCancleButton();
+            game.RunFrames(2);
+            var recall = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
+            Assert.Equal("100", recall.transform.Find("itemPrice").GetComponent<UILabel>().text);
+            var bought = Sent("Item:buyAndUseConsumableGoods", recall.OnBuyButtonClick);
+            Assert.Equal(103201, (int)bought["goods_id"]);
+            Assert.Equal(103100, (long)bought["march_id"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) == null));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheCityTeleportsToAnEmptyTileWithTheBoughtTeleport()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(96, 104);
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)"));   // teleport
+            // The marker stands on the tile; with no teleport item the player may buy one for 200 gold.
+            var marker = UnityEngine.Object.FindObjectOfType<TeleportHighlight>();
+            Assert.True(marker.BuyAndUseTeleport.gameObject.activeSelf);
+            Assert.True(marker.BuyAndUseTeleport.isEnabled);
+            Assert.Equal("200", marker.Price.text);
+            marker.OnConfirmPressed();
+            game.RunFrames(2);
+            var confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
+            var sent = Sent("Item:buyAndUseConsumableGoods", confirm.OnButtonClick);
+            Assert.Equal(103202, (int)sent["goods_id"]);
+            Assert.Equal(96, (int)sent["map_x"]);
+            Assert.Equal(104, (int)sent["map_y"]);
+            Assert.Equal(1, (int)sent["kingdom_id"]);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TeleportHighlight>());
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void AnEnemyCityIsScouted()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(104, 104);
+            Assert.Equal("Enemy103001", KingdomTouchCircle.Instance.Para.tData.OwnerName);
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)[1]"));   // scout
+            var confirm = UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>();
+            Assert.Equal("104", confirm.transform.Find("coordinateX").GetComponent<UILabel>().text);
+            Assert.Equal("100", confirm.transform.Find("cost").GetComponent<UILabel>().text);
+            var sent = Sent("PVP:startScout", confirm.OnScoutButtonPressed);
+            Assert.Equal(104, (int)sent["x"]);
+            Assert.Equal(104, (int)sent["y"]);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>());
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void ARallyOnAnEnemyCityIsRefusedWithoutAnAlliance()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(104, 104);
+            int before = game.Received("Rally:startRally").Length;
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)[2]"));   // rally
+            // The player has no alliance (nor a war rally building): a warning instead of the march dialog.
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
+            Assert.Null(UnityEngine.Object.FindObjectOfType<MarchAllocDlg>());
+            game.RunFrames(5);
+            Assert.Equal(before, game.Received("Rally:startRally").Length);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }

@@ -268,7 +268,10 @@ namespace UnityEngine
                 object held = f.GetValue(owner);
                 if (held != null && !ft.IsValueType && ft.Assembly != typeof(Object).Assembly && Cloner.IsCustomSerializable(ft))
                 {
+                    if (path.Contains(ft)) continue;
+                    path.Add(ft);
                     FillBlank(held, under, path, depth);
+                    path.Remove(ft);
                     continue;
                 }
                 bool isGo = ft == typeof(GameObject);
@@ -278,7 +281,7 @@ namespace UnityEngine
                 var child = new GameObject(f.Name, true);
                 child.transform.SetParent(under, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
-                f.SetValue(owner, value);
+                f.SetValue(target, value);
                 var component = value as Component;
                 if (component == null || isGo || ft == typeof(Transform) || depth >= PlaceholderDepth) continue;
                 path.Add(ft);
