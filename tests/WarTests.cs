@@ -1,0 +1,100 @@
+// Jobs 21-24, war: the watchtower, monsters and bosses, the wonder and its king, and the pit, from
+// their dialogs as the player opens them, against the server stand-in.
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class WarTests
+{
+    readonly GameFixture game;
+
+    public WarTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    /// <summary>What the server pushes to the player: tables of rows, and what it deletes.</summary>
+    static void Push(Hashtable data)
+    {
+        MessageInfo info = MessageHub.inst.PopMsgInfo();
+        info.Data = data;
+        info.TimeStamp = NetServerTime.inst.ServerTimestamp * 1000L + 1;
+        info.Ret = true;
+        MessageHub.inst.OnMessage(info);
+    }
+
+    [Fact]
+    public void TheWatchtowerListsAnIncomingAttackWithItsOwnerAndAsksForItsDetail()
+    {
+        const string dialog = "Prefab/UI/Dialogs/Watchtower/WatchtowerMarchesDialog";
+        Parts.Lay(dialog, "m_MarchListPanel", typeof(WatchtowerMarchListPanel));
+        Parts.Lay(dialog, "m_MarchListPanel/m_Renderer", typeof(WatchtowerMarchesItemRenderer));
+        int now = NetServerTime.inst.ServerTimestamp;
+        Push(new Hashtable {
+            { "march", new ArrayList { new Hashtable {
+                { "march_id", 104201 }, { "type", "city_attack" }, { "state", "marching" }, { "world_id", 1 },
+                { "owner_uid", 104201 }, { "target_uid", PlayerData.inst.uid }, { "target_city_id", PlayerData.inst.cityId },
+                { "start_location", new Hashtable { { "k", 1 }, { "x", 110 }, { "y", 110 } } },
+                { "end_location", new Hashtable { { "k", 1 }, { "x", 100 }, { "y", 100 } } },
+                { "start_time", now - 10 }, { "end_time", now + 600 } } } },
+            { "watch_tower", new ArrayList { new Hashtable { { "event_id", 104201 }, { "type", "March" }, { "color", 1 }, { "urgent_level", 1 } } } },
+        });
+        try
+        {
+            game.RunFrames(3);
+            Assert.True(WatchtowerUtilities.IsAlive());
+            int asked = game.Received("PVP:getIncomingMarchOwnerDefaultInfo").Length;
+            var dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog");
+            // The owners are asked for by uid; the reply's user row names the attacker.
+            Assert.True(game.RunUntil(() => game.Received("PVP:getIncomingMarchOwnerDefaultInfo").Length > asked, 100));
+            var owners = game.Received("PVP:getIncomingMarchOwnerDefaultInfo")[asked];
+            Assert.Equal(104201, (long)owners["uids"][0]);
+            game.RunFrames(5);
+
+            var panel = dlg.m_MarchListPanel.GetComponent<WatchtowerMarchListPanel>();
+            var row = panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Single();
+            Assert.False(panel.m_NoMarchLabel.gameObject.activeSelf);
+            Assert.Equal(Utils.XLAT("watchtower_march_attack"), row.m_PurposeLabel.text);
+            Assert.Equal("Raider104201", row.ownerNameLable.text);
+
+            row.OnInfoClick();
+            var detail = game.RunUntilReceived("PVP:getIncomingMarchDetail");
+            Assert.Equal(104201, (long)detail["entity_id"]);
+            Assert.Equal("city_attack", (string)detail["type"]);
+        }
+        finally
+        {
+            Push(new Hashtable { { "delete", new Hashtable { { "watch_tower", new ArrayList { 104201 } }, { "march", new ArrayList { 104201 } } } } });
+            game.RunFrames(3);
+            Parts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void TheHallOfKingShowsTheKingdomItsKingAndHisMessage()
+    {
+        const string dialog = "Prefab/UI/Dialogs/HallOfKing/HallOfKingDlg";
+        Parts.Lay(dialog, "_inputMessage", typeof(BoxCollider));
+        try
+        {
+            var dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg");
+            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData"));
+            game.RunFrames(3);
+
+            var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
+            Assert.Equal("Highlands", labels["_labelKingdomName"]);
+            Assert.Equal("King104301", labels["_labelKingName"]);
+            Assert.EndsWith("5000", labels["_labelKingdomSilver"]);
+            Assert.Equal("Long live the realm", dlg.GetComponentsInChildren<UIInput>().Single(i => i.name == "_inputMessage").value);
+            // Only the king may write the message.
+            Assert.Null(game.Find(EngineLoop.PathOf(dlg.gameObject) + "/_buttonModifyMessage"));
+        }
+        finally
+        {
+            Parts.Done(game);
+        }
+    }
+}
