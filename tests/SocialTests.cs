@@ -85,8 +85,8 @@ public class SocialTests
         Parts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
         try
         {
-            var dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom });
-            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard"));
+            RankBoardDlg dlg = null;
+            Assert.NotNull(Parts.Asked(game, "player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
             game.RunFrames(3);
 
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
@@ -95,8 +95,7 @@ public class SocialTests
             Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
             Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
 
-            rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked();
-            var list = game.RunUntilReceived("Player:loadUserLeaderboard");
+            var list = Parts.Asked(game, "Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
             Assert.Equal("power", (string)list["category"]);
         }
         finally
@@ -140,6 +139,14 @@ static class Parts
         var p = new GameObject(parent).transform;
         p.SetParent(root, false);
         c.SetParent(p, false);
+    }
+
+    /// <summary>Does what the player does, then runs frames until the server took that action; its params, or null.</summary>
+    public static System.Text.Json.Nodes.JsonObject Asked(GameFixture game, string action, Action act, int maxFrames = 300)
+    {
+        int before = game.Received(action).Length;
+        act();
+        return game.RunUntil(() => game.Received(action).Length > before, maxFrames) ? game.Received(action)[before] : null;
     }
 
     public static bool Type(GameObject input, string text)

@@ -32,6 +32,7 @@ public class WarTests
         const string dialog = "Prefab/UI/Dialogs/Watchtower/WatchtowerMarchesDialog";
         Parts.Lay(dialog, "m_MarchListPanel", typeof(WatchtowerMarchListPanel));
         Parts.Lay(dialog, "m_MarchListPanel/m_Renderer", typeof(WatchtowerMarchesItemRenderer));
+        Parts.Lay("Prefab/UI/Popups/WatchTowerDetailPopup", "container", typeof(UITable));
         int now = NetServerTime.inst.ServerTimestamp;
         Push(new Hashtable {
             { "march", new ArrayList { new Hashtable {
@@ -46,11 +47,9 @@ public class WarTests
         {
             game.RunFrames(3);
             Assert.True(WatchtowerUtilities.IsAlive());
-            int asked = game.Received("PVP:getIncomingMarchOwnerDefaultInfo").Length;
-            var dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog");
+            WatchtowerMarchesDialog dlg = null;
             // The owners are asked for by uid; the reply's user row names the attacker.
-            Assert.True(game.RunUntil(() => game.Received("PVP:getIncomingMarchOwnerDefaultInfo").Length > asked, 100));
-            var owners = game.Received("PVP:getIncomingMarchOwnerDefaultInfo")[asked];
+            var owners = Parts.Asked(game, "PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
             Assert.Equal(104201, (long)owners["uids"][0]);
             game.RunFrames(5);
 
@@ -60,10 +59,11 @@ public class WarTests
             Assert.Equal(Utils.XLAT("watchtower_march_attack"), row.m_PurposeLabel.text);
             Assert.Equal("Raider104201", row.ownerNameLable.text);
 
-            row.OnInfoClick();
-            var detail = game.RunUntilReceived("PVP:getIncomingMarchDetail");
+            var detail = Parts.Asked(game, "PVP:getIncomingMarchDetail", row.OnInfoClick);
             Assert.Equal(104201, (long)detail["entity_id"]);
             Assert.Equal("city_attack", (string)detail["type"]);
+            game.RunFrames(3);
+            Assert.True(Object.FindObjectOfType<WatchTowerDetailPopup>().gameObject.activeInHierarchy);
         }
         finally
         {
@@ -80,8 +80,8 @@ public class WarTests
         Parts.Lay(dialog, "_inputMessage", typeof(BoxCollider));
         try
         {
-            var dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg");
-            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData"));
+            HallOfKingDlg dlg = null;
+            Assert.NotNull(Parts.Asked(game, "king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
             game.RunFrames(3);
 
             var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
