@@ -87,8 +87,7 @@ public class SocialTests
         {
             RankBoardDlg dlg = null;
             Assert.NotNull(Parts.Asked(game, "player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
-            game.RunFrames(3);
-
+            Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
             Assert.Equal(RankEntranceItem.CATEGORY_MAX, rows.Length);
             Assert.Equal("[LNS]Lions", rows[RankEntranceItem.CATEGORY_ALLIANCE_POWER].nameText.text);

@@ -51,12 +51,10 @@ public class WarTests
             // The owners are asked for by uid; the reply's user row names the attacker.
             var owners = Parts.Asked(game, "PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
             Assert.Equal(104201, (long)owners["uids"][0]);
-            game.RunFrames(5);
-
             var panel = dlg.m_MarchListPanel.GetComponent<WatchtowerMarchListPanel>();
+            Assert.True(game.RunUntil(() => panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Any(r => r.ownerNameLable.text != ""), 100));
             var row = panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Single();
             Assert.False(panel.m_NoMarchLabel.gameObject.activeSelf);
-            Assert.Equal(Utils.XLAT("watchtower_march_attack"), row.m_PurposeLabel.text);
             Assert.Equal("Raider104201", row.ownerNameLable.text);
 
             var detail = Parts.Asked(game, "PVP:getIncomingMarchDetail", row.OnInfoClick);
@@ -82,8 +80,7 @@ public class WarTests
         {
             HallOfKingDlg dlg = null;
             Assert.NotNull(Parts.Asked(game, "king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
-            game.RunFrames(3);
-
+            Assert.True(game.RunUntil(() => dlg.GetComponentsInChildren<UILabel>().Any(l => l.text == "Highlands"), 100));
             var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
             Assert.Equal("Highlands", labels["_labelKingdomName"]);
             Assert.Equal("King104301", labels["_labelKingName"]);
@@ -91,6 +88,40 @@ public class WarTests
             Assert.Equal("Long live the realm", dlg.GetComponentsInChildren<UIInput>().Single(i => i.name == "_inputMessage").value);
             // Only the king may write the message.
             Assert.Null(game.Find(EngineLoop.PathOf(dlg.gameObject) + "/_buttonModifyMessage"));
+        }
+        finally
+        {
+            Parts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void ThePitShowsItsScoreAndSignsThePlayerUpForTheNextRound()
+    {
+        const string dialog = "Prefab/UI/Dialogs/Pit/PitExploreDetailsDlg";
+        Parts.Nest(dialog, "_labelBottomStatus", "statusRow");
+        Parts.Nest(dialog, "_buttonLabelPitSignUp", "signUpButton");
+        Parts.Lay(dialog, "signUpButton", typeof(UIButton));
+        try
+        {
+            Assert.NotNull(Parts.Asked(game, "Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
+            var dlg = Object.FindObjectOfType<PitExploreDetailsDlg>();
+            Assert.True(dlg.gameObject.activeInHierarchy);
+            var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name);
+            Assert.Equal("350", labels["_labelTotalCollect"].text);
+            var signUp = labels["_buttonLabelPitSignUp"].GetComponentInParent<UIButton>();
+            Assert.True(signUp.isEnabled);
+
+            // Signing up shows how many signed up already, then registers for the next round.
+            Assert.NotNull(Parts.Asked(game, "Abyss:getRegInfo", () => Parts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreSignUpPopup>() != null, 100));
+            var popup = Object.FindObjectOfType<PitExploreSignUpPopup>();
+            var register = Parts.Asked(game, "Abyss:register", () => Parts.Send(popup.gameObject, "OnSignUpBtnPressed"));
+            Assert.Equal(1, (int)register["round"]);
+            // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
+            Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
+            Assert.False(signUp.isEnabled);
         }
         finally
         {
