@@ -128,4 +128,35 @@ public class WarTests
             Parts.Done(game);
         }
     }
+
+    [Fact]
+    public void TheWorldBossShowsItsHealthAndThePlayersDamageWhileItRuns()
+    {
+        try
+        {
+            // The event's times, as the events hub loads them: it runs now.
+            Assert.NotNull(Parts.Asked(game, "WorldBoss:loadActivity", () => WorldBossActivityPayload.Instance.RequestNextActivityTime(null, Utils.Hash("kingdom_id", 1))));
+            Assert.True(game.RunUntil(() => ActivityManager.Intance.worldBoss.IsStart(), 100));
+
+            // Its entry asks for the boss of the player's kingdom and opens on it once the server says it is ready.
+            var entry = new WorldBossActivityUIData { Data = ActivityManager.Intance.worldBoss };
+            var asked = Parts.Asked(game, "worldBoss:loadBossInfo", entry.DisplayActivityDetail);
+            Assert.Equal(1, (int)asked["kingdom_id"]);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<WorldBossActivityDetailsDlg>() != null, 100));
+            var dlg = Object.FindObjectOfType<WorldBossActivityDetailsDlg>();
+
+            Assert.True(dlg.bossInfo.activeSelf);
+            Assert.False(dlg.bossBanner.gameObject.activeSelf);
+            Assert.Equal("30.00%", dlg.bossExp.text);
+            Assert.Equal(0.3f, dlg.slider.value, 3);
+            Assert.EndsWith("12345", dlg.myDamage.text);
+            Assert.EndsWith("7", dlg.myRank.text);
+            Assert.True(dlg.attackBtn.isEnabled);
+        }
+        finally
+        {
+            Parts.Done(game);
+            ActivityManager.Intance.worldBoss.Decode(new Hashtable { { "start_time", 0 }, { "end_time", 0 } });
+        }
+    }
 }
