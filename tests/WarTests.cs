@@ -1,0 +1,162 @@
+// Jobs 21-24, war: the watchtower, monsters and bosses, the wonder and its king, and the pit, from
+// their dialogs as the player opens them, against the server stand-in.
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+[Collection(GameCollection.Name)]
+public class WarTests
+{
+    readonly GameFixture game;
+
+    public WarTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    /// <summary>What the server pushes to the player: tables of rows, and what it deletes.</summary>
+    static void Push(Hashtable data)
+    {
+        MessageInfo info = MessageHub.inst.PopMsgInfo();
+        info.Data = data;
+        info.TimeStamp = NetServerTime.inst.ServerTimestamp * 1000L + 1;
+        info.Ret = true;
+        MessageHub.inst.OnMessage(info);
+    }
+
+    [Fact]
+    public void TheWatchtowerListsAnIncomingAttackWithItsOwnerAndAsksForItsDetail()
+    {
+        const string dialog = "Prefab/UI/Dialogs/Watchtower/WatchtowerMarchesDialog";
+        Parts.Lay(dialog, "m_MarchListPanel", typeof(WatchtowerMarchListPanel));
+        Parts.Lay(dialog, "m_MarchListPanel/m_Renderer", typeof(WatchtowerMarchesItemRenderer));
+        Parts.Lay("Prefab/UI/Popups/WatchTowerDetailPopup", "container", typeof(UITable));
+        int now = NetServerTime.inst.ServerTimestamp;
+        Push(new Hashtable {
+            { "march", new ArrayList { new Hashtable {
+                { "march_id", 104201 }, { "type", "city_attack" }, { "state", "marching" }, { "world_id", 1 },
+                { "owner_uid", 104201 }, { "target_uid", PlayerData.inst.uid }, { "target_city_id", PlayerData.inst.cityId },
+                { "start_location", new Hashtable { { "k", 1 }, { "x", 110 }, { "y", 110 } } },
+                { "end_location", new Hashtable { { "k", 1 }, { "x", 100 }, { "y", 100 } } },
+                { "start_time", now - 10 }, { "end_time", now + 600 } } } },
+            { "watch_tower", new ArrayList { new Hashtable { { "event_id", 104201 }, { "type", "March" }, { "color", 1 }, { "urgent_level", 1 } } } },
+        });
+        try
+        {
+            game.RunFrames(3);
+            Assert.True(WatchtowerUtilities.IsAlive());
+            WatchtowerMarchesDialog dlg = null;
+            // The owners are asked for by uid; the reply's user row names the attacker.
+            var owners = Parts.Asked(game, "PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
+            Assert.Equal(104201, (long)owners["uids"][0]);
+            var panel = dlg.m_MarchListPanel.GetComponent<WatchtowerMarchListPanel>();
+            Assert.True(game.RunUntil(() => panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Any(r => r.ownerNameLable.text != ""), 100));
+            var row = panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Single();
+            Assert.False(panel.m_NoMarchLabel.gameObject.activeSelf);
+            Assert.Equal("Raider104201", row.ownerNameLable.text);
+
+            var detail = Parts.Asked(game, "PVP:getIncomingMarchDetail", row.OnInfoClick);
+            Assert.Equal(104201, (long)detail["entity_id"]);
+            Assert.Equal("city_attack", (string)detail["type"]);
+            game.RunFrames(3);
+            Assert.True(Object.FindObjectOfType<WatchTowerDetailPopup>().gameObject.activeInHierarchy);
+        }
+        finally
+        {
+            Push(new Hashtable { { "delete", new Hashtable { { "watch_tower", new ArrayList { 104201 } }, { "march", new ArrayList { 104201 } } } } });
+            game.RunFrames(3);
+            Parts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void TheHallOfKingShowsTheKingdomItsKingAndHisMessage()
+    {
+        const string dialog = "Prefab/UI/Dialogs/HallOfKing/HallOfKingDlg";
+        Parts.Lay(dialog, "_inputMessage", typeof(BoxCollider));
+        try
+        {
+            HallOfKingDlg dlg = null;
+            Assert.NotNull(Parts.Asked(game, "king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
+            Assert.True(game.RunUntil(() => dlg.GetComponentsInChildren<UILabel>().Any(l => l.text == "Highlands"), 100));
+            var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
+            Assert.Equal("Highlands", labels["_labelKingdomName"]);
+            Assert.Equal("King104301", labels["_labelKingName"]);
+            Assert.EndsWith("5000", labels["_labelKingdomSilver"]);
+            Assert.Equal("Long live the realm", dlg.GetComponentsInChildren<UIInput>().Single(i => i.name == "_inputMessage").value);
+            // Only the king may write the message.
+            Assert.Null(game.Find(EngineLoop.PathOf(dlg.gameObject) + "/_buttonModifyMessage"));
+        }
+        finally
+        {
+            Parts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void ThePitShowsItsScoreAndSignsThePlayerUpForTheNextRound()
+    {
+        const string dialog = "Prefab/UI/Dialogs/Pit/PitExploreDetailsDlg";
+        Parts.Nest(dialog, "_labelBottomStatus", "statusRow");
+        Parts.Nest(dialog, "_buttonLabelPitSignUp", "signUpButton");
+        Parts.Lay(dialog, "signUpButton", typeof(UIButton));
+        try
+        {
+            Assert.NotNull(Parts.Asked(game, "Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
+            var dlg = Object.FindObjectOfType<PitExploreDetailsDlg>();
+            Assert.True(dlg.gameObject.activeInHierarchy);
+            var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name);
+            Assert.Equal("350", labels["_labelTotalCollect"].text);
+            var signUp = labels["_buttonLabelPitSignUp"].GetComponentInParent<UIButton>();
+            Assert.True(signUp.isEnabled);
+
+            // Signing up shows how many signed up already, then registers for the next round.
+            Assert.NotNull(Parts.Asked(game, "Abyss:getRegInfo", () => Parts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreSignUpPopup>() != null, 100));
+            var popup = Object.FindObjectOfType<PitExploreSignUpPopup>();
+            var register = Parts.Asked(game, "Abyss:register", () => Parts.Send(popup.gameObject, "OnSignUpBtnPressed"));
+            Assert.Equal(1, (int)register["round"]);
+            // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
+            Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
+            Assert.False(signUp.isEnabled);
+        }
+        finally
+        {
+            Parts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void TheWorldBossShowsItsHealthAndThePlayersDamageWhileItRuns()
+    {
+        try
+        {
+            // The event's times, as the events hub loads them: it runs now.
+            Assert.NotNull(Parts.Asked(game, "WorldBoss:loadActivity", () => WorldBossActivityPayload.Instance.RequestNextActivityTime(null, Utils.Hash("kingdom_id", 1))));
+            Assert.True(game.RunUntil(() => ActivityManager.Intance.worldBoss.IsStart(), 100));
+
+            // Its entry asks for the boss of the player's kingdom and opens on it once the server says it is ready.
+            var entry = new WorldBossActivityUIData { Data = ActivityManager.Intance.worldBoss };
+            var asked = Parts.Asked(game, "worldBoss:loadBossInfo", entry.DisplayActivityDetail);
+            Assert.Equal(1, (int)asked["kingdom_id"]);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<WorldBossActivityDetailsDlg>() != null, 100));
+            var dlg = Object.FindObjectOfType<WorldBossActivityDetailsDlg>();
+
+            Assert.True(dlg.bossInfo.activeSelf);
+            Assert.False(dlg.bossBanner.gameObject.activeSelf);
+            Assert.Equal("30.00%", dlg.bossExp.text);
+            Assert.Equal(0.3f, dlg.slider.value, 3);
+            Assert.EndsWith("12345", dlg.myDamage.text);
+            Assert.EndsWith("7", dlg.myRank.text);
+            Assert.True(dlg.attackBtn.isEnabled);
+        }
+        finally
+        {
+            Parts.Done(game);
+            ActivityManager.Intance.worldBoss.Decode(new Hashtable { { "start_time", 0 }, { "end_time", 0 } });
+        }
+    }
+}
