@@ -93,6 +93,9 @@ public static class StartScene
         LayArray("Prefab/UI/HUD/PublicHUD", "CityLocationMarker", typeof(DistanceMarker), "m_Arrow", 2);
         // A bookmark's three kinds to pick from.
         LayArray("Prefab/UI/Popups/Bookmark/BookmarkCreatePopup", "", typeof(BookmarkCreatePopup), "m_Toggles", 3);
+        // The march's dragon icons show the dragon's level and its skills' on their first label.
+        foreach (string icon in new[] { "dragonInfo/dragonIcon", "dragonInfo/skillGroup/iconPrefab", "marchingDragonInfo/dragonIcon", "marchingDragonInfo/skillGroup/iconPrefab" })
+            LayArray("Prefab/UI/Dialogs/MarchAllocDlg", "dragonSlider/" + icon, Script("Icon"), "labels", 1);
         // The city's parade ground shows its troops on its 31 slots (ParadeGroundManager.PARADE_GROUND_SLOT_COUNT).
         LayArray("Prefab/City/CitadelSystem", "paradeGroundManager", Script("ParadeGroundManager"), "slots", 31);
         foreach (string soldier in new[] { "InfantryParadeGround", "Ranged", "Cavalry", "ArtyClose", "ArtyFar" })
