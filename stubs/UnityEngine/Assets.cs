@@ -281,7 +281,7 @@ namespace UnityEngine
                 var child = new GameObject(f.Name, true);
                 child.transform.SetParent(under, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
-                f.SetValue(target, value);
+                f.SetValue(owner, value);
                 var component = value as Component;
                 if (component == null || isGo || ft == typeof(Transform) || depth >= PlaceholderDepth) continue;
                 path.Add(ft);
