@@ -38,14 +38,14 @@ public class OtherTests
     }
 
     [Fact]
-    public void AToastShowsOnlyWhenNoneIsShowingAndGoesAfterItsSeconds()
+    public void ARestingToastShowsOnASettingsChangeAndGoesAfterItsSeconds()
     {
         bool before = SettingManager.Instance.IsPrioritySelectionOff;
         try
         {
             SettingDlg settings = AccountTests.OpenSettings(game);
             settings.OnViewSettingHandler();
-            // The toast rests hidden: the settings change shows it.
+            // The toast rests hidden (a shown one keeps any other out): the settings change shows it.
             settings.prioritySelectionOff.value = !before;
             settings.OnPrioritySelection();
             game.RunFrames(2);
