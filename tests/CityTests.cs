@@ -1,7 +1,6 @@
 // Jobs 4-8, the city: build and upgrade, speed-ups and boosts, resources, troops, research.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -17,13 +16,6 @@ public class CityTests
         this.game = game;
     }
 
-    static List<string> Log()
-    {
-        var log = new List<string>();
-        Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) log.Add(t + ": " + m + "\n" + st); };
-        return log;
-    }
-
     /// <summary>Taps the round button of the building's touch circle that shows the sprite.</summary>
     bool ClickCircle(string building, string sprite)
     {
@@ -31,9 +23,13 @@ public class CityTests
         return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
     }
 
+    // The dialogs' prefabs are not in the project: the engine stand-in loads blank placeholders whose
+    // object fields are bare. Where the code reads a component the real prefab holds on such an object
+    // (a row template's widget and script), the test lays it on the placeholder before the dialog opens.
+
     /// <summary>Lays on a blank object of a placeholder prefab (a path of field names below it) the
     /// components the real prefab holds there, their own object fields given blank children.</summary>
-    internal static void Dress(string prefab, string path, params Type[] components)
+    static void Dress(string prefab, string path, params Type[] components)
     {
         Transform t = Resources.Load<GameObject>(prefab).transform;
         if (path != "") t = t.Find(path);
@@ -43,7 +39,7 @@ public class CityTests
 
     /// <summary>Where the real prefab's template (the field at the path) is of a class derived from the
     /// field's: puts one of that class on the blank object in the stead of the blank base.</summary>
-    internal static void DressTemplate(string prefab, string path, Type type)
+    static void DressTemplate(string prefab, string path, Type type)
     {
         Transform t = Resources.Load<GameObject>(prefab).transform;
         int slash = path.LastIndexOf('/');
@@ -85,7 +81,7 @@ public class CityTests
 
     static readonly string[] Rows = { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn", "mRewardHeroXP", "mRewardPower", "mRewardDefault" };
 
-    internal static void DressConstruction()
+    static void DressConstruction()
     {
         const string P = "Prefab/UI/Dialogs/BuildingConstruction";
         DressRows(P, "", Rows);
@@ -93,7 +89,7 @@ public class CityTests
         Dress("Prefab/UI/BuildingPrefab/ui_building_stronghold_l1", "", typeof(UIWidget));
     }
 
-    internal static void DressResearch()
+    static void DressResearch()
     {
         const string Tree = "Prefab/UI/Dialogs/Research/ResearchTreeDlg", Detail = "Prefab/UI/Dialogs/Research/ResearchDetailDlg";
         Dress(Tree, "ResearchTreeSlot", typeof(TechSlot), typeof(UIDragScrollView));
@@ -258,7 +254,6 @@ public class CityTests
         }
         finally
         {
-            CloseAll(game);
             CloseAll(game);
             Sends("Research:cancelResearch", () => MessageHub.inst.GetPortByAction("Research:cancelResearch").SendRequest(Utils.Hash("uid", 10001, "city_id", 20001, "research_id", 101111), null, true));
             game.RunUntil(() => ResearchManager.inst.CurrentResearch == null, 100);
