@@ -83,6 +83,8 @@ public static class StartScene
             string[] part = building.Split(':');
             Prefabs.Lay("Prefab/City/CityMapPrefabs", part[0], Script(part.Length > 1 ? part[1] : "BuildingControllerNew"));
         }
+        // The stronghold carries its decoration on itself, where the decoration dialog takes it.
+        Prefabs.Lay("Prefab/City/CityMapPrefabs", "mStrongholdBuilding", Script("BuildingDecoration"));
     }
 
     /// <summary>The game's script of that class name, or null while it is not built.</summary>

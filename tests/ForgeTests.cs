@@ -146,6 +146,19 @@ public class ForgeTests
             Assert.Equal("3", label("_labelPropsCount"));
             var sent = PrefabParts.Send(game, glory.gameObject, "UpgradeBuildingGloryPressed", "City:upgradeGlory");
             Assert.Equal(102001, (long)sent["building_id"]);
+            BackToCity(game);
+
+            // The stronghold's decorations: a gold one is bought and put on at once.
+            PrefabParts.Script<CityDecorationVFX>("Prefab/Tiles/" + MapUtils.CityPrefabNames[1]);
+            var decorations = PrefabParts.Script<BuildingDecorationDlg>("Prefab/UI/Dialogs/BuildingDecorationDlg");
+            PrefabParts.Array("Prefab/UI/Dialogs/BuildingDecorationDlg", decorations.itemsShop.ItemPrefab, "labels", 2);
+            TapBuildingButton("stronghold", "icon_decoration");
+            var shop = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>().itemsShop;
+            ShopItemRenderer gold = shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102105);
+            Assert.Equal("300", gold.priceLabel.text);
+            PrefabParts.Send(game, gold.gameObject, "OnBuyHandler", null);
+            var confirm = UnityEngine.Object.FindObjectsOfType<MessageBoxWith2Buttons>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal(102105, (int)PrefabParts.Send(game, confirm.gameObject, "OnYesButtonClick", "Item:buyAndUseConsumableGoods")["goods_id"]);
         }
         finally
         {
