@@ -145,7 +145,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void TheShopTabSellsAnItemAtItsPrice()
+    public void TheItemStoresSellForGoldAndForRunes()
     {
         try
         {
@@ -164,6 +164,17 @@ public class ShopTests
             var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyItem", "Item:buyConsumableGoods");
             Assert.Equal(102104, (int)bought["goods_id"]);
             Assert.Equal(1, (int)bought["amount"]);
+            BackToCity(game);
+
+            // The magic store loads its goods on its next second: two 10K food for three of the five runes held.
+            PrefabParts.Script<MagicStoreDlg>("Prefab/UI/Dialogs/MagicStoreDialog");
+            var magic = game.OpenDialog<MagicStoreDlg>("MagicStoreDialog");
+            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods"));
+            MagicStoreItemSlot slot = null;
+            Assert.True(game.RunUntil(() => (slot = magic.GetComponentsInChildren<MagicStoreItemSlot>().FirstOrDefault(s => s.name == "item_slot_100")) != null, 120));
+            Assert.Equal(3, slot.costValue);
+            Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 2");
+            Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
         }
         finally
         {

@@ -239,17 +239,29 @@ namespace UnityEngine
 
         internal static void FillBlank(Component owner, HashSet<Type> path, int depth)
         {
-            foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
+            FillBlank(owner, owner.transform, path, depth);
+        }
+
+        /// <summary>The holder's fields filled under the transform: a [Serializable] class's (made as Unity
+        /// makes it) under its script's object.</summary>
+        private static void FillBlank(object holder, Transform at, HashSet<Type> path, int depth)
+        {
+            foreach (FieldInfo f in Cloner.SerializedFields(holder.GetType()))
             {
                 Type ft = f.FieldType;
                 bool isGo = ft == typeof(GameObject);
                 bool isComponent = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract;
-                if (!isGo && !isComponent) continue;
-                if (path.Contains(ft) || f.GetValue(owner) as Object != null) continue;
+                if (!isGo && !isComponent)
+                {
+                    object nested = f.GetValue(holder);
+                    if (nested != null && Cloner.IsCustomSerializable(ft) && depth < PlaceholderDepth) FillBlank(nested, at, path, depth + 1);
+                    continue;
+                }
+                if (path.Contains(ft) || f.GetValue(holder) as Object != null) continue;
                 var child = new GameObject(f.Name, true);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(at, false);
                 Object value = isGo ? (Object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft);
-                f.SetValue(owner, value);
+                f.SetValue(holder, value);
                 var component = value as Component;
                 if (component == null || isGo || ft == typeof(Transform) || depth >= PlaceholderDepth) continue;
                 path.Add(ft);

@@ -23,7 +23,7 @@ namespace UnityEngine
         }
 
         /// <summary>A [Serializable] class or struct of the game or a stand-in (not an engine object).</summary>
-        private static bool IsCustomSerializable(Type t)
+        internal static bool IsCustomSerializable(Type t)
         {
             return !t.IsPrimitive && !t.IsEnum && !t.IsAbstract && !t.IsInterface && !t.IsGenericTypeDefinition
                 && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
