@@ -205,6 +205,22 @@ public class ShopTests
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
             Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
             Assert.Equal("1,000", iap.m_GoldCount.text);
+
+            // The starter package the server lists (Player:getIapPackage): half price, and it too goes unpaid.
+            var package = iap.m_Table.GetComponentsInChildren<IAPStorePackageRenderer>().Single(r => r.Package.id == "package_starter");
+            Assert.Equal("50%", package.m_Panel.m_Discount.text);
+            Assert.Equal("$9.99", package.m_Panel.m_Price2.text);
+            BackToCity(game);
+            Utils.ShowRecommendIAPPackagePopupByPolicy();
+            game.RunFrames(2);
+            var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
+            Assert.Equal("$9.99", recommended.m_Panel.m_Price2.text);
+            var order = PrefabParts.Send(game, recommended.m_Panel.gameObject, "OnBuy", "player:validateAndCreateOrder");
+            Assert.Equal("package_starter", (string)order["package_id"]);
+            Assert.Equal("group_starter", (string)order["group_id"]);
+            game.RunFrames(90);
+            Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
+            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
         }
         finally
         {
