@@ -75,6 +75,19 @@ public class ForgeTests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
             BackToCity(game);
 
+            // The armory's gems: the gem held shows its experience, and its refining lists the other gem to feed it.
+            var treasury = game.OpenDialog<EquipmentTreasuryDlg>("Equipment/EquipmentTreasuryDlg",
+                new EquipmentTreasuryDlg.Parameter { bagType = BagType.Hero, selectedGemId = 102901 });
+            Assert.True(treasury.gemContent.gameObject.activeSelf);
+            Assert.Equal("20/100", treasury.gemContent.expValue.text);
+            Assert.Equal("2/" + GemManager.Instance.GetGemBagCapacity(), treasury.gemContent.capacity.text);
+            Assert.True(treasury.gemContent.refineBtn.isEnabled);
+            PrefabParts.Send(game, treasury.gemContent.gameObject, "OnRefineClick", null);
+            var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
+            Assert.NotNull(refine);
+            Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
+            BackToCity(game);
+
             // The steel shortcut: the three steel items held are used by count.
             var steel = game.OpenDialog<SteelItemsDlg>("Equipment/SteelItemsDlg");
             ShortCutItemRenderer row = steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
