@@ -54,7 +54,7 @@ public class ForgeTests
     }
 
     [Fact]
-    public void TheForgeShowsItsLevelLeadsAnEmptySlotToForgingAndUsesSteel()
+    public void TheForgeLeadsToForgingGemRefiningMeltingAndSteel()
     {
         try
         {
@@ -86,6 +86,25 @@ public class ForgeTests
             var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
             Assert.NotNull(refine);
             Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
+            BackToCity(game);
+
+            // The furnace melts a chip held into a rune.
+            PrefabParts.RewardFlyIn();
+            const string furnace = "Prefab/UI/Dialogs/Equipment/FurnaceItemsDlg";
+            var furnaceParts = PrefabParts.Script<FurnaceItemsDlg>(furnace);
+            PrefabParts.Array(furnace, furnaceParts, "contents", 1);
+            PrefabParts.Array(furnace, furnaceParts, "scrolls", 1);
+            var melt = game.OpenDialog<FurnaceItemsDlg>("Equipment/FurnaceItemsDlg");
+            FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
+            Assert.Equal("10", chips.count.text);
+            PrefabParts.Send(game, chips.gameObject, "OnClickHandler", null);
+            var count = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            PrefabParts.Send(game, count.gameObject, "OnUseItem", null);
+            Assert.True(melt.rewards.selterBt.isEnabled);
+            PrefabParts.Send(game, melt.rewards.gameObject, "OnSelter", null);
+            var sure = UnityEngine.Object.FindObjectsOfType<ChooseConfirmationBox>().Single(p => p.gameObject.activeInHierarchy);
+            var smelt = PrefabParts.Send(game, sure.gameObject, "OnYesHandler", "magicStore:smeltingGoods");
+            Assert.Equal(1, (int)((System.Text.Json.Nodes.JsonObject)smelt["goods"])["102005"]);
             BackToCity(game);
 
             // The steel shortcut: the three steel items held are used by count.
@@ -211,6 +230,14 @@ public class ForgeTests
 /// tests of ForgeTests and ShopTests before the prefab is first opened.</summary>
 static class PrefabParts
 {
+    /// <summary>The reward fly-in that buying, composing and melting start.</summary>
+    public static void RewardFlyIn()
+    {
+        Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
+        Script<ItemRewardInfo>("Prefab/UI/Common/CollectedItem");
+        Script<Animator>("Prefab/UI/Common/CollectedItem");
+    }
+
     /// <summary>The script on the object at childPath ("" for the prefab's own) of the prefab.</summary>
     public static T Script<T>(string prefab, string childPath = "") where T : Component
     {
@@ -250,6 +277,7 @@ static class PrefabParts
         {
             Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null));
             game.RunFrames(1);
+            Assert.True(errors.Length == 0, method + " logged" + errors);
             if (action == null) return null;
             Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent" + errors);
         }

@@ -85,9 +85,7 @@ public class ShopTests
     {
         var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
         // The reward fly-in that buying and composing start, and the scroll view's clipping panel.
-        PrefabParts.Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
-        PrefabParts.Script<ItemRewardInfo>("Prefab/UI/Common/CollectedItem");
-        PrefabParts.Script<Animator>("Prefab/UI/Common/CollectedItem");
+        PrefabParts.RewardFlyIn();
         PrefabParts.Script<UIPanel>(ItemStore, "itemStore/scrollView");
         PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
         PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
