@@ -173,6 +173,20 @@ public class ShopTests
             Assert.Equal(3, slot.costValue);
             Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 2");
             Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
+            BackToCity(game);
+
+            // The buy-and-use box of a shop item buys five at once.
+            UI.UIManager.inst.OpenPopup("StoreBuyAndUseDialog", new StoreBuyAndUseDialog.StoreBuyAndUseDialogParamer
+            {
+                shopStaticInfo = ConfigManager.inst.DB_Shop.GetShopDataByInternalId(102104)
+            });
+            game.RunFrames(1);
+            var box = UnityEngine.Object.FindObjectsOfType<StoreBuyAndUseDialog>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal("20", box.m_Price.text);
+            Assert.Equal("100", box.m_totalPrice.text);
+            var five = PrefabParts.Send(game, box.gameObject, "OnBuy5", "Item:buyConsumableGoods");
+            Assert.Equal(102104, (int)five["goods_id"]);
+            Assert.Equal(5, (int)five["amount"]);
         }
         finally
         {
