@@ -244,13 +244,14 @@ static class PrefabParts
         return (T)Prefabs.Lay(prefab, childPath, typeof(T));
     }
 
-    /// <summary>Fills the empty array field of a script in the prefab with count blank children carrying
+    /// <summary>Fills the empty array (or list) field of a script in the prefab with count blank children carrying
     /// the element type (named field + index).</summary>
     public static void Array(string prefab, Component owner, string field, int count)
     {
         FieldInfo f = owner.GetType().GetField(field);
-        if (((System.Array)f.GetValue(owner)).Length > 0) return;
-        Type element = f.FieldType.GetElementType();
+        if (((System.Collections.ICollection)f.GetValue(owner)).Count > 0) return;
+        bool list = f.FieldType.IsGenericType;
+        Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
         Transform root = Resources.Load<GameObject>(prefab).transform;
         System.Array parts = System.Array.CreateInstance(element, count);
         for (int i = 0; i < count; i++)
@@ -262,7 +263,7 @@ static class PrefabParts
             part.name = field + i;
             part.transform.SetParent(owner.transform, false);
         }
-        f.SetValue(owner, parts);
+        f.SetValue(owner, list ? Activator.CreateInstance(f.FieldType, parts) : parts);
     }
 
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's

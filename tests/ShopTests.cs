@@ -233,6 +233,22 @@ public class ShopTests
             game.RunFrames(90);
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
             Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
+            BackToCity(game);
+
+            // The month card held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
+            const string card = "Prefab/UI/Popups/MonthCardPopup";
+            PrefabParts.RewardFlyIn();
+            PrefabParts.Array(card, PrefabParts.Script<MonthCardPopup>(card), "mcitems", 2);
+            foreach (MonthCardItem item in PrefabParts.Script<MonthCardPopup>(card).mcitems)
+                if (item.GetComponent<Icon>() == null) PrefabParts.Array(card, item.gameObject.AddComponent<Icon>(), "labels", 2);
+            Utils.ShowMonthCardPopup();
+            game.RunFrames(1);
+            var month = UnityEngine.Object.FindObjectOfType<MonthCardPopup>();
+            Assert.Equal("50", month.curPoint.text);
+            Assert.Equal(1f, month.process.value, 3);
+            Assert.True(month.activeGroup.activeSelf);
+            Assert.True(month.collectBtn.isEnabled);
+            Assert.NotNull(PrefabParts.Send(game, month.gameObject, "OnCollectButtonClicked", "Player:monthCardRewards"));
         }
         finally
         {
