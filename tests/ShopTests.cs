@@ -249,6 +249,20 @@ public class ShopTests
             Assert.True(month.activeGroup.activeSelf);
             Assert.True(month.collectBtn.isEnabled);
             Assert.NotNull(PrefabParts.Send(game, month.gameObject, "OnCollectButtonClicked", "Player:monthCardRewards"));
+            BackToCity(game);
+
+            // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
+            const string rebate = "Prefab/UI/Popups/IAP/LimitedTimeRebatePopup";
+            PrefabParts.Script<IapRebatePopup>(rebate);
+            PrefabParts.Script<IapRebateRewardItemRenderer>(rebate, "itemPrefab");
+            UI.UIManager.inst.OpenPopup("IAP/LimitedTimeRebatePopup", null);
+            game.RunFrames(1);
+            var rebates = UnityEngine.Object.FindObjectOfType<IapRebatePopup>();
+            Assert.Equal("120/500", rebates.progressDetail.text);
+            Assert.Equal(0.24f, rebates.progressBar.value, 3);
+            Assert.Equal("3", rebates.table.GetComponentsInChildren<IapRebateRewardItemRenderer>().Single().itemCount.text);
+            PrefabParts.Send(game, rebates.gameObject, "OnRechargeBtnPressed", null);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
         }
         finally
         {
