@@ -137,15 +137,10 @@ public class ForgeTests
             Assert.EndsWith(": 3", more.m_Gem.text);
             BackToCity(game);
 
+            LayWishWellPopup();
             TapBuildingButton("wish_well", "icon_wish_well");
             game.RunFrames(5);
             var popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
-            Assert.NotNull(popup);
-            LayWishWellPopup();
-            BackToCity(game);
-            TapBuildingButton("wish_well", "icon_wish_well");
-            game.RunFrames(5);
-            popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
             WishWellItemRenderer food = popup.m_WishWellItems[0];
             Assert.True(food.gameObject.activeInHierarchy);
             Assert.Equal("1,000", food.m_Count.text);
