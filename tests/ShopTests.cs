@@ -1,7 +1,6 @@
 // Jobs 12-15: the inventory and the use of items, the item stores, the in-app store and its packages
 // (payments answer unpaid), and VIP.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -24,16 +23,6 @@ public class ShopTests
         game.RunFrames(2);
         // An exception logged on the way stops the game's time for its restart box.
         Assert.Equal(1f, Time.timeScale);
-    }
-
-    /// <summary>Taps the button and runs frames until the server took that action; its params.</summary>
-    System.Text.Json.Nodes.JsonObject ClickUntilReceived(Component button, string action)
-    {
-        int before = game.Received(action).Length;
-        Assert.True(game.Click(EngineLoop.PathOf(button.gameObject)), "nothing took the tap");
-        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
-        game.RunFrames(2);
-        return game.Received(action).Last();
     }
 
     [Fact]
