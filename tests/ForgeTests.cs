@@ -161,7 +161,7 @@ public class ForgeTests
     }
 
     [Fact]
-    public void ABuildingsGloryRisesWithItsStonesAndALockedRuralBlockUnlocks()
+    public void ABuildingsGloryRisesTheStrongholdIsDecoratedAndARuralBlockUnlocks()
     {
         try
         {
