@@ -120,6 +120,8 @@ public static class StartScene
         var market = (BuildingController)Prefabs.Lay("Prefab/City/CityMapPrefabs", "mMarketplaceBuilding", Script("BuildingControllerNew"));
         market.CanTrainTroops = false;
         market.CanTrade = true;
+        // The stronghold carries its decoration on itself, where the decoration dialog takes it.
+        Prefabs.Lay("Prefab/City/CityMapPrefabs", "mStrongholdBuilding", Script("BuildingDecoration"));
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ public class ForgeTests
     }
 
     [Fact]
-    public void TheForgeShowsItsLevelLeadsAnEmptySlotToForgingAndUsesSteel()
+    public void TheForgeLeadsToForgingGemRefiningMeltingAndSteel()
     {
         try
         {
@@ -73,6 +73,38 @@ public class ForgeTests
             Assert.True(forge.isEnabled);
             PrefabParts.Send(game, slot.gameObject, "OnGotoForge", null);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
+            BackToCity(game);
+
+            // The armory's gems: the gem held shows its experience, and its refining lists the other gem to feed it.
+            var treasury = game.OpenDialog<EquipmentTreasuryDlg>("Equipment/EquipmentTreasuryDlg",
+                new EquipmentTreasuryDlg.Parameter { bagType = BagType.Hero, selectedGemId = 102901 });
+            Assert.True(treasury.gemContent.gameObject.activeSelf);
+            Assert.Equal("20/100", treasury.gemContent.expValue.text);
+            Assert.Equal("2/" + GemManager.Instance.GetGemBagCapacity(), treasury.gemContent.capacity.text);
+            Assert.True(treasury.gemContent.refineBtn.isEnabled);
+            PrefabParts.Send(game, treasury.gemContent.gameObject, "OnRefineClick", null);
+            var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
+            Assert.NotNull(refine);
+            Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
+            BackToCity(game);
+
+            // The furnace melts a chip held into a rune.
+            PrefabParts.RewardFlyIn();
+            const string furnace = "Prefab/UI/Dialogs/Equipment/FurnaceItemsDlg";
+            var furnaceParts = PrefabParts.Script<FurnaceItemsDlg>(furnace);
+            PrefabParts.Array(furnace, furnaceParts, "contents", 1);
+            PrefabParts.Array(furnace, furnaceParts, "scrolls", 1);
+            var melt = game.OpenDialog<FurnaceItemsDlg>("Equipment/FurnaceItemsDlg");
+            FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
+            Assert.Equal("10", chips.count.text);
+            PrefabParts.Send(game, chips.gameObject, "OnClickHandler", null);
+            var count = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
+            PrefabParts.Send(game, count.gameObject, "OnUseItem", null);
+            Assert.True(melt.rewards.selterBt.isEnabled);
+            PrefabParts.Send(game, melt.rewards.gameObject, "OnSelter", null);
+            var sure = UnityEngine.Object.FindObjectsOfType<ChooseConfirmationBox>().Single(p => p.gameObject.activeInHierarchy);
+            var smelt = PrefabParts.Send(game, sure.gameObject, "OnYesHandler", "magicStore:smeltingGoods");
+            Assert.Equal(1, (int)((System.Text.Json.Nodes.JsonObject)smelt["goods"])["102005"]);
             BackToCity(game);
 
             // The steel shortcut: the three steel items held are used by count.
@@ -105,15 +137,10 @@ public class ForgeTests
             Assert.EndsWith(": 3", more.m_Gem.text);
             BackToCity(game);
 
+            LayWishWellPopup();
             TapBuildingButton("wish_well", "icon_wish_well");
             game.RunFrames(5);
             var popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
-            Assert.NotNull(popup);
-            LayWishWellPopup();
-            BackToCity(game);
-            TapBuildingButton("wish_well", "icon_wish_well");
-            game.RunFrames(5);
-            popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
             WishWellItemRenderer food = popup.m_WishWellItems[0];
             Assert.True(food.gameObject.activeInHierarchy);
             Assert.Equal("1,000", food.m_Count.text);
@@ -134,7 +161,7 @@ public class ForgeTests
     }
 
     [Fact]
-    public void ABuildingsGloryRisesWithItsStonesAndALockedRuralBlockUnlocks()
+    public void ABuildingsGloryRisesTheStrongholdIsDecoratedAndARuralBlockUnlocks()
     {
         try
         {
@@ -146,6 +173,19 @@ public class ForgeTests
             Assert.Equal("3", label("_labelPropsCount"));
             var sent = PrefabParts.Send(game, glory.gameObject, "UpgradeBuildingGloryPressed", "City:upgradeGlory");
             Assert.Equal(102001, (long)sent["building_id"]);
+            BackToCity(game);
+
+            // The stronghold's decorations: a gold one is bought and put on at once.
+            PrefabParts.Script<CityDecorationVFX>("Prefab/Tiles/" + MapUtils.CityPrefabNames[1]);
+            var decorations = PrefabParts.Script<BuildingDecorationDlg>("Prefab/UI/Dialogs/BuildingDecorationDlg");
+            PrefabParts.Array("Prefab/UI/Dialogs/BuildingDecorationDlg", decorations.itemsShop.ItemPrefab, "labels", 2);
+            TapBuildingButton("stronghold", "icon_decoration");
+            var shop = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>().itemsShop;
+            ShopItemRenderer gold = shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102105);
+            Assert.Equal("300", gold.priceLabel.text);
+            PrefabParts.Send(game, gold.gameObject, "OnBuyHandler", null);
+            var confirm = UnityEngine.Object.FindObjectsOfType<MessageBoxWith2Buttons>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal(102105, (int)PrefabParts.Send(game, confirm.gameObject, "OnYesButtonClick", "Item:buyAndUseConsumableGoods")["goods_id"]);
         }
         finally
         {
@@ -185,19 +225,28 @@ public class ForgeTests
 /// tests of ForgeTests and ShopTests before the prefab is first opened.</summary>
 static class PrefabParts
 {
+    /// <summary>The reward fly-in that buying, composing and melting start.</summary>
+    public static void RewardFlyIn()
+    {
+        Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
+        Script<ItemRewardInfo>("Prefab/UI/Common/CollectedItem");
+        Script<Animator>("Prefab/UI/Common/CollectedItem");
+    }
+
     /// <summary>The script on the object at childPath ("" for the prefab's own) of the prefab.</summary>
     public static T Script<T>(string prefab, string childPath = "") where T : Component
     {
         return (T)Prefabs.Lay(prefab, childPath, typeof(T));
     }
 
-    /// <summary>Fills the empty array field of a script in the prefab with count blank children carrying
+    /// <summary>Fills the empty array (or list) field of a script in the prefab with count blank children carrying
     /// the element type (named field + index).</summary>
     public static void Array(string prefab, Component owner, string field, int count)
     {
         FieldInfo f = owner.GetType().GetField(field);
-        if (((System.Array)f.GetValue(owner)).Length > 0) return;
-        Type element = f.FieldType.GetElementType();
+        if (((System.Collections.ICollection)f.GetValue(owner)).Count > 0) return;
+        bool list = f.FieldType.IsGenericType;
+        Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
         Transform root = Resources.Load<GameObject>(prefab).transform;
         System.Array parts = System.Array.CreateInstance(element, count);
         for (int i = 0; i < count; i++)
@@ -209,7 +258,7 @@ static class PrefabParts
             part.name = field + i;
             part.transform.SetParent(owner.transform, false);
         }
-        f.SetValue(owner, parts);
+        f.SetValue(owner, list ? Activator.CreateInstance(f.FieldType, parts) : parts);
     }
 
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's
@@ -224,6 +273,7 @@ static class PrefabParts
         {
             Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null));
             game.RunFrames(1);
+            Assert.True(errors.Length == 0, method + " logged" + errors);
             if (action == null) return null;
             Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent" + errors);
         }

@@ -1,7 +1,6 @@
 // Jobs 12-15: the inventory and the use of items, the item stores, the in-app store and its packages
 // (payments answer unpaid), and VIP.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -24,16 +23,6 @@ public class ShopTests
         game.RunFrames(2);
         // An exception logged on the way stops the game's time for its restart box.
         Assert.Equal(1f, Time.timeScale);
-    }
-
-    /// <summary>Taps the button and runs frames until the server took that action; its params.</summary>
-    System.Text.Json.Nodes.JsonObject ClickUntilReceived(Component button, string action)
-    {
-        int before = game.Received(action).Length;
-        Assert.True(game.Click(EngineLoop.PathOf(button.gameObject)), "nothing took the tap");
-        Assert.True(game.RunUntil(() => game.Received(action).Length > before, 300), action + " not sent");
-        game.RunFrames(2);
-        return game.Received(action).Last();
     }
 
     [Fact]
@@ -85,9 +74,7 @@ public class ShopTests
     {
         var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
         // The reward fly-in that buying and composing start, and the scroll view's clipping panel.
-        PrefabParts.Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
-        PrefabParts.Script<ItemRewardInfo>("Prefab/UI/Common/CollectedItem");
-        PrefabParts.Script<Animator>("Prefab/UI/Common/CollectedItem");
+        PrefabParts.RewardFlyIn();
         PrefabParts.Script<UIPanel>(ItemStore, "itemStore/scrollView");
         PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
         PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
@@ -145,7 +132,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void TheShopTabSellsAnItemAtItsPrice()
+    public void TheItemStoresSellForGoldAndForRunes()
     {
         try
         {
@@ -164,6 +151,31 @@ public class ShopTests
             var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyItem", "Item:buyConsumableGoods");
             Assert.Equal(102104, (int)bought["goods_id"]);
             Assert.Equal(1, (int)bought["amount"]);
+            BackToCity(game);
+
+            // The magic store loads its goods on its next second: two 10K food for three of the five runes held.
+            PrefabParts.Script<MagicStoreDlg>("Prefab/UI/Dialogs/MagicStoreDialog");
+            var magic = game.OpenDialog<MagicStoreDlg>("MagicStoreDialog");
+            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods"));
+            MagicStoreItemSlot slot = null;
+            Assert.True(game.RunUntil(() => (slot = magic.GetComponentsInChildren<MagicStoreItemSlot>().FirstOrDefault(s => s.name == "item_slot_100")) != null, 120));
+            Assert.Equal(3, slot.costValue);
+            Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 2");
+            Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
+            BackToCity(game);
+
+            // The buy-and-use box of a shop item buys five at once.
+            UI.UIManager.inst.OpenPopup("StoreBuyAndUseDialog", new StoreBuyAndUseDialog.StoreBuyAndUseDialogParamer
+            {
+                shopStaticInfo = ConfigManager.inst.DB_Shop.GetShopDataByInternalId(102104)
+            });
+            game.RunFrames(1);
+            var box = UnityEngine.Object.FindObjectsOfType<StoreBuyAndUseDialog>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal("20", box.m_Price.text);
+            Assert.Equal("100", box.m_totalPrice.text);
+            var five = PrefabParts.Send(game, box.gameObject, "OnBuy5", "Item:buyConsumableGoods");
+            Assert.Equal(102104, (int)five["goods_id"]);
+            Assert.Equal(5, (int)five["amount"]);
         }
         finally
         {
@@ -194,6 +206,52 @@ public class ShopTests
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
             Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
             Assert.Equal("1,000", iap.m_GoldCount.text);
+
+            // The starter package the server lists (Player:getIapPackage): half price, and it too goes unpaid.
+            var package = iap.m_Table.GetComponentsInChildren<IAPStorePackageRenderer>().Single(r => r.Package.id == "package_starter");
+            Assert.Equal("50%", package.m_Panel.m_Discount.text);
+            Assert.Equal("$9.99", package.m_Panel.m_Price2.text);
+            BackToCity(game);
+            Utils.ShowRecommendIAPPackagePopupByPolicy();
+            game.RunFrames(2);
+            var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
+            Assert.Equal("$9.99", recommended.m_Panel.m_Price2.text);
+            var order = PrefabParts.Send(game, recommended.m_Panel.gameObject, "OnBuy", "player:validateAndCreateOrder");
+            Assert.Equal("package_starter", (string)order["package_id"]);
+            Assert.Equal("group_starter", (string)order["group_id"]);
+            game.RunFrames(90);
+            Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
+            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
+            BackToCity(game);
+
+            // The month card held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
+            const string card = "Prefab/UI/Popups/MonthCardPopup";
+            PrefabParts.RewardFlyIn();
+            PrefabParts.Array(card, PrefabParts.Script<MonthCardPopup>(card), "mcitems", 2);
+            foreach (MonthCardItem item in PrefabParts.Script<MonthCardPopup>(card).mcitems)
+                if (item.GetComponent<Icon>() == null) PrefabParts.Array(card, item.gameObject.AddComponent<Icon>(), "labels", 2);
+            Utils.ShowMonthCardPopup();
+            game.RunFrames(1);
+            var month = UnityEngine.Object.FindObjectOfType<MonthCardPopup>();
+            Assert.Equal("50", month.curPoint.text);
+            Assert.Equal(1f, month.process.value, 3);
+            Assert.True(month.activeGroup.activeSelf);
+            Assert.True(month.collectBtn.isEnabled);
+            Assert.NotNull(PrefabParts.Send(game, month.gameObject, "OnCollectButtonClicked", "Player:monthCardRewards"));
+            BackToCity(game);
+
+            // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
+            const string rebate = "Prefab/UI/Popups/IAP/LimitedTimeRebatePopup";
+            PrefabParts.Script<IapRebatePopup>(rebate);
+            PrefabParts.Script<IapRebateRewardItemRenderer>(rebate, "itemPrefab");
+            UI.UIManager.inst.OpenPopup("IAP/LimitedTimeRebatePopup", null);
+            game.RunFrames(1);
+            var rebates = UnityEngine.Object.FindObjectOfType<IapRebatePopup>();
+            Assert.Equal("120/500", rebates.progressDetail.text);
+            Assert.Equal(0.24f, rebates.progressBar.value, 3);
+            Assert.Equal("3", rebates.table.GetComponentsInChildren<IapRebateRewardItemRenderer>().Single().itemCount.text);
+            PrefabParts.Send(game, rebates.gameObject, "OnRechargeBtnPressed", null);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
         }
         finally
         {
