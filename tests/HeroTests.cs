@@ -20,6 +20,7 @@ public class HeroTests
         Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
         Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
+        Lay("Artifact/ArtifactDlg", "itemPrefab", typeof(ArtifactSlotItemRenderer));
         Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
         Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
         Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
@@ -132,7 +133,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheArtifactSlotListsTheKingdomsArtifactEquipsAndRemovesIt()
+    public void TheArtifactSlotEquipsAndRemovesTheKingdomsArtifactAndListsTheKingdomsArtifacts()
     {
         try
         {
@@ -156,6 +157,15 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Artifact:unequip").Length > 0, 60));
             Assert.True(game.RunUntil(() => use.activeSelf, 60));
             Assert.Null(PlayerData.inst.heroData.GetArtifactBySlotIndex(1));
+
+            // The kingdom's artifacts: one held by the player (marked on the mini map), one by no one.
+            Send(dlg.gameObject, "OnButtonGotoArtifactRankClicked");
+            Assert.True(game.RunUntil(() => game.Received("Artifact:loadArtifact").Length > 0, 60));
+            Assert.Equal("1", game.Received("Artifact:loadArtifact").Last()["world_id"].ToString());
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactDlg>() != null, 60));
+            var kingdom = UnityEngine.Object.FindObjectOfType<ArtifactDlg>();
+            Assert.Equal(2, kingdom.grid.GetComponentsInChildren<ArtifactSlotItemRenderer>().Length);
+            Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
         }
         finally
         {
