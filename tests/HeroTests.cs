@@ -18,6 +18,7 @@ public class HeroTests
         // What the dialogs' prefabs hold in the editor: the script on each row template they copy.
         Lay("Legend/LegendListDlg", "itemTemplate", typeof(LegendItem));
         Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
+        Lay("HeroCard/HeroPositionAssignDlg", "_heroItemPrefab", typeof(HeroPositionAssignSlot));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
         Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
         Lay("Artifact/ArtifactDlg", "itemPrefab", typeof(ArtifactSlotItemRenderer));
@@ -109,7 +110,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheHeroInventoryShowsTheOwnedCardAndSummonsAHeroFromItsFragments()
+    public void TheHeroInventorySummonsAHeroFromItsFragmentsAndTheCouncilAppointsTheOwnedCard()
     {
         try
         {
@@ -125,6 +126,20 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
             Assert.Equal("106102", game.Received("Legend:chipSummon").Last()["legend_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>() != null, 60));
+            Close(game);
+
+            // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
+            var post = game.OpenDialog<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", new HeroPositionAssignDlg.Parameter { heroPosition = 1 });
+            Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
+            GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
+            Assert.True(appoint.activeSelf && !dismiss.activeSelf);
+            Send(post.gameObject, "OnAssignButtonClicked");
+            Assert.True(game.RunUntil(() => dismiss.activeSelf && !appoint.activeSelf, 60));
+            Assert.Equal("1", game.Received("Legend:appointLegend").Last()["position"].ToString());
+            Assert.True(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
+            Send(post.gameObject, "OnDismissButtonClicked");
+            Assert.True(game.RunUntil(() => appoint.activeSelf && !dismiss.activeSelf, 60));
+            Assert.False(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
         }
         finally
         {
