@@ -15,17 +15,18 @@ public class HeroTests
     public HeroTests(GameFixture game)
     {
         this.game = game;
-        // What the dialogs' prefabs hold in the editor: the script on each row template they copy.
+        // What the dialogs' prefabs hold in the editor: the script on each row template they copy, a
+        // panel of its own for a hint the code shows or hides through its parent, the effect's script.
         Lay("Legend/LegendListDlg", "itemTemplate", typeof(LegendItem));
         Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
-        Lay("HeroCard/HeroPositionAssignDlg", "_heroItemPrefab", typeof(HeroPositionAssignSlot));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
-        Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
+        Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
+        Lay("HeroCard/HeroPositionAssignDlg", "_heroItemPrefab", typeof(HeroPositionAssignSlot));
         Lay("Artifact/ArtifactDlg", "itemPrefab", typeof(ArtifactSlotItemRenderer));
         Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
+        Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
         Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
         Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
-        Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
     }
 
     static void Lay(string dialog, string child, Type script)
