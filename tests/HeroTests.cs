@@ -23,6 +23,9 @@ public class HeroTests
         Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
         Lay("HeroCard/HeroPositionAssignDlg", "_heroItemPrefab", typeof(HeroPositionAssignSlot));
         Lay("Artifact/ArtifactDlg", "itemPrefab", typeof(ArtifactSlotItemRenderer));
+        Lay("Artifact/ArtifactSaleStoreDlg", "itemPrefab", typeof(ArtifactNormalSaleItemRenderer));
+        Lay("Artifact/ArtifactSaleStoreDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
+        Lay("Artifact/ArtifactBuyInventoryDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
         Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
         Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
         Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
@@ -149,7 +152,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheArtifactSlotEquipsAndRemovesTheKingdomsArtifactAndListsTheKingdomsArtifacts()
+    public void TheArtifactSlotEquipsAndRemovesTheArtifactTheKingdomListsItsArtifactsAndTheStoreSellsOne()
     {
         try
         {
@@ -182,6 +185,22 @@ public class HeroTests
             var kingdom = UnityEngine.Object.FindObjectOfType<ArtifactDlg>();
             Assert.Equal(2, kingdom.grid.GetComponentsInChildren<ArtifactSlotItemRenderer>().Length);
             Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
+            Close(game);
+
+            // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
+            var inventory = game.OpenDialog<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
+            Send(inventory.gameObject, "OnArtifactStoreBtnPressed");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
+            var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
+            Assert.Equal("1,000", store.currency.text);
+            ArtifactNormalSaleItemRenderer offer = store.table.GetComponentsInChildren<ArtifactNormalSaleItemRenderer>().Single();
+            Assert.Equal("500", Label(offer, "artifactSalePrice"));
+            Send(offer.gameObject, "OnBuyBtnPressed");
+            var confirm = UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>();
+            Send(confirm.gameObject, "OnBuyBtnPressed");
+            Assert.True(game.RunUntil(() => game.Received("Artifact:buyArtifact").Length > 0, 60));
+            Assert.Equal("106251", game.Received("Artifact:buyArtifact").Last()["config_id"].ToString());
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>() == null, 60));
         }
         finally
         {
