@@ -15,15 +15,21 @@ public class HeroTests
     public HeroTests(GameFixture game)
     {
         this.game = game;
-        // What the dialogs' prefabs hold in the editor: the script on each row template they copy.
+        // What the dialogs' prefabs hold in the editor: the script on each row template they copy, a
+        // panel of its own for a hint the code shows or hides through its parent, the effect's script.
         Lay("Legend/LegendListDlg", "itemTemplate", typeof(LegendItem));
         Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
         Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
-        Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
+        Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
+        Lay("HeroCard/HeroPositionAssignDlg", "_heroItemPrefab", typeof(HeroPositionAssignSlot));
+        Lay("Artifact/ArtifactDlg", "itemPrefab", typeof(ArtifactSlotItemRenderer));
+        Lay("Artifact/ArtifactSaleStoreDlg", "itemPrefab", typeof(ArtifactNormalSaleItemRenderer));
+        Lay("Artifact/ArtifactSaleStoreDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
+        Lay("Artifact/ArtifactBuyInventoryDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
         Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
+        Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
         Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
         Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
-        Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
     }
 
     static void Lay(string dialog, string child, Type script)
@@ -108,7 +114,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheHeroInventoryShowsTheOwnedCardAndSummonsAHeroFromItsFragments()
+    public void TheHeroInventorySummonsAHeroFromItsFragmentsAndTheCouncilAppointsTheOwnedCard()
     {
         try
         {
@@ -124,6 +130,20 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
             Assert.Equal("106102", game.Received("Legend:chipSummon").Last()["legend_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>() != null, 60));
+            Close(game);
+
+            // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
+            var post = game.OpenDialog<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", new HeroPositionAssignDlg.Parameter { heroPosition = 1 });
+            Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
+            GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
+            Assert.True(appoint.activeSelf && !dismiss.activeSelf);
+            Send(post.gameObject, "OnAssignButtonClicked");
+            Assert.True(game.RunUntil(() => dismiss.activeSelf && !appoint.activeSelf, 60));
+            Assert.Equal("1", game.Received("Legend:appointLegend").Last()["position"].ToString());
+            Assert.True(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
+            Send(post.gameObject, "OnDismissButtonClicked");
+            Assert.True(game.RunUntil(() => appoint.activeSelf && !dismiss.activeSelf, 60));
+            Assert.False(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
         }
         finally
         {
@@ -132,7 +152,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheArtifactSlotListsTheKingdomsArtifactEquipsAndRemovesIt()
+    public void TheArtifactSlotEquipsAndRemovesTheArtifactTheKingdomListsItsArtifactsAndTheStoreSellsOne()
     {
         try
         {
@@ -156,6 +176,31 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Artifact:unequip").Length > 0, 60));
             Assert.True(game.RunUntil(() => use.activeSelf, 60));
             Assert.Null(PlayerData.inst.heroData.GetArtifactBySlotIndex(1));
+
+            // The kingdom's artifacts: one held by the player (marked on the mini map), one by no one.
+            Send(dlg.gameObject, "OnButtonGotoArtifactRankClicked");
+            Assert.True(game.RunUntil(() => game.Received("Artifact:loadArtifact").Length > 0, 60));
+            Assert.Equal("1", game.Received("Artifact:loadArtifact").Last()["world_id"].ToString());
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactDlg>() != null, 60));
+            var kingdom = UnityEngine.Object.FindObjectOfType<ArtifactDlg>();
+            Assert.Equal(2, kingdom.grid.GetComponentsInChildren<ArtifactSlotItemRenderer>().Length);
+            Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
+            Close(game);
+
+            // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
+            var inventory = game.OpenDialog<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
+            Send(inventory.gameObject, "OnArtifactStoreBtnPressed");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
+            var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
+            Assert.Equal("1,000", store.currency.text);
+            ArtifactNormalSaleItemRenderer offer = store.table.GetComponentsInChildren<ArtifactNormalSaleItemRenderer>().Single();
+            Assert.Equal("500", Label(offer, "artifactSalePrice"));
+            Send(offer.gameObject, "OnBuyBtnPressed");
+            var confirm = UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>();
+            Send(confirm.gameObject, "OnBuyBtnPressed");
+            Assert.True(game.RunUntil(() => game.Received("Artifact:buyArtifact").Length > 0, 60));
+            Assert.Equal("106251", game.Received("Artifact:buyArtifact").Last()["config_id"].ToString());
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>() == null, 60));
         }
         finally
         {
