@@ -76,6 +76,14 @@ public static class StartScene
         // The teleport marker that the map places where the city would go, with the sprites of its four tiles in two rows.
         LayArray("Prefab/Kingdom/TELEPORT_HIGHLIGHT", "", Script("TeleportHighlight"), "Row1", 2);
         LayArray("Prefab/Kingdom/TELEPORT_HIGHLIGHT", "", Script("TeleportHighlight"), "Row2", 2);
+        // The alliance war dialog's counts stand each on its badge, which is shown while the count is above zero.
+        foreach (string count in new[] { "warNotifyCount", "magicNotifyCount", "eventNotifyCount" })
+        {
+            Transform label = Resources.Load<GameObject>("Prefab/UI/Dialogs/Alliance/AllianceWar_MainDlg").transform.Find(count);
+            var badge = new GameObject(count + "Badge");
+            badge.transform.SetParent(label.parent, false);
+            label.SetParent(badge.transform, false);
+        }
         // A march's view on the map carries its controller.
         Prefabs.Lay("Prefab/TroopModels/TroopView", "", Script("MarchViewControler"));
         // A march's path on the map: a renderer and its scroll, of the player's, an enemy's or an ally's march.

@@ -236,4 +236,25 @@ public class MapTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void TheAllianceWarDialogAsksForTheWarListAndOffersToJoinAnAlliance()
+    {
+        try
+        {
+            AllianceWar_MainDlg war = null;
+            Sent("Alliance:loadWarList", () => war = game.OpenDialog<AllianceWar_MainDlg>("Alliance/AllianceWarMainDlg"));
+            // The war tab of a player with no alliance: no wars, and the way to join one instead of the list.
+            const string Dlg = "/UIManager/ui2DCamera/AllianceWar_MainDlg(Clone)/";
+            Assert.True(game.RunUntil(() => game.Find(Dlg + "mainPanel") == null, 30));
+            Assert.True(war.gameObject.activeInHierarchy);
+            Assert.NotNull(game.Find(Dlg + "Tag_Combat"));
+            Assert.NotNull(game.Find(Dlg + "NoWarContainer"));
+            Assert.NotNull(game.Find(Dlg + "JoinAllianceContainer"));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
