@@ -84,6 +84,8 @@ public static class StartScene
             badge.transform.SetParent(label.parent, false);
             label.SetParent(badge.transform, false);
         }
+        // A battle report's claim button.
+        Prefabs.Lay("Prefab/UI/Popups/Report/WarReportPopup", "btnCollectionBase", typeof(UIButton));
         // A march's view on the map carries its controller.
         Prefabs.Lay("Prefab/TroopModels/TroopView", "", Script("MarchViewControler"));
         // A march's path on the map: a renderer and its scroll, of the player's, an enemy's or an ally's march.

@@ -257,4 +257,29 @@ public class MapTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void ABattleReportFromTheMailShowsTheRoutedAttack()
+    {
+        try
+        {
+            // The report mail of an attack on 104,104 that was routed, as the mail list holds it; the player opens it.
+            var mail = new WarMessage();
+            mail.ApplyData(new System.Collections.Hashtable {
+                { "mail_id", "103600" }, { "status", "1" }, { "ctime", "1700000000" }, { "uid", "10001" },
+                { "type", ((int)MailType.MAIL_TYPE_PVP_BATTLE_REPORT).ToString() }, { "subject", "report" },
+                { "body", new System.Collections.Hashtable { { "content", "" } } },
+                { "data", new System.Collections.Hashtable { { "k", "1" }, { "x", "104" }, { "y", "104" }, { "disastrous", true }, { "is_attacker", true } } } });
+            mail.Display();
+            game.RunFrames(2);
+            const string Report = "/UIManager/ui2DCamera/WarReportPopup(Clone)/";
+            Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
+            Assert.NotNull(game.Find(Report + "disastrous"));
+            Assert.Null(game.Find(Report + "infogroup"));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
