@@ -81,6 +81,10 @@ public class MapTests
             TapCentre();
             Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
             Assert.Equal(TileType.Resource1, KingdomTouchCircle.Instance.Para.tData.TileType);
+            // The tile's circle tells where it is and what it holds: a farm of 30,000 food.
+            Assert.Equal("X:98,Y:102", game.Find(Circle + "lblCoord").GetComponent<UILabel>().text);
+            Assert.Equal("30,000", game.Find(Circle + "lblResCount").GetComponent<UILabel>().text);
+            Assert.Equal("food_icon", game.Find(Circle + "usResType").GetComponent<UISprite>().spriteName);
             KingdomTouchCircle.Instance.OnBookmarkButtonPressed();
             game.RunFrames(2);
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
