@@ -1,6 +1,6 @@
-// Jobs 16-20, the world: the kingdom map (tiles, their circle, search by coordinates, bookmarks, mini map),
-// marches, rallies and war, scouting and reports, teleport. Each test that goes to the map comes back to
-// the city before it ends.
+// Jobs 16-20, the world: the kingdom map (tiles, their circle, search by coordinates, bookmarks), marches,
+// rallies and war, scouting and reports, teleport. Each test that goes to the map comes back to the city
+// before it ends.
 using System;
 using System.Linq;
 using UnityEngine;
