@@ -1,6 +1,6 @@
-// Jobs 16-20, the world: the kingdom map (tiles, their circle, search by coordinates, bookmarks, mini map),
-// marches, rallies and war, scouting and reports, teleport. Each test that goes to the map comes back to
-// the city before it ends.
+// Jobs 16-20, the world: the kingdom map (tiles, their circle, search by coordinates, bookmarks), marches,
+// rallies and war, scouting and reports, teleport. Each test that goes to the map comes back to the city
+// before it ends.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -81,6 +81,10 @@ public class MapTests
             TapCentre();
             Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
             Assert.Equal(TileType.Resource1, KingdomTouchCircle.Instance.Para.tData.TileType);
+            // The tile's circle tells where it is and what it holds: a farm of 30,000 food.
+            Assert.Equal("X:98,Y:102", game.Find(Circle + "lblCoord").GetComponent<UILabel>().text);
+            Assert.Equal("30,000", game.Find(Circle + "lblResCount").GetComponent<UILabel>().text);
+            Assert.Equal("food_icon", game.Find(Circle + "usResType").GetComponent<UISprite>().spriteName);
             KingdomTouchCircle.Instance.OnBookmarkButtonPressed();
             game.RunFrames(2);
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
@@ -230,6 +234,52 @@ public class MapTests
             Assert.Null(UnityEngine.Object.FindObjectOfType<MarchAllocDlg>());
             game.RunFrames(5);
             Assert.Equal(before, game.Received("Rally:startRally").Length);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheAllianceWarDialogAsksForTheWarListAndOffersToJoinAnAlliance()
+    {
+        try
+        {
+            AllianceWar_MainDlg war = null;
+            Sent("Alliance:loadWarList", () => war = game.OpenDialog<AllianceWar_MainDlg>("Alliance/AllianceWarMainDlg"));
+            // The war tab of a player with no alliance: no wars, and the way to join one instead of the list.
+            const string Dlg = "/UIManager/ui2DCamera/AllianceWar_MainDlg(Clone)/";
+            Assert.True(game.RunUntil(() => game.Find(Dlg + "mainPanel") == null, 30));
+            Assert.True(war.gameObject.activeInHierarchy);
+            Assert.NotNull(game.Find(Dlg + "Tag_Combat"));
+            Assert.NotNull(game.Find(Dlg + "NoWarContainer"));
+            Assert.NotNull(game.Find(Dlg + "JoinAllianceContainer"));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void ABattleReportFromTheMailShowsTheRoutedAttack()
+    {
+        try
+        {
+            // The report mail of an attack on 104,104 that was routed, as the mail list holds it; the player opens it.
+            var mail = new WarMessage();
+            mail.ApplyData(new System.Collections.Hashtable {
+                { "mail_id", "103600" }, { "status", "1" }, { "ctime", "1700000000" }, { "uid", "10001" },
+                { "type", ((int)MailType.MAIL_TYPE_PVP_BATTLE_REPORT).ToString() }, { "subject", "report" },
+                { "body", new System.Collections.Hashtable { { "content", "" } } },
+                { "data", new System.Collections.Hashtable { { "k", "1" }, { "x", "104" }, { "y", "104" }, { "disastrous", true }, { "is_attacker", true } } } });
+            mail.Display();
+            game.RunFrames(2);
+            const string Report = "/UIManager/ui2DCamera/WarReportPopup(Clone)/";
+            Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
+            Assert.NotNull(game.Find(Report + "disastrous"));
+            Assert.Null(game.Find(Report + "infogroup"));
         }
         finally
         {
