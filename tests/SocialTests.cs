@@ -19,25 +19,37 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheRealmChatSendsWhatThePlayerTypesAndShowsIt()
+    public void TheRealmChatSendsWhatThePlayerTypesAndShowsWhatOthersSay()
     {
+        // Another player of the realm, signed in to the messaging service.
+        var other = new Rtm.Rpc.TRtmClient(new Rtm.Connection.TSocketClient("rtm"), null, 0, 0, 0);
         try
         {
             var dlg = game.OpenDialog<Chat.ChatDlg>("ChatDlg", new Chat.ChatDlg.Parameter { channelType = Chat.ChatDlg.Parameter.ChannelType.kingdom });
             Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
             Assert.Same(realm, dlg.chatScrollView.channel);
+            Assert.True(PushManager.inst.IsConnected);
+            other.AsyncConnect(null);
+            game.RunFrames(2);
+            other.client.Auth(NetApi.inst.PushSystemId, 104701, "chat-104701", null);
+            game.RunFrames(2);
 
             Assert.True(Parts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
-            game.RunFrames(2);
             Parts.Send(dlg.gameObject, "OnSendClick");
-            game.RunFrames(5);
-
-            Assert.Equal("hello realm", realm.messages.Last().chatText);
-            Assert.Equal(PlayerData.inst.userData.userName, realm.messages.Last().senderName);
             Assert.Equal("", dlg.inputContainer.normalInput.value);
+
+            var line = new Chat.ChatMessage { senderUid = 104701, senderName = "Bard104701", chatText = "hail from afar", receiveChannelId = realm.channelId };
+            other.client.SendGroup(realm.channelId, (byte)RtmPushSystem.MTYPE_NORMAL, Utils.Object2Json(line.Encode()), null);
+            Assert.True(game.RunUntil(() => realm.messages.Any(m => m.chatText == "hail from afar"), 30));
+
+            Assert.Equal(new[] { "Player10001:hello realm", "Bard104701:hail from afar" },
+                realm.messages.Skip(realm.messages.Count - 2).Select(m => m.senderName + ":" + m.chatText));
+            game.RunFrames(2);
+            Assert.Contains(dlg.chatScrollView.GetComponentsInChildren<UILabel>(), l => l.text.Contains("hail from afar"));
         }
         finally
         {
+            other.Close();
             Parts.Done(game);
         }
     }
