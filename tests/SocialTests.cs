@@ -34,8 +34,8 @@ public class SocialTests
             other.client.Auth(NetApi.inst.PushSystemId, 104701, "chat-104701", null);
             game.RunFrames(2);
 
-            Assert.True(Parts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
-            Parts.Send(dlg.gameObject, "OnSendClick");
+            Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
+            WarSocialParts.Send(dlg.gameObject, "OnSendClick");
             Assert.Equal("", dlg.inputContainer.normalInput.value);
 
             var line = new Chat.ChatMessage { senderUid = 104701, senderName = "Bard104701", chatText = "hail from afar", receiveChannelId = realm.channelId };
@@ -50,15 +50,15 @@ public class SocialTests
         finally
         {
             other.Close();
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 
     [Fact]
     public void AMailToAPlayerGoesToTheUidTheServerNamesForHim()
     {
-        Parts.Lay("Prefab/UI/Dialogs/Mail/MailComposeDlg", "recipientEntry/inputLabel", typeof(BoxCollider));
-        Parts.Nest("Prefab/UI/Dialogs/Mail/MailComposeDlg", "selectItemTexture", "itemFrame");
+        WarSocialParts.Lay("Prefab/UI/Dialogs/Mail/MailComposeDlg", "recipientEntry/inputLabel", typeof(BoxCollider));
+        WarSocialParts.Nest("Prefab/UI/Dialogs/Mail/MailComposeDlg", "selectItemTexture", "itemFrame");
         var prefab = Resources.Load<GameObject>("Prefab/UI/Dialogs/Mail/MailComposeDlg").GetComponent<MailComposeDlg>();
         prefab.mailContentInputLabel.label = prefab.contentLabel;
         try
@@ -68,7 +68,7 @@ public class SocialTests
             var dlg = game.OpenDialog<MailComposeDlg>("Mail/MailComposeDlg", param);
             Assert.Equal("Friend104001", dlg.recipientParent.GetComponentsInChildren<RecipientEntry>().Last().recipient.text);
 
-            Assert.True(Parts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
+            Assert.True(WarSocialParts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
             game.RunFrames(2);
             int before = game.Received("Mail:sendMail").Length;
             Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject)));
@@ -84,21 +84,21 @@ public class SocialTests
         }
         finally
         {
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 
     [Fact]
     public void TheLeaderboardShowsEachCategorysLeaderAndOpensItsList()
     {
-        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "", typeof(RankBoardDlg));
-        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "leftBar/bar", typeof(UITexture));
-        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "itemTemplate", typeof(RankEntranceItem));
-        Parts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
+        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "", typeof(RankBoardDlg));
+        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "leftBar/bar", typeof(UITexture));
+        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "itemTemplate", typeof(RankEntranceItem));
+        WarSocialParts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
         try
         {
             RankBoardDlg dlg = null;
-            Assert.NotNull(Parts.Asked(game, "player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
+            Assert.NotNull(WarSocialParts.Asked(game, "player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
             Assert.Equal(RankEntranceItem.CATEGORY_MAX, rows.Length);
@@ -106,12 +106,12 @@ public class SocialTests
             Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
             Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
 
-            var list = Parts.Asked(game, "Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
+            var list = WarSocialParts.Asked(game, "Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
             Assert.Equal("power", (string)list["category"]);
         }
         finally
         {
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 }
@@ -121,7 +121,7 @@ public class SocialTests
 /// the blank placeholders lack, typing and handler calls as the loop's commands do them, and the
 /// clean-up back to the city.
 /// </summary>
-static class Parts
+static class WarSocialParts
 {
     /// <summary>Gives the object at that path in the prefab (made if missing) the component.</summary>
     public static Component Lay(string prefab, string path, Type component)

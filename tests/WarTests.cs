@@ -30,9 +30,9 @@ public class WarTests
     public void TheWatchtowerListsAnIncomingAttackWithItsOwnerAndAsksForItsDetail()
     {
         const string dialog = "Prefab/UI/Dialogs/Watchtower/WatchtowerMarchesDialog";
-        Parts.Lay(dialog, "m_MarchListPanel", typeof(WatchtowerMarchListPanel));
-        Parts.Lay(dialog, "m_MarchListPanel/m_Renderer", typeof(WatchtowerMarchesItemRenderer));
-        Parts.Lay("Prefab/UI/Popups/WatchTowerDetailPopup", "container", typeof(UITable));
+        WarSocialParts.Lay(dialog, "m_MarchListPanel", typeof(WatchtowerMarchListPanel));
+        WarSocialParts.Lay(dialog, "m_MarchListPanel/m_Renderer", typeof(WatchtowerMarchesItemRenderer));
+        WarSocialParts.Lay("Prefab/UI/Popups/WatchTowerDetailPopup", "container", typeof(UITable));
         int now = NetServerTime.inst.ServerTimestamp;
         Push(new Hashtable {
             { "march", new ArrayList { new Hashtable {
@@ -49,7 +49,7 @@ public class WarTests
             Assert.True(WatchtowerUtilities.IsAlive());
             WatchtowerMarchesDialog dlg = null;
             // The owners are asked for by uid; the reply's user row names the attacker.
-            var owners = Parts.Asked(game, "PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
+            var owners = WarSocialParts.Asked(game, "PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
             Assert.Equal(104201, (long)owners["uids"][0]);
             var panel = dlg.m_MarchListPanel.GetComponent<WatchtowerMarchListPanel>();
             Assert.True(game.RunUntil(() => panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Any(r => r.ownerNameLable.text != ""), 100));
@@ -57,7 +57,7 @@ public class WarTests
             Assert.False(panel.m_NoMarchLabel.gameObject.activeSelf);
             Assert.Equal("Raider104201", row.ownerNameLable.text);
 
-            var detail = Parts.Asked(game, "PVP:getIncomingMarchDetail", row.OnInfoClick);
+            var detail = WarSocialParts.Asked(game, "PVP:getIncomingMarchDetail", row.OnInfoClick);
             Assert.Equal(104201, (long)detail["entity_id"]);
             Assert.Equal("city_attack", (string)detail["type"]);
             game.RunFrames(3);
@@ -67,7 +67,7 @@ public class WarTests
         {
             Push(new Hashtable { { "delete", new Hashtable { { "watch_tower", new ArrayList { 104201 } }, { "march", new ArrayList { 104201 } } } } });
             game.RunFrames(3);
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 
@@ -75,11 +75,11 @@ public class WarTests
     public void TheHallOfKingShowsTheKingdomItsKingAndHisMessage()
     {
         const string dialog = "Prefab/UI/Dialogs/HallOfKing/HallOfKingDlg";
-        Parts.Lay(dialog, "_inputMessage", typeof(BoxCollider));
+        WarSocialParts.Lay(dialog, "_inputMessage", typeof(BoxCollider));
         try
         {
             HallOfKingDlg dlg = null;
-            Assert.NotNull(Parts.Asked(game, "king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
+            Assert.NotNull(WarSocialParts.Asked(game, "king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
             Assert.True(game.RunUntil(() => dlg.GetComponentsInChildren<UILabel>().Any(l => l.text == "Highlands"), 100));
             var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
             Assert.Equal("Highlands", labels["_labelKingdomName"]);
@@ -91,7 +91,7 @@ public class WarTests
         }
         finally
         {
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 
@@ -99,12 +99,12 @@ public class WarTests
     public void ThePitShowsItsScoreAndSignsThePlayerUpForTheNextRound()
     {
         const string dialog = "Prefab/UI/Dialogs/Pit/PitExploreDetailsDlg";
-        Parts.Nest(dialog, "_labelBottomStatus", "statusRow");
-        Parts.Nest(dialog, "_buttonLabelPitSignUp", "signUpButton");
-        Parts.Lay(dialog, "signUpButton", typeof(UIButton));
+        WarSocialParts.Nest(dialog, "_labelBottomStatus", "statusRow");
+        WarSocialParts.Nest(dialog, "_buttonLabelPitSignUp", "signUpButton");
+        WarSocialParts.Lay(dialog, "signUpButton", typeof(UIButton));
         try
         {
-            Assert.NotNull(Parts.Asked(game, "Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
+            Assert.NotNull(WarSocialParts.Asked(game, "Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
             var dlg = Object.FindObjectOfType<PitExploreDetailsDlg>();
             Assert.True(dlg.gameObject.activeInHierarchy);
@@ -114,10 +114,10 @@ public class WarTests
             Assert.True(signUp.isEnabled);
 
             // Signing up shows how many signed up already, then registers for the next round.
-            Assert.NotNull(Parts.Asked(game, "Abyss:getRegInfo", () => Parts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
+            Assert.NotNull(WarSocialParts.Asked(game, "Abyss:getRegInfo", () => WarSocialParts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreSignUpPopup>() != null, 100));
             var popup = Object.FindObjectOfType<PitExploreSignUpPopup>();
-            var register = Parts.Asked(game, "Abyss:register", () => Parts.Send(popup.gameObject, "OnSignUpBtnPressed"));
+            var register = WarSocialParts.Asked(game, "Abyss:register", () => WarSocialParts.Send(popup.gameObject, "OnSignUpBtnPressed"));
             Assert.Equal(1, (int)register["round"]);
             // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
             Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
@@ -125,7 +125,7 @@ public class WarTests
         }
         finally
         {
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 
@@ -135,12 +135,12 @@ public class WarTests
         try
         {
             // The event's times, as the events hub loads them: it runs now.
-            Assert.NotNull(Parts.Asked(game, "WorldBoss:loadActivity", () => WorldBossActivityPayload.Instance.RequestNextActivityTime(null, Utils.Hash("kingdom_id", 1))));
+            Assert.NotNull(WarSocialParts.Asked(game, "WorldBoss:loadActivity", () => WorldBossActivityPayload.Instance.RequestNextActivityTime(null, Utils.Hash("kingdom_id", 1))));
             Assert.True(game.RunUntil(() => ActivityManager.Intance.worldBoss.IsStart(), 100));
 
             // Its entry asks for the boss of the player's kingdom and opens on it once the server says it is ready.
             var entry = new WorldBossActivityUIData { Data = ActivityManager.Intance.worldBoss };
-            var asked = Parts.Asked(game, "worldBoss:loadBossInfo", entry.DisplayActivityDetail);
+            var asked = WarSocialParts.Asked(game, "worldBoss:loadBossInfo", entry.DisplayActivityDetail);
             Assert.Equal(1, (int)asked["kingdom_id"]);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<WorldBossActivityDetailsDlg>() != null, 100));
             var dlg = Object.FindObjectOfType<WorldBossActivityDetailsDlg>();
@@ -155,7 +155,7 @@ public class WarTests
         }
         finally
         {
-            Parts.Done(game);
+            WarSocialParts.Done(game);
             ActivityManager.Intance.worldBoss.Decode(new Hashtable { { "start_time", 0 }, { "end_time", 0 } });
         }
     }
