@@ -86,6 +86,9 @@ public class WarTests
             Assert.Equal("King104301", labels["_labelKingName"]);
             Assert.EndsWith("5000", labels["_labelKingdomSilver"]);
             Assert.Equal("Long live the realm", dlg.GetComponentsInChildren<UIInput>().Single(i => i.name == "_inputMessage").value);
+            // The kingdom's king skills, a row each (laid out on the next frame).
+            game.RunFrames(1);
+            Assert.Single(dlg.GetComponentsInChildren<KingSkillItem>());
             // Only the king may write the message.
             Assert.Null(game.Find(EngineLoop.PathOf(dlg.gameObject) + "/_buttonModifyMessage"));
         }
