@@ -1,7 +1,7 @@
-// Jobs 32-34, social: chat (rooms, channels, sending and receiving), mail (writing, reading) and the
-// leaderboards, from their dialogs as the player opens them, against the server stand-in.
+// Jobs 32-34, social: the realm chat (a line sent, another player's received through the messaging
+// service), a mail written to a player, and the leaderboards, from their dialogs as the player opens
+// them, against the server stand-in.
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -70,12 +70,9 @@ public class SocialTests
 
             Assert.True(WarSocialParts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
             game.RunFrames(2);
-            int before = game.Received("Mail:sendMail").Length;
-            Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject)));
-
-            Assert.True(game.RunUntil(() => game.Received("Mail:sendMail").Length > before, 300));
+            // The name is checked with the server first; the mail goes to the uid it answers.
+            var sent = WarSocialParts.Asked(game, "Mail:sendMail", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject))));
             Assert.Equal("Friend104001", (string)game.Received("Mail:validateRecipient").Last()["names"][0]);
-            var sent = game.Received("Mail:sendMail").Last();
             Assert.Equal(104001, (long)sent["to_uids"][0]);
             Assert.Equal("see you at the wonder", (string)sent["content"]);
             // The reply's mail is kept, and the dialog goes back.
