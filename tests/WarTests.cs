@@ -1,5 +1,5 @@
-// Jobs 21-24, war: the watchtower, monsters and bosses, the wonder and its king, and the pit, from
-// their dialogs as the player opens them, against the server stand-in.
+// Jobs 21-24, war: the watchtower (an incoming attack), the world boss, the hall of king and the pit's
+// sign-up, from their dialogs as the player opens them, against the server stand-in.
 using System.Collections;
 using System.Linq;
 using UnityEngine;
