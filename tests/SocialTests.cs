@@ -1,7 +1,7 @@
-// Jobs 32-34, social: chat (rooms, channels, sending and receiving), mail (writing, reading) and the
-// leaderboards, from their dialogs as the player opens them, against the server stand-in.
+// Jobs 32-34, social: the realm chat (a line sent, another player's received through the messaging
+// service), a mail written to a player, and the leaderboards, from their dialogs as the player opens
+// them, against the server stand-in.
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -19,34 +19,46 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheRealmChatSendsWhatThePlayerTypesAndShowsIt()
+    public void TheRealmChatSendsWhatThePlayerTypesAndShowsWhatOthersSay()
     {
+        // Another player of the realm, signed in to the messaging service.
+        var other = new Rtm.Rpc.TRtmClient(new Rtm.Connection.TSocketClient("rtm"), null, 0, 0, 0);
         try
         {
             var dlg = game.OpenDialog<Chat.ChatDlg>("ChatDlg", new Chat.ChatDlg.Parameter { channelType = Chat.ChatDlg.Parameter.ChannelType.kingdom });
             Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
             Assert.Same(realm, dlg.chatScrollView.channel);
-
-            Assert.True(Parts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
+            Assert.True(PushManager.inst.IsConnected);
+            other.AsyncConnect(null);
             game.RunFrames(2);
-            Parts.Send(dlg.gameObject, "OnSendClick");
-            game.RunFrames(5);
+            other.client.Auth(NetApi.inst.PushSystemId, 104701, "chat-104701", null);
+            game.RunFrames(2);
 
-            Assert.Equal("hello realm", realm.messages.Last().chatText);
-            Assert.Equal(PlayerData.inst.userData.userName, realm.messages.Last().senderName);
+            Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
+            WarSocialParts.Send(dlg.gameObject, "OnSendClick");
             Assert.Equal("", dlg.inputContainer.normalInput.value);
+
+            var line = new Chat.ChatMessage { senderUid = 104701, senderName = "Bard104701", chatText = "hail from afar", receiveChannelId = realm.channelId };
+            other.client.SendGroup(realm.channelId, (byte)RtmPushSystem.MTYPE_NORMAL, Utils.Object2Json(line.Encode()), null);
+            Assert.True(game.RunUntil(() => realm.messages.Any(m => m.chatText == "hail from afar"), 30));
+
+            Assert.Equal(new[] { "Player10001:hello realm", "Bard104701:hail from afar" },
+                realm.messages.Skip(realm.messages.Count - 2).Select(m => m.senderName + ":" + m.chatText));
+            game.RunFrames(2);
+            Assert.Contains(dlg.chatScrollView.GetComponentsInChildren<UILabel>(), l => l.text.Contains("hail from afar"));
         }
         finally
         {
-            Parts.Done(game);
+            other.Close();
+            WarSocialParts.Done(game);
         }
     }
 
     [Fact]
     public void AMailToAPlayerGoesToTheUidTheServerNamesForHim()
     {
-        Parts.Lay("Prefab/UI/Dialogs/Mail/MailComposeDlg", "recipientEntry/inputLabel", typeof(BoxCollider));
-        Parts.Nest("Prefab/UI/Dialogs/Mail/MailComposeDlg", "selectItemTexture", "itemFrame");
+        WarSocialParts.Lay("Prefab/UI/Dialogs/Mail/MailComposeDlg", "recipientEntry/inputLabel", typeof(BoxCollider));
+        WarSocialParts.Nest("Prefab/UI/Dialogs/Mail/MailComposeDlg", "selectItemTexture", "itemFrame");
         var prefab = Resources.Load<GameObject>("Prefab/UI/Dialogs/Mail/MailComposeDlg").GetComponent<MailComposeDlg>();
         prefab.mailContentInputLabel.label = prefab.contentLabel;
         try
@@ -56,14 +68,11 @@ public class SocialTests
             var dlg = game.OpenDialog<MailComposeDlg>("Mail/MailComposeDlg", param);
             Assert.Equal("Friend104001", dlg.recipientParent.GetComponentsInChildren<RecipientEntry>().Last().recipient.text);
 
-            Assert.True(Parts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
+            Assert.True(WarSocialParts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
             game.RunFrames(2);
-            int before = game.Received("Mail:sendMail").Length;
-            Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject)));
-
-            Assert.True(game.RunUntil(() => game.Received("Mail:sendMail").Length > before, 300));
+            // The name is checked with the server first; the mail goes to the uid it answers.
+            var sent = WarSocialParts.Asked(game, "Mail:sendMail", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject))));
             Assert.Equal("Friend104001", (string)game.Received("Mail:validateRecipient").Last()["names"][0]);
-            var sent = game.Received("Mail:sendMail").Last();
             Assert.Equal(104001, (long)sent["to_uids"][0]);
             Assert.Equal("see you at the wonder", (string)sent["content"]);
             // The reply's mail is kept, and the dialog goes back.
@@ -72,21 +81,21 @@ public class SocialTests
         }
         finally
         {
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 
     [Fact]
     public void TheLeaderboardShowsEachCategorysLeaderAndOpensItsList()
     {
-        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "", typeof(RankBoardDlg));
-        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "leftBar/bar", typeof(UITexture));
-        Parts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "itemTemplate", typeof(RankEntranceItem));
-        Parts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
+        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "", typeof(RankBoardDlg));
+        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "leftBar/bar", typeof(UITexture));
+        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "itemTemplate", typeof(RankEntranceItem));
+        WarSocialParts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
         try
         {
             RankBoardDlg dlg = null;
-            Assert.NotNull(Parts.Asked(game, "player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
+            Assert.NotNull(WarSocialParts.Asked(game, "player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
             Assert.Equal(RankEntranceItem.CATEGORY_MAX, rows.Length);
@@ -94,12 +103,12 @@ public class SocialTests
             Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
             Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
 
-            var list = Parts.Asked(game, "Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
+            var list = WarSocialParts.Asked(game, "Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
             Assert.Equal("power", (string)list["category"]);
         }
         finally
         {
-            Parts.Done(game);
+            WarSocialParts.Done(game);
         }
     }
 }
@@ -109,7 +118,7 @@ public class SocialTests
 /// the blank placeholders lack, typing and handler calls as the loop's commands do them, and the
 /// clean-up back to the city.
 /// </summary>
-static class Parts
+static class WarSocialParts
 {
     /// <summary>Gives the object at that path in the prefab (made if missing) the component.</summary>
     public static Component Lay(string prefab, string path, Type component)
