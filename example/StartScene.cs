@@ -132,6 +132,16 @@ public static class StartScene
         market.CanTrade = true;
         // The stronghold carries its decoration on itself, where the decoration dialog takes it.
         Prefabs.Lay("Prefab/City/CityMapPrefabs", "mStrongholdBuilding", Script("BuildingDecoration"));
+        // The rewards' fly-in (its prefab named otherwise than its script) and what it flies: each with
+        // its animator, the card that shows it, and the label XP and power write on.
+        Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", Script("RewardsCollectionAnimator"));
+        foreach (string reward in new[] { "CollectedItem:ItemRewardInfo", "CollectedItem2:Item2RewardInfo", "CollectedResource:ResRewardsInfo",
+            "CollectedScore:RewardScoreInfo", "CollectedXP:UILabel", "CollectedPower:UILabel" })
+        {
+            string[] part = reward.Split(':');
+            Prefabs.Lay("Prefab/UI/Common/" + part[0], "", typeof(Animator));
+            Prefabs.Lay("Prefab/UI/Common/" + part[0], "", part[1] == "UILabel" ? typeof(UILabel) : Script(part[1]));
+        }
     }
 
     /// <summary>

@@ -167,7 +167,15 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return m_Children.Count; } }
+        public int childCount
+        {
+            get
+            {
+                // As Unity's: a destroyed transform is not there to read.
+                if (m_GameObject == null) throw new MissingReferenceException("The object of type 'Transform' has been destroyed but you are still trying to access it.");
+                return m_Children.Count;
+            }
+        }
 
         public Transform GetChild(int index)
         {
@@ -273,5 +281,14 @@ namespace UnityEngine
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>Unity's exception for a destroyed object that is still used.</summary>
+    public class MissingReferenceException : System.Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }
