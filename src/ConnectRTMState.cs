@@ -26,7 +26,7 @@ public class ConnectRTMState : LoadBaseState
     {
         base.Prepare();
         var hosts = NetApi.inst.PushSystemHosts;
-        if (GameEngine.devChatDisable || !GameEngine.Instance.ChatEnabled || hosts == null || hosts.Count == 0)
+        if (!GameEngine.Instance.ChatEnabled || hosts == null || hosts.Count == 0)
         {
             Finish();
             return;

@@ -76,7 +76,7 @@ public class GameEngine : MonoBehaviour
 
     // for devs use
     [DevSetting("Chat/RTM disable")]
-    public static bool devChatDisable = false;
+    public static bool devChatDisable = true;
 
     public bool ChatEnabled
     {

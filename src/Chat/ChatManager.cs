@@ -9,7 +9,7 @@ namespace Chat
     /// Keeps the player's chat channels (the realm's and the alliance's, taken from the player's
     /// own row; one per chat room the player sits in; one per talk with a player), sends lines
     /// through the push connection and puts the lines pushed to the player into their channels.
-    /// Connects once the game has started, unless chat is switched off (GameEngine.devChatDisable).
+    /// Connects once the game has started.
     /// </summary>
     public class ChatManager
     {
@@ -129,8 +129,6 @@ namespace Chat
         /// </summary>
         public void ReConnect()
         {
-            if (GameEngine.devChatDisable)
-                return;
             UserData user = PlayerData.inst != null ? PlayerData.inst.userData : null;
             if (user == null)
                 return;
