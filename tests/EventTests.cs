@@ -79,14 +79,6 @@ public class EventTests
             Prefabs.Lay("Prefab/UI/Common/CollectedResource", "", part);
     }
 
-    /// <summary>What the server took of that action when the player did act (its params), or null.</summary>
-    static System.Text.Json.Nodes.JsonObject Sent(GameFixture game, string action, System.Action act)
-    {
-        int before = game.Received(action).Length;
-        act();
-        return game.RunUntil(() => game.Received(action).Length > before, 300) ? game.Received(action)[before] : null;
-    }
-
     static void CloseAll(GameFixture game)
     {
         UI.UIManager.inst.CloseDlg();
@@ -141,7 +133,7 @@ public class EventTests
                 .Select(r => ((IconData)r.data).contents[1] + " " + ((IconData)r.data).contents[2]).ToArray());
 
             // The stage ranking: asked of the server, its rows listed under their stage.
-            Assert.NotNull(Sent(game, "activity:getStepRank", dlg.OnViewRankHistoryBtClick));
+            Assert.NotNull(game.RunUntilReceived("activity:getStepRank", dlg.OnViewRankHistoryBtClick));
             game.RunFrames(5);
             TimeLimitActivityRankPopup popup = Object.FindObjectOfType<TimeLimitActivityRankPopup>();
             Assert.NotNull(popup);
@@ -170,7 +162,7 @@ public class EventTests
             Assert.True(row.claim.gameObject.activeSelf);
             Assert.Equal(0, row.stars.stars.Count(star => star.activeSelf));
 
-            Assert.Equal("107201", Sent(game, "Achievement:collectReward", () => row.SendMessage("OnClaimHandler"))["achievement_id"].ToString());
+            Assert.Equal("107201", game.RunUntilReceived("Achievement:collectReward", () => row.SendMessage("OnClaimHandler"))["achievement_id"].ToString());
             game.RunFrames(3);
             // The reply gives the group's next achievement (four farms): the same row shows it, under way.
             Assert.Null(DB.DBManager.inst.DB_Achievements.Get(107201));
@@ -201,7 +193,7 @@ public class EventTests
             Assert.Equal(8, dlg.itemTextures.Length);
             Assert.Equal(Color.white, dlg.spinCostLabel.color);
 
-            Assert.NotNull(Sent(game, "casino:play", dlg.SpinButtonPressed));
+            Assert.NotNull(game.RunUntilReceived("casino:play", dlg.SpinButtonPressed));
             Assert.False(dlg.spinButton.enabled);
             // The server drew slot 4 (ore): after its turns the wheel rests there, 3 slots of 45 degrees on.
             Assert.True(game.RunUntil(() => dlg.spinButton.enabled, 400));
@@ -224,7 +216,7 @@ public class EventTests
             // 4 props taken, more to take.
             const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
             AnniversaryMainDlg dlg = null;
-            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => dlg = game.OpenDialog<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
+            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => dlg = game.OpenDialog<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
             Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
             AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
             Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
@@ -232,7 +224,7 @@ public class EventTests
             // The tournament tab hides the package view; the package tab asks again and shows it.
             sections[1].SendMessage("OnCatalogClicked");
             Assert.Null(game.Find(freeProps));
-            Assert.NotNull(Sent(game, "anniversary:getPackageInfo", () => sections[0].SendMessage("OnCatalogClicked")));
+            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => sections[0].SendMessage("OnCatalogClicked")));
             Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
             Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
         }
@@ -249,7 +241,7 @@ public class EventTests
         try
         {
             // What the black market's auction button does: the lots asked for, the hall opened on the reply.
-            Assert.Equal("0", Sent(game, "auction:getAuction", () => AuctionHelper.Instance.ShowAuctionScene(AuctionHelper.AuctionType.PUBLIC_AUCTION))["type"].ToString());
+            Assert.Equal("0", game.RunUntilReceived("auction:getAuction", () => AuctionHelper.Instance.ShowAuctionScene(AuctionHelper.AuctionType.PUBLIC_AUCTION))["type"].ToString());
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AuctionHallDlg>() != null, 300));
             game.RunFrames(2);
             AuctionItemRenderer lot = Assert.Single(Object.FindObjectOfType<AuctionHallDlg>().table.GetComponentsInChildren<AuctionItemRenderer>());
@@ -262,7 +254,7 @@ public class EventTests
             lot.OnBidButtonPressed();
             game.RunFrames(2);
             ChooseConfirmationBox confirm = Object.FindObjectOfType<ChooseConfirmationBox>();
-            var bid = Sent(game, "auction:bid", () => confirm.OnYesHandler());
+            var bid = game.RunUntilReceived("auction:bid", () => confirm.OnYesHandler());
             Assert.Equal("107401", bid["auction_id"].ToString());
             Assert.Equal("1100", bid["price"].ToString());
             // The reply makes the player the leader at 1,100.

@@ -78,11 +78,14 @@ public sealed class GameFixture : IDisposable
         return Server.Received.Where(r => r.Action == action).Select(r => r.Params).ToArray();
     }
 
-    /// <summary>Runs frames until the server took a request of that action; its params, or null.</summary>
-    public System.Text.Json.Nodes.JsonObject RunUntilReceived(string action, int maxFrames = 300)
+    /// <summary>Does what the player does, then runs frames until the server took a request of that
+    /// action; the params of the first one taken after the act began, or null. Counted before the act,
+    /// since a dialog may ask as it opens.</summary>
+    public System.Text.Json.Nodes.JsonObject RunUntilReceived(string action, Action act, int maxFrames = 300)
     {
         int before = Received(action).Length;
-        return RunUntil(() => Received(action).Length > before, maxFrames) ? Received(action).Last() : null;
+        act();
+        return RunUntil(() => Received(action).Length > before, maxFrames) ? Received(action)[before] : null;
     }
 
     public void Dispose()

@@ -155,8 +155,8 @@ public class ShopTests
 
             // The magic store loads its goods on its next second: two 10K food for three of the five runes held.
             PrefabParts.Script<MagicStoreDlg>("Prefab/UI/Dialogs/MagicStoreDialog");
-            var magic = game.OpenDialog<MagicStoreDlg>("MagicStoreDialog");
-            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods"));
+            MagicStoreDlg magic = null;
+            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods", () => magic = game.OpenDialog<MagicStoreDlg>("MagicStoreDialog")));
             MagicStoreItemSlot slot = null;
             Assert.True(game.RunUntil(() => (slot = magic.GetComponentsInChildren<MagicStoreItemSlot>().FirstOrDefault(s => s.name == "item_slot_100")) != null, 120));
             Assert.Equal(3, slot.costValue);

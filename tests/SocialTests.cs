@@ -71,7 +71,7 @@ public class SocialTests
             Assert.True(WarSocialParts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
             game.RunFrames(2);
             // The name is checked with the server first; the mail goes to the uid it answers.
-            var sent = WarSocialParts.Asked(game, "Mail:sendMail", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject))));
+            var sent = game.RunUntilReceived("Mail:sendMail", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject))));
             Assert.Equal("Friend104001", (string)game.Received("Mail:validateRecipient").Last()["names"][0]);
             Assert.Equal(104001, (long)sent["to_uids"][0]);
             Assert.Equal("see you at the wonder", (string)sent["content"]);
@@ -95,7 +95,7 @@ public class SocialTests
         try
         {
             RankBoardDlg dlg = null;
-            Assert.NotNull(WarSocialParts.Asked(game, "player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
+            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
             Assert.Equal(RankEntranceItem.CATEGORY_MAX, rows.Length);
@@ -103,7 +103,7 @@ public class SocialTests
             Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
             Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
 
-            var list = WarSocialParts.Asked(game, "Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
+            var list = game.RunUntilReceived("Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
             Assert.Equal("power", (string)list["category"]);
         }
         finally
@@ -147,14 +147,6 @@ static class WarSocialParts
         var p = new GameObject(parent).transform;
         p.SetParent(root, false);
         c.SetParent(p, false);
-    }
-
-    /// <summary>Does what the player does, then runs frames until the server took that action; its params, or null.</summary>
-    public static System.Text.Json.Nodes.JsonObject Asked(GameFixture game, string action, Action act, int maxFrames = 300)
-    {
-        int before = game.Received(action).Length;
-        act();
-        return game.RunUntil(() => game.Received(action).Length > before, maxFrames) ? game.Received(action)[before] : null;
     }
 
     public static bool Type(GameObject input, string text)

@@ -49,7 +49,7 @@ public class WarTests
             Assert.True(WatchtowerUtilities.IsAlive());
             WatchtowerMarchesDialog dlg = null;
             // The owners are asked for by uid; the reply's user row names the attacker.
-            var owners = WarSocialParts.Asked(game, "PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
+            var owners = game.RunUntilReceived("PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
             Assert.Equal(104201, (long)owners["uids"][0]);
             var panel = dlg.m_MarchListPanel.GetComponent<WatchtowerMarchListPanel>();
             Assert.True(game.RunUntil(() => panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Any(r => r.ownerNameLable.text != ""), 100));
@@ -57,7 +57,7 @@ public class WarTests
             Assert.False(panel.m_NoMarchLabel.gameObject.activeSelf);
             Assert.Equal("Raider104201", row.ownerNameLable.text);
 
-            var detail = WarSocialParts.Asked(game, "PVP:getIncomingMarchDetail", row.OnInfoClick);
+            var detail = game.RunUntilReceived("PVP:getIncomingMarchDetail", row.OnInfoClick);
             Assert.Equal(104201, (long)detail["entity_id"]);
             Assert.Equal("city_attack", (string)detail["type"]);
             game.RunFrames(3);
@@ -79,7 +79,7 @@ public class WarTests
         try
         {
             HallOfKingDlg dlg = null;
-            Assert.NotNull(WarSocialParts.Asked(game, "king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
+            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
             Assert.True(game.RunUntil(() => dlg.GetComponentsInChildren<UILabel>().Any(l => l.text == "Highlands"), 100));
             var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
             Assert.Equal("Highlands", labels["_labelKingdomName"]);
@@ -107,7 +107,7 @@ public class WarTests
         WarSocialParts.Lay(dialog, "signUpButton", typeof(UIButton));
         try
         {
-            Assert.NotNull(WarSocialParts.Asked(game, "Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
+            Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
             var dlg = Object.FindObjectOfType<PitExploreDetailsDlg>();
             Assert.True(dlg.gameObject.activeInHierarchy);
@@ -117,10 +117,10 @@ public class WarTests
             Assert.True(signUp.isEnabled);
 
             // Signing up shows how many signed up already, then registers for the next round.
-            Assert.NotNull(WarSocialParts.Asked(game, "Abyss:getRegInfo", () => WarSocialParts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
+            Assert.NotNull(game.RunUntilReceived("Abyss:getRegInfo", () => WarSocialParts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreSignUpPopup>() != null, 100));
             var popup = Object.FindObjectOfType<PitExploreSignUpPopup>();
-            var register = WarSocialParts.Asked(game, "Abyss:register", () => WarSocialParts.Send(popup.gameObject, "OnSignUpBtnPressed"));
+            var register = game.RunUntilReceived("Abyss:register", () => WarSocialParts.Send(popup.gameObject, "OnSignUpBtnPressed"));
             Assert.Equal(1, (int)register["round"]);
             // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
             Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
@@ -138,12 +138,12 @@ public class WarTests
         try
         {
             // The event's times, as the events hub loads them: it runs now.
-            Assert.NotNull(WarSocialParts.Asked(game, "WorldBoss:loadActivity", () => WorldBossActivityPayload.Instance.RequestNextActivityTime(null, Utils.Hash("kingdom_id", 1))));
+            Assert.NotNull(game.RunUntilReceived("WorldBoss:loadActivity", () => WorldBossActivityPayload.Instance.RequestNextActivityTime(null, Utils.Hash("kingdom_id", 1))));
             Assert.True(game.RunUntil(() => ActivityManager.Intance.worldBoss.IsStart(), 100));
 
             // Its entry asks for the boss of the player's kingdom and opens on it once the server says it is ready.
             var entry = new WorldBossActivityUIData { Data = ActivityManager.Intance.worldBoss };
-            var asked = WarSocialParts.Asked(game, "worldBoss:loadBossInfo", entry.DisplayActivityDetail);
+            var asked = game.RunUntilReceived("worldBoss:loadBossInfo", entry.DisplayActivityDetail);
             Assert.Equal(1, (int)asked["kingdom_id"]);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<WorldBossActivityDetailsDlg>() != null, 100));
             var dlg = Object.FindObjectOfType<WorldBossActivityDetailsDlg>();
