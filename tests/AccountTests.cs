@@ -53,13 +53,6 @@ public class AccountTests
     }
 
     /// <summary>Back to the city: no dialog or popup open.</summary>
-    internal static void CloseAll(GameFixture game)
-    {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
-    }
-
     [Fact]
     public void TheSettingsMenuListsThePackagesEntriesAndSendsTheEquipmentSetting()
     {
@@ -93,7 +86,7 @@ public class AccountTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -148,7 +141,7 @@ public class AccountTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -166,7 +159,7 @@ public class AccountTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 }

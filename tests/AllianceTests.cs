@@ -108,14 +108,7 @@ public class AllianceTests
             AllianceManager.Instance.LeaveAlliance(PlayerData.inst.allianceId, null);
             game.RunUntil(() => PlayerData.inst.allianceId == 0, 300);
         }
-        CloseAll();
-    }
-
-    void CloseAll()
-    {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
+        game.CloseAll();
     }
 
     [Fact]
@@ -315,7 +308,7 @@ public class AllianceTests
             Assert.Equal("food", (string)game.Received("Alliance:askForTradeHelp").Last()["class"]);
             Assert.True(trade.mRequestBoxUsed.activeSelf);
             Assert.False(trade.mRequestBoxNormal.activeSelf);
-            CloseAll();
+            game.CloseAll();
             Assert.Null(game.Find(market + "/CityTouchCircle(Clone)"));
         }
         finally

@@ -108,13 +108,6 @@ public class CityTests
         return game.RunUntil(() => game.Received(action).Length > before, 300) ? game.Received(action).Last() : null;
     }
 
-    static void CloseAll(GameFixture game)
-    {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
-    }
-
     [Fact]
     public void UpgradingAFarmQueuesItsBuildAndCancellingTakesItBack()
     {
@@ -148,7 +141,7 @@ public class CityTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -173,7 +166,7 @@ public class CityTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
             Sends("City:cancelBuild", () => CityManager.inst.CancelBuild(30004, null));
             game.RunUntil(() => JobManager.Instance.GetJob(101001) == null, 100);
         }
@@ -199,7 +192,7 @@ public class CityTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -223,7 +216,7 @@ public class CityTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
             Sends("City:cancelHealing", () => MessageHub.inst.GetPortByAction("City:cancelHealing").SendRequest(Utils.Hash("city_id", 20001, "building_id", "30010", "job_id", 101011), null, true));
             game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100);
         }
@@ -254,7 +247,7 @@ public class CityTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
             Sends("Research:cancelResearch", () => MessageHub.inst.GetPortByAction("Research:cancelResearch").SendRequest(Utils.Hash("uid", 10001, "city_id", 20001, "research_id", 101111), null, true));
             game.RunUntil(() => ResearchManager.inst.CurrentResearch == null, 100);
         }

@@ -40,13 +40,6 @@ public class DragonTests
 
     const string DungeonEntry = "Prefab/UI/Popups/DragonKnight/DragonKnightDungeonEntryPopup";
 
-    static void Close(GameFixture game)
-    {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
-    }
-
     [Fact]
     public void TheDragonsPropertiesShowItsPowerAndTendencyAndASkillGroupTakesAStar()
     {
@@ -63,7 +56,7 @@ public class DragonTests
                 .Where(r => r.tendencyBoost != null).ToArray();
             Assert.Equal(5, skills.Length);
             Assert.Equal("light_1", skills.Single(r => r.m_Active.activeSelf).tendencyBoost.ID);
-            Close(game);
+            game.CloseAll();
 
             // Skill enhancement: the dark group learned at dragon level 1 is picked first, its next
             // star costs 2 of the 3 scrolls held; the other group wants dragon level 5 and stays locked.
@@ -86,7 +79,7 @@ public class DragonTests
         }
         finally
         {
-            Close(game);
+            game.CloseAll();
         }
     }
 
@@ -110,7 +103,7 @@ public class DragonTests
             Assert.Equal(new[] { true, false, false }, stages.Select(r => r.masteredNode.activeSelf));
             Assert.Equal(new[] { false, false, true }, stages.Select(r => r.lockedNode.activeSelf));
             Assert.Single(stages[1].grid.GetComponentsInChildren<DragonKnightSkillItemRenderer>());
-            Close(game);
+            game.CloseAll();
 
             // The dungeon's entry (what the knight's cave does on a tap): the knight's full stamina,
             // the player's rank and the explorers' ranking.
@@ -125,7 +118,7 @@ public class DragonTests
         }
         finally
         {
-            Close(game);
+            game.CloseAll();
         }
     }
 

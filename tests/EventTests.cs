@@ -79,13 +79,6 @@ public class EventTests
             Prefabs.Lay("Prefab/UI/Common/CollectedResource", "", part);
     }
 
-    static void CloseAll(GameFixture game)
-    {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
-    }
-
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
@@ -142,7 +135,7 @@ public class EventTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -173,7 +166,7 @@ public class EventTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -201,7 +194,7 @@ public class EventTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -230,7 +223,7 @@ public class EventTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -263,7 +256,7 @@ public class EventTests
         }
         finally
         {
-            CloseAll(game);
+            game.CloseAll();
         }
     }
 }

@@ -88,6 +88,14 @@ public sealed class GameFixture : IDisposable
         return RunUntil(() => Received(action).Length > before, maxFrames) ? Received(action)[before] : null;
     }
 
+    /// <summary>Closes every dialog and popup, back to the city's HUD, and runs the frames that take.</summary>
+    public void CloseAll()
+    {
+        UI.UIManager.inst.CloseDlg();
+        UI.UIManager.inst.CloseAllPopup();
+        RunFrames(2);
+    }
+
     public void Dispose()
     {
         EngineLoop.Quit();

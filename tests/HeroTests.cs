@@ -65,13 +65,6 @@ public class HeroTests
         return owner.transform.Find(child).GetComponent<UILabel>().text;
     }
 
-    static void Close(GameFixture game)
-    {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
-    }
-
     [Fact]
     public void TheLegendChamberListsTheRecruitedLegendItsDetailAndTheTowerSetsItToDefend()
     {
@@ -89,7 +82,7 @@ public class HeroTests
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
-            Close(game);
+            game.CloseAll();
 
             // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
             var tower = game.OpenDialog<LegendTowerDlg>("Legend/LegendTowerDlg");
@@ -109,7 +102,7 @@ public class HeroTests
         }
         finally
         {
-            Close(game);
+            game.CloseAll();
         }
     }
 
@@ -130,7 +123,7 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
             Assert.Equal("106102", game.Received("Legend:chipSummon").Last()["legend_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>() != null, 60));
-            Close(game);
+            game.CloseAll();
 
             // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
             var post = game.OpenDialog<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", new HeroPositionAssignDlg.Parameter { heroPosition = 1 });
@@ -147,7 +140,7 @@ public class HeroTests
         }
         finally
         {
-            Close(game);
+            game.CloseAll();
         }
     }
 
@@ -185,7 +178,7 @@ public class HeroTests
             var kingdom = UnityEngine.Object.FindObjectOfType<ArtifactDlg>();
             Assert.Equal(2, kingdom.grid.GetComponentsInChildren<ArtifactSlotItemRenderer>().Length);
             Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
-            Close(game);
+            game.CloseAll();
 
             // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
             var inventory = game.OpenDialog<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
@@ -204,7 +197,7 @@ public class HeroTests
         }
         finally
         {
-            Close(game);
+            game.CloseAll();
         }
     }
 
@@ -223,7 +216,7 @@ public class HeroTests
         }
         finally
         {
-            Close(game);
+            game.CloseAll();
         }
     }
 
@@ -268,7 +261,7 @@ public class HeroTests
         }
         finally
         {
-            Close(game);
+            game.CloseAll();
         }
     }
 }

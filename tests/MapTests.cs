@@ -32,9 +32,7 @@ public class MapTests
     void BackToCity()
     {
         UI.UIManager.inst.CloseKingdomTouchCircle();
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
+        game.CloseAll();
         if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
             UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", Console.Out);
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());

@@ -33,7 +33,7 @@ public class OtherTests
             // Gone as when the player drags the city away.
             LinkerHub.Instance.DisposeHintAnyway();
             UI.UIManager.inst.cityCamera.PopArg();
-            AccountTests.CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -60,7 +60,7 @@ public class OtherTests
         finally
         {
             SettingManager.Instance.IsPrioritySelectionOff = before;
-            AccountTests.CloseAll(game);
+            game.CloseAll();
         }
     }
 
@@ -96,7 +96,7 @@ public class OtherTests
         finally
         {
             tutorial.Terminate();
-            AccountTests.CloseAll(game);
+            game.CloseAll();
         }
     }
 

@@ -18,9 +18,7 @@ public class ShopTests
 
     static void BackToCity(GameFixture game)
     {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
+        game.CloseAll();
         // An exception logged on the way stops the game's time for its restart box.
         Assert.Equal(1f, Time.timeScale);
     }

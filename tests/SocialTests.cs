@@ -164,9 +164,7 @@ static class WarSocialParts
     /// <summary>Back in the city, no dialog or popup open.</summary>
     public static void Done(GameFixture game)
     {
-        UI.UIManager.inst.CloseDlg();
-        UI.UIManager.inst.CloseAllPopup();
-        game.RunFrames(2);
+        game.CloseAll();
         if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
         {
             GameEngine.Instance.CurrentGameMode = GameEngine.GameMode.CityMode;
