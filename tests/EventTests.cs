@@ -69,16 +69,6 @@ public class EventTests
             }
     }
 
-    /// <summary>The claim's fly-in animator: its prefab is named otherwise than its script.</summary>
-    static void LayRewardsAnimator()
-    {
-        Prefabs.Lay("Prefab/UI/Common/RewardsCollection", "", typeof(RewardsCollectionAnimator));
-        foreach (System.Type part in new[] { typeof(ItemRewardInfo), typeof(Animator) })
-            Prefabs.Lay("Prefab/UI/Common/CollectedItem", "", part);
-        foreach (System.Type part in new[] { typeof(ResRewardsInfo), typeof(Animator) })
-            Prefabs.Lay("Prefab/UI/Common/CollectedResource", "", part);
-    }
-
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
@@ -142,7 +132,6 @@ public class EventTests
     [Fact]
     public void AnAchievementDoneIsClaimedAndItsRowMovesOnToTheGroupsNextStar()
     {
-        LayRewardsAnimator();
         LayArray(Resources.Load<GameObject>("Prefab/UI/Dialogs/Achievement/AchievementDlg").GetComponent<AchievementDlg>().itemPrefab.stars, "stars", 5);
         try
         {
@@ -177,7 +166,6 @@ public class EventTests
         CasinoDlg prefab = Resources.Load<GameObject>(casino).GetComponent<CasinoDlg>();
         LayArray(prefab, "itemTextures", 8);
         Prefabs.Lay(casino, "turntable", typeof(TweenRotation));
-        LayRewardsAnimator();
         try
         {
             CasinoDlg dlg = game.OpenDialog<CasinoDlg>("Casino/CasinoDlg");

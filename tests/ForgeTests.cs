@@ -89,7 +89,6 @@ public class ForgeTests
             BackToCity(game);
 
             // The furnace melts a chip held into a rune.
-            PrefabParts.RewardFlyIn();
             const string furnace = "Prefab/UI/Dialogs/Equipment/FurnaceItemsDlg";
             var furnaceParts = PrefabParts.Script<FurnaceItemsDlg>(furnace);
             PrefabParts.Array(furnace, furnaceParts, "contents", 1);
@@ -225,14 +224,6 @@ public class ForgeTests
 /// tests of ForgeTests and ShopTests before the prefab is first opened.</summary>
 static class PrefabParts
 {
-    /// <summary>The reward fly-in that buying, composing and melting start.</summary>
-    public static void RewardFlyIn()
-    {
-        Script<RewardsCollectionAnimator>("Prefab/UI/Common/RewardsCollection");
-        Script<ItemRewardInfo>("Prefab/UI/Common/CollectedItem");
-        Script<Animator>("Prefab/UI/Common/CollectedItem");
-    }
-
     /// <summary>The script on the object at childPath ("" for the prefab's own) of the prefab.</summary>
     public static T Script<T>(string prefab, string childPath = "") where T : Component
     {

@@ -72,7 +72,6 @@ public class ShopTests
     {
         var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
         // The reward fly-in that buying and composing start, and the scroll view's clipping panel.
-        PrefabParts.RewardFlyIn();
         PrefabParts.Script<UIPanel>(ItemStore, "itemStore/scrollView");
         PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
         PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
@@ -224,7 +223,6 @@ public class ShopTests
 
             // The month card held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
             const string card = "Prefab/UI/Popups/MonthCardPopup";
-            PrefabParts.RewardFlyIn();
             PrefabParts.Array(card, PrefabParts.Script<MonthCardPopup>(card), "mcitems", 2);
             foreach (MonthCardItem item in PrefabParts.Script<MonthCardPopup>(card).mcitems)
                 if (item.GetComponent<Icon>() == null) PrefabParts.Array(card, item.gameObject.AddComponent<Icon>(), "labels", 2);
