@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources and AssetBundle loads from Assets/Resources/ (text, bytes, PNG/JPG, WAV), and blank placeholder prefabs for what is not there.
+// Stand-in for the Unity engine (UnityEngine): Resources and AssetBundle loads from Assets/Resources/ (text, bytes, PNG/JPG, WAV), and blank placeholder prefabs, with the layout of the project's prefab file where there is one (PrefabLayout).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -178,7 +178,12 @@ namespace UnityEngine
                 {
                     Object known;
                     prefab = cache.TryGetValue(path + "|placeholder", out known) ? known as GameObject : null;
-                    if (prefab == null) cache[path + "|placeholder"] = prefab = Placeholder(name);
+                    if (prefab == null)
+                    {
+                        cache[path + "|placeholder"] = prefab = Placeholder(name);
+                        foreach (string f in FilesFor(path))
+                            if (string.Equals(Path.GetExtension(f), ".prefab", StringComparison.OrdinalIgnoreCase)) { PrefabLayout.Apply(prefab, f); break; }
+                    }
                 }
                 found = type == typeof(Object) || type == typeof(GameObject) ? (Object)prefab : PrefabComponent(prefab, type);
             }
