@@ -15,30 +15,7 @@ public class DragonTests
     public DragonTests(GameFixture game)
     {
         this.game = game;
-        // What the dialogs' prefabs hold in the editor: the script on each row template they copy.
-        Prefabs.Lay("Prefab/UI/Dialogs/Dragon/DragonPropertyDlg", "tendencySkillBar/m_ItemPrefab", typeof(DragonTendencySkillItemRenderer));
-        Prefabs.Lay("Prefab/UI/Dialogs/DragonKnight/DragonKnightSkillDlg", "itemPrefab", typeof(DragonKnightSkillStageRenderer));
-        Prefabs.Lay("Prefab/UI/Dialogs/DragonKnight/DragonKnightSkillDlg", "itemPrefab/itemPrefab", typeof(DragonKnightSkillItemRenderer));
-        var rankRow = (DungeonRankItemRenderer)Prefabs.Lay(DungeonEntry, "itemPrefab", typeof(DungeonRankItemRenderer));
-        if (rankRow != null && rankRow.rankFrames.Length == 0)
-        {
-            // The row's frames for the first three ranks; the dungeon's end time sits on a panel of its own.
-            rankRow.rankFrames = Enumerable.Range(1, 3).Select(i => NewSprite(rankRow, "rankFrame" + i)).ToArray();
-            Transform endTime = rankRow.transform.parent.Find("dungeonEndTime");
-            var holder = new GameObject("dungeonEndTimePanel");
-            holder.transform.SetParent(endTime.parent, false);
-            endTime.SetParent(holder.transform, false);
-        }
     }
-
-    static UISprite NewSprite(Component parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<UISprite>();
-    }
-
-    const string DungeonEntry = "Prefab/UI/Popups/DragonKnight/DragonKnightDungeonEntryPopup";
 
     [Fact]
     public void TheDragonsPropertiesShowItsPowerAndTendencyAndASkillGroupTakesAStar()

@@ -15,36 +15,6 @@ public class HeroTests
     public HeroTests(GameFixture game)
     {
         this.game = game;
-        // What the dialogs' prefabs hold in the editor: the script on each row template they copy, a
-        // panel of its own for a hint the code shows or hides through its parent, the effect's script.
-        Lay("Legend/LegendListDlg", "itemTemplate", typeof(LegendItem));
-        Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
-        Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
-        Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
-        Lay("HeroCard/HeroPositionAssignDlg", "_heroItemPrefab", typeof(HeroPositionAssignSlot));
-        Lay("Artifact/ArtifactDlg", "itemPrefab", typeof(ArtifactSlotItemRenderer));
-        Lay("Artifact/ArtifactSaleStoreDlg", "itemPrefab", typeof(ArtifactNormalSaleItemRenderer));
-        Lay("Artifact/ArtifactSaleStoreDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
-        Lay("Artifact/ArtifactBuyInventoryDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
-        Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
-        Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
-        Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
-    }
-
-    static void Lay(string dialog, string child, Type script)
-    {
-        Prefabs.Lay("Prefab/UI/Dialogs/" + dialog, child, script);
-    }
-
-    /// <summary>Puts the prefab's child under a holder object of its own, as the editor's prefab has it
-    /// where the code shows or hides the child's parent.</summary>
-    static void Nest(string dialog, string child)
-    {
-        Transform t = Resources.Load<GameObject>("Prefab/UI/Dialogs/" + dialog).transform.Find(child);
-        if (t == null) return;
-        var holder = new GameObject(child + "Holder");
-        holder.transform.SetParent(t.parent, false);
-        t.SetParent(holder.transform, false);
     }
 
     /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
