@@ -17,27 +17,81 @@ public class DragonTests
         this.game = game;
     }
 
+    const string City = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/";
+
+    /// <summary>Taps the building in the city, then the round button of its touch circle that shows the sprite.</summary>
+    bool TapCircle(string building, string sprite)
+    {
+        Assert.True(game.Click(City + building));
+        string line = game.Screen(City + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
+        return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
+    }
+
+    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does, and waits for it.</summary>
+    T Goto<T>(string dialog) where T : Component
+    {
+        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", TextWriter.Null));
+        Assert.True(game.RunUntil(() => Open<T>() != null, 600), game.Screen("/UIManager/ui2DCamera") + CitadelSystem.inst.IsInZoomState);
+        return Open<T>();
+    }
+
+    static T Open<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
     [Fact]
-    public void TheDragonsPropertiesShowItsPowerAndTendencyAndASkillGroupTakesAStar()
+    public void TheLairShowsTheDragonsPropertiesAndSkillsAndASkillIsSetOnTheAttackBar()
     {
         try
         {
-            var dlg = game.OpenDialog<DragonPropertyDlg>("Dragon/DragonPropertyDlg");
+            // The lair in the city: its circle offers its info and upgrade, no training.
+            Assert.True(TapCircle("dragon_lair", "icon_city_info"));
+            Assert.NotNull(Open<DragonLiarBuildingInfoDlg>());
+            Assert.DoesNotContain("icon_city_training", game.Screen(City + "dragon_lair"));
+            game.CloseAll();
+
+            var dlg = Goto<DragonPropertyDlg>("Dragon/DragonPropertyDlg");
             Assert.Equal("2500", dlg.powerItem.power.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon.json.
             Assert.Equal(0.25f, dlg.powerItem.expBar.value, 3);
             // Tendency 1 (pure): the first light background and the light_1 tendency skill lit.
             Assert.True(dlg.light_01_bg.activeSelf);
             Assert.False(dlg.nomarlBg.activeSelf);
-            DragonTendencySkillItemRenderer[] skills = dlg.tendencySkillBar.GetComponentsInChildren<DragonTendencySkillItemRenderer>()
+            DragonTendencySkillItemRenderer[] tendency = dlg.tendencySkillBar.GetComponentsInChildren<DragonTendencySkillItemRenderer>()
                 .Where(r => r.tendencyBoost != null).ToArray();
-            Assert.Equal(5, skills.Length);
-            Assert.Equal("light_1", skills.Single(r => r.m_Active.activeSelf).tendencyBoost.ID);
-            game.CloseAll();
+            Assert.Equal(5, tendency.Length);
+            Assert.Equal("light_1", tendency.Single(r => r.m_Active.activeSelf).tendencyBoost.ID);
 
+            // The skills: the dark panel holds the two dark groups; the assign button opens the skill bars.
+            var skills = Goto<DragonSkillDlg>("Dragon/DragonSkillDlg");
+            Assert.Equal(2, skills.container[1].table.GetComponentsInChildren<DragonSkillItem>().Length);
+            Send(skills.gameObject, "DistributeSkill");
+            var config = Open<DragonSkillConfigDialog>();
+            game.RunFrames(1);
+            // The attack tab: the learned dark group, set on the bar by a double tap.
+            Assert.True(config.m_Toggles[0].value);
+            DragonSkillConfigSlot learned = config.m_DarkPanel.m_Grid.GetComponentsInChildren<DragonSkillConfigSlot>().Single();
+            Assert.False(learned.m_Equipped.activeSelf);
+            var sent = game.RunUntilReceived("dragon:updateSkillColumn", () => Send(learned.gameObject, "OnDoubleClicked"));
+            Assert.Equal("[106511]", sent["skill_column"]["attack"].ToJsonString());
+            Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
+            Assert.Equal(106511, config.m_SkillBar.m_Slots[0].dragonSkillID);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void ASkillGroupTakesAStarAndTheNextStarTheScrollsCannotPayIsRefused()
+    {
+        try
+        {
             // Skill enhancement: the dark group learned at dragon level 1 is picked first, its next
             // star costs 2 of the 3 scrolls held; the other group wants dragon level 5 and stays locked.
-            var enhance = game.OpenDialog<DragonSkillEnhanceDlg>("Dragon/DragonSkillEnhanceDlg");
+            var enhance = Goto<DragonSkillEnhanceDlg>("Dragon/DragonSkillEnhanceDlg");
             game.RunFrames(1);
             DragonSkillEnhanceItem[] groups = enhance.transform.Find("_table").GetComponentsInChildren<DragonSkillEnhanceItem>();
             Assert.Equal(new[] { 106511, 106512 }, groups.Select(g => g.SkillId));
@@ -46,9 +100,8 @@ public class DragonTests
             Assert.Equal("5%", Label(enhance, "_labelNextBounus"));
             Assert.Equal("[ffffffff]3/2", Label(enhance, "_labelCostItemCount"));
 
-            Send(enhance.gameObject, "OnButtonEnhanceSkillClicked");
-            Assert.True(game.RunUntil(() => game.Received("Dragon:upgradeSkillStar").Length > 0, 60));
-            Assert.Equal("106511", game.Received("Dragon:upgradeSkillStar").Last()["skill_id"].ToString());
+            var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => Send(enhance.gameObject, "OnButtonEnhanceSkillClicked"));
+            Assert.Equal("106511", sent["skill_id"].ToString());
             // The reply gives the group its first star: 5% now, 10% next for 4 scrolls, too few held.
             Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "5%", 60));
             Assert.Equal("[ff0000ff]3[ffffffff]/4", Label(enhance, "_labelCostItemCount"));
@@ -61,18 +114,19 @@ public class DragonTests
     }
 
     [Fact]
-    public void TheDragonKnightsProfileSkillStagesAndDungeonEntryShowTheKnight()
+    public void TheChamberShowsTheKnightsProfileSkillsAndTalentsAndTheCaveOpensTheDungeon()
     {
         try
         {
-            var profile = game.OpenDialog<DragonKnightProfileDlg>(DragonKnightProfileDlg.DIALOG_TYPE);
+            Assert.True(TapCircle("dragon_knight", "icon_dragon_knight"));
+            var profile = Open<DragonKnightProfileDlg>();
             Assert.True(profile.summoned.activeSelf);
             Assert.False(profile.unSummon.activeSelf);
             Assert.Equal("2", profile.dragonKnightLevel.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
             Send(profile.gameObject, "OnSkillBtnClick");
-            var skills = UnityEngine.Object.FindObjectOfType<DragonKnightSkillDlg>();
+            var skills = Open<DragonKnightSkillDlg>();
             // Stage 1 (to level 1) is mastered, stage 2 open at level 2, stage 3 (from level 6) locked,
             // and no stage after a locked one is shown.
             DragonKnightSkillStageRenderer[] stages = skills.grid.GetComponentsInChildren<DragonKnightSkillStageRenderer>();
@@ -82,11 +136,16 @@ public class DragonTests
             Assert.Single(stages[1].grid.GetComponentsInChildren<DragonKnightSkillItemRenderer>());
             game.CloseAll();
 
-            // The dungeon's entry (what the knight's cave does on a tap): the knight's full stamina,
-            // the player's rank and the explorers' ranking.
-            DragonKnightUtils.ShowDungeonScene();
-            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<DragonKnightDungeonEntryPopup>() != null, 60));
-            var entry = UnityEngine.Object.FindObjectOfType<DragonKnightDungeonEntryPopup>();
+            // The talents: the three trees' titles, the knight's 3 points left.
+            Assert.True(TapCircle("dragon_knight", "icon_talent"));
+            var talents = Open<DragonKnightTalentTreeDlg>();
+            Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 3"));
+            game.CloseAll();
+
+            // The cave: the dungeon's entry with the knight's full stamina, the player's rank and the explorers' ranking.
+            Assert.True(game.Click(EngineLoop.PathOf(Open<BuildingControllerDragonKnightCave>().gameObject)));
+            Assert.True(game.RunUntil(() => Open<DragonKnightDungeonEntryPopup>() != null, 60));
+            var entry = Open<DragonKnightDungeonEntryPopup>();
             Assert.Equal("110/110", entry.dungeonSpirit.text);
             Assert.EndsWith("3", entry.dungeonYourRank.text);
             DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
