@@ -17,6 +17,22 @@ public class HeroTests
         this.game = game;
     }
 
+    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does
+    /// (with its parameter's class and fields where it takes one), and waits for it.</summary>
+    T Goto<T>(string dialog, string parameterClass = null, string parameter = null) where T : Component
+    {
+        string link = "{\"dType\":\"" + dialog + "\"" + (parameterClass == null ? "" : ",\"dParaClassName\":\"" + parameterClass
+            + "\",\"dPara\":\"" + parameter.Replace("\"", "\\\"") + "\"") + "}";
+        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog " + link, TextWriter.Null));
+        Assert.True(game.RunUntil(() => Open<T>() != null, 600));
+        return Open<T>();
+    }
+
+    static T Open<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
     /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
     void Send(GameObject go, string method)
     {
@@ -39,7 +55,7 @@ public class HeroTests
     {
         try
         {
-            LegendListDlg list = game.OpenDialog<LegendListDlg>("Legend/LegendListDlg");
+            LegendListDlg list = Goto<LegendListDlg>("Legend/LegendListDlg");
             Assert.Equal("1", list.ownLegend.text);
             Assert.Equal("3", list.totalLegend.text);
             LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001);
@@ -54,7 +70,7 @@ public class HeroTests
             game.CloseAll();
 
             // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
-            var tower = game.OpenDialog<LegendTowerDlg>("Legend/LegendTowerDlg");
+            var tower = Goto<LegendTowerDlg>("Legend/LegendTowerDlg");
             LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
             Send(slot.gameObject, "OnSlotClick");
             var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
@@ -80,7 +96,7 @@ public class HeroTests
     {
         try
         {
-            HeroInventoryDlg dlg = game.OpenDialog<HeroInventoryDlg>("HeroCard/HeroInventoryDlg");
+            HeroInventoryDlg dlg = Goto<HeroInventoryDlg>("HeroCard/HeroInventoryDlg");
             HeroInventorySlot[] slots = dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform).ToArray();
             Assert.Equal(2, slots.Length);
             HeroInventorySlot summonable = slots.Single(s => s.HeroSummonable);
@@ -95,7 +111,7 @@ public class HeroTests
             game.CloseAll();
 
             // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
-            var post = game.OpenDialog<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", new HeroPositionAssignDlg.Parameter { heroPosition = 1 });
+            var post = Goto<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", "HeroPositionAssignDlg+Parameter", "{\"heroPosition\":1}");
             Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
             GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
             Assert.True(appoint.activeSelf && !dismiss.activeSelf);
@@ -118,7 +134,7 @@ public class HeroTests
     {
         try
         {
-            var dlg = game.OpenDialog<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, new PlayerArtifactDialog.Parameter { ArtifactSlotIndex = 1 });
+            var dlg = Goto<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Assert.Equal(106201, item.ArtifactData.ArtifactId);
 
@@ -150,7 +166,7 @@ public class HeroTests
             game.CloseAll();
 
             // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
-            var inventory = game.OpenDialog<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
+            var inventory = Goto<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
             Send(inventory.gameObject, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
@@ -176,7 +192,7 @@ public class HeroTests
         try
         {
             // The kingdom's artifact row ended both at time 0.
-            var dlg = game.OpenDialog<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, new PlayerArtifactDialog.Parameter { ArtifactSlotIndex = 1 });
+            var dlg = Goto<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Send(item.gameObject, "OnButtonClicked");
             Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
@@ -190,11 +206,44 @@ public class HeroTests
     }
 
     [Fact]
+    public void AMerlinTrialsLevelOpensFromTodaysTrialAndItsMarchGoesOutAgainstTheFirstCity()
+    {
+        try
+        {
+            var dlg = Goto<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
+            Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
+            // Today's trial (day 0, the dragon's): its challenge opens the level behind the clouds.
+            Send(dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0].gameObject, "OnChallengeClick");
+            Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelDialog>() != null, 600));
+            var level = Open<MerlinTrialsLevelDialog>();
+            // The level's two cities of merlin_trials_main, the first open to attack.
+            MerlinTrialCityItem[] cities = level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>();
+            Assert.Equal(new[] { 91401, 91402 }, cities.Select(c => c.BattleId));
+            Assert.False(cities[0]._lockGo.activeSelf);
+
+            Send(cities[0].gameObject, "OnAttackClick");
+            var march = Open<MerlinTrialsMarchAllocDialog>();
+            // Merlin:getCapacity: the trial's three troops of 1,000.
+            Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
+            var sent = game.RunUntilReceived("Merlin:combat", () => Send(march.gameObject, "OnMarchClick"));
+            Assert.Equal("91401", sent["battleId"].ToString());
+            // Won: the attack show plays over the level, then leaves it.
+            Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() != null, 60));
+            Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() == null, 1200));
+            Assert.True(level.gameObject.activeInHierarchy);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void MerlinsTrialsShowTheWeekTheRankingAndTheExchangeStoreBuysWithMerlinCoins()
     {
         try
         {
-            var dlg = game.OpenDialog<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
+            var dlg = Goto<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
             // Merlin:getStatus: day 0 is on, one battle of it done and its daily chest waiting.
             Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
             MerlinTrialElement today = dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0];
