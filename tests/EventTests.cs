@@ -17,81 +17,9 @@ public class EventTests
         this.game = game;
     }
 
-    /// <summary>The prefab's part given the script the editor's prefab holds there (its blank placeholder
-    /// holds the field's own type); the field is pointed at it.</summary>
-    static T LayScript<T>(string prefab, string child) where T : Component
-    {
-        GameObject part = Resources.Load<GameObject>(prefab).transform.Find(child).gameObject;
-        foreach (Icon blank in part.GetComponents<Icon>().Where(c => !(c is T)))
-            Object.DestroyImmediate(blank);
-        return (T)Prefabs.Lay(prefab, child, typeof(T));
-    }
-
-    /// <summary>Labels the prefab's list holds in the editor, as many as its script reads.</summary>
-    static void LayLabels(string prefab, System.Collections.Generic.List<UILabel> list, int count)
-    {
-        Transform root = Resources.Load<GameObject>(prefab).transform;
-        for (int i = list.Count; i < count; i++)
-        {
-            var go = new GameObject("label" + i);
-            go.transform.parent = root;
-            list.Add(go.AddComponent<UILabel>());
-        }
-    }
-
-    /// <summary>Blank parts for the prefab part's array, as many as its script reads.</summary>
-    static void LayArray(Component owner, string field, int count)
-    {
-        System.Reflection.FieldInfo f = owner.GetType().GetField(field);
-        var array = (System.Array)f.GetValue(owner);
-        if (array.Length >= count) return;
-        System.Type type = f.FieldType.GetElementType();
-        array = System.Array.CreateInstance(type, count);
-        for (int i = 0; i < count; i++)
-        {
-            var go = new GameObject(field + i);
-            go.transform.parent = owner.transform;
-            array.SetValue(type == typeof(GameObject) ? (object)go : go.AddComponent(type), i);
-        }
-        f.SetValue(owner, array);
-    }
-
-    /// <summary>The textures the festival shop's panel holds in the editor.</summary>
-    static void LayPanel(ActivityFestivalShopPopup shop)
-    {
-        object panel = typeof(ActivityFestivalShopPopup).GetField("panel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shop);
-        foreach (string field in new[] { "costIcon", "TT_RefreshIcon" })
-            if (panel.GetType().GetField(field).GetValue(panel) == null)
-            {
-                var go = new GameObject(field);
-                go.transform.parent = shop.transform;
-                panel.GetType().GetField(field).SetValue(panel, go.AddComponent<UITexture>());
-            }
-    }
-
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
-        const string main = "Prefab/UI/Dialogs/Activity/ActivityMainDlg", detail = "Prefab/UI/Dialogs/Activity/ActivityDetailDlg";
-        Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().group.iconPrefab = LayScript<ActivityItemRenderer>(main, "group/iconPrefab");
-        LayPanel(Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().festivalShop);
-        ActivityDetailDlg detailPrefab = Resources.Load<GameObject>(detail).GetComponent<ActivityDetailDlg>();
-        LayLabels(detail, detailPrefab.tabLabels, 6);
-        if (detailPrefab.transform.Find("Tab_0") == null)
-        {
-            // The rewards tab, on at the start.
-            var tab = new GameObject("Tab_0");
-            tab.transform.parent = detailPrefab.transform;
-            UIToggle toggle = tab.AddComponent<UIToggle>();
-            toggle.group = 5;
-            toggle.startsActive = true;
-        }
-        detailPrefab.stepReward.transform.parent = detailPrefab.tab1.transform;
-        detailPrefab.stepRequire.transform.parent = detailPrefab.tab1.transform;
-        detailPrefab.stageRank.transform.parent = detailPrefab.tab2.transform;
-        detailPrefab.totalRank.transform.parent = detailPrefab.tab3.transform;
-        TimeLimitActivityRankItem row = Resources.Load<GameObject>("Prefab/UI/Popups/Activity/TimeLimitActivityRankPopup").GetComponent<TimeLimitActivityRankPopup>().containerPrefab.itemPrefab;
-        LayArray(row, "bgs", 2);
         try
         {
             // What the event building does on a tap: the events' state asked again, the hub opened on the reply.
@@ -132,7 +60,6 @@ public class EventTests
     [Fact]
     public void AnAchievementDoneIsClaimedAndItsRowMovesOnToTheGroupsNextStar()
     {
-        LayArray(Resources.Load<GameObject>("Prefab/UI/Dialogs/Achievement/AchievementDlg").GetComponent<AchievementDlg>().itemPrefab.stars, "stars", 5);
         try
         {
             // The player's farmer achievement (two farms) is complete: its row offers the claim.
@@ -162,10 +89,6 @@ public class EventTests
     [Fact]
     public void TheCasinoWheelSpinsFreeOnceADayAndStopsOnTheSlotTheServerDrew()
     {
-        const string casino = "Prefab/UI/Dialogs/Casino/CasinoDlg";
-        CasinoDlg prefab = Resources.Load<GameObject>(casino).GetComponent<CasinoDlg>();
-        LayArray(prefab, "itemTextures", 8);
-        Prefabs.Lay(casino, "turntable", typeof(TweenRotation));
         try
         {
             CasinoDlg dlg = game.OpenDialog<CasinoDlg>("Casino/CasinoDlg");
@@ -189,7 +112,6 @@ public class EventTests
     [Fact]
     public void TheAnniversaryListsItsPackageSectionWhichShowsTheFreePropsTheTopUpsEarned()
     {
-        Prefabs.Lay("Prefab/UI/Dialogs/Anniversary/AnniversaryMainDlg", "_catalogItemPrefab", typeof(AnniversaryCatalog));
         try
         {
             // In the anniversary's time (its game configs) the package and tournament sections are listed; the
@@ -218,7 +140,6 @@ public class EventTests
     [Fact]
     public void AtTheAuctionTheLotsAreListedAndABidAboveTheLeadTakesIt()
     {
-        Prefabs.Lay("Prefab/UI/Dialogs/Auction/AuctionHallDlg", "itemAuctionPrefab", typeof(AuctionItemRenderer));
         try
         {
             // What the black market's auction button does: the lots asked for, the hall opened on the reply.

@@ -28,8 +28,6 @@ public class ShopTests
     {
         try
         {
-            PrefabParts.Script<VIPLevelUIEntry>("Prefab/UI/Dialogs/VIP/VIPDlg", "vipLevelTemplate");
-            PrefabParts.Script<VIPStatEntry>("Prefab/UI/Dialogs/VIP/VIPDlg", "statBonusTemplate");
             var vip = game.OpenDialog<VIPDlg>("VIP/VIPDlg");
             Assert.Equal("0 / 100", vip.xpProgressLabel.text);
             Assert.Equal("1", vip.streakCount.text);
@@ -65,34 +63,11 @@ public class ShopTests
         }
     }
 
-    const string ItemStore = "Prefab/UI/Dialogs/ItemStore/ItemStoreDlg";
-
-    /// <summary>The store's prefab: the dialog with its two tabs, the shop's and the bag's.</summary>
-    static void LayItemStore()
-    {
-        var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
-        // The reward fly-in that buying and composing start, and the scroll view's clipping panel.
-        PrefabParts.Script<UIPanel>(ItemStore, "itemStore/scrollView");
-        PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
-        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
-        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "itemRenderers", 4);
-        PrefabParts.Array(ItemStore, store.itemStore.buttonBar, "buttons", 12);
-        PrefabParts.Array(ItemStore, store.shop.buttonBar, "buttons", 12);
-        PrefabParts.Array(ItemStore, store.shop, "scrollViews", 6);
-        PrefabParts.Array(ItemStore, store.shop, "contents", 6);
-        PrefabParts.Array(ItemStore, store.shop.groupPrefab, "renderers", 2);
-        foreach (ShopItemRenderer renderer in store.shop.groupPrefab.renderers)
-            PrefabParts.Array(ItemStore, renderer, "labels", 2);
-        if (store.shop.groupPrefab.GetComponent<UIDragScrollView>() == null)
-            store.shop.groupPrefab.gameObject.AddComponent<UIDragScrollView>().scrollView = store.shop.group.GetComponentInParent<UIScrollView>();
-    }
-
     [Fact]
     public void TheBagListsTheItemsHeldUsesOneAndComposesAnother()
     {
         try
         {
-            LayItemStore();
             var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer steel = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102003);
@@ -133,7 +108,6 @@ public class ShopTests
     {
         try
         {
-            LayItemStore();
             var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             // The shop's tab, as its button calls the bar.
             store.buttonBar.OnClickHandler(store.buttonBar.buttons[2]);
@@ -151,7 +125,6 @@ public class ShopTests
             BackToCity(game);
 
             // The magic store loads its goods on its next second: two 10K food for three of the five runes held.
-            PrefabParts.Script<MagicStoreDlg>("Prefab/UI/Dialogs/MagicStoreDialog");
             MagicStoreDlg magic = null;
             Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods", () => magic = game.OpenDialog<MagicStoreDlg>("MagicStoreDialog")));
             MagicStoreItemSlot slot = null;
@@ -183,9 +156,6 @@ public class ShopTests
     [Fact]
     public void TheInAppStoreOffersGoldAndAnUnpaidPurchaseGivesNone()
     {
-        const string store = "Prefab/UI/Dialogs/IAP/IAPStoreDialog";
-        PrefabParts.Script<IAPStoreGoldRenderer>(store, "m_GoldPrefab");
-        PrefabParts.Script<IAPStorePackageRenderer>(store, "m_PackagePrefab");
         try
         {
             var iap = game.OpenDialog<IAPStoreDialog>(UI.UIManager.DialogType.IAPStoreDialog);
@@ -222,10 +192,6 @@ public class ShopTests
             BackToCity(game);
 
             // The month card held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
-            const string card = "Prefab/UI/Popups/MonthCardPopup";
-            PrefabParts.Array(card, PrefabParts.Script<MonthCardPopup>(card), "mcitems", 2);
-            foreach (MonthCardItem item in PrefabParts.Script<MonthCardPopup>(card).mcitems)
-                if (item.GetComponent<Icon>() == null) PrefabParts.Array(card, item.gameObject.AddComponent<Icon>(), "labels", 2);
             Utils.ShowMonthCardPopup();
             game.RunFrames(1);
             var month = UnityEngine.Object.FindObjectOfType<MonthCardPopup>();
@@ -237,9 +203,6 @@ public class ShopTests
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
-            const string rebate = "Prefab/UI/Popups/IAP/LimitedTimeRebatePopup";
-            PrefabParts.Script<IapRebatePopup>(rebate);
-            PrefabParts.Script<IapRebateRewardItemRenderer>(rebate, "itemPrefab");
             UI.UIManager.inst.OpenPopup("IAP/LimitedTimeRebatePopup", null);
             game.RunFrames(1);
             var rebates = UnityEngine.Object.FindObjectOfType<IapRebatePopup>();
