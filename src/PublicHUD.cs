@@ -160,6 +160,14 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
+    /// The alliance button: the player's alliance, or without one the alliances to join.
+    /// </summary>
+    public void OnAllianceBtnPressed()
+    {
+        UI.UIManager.inst.OpenDlg(PlayerData.inst.allianceId != 0 ? "Alliance/AllianceDlg" : "Alliance/AllianceJoinDlg", null, true, true, true);
+    }
+
+    /// <summary>
     /// Step 1 asks for the building to move, step 2 for where it goes.
     /// </summary>
     public void ShowBuildingMovePanel(int step)

@@ -10,72 +10,13 @@ using Xunit;
 public class AllianceTests
 {
     const long IronWolves = 105001;
+    const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
+    const string Ui = "/UIManager/ui2DCamera/";
     readonly GameFixture game;
-
-    const string Dialogs = "Prefab/UI/Dialogs/";
 
     public AllianceTests(GameFixture game)
     {
         this.game = game;
-        AllianceDlg main = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceDlg").GetComponent<AllianceDlg>();
-        if (main.mTabs.Length > 0) return;
-        // What the prefabs hold that a blank placeholder lacks: the emblems' effects' scaler, the
-        // dialogs' scripts, the row templates (their scripts, inactive under their grids) and the tabs.
-        foreach (string pattern in AllianceSymbol.PATTERN_SPRITES)
-            Prefabs.Lay("Prefab/VFX/fx_" + pattern, "", typeof(ParticleScaler));
-        Prefabs.Lay(Dialogs + "Alliance/AllianceLeaveDlg", "", typeof(LeaveAllianceDlg));
-        Rows("Alliance/AllianceJoinDlg", "m_AllianceItemPrefab", typeof(AllianceSearchItemRenderer), "m_Grid");
-        var invites = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceMoreInvitesApplicantsDlg").GetComponent<AllianceMoreInvitesApplicantsDlg>();
-        TabButtons(Child(invites.gameObject, "tabs").AddComponent<PageTabsMonitor>(), 2);
-        var invite = (AllianceInvitesPanel)Prefabs.Lay(Dialogs + "Alliance/AllianceMoreInvitesApplicantsDlg", "mAllianceInvitesItemPrefab", typeof(AllianceInvitesPanel));
-        invite.gameObject.SetActive(false);
-        invite.transform.parent = invites.mAllianceInvitesPage.mItemsTable.transform;
-        foreach (GameObject badge in new[] { invites.mAllianceInvitesPage.mBadge, invites.mApplicationsSentPage.mBadge })
-            badge.AddComponent<LabelBinder>().mLabels = new[] { Child(badge, "count").AddComponent<UILabel>() };
-        Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab", typeof(AllianceMemberRankHeader));
-        Prefabs.Lay(Dialogs + "Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab", typeof(AllianceCandidateRankHeader));
-        Rows("Alliance/AllianceDlg", "mMemberRoot/m_HeaderPrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
-        Rows("Alliance/AllianceDlg", "mMemberRoot/m_CandidatePrefab/m_ItemPrefab", typeof(AllianceMemberItemRenderer), "m_Grid");
-        // The help button opens the prefab AllianceHelpRequestsDlg, whose script is AllianceHelpRequestDlg.
-        Prefabs.Lay(Dialogs + "Alliance/AllianceHelpRequestsDlg", "", typeof(AllianceHelpRequestDlg));
-        Rows("Alliance/AllianceHelpRequestsDlg", "m_HelpRequestItemPrefab", typeof(AllianceHelpRequestItem), "m_Table");
-        Prefabs.Lay(Dialogs + "Alliance/AllianceStore", "m_HonorPanel/m_ItemPrefab", typeof(AllianceStoreHonorItem));
-        AllianceStore store = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceStore").GetComponent<AllianceStore>();
-        store.m_Toggles = Toggles(store.gameObject, "honor", "fund");
-        var slot = (AllianceStorageSlotItem)Rows("Alliance/AllianceWarehouseDetailDlg", "m_slotContainer/m_itemTemplate", typeof(AllianceStorageSlotItem), "m_resourceTable");
-        slot.m_backgroundHeight = new[] { 100, 220 };
-        Rows("Alliance/AllianceTradeDlg", "mRequestItem", typeof(AllianceTradeRequestItem), "mRequestTable");
-        AllianceTradeDlg trade = Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTradeDlg").GetComponent<AllianceTradeDlg>();
-        TabButtons(trade.mTabs, 2);
-        TabButtons(trade.mRequestType, 4);
-        // A research slot's progress bar holds its four step dividers.
-        var bar = (Component)Field(Resources.Load<GameObject>(Dialogs + "Alliance/AllianceTechDlg").GetComponent<AllianceTechDlg>(), "panel.panel.panel.allianceSlotOrg.panel.techProgress");
-        object barParts = Field(bar, "panel");
-        barParts.GetType().GetField("sliders").SetValue(barParts, Enumerable.Range(1, 4).Select(i => Child(bar.gameObject, "divider" + i).AddComponent<UISprite>()).ToArray());
-        main.mTabs = Toggles(main.gameObject, "overview", "members", "manage");
-    }
-
-    /// <summary>A row template as the prefab holds it: with its script, inactive, under the grid its rows go to.</summary>
-    static Component Rows(string dialog, string template, System.Type script, string grid)
-    {
-        Component row = Prefabs.Lay(Dialogs + dialog, template, script);
-        row.gameObject.SetActive(false);
-        row.transform.parent = row.transform.parent.Find(grid);
-        return row;
-    }
-
-    static UIToggle[] Toggles(GameObject parent, params string[] names)
-    {
-        return names.Select(n => Child(parent, n).AddComponent<UIToggle>()).ToArray();
-    }
-
-    static void TabButtons(PageTabsMonitor tabs, int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            GameObject tab = Child(tabs.gameObject, "tab" + i);
-            tabs.mTabs.Add(new PageTabsMonitor.TabButton { mID = i, mNormal = Child(tab, "normal"), mSelected = Child(tab, "selected"), mDisabled = Child(tab, "disabled") });
-        }
     }
 
     /// <summary>A field down a path of (private) serialized fields.</summary>
@@ -86,11 +27,13 @@ public class AllianceTests
         return owner;
     }
 
-    static GameObject Child(GameObject parent, string name)
+    /// <summary>The HUD's alliance button (wired to PublicHUD.OnAllianceBtnPressed in its prefab): the
+    /// player's alliance, or the alliances to join.</summary>
+    T AllianceButton<T>() where T : UI.Dialog
     {
-        var go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go;
+        Assert.Null(EngineLoop.Execute("send " + Hud + " OnAllianceBtnPressed", System.IO.TextWriter.Null));
+        game.RunFrames(1);
+        return Object.FindObjectOfType<T>();
     }
 
     /// <summary>Joins Iron Wolves as the join dialog's join button does; the reply makes the player a member.</summary>
@@ -116,7 +59,7 @@ public class AllianceTests
     {
         try
         {
-            var join = game.OpenDialog<AllianceJoinDlg>("Alliance/AllianceJoinDlg");
+            var join = AllianceButton<AllianceJoinDlg>();
             Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
             AllianceSearchItemRenderer row = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Single();
             Assert.Equal("[IWF]Iron Wolves", row.m_AllianceName.text);
@@ -143,7 +86,8 @@ public class AllianceTests
             Assert.Equal("Iron Wolves", PlayerData.inst.allianceData.allianceName);
 
             // Leaving: the alliance dialog's leave button, then the two steps of LeaveAllianceDlg.
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            game.CloseAll();
+            var main = AllianceButton<AllianceDlg>();
             main.OnLeaveAllianceBtnPressed();
             game.RunFrames(1);
             LeaveAllianceDlg leave = Object.FindObjectOfType<LeaveAllianceDlg>();
@@ -152,6 +96,58 @@ public class AllianceTests
             leave.AreYouSureYes();
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 0 && !UI.UIManager.inst.IsDlgExist("Alliance/AllianceDlg"), 300));
             Assert.Equal(IronWolves, (long)game.Received("Alliance:leaveAlliance").Last()["alliance_id"]);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void ThePlayerCreatesAnAllianceUnderTheNameHeTypes()
+    {
+        const string popup = Ui + "AllianceCreatePopup(Clone)";
+        try
+        {
+            AllianceButton<AllianceJoinDlg>();
+            // Below city level 6 the gold button creates (the player has 1,000 gold of the 200 it costs).
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
+            // The name is checked with the server as it is typed; then the create button creates.
+            var check = game.RunUntilReceived("Alliance:checkAllianceNameAvailable", () =>
+                Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput Braves", System.IO.TextWriter.Null)));
+            Assert.Equal("Braves", (string)check["name"]);
+            game.RunFrames(1);
+            var create = game.RunUntilReceived("Alliance:createAlliance", () => Assert.True(game.Click(popup + "/m_CreateGoldButton")));
+            Assert.Equal("Braves", (string)create["name"]);
+            // The reply makes the player the leader of the new alliance, and the dialogs close.
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 25001, 300));
+            Assert.Equal("Braves", PlayerData.inst.allianceData.allianceName);
+            Assert.Equal(PlayerData.inst.uid, PlayerData.inst.allianceData.GetHighLord().uid);
+            Assert.Null(game.Find(popup));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void AnEmptyAllianceNameIsNotSent()
+    {
+        const string popup = Ui + "AllianceCreatePopup(Clone)";
+        try
+        {
+            AllianceButton<AllianceJoinDlg>();
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
+            int before = game.Received("Alliance:createAlliance").Length;
+            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput ab", System.IO.TextWriter.Null));
+            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput", System.IO.TextWriter.Null));
+            game.RunFrames(30);
+            Assert.Equal("red_cross", game.Find(popup + "/m_NameStatus").GetComponent<UISprite>().spriteName);
+            Assert.False(game.Click(popup + "/m_CreateGoldButton"));
+            game.RunFrames(30);
+            Assert.Equal(before, game.Received("Alliance:createAlliance").Length);
+            Assert.Equal(0, PlayerData.inst.allianceId);
         }
         finally
         {

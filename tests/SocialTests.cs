@@ -57,10 +57,6 @@ public class SocialTests
     [Fact]
     public void AMailToAPlayerGoesToTheUidTheServerNamesForHim()
     {
-        WarSocialParts.Lay("Prefab/UI/Dialogs/Mail/MailComposeDlg", "recipientEntry/inputLabel", typeof(BoxCollider));
-        WarSocialParts.Nest("Prefab/UI/Dialogs/Mail/MailComposeDlg", "selectItemTexture", "itemFrame");
-        var prefab = Resources.Load<GameObject>("Prefab/UI/Dialogs/Mail/MailComposeDlg").GetComponent<MailComposeDlg>();
-        prefab.mailContentInputLabel.label = prefab.contentLabel;
         try
         {
             var param = new MailComposeDlg.Parameter();
@@ -88,10 +84,6 @@ public class SocialTests
     [Fact]
     public void TheLeaderboardShowsEachCategorysLeaderAndOpensItsList()
     {
-        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "", typeof(RankBoardDlg));
-        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "leftBar/bar", typeof(UITexture));
-        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "itemTemplate", typeof(RankEntranceItem));
-        WarSocialParts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
         try
         {
             RankBoardDlg dlg = null;

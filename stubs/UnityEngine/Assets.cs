@@ -249,7 +249,7 @@ namespace UnityEngine
         }
 
         /// <summary>A [Serializable] class of the game's that a field holds has its own fields filled too, their blank children under the owner's object.</summary>
-        private static void FillBlank(object owner, Transform under, HashSet<Type> path, int depth)
+        internal static void FillBlank(object owner, Transform under, HashSet<Type> path, int depth)
         {
             foreach (FieldInfo f in Cloner.SerializedFields(owner.GetType()))
             {
