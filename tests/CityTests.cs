@@ -23,83 +23,6 @@ public class CityTests
         return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
     }
 
-    // The dialogs' prefabs are not in the project: the engine stand-in loads blank placeholders whose
-    // object fields are bare. Where the code reads a component the real prefab holds on such an object
-    // (a row template's widget and script), the test lays it on the placeholder before the dialog opens.
-
-    /// <summary>Lays on a blank object of a placeholder prefab (a path of field names below it) the
-    /// components the real prefab holds there, their own object fields given blank children.</summary>
-    static void Dress(string prefab, string path, params Type[] components)
-    {
-        Transform t = Resources.Load<GameObject>(prefab).transform;
-        if (path != "") t = t.Find(path);
-        foreach (Type type in components)
-            if (t.GetComponent(type) == null) AddBlank(t.gameObject, type);
-    }
-
-    /// <summary>Where the real prefab's template (the field at the path) is of a class derived from the
-    /// field's: puts one of that class on the blank object in the stead of the blank base.</summary>
-    static void DressTemplate(string prefab, string path, Type type)
-    {
-        Transform t = Resources.Load<GameObject>(prefab).transform;
-        int slash = path.LastIndexOf('/');
-        if (slash > 0) t = t.Find(path.Substring(0, slash));
-        string field = path.Substring(slash + 1);
-        Component owner = t.GetComponents<Component>().First(c => c.GetType().GetField(field) != null);
-        var f = owner.GetType().GetField(field);
-        var old = (Component)f.GetValue(owner);
-        if (old.GetType() == type) return;
-        GameObject go = old.gameObject;
-        UnityEngine.Object.DestroyImmediate(old);
-        f.SetValue(owner, AddBlank(go, type));
-    }
-
-    static Component AddBlank(GameObject go, Type type)
-    {
-        Component c = go.AddComponent(type);
-        foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
-        {
-            bool isGo = f.FieldType == typeof(GameObject);
-            if (!isGo && !(typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) || f.GetValue(c) as UnityEngine.Object != null) continue;
-            var child = new GameObject(f.Name);
-            child.transform.SetParent(go.transform, false);
-            f.SetValue(c, isGo ? (object)child : child.AddComponent(f.FieldType));
-        }
-        return c;
-    }
-
-    /// <summary>The build dialogs' requirement and reward rows, copied from their templates under the path.</summary>
-    static void DressRows(string prefab, string path, params string[] templates)
-    {
-        foreach (string row in templates)
-        {
-            bool requirement = row.EndsWith("ReqBtn");
-            Dress(prefab, path + row, typeof(UIWidget), requirement ? typeof(ConstructionRequirementBtn) : typeof(ConstructionRewardBtn));
-            if (requirement) Dress(prefab, path + row + "/mGetMoreBtn", typeof(UIButton));
-        }
-    }
-
-    static readonly string[] Rows = { "mQueueFullReqBtn", "mBuildingReqBtn", "mWoodReqBtn", "mFoodReqBtn", "mSilverReqBtn", "mOreReqBtn", "mItemReqBtn", "mBuildLimitReqBtn", "mRewardHeroXP", "mRewardPower", "mRewardDefault" };
-
-    static void DressConstruction()
-    {
-        const string P = "Prefab/UI/Dialogs/BuildingConstruction";
-        DressRows(P, "", Rows);
-        Dress(P, "mRewardHeader", typeof(UIWidget));
-        Dress("Prefab/UI/BuildingPrefab/ui_building_stronghold_l1", "", typeof(UIWidget));
-    }
-
-    static void DressResearch()
-    {
-        const string Tree = "Prefab/UI/Dialogs/Research/ResearchTreeDlg", Detail = "Prefab/UI/Dialogs/Research/ResearchDetailDlg";
-        Dress(Tree, "ResearchTreeSlot", typeof(TechSlot), typeof(UIDragScrollView));
-        Dress(Tree, "LinePrefab", typeof(UISprite), typeof(SlotLine));
-        Dress(Tree, "CirclePrefab", typeof(SlotCircle));
-        Dress(Detail, "mBuildingInfoDlg", typeof(ConstructionResearchDetailStats));
-        DressRows(Detail, "mBuildingInfoDlg/", Rows.Concat(new[] { "mTechReqBtn" }).ToArray());
-        Dress("Prefab/UI/BuildingPrefab/ui_building_university_l1", "", typeof(UIWidget));
-    }
-
     /// <summary>Does what the player does, then runs frames until the server took that action; its params, or null.</summary>
     System.Text.Json.Nodes.JsonObject Sends(string action, Action act)
     {
@@ -111,7 +34,6 @@ public class CityTests
     [Fact]
     public void UpgradingAFarmQueuesItsBuildAndCancellingTakesItBack()
     {
-        DressConstruction();
         const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)/buildQueueUI/normal/";
         try
         {
@@ -148,7 +70,6 @@ public class CityTests
     [Fact]
     public void SpeedingUpAnUpgradeSpendsTheChosenSpeedUpItemsOnItsJob()
     {
-        DressTemplate("Prefab/UI/Popups/SpeedUpPopUp", "group/iconPrefab", typeof(SpeedUpItem));
         try
         {
             Assert.NotNull(Sends("City:upgradeObject", () => CityManager.inst.UpgradeBuilding(30004, false, 0, 0)));
@@ -177,7 +98,6 @@ public class CityTests
     {
         // The second lumber mill (state/city.json) last collected long ago: its collect bubble is up.
         const string Mill = Root + "lumber_mill[1]";
-        Dress(HUDResource.ASSET_PATH, "", typeof(ResourceCollection));
         try
         {
             Assert.True(game.RunUntil(() => game.Find(Mill + "/CollectionResUI") != null, 100));
@@ -225,7 +145,6 @@ public class CityTests
     [Fact]
     public void StartingAResearchFromTheUniversityTreeMakesItTheCurrentOne()
     {
-        DressResearch();
         const string Tree = "/UIManager/ui2DCamera/ResearchTreeDlg(Clone)/GridParent/", Detail = "/UIManager/ui2DCamera/ResearchDetailDlg(Clone)/mBuildingInfoDlg/";
         try
         {

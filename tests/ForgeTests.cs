@@ -39,20 +39,6 @@ public class ForgeTests
         Assert.Equal(1f, Time.timeScale);
     }
 
-    /// <summary>What the popup's prefab holds in the editor and its blank placeholder lacks: the item
-    /// renderer of each wish under the grid, and the animation shown after a wish.</summary>
-    static void LayWishWellPopup()
-    {
-        const string prefab = "Prefab/UI/Popups/WishWell/WishWellPopup";
-        WishWellPopup popup = Resources.Load<GameObject>(prefab).GetComponent<WishWellPopup>();
-        if (popup.m_WishWellItems.Length > 0) return;
-        new GameObject("food").transform.parent = popup.m_Grid.transform;
-        var food = (WishWellItemRenderer)Prefabs.Lay(prefab, "m_Grid/food", typeof(WishWellItemRenderer));
-        food.m_Type = "food";
-        popup.m_WishWellItems = new[] { food };
-        Prefabs.Lay(prefab, "m_AnimControlPrefab", typeof(WishWellAnimController));
-    }
-
     [Fact]
     public void TheForgeLeadsToForgingGemRefiningMeltingAndSteel()
     {
@@ -64,8 +50,6 @@ public class ForgeTests
             BackToCity(game);
 
             // The hero's weapon slot holds nothing yet: the forge (built) is offered in place of the armory.
-            const string equipment = "Prefab/UI/Dialogs/PlayerProfile/PlayerEquipmentDlg";
-            PrefabParts.Script<PlayerEquipmentDialog>(equipment);
             var slot = game.OpenDialog<PlayerEquipmentDialog>("PlayerProfile/PlayerEquipmentDlg",
                 new PlayerEquipmentDialog.Parameter { equipmentType = HeroItemType.WEAPON, bagType = BagType.Hero });
             var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
@@ -89,10 +73,6 @@ public class ForgeTests
             BackToCity(game);
 
             // The furnace melts a chip held into a rune.
-            const string furnace = "Prefab/UI/Dialogs/Equipment/FurnaceItemsDlg";
-            var furnaceParts = PrefabParts.Script<FurnaceItemsDlg>(furnace);
-            PrefabParts.Array(furnace, furnaceParts, "contents", 1);
-            PrefabParts.Array(furnace, furnaceParts, "scrolls", 1);
             var melt = game.OpenDialog<FurnaceItemsDlg>("Equipment/FurnaceItemsDlg");
             FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
             Assert.Equal("10", chips.count.text);
@@ -136,7 +116,6 @@ public class ForgeTests
             Assert.EndsWith(": 3", more.m_Gem.text);
             BackToCity(game);
 
-            LayWishWellPopup();
             TapBuildingButton("wish_well", "icon_wish_well");
             game.RunFrames(5);
             var popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
@@ -175,9 +154,6 @@ public class ForgeTests
             BackToCity(game);
 
             // The stronghold's decorations: a gold one is bought and put on at once.
-            PrefabParts.Script<CityDecorationVFX>("Prefab/Tiles/" + MapUtils.CityPrefabNames[1]);
-            var decorations = PrefabParts.Script<BuildingDecorationDlg>("Prefab/UI/Dialogs/BuildingDecorationDlg");
-            PrefabParts.Array("Prefab/UI/Dialogs/BuildingDecorationDlg", decorations.itemsShop.ItemPrefab, "labels", 2);
             TapBuildingButton("stronghold", "icon_decoration");
             var shop = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>().itemsShop;
             ShopItemRenderer gold = shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102105);
@@ -191,9 +167,6 @@ public class ForgeTests
             BackToCity(game);
         }
 
-        const string dialog = "Prefab/UI/Dialogs/RuralBlock/RuralBlockUnlockDialog";
-        PrefabParts.Script<UIWidget>(dialog, "btntemplate");
-        PrefabParts.Script<UIButton>(dialog, "btntemplate/mGetMoreBtn");
         // The city map's first locked block (rural_unblock.json: stronghold 2, 1,000 food and wood).
         var block = new GameObject("ruralBlock1").AddComponent<RuralBlock>();
         block.transform.SetParent(game.Find(Buildings.Replace("BuildingRoot/", "mRuralPlots")).transform, false);
