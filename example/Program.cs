@@ -1,7 +1,7 @@
 // The host's part: what Unity's player does before the game's own scripts run. It starts the game's
 // server stand-in in-process (or takes the port of one already running: `dotnet run --project example
 // [port]`), opens the start scene against it and runs the stand-in engine's loop on standard input and
-// output (commands: screen, click, type, send, frames, quit). Logs go to standard error.
+// output (commands: screen, click, type, send, tap, frames, quit). Logs go to standard error.
 using System;
 using UnityEngine.Headless;
 

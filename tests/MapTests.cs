@@ -38,10 +38,10 @@ public class MapTests
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
     }
 
-    /// <summary>A tap on the screen's centre, where the map looks.</summary>
+    /// <summary>A tap on the screen's centre, where the map looks (the loop's `tap 640 360`).</summary>
     void TapCentre()
     {
-        FingerGestures.Tap(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, Console.Out));
         game.RunFrames(2);
     }
 

@@ -29,10 +29,6 @@ public class WarTests
     [Fact]
     public void TheWatchtowerListsAnIncomingAttackWithItsOwnerAndAsksForItsDetail()
     {
-        const string dialog = "Prefab/UI/Dialogs/Watchtower/WatchtowerMarchesDialog";
-        WarSocialParts.Lay(dialog, "m_MarchListPanel", typeof(WatchtowerMarchListPanel));
-        WarSocialParts.Lay(dialog, "m_MarchListPanel/m_Renderer", typeof(WatchtowerMarchesItemRenderer));
-        WarSocialParts.Lay("Prefab/UI/Popups/WatchTowerDetailPopup", "container", typeof(UITable));
         int now = NetServerTime.inst.ServerTimestamp;
         Push(new Hashtable {
             { "march", new ArrayList { new Hashtable {
@@ -74,8 +70,6 @@ public class WarTests
     [Fact]
     public void TheHallOfKingShowsTheKingdomItsKingAndHisMessage()
     {
-        const string dialog = "Prefab/UI/Dialogs/HallOfKing/HallOfKingDlg";
-        WarSocialParts.Lay(dialog, "_inputMessage", typeof(BoxCollider));
         try
         {
             HallOfKingDlg dlg = null;
@@ -101,10 +95,6 @@ public class WarTests
     [Fact]
     public void ThePitShowsItsScoreAndSignsThePlayerUpForTheNextRound()
     {
-        const string dialog = "Prefab/UI/Dialogs/Pit/PitExploreDetailsDlg";
-        WarSocialParts.Nest(dialog, "_labelBottomStatus", "statusRow");
-        WarSocialParts.Nest(dialog, "_buttonLabelPitSignUp", "signUpButton");
-        WarSocialParts.Lay(dialog, "signUpButton", typeof(UIButton));
         try
         {
             Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));

@@ -1,6 +1,6 @@
 // Stand-in for FingerGestures: the gestures (TapGesture, DragGesture, PinchGesture), their recognizers
 // (TapRecognizer, DragRecognizer, PinchRecognizer), the hover detector, the fingers and the global touch filter.
-// Input comes from the caller (the engine's loop or a test): FingerGestures.Tap, Drag and Pinch pass the touch
+// Input comes from the caller (the engine's loop's `tap x y`, set as its TapHook once a tap recognizer is made, or a test): FingerGestures.Tap, Drag and Pinch pass the touch
 // through GlobalTouchFilter (finger 0 at the touch's screen position) and, when it lets it through, raise the
 // gesture on every active, enabled recognizer of that kind, which hands it to its OnGesture event and sends it as
 // a message ("OnTap", "OnDrag", "OnPinch") to its own object, as FingerGestures does. A drag or pinch comes as the
@@ -70,6 +70,11 @@ public abstract class GestureRecognizerTS<T> : MonoBehaviour where T : Gesture
 
 public class TapRecognizer : GestureRecognizerTS<TapGesture>
 {
+    static TapRecognizer()
+    {
+        UnityEngine.Headless.EngineLoop.TapHook = FingerGestures.Tap;
+    }
+
     protected override string DefaultEventMessageName { get { return "OnTap"; } }
 }
 

@@ -14,7 +14,7 @@ namespace UnityEngine.Headless
 
     /// <summary>
     /// Runs the frames of the stand-in engine and, between them, the commands of a TextReader:
-    /// <c>screen [path]</c>, <c>click path</c>, <c>type path text</c>, <c>send path method [arg]</c>, <c>frames n</c>, <c>quit</c>.
+    /// <c>screen [path]</c>, <c>click path</c>, <c>type path text</c>, <c>send path method [arg]</c>, <c>tap x y</c>, <c>frames n</c>, <c>quit</c>.
     /// Paths go from a root, by name, "/Root/Child"; a quoted path may hold spaces; "Name[2]" is the third sibling of that name.
     /// </summary>
     public static class EngineLoop
@@ -29,6 +29,9 @@ namespace UnityEngine.Headless
 
         /// <summary>What NGUI's camera does with a touch on the object (set by the NGUI stand-in). True when it was handled.</summary>
         public static Func<GameObject, bool> ClickHook;
+
+        /// <summary>A touch at that screen point, as the gesture kit takes it (set by the FingerGestures stand-in).</summary>
+        public static Action<Vector2> TapHook;
 
         /// <summary>Typing text into the input on the object (set by the NGUI stand-in). True when there was an input.</summary>
         public static Func<GameObject, string, bool> TypeHook;
@@ -144,6 +147,18 @@ namespace UnityEngine.Headless
                     if (method.Length == 0) return "send needs a method name";
                     return Messages.SendText(go, method, arg.Length > 0 ? Unquote(arg) : null) ? null : "no " + method + " on " + path;
                 }
+                case "tap":
+                {
+                    string ys;
+                    float x, y;
+                    string xs = NextToken(rest, out ys);
+                    if (!float.TryParse(xs, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+                        || !float.TryParse(ys, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
+                        return "tap needs a screen point x y";
+                    if (TapHook == null) return "nothing takes taps";
+                    TapHook(new Vector2(x, y));
+                    return null;
+                }
                 case "frames":
                 {
                     int n;
@@ -155,7 +170,7 @@ namespace UnityEngine.Headless
                     Application.quitRequested = true;
                     return null;
                 default:
-                    return "unknown command " + cmd + " (screen, click, type, send, frames, quit)";
+                    return "unknown command " + cmd + " (screen, click, type, send, tap, frames, quit)";
             }
         }
 
