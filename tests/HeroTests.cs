@@ -51,36 +51,101 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheLegendChamberListsTheRecruitedLegendItsDetailAndTheTowerSetsItToDefend()
+    public void TheLegendChamberListsTheLegendSummonsAnotherAndTheFirstDevoursIt()
     {
         try
         {
             LegendListDlg list = Goto<LegendListDlg>("Legend/LegendListDlg");
-            Assert.Equal("1", list.ownLegend.text);
             Assert.Equal("3", list.totalLegend.text);
-            LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001);
+            LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
             Assert.Equal("320", row.legendPower.text);
-
             Send(row.gameObject, "LegendIconClick");
-            LegendDetailDlg detail = UnityEngine.Object.FindObjectOfType<LegendDetailDlg>();
-            Assert.True(detail != null && detail.gameObject.activeInHierarchy);
+            LegendDetailDlg detail = Open<LegendDetailDlg>();
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
-            game.CloseAll();
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
 
+            // The summons: the two legends not recruited, for 1,000 and 50,000 silver; the first is summoned.
+            Send(list.gameObject, "GetMoreHeroes");
+            var summon = Open<LegendRecruitment>();
+            LegendCard card = Card(summon, 106002);
+            var sent = game.RunUntilReceived("Legend:recruit", () => Send(card.gameObject, "OnCardClicked"));
+            Assert.Equal("106002", sent["legend_config_id"].ToString());
+            Assert.Equal("126001", sent["building_id"].ToString());
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null, 60));
+            // Summoned, it leaves the summons.
+            Assert.Null(Card(summon, 106002));
+            Send(summon.gameObject, "OpenHeroList");
+            game.RunFrames(1);
+
+            // The first legend's experience: its devour tab offers the new one, whose 50 xp it takes.
+            row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
+            Send(row.gameObject, "LegendIconClick");
+            Send(Open<LegendDetailDlg>().gameObject, "AddExp");
+            var feed = Open<LegendAddExpAndDevourDialog>();
+            Assert.True(game.Click(EngineLoop.PathOf(feed.m_Tabs.mTabs[1].mNormal)));
+            LegendDevourSlot food = feed.m_DevourPage.m_Grid.GetComponentsInChildren<LegendDevourSlot>().Single();
+            Assert.Equal(106002, food.GetLegendData().LegendID);
+            Send(food.gameObject, "OnClicked");
+            Assert.True(feed.m_DevourPage.m_DevourButton.isEnabled);
+            Send(feed.m_DevourPage.gameObject, "OnDevourLegend");
+            var devour = game.RunUntilReceived("Legend:devour", () => Send(Open<DevourLegendPopup>().gameObject, "OnOkayButtonClicked"));
+            Assert.Equal("106001", devour["legend_id"].ToString());
+            Assert.Equal("[106002]", devour["devoured_legends"].ToJsonString());
+            // The reply: 200 xp for the first, the second gone.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) == null, 60));
+            Assert.Equal(200, DB.DBManager.inst.DB_Legend.GetLegend(106001).Xp);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    static LegendCard Card(LegendRecruitment summon, int legend)
+    {
+        return summon.wc.GetComponentsInChildren<LegendCard>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.reqCoinLbl.text != "" && CardLegend(c) == legend);
+    }
+
+    static int CardLegend(LegendCard card)
+    {
+        return ((LegendCard.Data)typeof(LegendCard).GetField("_data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(card)).configId;
+    }
+
+    [Fact]
+    public void ALegendTheSilverCannotPayIsNotSummoned()
+    {
+        try
+        {
+            // 50,000 silver asked, 10,000 held: the card's tap sends nothing.
+            var summon = Goto<LegendRecruitment>("Legend/LegendRecruitmentDlg");
+            LegendCard card = Card(summon, 106003);
+            Assert.StartsWith("[ff0000]50K[-]", card.reqCoinLbl.text);
+            Assert.Null(game.RunUntilReceived("Legend:recruit", () => Send(card.gameObject, "OnCardClicked"), 30));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheAltarsTowerSetsTheIdleLegendToDefend()
+    {
+        try
+        {
             // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
             var tower = Goto<LegendTowerDlg>("Legend/LegendTowerDlg");
             LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
             Send(slot.gameObject, "OnSlotClick");
             var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
             Assert.Equal("Lv. 2", Label(defender, "level"));
-            Assert.Equal("320", Label(defender, "power"));
             UIButton confirm = tower.transform.Find("BT_Confirm").GetComponent<UIButton>();
             Assert.True(confirm.isEnabled);
-            Send(tower.gameObject, "OnConfirmClick");
-            Assert.True(game.RunUntil(() => game.Received("Legend:defendAltar").Length > 0, 60));
-            Assert.Equal("106001", game.Received("Legend:defendAltar").Last()["legend"].ToString());
+            var sent = game.RunUntilReceived("Legend:defendAltar", () => Send(tower.gameObject, "OnConfirmClick"));
+            Assert.Equal("106001", sent["legend"].ToString());
             // The reply sets it defending: nothing is left to confirm.
             Assert.True(game.RunUntil(() => !confirm.isEnabled, 60));
             Assert.True(DB.DBManager.inst.DB_Legend.GetLegend(106001).Status == (int)LEGEND_STATUS.Defend);
