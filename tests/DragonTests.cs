@@ -158,6 +158,16 @@ public class DragonTests
         }
     }
 
+    [Fact]
+    public void TheKnightsArenaSeasonIsLeftUnreadBelowStronghold15()
+    {
+        // The activity reply names the arena's season (dk_arena_activity), but a stronghold of 2 leaves it
+        // unread, so the events list offers no arena (GAMESERVER_STATE=stronghold15 plays the player it opens to).
+        Assert.Equal(2, PlayerData.inst.CityData.mStronghold.mLevel);
+        Assert.True(game.Received("activity:getIntegralActivityState").Length > 0);
+        Assert.True(ActivityManager.Intance.dkArenaActivity.IsEmpty());
+    }
+
     /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
     void Send(GameObject go, string method)
     {
