@@ -244,6 +244,8 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Artifact:buyArtifact").Length > 0, 60));
             Assert.Equal("106251", game.Received("Artifact:buyArtifact").Last()["config_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>() == null, 60));
+            // The reply puts the bought artifact among the player's.
+            Assert.True(game.RunUntil(() => PlayerData.inst.playerCityData.ArtifactsLimited.Values.Any(a => a.ArtifactId == 106202), 60));
         }
         finally
         {
