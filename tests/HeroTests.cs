@@ -273,7 +273,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void AMerlinTrialsLevelOpensFromTodaysTrialAndItsMarchGoesOutAgainstTheFirstCity()
+    public void AMerlinTrialsLevelOpensFromTodaysTrialAndItsMarchGoesOutAgainstTheOpenCity()
     {
         try
         {
@@ -283,18 +283,20 @@ public class HeroTests
             Send(dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0].gameObject, "OnChallengeClick");
             Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelDialog>() != null, 600));
             var level = Open<MerlinTrialsLevelDialog>();
-            // The level's two cities of merlin_trials_main, the first open to attack.
+            // The level's two cities of merlin_trials_main: the first beaten today, the second open to attack.
             MerlinTrialCityItem[] cities = level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>();
             Assert.Equal(new[] { 91401, 91402 }, cities.Select(c => c.BattleId));
-            Assert.False(cities[0]._lockGo.activeSelf);
+            Assert.True(cities[0]._monsterKilled.activeSelf);
+            Assert.False(cities[1]._lockGo.activeSelf || cities[1]._monsterKilled.activeSelf);
 
-            Send(cities[0].gameObject, "OnAttackClick");
+            Send(cities[1].gameObject, "OnAttackClick");
             var march = Open<MerlinTrialsMarchAllocDialog>();
             // Merlin:getCapacity: the trial's three troops of 1,000.
             Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
             var sent = game.RunUntilReceived("Merlin:combat", () => Send(march.gameObject, "OnMarchClick"));
-            Assert.Equal("91401", sent["battleId"].ToString());
-            // Won: the attack show plays over the level, then leaves it.
+            Assert.Equal("91402", sent["battleId"].ToString());
+            // Won: the day's second battle is done; the attack show plays over the level, then leaves it.
+            Assert.True(game.RunUntil(() => MerlinTrialsHelper.inst.GetCompleteNumbers(0) == 2, 60));
             Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() != null, 60));
             Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() == null, 1200));
             Assert.True(level.gameObject.activeInHierarchy);
