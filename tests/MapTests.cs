@@ -45,6 +45,16 @@ public class MapTests
         game.RunFrames(2);
     }
 
+    /// <summary>What the server pushes to the player: tables of rows.</summary>
+    static void Push(System.Collections.Hashtable data)
+    {
+        MessageInfo info = MessageHub.inst.PopMsgInfo();
+        info.Data = data;
+        info.TimeStamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();   // the server's clock, as its replies carry
+        info.Ret = true;
+        MessageHub.inst.OnMessage(info);
+    }
+
     /// <summary>Clears the input and types into it as the player does.</summary>
     static void Type(UIInput input, string text)
     {
@@ -120,16 +130,32 @@ public class MapTests
         return game.Received(action).Last();
     }
 
+    /// <summary>Clicks the circle's button of that index, wherever the circle stands (a tile's, a march's).</summary>
+    bool ClickCircle(int index)
+    {
+        return game.Click(UnityEngine.Headless.EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject) + "/btnTemplate(Clone)" + (index > 0 ? "[" + index + "]" : ""));
+    }
+
     const string Circle = "/PVPSystem(Clone)/Map/KingdomCircleMenu/KingdomTouchCircle(Clone)/";
 
+    /// <summary>A tap on the march's troops on the map (its view's collider, wired to OnTroopsViewClick)
+    /// opens the march's own circle.</summary>
+    void OpenMarchCircle(long marchId)
+    {
+        var view = GameEngine.Instance.marchSystem.marches[marchId].troopsView;
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + UnityEngine.Headless.EngineLoop.PathOf(view.gameObject) + " OnTroopsViewClick", Console.Out));
+        game.RunFrames(2);
+        Assert.Equal(CircleMode.Troop, KingdomTouchCircle.Instance.Para.mode);
+    }
+
     [Fact]
-    public void AGatherMarchGoesOutShowsInTheMarchListAndIsRecalled()
+    public void AGatherMarchGoesOutAndItsCircleShowsSpeedsUpAndRecallsIt()
     {
         try
         {
             EnterKingdom();
             TapTile(98, 102);
-            Assert.True(game.Click(Circle + "btnTemplate(Clone)[1]"));   // occupy
+            Assert.True(ClickCircle(1));   // occupy
             var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
             // The gather fills the march from the city's 170 troops, within the march capacity of 1,000.
             Assert.Equal("170 / 1,000", game.Find("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/troopCount").GetComponent<UILabel>().text);
@@ -137,22 +163,25 @@ public class MapTests
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) != null));
             var sent = game.Received("PVP:startMarch").Last();
             Assert.Equal("gather", (string)sent["march_type"]);
-            Assert.Equal(102, (int)sent["y"]);
             Assert.Equal(100, (int)sent["troops"]["infantry_t1"]);
+            // The march the server answers is the one asked: a gather to 98,102.
+            var march = DB.DBManager.inst.DB_March.Get(103100);
+            Assert.Equal(DB.MarchData.MarchType.gather, march.type);
+            Assert.Equal(new Coordinate(1, 98, 102), march.targetLocation);
 
-            var list = game.OpenDialog<PopupMarchList>("PopupMarchList");
-            game.RunFrames(35);
-            var row = list.GetComponentInChildren<MarchListItemBar>();
-            Assert.Equal("Gathering", row.transform.Find("marchType").GetComponent<UILabel>().text);
-            Assert.Equal("170", row.transform.Find("troopsCount").GetComponent<UILabel>().text);
-            row.PressInfoButton();
-            game.RunFrames(2);
+            // The march's circle: its troops, its speed-up, its recall.
+            OpenMarchCircle(103100);
+            Assert.True(ClickCircle(0));   // troops
             Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
+            UI.UIManager.inst.CloseAllPopup();
+            OpenMarchCircle(103100);
+            Assert.True(ClickCircle(2));   // speed-up
+            Assert.True(UnityEngine.Object.FindObjectOfType<MarchSpeedUpPopup>().gameObject.activeInHierarchy);
             UI.UIManager.inst.CloseAllPopup();
 
             // On its way out the march comes back with the recall item, which the player buys for 100 gold.
-            row.PressCancleButton();
-            game.RunFrames(2);
+            OpenMarchCircle(103100);
+            Assert.True(ClickCircle(1));   // recall
             var recall = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
             Assert.Equal("100", recall.transform.Find("itemPrice").GetComponent<UILabel>().text);
             var bought = Sent("Item:buyAndUseConsumableGoods", recall.OnBuyButtonClick);
@@ -167,13 +196,46 @@ public class MapTests
     }
 
     [Fact]
+    public void AnEncampTakesTheOnlyMarchSlotAndASecondMarchIsRefused()
+    {
+        try
+        {
+            EnterKingdom();
+            TapTile(96, 104);
+            Assert.True(ClickCircle(1));   // encamp
+            Sent("PVP:startMarch", UnityEngine.Object.FindObjectOfType<MarchAllocDlg>().OnMarchButtonClick);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103101) != null));
+            Assert.Equal(DB.MarchData.MarchType.encamp, DB.DBManager.inst.DB_March.Get(103101).type);
+            Assert.Equal(new Coordinate(1, 96, 104), DB.DBManager.inst.DB_March.Get(103101).targetLocation);
+
+            // The city has one march slot: a gather now is refused with its message, and nothing is sent.
+            int before = game.Received("PVP:startMarch").Length;
+            TapTile(98, 102);
+            Assert.True(ClickCircle(1));   // occupy
+            Assert.Null(UnityEngine.Object.FindObjectOfType<MarchAllocDlg>());
+            Assert.StartsWith("All your march slots are in use", UI.UIManager.inst.toast.label.text);
+            game.RunFrames(5);
+            Assert.Equal(before, game.Received("PVP:startMarch").Length);
+
+            OpenMarchCircle(103101);
+            Assert.True(ClickCircle(1));   // recall
+            Sent("Item:buyAndUseConsumableGoods", UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>().OnBuyButtonClick);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103101) == null));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void TheCityTeleportsToAnEmptyTileWithTheBoughtTeleport()
     {
         try
         {
             EnterKingdom();
             TapTile(96, 104);
-            Assert.True(game.Click(Circle + "btnTemplate(Clone)"));   // teleport
+            Assert.True(ClickCircle(0));   // teleport
             // The marker stands on the tile; with no teleport item the player may buy one for 200 gold.
             var marker = UnityEngine.Object.FindObjectOfType<TeleportHighlight>();
             Assert.True(marker.BuyAndUseTeleport.gameObject.activeSelf);
@@ -188,9 +250,17 @@ public class MapTests
             Assert.Equal(104, (int)sent["map_y"]);
             Assert.Equal(1, (int)sent["kingdom_id"]);
             Assert.Null(UnityEngine.Object.FindObjectOfType<TeleportHighlight>());
+            // The city stands on the tile asked, and the teleport cost 200 of the player's 1,000 gold.
+            Assert.True(game.RunUntil(() => PlayerData.inst.playerCityData.cityLocation.Equals(new Coordinate(1, 96, 104)), 100));
+            Assert.Equal(800, PlayerData.inst.hostPlayer.Currency);
+            Assert.Equal(10001, PVPMapData.MapData.GetTileAt(1, 96, 104).OwnerID);
         }
         finally
         {
+            // The city goes back where the other tests look for it, as the server would push it.
+            Push(new System.Collections.Hashtable {
+                { "city", new System.Collections.ArrayList { new System.Collections.Hashtable { { "city_id", 20001 }, { "uid", 10001 }, { "world_id", 1 }, { "map_x", 100 }, { "map_y", 100 } } } },
+                { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "currency", new System.Collections.Hashtable { { "gold", 1000 } } } } } } });
             BackToCity();
         }
     }
@@ -203,7 +273,7 @@ public class MapTests
             EnterKingdom();
             TapTile(104, 104);
             Assert.Equal("Enemy103001", KingdomTouchCircle.Instance.Para.tData.OwnerName);
-            Assert.True(game.Click(Circle + "btnTemplate(Clone)[1]"));   // scout
+            Assert.True(ClickCircle(1));   // scout
             var confirm = UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>();
             Assert.Equal("104", confirm.transform.Find("coordinateX").GetComponent<UILabel>().text);
             Assert.Equal("100", confirm.transform.Find("cost").GetComponent<UILabel>().text);
@@ -211,9 +281,15 @@ public class MapTests
             Assert.Equal(104, (int)sent["x"]);
             Assert.Equal(104, (int)sent["y"]);
             Assert.Null(UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>());
+            // The scout march goes out to the city scouted.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103110) != null, 100));
+            Assert.Equal(DB.MarchData.MarchType.scout, DB.DBManager.inst.DB_March.Get(103110).type);
+            Assert.Equal(new Coordinate(1, 104, 104), DB.DBManager.inst.DB_March.Get(103110).targetLocation);
         }
         finally
         {
+            // The scouts come home, as the server pushes it.
+            Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable { { "march", new System.Collections.ArrayList { 103110 } } } } });
             BackToCity();
         }
     }
@@ -226,7 +302,7 @@ public class MapTests
             EnterKingdom();
             TapTile(104, 104);
             int before = game.Received("Rally:startRally").Length;
-            Assert.True(game.Click(Circle + "btnTemplate(Clone)[2]"));   // rally
+            Assert.True(ClickCircle(2));   // rally
             // The player has no alliance (nor a war rally building): a warning instead of the march dialog.
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<SingleButtonPopup>());
             Assert.Null(UnityEngine.Object.FindObjectOfType<MarchAllocDlg>());

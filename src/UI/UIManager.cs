@@ -761,13 +761,19 @@ namespace UI
             para.marchData = marchData;
             para.tList.Clear();
             Dictionary<string, CityCircleBtnPara> pair = KingdomCircleBtnCollection.Instance.CircleBtnPair;
-            para.tList.Add(pair["troopdetail"]);
+            // The buttons look as the collection's and act on this march: its detail, recall and speed-up.
+            para.tList.Add(ArmyCircleBtn(pair["troopdetail"], () => OpenPopup("MarchDetailPopUp", new MarchDetailPopUp.Parameter { marchId = marchId })));
             if (marchData.ownerUid == PlayerData.inst.uid)
             {
-                para.tList.Add(pair["troopcallback"]);
-                para.tList.Add(pair["troopspeedup"]);
+                para.tList.Add(ArmyCircleBtn(pair["troopcallback"], () => GameEngine.Instance.marchSystem.Recall(marchId)));
+                para.tList.Add(ArmyCircleBtn(pair["troopspeedup"], () => OpenPopup("MarchSpeedUpPopup", new MarchSpeedUpPopup.Parameter { marchData = DBManager.inst.DB_March.Get(marchId) })));
             }
             KingdomTouchCircle.Instance.Open(parent);
+        }
+
+        static CityCircleBtnPara ArmyCircleBtn(CityCircleBtnPara look, EventDelegate.Callback act)
+        {
+            return new CityCircleBtnPara(look.at, look.spritename, look.titleid, new EventDelegate(act), look.isActive, look.warnTextId);
         }
 
         public void CloseCityTouchCircle()
