@@ -64,25 +64,30 @@ public class ShopTests
     }
 
     [Fact]
-    public void TheBagListsTheItemsHeldUsesOneAndComposesAnother()
+    public void TheBagListsTheItemsHeldUsesTwoOfOneAndComposesAnother()
     {
         try
         {
             var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
-            ItemRenderer steel = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102003);
-            PrefabParts.Send(game, steel.gameObject, "OnItemClickHandler", null);
-            var group = steel.GetComponentInParent<ItemGroupRenderer>();
+            ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
+            PrefabParts.Send(game, food.gameObject, "OnItemClickHandler", null);
+            var group = food.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.detailContent.activeSelf);
             Assert.True(group.useBt.gameObject.activeSelf);
-            // Three held: the count to use is asked first.
+            // Five 1K food held: the count to use is asked first; the player clears it and types two.
             PrefabParts.Send(game, group.gameObject, "OnUseItem", null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            Assert.Equal("/3", popup.maxCountLabel.text);
+            Assert.Equal("/5", popup.maxCountLabel.text);
+            popup.inputCountLabel.value = "";
+            Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(popup.inputCountLabel.gameObject) + " 2", System.IO.TextWriter.Null));
+            PrefabParts.Send(game, popup.gameObject, "OnTextInputCommit", null);
             var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
-            Assert.Equal(102003, (int)used["item_id"]);
-            Assert.Equal(1, (int)used["amount"]);
+            Assert.Equal(4004, (int)used["item_id"]);
+            Assert.Equal(2, (int)used["amount"]);
             game.RunFrames(2);
+            // The server's reply carries the count left, three.
+            Assert.Equal(3, DB.DBManager.inst.DB_Item.GetQuantity(4004));
 
             // Ten chips make two of what five compose.
             ItemRenderer chip = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102005);
@@ -101,6 +106,17 @@ public class ShopTests
         {
             BackToCity(game);
         }
+    }
+
+    [Fact]
+    public void AnItemNotHeldIsNotUsed()
+    {
+        // The client refuses it itself: no request goes out.
+        Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(102002));
+        int before = game.Received("Item:useConsumableItem").Length;
+        ItemBag.Instance.UseItem(102002, 1, null, null);
+        game.RunFrames(5);
+        Assert.Equal(before, game.Received("Item:useConsumableItem").Length);
     }
 
     [Fact]
