@@ -23,6 +23,15 @@ public class ShopTests
         Assert.Equal(1f, Time.timeScale);
     }
 
+    const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
+
+    /// <summary>Calls what the HUD's button at the path calls, as the loop's `send` does, and runs a frame.</summary>
+    void Press(string path, string method)
+    {
+        Assert.Null(EngineLoop.Execute("send " + Hud + path + " " + method, System.IO.TextWriter.Null));
+        game.RunFrames(2);
+    }
+
     [Fact]
     public void VipShowsThePointsToTheNextLevelAndUsesAVipPointItem()
     {
@@ -31,6 +40,8 @@ public class ShopTests
             var vip = game.OpenDialog<VIPDlg>("VIP/VIPDlg");
             Assert.Equal("0 / 100", vip.xpProgressLabel.text);
             Assert.Equal("1", vip.streakCount.text);
+            // Its levels, one row a level from the player's (0) up.
+            Assert.Equal(ConfigManager.inst.DB_VIP_Level.levelDatas.Count + 1, vip.vipLevelTable.GetComponentsInChildren<VIPLevelUIEntry>().Length);
 
             var points = game.OpenDialog<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
             game.RunFrames(2);
@@ -174,8 +185,9 @@ public class ShopTests
     {
         try
         {
-            var iap = game.OpenDialog<IAPStoreDialog>(UI.UIManager.DialogType.IAPStoreDialog);
-            game.RunFrames(2);
+            // The HUD's gold.
+            Press("", "OnRunesClicked");
+            var iap = UnityEngine.Object.FindObjectOfType<IAPStoreDialog>();
             Assert.Equal("1,000", iap.m_GoldCount.text);
             var gold = iap.m_Table.GetComponentsInChildren<IAPStoreGoldRenderer>().Single(r => r.GoldInfo.id == "gold_pack_1");
             Assert.Equal("500", gold.m_Quantity.text);
@@ -195,8 +207,7 @@ public class ShopTests
             Assert.Equal("50%", package.m_Panel.m_Discount.text);
             Assert.Equal("$9.99", package.m_Panel.m_Price2.text);
             BackToCity(game);
-            Utils.ShowRecommendIAPPackagePopupByPolicy();
-            game.RunFrames(2);
+            Press("/entries/IAPHUD", "OnIAPStoreClicked");
             var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
             Assert.Equal("$9.99", recommended.m_Panel.m_Price2.text);
             var order = PrefabParts.Send(game, recommended.m_Panel.gameObject, "OnBuy", "player:validateAndCreateOrder");
@@ -219,14 +230,19 @@ public class ShopTests
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
-            UI.UIManager.inst.OpenPopup("IAP/LimitedTimeRebatePopup", null);
-            game.RunFrames(1);
+            Press("/entries/IapRebateHUD", "OnIapRebateBtnPressed");
             var rebates = UnityEngine.Object.FindObjectOfType<IapRebatePopup>();
             Assert.Equal("120/500", rebates.progressDetail.text);
             Assert.Equal(0.24f, rebates.progressBar.value, 3);
             Assert.Equal("3", rebates.table.GetComponentsInChildren<IapRebateRewardItemRenderer>().Single().itemCount.text);
             PrefabParts.Send(game, rebates.gameObject, "OnRechargeBtnPressed", null);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
+            BackToCity(game);
+
+            // The daily recharge, shown on the HUD while its offers are not all bought: its popup asks for them.
+            Assert.True(game.Find(Hud + "/entries/IAPDailyRechargeHUD/m_RootNode") != null);
+            Assert.NotNull(game.RunUntilReceived("DailyPackage:getDailyPackages", () => Press("/entries/IAPDailyRechargeHUD", "OnIAPDailyRechargeBtnPressed")));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPDailyRechargePopup>());
         }
         finally
         {
