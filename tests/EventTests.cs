@@ -17,6 +17,23 @@ public class EventTests
         this.game = game;
     }
 
+    /// <summary>Opens a dialog with the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does.</summary>
+    T Goto<T>(string dialog) where T : Component
+    {
+        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", System.IO.TextWriter.Null));
+        T found = null;
+        Assert.True(game.RunUntil(() => (found = Object.FindObjectOfType<T>()) != null, 60));
+        game.RunFrames(2);
+        return found;
+    }
+
+    /// <summary>Calls what a button of the dialog calls, as the loop's `send` does, and runs a frame.</summary>
+    static void Press(Component on, string method)
+    {
+        Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(on.gameObject) + " " + method, System.IO.TextWriter.Null));
+        EngineLoop.RunFrame();
+    }
+
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
@@ -162,6 +179,41 @@ public class EventTests
             // The reply makes the player the leader at 1,100.
             Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,100"), 300));
             Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheJackpotPlaysOnceForGoldAndItsReelsRoll()
+    {
+        try
+        {
+            JackpotDlg dlg = Goto<JackpotDlg>("Jackpot/JackpotDlg");
+            Assert.Equal("10", dlg.costGoldCount.text);
+            Assert.True(dlg.coinsBetButton.isEnabled);
+            var bet = game.RunUntilReceived("jackpot:gamble", () => Press(dlg, "OnCoinsBetBtnPressed"));
+            Assert.Equal("gold", bet["gamble_type"].ToString());
+            // The reels roll to the server's draw; the bets wait meanwhile.
+            game.RunFrames(5);
+            Assert.False(dlg.coinsBetButton.isEnabled);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheTradingHallListsItsCatalog()
+    {
+        try
+        {
+            TradingHallDlg dlg = Goto<TradingHallDlg>("TradingHall/TradingHallDlg");
+            TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
+            Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
         }
         finally
         {
