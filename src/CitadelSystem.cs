@@ -216,6 +216,10 @@ public class CitadelSystem : MonoBehaviour
         if (_initialized)
             return;
         BuildCity();
+        // The locked rural blocks hide their plots until unlocked.
+        if (_cmp != null)
+            foreach (RuralBlock block in _cmp.GetComponentsInChildren<RuralBlock>(true))
+                block.Init();
         CityManager.inst.onBuildingChanged += OnBuildingChanged;
         JobManager.Instance.OnJobCreated += OnJobChanged;
         JobManager.Instance.OnJobRemove += OnJobChanged;
@@ -410,6 +414,15 @@ public class CitadelSystem : MonoBehaviour
             if (bc != null)
                 BindBuilding(bc, item, false);
         }
+        // The map's own buildings that no state row places (the tavern, the events building, the vault...)
+        // are joined as the state's are, under a building item of their name.
+        if (MapRoot != null)
+            foreach (BuildingController own in MapRoot.GetComponentsInChildren<BuildingController>(true))
+                if (own.mBuildingItem == null)
+                {
+                    own.mBuildingItem = new CityManager.BuildingItem { mType = own.name };
+                    JoinBuilding(own);
+                }
     }
 
     private BuildingController CreateBuilding(CityManager.BuildingItem item)
@@ -448,15 +461,7 @@ public class CitadelSystem : MonoBehaviour
     {
         bc.mBuildingItem = item;
         bc.mBuildingID = item.mID;
-        if (!_gobBuildings.Contains(bc.gameObject))
-        {
-            _gobBuildings.Add(bc.gameObject);
-            if (!SelfSelectingControllers.Contains(bc.GetType()))
-                bc.onBuildingSelected += OpenTouchCircle;
-            BuildingControllerNew bcn = bc as BuildingControllerNew;
-            if (bcn != null)
-                bcn.InitBuilding();
-        }
+        JoinBuilding(bc);
         if (item.mSlotid != 0 && bc.SlotID != item.mSlotid)
             bc.SetMapLocation(item.mSlotid);
         int oldLevel;
@@ -468,6 +473,21 @@ public class CitadelSystem : MonoBehaviour
             bc.RefreshStats();
         bc.OnChanged();
         RefreshTimerbars(bc);
+    }
+
+    /// <summary>
+    /// Makes the building one of the city's: tapped, it selects itself or opens the touch circle.
+    /// </summary>
+    private void JoinBuilding(BuildingController bc)
+    {
+        if (_gobBuildings.Contains(bc.gameObject))
+            return;
+        _gobBuildings.Add(bc.gameObject);
+        if (!SelfSelectingControllers.Contains(bc.GetType()))
+            bc.onBuildingSelected += OpenTouchCircle;
+        BuildingControllerNew bcn = bc as BuildingControllerNew;
+        if (bcn != null)
+            bcn.InitBuilding();
     }
 
     private void RemoveBuilding(BuildingController bc)

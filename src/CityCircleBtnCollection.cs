@@ -98,7 +98,11 @@ public class CityCircleBtnCollection
         string dialogType = dialog(item);
         if (string.IsNullOrEmpty(dialogType))
             return;
-        UIManager.inst.OpenDlg(dialogType, new BuildingInfoBaseDlg.Parameter { buildingItem = item }, true, true, true);
+        // The stronghold's info dialog takes a parameter of its own class; the others take the base dialog's.
+        UIControler.UIParameter param = dialogType == "BuildingInfo/BuildingInfoStronghold"
+            ? new BuildingInfoStronghold.Parameter { buildingItem = item }
+            : (UIControler.UIParameter)new BuildingInfoBaseDlg.Parameter { buildingItem = item };
+        UIManager.inst.OpenDlg(dialogType, param, true, true, true);
     }
 
     private static void OpenUpgrade()

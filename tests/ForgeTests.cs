@@ -168,13 +168,10 @@ public class ForgeTests
         }
 
         // The city map's first locked block (rural_unblock.json: stronghold 2, 1,000 food and wood).
-        var block = new GameObject("ruralBlock1").AddComponent<RuralBlock>();
-        block.transform.SetParent(game.Find(Buildings.Replace("BuildingRoot/", "mRuralPlots")).transform, false);
-        block.id = "rural_block_1";
+        const string block = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/Rural/ruralBlock1";
         try
         {
-            block.Init();
-            Assert.True(game.Click(EngineLoop.PathOf(block.gameObject)));
+            Assert.True(game.Click(block));
             var unlock = UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>();
             Assert.Equal(new[] { "50,000/1,000", "50,000/1,000" },
                 unlock.GetComponentsInChildren<ConstructionRequirementBtn>().Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text));
@@ -182,12 +179,11 @@ public class ForgeTests
             Assert.Equal(7401, (int)sent["block_id"]);
             Assert.False((bool)sent["instant"]);
             // The answer closes the dialog and the block falls, then leaves the map.
-            Assert.True(game.RunUntil(() => !block.gameObject.activeSelf, 3000));
+            Assert.True(game.RunUntil(() => game.Find(block) == null, 3000));
             Assert.Null(UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>());
         }
         finally
         {
-            UnityEngine.Object.Destroy(block.gameObject);
             BackToCity(game);
         }
     }
