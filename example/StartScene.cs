@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Headless;
+using UnityEngine.SceneManagement;
 
 public static class StartScene
 {
@@ -29,6 +30,25 @@ public static class StartScene
             if (Script(script) == null) missing.Add(script);
         if (missing.Count > 0) return string.Join(", ", missing);
 
+        // Unity lays the scene's objects again whenever the start scene loads again (the game's restart
+        // loads "BootScene", build index 0).
+        if (!watching)
+        {
+            watching = true;
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (mode == LoadSceneMode.Single && scene.buildIndex == 0) Lay();
+            };
+        }
+        Lay();
+        return null;
+    }
+
+    static bool watching;
+
+    /// <summary>The start scene's objects.</summary>
+    static void Lay()
+    {
         // The UI: the UIManager prefab (UI.UIManager and the components it requires), named as the
         // scene names it and its root ("/UIManager/UI Root").
         GameObject uiPrefab = Resources.Load<GameObject>("UIManager");
@@ -49,7 +69,6 @@ public static class StartScene
         GameObject engine = new GameObject("GameEngine");
         engine.AddComponent(Script("RequestManager"));
         engine.AddComponent(Script("GameEngine"));
-        return null;
     }
 
     /// <summary>The game's script of that class name, or null while it is not built.</summary>

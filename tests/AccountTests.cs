@@ -1,4 +1,5 @@
 // Jobs 2 (settings and account) and 3 (player profile: the profile, its portrait change), through the game's own dialogs.
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -14,7 +15,18 @@ public class AccountTests
         this.game = game;
     }
 
-    /// <summary>Opens the lord's profile as the own city's profile button does and waits for its achievement reply.</summary>
+    /// <summary>What a button wired in the prefab does, as the loop's `send` does it: calls the handler on the
+    /// object at that path, then runs a frame.</summary>
+    internal static void Send(GameFixture game, string path, string method, string arg = null)
+    {
+        Assert.Null(EngineLoop.Execute("send " + path + " " + method + (arg == null ? "" : " " + arg), TextWriter.Null));
+        game.RunFrames(1);
+    }
+
+    internal const string Settings = "/UIManager/ui2DCamera/SettingDlg(Clone)";
+
+    /// <summary>Opens the lord's profile by the game's own link (UIManager; from the example, `send /LinkerHub
+    /// LHGotoDialog {"dType":"PlayerProfile/PlayerProfileDlg"}`) and waits for its achievement reply.</summary>
     internal static PlayerProfileDlg OpenProfile(GameFixture game)
     {
         int sent = game.Received("Player:loadUserAchievement").Length;
@@ -24,31 +36,12 @@ public class AccountTests
         return profile;
     }
 
-    /// <summary>
-    /// What the settings prefab holds in the editor and its placeholder lacks: the menu's entries under
-    /// buttonsGrid, and the language and translator rows (a toggle with its language's renderer).
-    /// </summary>
-    internal static void LaySettingsPrefab()
-    {
-        const string path = "Prefab/UI/Dialogs/SettingDlg";
-        Transform grid = Resources.Load<GameObject>(path).transform.Find("buttonsGrid");
-        if (grid.Find("settings") != null) return;
-        foreach (string entry in new[] { "settings", "account", "language", "game_help", "game_strategy", "notification",
-            "more_games", "community", "gift_exchange", "real_name_authentication", "term_of_services", "privacy", "logout" })
-            new GameObject(entry).transform.SetParent(grid, false);
-        foreach (string row in new[] { "languageTemplate", "translatorTemplate" })
-        {
-            Prefabs.Lay(path, row, typeof(UIToggle));
-            Prefabs.Lay(path, row, typeof(AllianceLanguageRenderer));
-        }
-    }
-
     /// <summary>The profile's settings button opens the settings dialog on its menu.</summary>
     internal static SettingDlg OpenSettings(GameFixture game)
     {
-        LaySettingsPrefab();
-        OpenProfile(game).OnSettingBtPress();
-        game.RunFrames(2);
+        OpenProfile(game);
+        Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnSettingBtPress");
+        game.RunFrames(1);
         return Assert.IsType<SettingDlg>(Object.FindObjectOfType<SettingDlg>());
     }
 
@@ -68,21 +61,62 @@ public class AccountTests
             Assert.Equal(new[] { "en", "zh-CN" }, rows.Select(r => r.m_Locale).ToArray());
             Assert.True(rows[0].GetComponent<UIToggle>().value);
 
-            settings.OnTermsOfService();
-            game.RunFrames(2);
+            Send(game, Settings, "OnTermsOfService");
+            game.RunFrames(1);
             Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
             Assert.False(settings.gameObject.activeSelf);
             UI.UIManager.inst.BackToPreDlg();
             game.RunFrames(2);
 
             // The settings tab: the player turns the equipment display off; the server takes setting 1 = 0.
-            settings.OnViewSettingHandler();
+            Send(game, Settings, "OnViewSettingHandler");
             Assert.True(settings.tabSettingContent.activeInHierarchy);
-            settings.equipmentOn.value = false;
-            int before = game.Received("Player:setSetting").Length;
-            settings.OnShowEquipment();
-            Assert.True(game.RunUntil(() => game.Received("Player:setSetting").Length > before, 300));
-            Assert.Equal(0, (int)game.Received("Player:setSetting").Last()["setting"]["1"]);
+            Assert.True(settings.equipmentOn.value);
+            Assert.True(game.Click(Settings + "/equipmentOn"));
+            var sent = game.RunUntilReceived("Player:setSetting", () => Send(game, Settings, "OnShowEquipment"));
+            Assert.Equal(0, (int)sent["setting"]["1"]);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void LoggingOutRestartsTheGameBackIntoTheCity()
+    {
+        try
+        {
+            OpenSettings(game);
+            GameEngine before = GameEngine.Instance;
+            // Log out: the game restarts (NetWorkDetector.RestartGame loads the start scene again), its
+            // objects are laid again, and the new start signs in and reaches the city.
+            int inits = game.Received("call init").Length;
+            Send(game, Settings, "OnLogout");
+            Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
+            Assert.Null(Object.FindObjectOfType<SettingDlg>());
+            Assert.Equal("Player10001", PlayerData.inst.userData.userName);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheAccountDialogSyncsTheAccountsAndShowsTheLord()
+    {
+        try
+        {
+            // The settings' account entry (hidden in this package; the game's own link reaches it).
+            var sync = game.RunUntilReceived("player:syncAccounts", () => game.OpenDialog<AccountDialog>("Account/AccountDialog"));
+            Assert.NotNull(sync);
+            game.RunFrames(5);
+            var dialog = Object.FindObjectOfType<AccountDialog>();
+            Assert.Equal("Player10001", dialog.m_PlayerName.text);
+            // The server lists the guest account only: a guest binds no social account, so no row shows.
+            Assert.False(AccountManager.Instance.HadBindInfo());
+            Assert.Empty(dialog.m_BindingGrid.GetComponentsInChildren<AccountBindInfoRenderer>());
         }
         finally
         {
