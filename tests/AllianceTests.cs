@@ -161,7 +161,7 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            var main = AllianceButton<AllianceDlg>();
             Assert.True(game.RunUntil(() => main.mOverviewRoot.m_HighlordName.text != "", 300));
             Assert.Equal("[IWF] Iron Wolves", main.mOverviewRoot.m_AllianceName.text);
             Assert.Equal("13/50", main.mOverviewRoot.m_MemberCount.text);
@@ -170,9 +170,7 @@ public class AllianceTests
             Assert.Equal("800 / 2,000", main.mOverviewRoot.m_AllianceExpLabel.text);
 
             // The members tab asks for the member list and shows a header per rank, the high lord's open.
-            main.mTabs[0].Set(false);
-            main.mTabs[1].Set(true);
-            main.OnTabSelected();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/members"));
             Assert.False(main.mOverviewRoot.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
             var headers = main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>();
@@ -188,12 +186,37 @@ public class AllianceTests
     }
 
     [Fact]
+    public void TheAllianceDialogOpensDiplomacyAndTheBlockList()
+    {
+        try
+        {
+            JoinIronWolves();
+            AllianceButton<AllianceDlg>();
+            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnDiplomacyBtnPressed", System.IO.TextWriter.Null));
+            game.RunFrames(1);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceDiplomacyDlg"));
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
+            // The block list opens on its search page.
+            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnBlockListBtnPressed", System.IO.TextWriter.Null));
+            game.RunFrames(1);
+            var block = UI.UIManager.inst.GetDlg<AllianceBlockListDlg>("Alliance/AllianceBlockingDlg");
+            Assert.True(block.mSearchPage.activeSelf);
+            Assert.False(block.mBlockPage.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
     public void TheHelpListHelpsTheOthersAndTheChestPageShowsTheAlliancesChests()
     {
         try
         {
             JoinIronWolves();
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            var main = AllianceButton<AllianceDlg>();
             main.OnMainHelpBtnPressed();
             var help = UI.UIManager.inst.GetDlg<AllianceHelpRequestDlg>("Alliance/AllianceHelpRequestsDlg");
             System.Func<AllianceHelpRequestItem[]> rows = () => help.m_Table.GetComponentsInChildren<AllianceHelpRequestItem>();
@@ -319,7 +342,7 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            var main = AllianceButton<AllianceDlg>();
             main.OnDonationPressed();
             var tech = UI.UIManager.inst.GetDlg<AllianceTechDlg>("Alliance/AllianceTechDlg");
             var grid = (UIGrid)Field(tech, "panel.panel.panel.allianceGrid");
@@ -333,6 +356,14 @@ public class AllianceTests
             Assert.Equal(0.625f, progress.curProgress, 3);
             // Only R4 and R5 mark research; the player is R1.
             Assert.False(((UIButton)Field(attack, "panel.BT_Mark")).gameObject.activeSelf);
+
+            // The slot opens its donations; the first column donates.
+            Assert.True(EngineLoop.Click(((UIButton)Field(attack, "panel.BT_Slot")).gameObject));
+            game.RunFrames(1);
+            var donate = game.RunUntilReceived("AllianceTech:donate", () => Assert.True(game.Click(Ui + "AllianceTechDonatePopUp(Clone)/donateItems0/donate")));
+            Assert.Equal(105911, (int)donate["research_id"]);
+            Assert.Equal(0, (int)donate["index"]);
+            UI.UIManager.inst.CloseAllPopup();
 
             // Back to the alliance dialog and on to its store.
             UI.UIManager.inst.BackToPreDlg();
