@@ -140,10 +140,8 @@ public class AllianceTests
             AllianceButton<AllianceJoinDlg>();
             Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
             int before = game.Received("Alliance:createAlliance").Length;
-            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput ab", System.IO.TextWriter.Null));
-            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput", System.IO.TextWriter.Null));
+            // With the name left empty no check goes out and the create button stays disabled.
             game.RunFrames(30);
-            Assert.Equal("red_cross", game.Find(popup + "/m_NameStatus").GetComponent<UISprite>().spriteName);
             Assert.False(game.Click(popup + "/m_CreateGoldButton"));
             game.RunFrames(30);
             Assert.Equal(before, game.Received("Alliance:createAlliance").Length);

@@ -18,6 +18,15 @@ public class SocialTests
         this.game = game;
     }
 
+    const string ChatPath = "/UIManager/ui2DCamera/ChatDlg(Clone)";
+
+    /// <summary>A tap on the HUD's mini chat opens the chat on the realm's channel.</summary>
+    Chat.ChatDlg OpenChat()
+    {
+        Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/chatMiniDlg/bg"));
+        return UI.UIManager.inst.GetDlg<Chat.ChatDlg>("ChatDlg");
+    }
+
     [Fact]
     public void TheRealmChatSendsWhatThePlayerTypesAndShowsWhatOthersSay()
     {
@@ -25,7 +34,7 @@ public class SocialTests
         var other = new Rtm.Rpc.TRtmClient(new Rtm.Connection.TSocketClient("rtm"), null, 0, 0, 0);
         try
         {
-            var dlg = game.OpenDialog<Chat.ChatDlg>("ChatDlg", new Chat.ChatDlg.Parameter { channelType = Chat.ChatDlg.Parameter.ChannelType.kingdom });
+            var dlg = OpenChat();
             Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
             Assert.Same(realm, dlg.chatScrollView.channel);
             Assert.True(PushManager.inst.IsConnected);
@@ -35,7 +44,7 @@ public class SocialTests
             game.RunFrames(2);
 
             Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
-            WarSocialParts.Send(dlg.gameObject, "OnSendClick");
+            Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt"));
             Assert.Equal("", dlg.inputContainer.normalInput.value);
 
             var line = new Chat.ChatMessage { senderUid = 104701, senderName = "Bard104701", chatText = "hail from afar", receiveChannelId = realm.channelId };
@@ -50,6 +59,47 @@ public class SocialTests
         finally
         {
             other.Close();
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void AnEmptyChatLineIsNotSent()
+    {
+        try
+        {
+            OpenChat();
+            Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
+            int before = realm.messages.Count;
+            // The send button is disabled while the input is empty, and the send itself sends nothing.
+            Assert.False(game.Click(ChatPath + "/inputContainer/normalSendBt"));
+            WarSocialParts.Send(game.Find(ChatPath), "OnSendClick");
+            game.RunFrames(5);
+            Assert.Equal(before, realm.messages.Count);
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void TheMegaphoneSpendsAMegaphoneAndCallsTheLineToTheRealm()
+    {
+        try
+        {
+            var dlg = OpenChat();
+            // The player's bag holds 3 megaphones.
+            Assert.Equal("3", dlg.inputContainer.megaphoneCount.text);
+            Assert.True(game.Click(ChatPath + "/inputContainer/normalMegaphone"));
+            Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hear me all"));
+            var used = game.RunUntilReceived("Item:useConsumableItem", () => Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt")));
+            Assert.Equal(25001, (int)used["item_id"]);
+            Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
+            Assert.True(game.RunUntil(() => realm.messages.Any(m => m.chatText == "hear me all"), 30));
+        }
+        finally
+        {
             WarSocialParts.Done(game);
         }
     }
