@@ -152,6 +152,15 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
+    /// The map's mini map button: the overview map, made and opened as MiniMapSystem says.
+    /// </summary>
+    public void OnMiniMapBtnPressed()
+    {
+        MiniMapSystem.Init();
+        MiniMapSystem.Instance.Open();
+    }
+
+    /// <summary>
     /// The gold button opens the in-app store.
     /// </summary>
     public void OnRunesClicked()

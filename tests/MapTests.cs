@@ -112,6 +112,25 @@ public class MapTests
         }
     }
 
+    [Fact]
+    public void TheMapsMiniMapButtonOpensTheMiniMapOnTheKingdom()
+    {
+        try
+        {
+            EnterKingdom();
+            Assert.NotNull(game.RunUntilReceived("wonder:loadWonderMapData", () =>
+                Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnMiniMapBtnPressed", Console.Out))));
+            Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom != null, 100));
+            Assert.Equal(1, MiniMapSystem.Instance.TheCamera.Kingdom.WorldID);
+            Assert.True(UI.UIManager.inst.publicHUD.mMiniMapPart.activeInHierarchy);
+        }
+        finally
+        {
+            if (MiniMapSystem.Instance != null) MiniMapSystem.Instance.Close();
+            BackToCity();
+        }
+    }
+
     /// <summary>Moves the map to the tile (as PopupSearchCoordinates' Goto does) and taps it.</summary>
     void TapTile(int x, int y)
     {

@@ -16,6 +16,15 @@ public class WarTests
         this.game = game;
     }
 
+    const string City = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/";
+
+    /// <summary>Taps the round button of the building's touch circle that shows the sprite.</summary>
+    bool ClickCircle(string building, string sprite)
+    {
+        string line = game.Screen(City + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
+        return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
+    }
+
     /// <summary>What the server pushes to the player: tables of rows, and what it deletes.</summary>
     static void Push(Hashtable data)
     {
@@ -45,7 +54,13 @@ public class WarTests
             Assert.True(WatchtowerUtilities.IsAlive());
             WatchtowerMarchesDialog dlg = null;
             // The owners are asked for by uid; the reply's user row names the attacker.
-            var owners = game.RunUntilReceived("PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
+            // The watchtower's circle opens the marches towards the city.
+            var owners = game.RunUntilReceived("PVP:getIncomingMarchOwnerDefaultInfo", () =>
+            {
+                Assert.True(game.Click(City + "watchtower"));
+                Assert.True(ClickCircle("watchtower", "icon_watchtower"));
+                dlg = Object.FindObjectOfType<WatchtowerMarchesDialog>();
+            });
             Assert.Equal(104201, (long)owners["uids"][0]);
             var panel = dlg.m_MarchListPanel.GetComponent<WatchtowerMarchListPanel>();
             Assert.True(game.RunUntil(() => panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Any(r => r.ownerNameLable.text != ""), 100));
@@ -73,7 +88,12 @@ public class WarTests
         try
         {
             HallOfKingDlg dlg = null;
-            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
+            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData", () =>
+            {
+                Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"HallOfKing/HallOfKingDlg\"}", System.IO.TextWriter.Null));
+                game.RunFrames(1);
+                dlg = Object.FindObjectOfType<HallOfKingDlg>();
+            }));
             Assert.True(game.RunUntil(() => dlg.GetComponentsInChildren<UILabel>().Any(l => l.text == "Highlands"), 100));
             var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
             Assert.Equal("Highlands", labels["_labelKingdomName"]);
