@@ -212,7 +212,7 @@ public class PVEMonsterDetailDialog : Dialog
             rewardItems[3].SetData(RewardNormalItem.RewardType.item, I2.Loc.ScriptLocalization.Get(data.reward_display_name_4), Utils.GetUITextPath() + data.reward_display_image_4); 
             rewardItems[4].SetData(RewardNormalItem.RewardType.item, I2.Loc.ScriptLocalization.Get(data.reward_display_name_5), Utils.GetUITextPath() + data.reward_display_image_5); 
 
-            DB.HeroData hero = DBManager.inst.DB_hero.Get(PlayerData.inst.cityId);
+            DB.HeroData hero = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
 
             // Red marks a cost the hero's current stamina cannot pay; AttackHandler refuses the
             // same case with a toast.
@@ -245,7 +245,7 @@ public class PVEMonsterDetailDialog : Dialog
             return;
         }
 
-        DB.HeroData metadata = DBManager.inst.DB_hero.Get(PlayerData.inst.cityId);
+        DB.HeroData metadata = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         WorldEncounterData data = ConfigManager.inst.DB_WorldEncount.GetData(_tileData.ResourceId);
 
         if (data != null)

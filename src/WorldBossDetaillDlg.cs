@@ -180,7 +180,7 @@ public class WorldBossDetaillDlg : Dialog {
             // The fifth slot always shows a mystery box with no name, whatever the boss config
             // says.
             rewardItems[4].SetData(RewardNormalItem.RewardType.item, string.Empty, Utils.GetUITextPath() + "item_mystery_box");
-			DB.HeroData hero = DBManager.inst.DB_hero.Get(PlayerData.inst.cityId);
+			DB.HeroData hero = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
 			// Red marks too little stamina to attack; AttackHandler checks the same rule again.
 			if (hero.spirit < _kingdomInfo.StaminaCost)
 			{
@@ -208,7 +208,7 @@ public class WorldBossDetaillDlg : Dialog {
 			return;
 		}
         
-		DB.HeroData hero =  DBManager.inst.DB_hero.Get(PlayerData.inst.cityId);
+		DB.HeroData hero =  DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
 		DB.WorldBossData data = DBManager.inst.DB_WorldBossDB.Get(_tileData.ResourceId);
 		// Config is looked up only when boss data exists; the null case returns below before
 		// _kingdomInfo is used.

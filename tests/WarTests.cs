@@ -142,6 +142,60 @@ public class WarTests
         }
     }
 
+    /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
+    void TapTileOnTheMap(int x, int y)
+    {
+        Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+        Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+            && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
+        UI.UIManager.inst.CloseAllPopup();
+        PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
+        game.RunFrames(3);
+        Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
+        game.RunFrames(2);
+    }
+
+    const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
+
+    /// <summary>Back from the map to the city, no dialog open.</summary>
+    void BackToCity()
+    {
+        game.CloseAll();
+        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+            EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null);
+        Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
+    }
+
+    [Fact]
+    public void AMonstersKingdomBossAndWorldBossDialogsOpenFromTheirTiles()
+    {
+        try
+        {
+            TapTileOnTheMap(102, 98);
+            // The goblin of level 1: the power it asks for and the stamina it costs.
+            var monster = Object.FindObjectOfType<PVEMonsterDetailDialog>();
+            Assert.True(monster.gameObject.activeInHierarchy);
+            Assert.Equal("1000", monster.power.text);
+            Assert.Equal("5", monster.spirit.text);
+            game.CloseAll();
+            // The kingdom boss keeps 80,000 of its 100,000 troops.
+            TapTileOnTheMap(102, 96);
+            var kingdomBoss = Object.FindObjectOfType<KingdomBossDetailDlg>();
+            Assert.True(kingdomBoss.gameObject.activeInHierarchy);
+            Assert.True(game.RunUntil(() => kingdomBoss.progressDesc.text != "", 100));   // with the attacks of the day, asked as it opens
+            Assert.Equal("80.00%", kingdomBoss.progressDesc.text);
+            game.CloseAll();
+            TapTileOnTheMap(96, 98);
+            var worldBoss = Object.FindObjectOfType<WorldBossDetaillDlg>();
+            Assert.True(worldBoss.gameObject.activeInHierarchy);
+            Assert.Equal("10", worldBoss.spirit.text);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
     [Fact]
     public void TheWorldBossShowsItsHealthAndThePlayersDamageWhileItRuns()
     {
