@@ -27,13 +27,6 @@ public class EventTests
         return found;
     }
 
-    /// <summary>Calls what a button of the dialog calls, as the loop's `send` does, and runs a frame.</summary>
-    static void Press(Component on, string method)
-    {
-        Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(on.gameObject) + " " + method, System.IO.TextWriter.Null));
-        EngineLoop.RunFrame();
-    }
-
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
@@ -194,7 +187,7 @@ public class EventTests
             JackpotDlg dlg = Goto<JackpotDlg>("Jackpot/JackpotDlg");
             Assert.Equal("10", dlg.costGoldCount.text);
             Assert.True(dlg.coinsBetButton.isEnabled);
-            var bet = game.RunUntilReceived("jackpot:gamble", () => Press(dlg, "OnCoinsBetBtnPressed"));
+            var bet = PrefabParts.Send(game, dlg.gameObject, "OnCoinsBetBtnPressed", "jackpot:gamble");
             Assert.Equal("gold", bet["gamble_type"].ToString());
             // The reels roll to the server's draw; the bets wait meanwhile.
             game.RunFrames(5);
@@ -214,6 +207,44 @@ public class EventTests
             TradingHallDlg dlg = Goto<TradingHallDlg>("TradingHall/TradingHallDlg");
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void DailyActivesListTheDaysTasks()
+    {
+        try
+        {
+            // The tavern opens it (the city's); here the game's own link to the popup.
+            UI.UIManager.inst.OpenPopup("DailyActivy/DailyActiviesPopup", null);
+            game.RunFrames(3);
+            DailyActivesDlg dlg = Object.FindObjectOfType<DailyActivesDlg>();
+            Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
+            Assert.Equal("0", dlg.currentPoint.text);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheSignInShowsTheWeekAndTodaysRewardIsCollected()
+    {
+        try
+        {
+            UI.UIManager.inst.OpenPopup("Sign/SignPopup", null);
+            game.RunFrames(2);
+            SignPopup popup = Object.FindObjectOfType<SignPopup>();
+            Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, popup.m_Slots.Select(s => s.m_Day.text).ToArray());
+            // Not signed in today: today's slot is the first, and it can be collected.
+            Assert.True(popup.m_Slots[0].m_Today.activeSelf);
+            Assert.True(popup.m_Collect.isEnabled);
+            Assert.NotNull(PrefabParts.Send(game, popup.gameObject, "OnCollectButtonPressed", "Player:signIn"));
         }
         finally
         {
