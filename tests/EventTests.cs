@@ -251,4 +251,25 @@ public class EventTests
             game.CloseAll();
         }
     }
+
+    [Fact]
+    public void SevenDaysListTheFirstDaysGoodsAndQuests()
+    {
+        try
+        {
+            // The HUD's seven days entry.
+            Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/SevenDaysHUD OnClickHandler", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            SevenDaysDlg dlg = Object.FindObjectOfType<SevenDaysDlg>();
+            Assert.Equal(0, dlg.daysBar.SelectedIndex);
+            // Day 1's two goods (the wood, one of five bought) and its two quests.
+            Assert.Equal(2, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Length);
+            Assert.Equal(2, dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Length);
+            Assert.Equal(4, DB.DBManager.inst.DB_SevenDays.GetSaleItemDataRemain(1, 4005, 5));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
 }
