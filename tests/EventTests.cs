@@ -17,16 +17,6 @@ public class EventTests
         this.game = game;
     }
 
-    /// <summary>Opens a dialog with the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does.</summary>
-    T Goto<T>(string dialog) where T : Component
-    {
-        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", System.IO.TextWriter.Null));
-        T found = null;
-        Assert.True(game.RunUntil(() => (found = Object.FindObjectOfType<T>()) != null, 60));
-        game.RunFrames(2);
-        return found;
-    }
-
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
@@ -184,7 +174,7 @@ public class EventTests
     {
         try
         {
-            JackpotDlg dlg = Goto<JackpotDlg>("Jackpot/JackpotDlg");
+            JackpotDlg dlg = game.OpenDialog<JackpotDlg>("Jackpot/JackpotDlg");
             Assert.Equal("10", dlg.costGoldCount.text);
             Assert.True(dlg.coinsBetButton.isEnabled);
             var bet = PrefabParts.Send(game, dlg.gameObject, "OnCoinsBetBtnPressed", "jackpot:gamble");
@@ -204,7 +194,8 @@ public class EventTests
     {
         try
         {
-            TradingHallDlg dlg = Goto<TradingHallDlg>("TradingHall/TradingHallDlg");
+            TradingHallDlg dlg = game.OpenDialog<TradingHallDlg>("TradingHall/TradingHallDlg");
+            game.RunFrames(2);
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
         }
