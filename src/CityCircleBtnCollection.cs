@@ -114,6 +114,18 @@ public class CityCircleBtnCollection
     }
 
     /// <summary>
+    /// The train dialog of the selected building, on the best unit it trains.
+    /// </summary>
+    private static void OpenTraining()
+    {
+        CityManager.BuildingItem item = BuildingController.mSelectedBuildingItem;
+        if (item == null)
+            return;
+        string unitId = BarracksManager.Instance.HighestUnitIDCanTrainOfBuildingType(item.mType);
+        UIManager.inst.OpenDlg("Barracks/TrainTroopDlg", new TrainTroopDlg.Parameter { UnitID = unitId }, true, true, true);
+    }
+
+    /// <summary>
     /// The tree of the research running, else the first tree.
     /// </summary>
     private static void OpenResearch()
@@ -136,8 +148,8 @@ public class CityCircleBtnCollection
         Add("cityinfo", "city_info", "id_city_info", () => UIManager.inst.OpenDlg("CityInfoDlg", null, true, true, true));
         Add("decoration", "icon_decoration", "id_decoration", () => UIManager.inst.OpenDlg("BuildingDecorationDlg", null, true, true, true));
         Add("cityBoost", "icon_kingdom_city_boost", "id_city_buff", () => UIManager.inst.OpenDlg("Boost/BoostMenu", null, true, true, true));
-        Add("trainTroops", "icon_city_training", "id_train", () => OpenForSelected(x => GetBuildingInfoDialog(x.mType)));
-        Add("buildTraps", "icon_city_training", "id_build", () => OpenForSelected(x => GetBuildingInfoDialog(x.mType)));
+        Add("trainTroops", "icon_city_training", "id_train", OpenTraining);
+        Add("buildTraps", "icon_city_training", "id_build", OpenTraining);
         Add("buildingrally", "icon_rally", "id_rally", () => UIManager.inst.OpenDlg("PopupHallOfWarDlg", null, true, true, true));
         Add("buildingtrade", "icon_trading", "id_trade", () => UIManager.inst.OpenDlg("Alliance/AllianceTradeDlg", null, true, true, true));
         Add("watchtower", "icon_watchtower", "id_watchtower", () => UIManager.inst.OpenDlg("Watchtower/WatchtowerMarchesDialog", null, true, true, true));
