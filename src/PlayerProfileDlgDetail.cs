@@ -659,7 +659,8 @@ public class PlayerProfileDlgDetail:Dialog
 	/// <param name="args">请求返回信息</param>
 	private void OnProfileLoaded (bool result, object args)
 	{
-		if (result) {
+		// The reply can arrive after the dialog is closed and destroyed; it is ignored then.
+		if (result && this != null) {
 			Hashtable m_Parameter = args as Hashtable;
 			UpdateTable (m_Parameter);
 		}
@@ -672,7 +673,8 @@ public class PlayerProfileDlgDetail:Dialog
 	/// <param name="args">请求返回值</param>
 	private void OnBasicInfoLoaded (bool result, object args)
 	{
-		if (result) {
+		// The reply can arrive after the dialog is closed and destroyed; it is ignored then.
+		if (result && this != null) {
 			UpdateUI ();
 		}
 	}

@@ -45,7 +45,6 @@ public class AccountTests
         return Assert.IsType<SettingDlg>(Object.FindObjectOfType<SettingDlg>());
     }
 
-    /// <summary>Back to the city: no dialog or popup open.</summary>
     [Fact]
     public void TheSettingsMenuListsThePackagesEntriesAndSendsTheEquipmentSetting()
     {
@@ -72,8 +71,7 @@ public class AccountTests
             Send(game, Settings, "OnViewSettingHandler");
             Assert.True(settings.tabSettingContent.activeInHierarchy);
             Assert.True(settings.equipmentOn.value);
-            Assert.True(game.Click(Settings + "/equipmentOn"));
-            var sent = game.RunUntilReceived("Player:setSetting", () => Send(game, Settings, "OnShowEquipment"));
+            var sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/equipmentOn")));
             Assert.Equal(0, (int)sent["setting"]["1"]);
         }
         finally
@@ -127,19 +125,13 @@ public class AccountTests
     [Fact]
     public void ThePlayerPicksAnotherPortraitAndBuysTheChangeWithGold()
     {
-        // What the portrait dialog's prefab holds in the editor: each gallery entry's render script, and
-        // the centring of the gallery inside the scroll view's panel.
-        const string path = "Prefab/UI/Dialogs/PlayerProfile/PlayerProfileChangePortraitDlg";
-        Prefabs.Lay("Prefab/UI/Dialogs/PlayerProfile/GalleryRender", "", typeof(PlayerProfilePortaitRender));
-        Prefabs.Lay(path, "scrollView", typeof(UIPanel));
-        Transform prefab = Resources.Load<GameObject>(path).transform;
-        if (prefab.Find("uiCenterOnChild") != null) prefab.Find("uiCenterOnChild").SetParent(prefab.Find("scrollView"), false);
         try
         {
             // The profile's more-info opens the details: one row a category's player_profile rows
             // under its title, the kills from the player's profile reply.
             int loads = game.Received("player:loadUserProfile").Length;
-            OpenProfile(game).OnMoreInfoClick();
+            OpenProfile(game);
+            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnMoreInfoClick");
             Assert.True(game.RunUntil(() => game.Received("player:loadUserProfile").Length > loads, 300));
             game.RunFrames(5);
             var details = Object.FindObjectOfType<PlayerProfileDlgDetail>();
@@ -147,8 +139,8 @@ public class AccountTests
             Assert.Equal("0", details.info.killValue.text);
 
             // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
-            details.OnChangePortraitClick();
-            game.RunFrames(2);
+            Send(game, EngineLoop.PathOf(details.gameObject), "OnChangePortraitClick");
+            game.RunFrames(1);
             var dialog = Object.FindObjectOfType<PlayerProfileChangePortraitDlg>();
             Assert.Equal(new[] { "1", "2" }, dialog.galleryGrid.GetComponentsInChildren<PlayerProfilePortaitRender>().Select(r => r.name).ToArray());
             // The player holds no change item: buying one costs the shop item's 200 gold.
@@ -172,6 +164,36 @@ public class AccountTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PlayerProfileChangePortraitDlg>() == null, 300));
             Assert.True(details.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void ATypedNameIsCheckedWithTheServerAndAnEmptyOneIsNot()
+    {
+        try
+        {
+            OpenProfile(game);
+            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnRenameBtnClick");
+            game.RunFrames(5);
+            var popup = Object.FindObjectOfType<PlayerProfileRenamePopup>();
+            // No rename item held: the popup offers to buy one for the shop row's 300 gold.
+            Assert.Equal("0", popup.mPropsOwnedValue.text);
+            Assert.True(popup.mGetAndUseBtn.gameObject.activeSelf);
+            string input = EngineLoop.PathOf(popup.mPlayerNameInput.gameObject);
+
+            var check = game.RunUntilReceived("City:checkCityNameAvailable",
+                () => Assert.Null(EngineLoop.Execute("type " + input + " Lancelot", TextWriter.Null)), 90);
+
+            Assert.Equal("Lancelot", (string)check["name"]);
+            Assert.True(game.RunUntil(() => popup.mGetAndUseBtn.isEnabled, 60));
+
+            // The player erases the name: nothing is asked and the buttons go off.
+            Assert.Null(game.RunUntilReceived("City:checkCityNameAvailable", () => popup.mPlayerNameInput.value = "", 90));
+            Assert.False(popup.mGetAndUseBtn.isEnabled);
         }
         finally
         {

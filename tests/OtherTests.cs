@@ -17,12 +17,11 @@ public class OtherTests
     [Fact]
     public void TappingABuildingsNotificationBringsThePlayerToThatBuilding()
     {
-        // What the hint prefab holds in the editor: its script.
-        Prefabs.Lay("Prefab/City/Hint", "", typeof(HintPrefab));
         try
         {
             // The device hands the game the tapped notification (a building finished: farm 30004).
-            GameEngine.Instance.ReceiveLocalNotificaitonData(
+            // (The notification plug-in sends it to the GameEngine object, as the loop's `send` does.)
+            AccountTests.Send(game, "/GameEngine", "ReceiveLocalNotificaitonData",
                 "{\"notification_id\":\"build_finish\",\"data\":{\"classname\":\"LPFocusSpecificBuilding\",\"id\":\"30004\",\"buildingType\":\"farm\"}}");
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<HintPrefab>() != null, 60));
             Transform farm = CitadelSystem.inst.GetBuildControllerFromBuildingID(30004).transform;
@@ -67,9 +66,6 @@ public class OtherTests
     [Fact]
     public void ATutorialStepTalksBlocksTheCityAndRecordsItsPipelineFinishedWhenTapped()
     {
-        // What the tutorial prefab holds in the editor: its dialog script, and the NPC's talk box.
-        Prefabs.Lay("Prefab/UI/Dialogs/Tutorial/TutorialB", "", typeof(TutorialDialog));
-        Prefabs.Lay("Prefab/UI/Dialogs/Tutorial/TutorialB", "npcGroup", typeof(TalkMode));
         TutorialManager tutorial = TutorialManager.Instance;
         UICamera hudCamera = UI.UIManager.inst.ui2DCamera.GetComponent<UICamera>();
         int hudMask = hudCamera.eventReceiverMask;
