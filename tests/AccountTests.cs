@@ -202,6 +202,34 @@ public class AccountTests
     }
 
     [Fact]
+    public void TheTalentTreeShowsTheLordsTalentsAndASlotsEnhanceSpendsAPoint()
+    {
+        try
+        {
+            OpenProfile(game);
+            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnSkillBtnClick");
+            var tree = Object.FindObjectOfType<TalentTreeDlg>();
+            // Tree 1 of the skill table: food (learned at level 1 of 2) and wood, which requires it.
+            const string Slots = "/UIManager/ui2DCamera/TalentTreeDlg(Clone)/slotsParent/";
+            Assert.Equal("1/2", game.Find(Slots + "Talent_slot_21101").GetComponent<TalentSlot>().panel.talentLevel.text);
+            Assert.Equal("0/2", game.Find(Slots + "Talent_slot_21102").GetComponent<TalentSlot>().panel.talentLevel.text);
+            Assert.EndsWith(": 2", tree.talentLeftPoint.text);
+
+            // The wood slot's tap opens its enhance dialog at level 0 to 1; a point goes to wood level 1.
+            Assert.True(game.Click(Slots + "Talent_slot_21102/icon"));
+            var enhance = Object.FindObjectOfType<TalentEnhanceDlg>();
+            Assert.True(enhance.lvluppart.activeSelf);
+            Assert.True(enhance.addPointBtn.GetComponent<UIButton>().isEnabled);
+            var spend = game.RunUntilReceived("Hero:activeSkill", () => Send(game, EngineLoop.PathOf(enhance.gameObject), "OnSpendPoint"));
+            Assert.Equal(21121, (int)spend["skill_list"][0]);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void TheProfilesLevelBarShowsTheLordsXpTowardTheNextLevel()
     {
         try
