@@ -406,7 +406,8 @@ public class MailController
     }
 
     /// <summary>
-    /// A sent mail comes back with the reply; the callback runs once it is kept.
+    /// A sent mail comes back with the reply; it is kept and listed in its category's list (the
+    /// player's messages), then the callback runs.
     /// </summary>
     private Action<bool, object> OnSent(Action callback)
     {
@@ -414,7 +415,8 @@ public class MailController
         {
             if (!ret)
                 return;
-            StoreMails(payload);
+            foreach (AbstractMailEntry entry in StoreMails(payload))
+                GetMailListOfType(entry.category).AddMailID(entry.mailID, false);
             if (callback != null)
                 callback();
         };

@@ -105,25 +105,30 @@ public class SocialTests
     }
 
     [Fact]
-    public void AMailToAPlayerGoesToTheUidTheServerNamesForHim()
+    public void AMailToTwoPlayersGoesToTheUidsTheServerNamesAndShowsInTheMessages()
     {
+        const string compose = "/UIManager/ui2DCamera/MailComposeDlg(Clone)";
         try
         {
-            var param = new MailComposeDlg.Parameter();
-            param.recipents.Add("Friend104001");
-            var dlg = game.OpenDialog<MailComposeDlg>("Mail/MailComposeDlg", param);
-            Assert.Equal("Friend104001", dlg.recipientParent.GetComponentsInChildren<RecipientEntry>().Last().recipient.text);
-
-            Assert.True(WarSocialParts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
+            // The game's own link opens the mail; its compose button the compose dialog.
+            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MailMainDlg(Clone)") != null, 60));
+            var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
+            Assert.True(game.Click(EngineLoop.PathOf(main.composeBtn.gameObject)));
+            // Each name typed and submitted joins the recipients.
+            Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Friend104001"));
+            Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Bard104701"));
+            Assert.True(WarSocialParts.Type(game.Find(compose + "/mailContentInputLabel"), "see you at the wonder"));
             game.RunFrames(2);
-            // The name is checked with the server first; the mail goes to the uid it answers.
-            var sent = game.RunUntilReceived("Mail:sendMail", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject))));
-            Assert.Equal("Friend104001", (string)game.Received("Mail:validateRecipient").Last()["names"][0]);
-            Assert.Equal(104001, (long)sent["to_uids"][0]);
+            // The names are checked with the server first; the mail goes to the uids it answers.
+            var sent = game.RunUntilReceived("Mail:sendMail", () => Assert.True(game.Click(compose + "/sendBtn")));
+            Assert.Equal(new[] { "Friend104001", "Bard104701" }, game.Received("Mail:validateRecipient").Last()["names"].AsArray().Select(n => (string)n));
+            Assert.Equal(new long[] { 104001, 104701 }, sent["to_uids"].AsArray().Select(u => (long)u));
             Assert.Equal("see you at the wonder", (string)sent["content"]);
-            // The reply's mail is kept, and the dialog goes back.
-            Assert.True(game.RunUntil(() => PlayerData.inst.mail.mailsById.ContainsKey(104501), 100));
-            Assert.True(game.RunUntil(() => dlg == null, 10));
+            // Back in the mail, the sent mail is listed with the messages.
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Mail/MailMainDlg"), 60));
+            game.RunFrames(2);
+            Assert.Contains(main.wc.GetComponentsInChildren<MailListRender>(), r => r.contentLable.text == "see you at the wonder");
         }
         finally
         {
