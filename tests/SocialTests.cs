@@ -137,12 +137,17 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheLeaderboardShowsEachCategorysLeaderAndOpensItsList()
+    public void TheLeaderboardsShowEachCategorysLeaderAndListItsRanks()
     {
         try
         {
+            // The player's profile (the game's own link) and its leaderboard button.
+            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PlayerProfile/PlayerProfileDlg\"}", TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)") != null, 60));
             RankBoardDlg dlg = null;
-            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
+            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard", () =>
+                WarSocialParts.Send(game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)"), "OnLeaderBoradBtPress")));
+            dlg = UI.UIManager.inst.GetDlg<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg");
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
             Assert.Equal(RankEntranceItem.CATEGORY_MAX, rows.Length);
@@ -150,8 +155,13 @@ public class SocialTests
             Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
             Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
 
-            var list = game.RunUntilReceived("Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
+            // The player power row lists its ranks, the player's own last with his rank.
+            var list = game.RunUntilReceived("Player:loadUserLeaderboard", () => Assert.True(game.Click(EngineLoop.PathOf(rows[RankEntranceItem.CATEGORY_PLAYER_POWER].gameObject))));
             Assert.Equal("power", (string)list["category"]);
+            var detail = UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/LeaderBoardDetailDlg");
+            Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length == 3, 100));
+            Assert.Equal(new[] { "Strong104002", "Swift104003", "Player10001" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
+            Assert.Equal("57", detail.myRank.text);
         }
         finally
         {
