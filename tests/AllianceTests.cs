@@ -386,4 +386,48 @@ public class AllianceTests
             LeaveAndCloseAll();
         }
     }
+
+    /// <summary>On the kingdom map (the HUD's map button), moves to the tile, taps it and presses its
+    /// circle's view button.</summary>
+    void ViewTile(int x, int y)
+    {
+        UI.UIManager.inst.CloseKingdomTouchCircle();
+        game.CloseAll();
+        PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
+        Assert.True(game.RunUntil(() => PVPMapData.MapData.GetTileAt(1, x, y) != null, 300));
+        game.RunFrames(3);
+        FingerGestures.Tap(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+        game.RunFrames(2);
+        Transform view = KingdomTouchCircle.Instance.GetComponentsInChildren<Transform>().Single(t => t.name == "icon_fort_view").parent;
+        Assert.True(EngineLoop.Click(view.gameObject));
+        game.RunFrames(5);
+    }
+
+    [Fact]
+    public void TheAlliancesBuildingsNearTheCityOpenTheirDetailsFromTheirTiles()
+    {
+        try
+        {
+            JoinIronWolves();
+            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+                && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
+            ViewTile(102, 96);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceFortressDetailDlg"));
+            ViewTile(103, 97);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
+            ViewTile(97, 97);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
+            ViewTile(96, 98);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingGatherDetailDlg"));
+        }
+        finally
+        {
+            UI.UIManager.inst.CloseKingdomTouchCircle();
+            LeaveAndCloseAll();
+            if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+                EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null);
+            Assert.True(game.RunUntil(GameFixture.InCity));
+        }
+    }
 }
