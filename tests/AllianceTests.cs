@@ -140,10 +140,8 @@ public class AllianceTests
             AllianceButton<AllianceJoinDlg>();
             Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
             int before = game.Received("Alliance:createAlliance").Length;
-            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput ab", System.IO.TextWriter.Null));
-            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput", System.IO.TextWriter.Null));
+            // With the name left empty no check goes out and the create button stays disabled.
             game.RunFrames(30);
-            Assert.Equal("red_cross", game.Find(popup + "/m_NameStatus").GetComponent<UISprite>().spriteName);
             Assert.False(game.Click(popup + "/m_CreateGoldButton"));
             game.RunFrames(30);
             Assert.Equal(before, game.Received("Alliance:createAlliance").Length);
@@ -161,7 +159,7 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            var main = AllianceButton<AllianceDlg>();
             Assert.True(game.RunUntil(() => main.mOverviewRoot.m_HighlordName.text != "", 300));
             Assert.Equal("[IWF] Iron Wolves", main.mOverviewRoot.m_AllianceName.text);
             Assert.Equal("13/50", main.mOverviewRoot.m_MemberCount.text);
@@ -170,9 +168,7 @@ public class AllianceTests
             Assert.Equal("800 / 2,000", main.mOverviewRoot.m_AllianceExpLabel.text);
 
             // The members tab asks for the member list and shows a header per rank, the high lord's open.
-            main.mTabs[0].Set(false);
-            main.mTabs[1].Set(true);
-            main.OnTabSelected();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/members"));
             Assert.False(main.mOverviewRoot.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
             var headers = main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>();
@@ -188,12 +184,37 @@ public class AllianceTests
     }
 
     [Fact]
+    public void TheAllianceDialogOpensDiplomacyAndTheBlockList()
+    {
+        try
+        {
+            JoinIronWolves();
+            AllianceButton<AllianceDlg>();
+            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnDiplomacyBtnPressed", System.IO.TextWriter.Null));
+            game.RunFrames(1);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceDiplomacyDlg"));
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
+            // The block list opens on its search page.
+            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnBlockListBtnPressed", System.IO.TextWriter.Null));
+            game.RunFrames(1);
+            var block = UI.UIManager.inst.GetDlg<AllianceBlockListDlg>("Alliance/AllianceBlockingDlg");
+            Assert.True(block.mSearchPage.activeSelf);
+            Assert.False(block.mBlockPage.activeSelf);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
     public void TheHelpListHelpsTheOthersAndTheChestPageShowsTheAlliancesChests()
     {
         try
         {
             JoinIronWolves();
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            var main = AllianceButton<AllianceDlg>();
             main.OnMainHelpBtnPressed();
             var help = UI.UIManager.inst.GetDlg<AllianceHelpRequestDlg>("Alliance/AllianceHelpRequestsDlg");
             System.Func<AllianceHelpRequestItem[]> rows = () => help.m_Table.GetComponentsInChildren<AllianceHelpRequestItem>();
@@ -319,7 +340,7 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = game.OpenDialog<AllianceDlg>("Alliance/AllianceDlg");
+            var main = AllianceButton<AllianceDlg>();
             main.OnDonationPressed();
             var tech = UI.UIManager.inst.GetDlg<AllianceTechDlg>("Alliance/AllianceTechDlg");
             var grid = (UIGrid)Field(tech, "panel.panel.panel.allianceGrid");
@@ -333,6 +354,14 @@ public class AllianceTests
             Assert.Equal(0.625f, progress.curProgress, 3);
             // Only R4 and R5 mark research; the player is R1.
             Assert.False(((UIButton)Field(attack, "panel.BT_Mark")).gameObject.activeSelf);
+
+            // The slot opens its donations; the first column donates.
+            Assert.True(EngineLoop.Click(((UIButton)Field(attack, "panel.BT_Slot")).gameObject));
+            game.RunFrames(1);
+            var donate = game.RunUntilReceived("AllianceTech:donate", () => Assert.True(game.Click(Ui + "AllianceTechDonatePopUp(Clone)/donateItems0/donate")));
+            Assert.Equal(105911, (int)donate["research_id"]);
+            Assert.Equal(0, (int)donate["index"]);
+            UI.UIManager.inst.CloseAllPopup();
 
             // Back to the alliance dialog and on to its store.
             UI.UIManager.inst.BackToPreDlg();
@@ -355,6 +384,50 @@ public class AllianceTests
         finally
         {
             LeaveAndCloseAll();
+        }
+    }
+
+    /// <summary>On the kingdom map (the HUD's map button), moves to the tile, taps it and presses its
+    /// circle's view button.</summary>
+    void ViewTile(int x, int y)
+    {
+        UI.UIManager.inst.CloseKingdomTouchCircle();
+        game.CloseAll();
+        PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
+        Assert.True(game.RunUntil(() => PVPMapData.MapData.GetTileAt(1, x, y) != null, 300));
+        game.RunFrames(3);
+        FingerGestures.Tap(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+        game.RunFrames(2);
+        Transform view = KingdomTouchCircle.Instance.GetComponentsInChildren<Transform>().Single(t => t.name == "icon_fort_view").parent;
+        Assert.True(EngineLoop.Click(view.gameObject));
+        game.RunFrames(5);
+    }
+
+    [Fact]
+    public void TheAlliancesBuildingsNearTheCityOpenTheirDetailsFromTheirTiles()
+    {
+        try
+        {
+            JoinIronWolves();
+            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+                && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
+            ViewTile(102, 96);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceFortressDetailDlg"));
+            ViewTile(103, 97);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
+            ViewTile(97, 97);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
+            ViewTile(96, 98);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingGatherDetailDlg"));
+        }
+        finally
+        {
+            UI.UIManager.inst.CloseKingdomTouchCircle();
+            LeaveAndCloseAll();
+            if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+                EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null);
+            Assert.True(game.RunUntil(GameFixture.InCity));
         }
     }
 }

@@ -168,4 +168,99 @@ public class EventTests
             game.CloseAll();
         }
     }
+
+    [Fact]
+    public void TheJackpotPlaysOnceForGoldAndItsReelsRoll()
+    {
+        try
+        {
+            JackpotDlg dlg = game.OpenDialog<JackpotDlg>("Jackpot/JackpotDlg");
+            Assert.Equal("10", dlg.costGoldCount.text);
+            Assert.True(dlg.coinsBetButton.isEnabled);
+            var bet = PrefabParts.Send(game, dlg.gameObject, "OnCoinsBetBtnPressed", "jackpot:gamble");
+            Assert.Equal("gold", bet["gamble_type"].ToString());
+            // The reels roll to the server's draw; the bets wait meanwhile.
+            game.RunFrames(5);
+            Assert.False(dlg.coinsBetButton.isEnabled);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheTradingHallListsItsCatalog()
+    {
+        try
+        {
+            TradingHallDlg dlg = game.OpenDialog<TradingHallDlg>("TradingHall/TradingHallDlg");
+            game.RunFrames(2);
+            TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
+            Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void DailyActivesListTheDaysTasks()
+    {
+        try
+        {
+            // The tavern opens it (the city's); here the game's own link to the popup.
+            UI.UIManager.inst.OpenPopup("DailyActivy/DailyActiviesPopup", null);
+            game.RunFrames(3);
+            DailyActivesDlg dlg = Object.FindObjectOfType<DailyActivesDlg>();
+            Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
+            Assert.Equal("0", dlg.currentPoint.text);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheSignInShowsTheWeekAndTodaysRewardIsCollected()
+    {
+        try
+        {
+            UI.UIManager.inst.OpenPopup("Sign/SignPopup", null);
+            game.RunFrames(2);
+            SignPopup popup = Object.FindObjectOfType<SignPopup>();
+            Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, popup.m_Slots.Select(s => s.m_Day.text).ToArray());
+            // Not signed in today: today's slot is the first, and it can be collected.
+            Assert.True(popup.m_Slots[0].m_Today.activeSelf);
+            Assert.True(popup.m_Collect.isEnabled);
+            Assert.NotNull(PrefabParts.Send(game, popup.gameObject, "OnCollectButtonPressed", "Player:signIn"));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void SevenDaysListTheFirstDaysGoodsAndQuests()
+    {
+        try
+        {
+            // The HUD's seven days entry.
+            Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/SevenDaysHUD OnClickHandler", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            SevenDaysDlg dlg = Object.FindObjectOfType<SevenDaysDlg>();
+            Assert.Equal(0, dlg.daysBar.SelectedIndex);
+            // Day 1's two goods (the wood, one of five bought) and its two quests.
+            Assert.Equal(2, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Length);
+            Assert.Equal(2, dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Length);
+            Assert.Equal(4, DB.DBManager.inst.DB_SevenDays.GetSaleItemDataRemain(1, 4005, 5));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
 }
