@@ -164,7 +164,7 @@ public class DragonTests
         // The activity reply names the arena's season (dk_arena_activity), but a stronghold of 2 leaves it
         // unread, so the events list offers no arena (GAMESERVER_STATE=stronghold15 plays the player it opens to).
         Assert.Equal(2, PlayerData.inst.CityData.mStronghold.mLevel);
-        Assert.True(game.Received("activity:getIntegralActivityState").Length > 0);
+        Assert.True(game.RunUntil(() => game.Received("activity:getIntegralActivityState").Length > 0 && ActivityManager.Intance.isActivityExist, 600));
         Assert.True(ActivityManager.Intance.dkArenaActivity.IsEmpty());
     }
 
