@@ -159,13 +159,25 @@ public class DragonTests
     }
 
     [Fact]
-    public void TheKnightsArenaSeasonIsLeftUnreadBelowStronghold15()
+    public void TheEventsBuildingOffersNoKnightsArenaBelowStronghold15()
     {
-        // The activity reply names the arena's season (dk_arena_activity), but a stronghold of 2 leaves it
-        // unread, so the events list offers no arena (GAMESERVER_STATE=stronghold15 plays the player it opens to).
-        Assert.Equal(2, PlayerData.inst.CityData.mStronghold.mLevel);
-        Assert.True(game.RunUntil(() => game.Received("activity:getIntegralActivityState").Length > 0 && ActivityManager.Intance.isActivityExist, 600));
-        Assert.True(ActivityManager.Intance.dkArenaActivity.IsEmpty());
+        try
+        {
+            // The activity reply names the arena's season (dk_arena_activity), but a stronghold of 2 leaves it
+            // unread: the events building's hub lists the other event only (GAMESERVER_STATE=stronghold15 plays
+            // the player it opens to).
+            Assert.Equal(2, PlayerData.inst.CityData.mStronghold.mLevel);
+            Assert.True(game.Click(EngineLoop.PathOf(Open<BuildingControllerActivity>().gameObject)));
+            Assert.True(game.RunUntil(() => Open<ActivityMainDlg>() != null, 300));
+            game.RunFrames(3);
+            Assert.True(ActivityManager.Intance.dkArenaActivity.IsEmpty());
+            Assert.DoesNotContain(Open<ActivityMainDlg>().group.TotalIcons, i => ((IconData)i.data).Data is DKArenaActivityUIData);
+            Assert.NotEmpty(Open<ActivityMainDlg>().group.TotalIcons);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
     }
 
     /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
