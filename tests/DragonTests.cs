@@ -136,10 +136,24 @@ public class DragonTests
             Assert.Single(stages[1].grid.GetComponentsInChildren<DragonKnightSkillItemRenderer>());
             game.CloseAll();
 
-            // The talents: the three trees' titles, the knight's 3 points left.
+            // The talents: the three trees' titles, the knight's 3 points left; the knight's tree (the tab
+            // it opens on) shows its two talents of dragon_knight_talent_tree.json, none learned yet.
             Assert.True(TapCircle("dragon_knight", "icon_talent"));
             var talents = Open<DragonKnightTalentTreeDlg>();
             Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 3"));
+            DragonKnightTalentSlot[] slots = talents.GetComponentsInChildren<DragonKnightTalentSlot>().Where(s => s.talentTreeId != 0).ToArray();
+            Assert.Equal(new[] { 106601, 106602 }, slots.Select(s => s.talentTreeId));
+            Assert.Equal(new[] { "0/2", "0/1" }, slots.Select(s => s.panel.talentLevel.text));
+            // A talent's slot opens its popup, whose learn button asks for its first level; the reply
+            // gives it, and the slot and the popup move on to the next level.
+            Assert.True(game.Click(EngineLoop.PathOf(slots[0].panel.icon.gameObject)));
+            var talent = Open<DragonKnightTalentEnhancePopup>();
+            Assert.True(talent.lvluppart.activeSelf);
+            Assert.Equal("+1%", talent.incBenefit.text);
+            var learn = game.RunUntilReceived("DragonKnight:activeTalent", () => game.Click(EngineLoop.PathOf(talent.addPointBtn)));
+            Assert.Equal("[106611]", learn["talent_list"].ToJsonString());
+            Assert.True(game.RunUntil(() => slots[0].panel.talentLevel.text == "1/2", 60));
+            Assert.Equal("+2%", talent.incBenefit.text);
             game.CloseAll();
 
             // The cave: the dungeon's entry with the knight's full stamina, the player's rank and the explorers' ranking.
