@@ -73,14 +73,14 @@ public class AllianceTests
             Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
             UI.UIManager.inst.BackToPreDlg();
 
-            row.SendMessage("OnItemClick");
+            Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
             var detail = UI.UIManager.inst.GetDlg<AllianceJoinAndApplyDialog>("Alliance/AllianceJoinAndApplyDialog");
             Assert.Equal("WolfKing", detail.m_LeaderName.text);
             Assert.True(detail.m_JoinButton.gameObject.activeSelf);
             Assert.False(detail.m_ApplyButton.gameObject.activeSelf);
 
-            detail.SendMessage("OnJoinClick");
+            Assert.True(game.Click(EngineLoop.PathOf(detail.m_JoinButton.gameObject)));
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == IronWolves, 300));
             Assert.Equal(IronWolves, (long)game.Received("Alliance:joinAlliance").Last()["alliance_id"]);
             Assert.Equal("Iron Wolves", PlayerData.inst.allianceData.allianceName);
@@ -367,7 +367,6 @@ public class AllianceTests
             UI.UIManager.inst.BackToPreDlg();
             main.OnMainShopBtnPressed();
             var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
-            store.OnToggleValueChanged();
             System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
             Assert.Equal(new[] { 4002, 4008 }, rows().Select(r => r._itemId).OrderBy(i => i));
