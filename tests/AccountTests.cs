@@ -1,4 +1,5 @@
 // Jobs 2 (settings and account) and 3 (player profile: the profile, its portrait change), through the game's own dialogs.
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -14,7 +15,18 @@ public class AccountTests
         this.game = game;
     }
 
-    /// <summary>Opens the lord's profile as the own city's profile button does and waits for its achievement reply.</summary>
+    /// <summary>What a button wired in the prefab does, as the loop's `send` does it: calls the handler on the
+    /// object at that path, then runs a frame.</summary>
+    internal static void Send(GameFixture game, string path, string method, string arg = null)
+    {
+        Assert.Null(EngineLoop.Execute("send " + path + " " + method + (arg == null ? "" : " " + arg), TextWriter.Null));
+        game.RunFrames(1);
+    }
+
+    internal const string Settings = "/UIManager/ui2DCamera/SettingDlg(Clone)";
+
+    /// <summary>Opens the lord's profile by the game's own link (UIManager; from the example, `send /LinkerHub
+    /// LHGotoDialog {"dType":"PlayerProfile/PlayerProfileDlg"}`) and waits for its achievement reply.</summary>
     internal static PlayerProfileDlg OpenProfile(GameFixture game)
     {
         int sent = game.Received("Player:loadUserAchievement").Length;
@@ -24,35 +36,15 @@ public class AccountTests
         return profile;
     }
 
-    /// <summary>
-    /// What the settings prefab holds in the editor and its placeholder lacks: the menu's entries under
-    /// buttonsGrid, and the language and translator rows (a toggle with its language's renderer).
-    /// </summary>
-    internal static void LaySettingsPrefab()
-    {
-        const string path = "Prefab/UI/Dialogs/SettingDlg";
-        Transform grid = Resources.Load<GameObject>(path).transform.Find("buttonsGrid");
-        if (grid.Find("settings") != null) return;
-        foreach (string entry in new[] { "settings", "account", "language", "game_help", "game_strategy", "notification",
-            "more_games", "community", "gift_exchange", "real_name_authentication", "term_of_services", "privacy", "logout" })
-            new GameObject(entry).transform.SetParent(grid, false);
-        foreach (string row in new[] { "languageTemplate", "translatorTemplate" })
-        {
-            Prefabs.Lay(path, row, typeof(UIToggle));
-            Prefabs.Lay(path, row, typeof(AllianceLanguageRenderer));
-        }
-    }
-
     /// <summary>The profile's settings button opens the settings dialog on its menu.</summary>
     internal static SettingDlg OpenSettings(GameFixture game)
     {
-        LaySettingsPrefab();
-        OpenProfile(game).OnSettingBtPress();
-        game.RunFrames(2);
+        OpenProfile(game);
+        Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnSettingBtPress");
+        game.RunFrames(1);
         return Assert.IsType<SettingDlg>(Object.FindObjectOfType<SettingDlg>());
     }
 
-    /// <summary>Back to the city: no dialog or popup open.</summary>
     [Fact]
     public void TheSettingsMenuListsThePackagesEntriesAndSendsTheEquipmentSetting()
     {
@@ -68,21 +60,61 @@ public class AccountTests
             Assert.Equal(new[] { "en", "zh-CN" }, rows.Select(r => r.m_Locale).ToArray());
             Assert.True(rows[0].GetComponent<UIToggle>().value);
 
-            settings.OnTermsOfService();
-            game.RunFrames(2);
+            Send(game, Settings, "OnTermsOfService");
+            game.RunFrames(1);
             Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
             Assert.False(settings.gameObject.activeSelf);
             UI.UIManager.inst.BackToPreDlg();
             game.RunFrames(2);
 
             // The settings tab: the player turns the equipment display off; the server takes setting 1 = 0.
-            settings.OnViewSettingHandler();
+            Send(game, Settings, "OnViewSettingHandler");
             Assert.True(settings.tabSettingContent.activeInHierarchy);
-            settings.equipmentOn.value = false;
-            int before = game.Received("Player:setSetting").Length;
-            settings.OnShowEquipment();
-            Assert.True(game.RunUntil(() => game.Received("Player:setSetting").Length > before, 300));
-            Assert.Equal(0, (int)game.Received("Player:setSetting").Last()["setting"]["1"]);
+            Assert.True(settings.equipmentOn.value);
+            var sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/equipmentOn")));
+            Assert.Equal(0, (int)sent["setting"]["1"]);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void LoggingOutRestartsTheGameBackIntoTheCity()
+    {
+        try
+        {
+            OpenSettings(game);
+            GameEngine before = GameEngine.Instance;
+            // Log out: the game restarts (NetWorkDetector.RestartGame loads the start scene again), its
+            // objects are laid again, and the new start signs in and reaches the city.
+            int inits = game.Received("call init").Length;
+            Send(game, Settings, "OnLogout");
+            Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
+            Assert.Null(Object.FindObjectOfType<SettingDlg>());
+            Assert.Equal("Player10001", PlayerData.inst.userData.userName);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheAccountDialogSyncsTheAccountsAndShowsTheLord()
+    {
+        try
+        {
+            // The settings' account entry (hidden in this package; the game's own link reaches it).
+            var sync = game.RunUntilReceived("player:syncAccounts", () => game.OpenDialog<AccountDialog>("Account/AccountDialog"));
+            Assert.NotNull(sync);
+            game.RunFrames(5);
+            var dialog = Object.FindObjectOfType<AccountDialog>();
+            Assert.Equal("Player10001", dialog.m_PlayerName.text);
+            // The server lists the guest account only: a guest binds no social account, so no row shows.
+            Assert.False(AccountManager.Instance.HadBindInfo());
+            Assert.Empty(dialog.m_BindingGrid.GetComponentsInChildren<AccountBindInfoRenderer>());
         }
         finally
         {
@@ -93,19 +125,13 @@ public class AccountTests
     [Fact]
     public void ThePlayerPicksAnotherPortraitAndBuysTheChangeWithGold()
     {
-        // What the portrait dialog's prefab holds in the editor: each gallery entry's render script, and
-        // the centring of the gallery inside the scroll view's panel.
-        const string path = "Prefab/UI/Dialogs/PlayerProfile/PlayerProfileChangePortraitDlg";
-        Prefabs.Lay("Prefab/UI/Dialogs/PlayerProfile/GalleryRender", "", typeof(PlayerProfilePortaitRender));
-        Prefabs.Lay(path, "scrollView", typeof(UIPanel));
-        Transform prefab = Resources.Load<GameObject>(path).transform;
-        if (prefab.Find("uiCenterOnChild") != null) prefab.Find("uiCenterOnChild").SetParent(prefab.Find("scrollView"), false);
         try
         {
             // The profile's more-info opens the details: one row a category's player_profile rows
             // under its title, the kills from the player's profile reply.
             int loads = game.Received("player:loadUserProfile").Length;
-            OpenProfile(game).OnMoreInfoClick();
+            OpenProfile(game);
+            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnMoreInfoClick");
             Assert.True(game.RunUntil(() => game.Received("player:loadUserProfile").Length > loads, 300));
             game.RunFrames(5);
             var details = Object.FindObjectOfType<PlayerProfileDlgDetail>();
@@ -113,8 +139,8 @@ public class AccountTests
             Assert.Equal("0", details.info.killValue.text);
 
             // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
-            details.OnChangePortraitClick();
-            game.RunFrames(2);
+            Send(game, EngineLoop.PathOf(details.gameObject), "OnChangePortraitClick");
+            game.RunFrames(1);
             var dialog = Object.FindObjectOfType<PlayerProfileChangePortraitDlg>();
             Assert.Equal(new[] { "1", "2" }, dialog.galleryGrid.GetComponentsInChildren<PlayerProfilePortaitRender>().Select(r => r.name).ToArray());
             // The player holds no change item: buying one costs the shop item's 200 gold.
@@ -138,6 +164,64 @@ public class AccountTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PlayerProfileChangePortraitDlg>() == null, 300));
             Assert.True(details.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void ATypedNameIsCheckedWithTheServerAndAnEmptyOneIsNot()
+    {
+        try
+        {
+            OpenProfile(game);
+            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnRenameBtnClick");
+            game.RunFrames(5);
+            var popup = Object.FindObjectOfType<PlayerProfileRenamePopup>();
+            // No rename item held: the popup offers to buy one for the shop row's 300 gold.
+            Assert.Equal("0", popup.mPropsOwnedValue.text);
+            Assert.True(popup.mGetAndUseBtn.gameObject.activeSelf);
+            string input = EngineLoop.PathOf(popup.mPlayerNameInput.gameObject);
+
+            var check = game.RunUntilReceived("City:checkCityNameAvailable",
+                () => Assert.Null(EngineLoop.Execute("type " + input + " Lancelot", TextWriter.Null)), 90);
+
+            Assert.Equal("Lancelot", (string)check["name"]);
+            Assert.True(game.RunUntil(() => popup.mGetAndUseBtn.isEnabled, 60));
+
+            // The player erases the name: nothing is asked and the buttons go off.
+            Assert.Null(game.RunUntilReceived("City:checkCityNameAvailable", () => popup.mPlayerNameInput.value = "", 90));
+            Assert.False(popup.mGetAndUseBtn.isEnabled);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheTalentTreeShowsTheLordsTalentsAndASlotsEnhanceSpendsAPoint()
+    {
+        try
+        {
+            OpenProfile(game);
+            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnSkillBtnClick");
+            var tree = Object.FindObjectOfType<TalentTreeDlg>();
+            // Tree 1 of the skill table: food (learned at level 1 of 2) and wood, which requires it.
+            const string Slots = "/UIManager/ui2DCamera/TalentTreeDlg(Clone)/slotsParent/";
+            Assert.Equal("1/2", game.Find(Slots + "Talent_slot_21101").GetComponent<TalentSlot>().panel.talentLevel.text);
+            Assert.Equal("0/2", game.Find(Slots + "Talent_slot_21102").GetComponent<TalentSlot>().panel.talentLevel.text);
+            Assert.EndsWith(": 2", tree.talentLeftPoint.text);
+
+            // The wood slot's tap opens its enhance dialog at level 0 to 1; a point goes to wood level 1.
+            Assert.True(game.Click(Slots + "Talent_slot_21102/icon"));
+            var enhance = Object.FindObjectOfType<TalentEnhanceDlg>();
+            Assert.True(enhance.lvluppart.activeSelf);
+            Assert.True(enhance.addPointBtn.GetComponent<UIButton>().isEnabled);
+            var spend = game.RunUntilReceived("Hero:activeSkill", () => Send(game, EngineLoop.PathOf(enhance.gameObject), "OnSpendPoint"));
+            Assert.Equal(21121, (int)spend["skill_list"][0]);
         }
         finally
         {

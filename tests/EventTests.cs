@@ -17,81 +17,9 @@ public class EventTests
         this.game = game;
     }
 
-    /// <summary>The prefab's part given the script the editor's prefab holds there (its blank placeholder
-    /// holds the field's own type); the field is pointed at it.</summary>
-    static T LayScript<T>(string prefab, string child) where T : Component
-    {
-        GameObject part = Resources.Load<GameObject>(prefab).transform.Find(child).gameObject;
-        foreach (Icon blank in part.GetComponents<Icon>().Where(c => !(c is T)))
-            Object.DestroyImmediate(blank);
-        return (T)Prefabs.Lay(prefab, child, typeof(T));
-    }
-
-    /// <summary>Labels the prefab's list holds in the editor, as many as its script reads.</summary>
-    static void LayLabels(string prefab, System.Collections.Generic.List<UILabel> list, int count)
-    {
-        Transform root = Resources.Load<GameObject>(prefab).transform;
-        for (int i = list.Count; i < count; i++)
-        {
-            var go = new GameObject("label" + i);
-            go.transform.parent = root;
-            list.Add(go.AddComponent<UILabel>());
-        }
-    }
-
-    /// <summary>Blank parts for the prefab part's array, as many as its script reads.</summary>
-    static void LayArray(Component owner, string field, int count)
-    {
-        System.Reflection.FieldInfo f = owner.GetType().GetField(field);
-        var array = (System.Array)f.GetValue(owner);
-        if (array.Length >= count) return;
-        System.Type type = f.FieldType.GetElementType();
-        array = System.Array.CreateInstance(type, count);
-        for (int i = 0; i < count; i++)
-        {
-            var go = new GameObject(field + i);
-            go.transform.parent = owner.transform;
-            array.SetValue(type == typeof(GameObject) ? (object)go : go.AddComponent(type), i);
-        }
-        f.SetValue(owner, array);
-    }
-
-    /// <summary>The textures the festival shop's panel holds in the editor.</summary>
-    static void LayPanel(ActivityFestivalShopPopup shop)
-    {
-        object panel = typeof(ActivityFestivalShopPopup).GetField("panel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shop);
-        foreach (string field in new[] { "costIcon", "TT_RefreshIcon" })
-            if (panel.GetType().GetField(field).GetValue(panel) == null)
-            {
-                var go = new GameObject(field);
-                go.transform.parent = shop.transform;
-                panel.GetType().GetField(field).SetValue(panel, go.AddComponent<UITexture>());
-            }
-    }
-
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
-        const string main = "Prefab/UI/Dialogs/Activity/ActivityMainDlg", detail = "Prefab/UI/Dialogs/Activity/ActivityDetailDlg";
-        Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().group.iconPrefab = LayScript<ActivityItemRenderer>(main, "group/iconPrefab");
-        LayPanel(Resources.Load<GameObject>(main).GetComponent<ActivityMainDlg>().festivalShop);
-        ActivityDetailDlg detailPrefab = Resources.Load<GameObject>(detail).GetComponent<ActivityDetailDlg>();
-        LayLabels(detail, detailPrefab.tabLabels, 6);
-        if (detailPrefab.transform.Find("Tab_0") == null)
-        {
-            // The rewards tab, on at the start.
-            var tab = new GameObject("Tab_0");
-            tab.transform.parent = detailPrefab.transform;
-            UIToggle toggle = tab.AddComponent<UIToggle>();
-            toggle.group = 5;
-            toggle.startsActive = true;
-        }
-        detailPrefab.stepReward.transform.parent = detailPrefab.tab1.transform;
-        detailPrefab.stepRequire.transform.parent = detailPrefab.tab1.transform;
-        detailPrefab.stageRank.transform.parent = detailPrefab.tab2.transform;
-        detailPrefab.totalRank.transform.parent = detailPrefab.tab3.transform;
-        TimeLimitActivityRankItem row = Resources.Load<GameObject>("Prefab/UI/Popups/Activity/TimeLimitActivityRankPopup").GetComponent<TimeLimitActivityRankPopup>().containerPrefab.itemPrefab;
-        LayArray(row, "bgs", 2);
         try
         {
             // What the event building does on a tap: the events' state asked again, the hub opened on the reply.
@@ -132,7 +60,6 @@ public class EventTests
     [Fact]
     public void AnAchievementDoneIsClaimedAndItsRowMovesOnToTheGroupsNextStar()
     {
-        LayArray(Resources.Load<GameObject>("Prefab/UI/Dialogs/Achievement/AchievementDlg").GetComponent<AchievementDlg>().itemPrefab.stars, "stars", 5);
         try
         {
             // The player's farmer achievement (two farms) is complete: its row offers the claim.
@@ -162,10 +89,6 @@ public class EventTests
     [Fact]
     public void TheCasinoWheelSpinsFreeOnceADayAndStopsOnTheSlotTheServerDrew()
     {
-        const string casino = "Prefab/UI/Dialogs/Casino/CasinoDlg";
-        CasinoDlg prefab = Resources.Load<GameObject>(casino).GetComponent<CasinoDlg>();
-        LayArray(prefab, "itemTextures", 8);
-        Prefabs.Lay(casino, "turntable", typeof(TweenRotation));
         try
         {
             CasinoDlg dlg = game.OpenDialog<CasinoDlg>("Casino/CasinoDlg");
@@ -189,7 +112,6 @@ public class EventTests
     [Fact]
     public void TheAnniversaryListsItsPackageSectionWhichShowsTheFreePropsTheTopUpsEarned()
     {
-        Prefabs.Lay("Prefab/UI/Dialogs/Anniversary/AnniversaryMainDlg", "_catalogItemPrefab", typeof(AnniversaryCatalog));
         try
         {
             // In the anniversary's time (its game configs) the package and tournament sections are listed; the
@@ -218,7 +140,6 @@ public class EventTests
     [Fact]
     public void AtTheAuctionTheLotsAreListedAndABidAboveTheLeadTakesIt()
     {
-        Prefabs.Lay("Prefab/UI/Dialogs/Auction/AuctionHallDlg", "itemAuctionPrefab", typeof(AuctionItemRenderer));
         try
         {
             // What the black market's auction button does: the lots asked for, the hall opened on the reply.
@@ -241,6 +162,101 @@ public class EventTests
             // The reply makes the player the leader at 1,100.
             Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,100"), 300));
             Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheJackpotPlaysOnceForGoldAndItsReelsRoll()
+    {
+        try
+        {
+            JackpotDlg dlg = game.OpenDialog<JackpotDlg>("Jackpot/JackpotDlg");
+            Assert.Equal("10", dlg.costGoldCount.text);
+            Assert.True(dlg.coinsBetButton.isEnabled);
+            var bet = PrefabParts.Send(game, dlg.gameObject, "OnCoinsBetBtnPressed", "jackpot:gamble");
+            Assert.Equal("gold", bet["gamble_type"].ToString());
+            // The reels roll to the server's draw; the bets wait meanwhile.
+            game.RunFrames(5);
+            Assert.False(dlg.coinsBetButton.isEnabled);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheTradingHallListsItsCatalog()
+    {
+        try
+        {
+            TradingHallDlg dlg = game.OpenDialog<TradingHallDlg>("TradingHall/TradingHallDlg");
+            game.RunFrames(2);
+            TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
+            Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void DailyActivesListTheDaysTasks()
+    {
+        try
+        {
+            // The tavern opens it (the city's); here the game's own link to the popup.
+            UI.UIManager.inst.OpenPopup("DailyActivy/DailyActiviesPopup", null);
+            game.RunFrames(3);
+            DailyActivesDlg dlg = Object.FindObjectOfType<DailyActivesDlg>();
+            Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
+            Assert.Equal("0", dlg.currentPoint.text);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheSignInShowsTheWeekAndTodaysRewardIsCollected()
+    {
+        try
+        {
+            UI.UIManager.inst.OpenPopup("Sign/SignPopup", null);
+            game.RunFrames(2);
+            SignPopup popup = Object.FindObjectOfType<SignPopup>();
+            Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, popup.m_Slots.Select(s => s.m_Day.text).ToArray());
+            // Not signed in today: today's slot is the first, and it can be collected.
+            Assert.True(popup.m_Slots[0].m_Today.activeSelf);
+            Assert.True(popup.m_Collect.isEnabled);
+            Assert.NotNull(PrefabParts.Send(game, popup.gameObject, "OnCollectButtonPressed", "Player:signIn"));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void SevenDaysListTheFirstDaysGoodsAndQuests()
+    {
+        try
+        {
+            // The HUD's seven days entry.
+            Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/SevenDaysHUD OnClickHandler", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            SevenDaysDlg dlg = Object.FindObjectOfType<SevenDaysDlg>();
+            Assert.Equal(0, dlg.daysBar.SelectedIndex);
+            // Day 1's two goods (the wood, one of five bought) and its two quests.
+            Assert.Equal(2, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Length);
+            Assert.Equal(2, dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Length);
+            Assert.Equal(4, DB.DBManager.inst.DB_SevenDays.GetSaleItemDataRemain(1, 4005, 5));
         }
         finally
         {

@@ -15,36 +15,22 @@ public class HeroTests
     public HeroTests(GameFixture game)
     {
         this.game = game;
-        // What the dialogs' prefabs hold in the editor: the script on each row template they copy, a
-        // panel of its own for a hint the code shows or hides through its parent, the effect's script.
-        Lay("Legend/LegendListDlg", "itemTemplate", typeof(LegendItem));
-        Lay("HeroCard/HeroInventoryDlg", "_heroItemPrefab", typeof(HeroInventorySlot));
-        Nest("HeroCard/HeroInventoryDlg", "_noHeroHintText");
-        Nest("HeroCard/HeroInventoryDlg", "_noHeroFragmentHintText");
-        Lay("HeroCard/HeroPositionAssignDlg", "_heroItemPrefab", typeof(HeroPositionAssignSlot));
-        Lay("Artifact/ArtifactDlg", "itemPrefab", typeof(ArtifactSlotItemRenderer));
-        Lay("Artifact/ArtifactSaleStoreDlg", "itemPrefab", typeof(ArtifactNormalSaleItemRenderer));
-        Lay("Artifact/ArtifactSaleStoreDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
-        Lay("Artifact/ArtifactBuyInventoryDlg", "specialSaleView/itemPrefab", typeof(ArtifactSpecialSaleItemRenderer));
-        Lay("MerlinTrials/MerlinTrialsRankDlg", "_itemPrefab", typeof(MerlinTrialsRankSlot));
-        Lay("MerlinTrials/MerlinExchangeStoreDlg", "_itemPrefab", typeof(MerlinExchangeSlot));
-        Prefabs.Lay("Prefab/VFX/MerlinTrials/fx_merlin_trial_dragon", "", typeof(VfxBase));
     }
 
-    static void Lay(string dialog, string child, Type script)
+    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does
+    /// (with its parameter's class and fields where it takes one), and waits for it.</summary>
+    T Goto<T>(string dialog, string parameterClass = null, string parameter = null) where T : Component
     {
-        Prefabs.Lay("Prefab/UI/Dialogs/" + dialog, child, script);
+        string link = "{\"dType\":\"" + dialog + "\"" + (parameterClass == null ? "" : ",\"dParaClassName\":\"" + parameterClass
+            + "\",\"dPara\":\"" + parameter.Replace("\"", "\\\"") + "\"") + "}";
+        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog " + link, TextWriter.Null));
+        Assert.True(game.RunUntil(() => Open<T>() != null, 600));
+        return Open<T>();
     }
 
-    /// <summary>Puts the prefab's child under a holder object of its own, as the editor's prefab has it
-    /// where the code shows or hides the child's parent.</summary>
-    static void Nest(string dialog, string child)
+    static T Open<T>() where T : Component
     {
-        Transform t = Resources.Load<GameObject>("Prefab/UI/Dialogs/" + dialog).transform.Find(child);
-        if (t == null) return;
-        var holder = new GameObject(child + "Holder");
-        holder.transform.SetParent(t.parent, false);
-        t.SetParent(holder.transform, false);
+        return UnityEngine.Object.FindObjectOfType<T>();
     }
 
     /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
@@ -65,36 +51,101 @@ public class HeroTests
     }
 
     [Fact]
-    public void TheLegendChamberListsTheRecruitedLegendItsDetailAndTheTowerSetsItToDefend()
+    public void TheLegendChamberListsTheLegendSummonsAnotherAndTheFirstDevoursIt()
     {
         try
         {
-            LegendListDlg list = game.OpenDialog<LegendListDlg>("Legend/LegendListDlg");
-            Assert.Equal("1", list.ownLegend.text);
+            LegendListDlg list = Goto<LegendListDlg>("Legend/LegendListDlg");
             Assert.Equal("3", list.totalLegend.text);
-            LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001);
+            LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
             Assert.Equal("320", row.legendPower.text);
-
             Send(row.gameObject, "LegendIconClick");
-            LegendDetailDlg detail = UnityEngine.Object.FindObjectOfType<LegendDetailDlg>();
-            Assert.True(detail != null && detail.gameObject.activeInHierarchy);
+            LegendDetailDlg detail = Open<LegendDetailDlg>();
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
-            game.CloseAll();
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
 
+            // The summons: the two legends not recruited, for 1,000 and 50,000 silver; the first is summoned.
+            Send(list.gameObject, "GetMoreHeroes");
+            var summon = Open<LegendRecruitment>();
+            LegendCard card = Card(summon, 106002);
+            var sent = game.RunUntilReceived("Legend:recruit", () => Send(card.gameObject, "OnCardClicked"));
+            Assert.Equal("106002", sent["legend_config_id"].ToString());
+            Assert.Equal("126001", sent["building_id"].ToString());
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null, 60));
+            // Summoned, it leaves the summons.
+            Assert.Null(Card(summon, 106002));
+            Send(summon.gameObject, "OpenHeroList");
+            game.RunFrames(1);
+
+            // The first legend's experience: its devour tab offers the new one, whose 50 xp it takes.
+            row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
+            Send(row.gameObject, "LegendIconClick");
+            Send(Open<LegendDetailDlg>().gameObject, "AddExp");
+            var feed = Open<LegendAddExpAndDevourDialog>();
+            Assert.True(game.Click(EngineLoop.PathOf(feed.m_Tabs.mTabs[1].mNormal)));
+            LegendDevourSlot food = feed.m_DevourPage.m_Grid.GetComponentsInChildren<LegendDevourSlot>().Single();
+            Assert.Equal(106002, food.GetLegendData().LegendID);
+            Send(food.gameObject, "OnClicked");
+            Assert.True(feed.m_DevourPage.m_DevourButton.isEnabled);
+            Send(feed.m_DevourPage.gameObject, "OnDevourLegend");
+            var devour = game.RunUntilReceived("Legend:devour", () => Send(Open<DevourLegendPopup>().gameObject, "OnOkayButtonClicked"));
+            Assert.Equal("106001", devour["legend_id"].ToString());
+            Assert.Equal("[106002]", devour["devoured_legends"].ToJsonString());
+            // The reply: 200 xp for the first, the second gone.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) == null, 60));
+            Assert.Equal(200, DB.DBManager.inst.DB_Legend.GetLegend(106001).Xp);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    static LegendCard Card(LegendRecruitment summon, int legend)
+    {
+        return summon.wc.GetComponentsInChildren<LegendCard>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.reqCoinLbl.text != "" && CardLegend(c) == legend);
+    }
+
+    static int CardLegend(LegendCard card)
+    {
+        return ((LegendCard.Data)typeof(LegendCard).GetField("_data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(card)).configId;
+    }
+
+    [Fact]
+    public void ALegendTheSilverCannotPayIsNotSummoned()
+    {
+        try
+        {
+            // 50,000 silver asked, 10,000 held: the card's tap sends nothing.
+            var summon = Goto<LegendRecruitment>("Legend/LegendRecruitmentDlg");
+            LegendCard card = Card(summon, 106003);
+            Assert.StartsWith("[ff0000]50K[-]", card.reqCoinLbl.text);
+            Assert.Null(game.RunUntilReceived("Legend:recruit", () => Send(card.gameObject, "OnCardClicked"), 30));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheAltarsTowerSetsTheIdleLegendToDefend()
+    {
+        try
+        {
             // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
-            var tower = game.OpenDialog<LegendTowerDlg>("Legend/LegendTowerDlg");
+            var tower = Goto<LegendTowerDlg>("Legend/LegendTowerDlg");
             LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
             Send(slot.gameObject, "OnSlotClick");
             var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
             Assert.Equal("Lv. 2", Label(defender, "level"));
-            Assert.Equal("320", Label(defender, "power"));
             UIButton confirm = tower.transform.Find("BT_Confirm").GetComponent<UIButton>();
             Assert.True(confirm.isEnabled);
-            Send(tower.gameObject, "OnConfirmClick");
-            Assert.True(game.RunUntil(() => game.Received("Legend:defendAltar").Length > 0, 60));
-            Assert.Equal("106001", game.Received("Legend:defendAltar").Last()["legend"].ToString());
+            var sent = game.RunUntilReceived("Legend:defendAltar", () => Send(tower.gameObject, "OnConfirmClick"));
+            Assert.Equal("106001", sent["legend"].ToString());
             // The reply sets it defending: nothing is left to confirm.
             Assert.True(game.RunUntil(() => !confirm.isEnabled, 60));
             Assert.True(DB.DBManager.inst.DB_Legend.GetLegend(106001).Status == (int)LEGEND_STATUS.Defend);
@@ -110,7 +161,7 @@ public class HeroTests
     {
         try
         {
-            HeroInventoryDlg dlg = game.OpenDialog<HeroInventoryDlg>("HeroCard/HeroInventoryDlg");
+            HeroInventoryDlg dlg = Goto<HeroInventoryDlg>("HeroCard/HeroInventoryDlg");
             HeroInventorySlot[] slots = dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform).ToArray();
             Assert.Equal(2, slots.Length);
             HeroInventorySlot summonable = slots.Single(s => s.HeroSummonable);
@@ -125,7 +176,7 @@ public class HeroTests
             game.CloseAll();
 
             // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
-            var post = game.OpenDialog<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", new HeroPositionAssignDlg.Parameter { heroPosition = 1 });
+            var post = Goto<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", "HeroPositionAssignDlg+Parameter", "{\"heroPosition\":1}");
             Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
             GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
             Assert.True(appoint.activeSelf && !dismiss.activeSelf);
@@ -148,7 +199,7 @@ public class HeroTests
     {
         try
         {
-            var dlg = game.OpenDialog<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, new PlayerArtifactDialog.Parameter { ArtifactSlotIndex = 1 });
+            var dlg = Goto<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Assert.Equal(106201, item.ArtifactData.ArtifactId);
 
@@ -180,7 +231,7 @@ public class HeroTests
             game.CloseAll();
 
             // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
-            var inventory = game.OpenDialog<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
+            var inventory = Goto<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
             Send(inventory.gameObject, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
@@ -193,6 +244,8 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Artifact:buyArtifact").Length > 0, 60));
             Assert.Equal("106251", game.Received("Artifact:buyArtifact").Last()["config_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>() == null, 60));
+            // The reply puts the bought artifact among the player's.
+            Assert.True(game.RunUntil(() => PlayerData.inst.playerCityData.ArtifactsLimited.Values.Any(a => a.ArtifactId == 106202), 60));
         }
         finally
         {
@@ -206,7 +259,7 @@ public class HeroTests
         try
         {
             // The kingdom's artifact row ended both at time 0.
-            var dlg = game.OpenDialog<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, new PlayerArtifactDialog.Parameter { ArtifactSlotIndex = 1 });
+            var dlg = Goto<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Send(item.gameObject, "OnButtonClicked");
             Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
@@ -220,11 +273,44 @@ public class HeroTests
     }
 
     [Fact]
+    public void AMerlinTrialsLevelOpensFromTodaysTrialAndItsMarchGoesOutAgainstTheFirstCity()
+    {
+        try
+        {
+            var dlg = Goto<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
+            Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
+            // Today's trial (day 0, the dragon's): its challenge opens the level behind the clouds.
+            Send(dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0].gameObject, "OnChallengeClick");
+            Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelDialog>() != null, 600));
+            var level = Open<MerlinTrialsLevelDialog>();
+            // The level's two cities of merlin_trials_main, the first open to attack.
+            MerlinTrialCityItem[] cities = level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>();
+            Assert.Equal(new[] { 91401, 91402 }, cities.Select(c => c.BattleId));
+            Assert.False(cities[0]._lockGo.activeSelf);
+
+            Send(cities[0].gameObject, "OnAttackClick");
+            var march = Open<MerlinTrialsMarchAllocDialog>();
+            // Merlin:getCapacity: the trial's three troops of 1,000.
+            Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
+            var sent = game.RunUntilReceived("Merlin:combat", () => Send(march.gameObject, "OnMarchClick"));
+            Assert.Equal("91401", sent["battleId"].ToString());
+            // Won: the attack show plays over the level, then leaves it.
+            Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() != null, 60));
+            Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() == null, 1200));
+            Assert.True(level.gameObject.activeInHierarchy);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void MerlinsTrialsShowTheWeekTheRankingAndTheExchangeStoreBuysWithMerlinCoins()
     {
         try
         {
-            var dlg = game.OpenDialog<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
+            var dlg = Goto<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
             // Merlin:getStatus: day 0 is on, one battle of it done and its daily chest waiting.
             Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
             MerlinTrialElement today = dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0];

@@ -23,16 +23,25 @@ public class ShopTests
         Assert.Equal(1f, Time.timeScale);
     }
 
+    const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
+
+    /// <summary>Calls what the HUD's button at the path calls, as the loop's `send` does, and runs a frame.</summary>
+    void Press(string path, string method)
+    {
+        Assert.Null(EngineLoop.Execute("send " + Hud + path + " " + method, System.IO.TextWriter.Null));
+        game.RunFrames(2);
+    }
+
     [Fact]
     public void VipShowsThePointsToTheNextLevelAndUsesAVipPointItem()
     {
         try
         {
-            PrefabParts.Script<VIPLevelUIEntry>("Prefab/UI/Dialogs/VIP/VIPDlg", "vipLevelTemplate");
-            PrefabParts.Script<VIPStatEntry>("Prefab/UI/Dialogs/VIP/VIPDlg", "statBonusTemplate");
             var vip = game.OpenDialog<VIPDlg>("VIP/VIPDlg");
             Assert.Equal("0 / 100", vip.xpProgressLabel.text);
             Assert.Equal("1", vip.streakCount.text);
+            // Its levels, one row a level from the player's (0) up.
+            Assert.Equal(ConfigManager.inst.DB_VIP_Level.levelDatas.Count + 1, vip.vipLevelTable.GetComponentsInChildren<VIPLevelUIEntry>().Length);
 
             var points = game.OpenDialog<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
             game.RunFrames(2);
@@ -65,49 +74,31 @@ public class ShopTests
         }
     }
 
-    const string ItemStore = "Prefab/UI/Dialogs/ItemStore/ItemStoreDlg";
-
-    /// <summary>The store's prefab: the dialog with its two tabs, the shop's and the bag's.</summary>
-    static void LayItemStore()
-    {
-        var store = PrefabParts.Script<ItemStoreAndShopDlg>(ItemStore);
-        // The reward fly-in that buying and composing start, and the scroll view's clipping panel.
-        PrefabParts.Script<UIPanel>(ItemStore, "itemStore/scrollView");
-        PrefabParts.Array(ItemStore, store.buttonBar, "buttons", 4);
-        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "bgs", 4);
-        PrefabParts.Array(ItemStore, store.itemStore.groupPrefab, "itemRenderers", 4);
-        PrefabParts.Array(ItemStore, store.itemStore.buttonBar, "buttons", 12);
-        PrefabParts.Array(ItemStore, store.shop.buttonBar, "buttons", 12);
-        PrefabParts.Array(ItemStore, store.shop, "scrollViews", 6);
-        PrefabParts.Array(ItemStore, store.shop, "contents", 6);
-        PrefabParts.Array(ItemStore, store.shop.groupPrefab, "renderers", 2);
-        foreach (ShopItemRenderer renderer in store.shop.groupPrefab.renderers)
-            PrefabParts.Array(ItemStore, renderer, "labels", 2);
-        if (store.shop.groupPrefab.GetComponent<UIDragScrollView>() == null)
-            store.shop.groupPrefab.gameObject.AddComponent<UIDragScrollView>().scrollView = store.shop.group.GetComponentInParent<UIScrollView>();
-    }
-
     [Fact]
-    public void TheBagListsTheItemsHeldUsesOneAndComposesAnother()
+    public void TheBagListsTheItemsHeldUsesTwoOfOneAndComposesAnother()
     {
         try
         {
-            LayItemStore();
             var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
-            ItemRenderer steel = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102003);
-            PrefabParts.Send(game, steel.gameObject, "OnItemClickHandler", null);
-            var group = steel.GetComponentInParent<ItemGroupRenderer>();
+            ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
+            PrefabParts.Send(game, food.gameObject, "OnItemClickHandler", null);
+            var group = food.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.detailContent.activeSelf);
             Assert.True(group.useBt.gameObject.activeSelf);
-            // Three held: the count to use is asked first.
+            // Five 1K food held: the count to use is asked first; the player clears it and types two.
             PrefabParts.Send(game, group.gameObject, "OnUseItem", null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            Assert.Equal("/3", popup.maxCountLabel.text);
+            Assert.Equal("/5", popup.maxCountLabel.text);
+            popup.inputCountLabel.value = "";
+            Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(popup.inputCountLabel.gameObject) + " 2", System.IO.TextWriter.Null));
+            PrefabParts.Send(game, popup.gameObject, "OnTextInputCommit", null);
             var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
-            Assert.Equal(102003, (int)used["item_id"]);
-            Assert.Equal(1, (int)used["amount"]);
+            Assert.Equal(4004, (int)used["item_id"]);
+            Assert.Equal(2, (int)used["amount"]);
             game.RunFrames(2);
+            // The server's reply carries the count left, three.
+            Assert.Equal(3, DB.DBManager.inst.DB_Item.GetQuantity(4004));
 
             // Ten chips make two of what five compose.
             ItemRenderer chip = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102005);
@@ -129,11 +120,21 @@ public class ShopTests
     }
 
     [Fact]
+    public void AnItemNotHeldIsNotUsed()
+    {
+        // The client refuses it itself: no request goes out.
+        Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(102002));
+        int before = game.Received("Item:useConsumableItem").Length;
+        ItemBag.Instance.UseItem(102002, 1, null, null);
+        game.RunFrames(5);
+        Assert.Equal(before, game.Received("Item:useConsumableItem").Length);
+    }
+
+    [Fact]
     public void TheItemStoresSellForGoldAndForRunes()
     {
         try
         {
-            LayItemStore();
             var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             // The shop's tab, as its button calls the bar.
             store.buttonBar.OnClickHandler(store.buttonBar.buttons[2]);
@@ -151,7 +152,6 @@ public class ShopTests
             BackToCity(game);
 
             // The magic store loads its goods on its next second: two 10K food for three of the five runes held.
-            PrefabParts.Script<MagicStoreDlg>("Prefab/UI/Dialogs/MagicStoreDialog");
             MagicStoreDlg magic = null;
             Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods", () => magic = game.OpenDialog<MagicStoreDlg>("MagicStoreDialog")));
             MagicStoreItemSlot slot = null;
@@ -183,13 +183,11 @@ public class ShopTests
     [Fact]
     public void TheInAppStoreOffersGoldAndAnUnpaidPurchaseGivesNone()
     {
-        const string store = "Prefab/UI/Dialogs/IAP/IAPStoreDialog";
-        PrefabParts.Script<IAPStoreGoldRenderer>(store, "m_GoldPrefab");
-        PrefabParts.Script<IAPStorePackageRenderer>(store, "m_PackagePrefab");
         try
         {
-            var iap = game.OpenDialog<IAPStoreDialog>(UI.UIManager.DialogType.IAPStoreDialog);
-            game.RunFrames(2);
+            // The HUD's gold.
+            Press("", "OnRunesClicked");
+            var iap = UnityEngine.Object.FindObjectOfType<IAPStoreDialog>();
             Assert.Equal("1,000", iap.m_GoldCount.text);
             var gold = iap.m_Table.GetComponentsInChildren<IAPStoreGoldRenderer>().Single(r => r.GoldInfo.id == "gold_pack_1");
             Assert.Equal("500", gold.m_Quantity.text);
@@ -209,8 +207,7 @@ public class ShopTests
             Assert.Equal("50%", package.m_Panel.m_Discount.text);
             Assert.Equal("$9.99", package.m_Panel.m_Price2.text);
             BackToCity(game);
-            Utils.ShowRecommendIAPPackagePopupByPolicy();
-            game.RunFrames(2);
+            Press("/entries/IAPHUD", "OnIAPStoreClicked");
             var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
             Assert.Equal("$9.99", recommended.m_Panel.m_Price2.text);
             var order = PrefabParts.Send(game, recommended.m_Panel.gameObject, "OnBuy", "player:validateAndCreateOrder");
@@ -222,10 +219,6 @@ public class ShopTests
             BackToCity(game);
 
             // The month card held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
-            const string card = "Prefab/UI/Popups/MonthCardPopup";
-            PrefabParts.Array(card, PrefabParts.Script<MonthCardPopup>(card), "mcitems", 2);
-            foreach (MonthCardItem item in PrefabParts.Script<MonthCardPopup>(card).mcitems)
-                if (item.GetComponent<Icon>() == null) PrefabParts.Array(card, item.gameObject.AddComponent<Icon>(), "labels", 2);
             Utils.ShowMonthCardPopup();
             game.RunFrames(1);
             var month = UnityEngine.Object.FindObjectOfType<MonthCardPopup>();
@@ -237,17 +230,19 @@ public class ShopTests
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
-            const string rebate = "Prefab/UI/Popups/IAP/LimitedTimeRebatePopup";
-            PrefabParts.Script<IapRebatePopup>(rebate);
-            PrefabParts.Script<IapRebateRewardItemRenderer>(rebate, "itemPrefab");
-            UI.UIManager.inst.OpenPopup("IAP/LimitedTimeRebatePopup", null);
-            game.RunFrames(1);
+            Press("/entries/IapRebateHUD", "OnIapRebateBtnPressed");
             var rebates = UnityEngine.Object.FindObjectOfType<IapRebatePopup>();
             Assert.Equal("120/500", rebates.progressDetail.text);
             Assert.Equal(0.24f, rebates.progressBar.value, 3);
             Assert.Equal("3", rebates.table.GetComponentsInChildren<IapRebateRewardItemRenderer>().Single().itemCount.text);
             PrefabParts.Send(game, rebates.gameObject, "OnRechargeBtnPressed", null);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
+            BackToCity(game);
+
+            // The daily recharge, shown on the HUD while its offers are not all bought: its popup asks for them.
+            Assert.True(game.Find(Hud + "/entries/IAPDailyRechargeHUD/m_RootNode") != null);
+            Assert.NotNull(game.RunUntilReceived("DailyPackage:getDailyPackages", () => Press("/entries/IAPDailyRechargeHUD", "OnIAPDailyRechargeBtnPressed")));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPDailyRechargePopup>());
         }
         finally
         {

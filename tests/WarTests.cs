@@ -16,6 +16,15 @@ public class WarTests
         this.game = game;
     }
 
+    const string City = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/";
+
+    /// <summary>Taps the round button of the building's touch circle that shows the sprite.</summary>
+    bool ClickCircle(string building, string sprite)
+    {
+        string line = game.Screen(City + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
+        return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
+    }
+
     /// <summary>What the server pushes to the player: tables of rows, and what it deletes.</summary>
     static void Push(Hashtable data)
     {
@@ -29,10 +38,6 @@ public class WarTests
     [Fact]
     public void TheWatchtowerListsAnIncomingAttackWithItsOwnerAndAsksForItsDetail()
     {
-        const string dialog = "Prefab/UI/Dialogs/Watchtower/WatchtowerMarchesDialog";
-        WarSocialParts.Lay(dialog, "m_MarchListPanel", typeof(WatchtowerMarchListPanel));
-        WarSocialParts.Lay(dialog, "m_MarchListPanel/m_Renderer", typeof(WatchtowerMarchesItemRenderer));
-        WarSocialParts.Lay("Prefab/UI/Popups/WatchTowerDetailPopup", "container", typeof(UITable));
         int now = NetServerTime.inst.ServerTimestamp;
         Push(new Hashtable {
             { "march", new ArrayList { new Hashtable {
@@ -49,7 +54,13 @@ public class WarTests
             Assert.True(WatchtowerUtilities.IsAlive());
             WatchtowerMarchesDialog dlg = null;
             // The owners are asked for by uid; the reply's user row names the attacker.
-            var owners = game.RunUntilReceived("PVP:getIncomingMarchOwnerDefaultInfo", () => dlg = game.OpenDialog<WatchtowerMarchesDialog>("Watchtower/WatchtowerMarchesDialog"));
+            // The watchtower's circle opens the marches towards the city.
+            var owners = game.RunUntilReceived("PVP:getIncomingMarchOwnerDefaultInfo", () =>
+            {
+                Assert.True(game.Click(City + "watchtower"));
+                Assert.True(ClickCircle("watchtower", "icon_watchtower"));
+                dlg = Object.FindObjectOfType<WatchtowerMarchesDialog>();
+            });
             Assert.Equal(104201, (long)owners["uids"][0]);
             var panel = dlg.m_MarchListPanel.GetComponent<WatchtowerMarchListPanel>();
             Assert.True(game.RunUntil(() => panel.m_ListPanel.GetComponentsInChildren<WatchtowerMarchesItemRenderer>().Any(r => r.ownerNameLable.text != ""), 100));
@@ -74,12 +85,15 @@ public class WarTests
     [Fact]
     public void TheHallOfKingShowsTheKingdomItsKingAndHisMessage()
     {
-        const string dialog = "Prefab/UI/Dialogs/HallOfKing/HallOfKingDlg";
-        WarSocialParts.Lay(dialog, "_inputMessage", typeof(BoxCollider));
         try
         {
             HallOfKingDlg dlg = null;
-            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData", () => dlg = game.OpenDialog<HallOfKingDlg>("HallOfKing/HallOfKingDlg")));
+            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData", () =>
+            {
+                Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"HallOfKing/HallOfKingDlg\"}", System.IO.TextWriter.Null));
+                game.RunFrames(1);
+                dlg = Object.FindObjectOfType<HallOfKingDlg>();
+            }));
             Assert.True(game.RunUntil(() => dlg.GetComponentsInChildren<UILabel>().Any(l => l.text == "Highlands"), 100));
             var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name, l => l.text);
             Assert.Equal("Highlands", labels["_labelKingdomName"]);
@@ -101,10 +115,6 @@ public class WarTests
     [Fact]
     public void ThePitShowsItsScoreAndSignsThePlayerUpForTheNextRound()
     {
-        const string dialog = "Prefab/UI/Dialogs/Pit/PitExploreDetailsDlg";
-        WarSocialParts.Nest(dialog, "_labelBottomStatus", "statusRow");
-        WarSocialParts.Nest(dialog, "_buttonLabelPitSignUp", "signUpButton");
-        WarSocialParts.Lay(dialog, "signUpButton", typeof(UIButton));
         try
         {
             Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
@@ -129,6 +139,60 @@ public class WarTests
         finally
         {
             WarSocialParts.Done(game);
+        }
+    }
+
+    /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
+    void TapTileOnTheMap(int x, int y)
+    {
+        Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+        Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+            && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
+        UI.UIManager.inst.CloseAllPopup();
+        PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
+        game.RunFrames(3);
+        Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
+        game.RunFrames(2);
+    }
+
+    const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
+
+    /// <summary>Back from the map to the city, no dialog open.</summary>
+    void BackToCity()
+    {
+        game.CloseAll();
+        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+            EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null);
+        Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
+    }
+
+    [Fact]
+    public void AMonstersKingdomBossAndWorldBossDialogsOpenFromTheirTiles()
+    {
+        try
+        {
+            TapTileOnTheMap(102, 98);
+            // The goblin of level 1: the power it asks for and the stamina it costs.
+            var monster = Object.FindObjectOfType<PVEMonsterDetailDialog>();
+            Assert.True(monster.gameObject.activeInHierarchy);
+            Assert.Equal("1000", monster.power.text);
+            Assert.Equal("5", monster.spirit.text);
+            game.CloseAll();
+            // The kingdom boss keeps 80,000 of its 100,000 troops.
+            TapTileOnTheMap(102, 96);
+            var kingdomBoss = Object.FindObjectOfType<KingdomBossDetailDlg>();
+            Assert.True(kingdomBoss.gameObject.activeInHierarchy);
+            Assert.True(game.RunUntil(() => kingdomBoss.progressDesc.text != "", 100));   // with the attacks of the day, asked as it opens
+            Assert.Equal("80.00%", kingdomBoss.progressDesc.text);
+            game.CloseAll();
+            TapTileOnTheMap(96, 98);
+            var worldBoss = Object.FindObjectOfType<WorldBossDetaillDlg>();
+            Assert.True(worldBoss.gameObject.activeInHierarchy);
+            Assert.Equal("10", worldBoss.spirit.text);
+        }
+        finally
+        {
+            BackToCity();
         }
     }
 
