@@ -411,13 +411,13 @@ public class AllianceTests
             Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
             Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
                 && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
-            ViewTile(102, 96);
+            ViewTile(99, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceFortressDetailDlg"));
             ViewTile(103, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
-            ViewTile(96, 98);
+            ViewTile(101, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingGatherDetailDlg"));
         }
         finally

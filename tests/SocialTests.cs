@@ -1,6 +1,6 @@
-// Jobs 32-34, social: the realm chat (a line sent, another player's received through the messaging
-// service), a mail written to a player, and the leaderboards, from their dialogs as the player opens
-// them, against the server stand-in.
+// Jobs 32-34, social: the realm chat from the HUD's mini chat (a line sent, another player's received
+// through the messaging service, an empty line not sent, the megaphone), a mail written to two players,
+// and the leaderboards, as the player reaches them, against the server stand-in.
 using System;
 using System.IO;
 using System.Linq;
@@ -171,41 +171,11 @@ public class SocialTests
 }
 
 /// <summary>
-/// What the tests of this part share: the parts of the prefabs their dialogs hold in the editor that
-/// the blank placeholders lack, typing and handler calls as the loop's commands do them, and the
+/// What the tests of this part share: typing and handler calls as the loop's commands do them, and the
 /// clean-up back to the city.
 /// </summary>
 static class WarSocialParts
 {
-    /// <summary>Gives the object at that path in the prefab (made if missing) the component.</summary>
-    public static Component Lay(string prefab, string path, Type component)
-    {
-        Transform at = Resources.Load<GameObject>(prefab).transform;
-        if (path.Length > 0)
-            foreach (string name in path.Split('/'))
-            {
-                Transform child = at.Find(name);
-                if (child == null)
-                {
-                    child = new GameObject(name).transform;
-                    child.SetParent(at, false);
-                }
-                at = child;
-            }
-        return Prefabs.Lay(prefab, path, component);
-    }
-
-    /// <summary>Puts the prefab's child under a new child of that name, where the editor's prefab nests it.</summary>
-    public static void Nest(string prefab, string child, string parent)
-    {
-        Transform root = Resources.Load<GameObject>(prefab).transform;
-        Transform c = root.Find(child);
-        if (c == null) return;
-        var p = new GameObject(parent).transform;
-        p.SetParent(root, false);
-        c.SetParent(p, false);
-    }
-
     public static bool Type(GameObject input, string text)
     {
         return EngineLoop.Execute("type " + EngineLoop.PathOf(input) + " " + text, TextWriter.Null) == null;
