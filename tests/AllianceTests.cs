@@ -274,30 +274,6 @@ public class AllianceTests
     }
 
     [Fact]
-    public void TheWarehouseDetailsWeighEachMembersStoredResources()
-    {
-        try
-        {
-            JoinIronWolves();
-            // The map's warehouse menu opens its details for the building's config row.
-            var warehouse = game.OpenDialog<AllianceWarehouseDetailDlg>("Alliance/AllianceWarehouseDetailDlg",
-                new AllianceWarehouseDetailDlg.Parameter { warehouesConfigId = 105601 });
-            // A unit weighs its resource's load (food 1, wood 1, ore 4, silver 10): 1,500 for the
-            // player's food and wood, 600 for WolfKing's ore and silver.
-            Assert.Equal("2.1K", warehouse.m_totalStoredWeightLabel.text);
-            Assert.Equal("2", warehouse.m_totalStoredPeopleLabel.text);
-            var slots = warehouse.m_slotContainer.m_resourceTable.GetComponentsInChildren<AllianceStorageSlotItem>();
-            Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
-            // Only R4 and R5 may demolish it; the player is R1.
-            Assert.False(warehouse.m_demolishButton.isEnabled);
-        }
-        finally
-        {
-            LeaveAndCloseAll();
-        }
-    }
-
-    [Fact]
     public void TheTradeDialogListsTheMembersRequestsAndSendsThePlayersOwn()
     {
         try
@@ -419,6 +395,18 @@ public class AllianceTests
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
             ViewTile(101, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingGatherDetailDlg"));
+
+            // The storehouse's details weigh each member's stored resources by their load (food 1,
+            // wood 1, ore 4, silver 10): 1,500 for the player's food and wood, 600 for WolfKing's ore
+            // and silver.
+            ViewTile(98, 98);
+            var warehouse = UI.UIManager.inst.GetDlg<AllianceWarehouseDetailDlg>("Alliance/AllianceWarehouseDetailDlg");
+            Assert.Equal("2.1K", warehouse.m_totalStoredWeightLabel.text);
+            Assert.Equal("2", warehouse.m_totalStoredPeopleLabel.text);
+            var slots = warehouse.m_slotContainer.m_resourceTable.GetComponentsInChildren<AllianceStorageSlotItem>();
+            Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
+            // Only R4 and R5 may demolish it; the player is R1.
+            Assert.False(warehouse.m_demolishButton.isEnabled);
         }
         finally
         {
