@@ -64,30 +64,33 @@ public class OtherTests
     }
 
     [Fact]
-    public void ATutorialStepTalksBlocksTheCityAndRecordsItsPipelineFinishedWhenTapped()
+    public void TheBeginnerTutorialTalksBlocksTheCityAndRecordsEachStepAsThePlayerTapsThrough()
     {
         TutorialManager tutorial = TutorialManager.Instance;
         UICamera hudCamera = UI.UIManager.inst.ui2DCamera.GetComponent<UICamera>();
         int hudMask = hudCamera.eventReceiverMask;
         try
         {
-            // The source's own pipeline "test" has one step, "testi", an NPC talk (mode 0).
-            tutorial.DataQueue = new List<TutorialData> { new TutorialData { name = "testi", mode = 0, npcText = "tutorial_talk" } };
-            tutorial.Startup();
+            // A building's finish goes on with the beginner pipeline (this variant's "testb_beginner")
+            // where the player left it: from its first step on a new device.
+            NewTutorial.Instance.CheckTrigger(CitadelSystem.inst.GetBuildControllerFromBuildingID(30004));
             game.RunFrames(2);
             Assert.True(tutorial.IsRunning);
-            TutorialDialog dialog = tutorial.TutorialDialogObj;
-            Assert.True(dialog.npcGroup.activeInHierarchy);
-            Assert.False(dialog.clickGroup.activeSelf);
+            Assert.Equal("Tutorial_beginner.1", tutorial.DataQueue[0].name);
+            Assert.True(tutorial.TutorialDialogObj.npcGroup.activeInHierarchy);
             Assert.Equal(0, (int)hudCamera.eventReceiverMask);
 
-            int sent = game.Received("Player:setTutorial").Length;
-            dialog.OnNPCGroupClicked();
+            // The player taps each talk away; each step's end is recorded, the last as finished.
+            const string Talk = "/UIManager/ui2DOverlayCamera/TutorialB(Clone)/npcGroup";
+            foreach (string next in new[] { "Tutorial_beginner.2", "Tutorial_beginner.3", "finished" })
+            {
+                var sent = game.RunUntilReceived("Player:setTutorial", () => Assert.True(game.Click(Talk)));
+                Assert.Equal("{\"testb_beginner\":\"" + next + "\"}", (string)sent["tutorial"]);
+                game.RunFrames(30);
+            }
             Assert.True(game.RunUntil(() => !tutorial.IsRunning, 300));
-            Assert.True(game.RunUntil(() => game.Received("Player:setTutorial").Length > sent, 300));
-            Assert.Equal("{\"test\":\"finished\"}", (string)game.Received("Player:setTutorial")[sent]["tutorial"]);
             Assert.Equal(hudMask, (int)hudCamera.eventReceiverMask);
-            Assert.Null(tutorial.TutorialDialogObj);
+            Assert.True(tutorial.CheckTutorialIsFinish());
         }
         finally
         {
