@@ -60,15 +60,14 @@ public class AccountTests
             Assert.Equal(new[] { "en", "zh-CN" }, rows.Select(r => r.m_Locale).ToArray());
             Assert.True(rows[0].GetComponent<UIToggle>().value);
 
-            Send(game, Settings, "OnTermsOfService");
-            game.RunFrames(1);
+            Assert.True(game.Click(Settings + "/buttonsGrid/term_of_services"));
             Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
             Assert.False(settings.gameObject.activeSelf);
             UI.UIManager.inst.BackToPreDlg();
             game.RunFrames(2);
 
             // The settings tab: the player turns the equipment display off; the server takes setting 1 = 0.
-            Send(game, Settings, "OnViewSettingHandler");
+            Assert.True(game.Click(Settings + "/buttonsGrid/settings"));
             Assert.True(settings.tabSettingContent.activeInHierarchy);
             Assert.True(settings.equipmentOn.value);
             var sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/equipmentOn")));
@@ -90,7 +89,7 @@ public class AccountTests
             // Log out: the game restarts (NetWorkDetector.RestartGame loads the start scene again), its
             // objects are laid again, and the new start signs in and reaches the city.
             int inits = game.Received("call init").Length;
-            Send(game, Settings, "OnLogout");
+            Assert.True(game.Click(Settings + "/buttonsGrid/logout"));
             Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
             Assert.Null(Object.FindObjectOfType<SettingDlg>());
             Assert.Equal("Player10001", PlayerData.inst.userData.userName);

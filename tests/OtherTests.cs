@@ -42,12 +42,11 @@ public class OtherTests
         bool before = SettingManager.Instance.IsPrioritySelectionOff;
         try
         {
-            SettingDlg settings = AccountTests.OpenSettings(game);
-            settings.OnViewSettingHandler();
+            AccountTests.OpenSettings(game);
+            Assert.True(game.Click(AccountTests.Settings + "/buttonsGrid/settings"));
             // The toast rests hidden (a shown one keeps any other out): the settings change shows it.
-            settings.prioritySelectionOff.value = !before;
-            settings.OnPrioritySelection();
-            game.RunFrames(2);
+            Assert.True(game.Click(AccountTests.Settings + "/prioritySelectionOff"));
+            game.RunFrames(1);
             Toast toast = UI.UIManager.inst.toast;
             Assert.True(toast.gameObject.activeInHierarchy && toast.background.gameObject.activeSelf);
             Assert.Equal(!before, SettingManager.Instance.IsPrioritySelectionOff);
