@@ -152,11 +152,28 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
+    /// The map's mini map button: the overview map, made and opened as MiniMapSystem says.
+    /// </summary>
+    public void OnMiniMapBtnPressed()
+    {
+        MiniMapSystem.Init();
+        MiniMapSystem.Instance.Open();
+    }
+
+    /// <summary>
     /// The gold button opens the in-app store.
     /// </summary>
     public void OnRunesClicked()
     {
         Utils.ShowIAPStore();
+    }
+
+    /// <summary>
+    /// The alliance button: the player's alliance, or without one the alliances to join.
+    /// </summary>
+    public void OnAllianceBtnPressed()
+    {
+        UI.UIManager.inst.OpenDlg(PlayerData.inst.allianceId != 0 ? "Alliance/AllianceDlg" : "Alliance/AllianceJoinDlg", null, true, true, true);
     }
 
     /// <summary>

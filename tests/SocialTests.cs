@@ -18,6 +18,15 @@ public class SocialTests
         this.game = game;
     }
 
+    const string ChatPath = "/UIManager/ui2DCamera/ChatDlg(Clone)";
+
+    /// <summary>A tap on the HUD's mini chat opens the chat on the realm's channel.</summary>
+    Chat.ChatDlg OpenChat()
+    {
+        Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/chatMiniDlg/bg"));
+        return UI.UIManager.inst.GetDlg<Chat.ChatDlg>("ChatDlg");
+    }
+
     [Fact]
     public void TheRealmChatSendsWhatThePlayerTypesAndShowsWhatOthersSay()
     {
@@ -25,7 +34,7 @@ public class SocialTests
         var other = new Rtm.Rpc.TRtmClient(new Rtm.Connection.TSocketClient("rtm"), null, 0, 0, 0);
         try
         {
-            var dlg = game.OpenDialog<Chat.ChatDlg>("ChatDlg", new Chat.ChatDlg.Parameter { channelType = Chat.ChatDlg.Parameter.ChannelType.kingdom });
+            var dlg = OpenChat();
             Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
             Assert.Same(realm, dlg.chatScrollView.channel);
             Assert.True(PushManager.inst.IsConnected);
@@ -35,7 +44,7 @@ public class SocialTests
             game.RunFrames(2);
 
             Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hello realm"));
-            WarSocialParts.Send(dlg.gameObject, "OnSendClick");
+            Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt"));
             Assert.Equal("", dlg.inputContainer.normalInput.value);
 
             var line = new Chat.ChatMessage { senderUid = 104701, senderName = "Bard104701", chatText = "hail from afar", receiveChannelId = realm.channelId };
@@ -55,29 +64,18 @@ public class SocialTests
     }
 
     [Fact]
-    public void AMailToAPlayerGoesToTheUidTheServerNamesForHim()
+    public void AnEmptyChatLineIsNotSent()
     {
-        WarSocialParts.Lay("Prefab/UI/Dialogs/Mail/MailComposeDlg", "recipientEntry/inputLabel", typeof(BoxCollider));
-        WarSocialParts.Nest("Prefab/UI/Dialogs/Mail/MailComposeDlg", "selectItemTexture", "itemFrame");
-        var prefab = Resources.Load<GameObject>("Prefab/UI/Dialogs/Mail/MailComposeDlg").GetComponent<MailComposeDlg>();
-        prefab.mailContentInputLabel.label = prefab.contentLabel;
         try
         {
-            var param = new MailComposeDlg.Parameter();
-            param.recipents.Add("Friend104001");
-            var dlg = game.OpenDialog<MailComposeDlg>("Mail/MailComposeDlg", param);
-            Assert.Equal("Friend104001", dlg.recipientParent.GetComponentsInChildren<RecipientEntry>().Last().recipient.text);
-
-            Assert.True(WarSocialParts.Type(dlg.mailContentInputLabel.gameObject, "see you at the wonder"));
-            game.RunFrames(2);
-            // The name is checked with the server first; the mail goes to the uid it answers.
-            var sent = game.RunUntilReceived("Mail:sendMail", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.sendBtn.gameObject))));
-            Assert.Equal("Friend104001", (string)game.Received("Mail:validateRecipient").Last()["names"][0]);
-            Assert.Equal(104001, (long)sent["to_uids"][0]);
-            Assert.Equal("see you at the wonder", (string)sent["content"]);
-            // The reply's mail is kept, and the dialog goes back.
-            Assert.True(game.RunUntil(() => PlayerData.inst.mail.mailsById.ContainsKey(104501), 100));
-            Assert.True(game.RunUntil(() => dlg == null, 10));
+            OpenChat();
+            Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
+            int before = realm.messages.Count;
+            // The send button is disabled while the input is empty, and the send itself sends nothing.
+            Assert.False(game.Click(ChatPath + "/inputContainer/normalSendBt"));
+            WarSocialParts.Send(game.Find(ChatPath), "OnSendClick");
+            game.RunFrames(5);
+            Assert.Equal(before, realm.messages.Count);
         }
         finally
         {
@@ -86,16 +84,70 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheLeaderboardShowsEachCategorysLeaderAndOpensItsList()
+    public void TheMegaphoneSpendsAMegaphoneAndCallsTheLineToTheRealm()
     {
-        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "", typeof(RankBoardDlg));
-        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "leftBar/bar", typeof(UITexture));
-        WarSocialParts.Lay("Prefab/UI/Dialogs/LeaderBoard/LeaderRankBoardDlg", "itemTemplate", typeof(RankEntranceItem));
-        WarSocialParts.Lay("Prefab/VFX/fx_icon_alliance_pattern_01", "", typeof(ParticleScaler));
         try
         {
+            var dlg = OpenChat();
+            // The player's bag holds 3 megaphones.
+            Assert.Equal("3", dlg.inputContainer.megaphoneCount.text);
+            Assert.True(game.Click(ChatPath + "/inputContainer/normalMegaphone"));
+            Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hear me all"));
+            var used = game.RunUntilReceived("Item:useConsumableItem", () => Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt")));
+            Assert.Equal(25001, (int)used["item_id"]);
+            Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
+            Assert.True(game.RunUntil(() => realm.messages.Any(m => m.chatText == "hear me all"), 30));
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void AMailToTwoPlayersGoesToTheUidsTheServerNamesAndShowsInTheMessages()
+    {
+        const string compose = "/UIManager/ui2DCamera/MailComposeDlg(Clone)";
+        try
+        {
+            // The game's own link opens the mail; its compose button the compose dialog.
+            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MailMainDlg(Clone)") != null, 60));
+            var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
+            Assert.True(game.Click(EngineLoop.PathOf(main.composeBtn.gameObject)));
+            // Each name typed and submitted joins the recipients.
+            Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Friend104001"));
+            Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Bard104701"));
+            Assert.True(WarSocialParts.Type(game.Find(compose + "/mailContentInputLabel"), "see you at the wonder"));
+            game.RunFrames(2);
+            // The names are checked with the server first; the mail goes to the uids it answers.
+            var sent = game.RunUntilReceived("Mail:sendMail", () => Assert.True(game.Click(compose + "/sendBtn")));
+            Assert.Equal(new[] { "Friend104001", "Bard104701" }, game.Received("Mail:validateRecipient").Last()["names"].AsArray().Select(n => (string)n));
+            Assert.Equal(new long[] { 104001, 104701 }, sent["to_uids"].AsArray().Select(u => (long)u));
+            Assert.Equal("see you at the wonder", (string)sent["content"]);
+            // Back in the mail, the sent mail is listed with the messages.
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Mail/MailMainDlg"), 60));
+            game.RunFrames(2);
+            Assert.Contains(main.wc.GetComponentsInChildren<MailListRender>(), r => r.contentLable.text == "see you at the wonder");
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void TheLeaderboardsShowEachCategorysLeaderAndListItsRanks()
+    {
+        try
+        {
+            // The player's profile (the game's own link) and its leaderboard button.
+            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PlayerProfile/PlayerProfileDlg\"}", TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)") != null, 60));
             RankBoardDlg dlg = null;
-            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard", () => dlg = game.OpenDialog<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg", new RankBoardDlg.Parameter { LeaderBoardType = RankBoardDlg.LeaderBoardType.Kingdom })));
+            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard", () =>
+                WarSocialParts.Send(game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)"), "OnLeaderBoradBtPress")));
+            dlg = UI.UIManager.inst.GetDlg<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg");
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
             Assert.Equal(RankEntranceItem.CATEGORY_MAX, rows.Length);
@@ -103,8 +155,13 @@ public class SocialTests
             Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
             Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
 
-            var list = game.RunUntilReceived("Player:loadUserLeaderboard", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].OnOptionItemClicked);
+            // The player power row lists its ranks, the player's own last with his rank.
+            var list = game.RunUntilReceived("Player:loadUserLeaderboard", () => Assert.True(game.Click(EngineLoop.PathOf(rows[RankEntranceItem.CATEGORY_PLAYER_POWER].gameObject))));
             Assert.Equal("power", (string)list["category"]);
+            var detail = UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/LeaderBoardDetailDlg");
+            Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length == 3, 100));
+            Assert.Equal(new[] { "Strong104002", "Swift104003", "Player10001" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
+            Assert.Equal("57", detail.myRank.text);
         }
         finally
         {
