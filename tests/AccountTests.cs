@@ -150,13 +150,10 @@ public class AccountTests
             dialog.uiCenterOnChild.CenterOn(dialog.galleryGrid.transform.Find("2"));
             game.RunFrames(60);
             Assert.True(dialog.mGetAndUseBtn.isEnabled);
-            dialog.OnGetAndUseBtnPressed();
-            game.RunFrames(2);
+            Send(game, EngineLoop.PathOf(dialog.gameObject), "OnGetAndUseBtnPressed");
+            game.RunFrames(1);
             var confirm = Object.FindObjectOfType<GoldConsumePopup>();
-            int sent = game.Received("Item:buyAndUseConsumableGoods").Length;
-            confirm.OnButtonClick();
-            Assert.True(game.RunUntil(() => game.Received("Item:buyAndUseConsumableGoods").Length > sent, 300));
-            var request = game.Received("Item:buyAndUseConsumableGoods")[sent];
+            var request = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Send(game, EngineLoop.PathOf(confirm.gameObject), "OnButtonClick"));
             Assert.Equal(100003, (int)request["goods_id"]);
             Assert.Equal(2, (int)request["portrait"]);
             // On the reply the dialog goes back to the details, and the item's use is toasted.
