@@ -73,14 +73,14 @@ public class AllianceTests
             Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
             UI.UIManager.inst.BackToPreDlg();
 
-            row.SendMessage("OnItemClick");
+            Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
             var detail = UI.UIManager.inst.GetDlg<AllianceJoinAndApplyDialog>("Alliance/AllianceJoinAndApplyDialog");
             Assert.Equal("WolfKing", detail.m_LeaderName.text);
             Assert.True(detail.m_JoinButton.gameObject.activeSelf);
             Assert.False(detail.m_ApplyButton.gameObject.activeSelf);
 
-            detail.SendMessage("OnJoinClick");
+            Assert.True(game.Click(EngineLoop.PathOf(detail.m_JoinButton.gameObject)));
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == IronWolves, 300));
             Assert.Equal(IronWolves, (long)game.Received("Alliance:joinAlliance").Last()["alliance_id"]);
             Assert.Equal("Iron Wolves", PlayerData.inst.allianceData.allianceName);
@@ -274,30 +274,6 @@ public class AllianceTests
     }
 
     [Fact]
-    public void TheWarehouseDetailsWeighEachMembersStoredResources()
-    {
-        try
-        {
-            JoinIronWolves();
-            // The map's warehouse menu opens its details for the building's config row.
-            var warehouse = game.OpenDialog<AllianceWarehouseDetailDlg>("Alliance/AllianceWarehouseDetailDlg",
-                new AllianceWarehouseDetailDlg.Parameter { warehouesConfigId = 105601 });
-            // A unit weighs its resource's load (food 1, wood 1, ore 4, silver 10): 1,500 for the
-            // player's food and wood, 600 for WolfKing's ore and silver.
-            Assert.Equal("2.1K", warehouse.m_totalStoredWeightLabel.text);
-            Assert.Equal("2", warehouse.m_totalStoredPeopleLabel.text);
-            var slots = warehouse.m_slotContainer.m_resourceTable.GetComponentsInChildren<AllianceStorageSlotItem>();
-            Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
-            // Only R4 and R5 may demolish it; the player is R1.
-            Assert.False(warehouse.m_demolishButton.isEnabled);
-        }
-        finally
-        {
-            LeaveAndCloseAll();
-        }
-    }
-
-    [Fact]
     public void TheTradeDialogListsTheMembersRequestsAndSendsThePlayersOwn()
     {
         try
@@ -367,7 +343,6 @@ public class AllianceTests
             UI.UIManager.inst.BackToPreDlg();
             main.OnMainShopBtnPressed();
             var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
-            store.OnToggleValueChanged();
             System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
             Assert.Equal(new[] { 4002, 4008 }, rows().Select(r => r._itemId).OrderBy(i => i));
@@ -412,14 +387,26 @@ public class AllianceTests
             Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
             Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
                 && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
-            ViewTile(102, 96);
+            ViewTile(99, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceFortressDetailDlg"));
             ViewTile(103, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
-            ViewTile(96, 98);
+            ViewTile(101, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingGatherDetailDlg"));
+
+            // The storehouse's details weigh each member's stored resources by their load (food 1,
+            // wood 1, ore 4, silver 10): 1,500 for the player's food and wood, 600 for WolfKing's ore
+            // and silver.
+            ViewTile(98, 98);
+            var warehouse = UI.UIManager.inst.GetDlg<AllianceWarehouseDetailDlg>("Alliance/AllianceWarehouseDetailDlg");
+            Assert.Equal("2.1K", warehouse.m_totalStoredWeightLabel.text);
+            Assert.Equal("2", warehouse.m_totalStoredPeopleLabel.text);
+            var slots = warehouse.m_slotContainer.m_resourceTable.GetComponentsInChildren<AllianceStorageSlotItem>();
+            Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
+            // Only R4 and R5 may demolish it; the player is R1.
+            Assert.False(warehouse.m_demolishButton.isEnabled);
         }
         finally
         {
