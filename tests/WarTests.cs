@@ -145,7 +145,8 @@ public class WarTests
     /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
     void TapTileOnTheMap(int x, int y)
     {
-        Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+        if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode)
+            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
         Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
             && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
         UI.UIManager.inst.CloseAllPopup();
