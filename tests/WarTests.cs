@@ -117,7 +117,9 @@ public class WarTests
     {
         try
         {
-            Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
+            // The pit's entry is on the wonder's circle (its state, titles, treasury, then the pit).
+            TapTileOnTheMap(98, 98);
+            Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", () => Assert.True(ClickMapCircle(3))));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
             var dlg = Object.FindObjectOfType<PitExploreDetailsDlg>();
             Assert.True(dlg.gameObject.activeInHierarchy);
@@ -138,7 +140,7 @@ public class WarTests
         }
         finally
         {
-            WarSocialParts.Done(game);
+            BackToCity();
         }
     }
 
@@ -195,6 +197,30 @@ public class WarTests
         {
             BackToCity();
         }
+    }
+
+    [Fact]
+    public void TheWondersCircleShowsTheKingdomsStateAndLeadsToThePit()
+    {
+        try
+        {
+            TapTileOnTheMap(98, 98);
+            Assert.Equal(TileType.Wonder, KingdomTouchCircle.Instance.Para.tData.TileType);
+            // The throne's state, asked for the kingdom.
+            var asked = game.RunUntilReceived("wonder:loadWonderData", () => Assert.True(ClickMapCircle(0)));
+            Assert.Equal(1, (int)asked["kingdom_id"]);
+            Assert.True(Object.FindObjectOfType<WonderStatePopup>().gameObject.activeInHierarchy);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    /// <summary>Clicks the map circle's button of that index.</summary>
+    bool ClickMapCircle(int index)
+    {
+        return game.Click(EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject) + "/btnTemplate(Clone)" + (index > 0 ? "[" + index + "]" : ""));
     }
 
     [Fact]
