@@ -356,6 +356,32 @@ public class MapTests
     }
 
     [Fact]
+    public void AScoutReportFromTheMailShowsTheScoutedLord()
+    {
+        try
+        {
+            // The report mail of the scouting of 104,104, as the mail list holds it; the player opens it.
+            var mail = new WarMessage();
+            mail.ApplyData(new System.Collections.Hashtable {
+                { "mail_id", "103601" }, { "status", "1" }, { "ctime", "1700000000" }, { "uid", "10001" },
+                { "type", ((int)MailType.MAIL_TYPE_PVP_SCOUT_REPORT).ToString() }, { "subject", "scout" },
+                { "body", new System.Collections.Hashtable { { "content", "" } } },
+                { "data", new System.Collections.Hashtable { { "k", "1" }, { "x", "104" }, { "y", "104" },
+                    { "default", new System.Collections.Hashtable { { "uid", "103001" }, { "user_name", "Enemy103001" }, { "acronym", "" }, { "portrait", "1" }, { "city_defense", "900" } } } } } });
+            mail.Display();
+            game.RunFrames(2);
+            var report = UnityEngine.Object.FindObjectOfType<ScoutReportPopup>();
+            Assert.True(report.gameObject.activeInHierarchy);
+            var lord = report.GetComponentInChildren<DefaultPlayerComponent>();
+            Assert.EndsWith("900", lord.cityDefence);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void ABattleReportFromTheMailShowsTheRoutedAttack()
     {
         try
