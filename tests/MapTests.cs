@@ -382,6 +382,27 @@ public class MapTests
     }
 
     [Fact]
+    public void TheWarRallysHallOfWarAsksAPlayerWithNoAllianceToJoinOne()
+    {
+        try
+        {
+            const string Building = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/war_rally";
+            Assert.True(game.Click(Building));
+            string rally = game.Screen(Building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: icon_rally"));
+            Assert.True(rally != null && game.Click(rally.Substring(0, rally.LastIndexOf('/'))), game.Screen(Building));
+            var hall = UnityEngine.Object.FindObjectOfType<PopupHallOfWarDlg>();
+            Assert.True(hall.gameObject.activeInHierarchy);
+            const string Dlg = "/UIManager/ui2DCamera/PopupHallOfWarDlg(Clone)/";
+            Assert.True(game.Find(Dlg + "JoinAllianceContainer") != null, game.Screen(Dlg.TrimEnd('/')));
+            Assert.Null(game.Find(Dlg + "normalContainer"));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void ABattleReportFromTheMailShowsTheRoutedAttack()
     {
         try

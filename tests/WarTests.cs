@@ -153,7 +153,7 @@ public class WarTests
             && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
         UI.UIManager.inst.CloseAllPopup();
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
-        game.RunFrames(3);
+        game.RunFrames(10);
         Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
         game.RunFrames(2);
     }
