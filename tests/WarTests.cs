@@ -117,7 +117,9 @@ public class WarTests
     {
         try
         {
-            Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", PitExplorePayload.Instance.ShowPitActivityScene));
+            // The pit's entry is on the wonder's circle (its state, titles, treasury, then the pit).
+            TapTileOnTheMap(98, 98);
+            Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", () => Assert.True(ClickMapCircle(3))));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
             var dlg = Object.FindObjectOfType<PitExploreDetailsDlg>();
             Assert.True(dlg.gameObject.activeInHierarchy);
@@ -138,19 +140,20 @@ public class WarTests
         }
         finally
         {
-            WarSocialParts.Done(game);
+            BackToCity();
         }
     }
 
     /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
     void TapTileOnTheMap(int x, int y)
     {
-        Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+        if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode)
+            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
         Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
             && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
         UI.UIManager.inst.CloseAllPopup();
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
-        game.RunFrames(3);
+        game.RunFrames(10);
         Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
         game.RunFrames(2);
     }
@@ -194,6 +197,30 @@ public class WarTests
         {
             BackToCity();
         }
+    }
+
+    [Fact]
+    public void TheWondersCircleShowsTheKingdomsStateAndLeadsToThePit()
+    {
+        try
+        {
+            TapTileOnTheMap(98, 98);
+            Assert.Equal(TileType.Wonder, KingdomTouchCircle.Instance.Para.tData.TileType);
+            // The throne's state, asked for the kingdom.
+            var asked = game.RunUntilReceived("wonder:loadWonderData", () => Assert.True(ClickMapCircle(0)));
+            Assert.Equal(1, (int)asked["kingdom_id"]);
+            Assert.True(Object.FindObjectOfType<WonderStatePopup>().gameObject.activeInHierarchy);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    /// <summary>Clicks the map circle's button of that index.</summary>
+    bool ClickMapCircle(int index)
+    {
+        return game.Click(EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject) + "/btnTemplate(Clone)" + (index > 0 ? "[" + index + "]" : ""));
     }
 
     [Fact]
