@@ -263,4 +263,25 @@ public class EventTests
             game.CloseAll();
         }
     }
+
+    [Fact]
+    public void TheDiyLotteryOpensFromTheHudOnItsPrizesToPick()
+    {
+        try
+        {
+            // The HUD's lottery entry asks for the lottery (casino:getDiyInfo); none drawn yet, the picking opens.
+            Assert.NotNull(game.RunUntilReceived("casino:getDiyInfo", () =>
+                Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/LotteryDiyHUD OnEntranceClicked", System.IO.TextWriter.Null))));
+            LotteryDiyPickDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<LotteryDiyPickDlg>()) != null, 300));
+            game.RunFrames(2);
+            // The first tier's three prizes to pick from.
+            Assert.True(dlg.tabCategories[0].value);
+            Assert.Equal(new[] { 4004, 4005, 4001 }, dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().Select(r => r.RewardData.itemId).ToArray());
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
 }
