@@ -17,6 +17,13 @@ public class EventTests
         this.game = game;
     }
 
+    /// <summary>Back to the city; an exception logged on the way stops the game's time for its restart box.</summary>
+    void BackToCity()
+    {
+        game.CloseAll();
+        Assert.Equal(1f, Time.timeScale);
+    }
+
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
@@ -27,8 +34,7 @@ public class EventTests
             ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
             Assert.True(game.RunUntil(() => hub != null, 300));
             game.RunFrames(3);
-            Icon icon = Assert.Single(hub.group.TotalIcons);
-            Assert.IsType<TimeLimtActivityUIData>(((IconData)icon.data).Data);
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is TimeLimtActivityUIData);
 
             icon.SendMessage("OnClickHandler");
             game.RunFrames(3);
@@ -53,7 +59,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -82,7 +88,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -105,7 +111,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -133,7 +139,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -165,7 +171,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -185,7 +191,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -201,7 +207,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -219,7 +225,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -239,7 +245,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -260,7 +266,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -281,7 +287,29 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheFestivalInTheEventsHubShowsItsRewards()
+    {
+        try
+        {
+            ActivityMainDlg hub = null;
+            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
+            Assert.True(game.RunUntil(() => hub != null, 300));
+            game.RunFrames(3);
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is FestivalActivityUIData);
+            icon.SendMessage("OnClickHandler");
+            game.RunFrames(3);
+            // Its two rewards (1K food and wood) in two of its four slots.
+            ActivityFestivalDlg dlg = Object.FindObjectOfType<ActivityFestivalDlg>();
+            Assert.Equal(2, dlg.GetComponentsInChildren<ActivityFestivalItemSlot>().Length);
+        }
+        finally
+        {
+            BackToCity();
         }
     }
 }
