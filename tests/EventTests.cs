@@ -312,4 +312,31 @@ public class EventTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void TheFallenKnightInTheEventsHubOpensItsEntry()
+    {
+        try
+        {
+            ActivityMainDlg hub = null;
+            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
+            Assert.True(game.RunUntil(() => hub != null, 300));
+            game.RunFrames(3);
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is KnightActivityUIData);
+            icon.SendMessage("OnClickHandler");
+            game.RunFrames(3);
+            // The invasion may be started (none opened yet): the start panel shows, as to a player below an
+            // alliance's fourth title, who cannot start it.
+            ActivityFallenKnightDlg dlg = Object.FindObjectOfType<ActivityFallenKnightDlg>();
+            Assert.True(dlg.gameObject.activeInHierarchy);
+            Assert.False(dlg.EventUnstartLabel.gameObject.activeInHierarchy);
+            Assert.True(dlg.AbleToStartPanel.activeInHierarchy);
+            Assert.True(dlg.AbleToStartR123.activeSelf);
+            Assert.False(dlg.AbleToStartR4.activeSelf);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
