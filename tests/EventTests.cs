@@ -339,4 +339,25 @@ public class EventTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void ATreasureMapInTheBagOpensItsMap()
+    {
+        try
+        {
+            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            game.RunFrames(2);
+            ItemRenderer map = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 23901);
+            PrefabParts.Send(game, map.gameObject, "OnItemClickHandler", null);
+            PrefabParts.Send(game, map.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            // The map the item holds: where to dig, and what the dig may give.
+            TreasureMapPopup popup = Object.FindObjectOfType<TreasureMapPopup>();
+            Assert.Equal("X:120 Y:240", popup.m_Location.text);
+            Assert.Equal(2, popup.m_Grid.GetComponentsInChildren<TreasureItemRenderer>().Length);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
