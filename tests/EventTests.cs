@@ -360,4 +360,26 @@ public class EventTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void TheDiceOpenFromTheHudAndPlayOnce()
+    {
+        try
+        {
+            // The HUD's dice entry asks for the dice (casino:getCrapsInfo), then opens them on its six rewards.
+            Assert.NotNull(game.RunUntilReceived("casino:getCrapsInfo", () =>
+                Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/DiceHUD OnEntranceClicked", System.IO.TextWriter.Null))));
+            DicePlayDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
+            game.RunFrames(2);
+            Assert.Equal(6, dlg.GetComponentsInChildren<DiceRewardSlot>().Count(r => r.transform.parent.name.StartsWith("_iconRewardNodes")));
+            // One throw for one of the two dice props held.
+            Assert.Equal("1", PrefabParts.Send(game, dlg.gameObject, "OnOnePlayPressed", "casino:crap")["number"].ToString());
+            game.RunFrames(60);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
