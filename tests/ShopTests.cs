@@ -86,13 +86,13 @@ public class ShopTests
             var group = food.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.detailContent.activeSelf);
             Assert.True(group.useBt.gameObject.activeSelf);
-            // Five 1K food held: the count to use is asked first; the player clears it and types two.
+            // Five 1K food held: the count to use is asked first; the player holds + till it shows two.
             PrefabParts.Send(game, group.gameObject, "OnUseItem", null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal("/5", popup.maxCountLabel.text);
-            popup.inputCountLabel.value = "";
-            Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(popup.inputCountLabel.gameObject) + " 2", System.IO.TextWriter.Null));
-            PrefabParts.Send(game, popup.gameObject, "OnTextInputCommit", null);
+            PrefabParts.Send(game, popup.gameObject, "OnAddItemDownHandler", null);
+            Assert.True(game.RunUntil(() => popup.inputCountLabel.value == "2", 300));
+            PrefabParts.Send(game, popup.gameObject, "OnAddItemUpHandler", null);
             var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
             Assert.Equal(4004, (int)used["item_id"]);
             Assert.Equal(2, (int)used["amount"]);
