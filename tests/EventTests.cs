@@ -17,6 +17,13 @@ public class EventTests
         this.game = game;
     }
 
+    /// <summary>Back to the city; an exception logged on the way stops the game's time for its restart box.</summary>
+    void BackToCity()
+    {
+        game.CloseAll();
+        Assert.Equal(1f, Time.timeScale);
+    }
+
     [Fact]
     public void TheEventsHubListsTheTimeLimitedEventAndItsDetailShowsStagePointsAndRanks()
     {
@@ -27,8 +34,7 @@ public class EventTests
             ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
             Assert.True(game.RunUntil(() => hub != null, 300));
             game.RunFrames(3);
-            Icon icon = Assert.Single(hub.group.TotalIcons);
-            Assert.IsType<TimeLimtActivityUIData>(((IconData)icon.data).Data);
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is TimeLimtActivityUIData);
 
             icon.SendMessage("OnClickHandler");
             game.RunFrames(3);
@@ -53,7 +59,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -82,7 +88,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -105,7 +111,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -133,7 +139,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -165,7 +171,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -185,7 +191,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -201,7 +207,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -219,7 +225,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -239,7 +245,7 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
         }
     }
 
@@ -260,7 +266,120 @@ public class EventTests
         }
         finally
         {
-            game.CloseAll();
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheDiyLotteryOpensFromTheHudOnItsPrizesToPick()
+    {
+        try
+        {
+            // The HUD's lottery entry asks for the lottery (casino:getDiyInfo); none drawn yet, the picking opens.
+            Assert.NotNull(game.RunUntilReceived("casino:getDiyInfo", () =>
+                Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/LotteryDiyHUD OnEntranceClicked", System.IO.TextWriter.Null))));
+            LotteryDiyPickDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<LotteryDiyPickDlg>()) != null, 300));
+            game.RunFrames(2);
+            // The first tier's three prizes to pick from.
+            Assert.True(dlg.tabCategories[0].value);
+            Assert.Equal(new[] { 4004, 4005, 4001 }, dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().Select(r => r.RewardData.itemId).ToArray());
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheFestivalInTheEventsHubShowsItsRewards()
+    {
+        try
+        {
+            ActivityMainDlg hub = null;
+            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
+            Assert.True(game.RunUntil(() => hub != null, 300));
+            game.RunFrames(3);
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is FestivalActivityUIData);
+            icon.SendMessage("OnClickHandler");
+            game.RunFrames(3);
+            // Its two rewards (1K food and wood) in two of its four slots.
+            ActivityFestivalDlg dlg = Object.FindObjectOfType<ActivityFestivalDlg>();
+            Assert.Equal(2, dlg.GetComponentsInChildren<ActivityFestivalItemSlot>().Length);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheFallenKnightInTheEventsHubOpensItsEntry()
+    {
+        try
+        {
+            ActivityMainDlg hub = null;
+            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
+            Assert.True(game.RunUntil(() => hub != null, 300));
+            game.RunFrames(3);
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is KnightActivityUIData);
+            icon.SendMessage("OnClickHandler");
+            game.RunFrames(3);
+            // The invasion may be started (none opened yet): the start panel shows, as to a player below an
+            // alliance's fourth title, who cannot start it.
+            ActivityFallenKnightDlg dlg = Object.FindObjectOfType<ActivityFallenKnightDlg>();
+            Assert.True(dlg.gameObject.activeInHierarchy);
+            Assert.False(dlg.EventUnstartLabel.gameObject.activeInHierarchy);
+            Assert.True(dlg.AbleToStartPanel.activeInHierarchy);
+            Assert.True(dlg.AbleToStartR123.activeSelf);
+            Assert.False(dlg.AbleToStartR4.activeSelf);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void ATreasureMapInTheBagOpensItsMap()
+    {
+        try
+        {
+            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            game.RunFrames(2);
+            ItemRenderer map = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 23901);
+            PrefabParts.Send(game, map.gameObject, "OnItemClickHandler", null);
+            PrefabParts.Send(game, map.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            // The map the item holds: where to dig, and what the dig may give.
+            TreasureMapPopup popup = Object.FindObjectOfType<TreasureMapPopup>();
+            Assert.Equal("X:120 Y:240", popup.m_Location.text);
+            Assert.Equal(2, popup.m_Grid.GetComponentsInChildren<TreasureItemRenderer>().Length);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheDiceOpenFromTheHudAndPlayOnce()
+    {
+        try
+        {
+            // The HUD's dice entry asks for the dice (casino:getCrapsInfo), then opens them on its six rewards.
+            Assert.NotNull(game.RunUntilReceived("casino:getCrapsInfo", () =>
+                Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/DiceHUD OnEntranceClicked", System.IO.TextWriter.Null))));
+            DicePlayDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
+            game.RunFrames(2);
+            Assert.Equal(6, dlg.GetComponentsInChildren<DiceRewardSlot>().Count(r => r.transform.parent.name.StartsWith("_iconRewardNodes")));
+            // One throw for one of the two dice props held.
+            Assert.Equal("1", PrefabParts.Send(game, dlg.gameObject, "OnOnePlayPressed", "casino:crap")["number"].ToString());
+            game.RunFrames(60);
+        }
+        finally
+        {
+            BackToCity();
         }
     }
 }
