@@ -23,6 +23,24 @@ public class CityTests
         return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
     }
 
+    const string Map = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/";
+    const string Dialogs = "/UIManager/ui2DCamera/";
+
+    /// <summary>Types into the input at the path as the loop's `type` does, then runs a frame.</summary>
+    void Type(string path, string text)
+    {
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("type " + path + " " + text, System.IO.TextWriter.Null));
+        game.RunFrames(1);
+    }
+
+    /// <summary>Opens the barracks' train dialog from its touch circle.</summary>
+    TrainTroopDlg OpenTraining()
+    {
+        Assert.True(game.Click(Root + "barracks"));
+        Assert.True(ClickCircle("barracks", "icon_city_training"));
+        return UnityEngine.Object.FindObjectOfType<TrainTroopDlg>();
+    }
+
     /// <summary>Does what the player does, then runs frames until the server took that action; its params, or null.</summary>
     System.Text.Json.Nodes.JsonObject Sends(string action, Action act)
     {
@@ -60,6 +78,8 @@ public class CityTests
             game.RunFrames(2);
             Assert.Equal("", game.Find(Hud + "time").GetComponent<UILabel>().text);
             Assert.Null(JobManager.Instance.GetJob(101001));
+            // The cancelled upgrade's timer bar goes as the city runs on.
+            game.RunFrames(30);
         }
         finally
         {
@@ -73,7 +93,7 @@ public class CityTests
         try
         {
             Assert.NotNull(Sends("City:upgradeObject", () => CityManager.inst.UpgradeBuilding(30004, false, 0, 0)));
-            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101001) != null, 100));
+            Assert.True(game.RunUntil(() => game.Find(Root + "farm/CityTimerbar") != null, 100));
             Assert.True(game.Click(Root + "farm"));
             Assert.True(ClickCircle("farm", "icon_city_speedup"));
             var popup = UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>();
@@ -169,6 +189,128 @@ public class CityTests
             game.CloseAll();
             Sends("Research:cancelResearch", () => MessageHub.inst.GetPortByAction("Research:cancelResearch").SendRequest(Utils.Hash("uid", 10001, "city_id", 20001, "research_id", 101111), null, true));
             game.RunUntil(() => ResearchManager.inst.CurrentResearch == null, 100);
+        }
+    }
+
+    [Fact]
+    public void AFreePlotOffersWhatCanBeBuiltAndTheBuildGoesUpOnIt()
+    {
+        try
+        {
+            // Plot14 is one of the free rural plots of the city map.
+            Assert.True(game.Click(Map + "Rural/Plot14"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConstructionSelectDlg>());
+            Assert.True(game.Click(Dialogs + "ConstructionSelectDlg(Clone)/mBuildBtn"));
+            var sent = Sends("City:addObject", () => Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/mBuildBtn")));
+            Assert.Equal(14, (int)sent["slot_id"]);
+            string type = (string)sent["type_id"];
+            // The answer stands the new building up on the plot, which the map then hides.
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(122001) != null, 100));
+            Assert.Equal(type, CityManager.inst.GetBuildingFromID(122001).mType);
+            Assert.Equal(14, CitadelSystem.inst.GetBuildControllerFromBuildingID(122001).SlotID);
+            Assert.Null(game.Find(Map + "Rural/Plot14"));
+        }
+        finally
+        {
+            game.CloseAll();
+            Sends("City:cancelBuild", () => CityManager.inst.CancelBuild(122001, null));
+            game.RunUntil(() => CityManager.inst.GetBuildingFromID(122001) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void TheStrongholdsMoveTakesABuildingToAnotherPlot()
+    {
+        try
+        {
+            Assert.True(game.Click(Root + "stronghold"));
+            Assert.True(ClickCircle("stronghold", "icon_city_info"));
+            Assert.True(game.Click(Dialogs + "BuildingInfoStronghold(Clone)/mBuildingMove"));
+            game.RunFrames(2);
+            // The second farm (slot 5) is picked, then the free rural Plot15.
+            Assert.True(game.Click(Root + "farm[1]/movablecircle/movablecircle"));
+            game.RunFrames(2);
+            Assert.True(game.Click(Map + "Rural/Plot15/movablecircle/movablecircle"));
+            var popup = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
+            var sent = Sends("City:moveObject", popup.OnButtonClick);
+            Assert.Equal(30005, (int)sent["building_id"]);
+            Assert.Equal(15, (int)sent["slot_id"]);
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30005).mSlotid == 15, 100));
+            Assert.NotNull(game.Find(Map + "Rural/Plot5"));
+            Assert.Null(game.Find(Map + "Rural/Plot15"));
+        }
+        finally
+        {
+            BuildingMoveManager.Instance.ExitBuildingMove();
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TrainingTenInfantryAtTheBarracksQueuesThemAndCancellingTakesThemBack()
+    {
+        try
+        {
+            var dialog = OpenTraining();
+            Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "10");
+            // Ten infantry cost 500 food and 500 wood (unit_stats.json) and take 100 seconds.
+            Assert.Equal("50K/500", dialog.costs.food.text);
+            Assert.Equal("1m 40s", dialog.trainTimeLabel.text);
+            var sent = Sends("City:trainTroop", () => Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/trainButton")));
+            Assert.Equal(30011, (int)sent["building_id"]);
+            Assert.Equal("infantry_t1", (string)sent["troop_class"]);
+            Assert.Equal(10, (int)sent["troop_count"]);
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101021, 100));
+            Assert.Equal(" 10", game.Find(Root + "barracks/CityTimerbar/mDetail").GetComponent<UILabel>().text);
+
+            // The barracks' training button now offers to cancel; yes sends the cancel and the job goes.
+            OpenTraining();
+            Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/cancelButton"));
+            var box = UnityEngine.Object.FindObjectOfType<CancelTrainPopup>();
+            Assert.Equal(30011, (int)Sends("City:cancelTrain", box.OnOK)["building_id"]);
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101021) == null, 100));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TrainingMoreThanTheResourcesAllowIsNotSent()
+    {
+        try
+        {
+            OpenTraining();
+            // 1,500 infantry would take 75,000 food and wood, of the 50,000 held: the lack is shown instead.
+            Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "1500");
+            int before = game.Received("City:trainTroop").Length;
+            Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/trainButton"));
+            Assert.Equal(new[] { "25K", "25K" }, game.Screen(Dialogs + "BuildingResPopUp(Clone)").Split('\n')
+                .Where(l => l.Contains("/count | label: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+            game.RunFrames(10);
+            Assert.Equal(before, game.Received("City:trainTroop").Length);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheTavernOpensItsOwnCircle()
+    {
+        try
+        {
+            Assert.True(game.Click(Map + "buildings/tavern"));
+            string circle = game.Screen(Map + "buildings/tavern/CityTouchCircle(Clone)");
+            Assert.Contains("sprite: icon_dally_rewards", circle);
+            Assert.Contains("sprite: icon_casino", circle);
+        }
+        finally
+        {
+            CitadelSystem.inst.OnCityMapClicked();
+            game.CloseAll();
         }
     }
 }
