@@ -129,6 +129,8 @@ public class CityTests
                 Assert.Equal("+1000", game.Find(Mill + "/Resourcecollection(Clone)").GetComponent<ResourceCollection>().content.text);
             });
             Assert.Equal(101002, (int)sent["building_ids"][0]);
+            // The answer raises the HUD's wood by what was collected.
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PublicHUD(Clone)/mWood/mResourceValue").GetComponent<UILabel>().text == "51K", 100));
         }
         finally
         {
@@ -175,10 +177,10 @@ public class CityTests
             Assert.Equal("0/2", farming.rankLabel.text);
             Assert.NotNull(game.Find(Tree + "slot_1_2"));
             Assert.Contains(game.Screen(Tree.TrimEnd('/')).Split('\n'), l => l.StartsWith(Tree + "line_"));
-            farming.OnButtonPressed();
+            Assert.True(game.Click(Tree + "slot_1_1"));
             Assert.Equal("1m 0s", game.Find(Detail + "mConstructionTimeNormal").GetComponent<UILabel>().text);
             Assert.Equal("50,000/100", game.Find(Detail + "mFoodReqBtn[1]/mRequirementLabel").GetComponent<UILabel>().text);
-            var sent = Sends("Research:startResearch", UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>().OnBuildPressed);
+            var sent = Sends("Research:startResearch", () => Assert.True(game.Click(Detail + "mBuildBtn")));
             Assert.Equal(101111, (int)sent["research_id"]);
             Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch != null, 100));
             Assert.Equal(101111, ResearchManager.inst.CurrentResearch.InternalID);
@@ -260,7 +262,7 @@ public class CityTests
             Assert.Equal(30011, (int)sent["building_id"]);
             Assert.Equal("infantry_t1", (string)sent["troop_class"]);
             Assert.Equal(10, (int)sent["troop_count"]);
-            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101021, 100));
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101031, 100));
             Assert.Equal(" 10", game.Find(Root + "barracks/CityTimerbar/mDetail").GetComponent<UILabel>().text);
 
             // The barracks' training button now offers to cancel; yes sends the cancel and the job goes.
@@ -268,7 +270,7 @@ public class CityTests
             Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/cancelButton"));
             var box = UnityEngine.Object.FindObjectOfType<CancelTrainPopup>();
             Assert.Equal(30011, (int)Sends("City:cancelTrain", box.OnOK)["building_id"]);
-            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101021) == null, 100));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100));
         }
         finally
         {

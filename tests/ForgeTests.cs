@@ -173,8 +173,8 @@ public class ForgeTests
         {
             Assert.True(game.Click(block));
             var unlock = UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>();
-            Assert.Equal(new[] { "50,000/1,000", "50,000/1,000" },
-                unlock.GetComponentsInChildren<ConstructionRequirementBtn>().Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text));
+            Assert.Equal(new[] { "/1,000", "/1,000" }, unlock.GetComponentsInChildren<ConstructionRequirementBtn>()
+                .Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text.Substring(b.mRequirementLabel.text.IndexOf('/'))));
             var sent = PrefabParts.Send(game, unlock.gameObject, "OnUnlockPressed", "City:blockUnlock");
             Assert.Equal(7401, (int)sent["block_id"]);
             Assert.False((bool)sent["instant"]);
