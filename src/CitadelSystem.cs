@@ -225,6 +225,7 @@ public class CitadelSystem : MonoBehaviour
         JobManager.Instance.OnJobRemove += OnJobChanged;
         Oscillator.Instance.secondEvent += OnSecond;
         CityPlotController.onPlotClicked += OnPlotClicked;
+        GameEngine.Instance.events.onCityHUDResourceClicked += OnResourceClicked;
         if (_cmp != null)
             _cmp.onCityMapClicked += OnMapClicked;
         DB.DBManager.inst.DB_hero.onDataUpdated += OnHeroDataUpdated;
@@ -298,6 +299,8 @@ public class CitadelSystem : MonoBehaviour
         if (Oscillator.IsAvailable)
             Oscillator.Instance.secondEvent -= OnSecond;
         CityPlotController.onPlotClicked -= OnPlotClicked;
+        if (GameEngine.Instance != null)
+            GameEngine.Instance.events.onCityHUDResourceClicked -= OnResourceClicked;
         if (_cmp != null)
             _cmp.onCityMapClicked -= OnMapClicked;
         if (DB.DBManager.inst != null)
@@ -888,6 +891,19 @@ public class CitadelSystem : MonoBehaviour
     {
         OnCityMapClicked();
         UIManager.inst.OpenDlg(CONSTRUCTION_SELECT_DIALOG, new ConstructionSelectDlg.Parameter { zone = zone, targetPlot = plot, buildingType = buildingType }, true, true, true);
+    }
+
+    /// <summary>
+    /// More of a resource asked for (the HUD's resource, a build's lacking one): the items that give
+    /// it, to use or buy, on its tab (the tabs go as the resource types: food, wood, ore, silver);
+    /// more gold, the store.
+    /// </summary>
+    private void OnResourceClicked(CityManager.ResourceTypes type)
+    {
+        if (type == CityManager.ResourceTypes.GOLD)
+            Utils.ShowIAPStore();
+        else
+            UIManager.inst.OpenDlg("UserOrBuyResourceItemsDlg", new UserOrBuyResourceItemsDlg.Parameter { selectedIndex = (int)type }, true, true, true);
     }
 
     public void OnWallDefensePressed()

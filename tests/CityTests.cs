@@ -315,4 +315,20 @@ public class CityTests
             game.CloseAll();
         }
     }
+
+    [Fact]
+    public void TappingTheHUDsWoodOffersTheItemsThatGiveWood()
+    {
+        try
+        {
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/mWood"));
+            var dialog = UnityEngine.Object.FindObjectOfType<UserOrBuyResourceItemsDlg>();
+            Assert.NotNull(dialog);
+            Assert.Equal(1, dialog.SelectedIndex);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
 }
