@@ -162,6 +162,9 @@ public class UICamera : MonoBehaviour
 	internal static bool Tap(GameObject go)
 	{
 		if (go == null || !go.activeInHierarchy) return false;
+		// What is drawn at no size (a scale of 0 on an axis, as a closed circle's spare buttons) takes no touch.
+		Vector3 size = go.transform.lossyScale;
+		if (size.x == 0f || size.y == 0f) return false;
 		Collider col = go.GetComponent<Collider>();
 		if (col != null && !col.enabled) return false;
 		// A disabled button turns its collider off; without a collider it blocks the touch itself.

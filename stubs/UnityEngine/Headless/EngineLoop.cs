@@ -244,6 +244,9 @@ namespace UnityEngine.Headless
 
         private static void Describe(GameObject go, StringBuilder sb)
         {
+            // What is drawn at no size (a scale of 0 on an axis) is not on the screen, nor what is under it.
+            Vector3 size = go.transform.localScale;
+            if (size.x == 0f || size.y == 0f) return;
             string path = PathOf(go);
             sb.Append(path.IndexOf(' ') >= 0 ? "\"" + path + "\"" : path);
             foreach (Component c in go.m_Components.ToArray())
