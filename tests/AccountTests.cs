@@ -96,6 +96,8 @@ public class AccountTests
         }
         finally
         {
+            // The new start's sign-in holds the mine's upgrade again; it ends as on the first run.
+            game.PassTheOpening();
             game.CloseAll();
         }
     }

@@ -3,6 +3,7 @@
 // game tests share one game: mark them [Collection(GameCollection.Name)] and take GameFixture in their
 // constructor. Each test starts where the one before left the game.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -21,6 +22,29 @@ public sealed class GameFixture : IDisposable
         string missing = StartScene.Open(Server.ApiUrl);
         if (missing != null) throw new InvalidOperationException("The game cannot start yet: not built: " + missing);
         if (!RunUntil(InCity)) throw new InvalidOperationException("The start did not reach the city:\n" + Screen());
+        OpeningSteps = PassTheOpening();
+    }
+
+    const string TutorialTalk = "/UIManager/ui2DOverlayCamera/TutorialB(Clone)/npcGroup";
+
+    /// <summary>The tutorial steps the start showed, in order.</summary>
+    public List<string> OpeningSteps { get; }
+
+    /// <summary>What a new player does first: the mine's upgrade, running at the sign-in, ends shortly after
+    /// (the start's loads answer it done); a building's finish opens the beginner tutorial where this device
+    /// has not finished it, and the player taps its talk box through. The steps shown, in order (none where
+    /// the tutorial was finished before).</summary>
+    public List<string> PassTheOpening()
+    {
+        var shown = new List<string>();
+        RunUntil(() => TutorialManager.Instance.IsRunning && Find(TutorialTalk) != null, 300);
+        while (TutorialManager.Instance.IsRunning && shown.Count < 20)
+        {
+            shown.Add(TutorialManager.Instance.DataQueue[0].name);
+            Click(TutorialTalk);
+            RunFrames(30);
+        }
+        return shown;
     }
 
     /// <summary>GameEngine in city mode, the public HUD up and the loading screen gone.</summary>

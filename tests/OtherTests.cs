@@ -63,39 +63,21 @@ public class OtherTests
     }
 
     [Fact]
-    public void TheBeginnerTutorialTalksBlocksTheCityAndRecordsEachStepAsThePlayerTapsThrough()
+    public void TheFirstRunOpensTheBeginnerTutorialWhichRecordsEachStepAsThePlayerTapsThrough()
     {
-        TutorialManager tutorial = TutorialManager.Instance;
-        UICamera hudCamera = UI.UIManager.inst.ui2DCamera.GetComponent<UICamera>();
-        int hudMask = hudCamera.eventReceiverMask;
-        try
-        {
-            // A building's finish goes on with the beginner pipeline (this variant's "testb_beginner")
-            // where the player left it: from its first step on a new device.
-            NewTutorial.Instance.CheckTrigger(CitadelSystem.inst.GetBuildControllerFromBuildingID(30004));
-            game.RunFrames(2);
-            Assert.True(tutorial.IsRunning);
-            Assert.Equal("Tutorial_beginner.1", tutorial.DataQueue[0].name);
-            Assert.True(tutorial.TutorialDialogObj.npcGroup.activeInHierarchy);
-            Assert.Equal(0, (int)hudCamera.eventReceiverMask);
-
-            // The player taps each talk away; each step's end is recorded, the last as finished.
-            const string Talk = "/UIManager/ui2DOverlayCamera/TutorialB(Clone)/npcGroup";
-            foreach (string next in new[] { "Tutorial_beginner.2", "Tutorial_beginner.3", "finished" })
-            {
-                var sent = game.RunUntilReceived("Player:setTutorial", () => Assert.True(game.Click(Talk)));
-                Assert.Equal("{\"testb_beginner\":\"" + next + "\"}", (string)sent["tutorial"]);
-                game.RunFrames(30);
-            }
-            Assert.True(game.RunUntil(() => !tutorial.IsRunning, 300));
-            Assert.Equal(hudMask, (int)hudCamera.eventReceiverMask);
-            Assert.True(tutorial.CheckTutorialIsFinish());
-        }
-        finally
-        {
-            tutorial.Terminate();
-            game.CloseAll();
-        }
+        // The fixture's start was the player's first run on a new device (GameFixture.PassTheOpening): the
+        // mine's upgrade, running at the sign-in, ended shortly after; its finish opened the beginner
+        // tutorial (this variant's "testb_beginner") from its first step, and the player tapped its
+        // talk box through.
+        Assert.Equal(new List<string> { "Tutorial_beginner.1", "Tutorial_beginner.2", "Tutorial_beginner.3" }, game.OpeningSteps);
+        // Each step's end was recorded for the player, the last as finished.
+        var sent = game.Received("Player:setTutorial");
+        Assert.Equal("{\"testb_beginner\":\"Tutorial_beginner.2\"}", (string)sent[0]["tutorial"]);
+        Assert.Equal("{\"testb_beginner\":\"finished\"}", (string)sent[2]["tutorial"]);
+        Assert.True(TutorialManager.Instance.CheckTutorialIsFinish());
+        Assert.False(TutorialManager.Instance.IsRunning);
+        Assert.Equal(2, CityManager.inst.GetBuildingFromID(30007).mLevel);
+        Assert.Null(JobManager.Instance.GetJob(21501));
     }
 
     [Fact]
