@@ -189,38 +189,9 @@ public class ForgeTests
     }
 }
 
-/// <summary>What a prefab holds in the editor and its blank placeholder (Prefabs.Lay) lacks, laid by the
-/// tests of ForgeTests and ShopTests before the prefab is first opened.</summary>
+/// <summary>What the tests of ForgeTests and EventTests do as the loop's `send` does.</summary>
 static class PrefabParts
 {
-    /// <summary>The script on the object at childPath ("" for the prefab's own) of the prefab.</summary>
-    public static T Script<T>(string prefab, string childPath = "") where T : Component
-    {
-        return (T)Prefabs.Lay(prefab, childPath, typeof(T));
-    }
-
-    /// <summary>Fills the empty array (or list) field of a script in the prefab with count blank children carrying
-    /// the element type (named field + index).</summary>
-    public static void Array(string prefab, Component owner, string field, int count)
-    {
-        FieldInfo f = owner.GetType().GetField(field);
-        if (((System.Collections.ICollection)f.GetValue(owner)).Count > 0) return;
-        bool list = f.FieldType.IsGenericType;
-        Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
-        Transform root = Resources.Load<GameObject>(prefab).transform;
-        System.Array parts = System.Array.CreateInstance(element, count);
-        for (int i = 0; i < count; i++)
-        {
-            // Laid at the prefab's top under a name of its own, then moved under its owner.
-            var part = new GameObject("~" + field + i);
-            part.transform.SetParent(root, false);
-            parts.SetValue(element == typeof(GameObject) ? (object)part : Prefabs.Lay(prefab, part.name, element), i);
-            part.name = field + i;
-            part.transform.SetParent(owner.transform, false);
-        }
-        f.SetValue(owner, list ? Activator.CreateInstance(f.FieldType, parts) : parts);
-    }
-
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's
     /// `send`), then runs frames until the server took that action (if one is named); its params.</summary>
     public static System.Text.Json.Nodes.JsonObject Send(GameFixture game, GameObject target, string method, string action)
