@@ -975,7 +975,7 @@ public class CitadelSystem : MonoBehaviour
         }
         Vector3 position = target.transform.position;
         if (alignTo != null)
-            position -= alignTo.transform.position - cityCamera.transform.position;
+            position -= alignTo.transform.position - UIManager.inst.ui2DCamera.transform.position;
         if (zoom > 0)
             cityCamera.TargetZoom = zoom;
         cityCamera.SetTargetPosition(position, true, false);
