@@ -215,6 +215,39 @@ public class MapTests
     }
 
     [Fact]
+    public void AReinforcementGoesToAnAllysCityAndIsRecalled()
+    {
+        // The player's application to the Iron Wolves is accepted, as the server pushes it.
+        Push(new System.Collections.Hashtable {
+            { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 105001 }, { "acronym", "IWF" } } } },
+            { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 }, { "title", 1 }, { "status", 0 }, { "join_time", 1700000000 } } } } });
+        try
+        {
+            EnterKingdom();
+            TapTile(104, 96);
+            Assert.Equal("WolfKing", KingdomTouchCircle.Instance.Para.tData.OwnerName);
+            Assert.True(ClickCircle(1));   // reinforce
+            var sent = Sent("PVP:startReinforce", UnityEngine.Object.FindObjectOfType<MarchAllocDlg>().OnMarchButtonClick);
+            Assert.Equal(96, (int)sent["y"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103102) != null));
+            Assert.Equal(DB.MarchData.MarchType.reinforce, DB.DBManager.inst.DB_March.Get(103102).type);
+            Assert.Equal(new Coordinate(1, 104, 96), DB.DBManager.inst.DB_March.Get(103102).targetLocation);
+
+            OpenMarchCircle(103102);
+            Assert.True(ClickCircle(1));   // recall
+            Sent("Item:buyAndUseConsumableGoods", UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>().OnBuyButtonClick);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103102) == null));
+        }
+        finally
+        {
+            Push(new System.Collections.Hashtable {
+                { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 0 }, { "acronym", "" } } } },
+                { "delete", new System.Collections.Hashtable { { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 } } } } } } });
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void AnEncampTakesTheOnlyMarchSlotAndASecondMarchIsRefused()
     {
         try
