@@ -248,6 +248,34 @@ public class MapTests
     }
 
     [Fact]
+    public void AnAlliancesMemberWithAWarRallyStartsARallyOnAnEnemyCity()
+    {
+        // The player's application to the Iron Wolves is accepted, as the server pushes it.
+        Push(new System.Collections.Hashtable {
+            { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 105001 }, { "acronym", "IWF" } } } },
+            { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 }, { "title", 1 }, { "status", 0 }, { "join_time", 1700000000 } } } } });
+        try
+        {
+            EnterKingdom();
+            TapTile(104, 104);
+            Assert.True(ClickCircle(2));   // rally
+            var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
+            Assert.NotNull(alloc);
+            var sent = Sent("Rally:startRally", alloc.OnMarchButtonClick);
+            Assert.Equal(104, (int)sent["x"]);
+            Assert.Equal(104, (int)sent["y"]);
+            Assert.True((int)sent["time"] > 0);
+        }
+        finally
+        {
+            Push(new System.Collections.Hashtable {
+                { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 0 }, { "acronym", "" } } } },
+                { "delete", new System.Collections.Hashtable { { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 } } } } } } });
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void AnEncampTakesTheOnlyMarchSlotAndASecondMarchIsRefused()
     {
         try
