@@ -399,7 +399,7 @@ public class AllianceTests
             // The storehouse's details weigh each member's stored resources by their load (food 1,
             // wood 1, ore 4, silver 10): 1,500 for the player's food and wood, 600 for WolfKing's ore
             // and silver.
-            ViewTile(98, 98);
+            ViewTile(100, 96);
             var warehouse = UI.UIManager.inst.GetDlg<AllianceWarehouseDetailDlg>("Alliance/AllianceWarehouseDetailDlg");
             Assert.Equal("2.1K", warehouse.m_totalStoredWeightLabel.text);
             Assert.Equal("2", warehouse.m_totalStoredPeopleLabel.text);
