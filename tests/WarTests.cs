@@ -179,13 +179,13 @@ public class WarTests
             Assert.Equal("5", monster.spirit.text);
             game.CloseAll();
             // The kingdom boss keeps 80,000 of its 100,000 troops.
-            TapTileOnTheMap(102, 96);
+            TapTileOnTheMap(104, 98);
             var kingdomBoss = Object.FindObjectOfType<KingdomBossDetailDlg>();
             Assert.True(kingdomBoss.gameObject.activeInHierarchy);
             Assert.True(game.RunUntil(() => kingdomBoss.progressDesc.text != "", 100));   // with the attacks of the day, asked as it opens
             Assert.Equal("80.00%", kingdomBoss.progressDesc.text);
             game.CloseAll();
-            TapTileOnTheMap(96, 98);
+            TapTileOnTheMap(98, 96);
             var worldBoss = Object.FindObjectOfType<WorldBossDetaillDlg>();
             Assert.True(worldBoss.gameObject.activeInHierarchy);
             Assert.Equal("10", worldBoss.spirit.text);
