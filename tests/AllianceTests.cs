@@ -362,8 +362,8 @@ public class AllianceTests
         }
     }
 
-    /// <summary>On the kingdom map (the HUD's map button), moves to the tile, taps it and presses its
-    /// circle's view button.</summary>
+    /// <summary>On the kingdom map (the HUD's map button), moves to the tile, taps it (the loop's `tap 640 360`)
+    /// and presses its circle's view button.</summary>
     void ViewTile(int x, int y)
     {
         UI.UIManager.inst.CloseKingdomTouchCircle();
@@ -371,7 +371,7 @@ public class AllianceTests
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
         Assert.True(game.RunUntil(() => PVPMapData.MapData.GetTileAt(1, x, y) != null, 300));
         game.RunFrames(3);
-        FingerGestures.Tap(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+        Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
         game.RunFrames(2);
         Transform view = KingdomTouchCircle.Instance.GetComponentsInChildren<Transform>().Single(t => t.name == "icon_fort_view").parent;
         Assert.True(EngineLoop.Click(view.gameObject));
