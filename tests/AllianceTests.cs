@@ -255,8 +255,13 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            // The alliance boss entry of the activity list opens the portal's details.
-            new AllianceBossActivityUIData().DisplayActivityDetail();
+            // The events building opens the events hub; its alliance boss entry (Iron Wolves' portal is
+            // complete) opens the portal's details.
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<BuildingControllerActivity>().gameObject)));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ActivityMainDlg>() != null, 300));
+            game.RunFrames(3);
+            Icon entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceBossActivityUIData);
+            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
             game.RunFrames(1);
             var boss = UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
             // The portal of the join's reply holds 4 of the 10 energy (alliance_boss_donate_energy_max).
