@@ -250,7 +250,7 @@ public class AllianceTests
     }
 
     [Fact]
-    public void TheBossPortalShowsItsEnergyAndAsksForDonationsUntilFull()
+    public void TheEventsHubOpensTheBossPortalsDonationsAndTheAllianceEventsStage()
     {
         try
         {
@@ -271,6 +271,24 @@ public class AllianceTests
             boss.OnRightButtonClick();
             game.RunFrames(1);
             Assert.True(UI.UIManager.inst.IsPopupExist("Alliance/AllianceBossDonatePopup"));
+
+            // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
+            // points, second of the stage and fifth overall.
+            UI.UIManager.inst.CloseAllPopup();
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
+            entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
+            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            var hunt = UI.UIManager.inst.GetDlg<AllianceActivityDetailDlg>("Activity/AllianceEventlDlg");
+            Assert.True(hunt.tab1.activeSelf);
+            Assert.EndsWith(" 150", hunt.tabLabels[0].text);
+            Assert.EndsWith(" 2", hunt.tabLabels[2].text);
+            Assert.EndsWith(" 5", hunt.tabLabels[4].text);
+            Assert.Equal(new[] { "100", "300", "600" }, hunt.stepReward.scores.Select(l => l.text));
+            Assert.Equal("150", hunt.stepReward.currentScore.text);
+            // Its rewards: a speed-up of each stage's target (items 4001-4003 of the step's row).
+            Assert.Equal(new[] { 4001, 4002, 4003 }, hunt.stepReward.containter.table.GetComponentsInChildren<Icon>().Select(i => (int)((IconData)i.data).Data));
         }
         finally
         {

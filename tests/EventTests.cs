@@ -27,7 +27,7 @@ public class EventTests
             ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
             Assert.True(game.RunUntil(() => hub != null, 300));
             game.RunFrames(3);
-            Icon icon = Assert.Single(hub.group.TotalIcons);
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is TimeLimtActivityUIData);   // beside the alliance event
             Assert.IsType<TimeLimtActivityUIData>(((IconData)icon.data).Data);
 
             icon.SendMessage("OnClickHandler");
