@@ -84,14 +84,23 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheMegaphoneSpendsAMegaphoneAndCallsTheLineToTheRealm()
+    public void TheBagsMegaphoneOpensTheRealmsChatAndCallsTheLineToIt()
     {
         try
         {
-            var dlg = OpenChat();
-            // The player's bag holds 3 megaphones.
+            // The player's bag (the item store's tab, reached by the game's link) holds 3 megaphones; using
+            // one opens the realm's chat with the megaphone on.
+            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"ItemStore/ItemStoreDlg\"}", TextWriter.Null));
+            game.RunFrames(2);
+            var store = UI.UIManager.inst.GetDlg<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            ItemRenderer megaphone = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 25001);
+            WarSocialParts.Send(megaphone.gameObject, "OnItemClickHandler");
+            WarSocialParts.Send(megaphone.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem");
+            game.RunFrames(1);
+            var dlg = UI.UIManager.inst.GetDlg<Chat.ChatDlg>("ChatDlg");
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("ChatDlg"));
             Assert.Equal("3", dlg.inputContainer.megaphoneCount.text);
-            Assert.True(game.Click(ChatPath + "/inputContainer/normalMegaphone"));
+            Assert.True(dlg.inputContainer.megaphoneActive.activeSelf);
             Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hear me all"));
             var used = game.RunUntilReceived("Item:useConsumableItem", () => Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt")));
             Assert.Equal(25001, (int)used["item_id"]);
