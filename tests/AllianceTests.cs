@@ -250,13 +250,18 @@ public class AllianceTests
     }
 
     [Fact]
-    public void TheBossPortalShowsItsEnergyAndAsksForDonationsUntilFull()
+    public void TheEventsHubOpensTheBossPortalsDonationsAndTheAllianceEventsStage()
     {
         try
         {
             JoinIronWolves();
-            // The alliance boss entry of the activity list opens the portal's details.
-            new AllianceBossActivityUIData().DisplayActivityDetail();
+            // The events building opens the events hub; its alliance boss entry (Iron Wolves' portal is
+            // complete) opens the portal's details.
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<BuildingControllerActivity>().gameObject)));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ActivityMainDlg>() != null, 300));
+            game.RunFrames(3);
+            Icon entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceBossActivityUIData);
+            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
             game.RunFrames(1);
             var boss = UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
             // The portal of the join's reply holds 4 of the 10 energy (alliance_boss_donate_energy_max).
@@ -266,6 +271,24 @@ public class AllianceTests
             boss.OnRightButtonClick();
             game.RunFrames(1);
             Assert.True(UI.UIManager.inst.IsPopupExist("Alliance/AllianceBossDonatePopup"));
+
+            // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
+            // points, second of the stage and fifth overall.
+            UI.UIManager.inst.CloseAllPopup();
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
+            entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
+            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            var hunt = UI.UIManager.inst.GetDlg<AllianceActivityDetailDlg>("Activity/AllianceEventlDlg");
+            Assert.True(hunt.tab1.activeSelf);
+            Assert.EndsWith(" 150", hunt.tabLabels[0].text);
+            Assert.EndsWith(" 2", hunt.tabLabels[2].text);
+            Assert.EndsWith(" 5", hunt.tabLabels[4].text);
+            Assert.Equal(new[] { "100", "300", "600" }, hunt.stepReward.scores.Select(l => l.text));
+            Assert.Equal("150", hunt.stepReward.currentScore.text);
+            // Its rewards: a speed-up of each stage's target (items 4001-4003 of the step's row).
+            Assert.Equal(new[] { 4001, 4002, 4003 }, hunt.stepReward.containter.table.GetComponentsInChildren<Icon>().Select(i => (int)((IconData)i.data).Data));
         }
         finally
         {
@@ -362,8 +385,8 @@ public class AllianceTests
         }
     }
 
-    /// <summary>On the kingdom map (the HUD's map button), moves to the tile, taps it and presses its
-    /// circle's view button.</summary>
+    /// <summary>On the kingdom map (the HUD's map button), moves to the tile, taps it (the loop's `tap 640 360`)
+    /// and presses its circle's view button.</summary>
     void ViewTile(int x, int y)
     {
         UI.UIManager.inst.CloseKingdomTouchCircle();
@@ -371,7 +394,7 @@ public class AllianceTests
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
         Assert.True(game.RunUntil(() => PVPMapData.MapData.GetTileAt(1, x, y) != null, 300));
         game.RunFrames(3);
-        FingerGestures.Tap(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+        Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
         game.RunFrames(2);
         Transform view = KingdomTouchCircle.Instance.GetComponentsInChildren<Transform>().Single(t => t.name == "icon_fort_view").parent;
         Assert.True(EngineLoop.Click(view.gameObject));
