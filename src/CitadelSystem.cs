@@ -502,6 +502,9 @@ public class CitadelSystem : MonoBehaviour
             bcn.Dispose();
         bc.onBuildingSelected -= OpenTouchCircle;
         _levels.Remove(bc.mBuildingID);
+        // Off before it leaves the city: out from under a hidden city it would wake up (its clock's
+        // ticks taken again) for the rest of the frame.
+        bc.gameObject.SetActive(false);
         bc.transform.parent = null;
         Destroy(bc.gameObject);
     }

@@ -126,6 +126,13 @@ namespace UI
         /// </summary>
         public void Dispose()
         {
+            // The HUD goes first: closing the last dialog would show it again, its parts taking the
+            // clock's ticks again after the restart dropped them.
+            if (_publicHUD != null)
+            {
+                _publicHUD.Destroy();
+                _publicHUD = null;
+            }
             CloseAllPopup(null);
             CloseDlg(null);
             foreach (var blocker in _blockers.Values)
@@ -136,11 +143,6 @@ namespace UI
                 }
             }
             _blockers.Clear();
-            if (_publicHUD != null)
-            {
-                _publicHUD.Destroy();
-                _publicHUD = null;
-            }
             HideManualBlocker();
             _occlusionCount = 0;
             _occludedCameras.Clear();
