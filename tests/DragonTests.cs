@@ -164,7 +164,9 @@ public class DragonTests
         // The activity reply names the arena's season (dk_arena_activity), but a stronghold of 2 leaves it
         // unread, so the events list offers no arena (GAMESERVER_STATE=stronghold15 plays the player it opens to).
         Assert.Equal(2, PlayerData.inst.CityData.mStronghold.mLevel);
-        Assert.True(game.Received("activity:getIntegralActivityState").Length > 0);
+        // The city asks for it shortly after it opens: a run that starts here waits for it and its reply.
+        Assert.True(game.RunUntil(() => game.Received("activity:getIntegralActivityState").Length > 0, 300));
+        game.RunFrames(10);
         Assert.True(ActivityManager.Intance.dkArenaActivity.IsEmpty());
     }
 
