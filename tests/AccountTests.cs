@@ -25,13 +25,22 @@ public class AccountTests
 
     internal const string Settings = "/UIManager/ui2DCamera/SettingDlg(Clone)";
 
-    /// <summary>Opens the lord's profile by the game's own link (UIManager; from the example, `send /LinkerHub
-    /// LHGotoDialog {"dType":"PlayerProfile/PlayerProfileDlg"}`) and waits for its achievement reply.</summary>
+    /// <summary>Opens a dialog by the game's own link that quests use, as the loop's `send /LinkerHub
+    /// LHGotoDialog {"dType":...}` does; the link waits while the city camera zooms.</summary>
+    internal static void Link(GameFixture game, string dialog)
+    {
+        Send(game, "/LinkerHub", "LHGotoDialog", "{\"dType\":\"" + dialog + "\"}");
+    }
+
+    /// <summary>Opens the lord's profile by the game's own link (the HUD has no profile button) and waits
+    /// for it and its achievement reply.</summary>
     internal static PlayerProfileDlg OpenProfile(GameFixture game)
     {
         int sent = game.Received("Player:loadUserAchievement").Length;
-        var profile = game.OpenDialog<PlayerProfileDlg>("PlayerProfile/PlayerProfileDlg");
+        Link(game, "PlayerProfile/PlayerProfileDlg");
         Assert.True(game.RunUntil(() => game.Received("Player:loadUserAchievement").Length > sent, 300));
+        var profile = Object.FindObjectOfType<PlayerProfileDlg>();
+        Assert.NotNull(profile);
         game.RunFrames(5);
         return profile;
     }
@@ -108,7 +117,7 @@ public class AccountTests
         try
         {
             // The settings' account entry (hidden in this package; the game's own link reaches it).
-            var sync = game.RunUntilReceived("player:syncAccounts", () => game.OpenDialog<AccountDialog>("Account/AccountDialog"));
+            var sync = game.RunUntilReceived("player:syncAccounts", () => Link(game, "Account/AccountDialog"));
             Assert.NotNull(sync);
             game.RunFrames(5);
             var dialog = Object.FindObjectOfType<AccountDialog>();
