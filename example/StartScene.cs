@@ -26,7 +26,7 @@ public static class StartScene
         PlayerPrefs.Save();
 
         var missing = new List<string>();
-        foreach (string script in new[] { "UI.UIManager", "AudioManager", "TutorialManager", "LinkerHub", "GameEngine", "RequestManager" })
+        foreach (string script in new[] { "UI.UIManager", "AudioManager", "TutorialManager", "LinkerHub", "DebugMenu", "DebugConsole", "GameEngine", "RequestManager" })
             if (Script(script) == null) missing.Add(script);
         if (missing.Count > 0) return string.Join(", ", missing);
 
@@ -63,6 +63,13 @@ public static class StartScene
         audio.AddComponent(Script("AudioManager"));
         new GameObject("TutorialManager").AddComponent(Script("TutorialManager"));
         new GameObject("LinkerHub").AddComponent(Script("LinkerHub"));
+
+        // The debug object: the menu and its console. It is the start scene's: it waits for the HUD
+        // (DebugMenu.Update), its log page's LogConsole keeps it across the start scene's reloads, and the
+        // copy a reload lays again takes itself away (DebugConsole.Awake).
+        GameObject debug = new GameObject("DebugMenu");
+        debug.AddComponent(Script("DebugMenu"));
+        debug.AddComponent(Script("DebugConsole"));
 
         // GameEngine's object, with the request queue it takes from itself. Its serialized fields keep
         // their blanks: needDeactive lists nothing, iconLookupTable and nameLookupTable nobody reads.

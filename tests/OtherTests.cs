@@ -83,24 +83,16 @@ public class OtherTests
     [Fact]
     public void TheDebugConsoleRunsItsEquipmentCommandAgainstTheServer()
     {
-        // The debug object of a developers' scene: the menu and its console (none in the start scene).
-        var debug = new GameObject("DebugMenu");
-        debug.AddComponent<DebugMenu>();
-        DebugConsole console = debug.AddComponent<DebugConsole>();
-        try
-        {
-            int sent = game.Received("Item:setInventoryItem").Length;
-            console.EnterCommand("-spi EQUIP_BOOTS_SCOUT_White");
-            Assert.True(game.RunUntil(() => game.Received("Item:setInventoryItem").Length > sent, 300));
-            var request = game.Received("Item:setInventoryItem")[sent];
-            Assert.Equal(100001, (int)request["item_property_id"]);
-            Assert.Equal(10001, (long)request["uid"]);
-            Assert.Equal("-spi EQUIP_BOOTS_SCOUT_White", console.PreviousCommand());
-        }
-        finally
-        {
-            Object.DestroyImmediate(debug);
-            game.RunFrames(2);
-        }
+        // The start scene's debug object (nothing draws its menu or console field): its console takes
+        // the line as the field's Return hands it over.
+        DebugConsole console = game.Find("/DebugMenu").GetComponent<DebugConsole>();
+        Assert.Same(DebugConsole.Instance, console);
+        int sent = game.Received("Item:setInventoryItem").Length;
+        AccountTests.Send(game, "/DebugMenu", "EnterCommand", "-spi EQUIP_BOOTS_SCOUT_White");
+        Assert.True(game.RunUntil(() => game.Received("Item:setInventoryItem").Length > sent, 300));
+        var request = game.Received("Item:setInventoryItem")[sent];
+        Assert.Equal(100001, (int)request["item_property_id"]);
+        Assert.Equal(10001, (long)request["uid"]);
+        Assert.Equal("-spi EQUIP_BOOTS_SCOUT_White", console.PreviousCommand());
     }
 }
