@@ -98,8 +98,20 @@ public class AccountTests
             // Log out: the game restarts (NetWorkDetector.RestartGame loads the start scene again), its
             // objects are laid again, and the new start signs in and reaches the city.
             int inits = game.Received("call init").Length;
-            Assert.True(game.Click(Settings + "/buttonsGrid/logout"));
-            Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
+            var thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text + "\n" + stack); };
+            Application.logMessageReceived += log;
+            try
+            {
+                Assert.True(game.Click(Settings + "/buttonsGrid/logout"));
+                Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            // The old game's parts let go of the clock before its data goes (GameEngine.RestartGame).
+            Assert.Empty(thrown);
             Assert.Null(Object.FindObjectOfType<SettingDlg>());
             Assert.Equal("Player10001", PlayerData.inst.userData.userName);
         }
