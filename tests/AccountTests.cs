@@ -72,8 +72,10 @@ public class AccountTests
             Assert.True(game.Click(Settings + "/buttonsGrid/term_of_services"));
             Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
             Assert.False(settings.gameObject.activeSelf);
-            UI.UIManager.inst.BackToPreDlg();
-            game.RunFrames(2);
+            // Its back button goes back to the settings.
+            Send(game, "/UIManager/ui2DCamera/TermsOfServiceDialog(Clone)", "OnBackButtonPress");
+            game.RunFrames(1);
+            Assert.True(settings.gameObject.activeSelf);
 
             // The settings tab: the player turns the equipment display off; the server takes setting 1 = 0.
             Assert.True(game.Click(Settings + "/buttonsGrid/settings"));
