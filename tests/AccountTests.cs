@@ -25,13 +25,22 @@ public class AccountTests
 
     internal const string Settings = "/UIManager/ui2DCamera/SettingDlg(Clone)";
 
-    /// <summary>Opens the lord's profile by the game's own link (UIManager; from the example, `send /LinkerHub
-    /// LHGotoDialog {"dType":"PlayerProfile/PlayerProfileDlg"}`) and waits for its achievement reply.</summary>
+    /// <summary>Opens a dialog by the game's own link that quests use, as the loop's `send /LinkerHub
+    /// LHGotoDialog {"dType":...}` does; the link waits while the city camera zooms.</summary>
+    internal static void Link(GameFixture game, string dialog)
+    {
+        Send(game, "/LinkerHub", "LHGotoDialog", "{\"dType\":\"" + dialog + "\"}");
+    }
+
+    /// <summary>Opens the lord's profile by the game's own link (the HUD has no profile button) and waits
+    /// for it and its achievement reply.</summary>
     internal static PlayerProfileDlg OpenProfile(GameFixture game)
     {
         int sent = game.Received("Player:loadUserAchievement").Length;
-        var profile = game.OpenDialog<PlayerProfileDlg>("PlayerProfile/PlayerProfileDlg");
+        Link(game, "PlayerProfile/PlayerProfileDlg");
         Assert.True(game.RunUntil(() => game.Received("Player:loadUserAchievement").Length > sent, 300));
+        var profile = Object.FindObjectOfType<PlayerProfileDlg>();
+        Assert.NotNull(profile);
         game.RunFrames(5);
         return profile;
     }
@@ -63,8 +72,10 @@ public class AccountTests
             Assert.True(game.Click(Settings + "/buttonsGrid/term_of_services"));
             Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
             Assert.False(settings.gameObject.activeSelf);
-            UI.UIManager.inst.BackToPreDlg();
-            game.RunFrames(2);
+            // Its back button goes back to the settings.
+            Send(game, "/UIManager/ui2DCamera/TermsOfServiceDialog(Clone)", "OnBackButtonPress");
+            game.RunFrames(1);
+            Assert.True(settings.gameObject.activeSelf);
 
             // The settings tab: the player turns the equipment display off; the server takes setting 1 = 0.
             Assert.True(game.Click(Settings + "/buttonsGrid/settings"));
@@ -89,8 +100,20 @@ public class AccountTests
             // Log out: the game restarts (NetWorkDetector.RestartGame loads the start scene again), its
             // objects are laid again, and the new start signs in and reaches the city.
             int inits = game.Received("call init").Length;
-            Assert.True(game.Click(Settings + "/buttonsGrid/logout"));
-            Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
+            var thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text + "\n" + stack); };
+            Application.logMessageReceived += log;
+            try
+            {
+                Assert.True(game.Click(Settings + "/buttonsGrid/logout"));
+                Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            // The old game's parts let go of the clock before its data goes (GameEngine.RestartGame).
+            Assert.Empty(thrown);
             Assert.Null(Object.FindObjectOfType<SettingDlg>());
             Assert.Equal("Player10001", PlayerData.inst.userData.userName);
         }
@@ -108,7 +131,7 @@ public class AccountTests
         try
         {
             // The settings' account entry (hidden in this package; the game's own link reaches it).
-            var sync = game.RunUntilReceived("player:syncAccounts", () => game.OpenDialog<AccountDialog>("Account/AccountDialog"));
+            var sync = game.RunUntilReceived("player:syncAccounts", () => Link(game, "Account/AccountDialog"));
             Assert.NotNull(sync);
             game.RunFrames(5);
             var dialog = Object.FindObjectOfType<AccountDialog>();
