@@ -20,8 +20,40 @@ public class EventTests
     /// <summary>Back to the city; an exception logged on the way stops the game's time for its restart box.</summary>
     void BackToCity()
     {
+        CitadelSystem.inst.OnCityMapClicked();
         game.CloseAll();
         Assert.Equal(1f, Time.timeScale);
+    }
+
+    const string Map = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/";
+
+    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does, and waits for it.</summary>
+    T Link<T>(string dialog) where T : Component
+    {
+        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", System.IO.TextWriter.Null));
+        Assert.True(game.RunUntil(() => Object.FindObjectOfType<T>() != null, 600));
+        game.RunFrames(1);
+        return Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>Taps the fixed building (M/buildings/...), then its touch circle's button that shows the sprite.</summary>
+    void TapCircle(string building, string sprite)
+    {
+        Assert.True(game.Click(Map + building));
+        game.RunFrames(5);
+        string line = game.Screen(Map + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
+        Assert.True(line != null, game.Screen(Map + building));
+        Assert.True(game.Click(line.Substring(0, line.LastIndexOf('/'))));
+    }
+
+    /// <summary>What the events building does on a tap: the events' state asked again, the hub opened on the reply.</summary>
+    ActivityMainDlg OpenEventsHub()
+    {
+        Assert.True(game.Click(Map + "activity"));
+        ActivityMainDlg hub = null;
+        Assert.True(game.RunUntil(() => (hub = Object.FindObjectOfType<ActivityMainDlg>()) != null, 300));
+        game.RunFrames(3);
+        return hub;
     }
 
     [Fact]
@@ -29,11 +61,7 @@ public class EventTests
     {
         try
         {
-            // What the event building does on a tap: the events' state asked again, the hub opened on the reply.
-            ActivityMainDlg hub = null;
-            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
-            Assert.True(game.RunUntil(() => hub != null, 300));
-            game.RunFrames(3);
+            ActivityMainDlg hub = OpenEventsHub();
             Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is TimeLimtActivityUIData);
 
             icon.SendMessage("OnClickHandler");
@@ -69,7 +97,7 @@ public class EventTests
         try
         {
             // The player's farmer achievement (two farms) is complete: its row offers the claim.
-            AchievementDlg dlg = game.OpenDialog<AchievementDlg>("Achievement/AchievementDlg");
+            AchievementDlg dlg = Link<AchievementDlg>("Achievement/AchievementDlg");
             game.RunFrames(2);
             AchievementItemRenderer row = Assert.Single(dlg.container.GetComponentsInChildren<AchievementItemRenderer>(), r => r.AchievementId != 0);
             Assert.Equal(107201, row.AchievementId);
@@ -97,7 +125,10 @@ public class EventTests
     {
         try
         {
-            CasinoDlg dlg = game.OpenDialog<CasinoDlg>("Casino/CasinoDlg");
+            // The tavern's fortune teller: no chest pending (casino:getChest), the wheel opens.
+            TapCircle("tavern", "icon_casino");
+            CasinoDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<CasinoDlg>()) != null, 300));
             game.RunFrames(2);
             // No spin yet today: the spin is free, and the wheel shows its eight slots.
             Assert.Equal(8, dlg.itemTextures.Length);
@@ -125,7 +156,7 @@ public class EventTests
             // 4 props taken, more to take.
             const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
             AnniversaryMainDlg dlg = null;
-            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => dlg = game.OpenDialog<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
+            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => dlg = Link<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
             Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
             AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
             Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
@@ -148,8 +179,8 @@ public class EventTests
     {
         try
         {
-            // What the black market's auction button does: the lots asked for, the hall opened on the reply.
-            Assert.Equal("0", game.RunUntilReceived("auction:getAuction", () => AuctionHelper.Instance.ShowAuctionScene(AuctionHelper.AuctionType.PUBLIC_AUCTION))["type"].ToString());
+            // The black market's auction button: the lots asked for, the hall opened on the reply.
+            Assert.Equal("0", game.RunUntilReceived("auction:getAuction", () => TapCircle("black_market", "icon_auction_house"))["type"].ToString());
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AuctionHallDlg>() != null, 300));
             game.RunFrames(2);
             AuctionItemRenderer lot = Assert.Single(Object.FindObjectOfType<AuctionHallDlg>().table.GetComponentsInChildren<AuctionItemRenderer>());
@@ -180,7 +211,11 @@ public class EventTests
     {
         try
         {
-            JackpotDlg dlg = game.OpenDialog<JackpotDlg>("Jackpot/JackpotDlg");
+            // The tavern's crystal ball: the jackpot asked for (jackpot:getJackpotInfo), then opened.
+            TapCircle("tavern", "icon_jackpot");
+            JackpotDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<JackpotDlg>()) != null, 300));
+            game.RunFrames(1);
             Assert.Equal("10", dlg.costGoldCount.text);
             Assert.True(dlg.coinsBetButton.isEnabled);
             var bet = PrefabParts.Send(game, dlg.gameObject, "OnCoinsBetBtnPressed", "jackpot:gamble");
@@ -200,7 +235,7 @@ public class EventTests
     {
         try
         {
-            TradingHallDlg dlg = game.OpenDialog<TradingHallDlg>("TradingHall/TradingHallDlg");
+            TradingHallDlg dlg = Link<TradingHallDlg>("TradingHall/TradingHallDlg");
             game.RunFrames(2);
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
@@ -216,10 +251,11 @@ public class EventTests
     {
         try
         {
-            // The tavern opens it (the city's); here the game's own link to the popup.
-            UI.UIManager.inst.OpenPopup("DailyActivy/DailyActiviesPopup", null);
+            // The tavern's daily rewards: the day's quests refreshed (Quest:refreshDailyQuest), then listed.
+            TapCircle("tavern", "icon_dally_rewards");
+            DailyActivesDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DailyActivesDlg>()) != null, 300));
             game.RunFrames(3);
-            DailyActivesDlg dlg = Object.FindObjectOfType<DailyActivesDlg>();
             Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
             Assert.Equal("0", dlg.currentPoint.text);
         }
@@ -234,9 +270,11 @@ public class EventTests
     {
         try
         {
-            UI.UIManager.inst.OpenPopup("Sign/SignPopup", null);
+            // The reception's tap.
+            Assert.True(game.Click(Map + "reception"));
+            SignPopup popup = null;
+            Assert.True(game.RunUntil(() => (popup = Object.FindObjectOfType<SignPopup>()) != null, 300));
             game.RunFrames(2);
-            SignPopup popup = Object.FindObjectOfType<SignPopup>();
             Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, popup.m_Slots.Select(s => s.m_Day.text).ToArray());
             // Not signed in today: today's slot is the first, and it can be collected.
             Assert.True(popup.m_Slots[0].m_Today.activeSelf);
@@ -296,10 +334,7 @@ public class EventTests
     {
         try
         {
-            ActivityMainDlg hub = null;
-            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
-            Assert.True(game.RunUntil(() => hub != null, 300));
-            game.RunFrames(3);
+            ActivityMainDlg hub = OpenEventsHub();
             Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is FestivalActivityUIData);
             icon.SendMessage("OnClickHandler");
             game.RunFrames(3);
@@ -318,10 +353,7 @@ public class EventTests
     {
         try
         {
-            ActivityMainDlg hub = null;
-            ActivityManager.Intance.LoadTimeLimitActivityData(() => hub = UI.UIManager.inst.OpenDlg("Activity/ActivityMainDlg", null, true, true, true) as ActivityMainDlg);
-            Assert.True(game.RunUntil(() => hub != null, 300));
-            game.RunFrames(3);
+            ActivityMainDlg hub = OpenEventsHub();
             Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is KnightActivityUIData);
             icon.SendMessage("OnClickHandler");
             game.RunFrames(3);
@@ -345,7 +377,7 @@ public class EventTests
     {
         try
         {
-            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            var store = Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer map = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 23901);
             PrefabParts.Send(game, map.gameObject, "OnItemClickHandler", null);

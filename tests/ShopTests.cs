@@ -18,6 +18,7 @@ public class ShopTests
 
     static void BackToCity(GameFixture game)
     {
+        CitadelSystem.inst.OnCityMapClicked();
         game.CloseAll();
         // An exception logged on the way stops the game's time for its restart box.
         Assert.Equal(1f, Time.timeScale);
@@ -32,19 +33,46 @@ public class ShopTests
         game.RunFrames(2);
     }
 
+    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does, and waits for it.</summary>
+    T Link<T>(string dialog) where T : Component
+    {
+        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", System.IO.TextWriter.Null));
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 600));
+        game.RunFrames(1);
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    const string Map = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/";
+
+    /// <summary>Taps the fixed building (M/buildings/...), then its touch circle's button that shows the sprite.</summary>
+    void TapCircle(string building, string sprite)
+    {
+        Assert.True(game.Click(Map + building));
+        game.RunFrames(5);
+        string line = game.Screen(Map + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
+        Assert.True(line != null, game.Screen(Map + building));
+        Assert.True(game.Click(line.Substring(0, line.LastIndexOf('/'))));
+    }
+
     [Fact]
     public void VipShowsThePointsToTheNextLevelAndUsesAVipPointItem()
     {
         try
         {
-            var vip = game.OpenDialog<VIPDlg>("VIP/VIPDlg");
+            var vip = Link<VIPDlg>("VIP/VIPDlg");
             Assert.Equal("0 / 100", vip.xpProgressLabel.text);
             Assert.Equal("1", vip.streakCount.text);
             // Its levels, one row a level from the player's (0) up.
             Assert.Equal(ConfigManager.inst.DB_VIP_Level.levelDatas.Count + 1, vip.vipLevelTable.GetComponentsInChildren<VIPLevelUIEntry>().Length);
 
-            var points = game.OpenDialog<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
+            // Its "VIP points now" leads where the HUD's gold does: the in-app store.
+            vip.OnClickVIPPointsNow();
             game.RunFrames(2);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
+            BackToCity(game);
+
+            var points = Link<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
+            game.RunFrames(1);
             VIPListItem row = points.items[0];
             Assert.Equal("x2", row.ownNum.text);
             Assert.True(row.useBtn.gameObject.activeInHierarchy);
@@ -58,8 +86,8 @@ public class ShopTests
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>(), p => p.gameObject.activeInHierarchy);
 
             // A VIP time item not owned is bought and used at its shop price.
-            var times = game.OpenDialog<VIPItemsDlg>("VIP/VIPItemsDlg");
-            game.RunFrames(2);
+            var times = Link<VIPItemsDlg>("VIP/VIPItemsDlg");
+            game.RunFrames(1);
             row = times.items[0];
             Assert.Equal("x0", row.ownNum.text);
             Assert.Equal("200", row.itemPrice.text);
@@ -79,7 +107,7 @@ public class ShopTests
     {
         try
         {
-            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            var store = Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
             PrefabParts.Send(game, food.gameObject, "OnItemClickHandler", null);
@@ -135,7 +163,7 @@ public class ShopTests
     {
         try
         {
-            var store = game.OpenDialog<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            var store = Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             // The shop's tab, as its button calls the bar.
             store.buttonBar.OnClickHandler(store.buttonBar.buttons[2]);
             game.RunFrames(2);
@@ -151,9 +179,9 @@ public class ShopTests
             Assert.Equal(1, (int)bought["amount"]);
             BackToCity(game);
 
-            // The magic store loads its goods on its next second: two 10K food for three of the five runes held.
-            MagicStoreDlg magic = null;
-            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods", () => magic = game.OpenDialog<MagicStoreDlg>("MagicStoreDialog")));
+            // The black market's magic store loads its goods on its next second: two 10K food for three of the five runes held.
+            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods", () => TapCircle("black_market", "icon_magic_store")));
+            MagicStoreDlg magic = UnityEngine.Object.FindObjectOfType<MagicStoreDlg>();
             MagicStoreItemSlot slot = null;
             Assert.True(game.RunUntil(() => (slot = magic.GetComponentsInChildren<MagicStoreItemSlot>().FirstOrDefault(s => s.name == "item_slot_100")) != null, 120));
             Assert.Equal(3, slot.costValue);
@@ -161,7 +189,7 @@ public class ShopTests
             Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
             BackToCity(game);
 
-            // The buy-and-use box of a shop item buys five at once.
+            // The buy-and-use box of a shop item buys five at once (nothing in the game opens it: its own popup call).
             UI.UIManager.inst.OpenPopup("StoreBuyAndUseDialog", new StoreBuyAndUseDialog.StoreBuyAndUseDialogParamer
             {
                 shopStaticInfo = ConfigManager.inst.DB_Shop.GetShopDataByInternalId(102104)
@@ -218,7 +246,8 @@ public class ShopTests
             Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
             BackToCity(game);
 
-            // The month card held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
+            // The month card, held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
+            // The dock opens it only when the payment store is ready, which the unpaid stand-in never is: its own call.
             Utils.ShowMonthCardPopup();
             game.RunFrames(1);
             var month = UnityEngine.Object.FindObjectOfType<MonthCardPopup>();
