@@ -414,4 +414,28 @@ public class EventTests
             BackToCity();
         }
     }
+
+    [Fact]
+    public void TheMarksmanAtTheTavernShootsOnce()
+    {
+        try
+        {
+            // The tavern's marksman: its round started (casino:getLuckyInfo), the targets to shoot at.
+            Assert.NotNull(game.RunUntilReceived("casino:getLuckyInfo", () => TapCircle("tavern", "icon_marksman")));
+            MarksmanPlayDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<MarksmanPlayDlg>()) != null, 300));
+            game.RunFrames(2);
+            MarksmanRewardItemRenderer[] targets = dlg.itemParents.SelectMany(p => p.GetComponentsInChildren<MarksmanRewardItemRenderer>()).ToArray();
+            Assert.Equal(3, targets.Length);
+            // The first shot costs one of the five coins (1K wood) held; the reply opens the first target.
+            Assert.Equal("1", PrefabParts.Send(game, targets[0].gameObject, "OnMarkFrameClicked", "casino:luckyOpen")["index"].ToString());
+            game.RunFrames(90);
+            Assert.Equal(1, MarksmanPayload.Instance.TempMarksmanData.RewardDataList[0].RewardOpenedStep);
+            Assert.Equal(4, MarksmanPayload.Instance.TempMarksmanData.PropsCount);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
 }
