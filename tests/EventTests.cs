@@ -309,7 +309,7 @@ public class EventTests
     }
 
     [Fact]
-    public void TheDiyLotteryOpensFromTheHudOnItsPrizesToPick()
+    public void TheDiyLotteryOpensFromTheHudAndItsNinePicksAreSaved()
     {
         try
         {
@@ -319,9 +319,34 @@ public class EventTests
             LotteryDiyPickDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<LotteryDiyPickDlg>()) != null, 300));
             game.RunFrames(2);
-            // The first tier's three prizes to pick from.
+            // The first tier's six prizes to pick from.
             Assert.True(dlg.tabCategories[0].value);
-            Assert.Equal(new[] { 4004, 4005, 4001 }, dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().Select(r => r.RewardData.itemId).ToArray());
+            Assert.Equal(new[] { 4004, 4005, 4001, 4002, 4003, 4004 }, dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().Select(r => r.RewardData.itemId).ToArray());
+
+            // Five of the first tier, then (the tier full, its tab moves on) four of the second.
+            int[] picks = { 1, 2, 3, 6, 7, 4, 5, 9, 10 };
+            foreach (int id in picks)
+            {
+                LotteryDiyItemRenderer prize = null;
+                Assert.True(game.RunUntil(() => (prize = dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().FirstOrDefault(r => r.RewardData.id == id)) != null, 60));
+                prize.OnItemSingleClicked();
+                game.RunFrames(40);
+            }
+            Assert.True(dlg.tabCategories[1].value);
+            dlg.OnPickConfirmBtnPressed();
+            game.RunFrames(2);
+            var saved = game.RunUntilReceived("casino:saveLottery", () => Object.FindObjectOfType<ChooseConfirmationBox>().OnYesHandler());
+            Assert.Equal(picks, saved["selected"].AsArray().Select(n => (int)n).ToArray());
+            // The reply's nine cards, face down, on the play.
+            LotteryDiyPlayDlg play = null;
+            Assert.True(game.RunUntil(() => (play = Object.FindObjectOfType<LotteryDiyPlayDlg>()) != null, 300));
+            game.RunFrames(2);
+            LotteryDiyItemRendererEx[] cards = play.table.GetComponentsInChildren<LotteryDiyItemRendererEx>();
+            Assert.Equal(9, cards.Length);
+            // One draw for one of the lottery's props held (a VIP point item): the first card turns up the food.
+            Assert.Equal("1", PrefabParts.Send(game, cards[0].gameObject, "OnItemFrameClicked", "casino:open")["index"].ToString());
+            game.RunFrames(5);
+            Assert.True(LotteryDiyPayload.Instance.LotteryData.LotteryPrevItemDict[1].isOpen);
         }
         finally
         {
