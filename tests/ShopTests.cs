@@ -271,7 +271,11 @@ public class ShopTests
             // The daily recharge, shown on the HUD while its offers are not all bought: its popup asks for them.
             Assert.True(game.Find(Hud + "/entries/IAPDailyRechargeHUD/m_RootNode") != null);
             Assert.NotNull(game.RunUntilReceived("DailyPackage:getDailyPackages", () => Press("/entries/IAPDailyRechargeHUD", "OnIAPDailyRechargeBtnPressed")));
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPDailyRechargePopup>());
+            var daily = UnityEngine.Object.FindObjectOfType<IAPDailyRechargePopup>();
+            // Its three packages, by type: their discounts and their rewards, three a row.
+            Assert.True(game.RunUntil(() => daily.discountArrary[2].text == "30%", 120));
+            Assert.Equal(new[] { "50%", "40%", "30%" }, daily.discountArrary.Select(l => l.text).ToArray());
+            Assert.Equal(new[] { 1, 1, 2 }, daily.tableArray.Select(t => t.GetComponentsInChildren<IAPDailyRewardItemGroupRender>().Length).ToArray());
         }
         finally
         {
