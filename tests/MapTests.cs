@@ -76,7 +76,10 @@ public class MapTests
             Assert.Equal(TileType.City, city.TileType);
             Assert.Equal("Player10001", city.OwnerName);
 
-            var search = game.OpenDialog<PopupSearchCoordinates>("PopupSearchCoordinates");
+            // The game's own link to the search, as the README's `link PopupSearchCoordinates`.
+            Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PopupSearchCoordinates\"}", Console.Out));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>() != null, 30));
+            var search = UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>();
             Assert.Equal("100", search.XInput.value);
             Type(search.XInput, "98");
             search.OnXInputChanged();
@@ -93,7 +96,7 @@ public class MapTests
             Assert.Equal("X:98,Y:102", game.Find(Circle + "lblCoord").GetComponent<UILabel>().text);
             Assert.Equal("30,000", game.Find(Circle + "lblResCount").GetComponent<UILabel>().text);
             Assert.Equal("food_icon", game.Find(Circle + "usResType").GetComponent<UISprite>().spriteName);
-            KingdomTouchCircle.Instance.OnBookmarkButtonPressed();
+            Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + Circle.TrimEnd('/') + " OnBookmarkButtonPressed", Console.Out));
             game.RunFrames(2);
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
             Assert.Equal("98", create.m_X.text);
@@ -136,6 +139,7 @@ public class MapTests
     {
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
         game.RunFrames(3);
+        Assert.True(game.RunUntil(() => PVPMapData.MapData.GetBlockAt(new Coordinate(1, x, y))?.IsLoaded == true, 300));
         TapCentre();
         Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
     }
@@ -400,8 +404,9 @@ public class MapTests
     {
         try
         {
-            AllianceWar_MainDlg war = null;
-            Sent("Alliance:loadWarList", () => war = game.OpenDialog<AllianceWar_MainDlg>("Alliance/AllianceWarMainDlg"));
+            // The game's own link to the war dialog (`link Alliance/AllianceWarMainDlg`).
+            Sent("Alliance:loadWarList", () => Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Alliance/AllianceWarMainDlg\"}", Console.Out)));
+            var war = UnityEngine.Object.FindObjectOfType<AllianceWar_MainDlg>();
             // The war tab of a player with no alliance: no wars, and the way to join one instead of the list.
             const string Dlg = "/UIManager/ui2DCamera/AllianceWar_MainDlg(Clone)/";
             Assert.True(game.RunUntil(() => game.Find(Dlg + "mainPanel") == null, 30));
