@@ -144,6 +144,34 @@ public class WarTests
         }
     }
 
+    [Fact]
+    public void EnteringThePitRestartsTheGameWhichComesBackIntoTheCity()
+    {
+        // The server plays a player signed up for the pit's first round, which runs now (replies/pit/).
+        string variant = game.Server.StateVariant;
+        game.Server.StateVariant = "pit";
+        try
+        {
+            TapTileOnTheMap(98, 98);
+            Assert.NotNull(game.RunUntilReceived("Abyss:getActivityInfo", () => Assert.True(ClickMapCircle(3))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
+            Assert.Equal(1, PitExplorePayload.Instance.CurrentActivityRound);
+            Assert.True(PitExplorePayload.Instance.CurrentActivitySigned);
+            // The entry goes out; its success restarts the game, which signs in again and comes back into the city.
+            GameEngine before = GameEngine.Instance;
+            int inits = game.Received("call init").Length;
+            Assert.NotNull(game.RunUntilReceived("Abyss:enter", () => WarSocialParts.Send(Object.FindObjectOfType<PitExploreDetailsDlg>().gameObject, "OnPitSignUpBtnPressed")));
+            Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000), game.Screen());
+            Assert.Null(Object.FindObjectOfType<PitExploreDetailsDlg>());
+        }
+        finally
+        {
+            game.Server.StateVariant = variant;
+            game.PassTheOpening();
+            BackToCity();
+        }
+    }
+
     /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
     void TapTileOnTheMap(int x, int y)
     {
@@ -154,6 +182,8 @@ public class WarTests
         UI.UIManager.inst.CloseAllPopup();
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
         game.RunFrames(10);
+        // A block of the map is asked for as the map comes there (after a restart, afresh).
+        Assert.True(game.RunUntil(() => PVPMapData.MapData.GetBlockAt(new Coordinate(1, x, y))?.IsLoaded == true, 300));
         Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
         game.RunFrames(2);
     }
