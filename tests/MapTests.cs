@@ -269,9 +269,28 @@ public class MapTests
             Assert.Equal(104, (int)sent["x"]);
             Assert.Equal(104, (int)sent["y"]);
             Assert.True((int)sent["time"] > 0);
+            // The rally of one's own stands on the enemy city, waiting the time chosen, with its leader's march.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Rally.Get(103120) != null, 100));
+            var rally = DB.DBManager.inst.DB_Rally.Get(103120);
+            Assert.Equal(new Coordinate(1, 104, 104), rally.location);
+            Assert.Equal((int)sent["time"], rally.waitTimeDuration.endTime - rally.waitTimeDuration.startTime);
+            Assert.Contains(103120L, DB.DBManager.inst.DB_Rally.rallys);
+            Assert.Equal(DB.MarchData.MarchType.rally, DB.DBManager.inst.DB_March.Get(103121).type);
+            Assert.True(GameEngine.Instance.marchSystem.marches.ContainsKey(103121), "the rally's march is not on the map");
+
+            // The war rally's hall of war lists it, led by the player.
+            BackToCity();
+            const string Building = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/war_rally";
+            Assert.True(game.Click(Building));
+            string button = game.Screen(Building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: icon_rally"));
+            Assert.True(button != null && game.Click(button.Substring(0, button.LastIndexOf('/'))), game.Screen(Building));
+            var slot = UnityEngine.Object.FindObjectsOfType<HallOfWarSlot>().Single(s => s.name == "00" && s.gameObject.activeInHierarchy);   // the list's first row
+            Assert.Equal("Player10001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyOwnerName").text);
         }
         finally
         {
+            Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable {
+                { "rally", new System.Collections.ArrayList { 103120 } }, { "march", new System.Collections.ArrayList { 103121 } } } } });
             Push(new System.Collections.Hashtable {
                 { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 0 }, { "acronym", "" } } } },
                 { "delete", new System.Collections.Hashtable { { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 } } } } } } });
