@@ -76,7 +76,10 @@ public class MapTests
             Assert.Equal(TileType.City, city.TileType);
             Assert.Equal("Player10001", city.OwnerName);
 
-            var search = game.OpenDialog<PopupSearchCoordinates>("PopupSearchCoordinates");
+            // The game's own link to the search, as the README's `link PopupSearchCoordinates`.
+            Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PopupSearchCoordinates\"}", Console.Out));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>() != null, 30));
+            var search = UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>();
             Assert.Equal("100", search.XInput.value);
             Type(search.XInput, "98");
             search.OnXInputChanged();
@@ -93,7 +96,7 @@ public class MapTests
             Assert.Equal("X:98,Y:102", game.Find(Circle + "lblCoord").GetComponent<UILabel>().text);
             Assert.Equal("30,000", game.Find(Circle + "lblResCount").GetComponent<UILabel>().text);
             Assert.Equal("food_icon", game.Find(Circle + "usResType").GetComponent<UISprite>().spriteName);
-            KingdomTouchCircle.Instance.OnBookmarkButtonPressed();
+            Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + Circle.TrimEnd('/') + " OnBookmarkButtonPressed", Console.Out));
             game.RunFrames(2);
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
             Assert.Equal("98", create.m_X.text);
@@ -136,6 +139,7 @@ public class MapTests
     {
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
         game.RunFrames(3);
+        Assert.True(game.RunUntil(() => PVPMapData.MapData.GetBlockAt(new Coordinate(1, x, y))?.IsLoaded == true, 300));
         TapCentre();
         Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
     }
@@ -265,9 +269,28 @@ public class MapTests
             Assert.Equal(104, (int)sent["x"]);
             Assert.Equal(104, (int)sent["y"]);
             Assert.True((int)sent["time"] > 0);
+            // The rally of one's own stands on the enemy city, waiting the time chosen, with its leader's march.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Rally.Get(103120) != null, 100));
+            var rally = DB.DBManager.inst.DB_Rally.Get(103120);
+            Assert.Equal(new Coordinate(1, 104, 104), rally.location);
+            Assert.Equal((int)sent["time"], rally.waitTimeDuration.endTime - rally.waitTimeDuration.startTime);
+            Assert.Contains(103120L, DB.DBManager.inst.DB_Rally.rallys);
+            Assert.Equal(DB.MarchData.MarchType.rally, DB.DBManager.inst.DB_March.Get(103121).type);
+            Assert.True(GameEngine.Instance.marchSystem.marches.ContainsKey(103121), "the rally's march is not on the map");
+
+            // The war rally's hall of war lists it, led by the player.
+            BackToCity();
+            const string Building = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/war_rally";
+            Assert.True(game.Click(Building));
+            string button = game.Screen(Building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: icon_rally"));
+            Assert.True(button != null && game.Click(button.Substring(0, button.LastIndexOf('/'))), game.Screen(Building));
+            var slot = UnityEngine.Object.FindObjectsOfType<HallOfWarSlot>().Single(s => s.name == "00" && s.gameObject.activeInHierarchy);   // the list's first row
+            Assert.Equal("Player10001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyOwnerName").text);
         }
         finally
         {
+            Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable {
+                { "rally", new System.Collections.ArrayList { 103120 } }, { "march", new System.Collections.ArrayList { 103121 } } } } });
             Push(new System.Collections.Hashtable {
                 { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 0 }, { "acronym", "" } } } },
                 { "delete", new System.Collections.Hashtable { { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 } } } } } } });
@@ -400,8 +423,9 @@ public class MapTests
     {
         try
         {
-            AllianceWar_MainDlg war = null;
-            Sent("Alliance:loadWarList", () => war = game.OpenDialog<AllianceWar_MainDlg>("Alliance/AllianceWarMainDlg"));
+            // The game's own link to the war dialog (`link Alliance/AllianceWarMainDlg`).
+            Sent("Alliance:loadWarList", () => Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Alliance/AllianceWarMainDlg\"}", Console.Out)));
+            var war = UnityEngine.Object.FindObjectOfType<AllianceWar_MainDlg>();
             // The war tab of a player with no alliance: no wars, and the way to join one instead of the list.
             const string Dlg = "/UIManager/ui2DCamera/AllianceWar_MainDlg(Clone)/";
             Assert.True(game.RunUntil(() => game.Find(Dlg + "mainPanel") == null, 30));
