@@ -38,6 +38,21 @@ public class MapTests
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
     }
 
+    /// <summary>The mail (the game's own link), its battle report category, and the row of the mail:
+    /// `send /LinkerHub LHGotoDialog {"dType":"Mail/MailMainDlg"}`, `click .../MailMainDlg(Clone)/BattleReport`,
+    /// `send .../MailMainDlg(Clone)/scrollView/wc/<row> OnClickToRead`.</summary>
+    void OpenReportMail(long mailId)
+    {
+        const string Mail = "/UIManager/ui2DCamera/MailMainDlg(Clone)";
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", Console.Out));
+        Assert.True(game.RunUntil(() => game.Find(Mail) != null, 60));
+        game.RunFrames(10);
+        Assert.True(game.Click(Mail + "/BattleReport"));
+        MailListRender row = null;
+        Assert.True(game.RunUntil(() => (row = game.Find(Mail).GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mail != null && r.mail.mailID == mailId)) != null, 60), game.Screen(Mail));
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + UnityEngine.Headless.EngineLoop.PathOf(row.gameObject) + " OnClickToRead", Console.Out));
+    }
+
     /// <summary>A tap on the screen's centre, where the map looks (the loop's `tap 640 360`).</summary>
     void TapCentre()
     {
@@ -445,15 +460,8 @@ public class MapTests
     {
         try
         {
-            // The report mail of the scouting of 104,104, as the mail list holds it; the player opens it.
-            var mail = new WarMessage();
-            mail.ApplyData(new System.Collections.Hashtable {
-                { "mail_id", "103601" }, { "status", "1" }, { "ctime", "1700000000" }, { "uid", "10001" },
-                { "type", ((int)MailType.MAIL_TYPE_PVP_SCOUT_REPORT).ToString() }, { "subject", "scout" },
-                { "body", new System.Collections.Hashtable { { "content", "" } } },
-                { "data", new System.Collections.Hashtable { { "k", "1" }, { "x", "104" }, { "y", "104" },
-                    { "default", new System.Collections.Hashtable { { "uid", "103001" }, { "user_name", "Enemy103001" }, { "acronym", "" }, { "portrait", "1" }, { "city_defense", "900" } } } } } });
-            mail.Display();
+            // The report of the scouting of 104,104 comes with the server's mail list; the player opens it there.
+            OpenReportMail(103601);
             game.RunFrames(2);
             var report = UnityEngine.Object.FindObjectOfType<ScoutReportPopup>();
             Assert.True(report.gameObject.activeInHierarchy);
@@ -492,14 +500,8 @@ public class MapTests
     {
         try
         {
-            // The report mail of an attack on 104,104 that was routed, as the mail list holds it; the player opens it.
-            var mail = new WarMessage();
-            mail.ApplyData(new System.Collections.Hashtable {
-                { "mail_id", "103600" }, { "status", "1" }, { "ctime", "1700000000" }, { "uid", "10001" },
-                { "type", ((int)MailType.MAIL_TYPE_PVP_BATTLE_REPORT).ToString() }, { "subject", "report" },
-                { "body", new System.Collections.Hashtable { { "content", "" } } },
-                { "data", new System.Collections.Hashtable { { "k", "1" }, { "x", "104" }, { "y", "104" }, { "disastrous", true }, { "is_attacker", true } } } });
-            mail.Display();
+            // The report of an attack on 104,104 that was routed comes with the server's mail list; the player opens it there.
+            OpenReportMail(103600);
             game.RunFrames(2);
             const string Report = "/UIManager/ui2DCamera/WarReportPopup(Clone)/";
             Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
