@@ -39,18 +39,13 @@ public class AllianceTests
     /// <summary>Joins Iron Wolves as the join dialog's join button does; the reply makes the player a member.</summary>
     void JoinIronWolves()
     {
-        AllianceManager.Instance.JoinAlliance(IronWolves, null);
-        Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == IronWolves, 300));
+        game.JoinAlliance(IronWolves);
     }
 
     /// <summary>Back to the start's state: no alliance, no dialog or popup.</summary>
     void LeaveAndCloseAll()
     {
-        if (PlayerData.inst.allianceId != 0)
-        {
-            AllianceManager.Instance.LeaveAlliance(PlayerData.inst.allianceId, null);
-            game.RunUntil(() => PlayerData.inst.allianceId == 0, 300);
-        }
+        game.LeaveAlliance();
         game.CloseAll();
     }
 

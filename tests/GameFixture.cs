@@ -112,6 +112,22 @@ public sealed class GameFixture : IDisposable
         return RunUntil(() => Received(action).Length > before, maxFrames) ? Received(action)[before] : null;
     }
 
+    /// <summary>Joins the alliance as its join list's join button does (Alliance:joinAlliance, whose reply makes the
+    /// player a member), and waits for the membership.</summary>
+    public void JoinAlliance(long allianceId)
+    {
+        AllianceManager.Instance.JoinAlliance(allianceId, null);
+        Xunit.Assert.True(RunUntil(() => PlayerData.inst.allianceId == allianceId, 300));
+    }
+
+    /// <summary>Leaves the player's alliance, if any, as the alliance dialog's leave does.</summary>
+    public void LeaveAlliance()
+    {
+        if (PlayerData.inst.allianceId == 0) return;
+        AllianceManager.Instance.LeaveAlliance(PlayerData.inst.allianceId, null);
+        RunUntil(() => PlayerData.inst.allianceId == 0, 300);
+    }
+
     /// <summary>Closes every dialog and popup, back to the city's HUD, and runs the frames that take.</summary>
     public void CloseAll()
     {

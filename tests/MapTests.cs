@@ -236,10 +236,8 @@ public class MapTests
     [Fact]
     public void AReinforcementGoesToAnAllysCityAndIsRecalled()
     {
-        // The player's application to the Iron Wolves is accepted, as the server pushes it.
-        Push(new System.Collections.Hashtable {
-            { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 105001 }, { "acronym", "IWF" } } } },
-            { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 }, { "title", 1 }, { "status", 0 }, { "join_time", 1700000000 } } } } });
+        // The player joins the Iron Wolves, as their join button does.
+        game.JoinAlliance(105001);
         try
         {
             EnterKingdom();
@@ -259,9 +257,7 @@ public class MapTests
         }
         finally
         {
-            Push(new System.Collections.Hashtable {
-                { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 0 }, { "acronym", "" } } } },
-                { "delete", new System.Collections.Hashtable { { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 } } } } } } });
+            game.LeaveAlliance();
             BackToCity();
         }
     }
@@ -269,10 +265,8 @@ public class MapTests
     [Fact]
     public void AnAlliancesMemberWithAWarRallyStartsARallyOnAnEnemyCity()
     {
-        // The player's application to the Iron Wolves is accepted, as the server pushes it.
-        Push(new System.Collections.Hashtable {
-            { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 105001 }, { "acronym", "IWF" } } } },
-            { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 }, { "title", 1 }, { "status", 0 }, { "join_time", 1700000000 } } } } });
+        // The player joins the Iron Wolves, as their join button does.
+        game.JoinAlliance(105001);
         try
         {
             EnterKingdom();
@@ -306,9 +300,7 @@ public class MapTests
         {
             Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable {
                 { "rally", new System.Collections.ArrayList { 103120 } }, { "march", new System.Collections.ArrayList { 103121 } } } } });
-            Push(new System.Collections.Hashtable {
-                { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "alliance_id", 0 }, { "acronym", "" } } } },
-                { "delete", new System.Collections.Hashtable { { "alliance_member", new System.Collections.ArrayList { new System.Collections.Hashtable { { "alliance_id", 105001 }, { "uid", 10001 } } } } } } });
+            game.LeaveAlliance();
             BackToCity();
         }
     }
