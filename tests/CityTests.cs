@@ -144,12 +144,12 @@ public class CityTests
         const string Dlg = "/UIManager/ui2DCamera/HospitalHealDlg(Clone)/";
         try
         {
-            var heal = game.OpenDialog<UI.HospitalHealDlg>("HospitalHealDlg");
+            var heal = PrefabParts.Link<UI.HospitalHealDlg>(game, "HospitalHealDlg");
             // The wounded of state/city.json, 30 infantry and 10 archers, one row each, all chosen.
             var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
             Assert.Equal(2, rows.Count());
             Assert.Equal("40", heal.actionPanel.selectedCount.text);
-            var sent = Sends("City:healTroops", heal.actionPanel.OnHealPressed);
+            var sent = PrefabParts.Send(game, heal.actionPanel.gameObject, "OnHealPressed", "City:healTroops");
             Assert.Equal("30010", (string)sent["building_id"]);
             Assert.Equal(30, (int)sent["troops"]["infantry_t1"]);
             Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
