@@ -155,6 +155,9 @@ public class CityTests
             Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
             Assert.True(game.RunUntil(() => !UI.UIManager.inst.IsDlgExist("HospitalHealDlg"), 100));
             Assert.Equal(101011, CityManager.inst.GetBuildingFromID(30010).mTrainingJobID);
+            // The answer holds the troops asked as healing: the hospital's timer bar counts them.
+            Assert.True(game.RunUntil(() => game.Find(Root + "hospital/CityTimerbar/mDetail") != null, 100));
+            Assert.Equal("Healing 40", game.Find(Root + "hospital/CityTimerbar/mDetail").GetComponent<UILabel>().text);
         }
         finally
         {
