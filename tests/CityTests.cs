@@ -78,8 +78,6 @@ public class CityTests
             game.RunFrames(2);
             Assert.Equal("", game.Find(Hud + "time").GetComponent<UILabel>().text);
             Assert.Null(JobManager.Instance.GetJob(101001));
-            // The cancelled upgrade's timer bar goes as the city runs on.
-            game.RunFrames(30);
         }
         finally
         {
