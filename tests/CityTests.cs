@@ -147,7 +147,16 @@ public class CityTests
             var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
             Assert.Equal(2, rows.Count());
             Assert.Equal("40", heal.actionPanel.selectedCount.text);
-            var sent = PrefabParts.Send(game, heal.actionPanel.gameObject, "OnHealPressed", "City:healTroops");
+
+            // A row's dismiss lets 5 of the 30 infantry go, after a yes.
+            string infantry = rows.First(l => l.EndsWith("label: 30"));
+            Assert.True(game.Click(infantry.Substring(0, infantry.IndexOf("/progressBar/")) + "/disMissBtn"));
+            Type(Dialogs + "DissmissHealTroopPopup(Clone)/progressBar/input", "5");
+            Assert.True(game.Click(Dialogs + "DissmissHealTroopPopup(Clone)/dismissBtn"));
+            var dismissed = Sends("City:dismissHospitalTroops", () => Assert.True(game.Click(Dialogs + "DismissTroopConfirmPopup(Clone)/okBtn")));
+            Assert.Equal(5, (int)dismissed["troops"]["infantry_t1"]);
+
+            var sent = Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/normalBtn")));
             Assert.Equal("30010", (string)sent["building_id"]);
             Assert.Equal(30, (int)sent["troops"]["infantry_t1"]);
             Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
