@@ -55,7 +55,7 @@ public class ForgeTests
             var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
             Assert.True(forge.gameObject.activeSelf);
             Assert.True(forge.isEnabled);
-            PrefabParts.Send(game, slot.gameObject, "OnGotoForge", null);
+            PrefabParts.Click(game, forge.gameObject, null);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
             BackToCity(game);
 
@@ -66,7 +66,7 @@ public class ForgeTests
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
             Assert.Equal("2/" + GemManager.Instance.GetGemBagCapacity(), treasury.gemContent.capacity.text);
             Assert.True(treasury.gemContent.refineBtn.isEnabled);
-            PrefabParts.Send(game, treasury.gemContent.gameObject, "OnRefineClick", null);
+            PrefabParts.Click(game, treasury.gemContent.refineBtn.gameObject, null);
             var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
             Assert.NotNull(refine);
             Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
@@ -78,11 +78,11 @@ public class ForgeTests
             Assert.Equal("10", chips.count.text);
             PrefabParts.Send(game, chips.gameObject, "OnClickHandler", null);
             var count = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            PrefabParts.Send(game, count.gameObject, "OnUseItem", null);
+            PrefabParts.Click(game, count.useBt.gameObject, null);
             Assert.True(melt.rewards.selterBt.isEnabled);
-            PrefabParts.Send(game, melt.rewards.gameObject, "OnSelter", null);
+            PrefabParts.Click(game, melt.rewards.selterBt.gameObject, null);
             var sure = UnityEngine.Object.FindObjectsOfType<ChooseConfirmationBox>().Single(p => p.gameObject.activeInHierarchy);
-            var smelt = PrefabParts.Send(game, sure.gameObject, "OnYesHandler", "magicStore:smeltingGoods");
+            var smelt = PrefabParts.Click(game, sure.yesButton.gameObject, "magicStore:smeltingGoods");
             Assert.Equal(1, (int)((System.Text.Json.Nodes.JsonObject)smelt["goods"])["102005"]);
             BackToCity(game);
 
@@ -92,7 +92,7 @@ public class ForgeTests
             Assert.Equal("3", row.count.text);
             PrefabParts.Send(game, row.gameObject, "OnUseItem", null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            Assert.Equal(102003, (int)PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem")["item_id"]);
+            Assert.Equal(102003, (int)PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem")["item_id"]);
         }
         finally
         {
@@ -149,7 +149,7 @@ public class ForgeTests
             Func<string, string> label = name => ((UILabel)typeof(BuildingGloryUpgradeDlg).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).text;
             Assert.Equal("2", label("_labelButtonPropsCount"));
             Assert.Equal("3", label("_labelPropsCount"));
-            var sent = PrefabParts.Send(game, glory.gameObject, "UpgradeBuildingGloryPressed", "City:upgradeGlory");
+            var sent = PrefabParts.Click(game, ((UIButton)typeof(BuildingGloryUpgradeDlg).GetField("_buttonUpgradeGlory", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).gameObject, "City:upgradeGlory");
             Assert.Equal(102001, (long)sent["building_id"]);
             BackToCity(game);
 
@@ -160,7 +160,7 @@ public class ForgeTests
             Assert.Equal("300", gold.priceLabel.text);
             PrefabParts.Send(game, gold.gameObject, "OnBuyHandler", null);
             var confirm = UnityEngine.Object.FindObjectsOfType<MessageBoxWith2Buttons>().Single(p => p.gameObject.activeInHierarchy);
-            Assert.Equal(102105, (int)PrefabParts.Send(game, confirm.gameObject, "OnYesButtonClick", "Item:buyAndUseConsumableGoods")["goods_id"]);
+            Assert.Equal(102105, (int)PrefabParts.Click(game, confirm.yesButton.gameObject, "Item:buyAndUseConsumableGoods")["goods_id"]);
         }
         finally
         {
@@ -208,13 +208,24 @@ static class PrefabParts
     /// `send`), then runs frames until the server took that action (if one is named); its params.</summary>
     public static System.Text.Json.Nodes.JsonObject Send(GameFixture game, GameObject target, string method, string action)
     {
+        return Act(game, () => Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null)), method, action);
+    }
+
+    /// <summary>Taps the button as the loop's `click` does, then as Send.</summary>
+    public static System.Text.Json.Nodes.JsonObject Click(GameFixture game, GameObject button, string action)
+    {
+        return Act(game, () => Assert.True(game.Click(EngineLoop.PathOf(button)), EngineLoop.PathOf(button) + " took no tap"), button.name, action);
+    }
+
+    static System.Text.Json.Nodes.JsonObject Act(GameFixture game, Action act, string method, string action)
+    {
         int before = action == null ? 0 : game.Received(action).Length;
         string errors = "";
         Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors += "\n" + text + "\n" + stack; };
         Application.logMessageReceived += log;
         try
         {
-            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null));
+            act();
             game.RunFrames(1);
             Assert.True(errors.Length == 0, method + " logged" + errors);
             if (action == null) return null;
