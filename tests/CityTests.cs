@@ -61,7 +61,7 @@ public class CityTests
             Assert.Equal("1", construction.mCurLevel.text);
             Assert.Equal("2", construction.mTargetLevel.text);
             Assert.Equal("40s", construction.mConstructionTimeBoost.text);
-            var sent = Sends("City:upgradeObject", construction.OnBuildPressed);
+            var sent = Sends("City:upgradeObject", () => Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/mBuildBtn")));
             Assert.Equal(30004, (int)sent["building_id"]);
             Assert.Equal("free", (string)sent["queue"]);
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30004).mBuildingJobID == 101001, 100));
@@ -72,8 +72,7 @@ public class CityTests
             Assert.True(game.Click(Root + "farm"));
             Assert.True(ClickCircle("farm", "icon_city_info"));
             Assert.True(game.Click("/UIManager/ui2DCamera/ResourceBuildingInfoDlg(Clone)/leftBtn"));
-            var box = UnityEngine.Object.FindObjectOfType<MessageBoxWithIconAnd2Buttons>();
-            Assert.NotNull(Sends("City:cancelBuild", box.OnYesButtonClick));
+            Assert.NotNull(Sends("City:cancelBuild", () => Assert.True(game.Click(Dialogs + "MessageBoxWithIconAnd2Buttons(Clone)/yesButton"))));
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30004).mBuildingJobID == 0, 100));
             game.RunFrames(2);
             Assert.Equal("", game.Find(Hud + "time").GetComponent<UILabel>().text);
@@ -98,7 +97,7 @@ public class CityTests
             // The ten 1-minute speed-ups held are offered first, all of them: ten minutes off.
             Assert.Equal("10", popup.inputLabel.value);
             Assert.Equal("00:10:00", popup.normalTime.text);
-            var sent = Sends("Item:useConsumableItem", popup.UseItem);
+            var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/useButton")));
             Assert.Equal(4001, (int)sent["item_id"]);
             Assert.Equal(10, (int)sent["amount"]);
             Assert.Equal(101001, (int)sent["job_id"]);
@@ -243,8 +242,8 @@ public class CityTests
             Assert.True(game.Click(Root + "farm[1]/movablecircle/movablecircle"));
             game.RunFrames(2);
             Assert.True(game.Click(Map + "Rural/Plot15/movablecircle/movablecircle"));
-            var popup = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
-            var sent = Sends("City:moveObject", popup.OnButtonClick);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GoldConsumePopup>());
+            var sent = Sends("City:moveObject", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton")));
             Assert.Equal(30005, (int)sent["building_id"]);
             Assert.Equal(15, (int)sent["slot_id"]);
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30005).mSlotid == 15, 100));
@@ -278,8 +277,8 @@ public class CityTests
             // The barracks' training button now offers to cancel; yes sends the cancel and the job goes.
             OpenTraining();
             Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/cancelButton"));
-            var box = UnityEngine.Object.FindObjectOfType<CancelTrainPopup>();
-            Assert.Equal(30011, (int)Sends("City:cancelTrain", box.OnOK)["building_id"]);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<CancelTrainPopup>());
+            Assert.Equal(30011, (int)Sends("City:cancelTrain", () => Assert.True(game.Click(Dialogs + "CancelTrainPopup(Clone)/m_OkayButton")))["building_id"]);
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100));
         }
         finally
