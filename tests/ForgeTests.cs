@@ -76,7 +76,7 @@ public class ForgeTests
             var melt = PrefabParts.Link<FurnaceItemsDlg>(game, "Equipment/FurnaceItemsDlg");
             FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
             Assert.Equal("10", chips.count.text);
-            PrefabParts.Send(game, chips.gameObject, "OnClickHandler", null);
+            PrefabParts.Click(game, chips.gameObject, null);
             var count = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             PrefabParts.Click(game, count.useBt.gameObject, null);
             Assert.True(melt.rewards.selterBt.isEnabled);
@@ -90,7 +90,7 @@ public class ForgeTests
             var steel = PrefabParts.Link<SteelItemsDlg>(game, "Equipment/SteelItemsDlg");
             ShortCutItemRenderer row = steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
             Assert.Equal("3", row.count.text);
-            PrefabParts.Send(game, row.gameObject, "OnUseItem", null);
+            PrefabParts.Click(game, row.transform.Find("useButton").gameObject, null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal(102003, (int)PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem")["item_id"]);
         }
@@ -124,7 +124,7 @@ public class ForgeTests
             Assert.Equal("1,000", food.m_Count.text);
             Assert.Equal("5", food.m_Price.text);
 
-            Assert.Equal("food", (string)PrefabParts.Send(game, food.gameObject, "OnItemClicked", "Wishing:wish")["type"]);
+            Assert.Equal("food", (string)PrefabParts.Click(game, food.gameObject, "Wishing:wish")["type"]);
             game.RunFrames(5);
             // The second gold wish of food costs the table's second price; the wish shows its double gain.
             Assert.Equal("10", food.m_Price.text);
@@ -158,7 +158,7 @@ public class ForgeTests
             var shop = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>().itemsShop;
             ShopItemRenderer gold = shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102105);
             Assert.Equal("300", gold.priceLabel.text);
-            PrefabParts.Send(game, gold.gameObject, "OnBuyHandler", null);
+            PrefabParts.Click(game, gold.buyButton.gameObject, null);
             var confirm = UnityEngine.Object.FindObjectsOfType<MessageBoxWith2Buttons>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal(102105, (int)PrefabParts.Click(game, confirm.yesButton.gameObject, "Item:buyAndUseConsumableGoods")["goods_id"]);
         }
@@ -175,7 +175,7 @@ public class ForgeTests
             var unlock = UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>();
             Assert.Equal(new[] { "/1,000", "/1,000" }, unlock.GetComponentsInChildren<ConstructionRequirementBtn>()
                 .Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text.Substring(b.mRequirementLabel.text.IndexOf('/'))));
-            var sent = PrefabParts.Send(game, unlock.gameObject, "OnUnlockPressed", "City:blockUnlock");
+            var sent = PrefabParts.Click(game, unlock.transform.Find("unlockBtn").gameObject, "City:blockUnlock");
             Assert.Equal(7401, (int)sent["block_id"]);
             Assert.False((bool)sent["instant"]);
             // The answer closes the dialog and the block falls, then leaves the map.
