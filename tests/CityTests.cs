@@ -342,6 +342,24 @@ public class CityTests
     }
 
     [Fact]
+    public void TheVaultsLinkListsItsThreeSlots()
+    {
+        try
+        {
+            PrefabParts.Link<VaultDlg>(game, "Vault/VaultDlg");
+            Assert.NotEmpty(game.Received("player:loadUserBank"));
+            game.RunFrames(5);
+            // The vault's config rows: 5%, 20% and 50% over one, three and seven days.
+            Assert.Equal(new[] { "5%", "20%", "50%" }, game.Screen(Dialogs + "VaultDlg(Clone)/grid").Split('\n')
+                .Where(l => l.Contains("/interestCount | label: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void TheStrongholdsBoostsListTheFoodBoostsHeld()
     {
         try
