@@ -89,7 +89,9 @@ public class CityTests
     {
         try
         {
-            Assert.NotNull(Sends("City:upgradeObject", () => CityManager.inst.UpgradeBuilding(30004, false, 0, 0)));
+            Assert.True(game.Click(Root + "farm"));
+            Assert.True(ClickCircle("farm", "icon_city_upgrade"));
+            Assert.NotNull(Sends("City:upgradeObject", () => Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/mBuildBtn"))));
             Assert.True(game.RunUntil(() => game.Find(Root + "farm/CityTimerbar") != null, 100));
             Assert.True(game.Click(Root + "farm"));
             Assert.True(ClickCircle("farm", "icon_city_speedup"));
