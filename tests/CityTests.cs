@@ -61,7 +61,7 @@ public class CityTests
             Assert.Equal("1", construction.mCurLevel.text);
             Assert.Equal("2", construction.mTargetLevel.text);
             Assert.Equal("40s", construction.mConstructionTimeBoost.text);
-            var sent = Sends("City:upgradeObject", construction.OnBuildPressed);
+            var sent = Sends("City:upgradeObject", () => Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/mBuildBtn")));
             Assert.Equal(30004, (int)sent["building_id"]);
             Assert.Equal("free", (string)sent["queue"]);
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30004).mBuildingJobID == 101001, 100));
@@ -72,14 +72,11 @@ public class CityTests
             Assert.True(game.Click(Root + "farm"));
             Assert.True(ClickCircle("farm", "icon_city_info"));
             Assert.True(game.Click("/UIManager/ui2DCamera/ResourceBuildingInfoDlg(Clone)/leftBtn"));
-            var box = UnityEngine.Object.FindObjectOfType<MessageBoxWithIconAnd2Buttons>();
-            Assert.NotNull(Sends("City:cancelBuild", box.OnYesButtonClick));
+            Assert.NotNull(Sends("City:cancelBuild", () => Assert.True(game.Click(Dialogs + "MessageBoxWithIconAnd2Buttons(Clone)/yesButton"))));
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30004).mBuildingJobID == 0, 100));
             game.RunFrames(2);
             Assert.Equal("", game.Find(Hud + "time").GetComponent<UILabel>().text);
             Assert.Null(JobManager.Instance.GetJob(101001));
-            // The cancelled upgrade's timer bar goes as the city runs on.
-            game.RunFrames(30);
         }
         finally
         {
@@ -92,7 +89,9 @@ public class CityTests
     {
         try
         {
-            Assert.NotNull(Sends("City:upgradeObject", () => CityManager.inst.UpgradeBuilding(30004, false, 0, 0)));
+            Assert.True(game.Click(Root + "farm"));
+            Assert.True(ClickCircle("farm", "icon_city_upgrade"));
+            Assert.NotNull(Sends("City:upgradeObject", () => Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/mBuildBtn"))));
             Assert.True(game.RunUntil(() => game.Find(Root + "farm/CityTimerbar") != null, 100));
             Assert.True(game.Click(Root + "farm"));
             Assert.True(ClickCircle("farm", "icon_city_speedup"));
@@ -100,7 +99,7 @@ public class CityTests
             // The ten 1-minute speed-ups held are offered first, all of them: ten minutes off.
             Assert.Equal("10", popup.inputLabel.value);
             Assert.Equal("00:10:00", popup.normalTime.text);
-            var sent = Sends("Item:useConsumableItem", popup.UseItem);
+            var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/useButton")));
             Assert.Equal(4001, (int)sent["item_id"]);
             Assert.Equal(10, (int)sent["amount"]);
             Assert.Equal(101001, (int)sent["job_id"]);
@@ -144,17 +143,29 @@ public class CityTests
         const string Dlg = "/UIManager/ui2DCamera/HospitalHealDlg(Clone)/";
         try
         {
-            var heal = game.OpenDialog<UI.HospitalHealDlg>("HospitalHealDlg");
+            var heal = PrefabParts.Link<UI.HospitalHealDlg>(game, "HospitalHealDlg");
             // The wounded of state/city.json, 30 infantry and 10 archers, one row each, all chosen.
             var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
             Assert.Equal(2, rows.Count());
             Assert.Equal("40", heal.actionPanel.selectedCount.text);
-            var sent = Sends("City:healTroops", heal.actionPanel.OnHealPressed);
+
+            // A row's dismiss lets 5 of the 30 infantry go, after a yes.
+            string infantry = rows.First(l => l.EndsWith("label: 30"));
+            Assert.True(game.Click(infantry.Substring(0, infantry.IndexOf("/progressBar/")) + "/disMissBtn"));
+            Type(Dialogs + "DissmissHealTroopPopup(Clone)/progressBar/input", "5");
+            Assert.True(game.Click(Dialogs + "DissmissHealTroopPopup(Clone)/dismissBtn"));
+            var dismissed = Sends("City:dismissHospitalTroops", () => Assert.True(game.Click(Dialogs + "DismissTroopConfirmPopup(Clone)/okBtn")));
+            Assert.Equal(5, (int)dismissed["troops"]["infantry_t1"]);
+
+            var sent = Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/normalBtn")));
             Assert.Equal("30010", (string)sent["building_id"]);
             Assert.Equal(30, (int)sent["troops"]["infantry_t1"]);
             Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
             Assert.True(game.RunUntil(() => !UI.UIManager.inst.IsDlgExist("HospitalHealDlg"), 100));
             Assert.Equal(101011, CityManager.inst.GetBuildingFromID(30010).mTrainingJobID);
+            // The answer holds the troops asked as healing: the hospital's timer bar counts them.
+            Assert.True(game.RunUntil(() => game.Find(Root + "hospital/CityTimerbar/mDetail") != null, 100));
+            Assert.Equal("Healing 40", game.Find(Root + "hospital/CityTimerbar/mDetail").GetComponent<UILabel>().text);
         }
         finally
         {
@@ -233,8 +244,8 @@ public class CityTests
             Assert.True(game.Click(Root + "farm[1]/movablecircle/movablecircle"));
             game.RunFrames(2);
             Assert.True(game.Click(Map + "Rural/Plot15/movablecircle/movablecircle"));
-            var popup = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
-            var sent = Sends("City:moveObject", popup.OnButtonClick);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GoldConsumePopup>());
+            var sent = Sends("City:moveObject", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton")));
             Assert.Equal(30005, (int)sent["building_id"]);
             Assert.Equal(15, (int)sent["slot_id"]);
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30005).mSlotid == 15, 100));
@@ -268,8 +279,8 @@ public class CityTests
             // The barracks' training button now offers to cancel; yes sends the cancel and the job goes.
             OpenTraining();
             Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/cancelButton"));
-            var box = UnityEngine.Object.FindObjectOfType<CancelTrainPopup>();
-            Assert.Equal(30011, (int)Sends("City:cancelTrain", box.OnOK)["building_id"]);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<CancelTrainPopup>());
+            Assert.Equal(30011, (int)Sends("City:cancelTrain", () => Assert.True(game.Click(Dialogs + "CancelTrainPopup(Clone)/m_OkayButton")))["building_id"]);
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100));
         }
         finally
@@ -325,6 +336,24 @@ public class CityTests
             var dialog = UnityEngine.Object.FindObjectOfType<UserOrBuyResourceItemsDlg>();
             Assert.NotNull(dialog);
             Assert.Equal(1, dialog.SelectedIndex);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheVaultsLinkListsItsThreeSlots()
+    {
+        try
+        {
+            PrefabParts.Link<VaultDlg>(game, "Vault/VaultDlg");
+            Assert.NotEmpty(game.Received("player:loadUserBank"));
+            game.RunFrames(5);
+            // The vault's config rows: 5%, 20% and 50% over one, three and seven days.
+            Assert.Equal(new[] { "5%", "20%", "50%" }, game.Screen(Dialogs + "VaultDlg(Clone)/grid").Split('\n')
+                .Where(l => l.Contains("/interestCount | label: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
         }
         finally
         {

@@ -50,49 +50,49 @@ public class ForgeTests
             BackToCity(game);
 
             // The hero's weapon slot holds nothing yet: the forge (built) is offered in place of the armory.
-            var slot = game.OpenDialog<PlayerEquipmentDialog>("PlayerProfile/PlayerEquipmentDlg",
-                new PlayerEquipmentDialog.Parameter { equipmentType = HeroItemType.WEAPON, bagType = BagType.Hero });
+            var slot = PrefabParts.Link<PlayerEquipmentDialog>(game, "PlayerProfile/PlayerEquipmentDlg",
+                "PlayerEquipmentDialog+Parameter", "{\"equipmentType\":\"WEAPON\",\"bagType\":\"Hero\"}");
             var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
             Assert.True(forge.gameObject.activeSelf);
             Assert.True(forge.isEnabled);
-            PrefabParts.Send(game, slot.gameObject, "OnGotoForge", null);
+            PrefabParts.Click(game, forge.gameObject, null);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
             BackToCity(game);
 
             // The armory's gems: the gem held shows its experience, and its refining lists the other gem to feed it.
-            var treasury = game.OpenDialog<EquipmentTreasuryDlg>("Equipment/EquipmentTreasuryDlg",
-                new EquipmentTreasuryDlg.Parameter { bagType = BagType.Hero, selectedGemId = 102901 });
+            var treasury = PrefabParts.Link<EquipmentTreasuryDlg>(game, "Equipment/EquipmentTreasuryDlg",
+                "EquipmentTreasuryDlg+Parameter", "{\"bagType\":\"Hero\",\"selectedGemId\":102901}");
             Assert.True(treasury.gemContent.gameObject.activeSelf);
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
             Assert.Equal("2/" + GemManager.Instance.GetGemBagCapacity(), treasury.gemContent.capacity.text);
             Assert.True(treasury.gemContent.refineBtn.isEnabled);
-            PrefabParts.Send(game, treasury.gemContent.gameObject, "OnRefineClick", null);
+            PrefabParts.Click(game, treasury.gemContent.refineBtn.gameObject, null);
             var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
             Assert.NotNull(refine);
             Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
             BackToCity(game);
 
             // The furnace melts a chip held into a rune.
-            var melt = game.OpenDialog<FurnaceItemsDlg>("Equipment/FurnaceItemsDlg");
+            var melt = PrefabParts.Link<FurnaceItemsDlg>(game, "Equipment/FurnaceItemsDlg");
             FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
             Assert.Equal("10", chips.count.text);
-            PrefabParts.Send(game, chips.gameObject, "OnClickHandler", null);
+            PrefabParts.Click(game, chips.gameObject, null);
             var count = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            PrefabParts.Send(game, count.gameObject, "OnUseItem", null);
+            PrefabParts.Click(game, count.useBt.gameObject, null);
             Assert.True(melt.rewards.selterBt.isEnabled);
-            PrefabParts.Send(game, melt.rewards.gameObject, "OnSelter", null);
+            PrefabParts.Click(game, melt.rewards.selterBt.gameObject, null);
             var sure = UnityEngine.Object.FindObjectsOfType<ChooseConfirmationBox>().Single(p => p.gameObject.activeInHierarchy);
-            var smelt = PrefabParts.Send(game, sure.gameObject, "OnYesHandler", "magicStore:smeltingGoods");
+            var smelt = PrefabParts.Click(game, sure.yesButton.gameObject, "magicStore:smeltingGoods");
             Assert.Equal(1, (int)((System.Text.Json.Nodes.JsonObject)smelt["goods"])["102005"]);
             BackToCity(game);
 
             // The steel shortcut: the three steel items held are used by count.
-            var steel = game.OpenDialog<SteelItemsDlg>("Equipment/SteelItemsDlg");
+            var steel = PrefabParts.Link<SteelItemsDlg>(game, "Equipment/SteelItemsDlg");
             ShortCutItemRenderer row = steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
             Assert.Equal("3", row.count.text);
-            PrefabParts.Send(game, row.gameObject, "OnUseItem", null);
+            PrefabParts.Click(game, row.transform.Find("useButton").gameObject, null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            Assert.Equal(102003, (int)PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem")["item_id"]);
+            Assert.Equal(102003, (int)PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem")["item_id"]);
         }
         finally
         {
@@ -110,7 +110,7 @@ public class ForgeTests
             Assert.Equal(new[] { "1000", "1000", "250", "100", "3" },
                 new[] { info.valueLabel1, info.valueLabel2, info.valueLabel3, info.valueLabel4, info.valueLabel5 }.Select(l => l.text));
             // The well's other info dialog, with the well still selected.
-            var more = game.OpenDialog<BuildingInfoWishWellDialog>("BuildingInfo/BuildingInfoWishWellDialog");
+            var more = PrefabParts.Link<BuildingInfoWishWellDialog>(game, "BuildingInfo/BuildingInfoWishWellDialog");
             Assert.Equal("1/30", more.m_Level.text);
             Assert.EndsWith(": 250", more.m_Ore.text);
             Assert.EndsWith(": 3", more.m_Gem.text);
@@ -124,7 +124,7 @@ public class ForgeTests
             Assert.Equal("1,000", food.m_Count.text);
             Assert.Equal("5", food.m_Price.text);
 
-            Assert.Equal("food", (string)PrefabParts.Send(game, food.gameObject, "OnItemClicked", "Wishing:wish")["type"]);
+            Assert.Equal("food", (string)PrefabParts.Click(game, food.gameObject, "Wishing:wish")["type"]);
             game.RunFrames(5);
             // The second gold wish of food costs the table's second price; the wish shows its double gain.
             Assert.Equal("10", food.m_Price.text);
@@ -149,7 +149,7 @@ public class ForgeTests
             Func<string, string> label = name => ((UILabel)typeof(BuildingGloryUpgradeDlg).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).text;
             Assert.Equal("2", label("_labelButtonPropsCount"));
             Assert.Equal("3", label("_labelPropsCount"));
-            var sent = PrefabParts.Send(game, glory.gameObject, "UpgradeBuildingGloryPressed", "City:upgradeGlory");
+            var sent = PrefabParts.Click(game, ((UIButton)typeof(BuildingGloryUpgradeDlg).GetField("_buttonUpgradeGlory", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).gameObject, "City:upgradeGlory");
             Assert.Equal(102001, (long)sent["building_id"]);
             BackToCity(game);
 
@@ -158,9 +158,9 @@ public class ForgeTests
             var shop = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>().itemsShop;
             ShopItemRenderer gold = shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102105);
             Assert.Equal("300", gold.priceLabel.text);
-            PrefabParts.Send(game, gold.gameObject, "OnBuyHandler", null);
+            PrefabParts.Click(game, gold.buyButton.gameObject, null);
             var confirm = UnityEngine.Object.FindObjectsOfType<MessageBoxWith2Buttons>().Single(p => p.gameObject.activeInHierarchy);
-            Assert.Equal(102105, (int)PrefabParts.Send(game, confirm.gameObject, "OnYesButtonClick", "Item:buyAndUseConsumableGoods")["goods_id"]);
+            Assert.Equal(102105, (int)PrefabParts.Click(game, confirm.yesButton.gameObject, "Item:buyAndUseConsumableGoods")["goods_id"]);
         }
         finally
         {
@@ -175,7 +175,7 @@ public class ForgeTests
             var unlock = UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>();
             Assert.Equal(new[] { "/1,000", "/1,000" }, unlock.GetComponentsInChildren<ConstructionRequirementBtn>()
                 .Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text.Substring(b.mRequirementLabel.text.IndexOf('/'))));
-            var sent = PrefabParts.Send(game, unlock.gameObject, "OnUnlockPressed", "City:blockUnlock");
+            var sent = PrefabParts.Click(game, unlock.transform.Find("unlockBtn").gameObject, "City:blockUnlock");
             Assert.Equal(7401, (int)sent["block_id"]);
             Assert.False((bool)sent["instant"]);
             // The answer closes the dialog and the block falls, then leaves the map.
@@ -192,9 +192,32 @@ public class ForgeTests
 /// <summary>What the tests of ForgeTests and EventTests do as the loop's `send` does.</summary>
 static class PrefabParts
 {
+    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does
+    /// (with its parameter's class and fields where it takes one), and waits for it.</summary>
+    public static T Link<T>(GameFixture game, string dialog, string parameterClass = null, string parameter = null) where T : Component
+    {
+        string link = "{\"dType\":\"" + dialog + "\"" + (parameterClass == null ? "" : ",\"dParaClassName\":\"" + parameterClass
+            + "\",\"dPara\":\"" + parameter.Replace("\"", "\\\"") + "\"") + "}";
+        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog " + link, TextWriter.Null));
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 600), dialog + " did not open");
+        game.RunFrames(1);
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's
     /// `send`), then runs frames until the server took that action (if one is named); its params.</summary>
     public static System.Text.Json.Nodes.JsonObject Send(GameFixture game, GameObject target, string method, string action)
+    {
+        return Act(game, () => Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null)), method, action);
+    }
+
+    /// <summary>Taps the button as the loop's `click` does, then as Send.</summary>
+    public static System.Text.Json.Nodes.JsonObject Click(GameFixture game, GameObject button, string action)
+    {
+        return Act(game, () => Assert.True(game.Click(EngineLoop.PathOf(button)), EngineLoop.PathOf(button) + " took no tap"), button.name, action);
+    }
+
+    static System.Text.Json.Nodes.JsonObject Act(GameFixture game, Action act, string method, string action)
     {
         int before = action == null ? 0 : game.Received(action).Length;
         string errors = "";
@@ -202,7 +225,7 @@ static class PrefabParts
         Application.logMessageReceived += log;
         try
         {
-            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(target) + " " + method, TextWriter.Null));
+            act();
             game.RunFrames(1);
             Assert.True(errors.Length == 0, method + " logged" + errors);
             if (action == null) return null;
