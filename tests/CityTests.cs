@@ -143,7 +143,7 @@ public class CityTests
         const string Dlg = "/UIManager/ui2DCamera/HospitalHealDlg(Clone)/";
         try
         {
-            var heal = PrefabParts.Link<UI.HospitalHealDlg>(game, "HospitalHealDlg");
+            var heal = game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
             // The wounded of state/city.json, 30 infantry and 10 archers, one row each, all chosen.
             var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
             Assert.Equal(2, rows.Count());
@@ -348,7 +348,7 @@ public class CityTests
     {
         try
         {
-            PrefabParts.Link<VaultDlg>(game, "Vault/VaultDlg");
+            game.Link<VaultDlg>("Vault/VaultDlg");
             Assert.NotEmpty(game.Received("player:loadUserBank"));
             game.RunFrames(5);
             // The vault's config rows: 5%, 20% and 50% over one, three and seven days.

@@ -27,14 +27,6 @@ public class DragonTests
         return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
     }
 
-    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does, and waits for it.</summary>
-    T Goto<T>(string dialog) where T : Component
-    {
-        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", TextWriter.Null));
-        Assert.True(game.RunUntil(() => Open<T>() != null, 600), game.Screen("/UIManager/ui2DCamera") + CitadelSystem.inst.IsInZoomState);
-        return Open<T>();
-    }
-
     static T Open<T>() where T : Component
     {
         return UnityEngine.Object.FindObjectOfType<T>();
@@ -51,7 +43,7 @@ public class DragonTests
             Assert.DoesNotContain("icon_city_training", game.Screen(City + "dragon_lair"));
             game.CloseAll();
 
-            var dlg = Goto<DragonPropertyDlg>("Dragon/DragonPropertyDlg");
+            var dlg = game.Link<DragonPropertyDlg>("Dragon/DragonPropertyDlg");
             Assert.Equal("2500", dlg.powerItem.power.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon.json.
             Assert.Equal(0.25f, dlg.powerItem.expBar.value, 3);
@@ -64,7 +56,7 @@ public class DragonTests
             Assert.Equal("light_1", tendency.Single(r => r.m_Active.activeSelf).tendencyBoost.ID);
 
             // The skills: the dark panel holds the two dark groups; the assign button opens the skill bars.
-            var skills = Goto<DragonSkillDlg>("Dragon/DragonSkillDlg");
+            var skills = game.Link<DragonSkillDlg>("Dragon/DragonSkillDlg");
             Assert.Equal(2, skills.container[1].table.GetComponentsInChildren<DragonSkillItem>().Length);
             Send(skills.gameObject, "DistributeSkill");
             var config = Open<DragonSkillConfigDialog>();
@@ -91,7 +83,7 @@ public class DragonTests
         {
             // Skill enhancement: the dark group learned at dragon level 1 is picked first, its next
             // star costs 2 of the 3 scrolls held; the other group wants dragon level 5 and stays locked.
-            var enhance = Goto<DragonSkillEnhanceDlg>("Dragon/DragonSkillEnhanceDlg");
+            var enhance = game.Link<DragonSkillEnhanceDlg>("Dragon/DragonSkillEnhanceDlg");
             game.RunFrames(1);
             DragonSkillEnhanceItem[] groups = enhance.transform.Find("_table").GetComponentsInChildren<DragonSkillEnhanceItem>();
             Assert.Equal(new[] { 106511, 106512 }, groups.Select(g => g.SkillId));

@@ -27,15 +27,6 @@ public class EventTests
 
     const string Map = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/";
 
-    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does, and waits for it.</summary>
-    T Link<T>(string dialog) where T : Component
-    {
-        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", System.IO.TextWriter.Null));
-        Assert.True(game.RunUntil(() => Object.FindObjectOfType<T>() != null, 600));
-        game.RunFrames(1);
-        return Object.FindObjectOfType<T>();
-    }
-
     /// <summary>Taps the fixed building (M/buildings/...), then its touch circle's button that shows the sprite.</summary>
     void TapCircle(string building, string sprite)
     {
@@ -97,7 +88,7 @@ public class EventTests
         try
         {
             // The player's farmer achievement (two farms) is complete: its row offers the claim.
-            AchievementDlg dlg = Link<AchievementDlg>("Achievement/AchievementDlg");
+            AchievementDlg dlg = game.Link<AchievementDlg>("Achievement/AchievementDlg");
             game.RunFrames(2);
             AchievementItemRenderer row = Assert.Single(dlg.container.GetComponentsInChildren<AchievementItemRenderer>(), r => r.AchievementId != 0);
             Assert.Equal(107201, row.AchievementId);
@@ -156,7 +147,7 @@ public class EventTests
             // 4 props taken, more to take.
             const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
             AnniversaryMainDlg dlg = null;
-            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => dlg = Link<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
+            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => dlg = game.Link<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
             Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
             AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
             Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
@@ -235,7 +226,7 @@ public class EventTests
     {
         try
         {
-            TradingHallDlg dlg = Link<TradingHallDlg>("TradingHall/TradingHallDlg");
+            TradingHallDlg dlg = game.Link<TradingHallDlg>("TradingHall/TradingHallDlg");
             game.RunFrames(2);
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
@@ -402,7 +393,7 @@ public class EventTests
     {
         try
         {
-            var store = Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer map = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 23901);
             PrefabParts.Send(game, map.gameObject, "OnItemClickHandler", null);

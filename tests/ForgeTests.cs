@@ -50,7 +50,7 @@ public class ForgeTests
             BackToCity(game);
 
             // The hero's weapon slot holds nothing yet: the forge (built) is offered in place of the armory.
-            var slot = PrefabParts.Link<PlayerEquipmentDialog>(game, "PlayerProfile/PlayerEquipmentDlg",
+            var slot = game.Link<PlayerEquipmentDialog>("PlayerProfile/PlayerEquipmentDlg",
                 "PlayerEquipmentDialog+Parameter", "{\"equipmentType\":\"WEAPON\",\"bagType\":\"Hero\"}");
             var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
             Assert.True(forge.gameObject.activeSelf);
@@ -60,7 +60,7 @@ public class ForgeTests
             BackToCity(game);
 
             // The armory's gems: the gem held shows its experience, and its refining lists the other gem to feed it.
-            var treasury = PrefabParts.Link<EquipmentTreasuryDlg>(game, "Equipment/EquipmentTreasuryDlg",
+            var treasury = game.Link<EquipmentTreasuryDlg>("Equipment/EquipmentTreasuryDlg",
                 "EquipmentTreasuryDlg+Parameter", "{\"bagType\":\"Hero\",\"selectedGemId\":102901}");
             Assert.True(treasury.gemContent.gameObject.activeSelf);
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
@@ -73,7 +73,7 @@ public class ForgeTests
             BackToCity(game);
 
             // The furnace melts a chip held into a rune.
-            var melt = PrefabParts.Link<FurnaceItemsDlg>(game, "Equipment/FurnaceItemsDlg");
+            var melt = game.Link<FurnaceItemsDlg>("Equipment/FurnaceItemsDlg");
             FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
             Assert.Equal("10", chips.count.text);
             PrefabParts.Click(game, chips.gameObject, null);
@@ -87,7 +87,7 @@ public class ForgeTests
             BackToCity(game);
 
             // The steel shortcut: the three steel items held are used by count.
-            var steel = PrefabParts.Link<SteelItemsDlg>(game, "Equipment/SteelItemsDlg");
+            var steel = game.Link<SteelItemsDlg>("Equipment/SteelItemsDlg");
             ShortCutItemRenderer row = steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().Single();
             Assert.Equal("3", row.count.text);
             PrefabParts.Click(game, row.transform.Find("useButton").gameObject, null);
@@ -110,7 +110,7 @@ public class ForgeTests
             Assert.Equal(new[] { "1000", "1000", "250", "100", "3" },
                 new[] { info.valueLabel1, info.valueLabel2, info.valueLabel3, info.valueLabel4, info.valueLabel5 }.Select(l => l.text));
             // The well's other info dialog, with the well still selected.
-            var more = PrefabParts.Link<BuildingInfoWishWellDialog>(game, "BuildingInfo/BuildingInfoWishWellDialog");
+            var more = game.Link<BuildingInfoWishWellDialog>("BuildingInfo/BuildingInfoWishWellDialog");
             Assert.Equal("1/30", more.m_Level.text);
             Assert.EndsWith(": 250", more.m_Ore.text);
             Assert.EndsWith(": 3", more.m_Gem.text);
@@ -192,18 +192,6 @@ public class ForgeTests
 /// <summary>What the tests of ForgeTests and EventTests do as the loop's `send` does.</summary>
 static class PrefabParts
 {
-    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does
-    /// (with its parameter's class and fields where it takes one), and waits for it.</summary>
-    public static T Link<T>(GameFixture game, string dialog, string parameterClass = null, string parameter = null) where T : Component
-    {
-        string link = "{\"dType\":\"" + dialog + "\"" + (parameterClass == null ? "" : ",\"dParaClassName\":\"" + parameterClass
-            + "\",\"dPara\":\"" + parameter.Replace("\"", "\\\"") + "\"") + "}";
-        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog " + link, TextWriter.Null));
-        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 600), dialog + " did not open");
-        game.RunFrames(1);
-        return UnityEngine.Object.FindObjectOfType<T>();
-    }
-
     /// <summary>Calls the handler that a button wired in the prefab calls on that object (the loop's
     /// `send`), then runs frames until the server took that action (if one is named); its params.</summary>
     public static System.Text.Json.Nodes.JsonObject Send(GameFixture game, GameObject target, string method, string action)

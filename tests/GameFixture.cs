@@ -112,6 +112,18 @@ public sealed class GameFixture : IDisposable
         return RunUntil(() => Received(action).Length > before, maxFrames) ? Received(action)[before] : null;
     }
 
+    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does
+    /// (with its parameter's class and fields where it takes one), and waits for it.</summary>
+    public T Link<T>(string dialog, string parameterClass = null, string parameter = null) where T : Component
+    {
+        string link = "{\"dType\":\"" + dialog + "\"" + (parameterClass == null ? "" : ",\"dParaClassName\":\"" + parameterClass
+            + "\",\"dPara\":\"" + parameter.Replace("\"", "\\\"") + "\"") + "}";
+        Xunit.Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog " + link, TextWriter.Null));
+        Xunit.Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 600), dialog + " did not open");
+        RunFrames(1);
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
     /// <summary>Joins the alliance as its join list's join button does (Alliance:joinAlliance, whose reply makes the
     /// player a member), and waits for the membership.</summary>
     public void JoinAlliance(long allianceId)

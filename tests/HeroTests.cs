@@ -17,17 +17,6 @@ public class HeroTests
         this.game = game;
     }
 
-    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does
-    /// (with its parameter's class and fields where it takes one), and waits for it.</summary>
-    T Goto<T>(string dialog, string parameterClass = null, string parameter = null) where T : Component
-    {
-        string link = "{\"dType\":\"" + dialog + "\"" + (parameterClass == null ? "" : ",\"dParaClassName\":\"" + parameterClass
-            + "\",\"dPara\":\"" + parameter.Replace("\"", "\\\"") + "\"") + "}";
-        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog " + link, TextWriter.Null));
-        Assert.True(game.RunUntil(() => Open<T>() != null, 600));
-        return Open<T>();
-    }
-
     static T Open<T>() where T : Component
     {
         return UnityEngine.Object.FindObjectOfType<T>();
@@ -55,7 +44,7 @@ public class HeroTests
     {
         try
         {
-            LegendListDlg list = Goto<LegendListDlg>("Legend/LegendListDlg");
+            LegendListDlg list = game.Link<LegendListDlg>("Legend/LegendListDlg");
             Assert.Equal("3", list.totalLegend.text);
             LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
             Assert.Equal("320", row.legendPower.text);
@@ -120,7 +109,7 @@ public class HeroTests
         try
         {
             // 50,000 silver asked, 10,000 held: the card's tap sends nothing.
-            var summon = Goto<LegendRecruitment>("Legend/LegendRecruitmentDlg");
+            var summon = game.Link<LegendRecruitment>("Legend/LegendRecruitmentDlg");
             LegendCard card = Card(summon, 106003);
             Assert.StartsWith("[ff0000]50K[-]", card.reqCoinLbl.text);
             Assert.Null(game.RunUntilReceived("Legend:recruit", () => Send(card.gameObject, "OnCardClicked"), 30));
@@ -137,7 +126,7 @@ public class HeroTests
         try
         {
             // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
-            var tower = Goto<LegendTowerDlg>("Legend/LegendTowerDlg");
+            var tower = game.Link<LegendTowerDlg>("Legend/LegendTowerDlg");
             LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
             Send(slot.gameObject, "OnSlotClick");
             var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
@@ -161,7 +150,7 @@ public class HeroTests
     {
         try
         {
-            HeroInventoryDlg dlg = Goto<HeroInventoryDlg>("HeroCard/HeroInventoryDlg");
+            HeroInventoryDlg dlg = game.Link<HeroInventoryDlg>("HeroCard/HeroInventoryDlg");
             HeroInventorySlot[] slots = dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform).ToArray();
             Assert.Equal(2, slots.Length);
             HeroInventorySlot summonable = slots.Single(s => s.HeroSummonable);
@@ -176,7 +165,7 @@ public class HeroTests
             game.CloseAll();
 
             // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
-            var post = Goto<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", "HeroPositionAssignDlg+Parameter", "{\"heroPosition\":1}");
+            var post = game.Link<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", "HeroPositionAssignDlg+Parameter", "{\"heroPosition\":1}");
             Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
             GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
             Assert.True(appoint.activeSelf && !dismiss.activeSelf);
@@ -199,7 +188,7 @@ public class HeroTests
     {
         try
         {
-            var dlg = Goto<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
+            var dlg = game.Link<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Assert.Equal(106201, item.ArtifactData.ArtifactId);
 
@@ -231,7 +220,7 @@ public class HeroTests
             game.CloseAll();
 
             // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
-            var inventory = Goto<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
+            var inventory = game.Link<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
             Send(inventory.gameObject, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
@@ -259,7 +248,7 @@ public class HeroTests
         try
         {
             // The kingdom's artifact row ended both at time 0.
-            var dlg = Goto<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
+            var dlg = game.Link<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Send(item.gameObject, "OnButtonClicked");
             Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
@@ -277,7 +266,7 @@ public class HeroTests
     {
         try
         {
-            var dlg = Goto<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
+            var dlg = game.Link<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
             Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
             // Today's trial (day 0, the dragon's): its challenge opens the level behind the clouds.
             Send(dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0].gameObject, "OnChallengeClick");
@@ -312,7 +301,7 @@ public class HeroTests
     {
         try
         {
-            var dlg = Goto<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
+            var dlg = game.Link<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
             // Merlin:getStatus: day 0 is on, one battle of it done and its daily chest waiting.
             Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
             MerlinTrialElement today = dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0];

@@ -33,15 +33,6 @@ public class ShopTests
         game.RunFrames(2);
     }
 
-    /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does, and waits for it.</summary>
-    T Link<T>(string dialog) where T : Component
-    {
-        Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"" + dialog + "\"}", System.IO.TextWriter.Null));
-        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 600));
-        game.RunFrames(1);
-        return UnityEngine.Object.FindObjectOfType<T>();
-    }
-
     const string Map = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/";
 
     /// <summary>Taps the fixed building (M/buildings/...), then its touch circle's button that shows the sprite.</summary>
@@ -59,7 +50,7 @@ public class ShopTests
     {
         try
         {
-            var vip = Link<VIPDlg>("VIP/VIPDlg");
+            var vip = game.Link<VIPDlg>("VIP/VIPDlg");
             Assert.Equal("0 / 100", vip.xpProgressLabel.text);
             Assert.Equal("1", vip.streakCount.text);
             // Its levels, one row a level from the player's (0) up.
@@ -71,7 +62,7 @@ public class ShopTests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
             BackToCity(game);
 
-            var points = Link<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
+            var points = game.Link<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
             game.RunFrames(1);
             VIPListItem row = points.items[0];
             Assert.Equal("x2", row.ownNum.text);
@@ -86,7 +77,7 @@ public class ShopTests
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>(), p => p.gameObject.activeInHierarchy);
 
             // A VIP time item not owned is bought and used at its shop price.
-            var times = Link<VIPItemsDlg>("VIP/VIPItemsDlg");
+            var times = game.Link<VIPItemsDlg>("VIP/VIPItemsDlg");
             game.RunFrames(1);
             row = times.items[0];
             Assert.Equal("x0", row.ownNum.text);
@@ -107,7 +98,7 @@ public class ShopTests
     {
         try
         {
-            var store = Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
             PrefabParts.Send(game, food.gameObject, "OnItemClickHandler", null);
@@ -163,7 +154,7 @@ public class ShopTests
     {
         try
         {
-            var store = Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             // The shop's tab, as its button calls the bar.
             store.buttonBar.OnClickHandler(store.buttonBar.buttons[2]);
             game.RunFrames(2);
