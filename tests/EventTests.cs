@@ -27,16 +27,6 @@ public class EventTests
 
     const string Map = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/";
 
-    /// <summary>Taps the fixed building (M/buildings/...), then its touch circle's button that shows the sprite.</summary>
-    void TapCircle(string building, string sprite)
-    {
-        Assert.True(game.Click(Map + building));
-        game.RunFrames(5);
-        string line = game.Screen(Map + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
-        Assert.True(line != null, game.Screen(Map + building));
-        Assert.True(game.Click(line.Substring(0, line.LastIndexOf('/'))));
-    }
-
     /// <summary>What the events building does on a tap: the events' state asked again, the hub opened on the reply.</summary>
     ActivityMainDlg OpenEventsHub()
     {
@@ -117,7 +107,7 @@ public class EventTests
         try
         {
             // The tavern's fortune teller: no chest pending (casino:getChest), the wheel opens.
-            TapCircle("tavern", "icon_casino");
+            game.TapCircle(Map + "tavern", "icon_casino");
             CasinoDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<CasinoDlg>()) != null, 300));
             game.RunFrames(2);
@@ -171,7 +161,7 @@ public class EventTests
         try
         {
             // The black market's auction button: the lots asked for, the hall opened on the reply.
-            Assert.Equal("0", game.RunUntilReceived("auction:getAuction", () => TapCircle("black_market", "icon_auction_house"))["type"].ToString());
+            Assert.Equal("0", game.RunUntilReceived("auction:getAuction", () => game.TapCircle(Map + "black_market", "icon_auction_house"))["type"].ToString());
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AuctionHallDlg>() != null, 300));
             game.RunFrames(2);
             AuctionItemRenderer lot = Assert.Single(Object.FindObjectOfType<AuctionHallDlg>().table.GetComponentsInChildren<AuctionItemRenderer>());
@@ -203,7 +193,7 @@ public class EventTests
         try
         {
             // The tavern's crystal ball: the jackpot asked for (jackpot:getJackpotInfo), then opened.
-            TapCircle("tavern", "icon_jackpot");
+            game.TapCircle(Map + "tavern", "icon_jackpot");
             JackpotDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<JackpotDlg>()) != null, 300));
             game.RunFrames(1);
@@ -243,7 +233,7 @@ public class EventTests
         try
         {
             // The tavern's daily rewards: the day's quests refreshed (Quest:refreshDailyQuest), then listed.
-            TapCircle("tavern", "icon_dally_rewards");
+            game.TapCircle(Map + "tavern", "icon_dally_rewards");
             DailyActivesDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DailyActivesDlg>()) != null, 300));
             game.RunFrames(3);
@@ -437,7 +427,7 @@ public class EventTests
         try
         {
             // The tavern's marksman: its round started (casino:getLuckyInfo), the targets to shoot at.
-            Assert.NotNull(game.RunUntilReceived("casino:getLuckyInfo", () => TapCircle("tavern", "icon_marksman")));
+            Assert.NotNull(game.RunUntilReceived("casino:getLuckyInfo", () => game.TapCircle(Map + "tavern", "icon_marksman")));
             MarksmanPlayDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<MarksmanPlayDlg>()) != null, 300));
             game.RunFrames(2);

@@ -112,6 +112,16 @@ public sealed class GameFixture : IDisposable
         return RunUntil(() => Received(action).Length > before, maxFrames) ? Received(action)[before] : null;
     }
 
+    /// <summary>Taps the building at the path, then its touch circle's button that shows the sprite.</summary>
+    public void TapCircle(string building, string sprite)
+    {
+        Xunit.Assert.True(Click(building));
+        RunFrames(5);
+        string line = Screen(building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
+        Xunit.Assert.True(line != null, Screen(building));
+        Xunit.Assert.True(Click(line.Substring(0, line.LastIndexOf('/'))));
+    }
+
     /// <summary>Opens a dialog by the game's own link, as `send /LinkerHub LHGotoDialog {"dType":...}` does
     /// (with its parameter's class and fields where it takes one), and waits for it.</summary>
     public T Link<T>(string dialog, string parameterClass = null, string parameter = null) where T : Component

@@ -35,16 +35,6 @@ public class ShopTests
 
     const string Map = "/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/";
 
-    /// <summary>Taps the fixed building (M/buildings/...), then its touch circle's button that shows the sprite.</summary>
-    void TapCircle(string building, string sprite)
-    {
-        Assert.True(game.Click(Map + building));
-        game.RunFrames(5);
-        string line = game.Screen(Map + building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: " + sprite));
-        Assert.True(line != null, game.Screen(Map + building));
-        Assert.True(game.Click(line.Substring(0, line.LastIndexOf('/'))));
-    }
-
     [Fact]
     public void VipShowsThePointsToTheNextLevelAndUsesAVipPointItem()
     {
@@ -171,7 +161,7 @@ public class ShopTests
             BackToCity(game);
 
             // The black market's magic store loads its goods on its next second: two 10K food for three of the five runes held.
-            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods", () => TapCircle("black_market", "icon_magic_store")));
+            Assert.NotNull(game.RunUntilReceived("magicStore:loadGoods", () => game.TapCircle(Map + "black_market", "icon_magic_store")));
             MagicStoreDlg magic = UnityEngine.Object.FindObjectOfType<MagicStoreDlg>();
             MagicStoreItemSlot slot = null;
             Assert.True(game.RunUntil(() => (slot = magic.GetComponentsInChildren<MagicStoreItemSlot>().FirstOrDefault(s => s.name == "item_slot_100")) != null, 120));
