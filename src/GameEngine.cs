@@ -644,6 +644,7 @@ public class GameEngine : MonoBehaviour
         PushManager.inst.Dispose();
         RequestManager.inst.Dispose();
         JobManager.Instance.Dispose();
+        Oscillator.Instance.Dispose();
         LoaderManager.inst.Dispose();
         MessageHub.inst.Dispose();
         AudioManager.Instance.Dispose();
@@ -679,9 +680,6 @@ public class GameEngine : MonoBehaviour
         MerlinTrialsPayload.Instance.Dispose();
         ItemBag.Instance.Dispose();
         WatchtowerUtilities.Deinit();
-        // The clock's listeners go with the data they read, after the UI's and the city's: closing
-        // the UI shows the HUD again, whose parts take the clock's events anew.
-        Oscillator.Instance.Dispose();
         DBManager.Dispose();
         PVPMapData.MapData.ClearListeners();
         PitMapData.MapData.ClearListeners();
