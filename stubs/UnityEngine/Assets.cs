@@ -201,10 +201,18 @@ namespace UnityEngine
         /// <summary>The MonoBehaviour class of that name in the loaded assemblies (the game's first), or null.</summary>
         private static Type ScriptNamed(string name)
         {
+            return ClassNamed(name, typeof(MonoBehaviour));
+        }
+
+        /// <summary>The class of that kind (MonoBehaviour, Component) with that name or full name in the loaded
+        /// assemblies (the stand-in engine's last), or null.</summary>
+        internal static Type ClassNamed(string name, Type kind)
+        {
             lock (scriptTypes)
             {
                 Type t;
-                if (scriptTypes.TryGetValue(name, out t)) return t;
+                string key = kind.Name + "|" + name;
+                if (scriptTypes.TryGetValue(key, out t)) return t;
                 t = null;
                 Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
                 Array.Sort(assemblies, (a, b) => (a == typeof(Object).Assembly ? 1 : 0).CompareTo(b == typeof(Object).Assembly ? 1 : 0));
@@ -215,10 +223,10 @@ namespace UnityEngine
                     try { types = a.GetTypes(); }
                     catch (ReflectionTypeLoadException e) { types = e.Types; }
                     foreach (Type c in types)
-                        if (c != null && c.Name == name && !c.IsAbstract && !c.IsGenericTypeDefinition && typeof(MonoBehaviour).IsAssignableFrom(c)) { t = c; break; }
+                        if (c != null && (c.Name == name || c.FullName == name) && !c.IsAbstract && !c.IsGenericTypeDefinition && kind.IsAssignableFrom(c)) { t = c; break; }
                     if (t != null) break;
                 }
-                scriptTypes[name] = t;
+                scriptTypes[key] = t;
                 return t;
             }
         }
