@@ -180,9 +180,10 @@ namespace UnityEngine
                     prefab = cache.TryGetValue(path + "|placeholder", out known) ? known as GameObject : null;
                     if (prefab == null)
                     {
-                        cache[path + "|placeholder"] = prefab = Placeholder(name);
-                        foreach (string f in FilesFor(path))
-                            if (string.Equals(Path.GetExtension(f), ".prefab", StringComparison.OrdinalIgnoreCase)) { PrefabLayout.Apply(prefab, f); break; }
+                        // The asset is named as its file is, whatever case the load asked for ("SpeedUpPopup" is SpeedUpPopUp.prefab).
+                        string file = FilesFor(path).Find(f => string.Equals(Path.GetExtension(f), ".prefab", StringComparison.OrdinalIgnoreCase));
+                        cache[path + "|placeholder"] = prefab = Placeholder(file != null ? Path.GetFileNameWithoutExtension(file) : name);
+                        if (file != null) PrefabLayout.Apply(prefab, file);
                     }
                 }
                 found = type == typeof(Object) || type == typeof(GameObject) ? (Object)prefab : PrefabComponent(prefab, type);
