@@ -344,11 +344,12 @@ public class CityTests
     }
 
     [Fact]
-    public void TheVaultsLinkListsItsThreeSlots()
+    public void TappingTheVaultListsItsThreeSlots()
     {
         try
         {
-            game.Link<VaultDlg>("Vault/VaultDlg");
+            Assert.True(game.Click(Map + "buildings/vault"));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<VaultDlg>() != null, 120));
             Assert.NotEmpty(game.Received("player:loadUserBank"));
             game.RunFrames(5);
             // The vault's config rows: 5%, 20% and 50% over one, three and seven days.

@@ -228,8 +228,7 @@ public class ShopTests
             BackToCity(game);
 
             // The month card, held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
-            // The dock opens it only when the payment store is ready, which the unpaid stand-in never is: its own call.
-            Utils.ShowMonthCardPopup();
+            game.TapCircle(Map + "dock", "icon_month_card");
             game.RunFrames(1);
             var month = UnityEngine.Object.FindObjectOfType<MonthCardPopup>();
             Assert.Equal("50", month.curPoint.text);

@@ -1,7 +1,7 @@
 // Stand-in for the FunPlus platform SDK (namespace Funplus): in-app payment. It answers unpaid.
-// The stand-in store lists the products in FunplusPayment.StoreProducts, which is empty: with no
-// store account on this machine, StartHelper reports an initialize error. A purchase always ends
-// in OnPurchaseError ("cancelled"), unless a test of its own sets
+// The stand-in store is reachable and lists the products in FunplusPayment.StoreProducts, which
+// is empty (the game registers no product for this platform): StartHelper reports that list. A
+// purchase always ends in OnPurchaseError ("cancelled"), unless a test of its own sets
 // FunplusPayment.TestPurchasesSucceed (nothing in the game or the example sets it) and the
 // product is listed. Answers go back on the engine's main loop through the game's delegate.
 using System;
@@ -38,7 +38,6 @@ namespace Funplus
 
     public class FunplusPayment
     {
-        const int ErrorStoreUnavailable = 2101;
         const int ErrorPurchaseCancelled = 2102;
 
         public interface IDelegate
@@ -78,12 +77,6 @@ namespace Funplus
         {
             List<FunplusProduct> listed;
             lock (StoreProducts) listed = new List<FunplusProduct>(StoreProducts);
-            if (listed.Count == 0)
-            {
-                FunplusError error = new FunplusError(ErrorStoreUnavailable, "no store account on this device", "The store is not available.");
-                Answer(d => d.OnInitializeError(error));
-                return;
-            }
             Answer(d => d.OnInitializeSuccess(listed));
         }
 
