@@ -23,7 +23,7 @@ public class AccountTests
         game.RunFrames(1);
     }
 
-    internal const string Settings = "/UIManager/ui2DCamera/SettingDlg(Clone)";
+    internal const string Settings = "/UIManager/ui2DCamera/SystemSettingDlg(Clone)";
 
     /// <summary>Opens a dialog by the game's own link that quests use, as the loop's `send /LinkerHub
     /// LHGotoDialog {"dType":...}` does; the link waits while the city camera zooms.</summary>
@@ -61,9 +61,9 @@ public class AccountTests
         {
             SettingDlg settings = OpenSettings(game);
             // The TorlaZo package's menu: terms of service and log out, no account or language entries.
-            Assert.True(game.Find("/UIManager/ui2DCamera/SettingDlg(Clone)/buttonsGrid/term_of_services") != null);
-            Assert.Null(game.Find("/UIManager/ui2DCamera/SettingDlg(Clone)/buttonsGrid/account"));
-            Assert.Null(game.Find("/UIManager/ui2DCamera/SettingDlg(Clone)/buttonsGrid/language"));
+            Assert.True(game.Find("/UIManager/ui2DCamera/SystemSettingDlg(Clone)/buttonsGrid/term_of_services") != null);
+            Assert.Null(game.Find("/UIManager/ui2DCamera/SystemSettingDlg(Clone)/buttonsGrid/account"));
+            Assert.Null(game.Find("/UIManager/ui2DCamera/SystemSettingDlg(Clone)/buttonsGrid/language"));
             // One language row a localization, the player's own ("en") chosen.
             var rows = settings.languageGrid.GetComponentsInChildren<AllianceLanguageRenderer>();
             Assert.Equal(new[] { "en", "zh-CN" }, rows.Select(r => r.m_Locale).ToArray());

@@ -369,11 +369,11 @@ public class CityTests
         {
             Assert.True(game.Click(Root + "stronghold"));
             Assert.True(ClickCircle("stronghold", "icon_kingdom_city_boost"));
-            Assert.True(game.Click(Dialogs + "BoostMenuDlg(Clone)/container/containerPrefab(Clone)/grid/itemPrefab(Clone)"));
+            Assert.True(game.Click(Dialogs + "BoostMenu(Clone)/container/containerPrefab(Clone)/grid/itemPrefab(Clone)"));
             // The two 1-day food boosts held (state/city.json), offered for use.
             var list = UnityEngine.Object.FindObjectOfType<BoostsItemsDlg>();
             Assert.Equal(1, list.items.size);
-            Assert.NotNull(game.Find(Dialogs + "BoostsItemsDlg(Clone)/grid/itemPrefab(Clone)/useBtn"));
+            Assert.NotNull(game.Find(Dialogs + "Boosts_Items(Clone)/grid/itemPrefab(Clone)/useBtn"));
         }
         finally
         {

@@ -434,7 +434,7 @@ public class MapTests
             Sent("Alliance:loadWarList", () => Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Alliance/AllianceWarMainDlg\"}", Console.Out)));
             var war = UnityEngine.Object.FindObjectOfType<AllianceWar_MainDlg>();
             // The war tab of a player with no alliance: no wars, and the way to join one instead of the list.
-            const string Dlg = "/UIManager/ui2DCamera/AllianceWar_MainDlg(Clone)/";
+            const string Dlg = "/UIManager/ui2DCamera/AllianceWarMainDlg(Clone)/";
             Assert.True(game.RunUntil(() => game.Find(Dlg + "mainPanel") == null, 30));
             Assert.True(war.gameObject.activeInHierarchy);
             Assert.NotNull(game.Find(Dlg + "Tag_Combat"));

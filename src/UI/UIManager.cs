@@ -181,7 +181,7 @@ namespace UI
         /// </summary>
         public Dialog OpenDlg(string dialogType, UIControler.UIParameter orgParam = null, bool hidePre = true, bool focus = true, bool pushStack = true)
         {
-            Dialog dlg = LoadControler<Dialog>(DIALOG_PREFAB_PATH + dialogType, orgParam);
+            Dialog dlg = LoadControler<Dialog>(DIALOG_PREFAB_PATH + dialogType);
             if (dlg == null)
             {
                 return null;
@@ -336,7 +336,7 @@ namespace UI
         /// </summary>
         public Popup OpenPopup(string popupType, UIControler.UIParameter orgParam = null)
         {
-            Popup popup = LoadControler<Popup>(POPUP_PREFAB_PATH + popupType, orgParam);
+            Popup popup = LoadControler<Popup>(POPUP_PREFAB_PATH + popupType);
             if (popup == null)
             {
                 return null;
@@ -523,7 +523,7 @@ namespace UI
             SystemBlocker blocker;
             if (!_blockers.TryGetValue(blockerType, out blocker) || blocker == null)
             {
-                blocker = LoadControler<SystemBlocker>(BLOCKER_PREFAB_PATH + blockerType, orgParam, ui2DOverlayCamera);
+                blocker = LoadControler<SystemBlocker>(BLOCKER_PREFAB_PATH + blockerType, ui2DOverlayCamera);
                 if (blocker == null)
                 {
                     return;
@@ -829,13 +829,9 @@ namespace UI
         /// <summary>
         /// Instantiates the prefab under the 2D camera (or parent) and returns its controller.
         /// </summary>
-        T LoadControler<T>(string prefabPath, UIControler.UIParameter orgParam, Camera parent = null) where T : UIControler
+        T LoadControler<T>(string prefabPath, Camera parent = null) where T : UIControler
         {
             GameObject prefab = AssetManager.Instance.HandyLoad(prefabPath, typeof(GameObject)) as GameObject;
-            if (prefab != null && prefab.GetComponent<T>() == null)
-            {
-                prefab = LoadPlaceholderPrefab<T>(prefabPath, orgParam) ?? prefab;
-            }
             if (prefab == null)
             {
                 D.error("UIManager: can not load {0}", prefabPath);
@@ -849,51 +845,6 @@ namespace UI
                 Destroy(go);
             }
             return controler;
-        }
-
-        /// <summary>
-        /// A prefab that is missing from the assets comes back as a blank placeholder carrying the
-        /// class named like the asset. Where the asset is named otherwise than its class, the class
-        /// is the one the parameter belongs to, or the one named like the asset but for case,
-        /// underscores, Dialog for Dlg and a Dlg after it; its placeholder is loaded in its stead.
-        /// </summary>
-        GameObject LoadPlaceholderPrefab<T>(string prefabPath, UIControler.UIParameter orgParam) where T : UIControler
-        {
-            Type type = null;
-            if (orgParam != null)
-            {
-                for (Type t = orgParam.GetType(); t != null && type == null; t = t.BaseType)
-                {
-                    Type owner = t.DeclaringType;
-                    if (owner != null && typeof(T).IsAssignableFrom(owner) && !owner.IsAbstract)
-                    {
-                        type = owner;
-                    }
-                }
-            }
-            if (type == null)
-            {
-                string assetName = NormalizeClassName(prefabPath.Substring(prefabPath.LastIndexOf('/') + 1));
-                foreach (Type t in typeof(UIManager).Assembly.GetTypes())
-                {
-                    if (typeof(T).IsAssignableFrom(t) && !t.IsAbstract && (NormalizeClassName(t.Name) == assetName || NormalizeClassName(t.Name) == assetName + "dlg"))
-                    {
-                        type = t;
-                        break;
-                    }
-                }
-            }
-            if (type == null)
-            {
-                return null;
-            }
-            string placeholderPath = prefabPath.Substring(0, prefabPath.LastIndexOf('/') + 1) + type.Name;
-            return AssetManager.Instance.HandyLoad(placeholderPath, typeof(GameObject)) as GameObject;
-        }
-
-        static string NormalizeClassName(string name)
-        {
-            return name.Replace("_", string.Empty).ToLowerInvariant().Replace("dialog", "dlg");
         }
 
         #endregion
