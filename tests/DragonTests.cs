@@ -137,7 +137,7 @@ public class DragonTests
             Assert.Equal(new[] { 106601, 106602 }, slots.Select(s => s.talentTreeId));
             Assert.Equal(new[] { "0/2", "0/1" }, slots.Select(s => s.panel.talentLevel.text));
             // A talent's slot opens its popup, whose learn button asks for its first level; the reply
-            // gives it, and the slot and the popup move on to the next level.
+            // gives it, and the slot and the popup move on to the next level, the tree to 2 points left.
             Assert.True(game.Click(EngineLoop.PathOf(slots[0].panel.icon.gameObject)));
             var talent = Open<DragonKnightTalentEnhancePopup>();
             Assert.True(talent.lvluppart.activeSelf);
@@ -145,6 +145,7 @@ public class DragonTests
             var learn = game.RunUntilReceived("DragonKnight:activeTalent", () => game.Click(EngineLoop.PathOf(talent.addPointBtn)));
             Assert.Equal("[106611]", learn["talent_list"].ToJsonString());
             Assert.True(game.RunUntil(() => slots[0].panel.talentLevel.text == "1/2", 60));
+            Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 2"));
             Assert.Equal("+2%", talent.incBenefit.text);
             game.CloseAll();
 

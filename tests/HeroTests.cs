@@ -68,6 +68,8 @@ public class HeroTests
             Assert.Null(Card(summon, 106002));
             Send(summon.gameObject, "OpenHeroList");
             game.RunFrames(1);
+            // The free slot shows no legend's level.
+            Assert.All(list.grid.GetComponentsInChildren<LegendItem>().Where(r => !r.content.activeSelf), r => Assert.False(r.legendLevel.gameObject.activeInHierarchy));
 
             // The first legend's experience: its devour tab offers the new one, whose 50 xp it takes.
             row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
@@ -169,6 +171,8 @@ public class HeroTests
             Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
             GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
             Assert.True(appoint.activeSelf && !dismiss.activeSelf);
+            // Its level benefit is one of benefits.json.
+            Assert.DoesNotContain(post.GetComponentsInChildren<UILabel>(), l => l.text.Contains("unknow"));
             Send(post.gameObject, "OnAssignButtonClicked");
             Assert.True(game.RunUntil(() => dismiss.activeSelf && !appoint.activeSelf, 60));
             Assert.Equal("1", game.Received("Legend:appointLegend").Last()["position"].ToString());
@@ -229,6 +233,9 @@ public class HeroTests
             Assert.Equal("500", Label(offer, "artifactSalePrice"));
             Send(offer.gameObject, "OnBuyBtnPressed");
             var confirm = UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>();
+            // No sale: the plain price alone.
+            Assert.True(confirm.artifactNoSpecialPrice.gameObject.activeInHierarchy);
+            Assert.False(confirm.artifactSpecialPrice.gameObject.activeInHierarchy);
             Send(confirm.gameObject, "OnBuyBtnPressed");
             Assert.True(game.RunUntil(() => game.Received("Artifact:buyArtifact").Length > 0, 60));
             Assert.Equal("106251", game.Received("Artifact:buyArtifact").Last()["config_id"].ToString());
