@@ -229,6 +229,8 @@ public class HeroTests
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
             Assert.Equal("1,000", store.currency.text);
+            // The special sales' slots are free: none offers a buy button.
+            Assert.DoesNotContain(store.specialSaleView.table.GetComponentsInChildren<UIButton>(), b => b.name.EndsWith("PriceButton"));
             ArtifactNormalSaleItemRenderer offer = store.table.GetComponentsInChildren<ArtifactNormalSaleItemRenderer>().Single();
             Assert.Equal("500", Label(offer, "artifactSalePrice"));
             Send(offer.gameObject, "OnBuyBtnPressed");
