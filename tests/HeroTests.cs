@@ -298,6 +298,12 @@ public class HeroTests
             Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() != null, 60));
             Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() == null, 1200));
             Assert.True(level.gameObject.activeInHierarchy);
+            // The battle's report follows, won; closed, it marks the level complete and its second city beaten.
+            var report = Open<MerlinTrialsWarReportPopup>();
+            Assert.NotNull(report.transform.Find("_textureBattleResult/fx_AnniversaryKingWarPopup_win(Clone)"));
+            Send(report.gameObject, "OnCloseClicked");
+            Assert.NotNull(Open<MerlinTrialsLevelCompletePopup>());
+            Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91402)._monsterKilled.activeSelf);
         }
         finally
         {
