@@ -96,11 +96,10 @@ public class MapTests
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>() != null, 30));
             var search = UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>();
             Assert.Equal("100", search.XInput.value);
+            // Each input takes its number as it is typed; the goto button travels there.
             Type(search.XInput, "98");
-            search.OnXInputChanged();
             Type(search.YInput, "102");
-            search.OnYInputChanged();
-            search.OnGotoButtonPressed();
+            Assert.True(game.Click("/UIManager/ui2DCamera/PopupSearchCoordinates(Clone)/GotoButton"));
             game.RunFrames(3);
             Assert.Equal("K: 1 X: 98 Y: 102", hud.mKingdomCoordinate.text);
 
@@ -116,13 +115,15 @@ public class MapTests
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
             Assert.Equal("98", create.m_X.text);
             Type(create.m_Input, "Farm");
-            create.m_Toggles[1].Set(true);
-            create.OnToggleChanged();
+            Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(create.m_Toggles[1].gameObject)));   // the second kind
             create.OnCreatePressed();
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 98, 102)) != null));
             var sent = game.Received("Player:addBookmark").Last();
             Assert.Equal("Farm", (string)sent["name"]);
             Assert.Equal(98, (int)sent["x"]);
+            Assert.Equal(1, (int)sent["type"]);
+            // The reply's toast (toast_bookmark_success) shows.
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StandardToast>().Any(t => t.gameObject.activeInHierarchy), 60));
         }
         finally
         {
