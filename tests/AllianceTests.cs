@@ -188,6 +188,11 @@ public class AllianceTests
             Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnDiplomacyBtnPressed", System.IO.TextWriter.Null));
             game.RunFrames(1);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceDiplomacyDlg"));
+            // A member below the high lord sees its two tabs, on the enemies page (none yet).
+            var diplomacy = UI.UIManager.inst.GetDlg<AllianceDiplomacyDlg>("Alliance/AllianceDiplomacyDlg");
+            Assert.True(diplomacy.m_EnemiesPage.activeSelf);
+            Assert.False(diplomacy.m_SearchPage.activeSelf);
+            Assert.True(diplomacy.mNoEnemiesItem.activeSelf);
             UI.UIManager.inst.BackToPreDlg();
             game.RunFrames(1);
             // The block list opens on its search page.
@@ -355,6 +360,11 @@ public class AllianceTests
             var donate = game.RunUntilReceived("AllianceTech:donate", () => Assert.True(game.Click(Ui + "AllianceTechDonatePopUp(Clone)/donateItems0/donate")));
             Assert.Equal(105911, (int)donate["research_id"]);
             Assert.Equal(0, (int)donate["index"]);
+            // The column asks the tier's 1,000 food (attack is donated in food); the reply's donation
+            // moves the step on from 50 to 60 of its 200.
+            var popup = Object.FindObjectOfType<AllianceTechDonateDlg>();
+            Assert.Equal(new[] { "food_icon", "1000" }, new[] { popup.donateItems[0].resourceIcon.spriteName, popup.donateItems[0].donateValue.text });
+            Assert.True(game.RunUntil(() => popup.exp.text == "60/200", 300));
             UI.UIManager.inst.CloseAllPopup();
 
             // Back to the alliance dialog and on to its store.
@@ -381,8 +391,8 @@ public class AllianceTests
     }
 
     /// <summary>On the kingdom map (the HUD's map button), moves to the tile, taps it (the loop's `tap 640 360`)
-    /// and presses its circle's view button.</summary>
-    void ViewTile(int x, int y)
+    /// and presses its circle's view button (or the button of that icon).</summary>
+    void ViewTile(int x, int y, string icon = "icon_fort_view")
     {
         UI.UIManager.inst.CloseKingdomTouchCircle();
         game.CloseAll();
@@ -391,7 +401,7 @@ public class AllianceTests
         game.RunFrames(3);
         Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
         game.RunFrames(2);
-        Transform view = KingdomTouchCircle.Instance.GetComponentsInChildren<Transform>().Single(t => t.name == "icon_fort_view").parent;
+        Transform view = KingdomTouchCircle.Instance.GetComponentsInChildren<Transform>().Single(t => t.name == icon).parent;
         Assert.True(EngineLoop.Click(view.gameObject));
         game.RunFrames(5);
     }
@@ -425,6 +435,11 @@ public class AllianceTests
             Assert.Equal(new[] { "Player10001 1.5K", "WolfKing 600" }, slots.Select(i => i.m_playerNameLabel.text + " " + i.m_resourceWeightLabel.text).OrderBy(t => t));
             // Only R4 and R5 may demolish it; the player is R1.
             Assert.False(warehouse.m_demolishButton.isEnabled);
+
+            // Its circle's retrieve button opens the take-back with the player's city and what he stored.
+            ViewTile(100, 96, "icon_retrive");
+            var takeBack = UI.UIManager.inst.GetDlg<AllianceWarehouseDlg>("Alliance/AllianceStorehouse");
+            Assert.Equal("1,000", takeBack.m_warehouseFootCount_takeback.text);
         }
         finally
         {

@@ -37,6 +37,8 @@ public class SocialTests
             var dlg = OpenChat();
             Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
             Assert.Same(realm, dlg.chatScrollView.channel);
+            // The megaphone is off until the player turns it on: the line goes out as a plain one.
+            Assert.False(dlg.inputContainer.megaphoneActive.activeSelf);
             Assert.True(PushManager.inst.IsConnected);
             other.AsyncConnect(null);
             game.RunFrames(2);
@@ -127,17 +129,17 @@ public class SocialTests
             // Each name typed and submitted joins the recipients.
             Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Friend104001"));
             Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Bard104701"));
-            Assert.True(WarSocialParts.Type(game.Find(compose + "/mailContentInputLabel"), "see you at the wonder"));
+            Assert.True(WarSocialParts.Type(game.Find(compose + "/mailContentInputLabel"), "see you"));
             game.RunFrames(2);
             // The names are checked with the server first; the mail goes to the uids it answers.
             var sent = game.RunUntilReceived("Mail:sendMail", () => Assert.True(game.Click(compose + "/sendBtn")));
             Assert.Equal(new[] { "Friend104001", "Bard104701" }, game.Received("Mail:validateRecipient").Last()["names"].AsArray().Select(n => (string)n));
             Assert.Equal(new long[] { 104001, 104701 }, sent["to_uids"].AsArray().Select(u => (long)u));
-            Assert.Equal("see you at the wonder", (string)sent["content"]);
+            Assert.Equal("see you", (string)sent["content"]);
             // Back in the mail, the sent mail is listed with the messages.
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Mail/MailMainDlg"), 60));
             game.RunFrames(2);
-            Assert.Contains(main.wc.GetComponentsInChildren<MailListRender>(), r => r.contentLable.text == "see you at the wonder");
+            Assert.Contains(main.wc.GetComponentsInChildren<MailListRender>(), r => r.contentLable.text == "see you");
         }
         finally
         {
