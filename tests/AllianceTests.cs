@@ -111,7 +111,8 @@ public class AllianceTests
             var check = game.RunUntilReceived("Alliance:checkAllianceNameAvailable", () =>
                 Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput Braves", System.IO.TextWriter.Null)));
             Assert.Equal("Braves", (string)check["name"]);
-            game.RunFrames(1);
+            // The create button is enabled once the check's answer is back.
+            Assert.True(game.RunUntil(() => game.Find(popup + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled, 300));
             var create = game.RunUntilReceived("Alliance:createAlliance", () => Assert.True(game.Click(popup + "/m_CreateGoldButton")));
             Assert.Equal("Braves", (string)create["name"]);
             // The reply makes the player the leader of the new alliance, and the dialogs close.
