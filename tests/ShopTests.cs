@@ -145,8 +145,8 @@ public class ShopTests
         try
         {
             var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
-            // The shop's tab, as its button calls the bar.
-            store.buttonBar.OnClickHandler(store.buttonBar.buttons[2]);
+            // The shop's tab.
+            Assert.True(game.Click(EngineLoop.PathOf(store.buttonBar.buttons[2])));
             game.RunFrames(2);
             Assert.True(store.shop.gameObject.activeSelf);
             Assert.False(store.itemStore.gameObject.activeSelf);
@@ -170,18 +170,19 @@ public class ShopTests
             Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
             BackToCity(game);
 
-            // The buy-and-use box of a shop item buys five at once (nothing in the game opens it: its own popup call).
-            UI.UIManager.inst.OpenPopup("StoreBuyAndUseDialog", new StoreBuyAndUseDialog.StoreBuyAndUseDialogParamer
-            {
-                shopStaticInfo = ConfigManager.inst.DB_Shop.GetShopDataByInternalId(102104)
-            });
-            game.RunFrames(1);
+            // The buy-and-use box of a shop item, as a legend's skill points' + offers it (BuyAndUsePopup): five at once.
+            var legends = game.Link<LegendListDlg>("Legend/LegendListDlg");
+            PrefabParts.Send(game, legends.grid.GetComponentsInChildren<LegendItem>().First(r => r.content.activeSelf).gameObject, "LegendIconClick", null);
+            PrefabParts.Send(game, UnityEngine.Object.FindObjectOfType<LegendDetailDlg>().gameObject, "OnAddBtnPress", null);
             var box = UnityEngine.Object.FindObjectsOfType<StoreBuyAndUseDialog>().Single(p => p.gameObject.activeInHierarchy);
-            Assert.Equal("20", box.m_Price.text);
-            Assert.Equal("100", box.m_totalPrice.text);
+            Assert.Equal("100", box.m_Price.text);
+            Assert.Equal("500", box.m_totalPrice.text);
             var five = PrefabParts.Send(game, box.gameObject, "OnBuy5", "Item:buyConsumableGoods");
-            Assert.Equal(102104, (int)five["goods_id"]);
+            Assert.Equal(13001, (int)five["goods_id"]);
             Assert.Equal(5, (int)five["amount"]);
+            // The five held, the box offers their use.
+            Assert.True(game.RunUntil(() => box.m_UseButton.isEnabled, 60));
+            Assert.EndsWith("]5[-]", box.m_OwnCount.text);
         }
         finally
         {
