@@ -304,6 +304,11 @@ public class EventTests
             Assert.True(dlg.tabCategories[0].value);
             Assert.Equal(new[] { 4004, 4005, 4001, 4002, 4003, 4004 }, dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().Select(r => r.RewardData.itemId).ToArray());
 
+            // A confirm before the nine picks sends nothing: the pick hint flashes.
+            int saves = game.Received("casino:saveLottery").Length;
+            PrefabParts.Send(game, dlg.gameObject, "OnPickConfirmBtnPressed", null);
+            Assert.Equal(saves, game.Received("casino:saveLottery").Length);
+
             // Five of the first tier, then (the tier full, its tab moves on) four of the second.
             int[] picks = { 1, 2, 3, 6, 7, 4, 5, 9, 10 };
             foreach (int id in picks)

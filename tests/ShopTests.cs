@@ -249,6 +249,14 @@ public class ShopTests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
             BackToCity(game);
 
+            // The top-up rebate the server runs (PaymentReturn:getPaymentReturnInfo): 120 topped up, its two tiers
+            // (100 and 500) listed, the first to collect.
+            Press("/entries/RebateHUD", "OnRebateBtnPressed");
+            var tiers = UnityEngine.Object.FindObjectOfType<RebateByRechargeDlg>().table.GetComponentsInChildren<RebateRewardsSlotItemRenderer>();
+            Assert.Equal(2, tiers.Length);
+            Assert.Equal("2", Assert.Single(tiers, t => t.collectBtn.gameObject.activeSelf).rewardsInfo[0].itemCount.text);
+            BackToCity(game);
+
             // The daily recharge, shown on the HUD while its offers are not all bought: its popup asks for them.
             Assert.True(game.Find(Hud + "/entries/IAPDailyRechargeHUD/m_RootNode") != null);
             Assert.NotNull(game.RunUntilReceived("DailyPackage:getDailyPackages", () => Press("/entries/IAPDailyRechargeHUD", "OnIAPDailyRechargeBtnPressed")));
