@@ -230,6 +230,7 @@ public class CitadelSystem : MonoBehaviour
             _cmp.onCityMapClicked += OnMapClicked;
         DB.DBManager.inst.DB_hero.onDataUpdated += OnHeroDataUpdated;
         DB.DBManager.inst.DB_Dragon.onDataChanged += OnDragonDataChanged;
+        DB.DBManager.inst.DB_Research.onDataChanged += OnResearchChanged;
         _lordLevelShown = GetLordLevel();
         _dragonLevelShown = GetDragonLevel();
         _initialized = true;
@@ -307,6 +308,7 @@ public class CitadelSystem : MonoBehaviour
         {
             DB.DBManager.inst.DB_hero.onDataUpdated -= OnHeroDataUpdated;
             DB.DBManager.inst.DB_Dragon.onDataChanged -= OnDragonDataChanged;
+            DB.DBManager.inst.DB_Research.onDataChanged -= OnResearchChanged;
         }
     }
 
@@ -808,6 +810,17 @@ public class CitadelSystem : MonoBehaviour
                     RefreshTimerbars(bc);
             }
         }
+    }
+
+    /// <summary>
+    /// A research started: its job came before its row (a reply's jobs are read first), so the
+    /// university shows the research's timer once the row makes it the current one.
+    /// </summary>
+    private void OnResearchChanged(long researchId)
+    {
+        ResearchData data = DB.DBManager.inst.DB_Research.Get(researchId);
+        if (data != null && data.jobId > 0)
+            OnJobChanged(data.jobId);
     }
 
     /// <summary>

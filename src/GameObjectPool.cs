@@ -20,7 +20,8 @@ public class GameObjectPool
     }
 
     /// <summary>
-    /// A copy under the root, inactive state as the prefab or as it was released.
+    /// A copy under the root, active as the prefab is (a waiting copy too, as a new one would be:
+    /// SteelItemsDlg switches the prefab on to have its rows come out on).
     /// </summary>
     public GameObject Allocate()
     {
@@ -29,6 +30,8 @@ public class GameObjectPool
             GameObject go = _free.Pop();
             if (go != null)
             {
+                if (_prefab != null)
+                    go.SetActive(_prefab.activeSelf);
                 return go;
             }
         }

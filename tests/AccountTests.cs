@@ -243,6 +243,9 @@ public class AccountTests
             Assert.True(enhance.addPointBtn.GetComponent<UIButton>().isEnabled);
             var spend = game.RunUntilReceived("Hero:activeSkill", () => Send(game, EngineLoop.PathOf(enhance.gameObject), "OnSpendPoint"));
             Assert.Equal(21121, (int)spend["skill_list"][0]);
+            // The reply owns wood level 1 and the dialog rebuilds on it: level 1 to 2, one point left.
+            Assert.True(game.RunUntil(() => enhance.curLevel.text == "1", 300));
+            Assert.Equal("2", enhance.nextLevel.text);
         }
         finally
         {

@@ -156,16 +156,19 @@ public class CityTests
             Assert.True(game.Click(Dialogs + "DissmissHealTroopPopup(Clone)/dismissBtn"));
             var dismissed = Sends("City:dismissHospitalTroops", () => Assert.True(game.Click(Dialogs + "DismissTroopConfirmPopup(Clone)/okBtn")));
             Assert.Equal(5, (int)dismissed["troops"]["infantry_t1"]);
+            // The reply leaves 25 infantry wounded: the row and the total show them.
+            Assert.True(game.RunUntil(() => heal.actionPanel.selectedCount.text == "35", 60));
 
             var sent = Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/normalBtn")));
             Assert.Equal("30010", (string)sent["building_id"]);
-            Assert.Equal(30, (int)sent["troops"]["infantry_t1"]);
+            Assert.Equal(25, (int)sent["troops"]["infantry_t1"]);
             Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
             Assert.True(game.RunUntil(() => !UI.UIManager.inst.IsDlgExist("HospitalHealDlg"), 100));
             Assert.Equal(101011, CityManager.inst.GetBuildingFromID(30010).mTrainingJobID);
             // The answer holds the troops asked as healing: the hospital's timer bar counts them.
             Assert.True(game.RunUntil(() => game.Find(Root + "hospital/CityTimerbar/mDetail") != null, 100));
-            Assert.Equal("Healing 40", game.Find(Root + "hospital/CityTimerbar/mDetail").GetComponent<UILabel>().text);
+            Assert.Equal("Healing 35", game.Find(Root + "hospital/CityTimerbar/mDetail").GetComponent<UILabel>().text);
+            Assert.StartsWith("3m ", game.Find(Root + "hospital/CityTimerbar/mTimeLabel").GetComponent<UILabel>().text);
         }
         finally
         {
@@ -196,6 +199,9 @@ public class CityTests
             Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch != null, 100));
             Assert.Equal(101111, ResearchManager.inst.CurrentResearch.InternalID);
             Assert.False(UI.UIManager.inst.IsDlgExist("Research/ResearchDetailDlg"));
+            // The university shows the research's timer, its minute counting down.
+            Assert.True(game.RunUntil(() => game.Find(Root + "university/CityTimerbar/mTimeLabel") != null, 100));
+            Assert.Matches(@"^(1m 0s|[1-5]?[0-9]s)$", game.Find(Root + "university/CityTimerbar/mTimeLabel").GetComponent<UILabel>().text);
         }
         finally
         {

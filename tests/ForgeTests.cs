@@ -84,6 +84,8 @@ public class ForgeTests
             var sure = UnityEngine.Object.FindObjectsOfType<ChooseConfirmationBox>().Single(p => p.gameObject.activeInHierarchy);
             var smelt = PrefabParts.Click(game, sure.yesButton.gameObject, "magicStore:smeltingGoods");
             Assert.Equal(1, (int)((System.Text.Json.Nodes.JsonObject)smelt["goods"])["102005"]);
+            // The reply takes the chip and gives its rune: the row counts nine.
+            Assert.True(game.RunUntil(() => chips.count.text == "9", 60));
             BackToCity(game);
 
             // The steel shortcut: the three steel items held are used by count.
@@ -93,6 +95,8 @@ public class ForgeTests
             PrefabParts.Click(game, row.transform.Find("useButton").gameObject, null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal(102003, (int)PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem")["item_id"]);
+            // The list is built again on the reply: the row shows the two left.
+            Assert.True(game.RunUntil(() => steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().SingleOrDefault()?.count.text == "2", 60));
         }
         finally
         {
@@ -151,6 +155,9 @@ public class ForgeTests
             Assert.Equal("3", label("_labelPropsCount"));
             var sent = PrefabParts.Click(game, ((UIButton)typeof(BuildingGloryUpgradeDlg).GetField("_buttonUpgradeGlory", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).gameObject, "City:upgradeGlory");
             Assert.Equal(102001, (long)sent["building_id"]);
+            // The reply raises the forge's glory to 1 (the table's last) and takes the two stones.
+            Assert.True(game.RunUntil(() => label("_labelPropsCount") == "1", 60));
+            Assert.Equal("1/1", label("_labelLevelProgress"));
             BackToCity(game);
 
             // The stronghold's decorations: a gold one is bought and put on at once.
