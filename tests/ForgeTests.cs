@@ -168,6 +168,9 @@ public class ForgeTests
             PrefabParts.Click(game, gold.buyButton.gameObject, null);
             var confirm = UnityEngine.Object.FindObjectsOfType<MessageBoxWith2Buttons>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal(102105, (int)PrefabParts.Click(game, confirm.yesButton.gameObject, "Item:buyAndUseConsumableGoods")["goods_id"]);
+            // The reply puts the gold decoration on the stronghold, for the 300 gold it cost.
+            Assert.True(game.RunUntil(() => game.Find(Buildings + "stronghold/decoration_gold_city") != null, 120));
+            Assert.Equal(700, PlayerData.inst.hostPlayer.Currency);
         }
         finally
         {
