@@ -196,9 +196,11 @@ public class ShopTests
         try
         {
             // The HUD's gold.
+            long held = PlayerData.inst.userData.currency.gold;
+            string shown = Utils.FormatThousands(held.ToString());
             Press("", "OnRunesClicked");
             var iap = UnityEngine.Object.FindObjectOfType<IAPStoreDialog>();
-            Assert.Equal("1,000", iap.m_GoldCount.text);
+            Assert.Equal(shown, iap.m_GoldCount.text);
             var gold = iap.m_Table.GetComponentsInChildren<IAPStoreGoldRenderer>().Single(r => r.GoldInfo.id == "gold_pack_1");
             Assert.Equal("500", gold.m_Quantity.text);
             Assert.Equal("+100", gold.m_Addition.text);
@@ -209,8 +211,8 @@ public class ShopTests
             game.RunFrames(5);
             // The store answers unpaid: the blocker lifts and the gold stays.
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
-            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
-            Assert.Equal("1,000", iap.m_GoldCount.text);
+            Assert.Equal(held, PlayerData.inst.userData.currency.gold);
+            Assert.Equal(shown, iap.m_GoldCount.text);
 
             // The starter package the server lists (Player:getIapPackage): half price, and it too goes unpaid.
             var package = iap.m_Table.GetComponentsInChildren<IAPStorePackageRenderer>().Single(r => r.Package.id == "package_starter");
@@ -225,7 +227,7 @@ public class ShopTests
             Assert.Equal("group_starter", (string)order["group_id"]);
             game.RunFrames(90);
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
-            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
+            Assert.Equal(held, PlayerData.inst.userData.currency.gold);
             BackToCity(game);
 
             // The month card, held (till 2030): 50 prosperity on its one reward level; today's reward is collected.

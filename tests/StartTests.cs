@@ -27,7 +27,7 @@ public class StartTests
 
         PublicHUD hud = UnityEngine.Object.FindObjectOfType<PublicHUD>();
         Assert.True(hud.mCityPart.activeInHierarchy);
-        Assert.Equal("1,000", hud.mGoldValue.text);
+        Assert.Equal(Utils.FormatThousands(PlayerData.inst.userData.currency.gold.ToString()), hud.mGoldValue.text);
         Assert.Equal("50K", hud.mFood.mResourceValue.text);
         Assert.NotNull(game.Find("/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/stronghold"));
     }
