@@ -194,6 +194,10 @@ public class AllianceTests
             Assert.True(diplomacy.m_EnemiesPage.activeSelf);
             Assert.False(diplomacy.m_SearchPage.activeSelf);
             Assert.True(diplomacy.mNoEnemiesItem.activeSelf);
+            // Its friends tab shows the friends' page.
+            Assert.True(game.Click(Ui + "AllianceDiplomacyDlg(Clone)/m_Tabs2/mTabs0/mNormal"));
+            Assert.True(diplomacy.m_FriendsPage.activeSelf);
+            Assert.False(diplomacy.m_EnemiesPage.activeSelf);
             UI.UIManager.inst.BackToPreDlg();
             game.RunFrames(1);
             // The block list opens on its search page.
@@ -202,6 +206,10 @@ public class AllianceTests
             var block = UI.UIManager.inst.GetDlg<AllianceBlockListDlg>("Alliance/AllianceBlockingDlg");
             Assert.True(block.mSearchPage.activeSelf);
             Assert.False(block.mBlockPage.activeSelf);
+            // Its second tab shows the blocked members.
+            Assert.True(game.Click(Ui + "AllianceBlockingDlg(Clone)/mTabs/mTabs1/mNormal"));
+            Assert.True(block.mBlockPage.activeSelf);
+            Assert.False(block.mSearchPage.activeSelf);
         }
         finally
         {
@@ -318,11 +326,13 @@ public class AllianceTests
             Assert.True(trade.mRequestBadge.activeSelf);
             Assert.True(trade.mRequestBoxNormal.activeSelf);
 
-            // The player asks for food; the request joins the list and the request box shows it is used.
-            trade.mRequestType.SetCurrentTab(0, false);
-            trade.OnRequestBtnPressed();
+            // The player picks wood and asks; the request joins the list and the request box shows it is used.
+            const string dlg = Ui + "AllianceTradeDlg(Clone)";
+            Assert.True(game.Click(dlg + "/mRequestType/mTabs1/mNormal"));
+            var ask = game.RunUntilReceived("Alliance:askForTradeHelp", () => Assert.True(game.Click(dlg + "/mRequestBtn")));
+            Assert.Equal("wood", (string)ask["class"]);
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
-            Assert.Equal("food", (string)game.Received("Alliance:askForTradeHelp").Last()["class"]);
+            Assert.Equal("wood_icon", rows().Single(r => r.mPlayerName.text == "Player10001").mNeedIcon.spriteName);
             Assert.True(trade.mRequestBoxUsed.activeSelf);
             Assert.False(trade.mRequestBoxNormal.activeSelf);
             game.CloseAll();
