@@ -99,6 +99,33 @@ public class AllianceTests
     }
 
     [Fact]
+    public void AnAcceptedInvitationMakesThePlayerAMemberOfTheInvitingAlliance()
+    {
+        try
+        {
+            // The invites button lists Silver Hawks' invitation; its row's accept button answers it.
+            AllianceButton<AllianceJoinDlg>();
+            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceJoinDlg(Clone) OnInviteApply", System.IO.TextWriter.Null));
+            game.RunFrames(1);
+            var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
+            AllianceInvitesPanel row = invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Single();
+            var answer = game.RunUntilReceived("Alliance:denyOrAcceptInviteByUser", () => Assert.True(game.Click(EngineLoop.PathOf(row.transform.Find("acceptBtn").gameObject))));
+            Assert.Equal(105002, (long)answer["alliance_id"]);
+            Assert.Equal(1, (int)answer["accept"]);
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 105002, 300));
+            Assert.Equal("Silver Hawks", PlayerData.inst.allianceData.allianceName);
+            // Its overview: 700 xp at level 2 (from 400) of 3 (from 1,000), and its high lord.
+            var main = AllianceButton<AllianceDlg>();
+            Assert.True(game.RunUntil(() => main.mOverviewRoot.m_HighlordName.text == "HawkLord", 300));
+            Assert.Equal("300 / 600", main.mOverviewRoot.m_AllianceExpLabel.text);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
     public void ThePlayerCreatesAnAllianceUnderTheNameHeTypes()
     {
         const string popup = Ui + "AllianceCreatePopup(Clone)";
