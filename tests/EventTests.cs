@@ -168,17 +168,16 @@ public class EventTests
             Assert.Equal("1,000", lot.curPriceText.text);
             Assert.Equal("x5", lot.curItemCount.text);
 
-            // The player offers 1,100 (the lead plus at least 50) and confirms.
-            lot.curBiddingInput.value = "1100";
-            lot.OnBiddingAmountInputChange();
-            lot.OnBidButtonPressed();
+            // The bid button offers what the input holds, the lead plus the least raise (1,050); the player confirms.
+            Assert.Equal("1050", lot.curBiddingInput.value);
+            Assert.True(game.Click(EngineLoop.PathOf(lot.curBiddingButton.gameObject)));
             game.RunFrames(2);
             ChooseConfirmationBox confirm = Object.FindObjectOfType<ChooseConfirmationBox>();
-            var bid = game.RunUntilReceived("auction:bid", () => confirm.OnYesHandler());
+            var bid = game.RunUntilReceived("auction:bid", () => Assert.True(game.Click(EngineLoop.PathOf(confirm.yesButton.gameObject))));
             Assert.Equal("107401", bid["auction_id"].ToString());
-            Assert.Equal("1100", bid["price"].ToString());
-            // The reply makes the player the leader at 1,100.
-            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,100"), 300));
+            Assert.Equal("1050", bid["price"].ToString());
+            // The reply makes the player the leader at 1,050.
+            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,050"), 300));
             Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
         }
         finally

@@ -168,6 +168,9 @@ public class ShopTests
             Assert.Equal(3, slot.costValue);
             Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 2");
             Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
+            // The reply: two runes left, the two 10K food held.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Item.GetQuantity(102008) == 2, 60));
+            Assert.Equal(2, DB.DBManager.inst.DB_Item.GetQuantity(102004));
             BackToCity(game);
 
             // The buy-and-use box of a shop item, as a legend's skill points' + offers it (BuyAndUsePopup): five at once.
@@ -237,6 +240,8 @@ public class ShopTests
             Assert.True(month.activeGroup.activeSelf);
             Assert.True(month.collectBtn.isEnabled);
             Assert.NotNull(PrefabParts.Send(game, month.gameObject, "OnCollectButtonClicked", "Player:monthCardRewards"));
+            // Collected today (the reply's award time), it cannot be collected again.
+            Assert.True(game.RunUntil(() => !month.collectBtn.isEnabled, 60));
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
