@@ -239,7 +239,7 @@ public class ShopTests
             Assert.Equal(1f, month.process.value, 3);
             Assert.True(month.activeGroup.activeSelf);
             Assert.True(month.collectBtn.isEnabled);
-            Assert.NotNull(PrefabParts.Send(game, month.gameObject, "OnCollectButtonClicked", "Player:monthCardRewards"));
+            Assert.NotNull(PrefabParts.Click(game, month.collectBtn.gameObject, "Player:monthCardRewards"));
             // Collected today (the reply's award time), it cannot be collected again.
             Assert.True(game.RunUntil(() => !month.collectBtn.isEnabled, 60));
             BackToCity(game);
