@@ -332,6 +332,9 @@ public class EventTests
             Assert.Equal("1", PrefabParts.Send(game, cards[0].gameObject, "OnItemFrameClicked", "casino:open")["index"].ToString());
             game.RunFrames(5);
             Assert.True(LotteryDiyPayload.Instance.LotteryData.LotteryPrevItemDict[1].isOpen);
+            // The second gives one prop back: its bonus show ends on the prop and its count.
+            Assert.Equal("2", PrefabParts.Send(game, cards[1].gameObject, "OnItemFrameClicked", "casino:open")["index"].ToString());
+            Assert.True(game.RunUntil(() => play.rewardPropsCountText.text == "1" && play.rewardPropsTexture.gameObject.activeInHierarchy, 300));
         }
         finally
         {
