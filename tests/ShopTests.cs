@@ -186,6 +186,8 @@ public class ShopTests
             // The five held, the box offers their use.
             Assert.True(game.RunUntil(() => box.m_UseButton.isEnabled, 60));
             Assert.EndsWith("]5[-]", box.m_OwnCount.text);
+            Assert.Equal(13001, (int)PrefabParts.Send(game, box.gameObject, "OnUse", "Item:useConsumableItem")["item_id"]);
+            Assert.True(game.RunUntil(() => box.m_OwnCount.text.EndsWith("]4[-]"), 60));
         }
         finally
         {
