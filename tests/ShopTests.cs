@@ -244,6 +244,15 @@ public class ShopTests
             Assert.NotNull(PrefabParts.Click(game, month.collectBtn.gameObject, "Player:monthCardRewards"));
             // Collected today (the reply's award time), it cannot be collected again.
             Assert.True(game.RunUntil(() => !month.collectBtn.isEnabled, 60));
+            // Its purchase lists the card on sale (30 days, 300 prosperity, $4.99), which goes unpaid.
+            Assert.True(game.Click(EngineLoop.PathOf(month.activeBtn.gameObject)));
+            game.RunFrames(2);
+            MonthCardPurchaseItem card = Assert.Single(UnityEngine.Object.FindObjectOfType<MonthCardPurchasePopup>().purchaseItems);
+            Assert.Equal(new[] { "300", "$4.99" }, new[] { card.purchaseItem.labels[2].text, card.purchaseItem.labels[3].text });
+            Assert.True(game.Click(EngineLoop.PathOf(card.transform.Find("buyButton").gameObject)));
+            game.RunFrames(90);
+            Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
+            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
