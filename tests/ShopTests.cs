@@ -168,6 +168,9 @@ public class ShopTests
             Assert.Equal(3, slot.costValue);
             Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 2");
             Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
+            // The reply: two runes left, the two 10K food held.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Item.GetQuantity(102008) == 2, 60));
+            Assert.Equal(2, DB.DBManager.inst.DB_Item.GetQuantity(102004));
             BackToCity(game);
 
             // The buy-and-use box of a shop item, as a legend's skill points' + offers it (BuyAndUsePopup): five at once.
@@ -183,6 +186,8 @@ public class ShopTests
             // The five held, the box offers their use.
             Assert.True(game.RunUntil(() => box.m_UseButton.isEnabled, 60));
             Assert.EndsWith("]5[-]", box.m_OwnCount.text);
+            Assert.Equal(13001, (int)PrefabParts.Send(game, box.gameObject, "OnUse", "Item:useConsumableItem")["item_id"]);
+            Assert.True(game.RunUntil(() => box.m_OwnCount.text.EndsWith("]4[-]"), 60));
         }
         finally
         {
@@ -238,7 +243,18 @@ public class ShopTests
             Assert.Equal(1f, month.process.value, 3);
             Assert.True(month.activeGroup.activeSelf);
             Assert.True(month.collectBtn.isEnabled);
-            Assert.NotNull(PrefabParts.Send(game, month.gameObject, "OnCollectButtonClicked", "Player:monthCardRewards"));
+            Assert.NotNull(PrefabParts.Click(game, month.collectBtn.gameObject, "Player:monthCardRewards"));
+            // Collected today (the reply's award time), it cannot be collected again.
+            Assert.True(game.RunUntil(() => !month.collectBtn.isEnabled, 60));
+            // Its purchase lists the card on sale (30 days, 300 prosperity, $4.99), which goes unpaid.
+            Assert.True(game.Click(EngineLoop.PathOf(month.activeBtn.gameObject)));
+            game.RunFrames(2);
+            MonthCardPurchaseItem card = Assert.Single(UnityEngine.Object.FindObjectOfType<MonthCardPurchasePopup>().purchaseItems);
+            Assert.Equal(new[] { "300", "$4.99" }, new[] { card.purchaseItem.labels[2].text, card.purchaseItem.labels[3].text });
+            Assert.True(game.Click(EngineLoop.PathOf(card.transform.Find("buyButton").gameObject)));
+            game.RunFrames(90);
+            Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
+            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
