@@ -222,6 +222,11 @@ public class WarTests
             var worldBoss = Object.FindObjectOfType<WorldBossDetaillDlg>();
             Assert.True(worldBoss.gameObject.activeInHierarchy);
             Assert.Equal("10", worldBoss.spirit.text);
+            // It came ten minutes ago and stays an hour: its time left counts down over the next seconds
+            // and the dialog stays open.
+            game.RunFrames(45);
+            Assert.True(worldBoss != null && worldBoss.gameObject.activeInHierarchy);
+            Assert.StartsWith("00:4", worldBoss.remainTimeLabel.text);
         }
         finally
         {
