@@ -244,7 +244,11 @@ public class WarTests
             // The throne's state, asked for the kingdom.
             var asked = game.RunUntilReceived("wonder:loadWonderData", () => Assert.True(ClickMapCircle(0)));
             Assert.Equal(1, (int)asked["kingdom_id"]);
-            Assert.True(Object.FindObjectOfType<WonderStatePopup>().gameObject.activeInHierarchy);
+            var state = Object.FindObjectOfType<WonderStatePopup>();
+            Assert.True(state.gameObject.activeInHierarchy);
+            // Held by the king, under a day's protection.
+            Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
+            Assert.Matches("^(24:00|23:5[0-9]):", state.remainTime.text);
         }
         finally
         {
