@@ -137,6 +137,8 @@ public class WarTests
             // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
             Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
             Assert.False(signUp.isEnabled);
+            // The score the player collected stays as it was.
+            Assert.Equal("350", labels["_labelTotalCollect"].text);
         }
         finally
         {
