@@ -137,6 +137,8 @@ public class WarTests
             // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
             Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
             Assert.False(signUp.isEnabled);
+            // The score the player collected stays as it was.
+            Assert.Equal("350", labels["_labelTotalCollect"].text);
         }
         finally
         {
@@ -222,6 +224,11 @@ public class WarTests
             var worldBoss = Object.FindObjectOfType<WorldBossDetaillDlg>();
             Assert.True(worldBoss.gameObject.activeInHierarchy);
             Assert.Equal("10", worldBoss.spirit.text);
+            // It came ten minutes ago and stays an hour: its time left counts down over the next seconds
+            // and the dialog stays open.
+            game.RunFrames(45);
+            Assert.True(worldBoss != null && worldBoss.gameObject.activeInHierarchy);
+            Assert.StartsWith("00:4", worldBoss.remainTimeLabel.text);
         }
         finally
         {
@@ -239,7 +246,11 @@ public class WarTests
             // The throne's state, asked for the kingdom.
             var asked = game.RunUntilReceived("wonder:loadWonderData", () => Assert.True(ClickMapCircle(0)));
             Assert.Equal(1, (int)asked["kingdom_id"]);
-            Assert.True(Object.FindObjectOfType<WonderStatePopup>().gameObject.activeInHierarchy);
+            var state = Object.FindObjectOfType<WonderStatePopup>();
+            Assert.True(state.gameObject.activeInHierarchy);
+            // Held by the king, under a day's protection.
+            Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
+            Assert.Matches("^(24:00|23:5[0-9]):", state.remainTime.text);
         }
         finally
         {
