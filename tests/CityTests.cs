@@ -369,17 +369,25 @@ public class CityTests
     }
 
     [Fact]
-    public void TheStrongholdsBoostsListTheFoodBoostsHeld()
+    public void TheStrongholdsBoostsUseAHeldAttackBoostAndShowItRunning()
     {
+        const string Row = Dialogs + "BoostMenu(Clone)/container/containerPrefab(Clone)/grid/itemPrefab(Clone)";
         try
         {
             Assert.True(game.Click(Root + "stronghold"));
             Assert.True(ClickCircle("stronghold", "icon_kingdom_city_boost"));
-            Assert.True(game.Click(Dialogs + "BoostMenu(Clone)/container/containerPrefab(Clone)/grid/itemPrefab(Clone)"));
-            // The two 1-day food boosts held (state/city.json), offered for use.
-            var list = UnityEngine.Object.FindObjectOfType<BoostsItemsDlg>();
-            Assert.Equal(1, list.items.size);
-            Assert.NotNull(game.Find(Dialogs + "Boosts_Items(Clone)/grid/itemPrefab(Clone)/useBtn"));
+            // The battle category comes first, its one boost the attack boost (config boosts.json), not running.
+            Assert.Null(game.Find(Row + "/progressBar"));
+            Assert.True(game.Click(Row));
+            // The two 1-day attack boosts held (state/city.json), offered for use.
+            Assert.Equal(1, UnityEngine.Object.FindObjectOfType<BoostsItemsDlg>().items.size);
+            var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "Boosts_Items(Clone)/grid/itemPrefab(Clone)/useBtn")));
+            Assert.Equal(5201, (int)sent["item_id"]);
+            Assert.Equal(1, (int)sent["amount"]);
+            // The use goes back to the boost menu, where the attack boost runs its day.
+            Assert.True(game.RunUntil(() => game.Find(Row + "/progressBar") != null, 100));
+            Assert.StartsWith("23:59:", game.Find(Row + "/remainTime").GetComponent<UILabel>().text);
+            Assert.Equal(1, ItemBag.Instance.GetItemCount(5201));
         }
         finally
         {
