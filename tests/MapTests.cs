@@ -208,14 +208,11 @@ public class MapTests
             Assert.Equal(DB.MarchData.MarchType.gather, march.type);
             Assert.Equal(new Coordinate(1, 98, 102), march.targetLocation);
 
-            // The march's circle: its troops, its speed-up, its recall.
+            // The march's circle: its troops and its recall; no speed-up on its way (only an encamped or gathering march has it).
             OpenMarchCircle(103100);
+            Assert.False(ClickCircle(2));
             Assert.True(ClickCircle(0));   // troops
             Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
-            UI.UIManager.inst.CloseAllPopup();
-            OpenMarchCircle(103100);
-            Assert.True(ClickCircle(2));   // speed-up
-            Assert.True(UnityEngine.Object.FindObjectOfType<MarchSpeedUpPopup>().gameObject.activeInHierarchy);
             UI.UIManager.inst.CloseAllPopup();
 
             // On its way out the march comes back with the recall item, which the player buys for 100 gold.

@@ -352,9 +352,11 @@ namespace UI
                 pre.LoseFocus(orgParam);
             }
             popup.ResetPanelDepth(baseDepth);
+            // On the stack once open: a popup that closes itself as it opens (its hooks' state is
+            // not yet set) is closed by its own check of the next frame, as it is then on the stack.
+            popup.Focus(orgParam);
             _popupStack.Add(popup);
             UpdatePopupZBlock();
-            popup.Focus(orgParam);
             return popup;
         }
 
@@ -735,7 +737,7 @@ namespace UI
 
         /// <summary>
         /// Opens the circle of a march on the kingdom map, at parent or else at the march's troop
-        /// view; the player's own marches also get recall and speed-up.
+        /// view; the player's own marches also get recall, and speed-up while encamped or gathering.
         /// </summary>
         public void OpenKingdomArmyCircle(long marchId, Transform parent = null)
         {
@@ -768,7 +770,11 @@ namespace UI
             if (marchData.ownerUid == PlayerData.inst.uid)
             {
                 para.tList.Add(ArmyCircleBtn(pair["troopcallback"], () => GameEngine.Instance.marchSystem.Recall(marchId)));
-                para.tList.Add(ArmyCircleBtn(pair["troopspeedup"], () => OpenPopup("MarchSpeedUpPopup", new MarchSpeedUpPopup.Parameter { marchData = DBManager.inst.DB_March.Get(marchId) })));
+                // Speed-up as the march list offers it: for an encamped or gathering march.
+                if ((marchData.state & (MarchData.MarchState.encamped | MarchData.MarchState.gathering)) > 0)
+                {
+                    para.tList.Add(ArmyCircleBtn(pair["troopspeedup"], () => OpenPopup("MarchSpeedUpPopup", new MarchSpeedUpPopup.Parameter { marchData = DBManager.inst.DB_March.Get(marchId) })));
+                }
             }
             KingdomTouchCircle.Instance.Open(parent);
         }
