@@ -91,12 +91,14 @@ public class DragonTests
             Assert.Equal("0%", Label(enhance, "_labelCurrentBonus"));
             Assert.Equal("5%", Label(enhance, "_labelNextBounus"));
             Assert.Equal("[ffffffff]3/2", Label(enhance, "_labelCostItemCount"));
+            // The scroll's itemlist row gives the cost its item icon.
+            Assert.NotNull(enhance.transform.Find("_textureCostItemIcon/AdvancedItemIcon"));
 
             var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => Send(enhance.gameObject, "OnButtonEnhanceSkillClicked"));
             Assert.Equal("106511", sent["skill_id"].ToString());
-            // The reply gives the group its first star: 5% now, 10% next for 4 scrolls, too few held.
+            // The reply gives the group its first star for 2 scrolls: 5% now, 10% next for 4, too few of the 1 left.
             Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "5%", 60));
-            Assert.Equal("[ff0000ff]3[ffffffff]/4", Label(enhance, "_labelCostItemCount"));
+            Assert.Equal("[ff0000ff]1[ffffffff]/4", Label(enhance, "_labelCostItemCount"));
             Assert.False(enhance.transform.Find("_buttonEnhance").GetComponent<UIButton>().isEnabled);
         }
         finally
