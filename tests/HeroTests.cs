@@ -164,9 +164,14 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
             Assert.Equal("106102", game.Received("Legend:chipSummon").Last()["legend_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>() != null, 60));
+            // The reply gives the card: back in the inventory, both heroes are cards, the new one at level 1.
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
+            Assert.Equal(new[] { "1", "5" }, dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform)
+                .Select(s => Label(s, "_parliamentHeroItem/_LabelLevel")).OrderBy(l => l));
             game.CloseAll();
 
-            // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
+            // The council's first post (what its title's tap opens): of the two cards, the one of that post (parliament.json) is offered, appointed, then dismissed.
             var post = game.Link<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", "HeroPositionAssignDlg+Parameter", "{\"heroPosition\":1}");
             Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
             GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
