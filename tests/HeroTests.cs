@@ -349,10 +349,12 @@ public class HeroTests
             Assert.Equal(2, slots.Length);
             Send(slots[0].gameObject, "OnExchangePressed");
             var popup = UnityEngine.Object.FindObjectOfType<MerlinExchangePopup>();
-            Assert.NotNull(popup);
+            // One piece, for its 50 coins, to start with.
+            Assert.Equal("50", Label(popup, "_labelMerlinCoinCount"));
             Send(popup.gameObject, "OnExchangePressed");
             Assert.True(game.RunUntil(() => game.Received("Merlin:buy").Length > 0, 60));
             Assert.Equal("91701", game.Received("Merlin:buy").Last()["shopId"].ToString());
+            Assert.Equal("1", game.Received("Merlin:buy").Last()["amount"].ToString());
             Assert.True(game.RunUntil(() => Label(store, "_labelMerlinCoinCount") == "450", 60));
         }
         finally

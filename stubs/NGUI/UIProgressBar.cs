@@ -60,6 +60,17 @@ public class UIProgressBar : MonoBehaviour, IDescribe
 		}
 	}
 
+	/// <summary>As NGUI's bar: it runs onChange once as it starts, so what shows its value starts from it.</summary>
+	protected void Start()
+	{
+		if (current == null && onChange != null)
+		{
+			current = this;
+			try { EventDelegate.Execute(onChange); }
+			finally { current = null; }
+		}
+	}
+
 	/// <summary>Sets the value (clamped to 0..1); on a change, moves the thumb and runs onChange when notify is set.</summary>
 	protected void Set(float input, bool notify)
 	{
