@@ -164,9 +164,14 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
             Assert.Equal("106102", game.Received("Legend:chipSummon").Last()["legend_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>() != null, 60));
+            // The reply gives the card: back in the inventory, both heroes are cards, the new one at level 1.
+            UI.UIManager.inst.BackToPreDlg();
+            game.RunFrames(1);
+            Assert.Equal(new[] { "1", "5" }, dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform)
+                .Select(s => Label(s, "_parliamentHeroItem/_LabelLevel")).OrderBy(l => l));
             game.CloseAll();
 
-            // The council's first post (what its title's tap opens): the owned card is offered, appointed, then dismissed.
+            // The council's first post (what its title's tap opens): of the two cards, the one of that post (parliament.json) is offered, appointed, then dismissed.
             var post = game.Link<HeroPositionAssignDlg>("HeroCard/HeroPositionAssignDlg", "HeroPositionAssignDlg+Parameter", "{\"heroPosition\":1}");
             Assert.Equal(new[] { 106101 }, post.GetComponentsInChildren<HeroPositionAssignSlot>().Where(s => s.LegendId != 0).Select(s => s.LegendId));
             GameObject appoint = post.transform.Find("_assignButton").gameObject, dismiss = post.transform.Find("_removeButton").gameObject;
@@ -344,10 +349,12 @@ public class HeroTests
             Assert.Equal(2, slots.Length);
             Send(slots[0].gameObject, "OnExchangePressed");
             var popup = UnityEngine.Object.FindObjectOfType<MerlinExchangePopup>();
-            Assert.NotNull(popup);
+            // One piece, for its 50 coins, to start with.
+            Assert.Equal("50", Label(popup, "_labelMerlinCoinCount"));
             Send(popup.gameObject, "OnExchangePressed");
             Assert.True(game.RunUntil(() => game.Received("Merlin:buy").Length > 0, 60));
             Assert.Equal("91701", game.Received("Merlin:buy").Last()["shopId"].ToString());
+            Assert.Equal("1", game.Received("Merlin:buy").Last()["amount"].ToString());
             Assert.True(game.RunUntil(() => Label(store, "_labelMerlinCoinCount") == "450", 60));
         }
         finally
