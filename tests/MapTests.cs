@@ -188,7 +188,7 @@ public class MapTests
     }
 
     [Fact]
-    public void AGatherMarchGoesOutAndItsCircleShowsSpeedsUpAndRecallsIt()
+    public void AGatherMarchGoesOutAndItsCircleShowsItsTroopsAndRecallsIt()
     {
         try
         {
