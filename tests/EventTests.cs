@@ -211,7 +211,7 @@ public class EventTests
     }
 
     [Fact]
-    public void TheTradingHallListsItsCatalog()
+    public void TheTradingHallListsItsGoodsAndAPurchaseBuysAPricesStock()
     {
         try
         {
@@ -219,6 +219,24 @@ public class EventTests
             game.RunFrames(2);
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
+            // The catalog's goods on sale (exchange:getList): the wood's 4 at 120, the food's 5 at 100 and 3 at 110.
+            TradingHallBuySlot[] rows = dlg.transform.Find("_buyTable").GetComponentsInChildren<TradingHallBuySlot>();
+            Assert.Equal(new[] { "23402 4", "23401 8" }, rows.Select(r => r.CurBuyGoodData.ExchangeId + " " + r.CurBuyGoodData.ItemTotalCount).ToArray());
+
+            // A row tapped lists the good's prices; the price's buy button opens the purchase of all 4.
+            Assert.NotNull(game.RunUntilReceived("exchange:getList", () => Assert.True(game.Click(EngineLoop.PathOf(rows[0].gameObject)))));
+            game.RunFrames(2);
+            Transform offers = dlg.transform.Find("_buyGoodView/_buyTable");
+            TradingHallBuyGoodSlot offer = Assert.Single(offers.GetComponentsInChildren<TradingHallBuyGoodSlot>());
+            Assert.True(game.Click(EngineLoop.PathOf(offer.transform.Find("buyButton").gameObject)));
+            game.RunFrames(2);
+            TradingHallBuyPopup popup = Object.FindObjectOfType<TradingHallBuyPopup>();
+            var buy = game.RunUntilReceived("exchange:buy", () => Assert.True(game.Click(EngineLoop.PathOf(popup.transform.Find("_buyButton").gameObject))));
+            Assert.Equal("23402 120 4", buy["exchange_id"] + " " + buy["price"] + " " + buy["amount"]);
+            // The reply sells the wood out: the popup closes and the good lists no price.
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<TradingHallBuyPopup>() == null, 300));
+            game.RunFrames(2);
+            Assert.Empty(offers.GetComponentsInChildren<TradingHallBuyGoodSlot>());
         }
         finally
         {
