@@ -425,6 +425,44 @@ public class EventTests
     }
 
     [Fact]
+    public void AnAltarSummonFromTheBagSummonsOneOfTheTwoRewardsChosen()
+    {
+        try
+        {
+            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            game.RunFrames(2);
+            ItemRenderer altar = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 45901);
+            PrefabParts.Send(game, altar.gameObject, "OnItemClickHandler", null);
+            PrefabParts.Send(game, altar.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            // The altar's orbit holds the two rewards to choose; a tap on one opens the pool of three.
+            AltarSummonDlg dlg = Object.FindObjectOfType<AltarSummonDlg>();
+            AltarSummonItemComponent[] orbit = dlg.GetComponentsInChildren<AltarSummonItemComponent>();
+            Assert.Equal(2, orbit.Length);
+            PrefabParts.Click(game, orbit[0].gameObject, null);
+            AltarSummonChoosePopup choose = Object.FindObjectOfType<AltarSummonChoosePopup>();
+            AltarSummonChooseItemComponent[] pool = choose.GetComponentsInChildren<AltarSummonChooseItemComponent>();
+            Assert.Equal(new[] { 4006, 4007, 4003 }, pool.Select(r => ConfigManager.inst.DB_ConfigAltarSummonRewardMain.GetData(r.RewardItemId).itemId).ToArray());
+            PrefabParts.Click(game, pool[0].gameObject, null);
+            PrefabParts.Click(game, pool[1].gameObject, null);
+            PrefabParts.Click(game, choose.transform.Find("confirmButton").gameObject, null);
+            Assert.Null(Object.FindObjectOfType<AltarSummonChoosePopup>());
+
+            // The summon uses the item with the two rewards; the server's draw, five ore, shows on the turned card.
+            var summon = PrefabParts.Click(game, dlg.transform.Find("_claimButton").gameObject, "Item:useConsumableItem");
+            Assert.Equal("45901 [45001,45002]", summon["item_id"] + " " + summon["rewards"].ToJsonString());
+            ParliamentHeroLuckyDraw reward = null;
+            Assert.True(game.RunUntil(() => (reward = dlg.GetComponentInChildren<ParliamentHeroLuckyDraw>()) != null, 300));
+            Assert.Equal("5", reward.m_ItemCount.text);
+            Assert.True(game.RunUntil(() => dlg.transform.Find("_closeButton").gameObject.activeSelf, 300));
+            Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(45901));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void TheDiceOpenFromTheHudAndPlayOnce()
     {
         try
