@@ -219,24 +219,26 @@ public class EventTests
             game.RunFrames(2);
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
-            // The catalog's goods on sale (exchange:getList): the wood's 4 at 120, the food's 5 at 100 and 3 at 110.
+            // The catalog's goods on sale (exchange:getList), in the rows' order: the food's 5 at 100 and 3 at 110, the wood's 4 at 120.
             TradingHallBuySlot[] rows = dlg.transform.Find("_buyTable").GetComponentsInChildren<TradingHallBuySlot>();
-            Assert.Equal(new[] { "23402 4", "23401 8" }, rows.Select(r => r.CurBuyGoodData.ExchangeId + " " + r.CurBuyGoodData.ItemTotalCount).ToArray());
+            Assert.Equal(new[] { "23401 8", "23402 4" }, rows.Select(r => r.CurBuyGoodData.ExchangeId + " " + r.CurBuyGoodData.ItemTotalCount).ToArray());
 
-            // A row tapped lists the good's prices; the price's buy button opens the purchase of all 4.
+            // A row tapped lists the good's prices, cheapest first; the first price's buy button opens its purchase.
             Assert.NotNull(game.RunUntilReceived("exchange:getList", () => Assert.True(game.Click(EngineLoop.PathOf(rows[0].gameObject)))));
             game.RunFrames(2);
             Transform offers = dlg.transform.Find("_buyGoodView/_buyTable");
-            TradingHallBuyGoodSlot offer = Assert.Single(offers.GetComponentsInChildren<TradingHallBuyGoodSlot>());
-            Assert.True(game.Click(EngineLoop.PathOf(offer.transform.Find("buyButton").gameObject)));
+            TradingHallBuyGoodSlot[] prices = offers.GetComponentsInChildren<TradingHallBuyGoodSlot>();
+            Assert.Equal(new[] { "100", "110" }, prices.Select(p => p.transform.Find("_labelItemUnitPrice").GetComponent<UILabel>().text).ToArray());
+            Assert.True(game.Click(EngineLoop.PathOf(prices[0].transform.Find("buyButton").gameObject)));
             game.RunFrames(2);
             TradingHallBuyPopup popup = Object.FindObjectOfType<TradingHallBuyPopup>();
+            string count = popup.transform.Find("_buyInput/label").GetComponent<UILabel>().text;
             var buy = game.RunUntilReceived("exchange:buy", () => Assert.True(game.Click(EngineLoop.PathOf(popup.transform.Find("_buyButton").gameObject))));
-            Assert.Equal("23402 120 4", buy["exchange_id"] + " " + buy["price"] + " " + buy["amount"]);
-            // The reply sells the wood out: the popup closes and the good lists no price.
+            Assert.Equal("23401 100 " + count, buy["exchange_id"] + " " + buy["price"] + " " + buy["amount"]);
+            // The reply sells the price at 100 out: the popup closes and the good lists 110 alone.
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<TradingHallBuyPopup>() == null, 300));
             game.RunFrames(2);
-            Assert.Empty(offers.GetComponentsInChildren<TradingHallBuyGoodSlot>());
+            Assert.Equal(new[] { "110" }, offers.GetComponentsInChildren<TradingHallBuyGoodSlot>().Select(p => p.transform.Find("_labelItemUnitPrice").GetComponent<UILabel>().text).ToArray());
         }
         finally
         {
