@@ -211,7 +211,7 @@ public class EventTests
     }
 
     [Fact]
-    public void TheTradingHallListsItsCatalog()
+    public void TheTradingHallListsItsGoodsAndAPurchaseBuysAPricesStock()
     {
         try
         {
@@ -219,6 +219,26 @@ public class EventTests
             game.RunFrames(2);
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
+            // The catalog's goods on sale (exchange:getList), in the rows' order: the food's 5 at 100 and 3 at 110, the wood's 4 at 120.
+            TradingHallBuySlot[] rows = dlg.transform.Find("_buyTable").GetComponentsInChildren<TradingHallBuySlot>();
+            Assert.Equal(new[] { "23401 8", "23402 4" }, rows.Select(r => r.CurBuyGoodData.ExchangeId + " " + r.CurBuyGoodData.ItemTotalCount).ToArray());
+
+            // A row tapped lists the good's prices, cheapest first; the first price's buy button opens its purchase.
+            Assert.NotNull(game.RunUntilReceived("exchange:getList", () => Assert.True(game.Click(EngineLoop.PathOf(rows[0].gameObject)))));
+            game.RunFrames(2);
+            Transform offers = dlg.transform.Find("_buyGoodView/_buyTable");
+            TradingHallBuyGoodSlot[] prices = offers.GetComponentsInChildren<TradingHallBuyGoodSlot>();
+            Assert.Equal(new[] { "100", "110" }, prices.Select(p => p.transform.Find("_labelItemUnitPrice").GetComponent<UILabel>().text).ToArray());
+            Assert.True(game.Click(EngineLoop.PathOf(prices[0].transform.Find("buyButton").gameObject)));
+            game.RunFrames(2);
+            TradingHallBuyPopup popup = Object.FindObjectOfType<TradingHallBuyPopup>();
+            string count = popup.transform.Find("_buyInput/label").GetComponent<UILabel>().text;
+            var buy = game.RunUntilReceived("exchange:buy", () => Assert.True(game.Click(EngineLoop.PathOf(popup.transform.Find("_buyButton").gameObject))));
+            Assert.Equal("23401 100 " + count, buy["exchange_id"] + " " + buy["price"] + " " + buy["amount"]);
+            // The reply sells the price at 100 out: the popup closes and the good lists 110 alone.
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<TradingHallBuyPopup>() == null, 300));
+            game.RunFrames(2);
+            Assert.Equal(new[] { "110" }, offers.GetComponentsInChildren<TradingHallBuyGoodSlot>().Select(p => p.transform.Find("_labelItemUnitPrice").GetComponent<UILabel>().text).ToArray());
         }
         finally
         {
@@ -399,6 +419,44 @@ public class EventTests
             TreasureMapPopup popup = Object.FindObjectOfType<TreasureMapPopup>();
             Assert.Equal("X:120 Y:240", popup.m_Location.text);
             Assert.Equal(2, popup.m_Grid.GetComponentsInChildren<TreasureItemRenderer>().Length);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void AnAltarSummonFromTheBagSummonsOneOfTheTwoRewardsChosen()
+    {
+        try
+        {
+            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            game.RunFrames(2);
+            ItemRenderer altar = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 45901);
+            PrefabParts.Send(game, altar.gameObject, "OnItemClickHandler", null);
+            PrefabParts.Send(game, altar.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            // The altar's orbit holds the two rewards to choose; a tap on one opens the pool of three.
+            AltarSummonDlg dlg = Object.FindObjectOfType<AltarSummonDlg>();
+            AltarSummonItemComponent[] orbit = dlg.GetComponentsInChildren<AltarSummonItemComponent>();
+            Assert.Equal(2, orbit.Length);
+            PrefabParts.Click(game, orbit[0].gameObject, null);
+            AltarSummonChoosePopup choose = Object.FindObjectOfType<AltarSummonChoosePopup>();
+            AltarSummonChooseItemComponent[] pool = choose.GetComponentsInChildren<AltarSummonChooseItemComponent>();
+            Assert.Equal(new[] { 4006, 4007, 4003 }, pool.Select(r => ConfigManager.inst.DB_ConfigAltarSummonRewardMain.GetData(r.RewardItemId).itemId).ToArray());
+            PrefabParts.Click(game, pool[0].gameObject, null);
+            PrefabParts.Click(game, pool[1].gameObject, null);
+            PrefabParts.Click(game, choose.transform.Find("confirmButton").gameObject, null);
+            Assert.Null(Object.FindObjectOfType<AltarSummonChoosePopup>());
+
+            // The summon uses the item with the two rewards; the server's draw, five ore, shows on the turned card.
+            var summon = PrefabParts.Click(game, dlg.transform.Find("_claimButton").gameObject, "Item:useConsumableItem");
+            Assert.Equal("45901 [45001,45002]", summon["item_id"] + " " + summon["rewards"].ToJsonString());
+            ParliamentHeroLuckyDraw reward = null;
+            Assert.True(game.RunUntil(() => (reward = dlg.GetComponentInChildren<ParliamentHeroLuckyDraw>()) != null, 300));
+            Assert.Equal("5", reward.m_ItemCount.text);
+            Assert.True(game.RunUntil(() => dlg.transform.Find("_closeButton").gameObject.activeSelf, 300));
+            Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(45901));
         }
         finally
         {
