@@ -27,9 +27,9 @@ public class PrefabManagerEx : MonoBehaviour
 
     private readonly Dictionary<string, string> _routes = new Dictionary<string, string>();
     /// <summary>
-    /// Parked copies by the prefab they came from.
+    /// The pool of each prefab's parked copies.
     /// </summary>
-    private readonly Dictionary<GameObject, Stack<GameObject>> _cache = new Dictionary<GameObject, Stack<GameObject>>();
+    private readonly Dictionary<GameObject, CacheInfoEx> _cache = new Dictionary<GameObject, CacheInfoEx>();
     /// <summary>
     /// The prefab each spawned copy came from.
     /// </summary>
@@ -83,20 +83,8 @@ public class PrefabManagerEx : MonoBehaviour
         {
             return null;
         }
-        GameObject go = null;
-        Stack<GameObject> parked;
-        if (_cache.TryGetValue(prefab, out parked))
-        {
-            while (go == null && parked.Count > 0)
-            {
-                go = parked.Pop();
-            }
-        }
-        if (go == null)
-        {
-            go = Instantiate(prefab) as GameObject;
-            go.name = prefab.name;
-        }
+        // The pool hands out a parked copy or a new one, its IRecycle parts initialized.
+        GameObject go = Pool(prefab).Allocate();
         _sources[go] = prefab;
 
         Transform t = go.transform;
@@ -216,14 +204,20 @@ public class PrefabManagerEx : MonoBehaviour
         }
         _sources.Remove(go);
         go.SetActive(false);
-        go.transform.parent = transform;
-        Stack<GameObject> parked;
-        if (!_cache.TryGetValue(prefab, out parked))
+        Pool(prefab).Recycle(go);
+    }
+
+    CacheInfoEx Pool(GameObject prefab)
+    {
+        CacheInfoEx pool;
+        if (!_cache.TryGetValue(prefab, out pool))
         {
-            parked = new Stack<GameObject>();
-            _cache.Add(prefab, parked);
+            pool = new CacheInfoEx();
+            pool.prefabName = prefab.name;
+            pool.Init(prefab, transform);
+            _cache.Add(prefab, pool);
         }
-        parked.Push(go);
+        return pool;
     }
 
     /// <summary>
@@ -231,16 +225,9 @@ public class PrefabManagerEx : MonoBehaviour
     /// </summary>
     public void ClearCache()
     {
-        foreach (var parked in _cache.Values)
+        foreach (CacheInfoEx pool in _cache.Values)
         {
-            while (parked.Count > 0)
-            {
-                GameObject go = parked.Pop();
-                if (go != null)
-                {
-                    Object.Destroy(go);
-                }
-            }
+            pool.Clear();
         }
         _cache.Clear();
     }

@@ -232,7 +232,9 @@ public class AccountTests
             var tree = Object.FindObjectOfType<TalentTreeDlg>();
             // Tree 1 of the skill table: food (learned at level 1 of 2) and wood, which requires it.
             const string Slots = "/UIManager/ui2DCamera/TalentTreeDlg(Clone)/slotsParent/";
-            Assert.Equal("1/2", game.Find(Slots + "Talent_slot_21101").GetComponent<TalentSlot>().panel.talentLevel.text);
+            UILabel food = game.Find(Slots + "Talent_slot_21101").GetComponent<TalentSlot>().panel.talentLevel;
+            Assert.Equal("1/2", food.text);
+            Assert.Equal(1f, food.color.a);   // shown, as a learnt talent's
             Assert.Equal("0/2", game.Find(Slots + "Talent_slot_21102").GetComponent<TalentSlot>().panel.talentLevel.text);
             Assert.EndsWith(": 2", tree.talentLeftPoint.text);
 

@@ -250,7 +250,8 @@ public class CityTests
             Assert.True(game.Click(Root + "farm[1]/movablecircle/movablecircle"));
             game.RunFrames(2);
             Assert.True(game.Click(Map + "Rural/Plot15/movablecircle/movablecircle"));
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GoldConsumePopup>());
+            // One confirmation (the plot's circle, reused from the pool, answers once).
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<GoldConsumePopup>());
             var sent = Sends("City:moveObject", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton")));
             Assert.Equal(30005, (int)sent["building_id"]);
             Assert.Equal(15, (int)sent["slot_id"]);
@@ -281,6 +282,8 @@ public class CityTests
             Assert.Equal(10, (int)sent["troop_count"]);
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101031, 100));
             Assert.Equal(" 10", game.Find(Root + "barracks/CityTimerbar/mDetail").GetComponent<UILabel>().text);
+            // The reply takes the cost from the city's food.
+            Assert.Equal(49500, PlayerData.inst.playerCityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD));
 
             // The barracks' training button now offers to cancel; yes sends the cancel and the job goes.
             OpenTraining();
@@ -288,6 +291,7 @@ public class CityTests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<CancelTrainPopup>());
             Assert.Equal(30011, (int)Sends("City:cancelTrain", () => Assert.True(game.Click(Dialogs + "CancelTrainPopup(Clone)/m_OkayButton")))["building_id"]);
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100));
+            Assert.Equal(50000, PlayerData.inst.playerCityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD));
         }
         finally
         {
