@@ -131,12 +131,26 @@ public class ShopTests
     [Fact]
     public void AnItemNotHeldIsNotUsed()
     {
-        // The client refuses it itself: no request goes out.
-        Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(102002));
-        int before = game.Received("Item:useConsumableItem").Length;
-        ItemBag.Instance.UseItem(102002, 1, null, null);
-        game.RunFrames(5);
-        Assert.Equal(before, game.Received("Item:useConsumableItem").Length);
+        try
+        {
+            // The VIP time item, none held: its popup offers to buy and use it, not to use it.
+            Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(102002));
+            game.Link<VIPItemsDlg>("VIP/VIPItemsDlg");
+            Assert.True(game.Click("/UIManager/ui2DCamera/VIPItemsDlg(Clone)/grid/itemPrefab(Clone)/buyBtn"));
+            game.RunFrames(2);
+            const string Popup = "/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/";
+            Assert.Null(game.Find(Popup + "useContent/useBt"));
+            Assert.NotNull(game.Find(Popup + "buyContent/buyAndUseBt"));
+            // Nor does the bag's use go out for it.
+            int before = game.Received("Item:useConsumableItem").Length;
+            ItemBag.Instance.UseItem(102002, 1, null, null);
+            game.RunFrames(5);
+            Assert.Equal(before, game.Received("Item:useConsumableItem").Length);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
     }
 
     [Fact]
