@@ -86,7 +86,7 @@ public class EventTests
             Assert.True(row.claim.gameObject.activeSelf);
             Assert.Equal(0, row.stars.stars.Count(star => star.activeSelf));
 
-            Assert.Equal("107201", game.RunUntilReceived("Achievement:collectReward", () => row.SendMessage("OnClaimHandler"))["achievement_id"].ToString());
+            Assert.Equal("107201", PrefabParts.Click(game, row.claim.gameObject, "Achievement:collectReward")["achievement_id"].ToString());
             game.RunFrames(3);
             // The reply gives the group's next achievement (four farms): the same row shows it, under way.
             Assert.Null(DB.DBManager.inst.DB_Achievements.Get(107201));
@@ -115,7 +115,7 @@ public class EventTests
             Assert.Equal(8, dlg.itemTextures.Length);
             Assert.Equal(Color.white, dlg.spinCostLabel.color);
 
-            Assert.NotNull(game.RunUntilReceived("casino:play", dlg.SpinButtonPressed));
+            Assert.NotNull(PrefabParts.Click(game, dlg.spinButton.gameObject, "casino:play"));
             Assert.False(dlg.spinButton.enabled);
             // The server drew slot 4 (ore): after its turns the wheel rests there, 3 slots of 45 degrees on.
             Assert.True(game.RunUntil(() => dlg.spinButton.enabled, 400));
@@ -198,7 +198,7 @@ public class EventTests
             game.RunFrames(1);
             Assert.Equal("10", dlg.costGoldCount.text);
             Assert.True(dlg.coinsBetButton.isEnabled);
-            var bet = PrefabParts.Send(game, dlg.gameObject, "OnCoinsBetBtnPressed", "jackpot:gamble");
+            var bet = PrefabParts.Click(game, dlg.coinsBetButton.gameObject, "jackpot:gamble");
             Assert.Equal("gold", bet["gamble_type"].ToString());
             // The reels roll to the server's draw; the bets wait meanwhile.
             game.RunFrames(5);
@@ -279,7 +279,7 @@ public class EventTests
             // Not signed in today: today's slot is the first, and it can be collected.
             Assert.True(popup.m_Slots[0].m_Today.activeSelf);
             Assert.True(popup.m_Collect.isEnabled);
-            Assert.NotNull(PrefabParts.Send(game, popup.gameObject, "OnCollectButtonPressed", "Player:signIn"));
+            Assert.NotNull(PrefabParts.Click(game, popup.m_Collect.gameObject, "Player:signIn"));
         }
         finally
         {
@@ -477,7 +477,7 @@ public class EventTests
             game.RunFrames(2);
             Assert.Equal(6, dlg.GetComponentsInChildren<DiceRewardSlot>().Count(r => r.transform.parent.name.StartsWith("_iconRewardNodes")));
             // One throw for one of the two dice props held.
-            Assert.Equal("1", PrefabParts.Send(game, dlg.gameObject, "OnOnePlayPressed", "casino:crap")["number"].ToString());
+            Assert.Equal("1", PrefabParts.Click(game, dlg.transform.Find("_buttonPlayOne").gameObject, "casino:crap")["number"].ToString());
             game.RunFrames(60);
         }
         finally

@@ -167,7 +167,7 @@ public class ShopTests
 
             ShopItemRenderer food = store.shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102104);
             Assert.Equal("20", food.priceLabel.text);
-            PrefabParts.Send(game, food.gameObject, "OnBuyHandler", null);
+            PrefabParts.Click(game, food.buyButton.gameObject, null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyItem", "Item:buyConsumableGoods");
             Assert.Equal(102104, (int)bought["goods_id"]);
@@ -226,7 +226,7 @@ public class ShopTests
             Assert.True(gold.m_GoodButton.gameObject.activeSelf);
             Assert.Equal("$4.99", gold.m_GoodPrice.text);
 
-            PrefabParts.Send(game, gold.gameObject, "OnBuy", null);
+            PrefabParts.Click(game, gold.m_GoodButton.gameObject, null);
             game.RunFrames(5);
             // The store answers unpaid: the blocker lifts and the gold stays.
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
@@ -241,7 +241,7 @@ public class ShopTests
             Press("/entries/IAPHUD", "OnIAPStoreClicked");
             var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
             Assert.Equal("$9.99", recommended.m_Panel.m_Price2.text);
-            var order = PrefabParts.Send(game, recommended.m_Panel.gameObject, "OnBuy", "player:validateAndCreateOrder");
+            var order = PrefabParts.Click(game, recommended.m_Panel.transform.Find("buyButton").gameObject, "player:validateAndCreateOrder");
             Assert.Equal("package_starter", (string)order["package_id"]);
             Assert.Equal("group_starter", (string)order["group_id"]);
             game.RunFrames(90);
