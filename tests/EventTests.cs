@@ -203,6 +203,11 @@ public class EventTests
             // The reels roll to the server's draw; the bets wait meanwhile.
             game.RunFrames(5);
             Assert.False(dlg.coinsBetButton.isEnabled);
+            // The draw's lucky win: the reward popup's collect closes it.
+            JackpotRewardPopup reward = null;
+            Assert.True(game.RunUntil(() => (reward = Object.FindObjectOfType<JackpotRewardPopup>()) != null, 900));
+            PrefabParts.Click(game, reward.transform.Find("_buttonCollect").gameObject, null);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<JackpotRewardPopup>() == null, 60));
         }
         finally
         {
