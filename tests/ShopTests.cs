@@ -169,7 +169,7 @@ public class ShopTests
             Assert.Equal("20", food.priceLabel.text);
             PrefabParts.Click(game, food.buyButton.gameObject, null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyItem", "Item:buyConsumableGoods");
+            var bought = PrefabParts.Click(game, popup.buybutton.gameObject, "Item:buyConsumableGoods");
             Assert.Equal(102104, (int)bought["goods_id"]);
             Assert.Equal(1, (int)bought["amount"]);
             BackToCity(game);
