@@ -424,6 +424,8 @@ public class EventTests
             TreasureMapPopup popup = Object.FindObjectOfType<TreasureMapPopup>();
             Assert.Equal("X:120 Y:240", popup.m_Location.text);
             Assert.Equal(2, popup.m_Grid.GetComponentsInChildren<TreasureItemRenderer>().Length);
+            PrefabParts.Click(game, popup.transform.Find("closeBtn").gameObject, null);
+            Assert.Null(Object.FindObjectOfType<TreasureMapPopup>());
         }
         finally
         {

@@ -269,6 +269,11 @@ public class ShopTests
             game.RunFrames(90);
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
             Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
+            // Each closes by its close button.
+            PrefabParts.Click(game, UnityEngine.Object.FindObjectOfType<MonthCardPurchasePopup>().transform.Find("closeBtn").gameObject, null);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<MonthCardPurchasePopup>());
+            PrefabParts.Click(game, month.transform.Find("closeBtn").gameObject, null);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<MonthCardPopup>());
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
@@ -277,7 +282,12 @@ public class ShopTests
             Assert.Equal("120/500", rebates.progressDetail.text);
             Assert.Equal(0.24f, rebates.progressBar.value, 3);
             Assert.Equal("3", rebates.table.GetComponentsInChildren<IapRebateRewardItemRenderer>().Single().itemCount.text);
-            PrefabParts.Send(game, rebates.gameObject, "OnRechargeBtnPressed", null);
+            // Its close closes it; its recharge leads to the in-app store.
+            PrefabParts.Click(game, rebates.transform.Find("closeBtn").gameObject, null);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<IapRebatePopup>());
+            Press("/entries/IapRebateHUD", "OnIapRebateBtnPressed");
+            PrefabParts.Click(game, UnityEngine.Object.FindObjectOfType<IapRebatePopup>().transform.Find("rechargeBtn").gameObject, null);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<IapRebatePopup>());
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
             BackToCity(game);
 
@@ -297,6 +307,8 @@ public class ShopTests
             Assert.True(game.RunUntil(() => daily.discountArrary[2].text == "30%", 120));
             Assert.Equal(new[] { "50%", "40%", "30%" }, daily.discountArrary.Select(l => l.text).ToArray());
             Assert.Equal(new[] { 1, 1, 2 }, daily.tableArray.Select(t => t.GetComponentsInChildren<IAPDailyRewardItemGroupRender>().Length).ToArray());
+            PrefabParts.Click(game, daily.transform.Find("closeBtn").gameObject, null);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<IAPDailyRechargePopup>());
         }
         finally
         {
