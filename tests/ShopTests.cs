@@ -307,6 +307,9 @@ public class ShopTests
             Assert.True(game.RunUntil(() => daily.discountArrary[2].text == "30%", 120));
             Assert.Equal(new[] { "50%", "40%", "30%" }, daily.discountArrary.Select(l => l.text).ToArray());
             Assert.Equal(new[] { 1, 1, 2 }, daily.tableArray.Select(t => t.GetComponentsInChildren<IAPDailyRewardItemGroupRender>().Length).ToArray());
+            // A package's buy asks the day's purchases again (no payment here: nothing is given); its close closes it.
+            PrefabParts.Click(game, daily.buyButtons[0].gameObject, "DailyPackage:getStatusOfToday");
+            Assert.Equal(1000, PlayerData.inst.userData.currency.gold);
             PrefabParts.Click(game, daily.transform.Find("closeBtn").gameObject, null);
             Assert.Null(UnityEngine.Object.FindObjectOfType<IAPDailyRechargePopup>());
         }
