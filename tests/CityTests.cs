@@ -390,7 +390,8 @@ public class CityTests
             Assert.Equal(1, (int)sent["amount"]);
             // The use goes back to the boost menu, where the attack boost runs its day.
             Assert.True(game.RunUntil(() => game.Find(Row + "/progressBar") != null, 100));
-            Assert.StartsWith("23:59:", game.Find(Row + "/remainTime").GetComponent<UILabel>().text);
+            // A day left: "1d 00:00:00" in the second it starts, then "23:59:..".
+            Assert.Matches("^(1d 00:00:00|23:59:)", game.Find(Row + "/remainTime").GetComponent<UILabel>().text);
             Assert.Equal(1, ItemBag.Instance.GetItemCount(5201));
         }
         finally
