@@ -410,16 +410,22 @@ public class EventTests
         }
     }
 
+    /// <summary>The bag by the game's link; the item's row picked and its use pressed.</summary>
+    void UseFromBag(int itemId)
+    {
+        var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+        game.RunFrames(2);
+        ItemRenderer item = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == itemId);
+        PrefabParts.Send(game, item.gameObject, "OnItemClickHandler", null);
+        PrefabParts.Send(game, item.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+    }
+
     [Fact]
     public void ATreasureMapInTheBagOpensItsMap()
     {
         try
         {
-            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
-            game.RunFrames(2);
-            ItemRenderer map = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 23901);
-            PrefabParts.Send(game, map.gameObject, "OnItemClickHandler", null);
-            PrefabParts.Send(game, map.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            UseFromBag(23901);
             // The map the item holds: where to dig, and what the dig may give.
             TreasureMapPopup popup = Object.FindObjectOfType<TreasureMapPopup>();
             Assert.Equal("X:120 Y:240", popup.m_Location.text);
@@ -438,11 +444,7 @@ public class EventTests
     {
         try
         {
-            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
-            game.RunFrames(2);
-            ItemRenderer altar = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 45901);
-            PrefabParts.Send(game, altar.gameObject, "OnItemClickHandler", null);
-            PrefabParts.Send(game, altar.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            UseFromBag(45901);
             // The altar's orbit holds the two rewards to choose; a tap on one opens the pool of three.
             AltarSummonDlg dlg = Object.FindObjectOfType<AltarSummonDlg>();
             AltarSummonItemComponent[] orbit = dlg.GetComponentsInChildren<AltarSummonItemComponent>();
