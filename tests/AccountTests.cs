@@ -60,28 +60,39 @@ public class AccountTests
         try
         {
             SettingDlg settings = OpenSettings(game);
+            // The menu shows alone: the settings and language tabs stay hidden until their entries.
+            Assert.True(settings.tabSettingMenuContent.activeInHierarchy);
+            Assert.False(settings.tabSettingContent.activeInHierarchy);
+            Assert.False(settings.tabLanguageContent.activeInHierarchy);
+            Assert.False(settings.equipmentOn.gameObject.activeInHierarchy);
             // The TorlaZo package's menu: terms of service and log out, no account or language entries.
-            Assert.True(game.Find("/UIManager/ui2DCamera/SystemSettingDlg(Clone)/buttonsGrid/term_of_services") != null);
-            Assert.Null(game.Find("/UIManager/ui2DCamera/SystemSettingDlg(Clone)/buttonsGrid/account"));
-            Assert.Null(game.Find("/UIManager/ui2DCamera/SystemSettingDlg(Clone)/buttonsGrid/language"));
+            Assert.True(game.Find(Settings + "/menu/buttonsGrid/term_of_services") != null);
+            Assert.Null(game.Find(Settings + "/menu/buttonsGrid/account"));
+            Assert.Null(game.Find(Settings + "/menu/buttonsGrid/language"));
             // One language row a localization, the player's own ("en") chosen.
-            var rows = settings.languageGrid.GetComponentsInChildren<AllianceLanguageRenderer>();
+            var rows = settings.languageGrid.GetComponentsInChildren<AllianceLanguageRenderer>(true);
             Assert.Equal(new[] { "en", "zh-CN" }, rows.Select(r => r.m_Locale).ToArray());
             Assert.True(rows[0].GetComponent<UIToggle>().value);
 
-            Assert.True(game.Click(Settings + "/buttonsGrid/term_of_services"));
-            Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
+            // The terms of service show their text.
+            Assert.True(game.Click(Settings + "/menu/buttonsGrid/term_of_services"));
+            var terms = Object.FindObjectOfType<TermsOfServiceDialog>();
+            Assert.NotNull(terms);
+            Assert.Equal("TERMS OF SERVICE", terms.titleLabel.text);
+            Assert.Contains(terms.table.GetComponentsInChildren<UILabel>(), l => l.text.Trim().Length > 0);
             Assert.False(settings.gameObject.activeSelf);
             // Its back button goes back to the settings.
             Send(game, "/UIManager/ui2DCamera/TermsOfServiceDialog(Clone)", "OnBackButtonPress");
             game.RunFrames(1);
             Assert.True(settings.gameObject.activeSelf);
 
-            // The settings tab: the player turns the equipment display off; the server takes setting 1 = 0.
-            Assert.True(game.Click(Settings + "/buttonsGrid/settings"));
+            // The settings tab shows its switches alone: the player turns the equipment display off; the server takes setting 1 = 0.
+            Assert.True(game.Click(Settings + "/menu/buttonsGrid/settings"));
             Assert.True(settings.tabSettingContent.activeInHierarchy);
+            Assert.False(settings.tabSettingMenuContent.activeInHierarchy);
+            Assert.True(settings.equipmentOn.gameObject.activeInHierarchy && settings.musicOff.gameObject.activeInHierarchy);
             Assert.True(settings.equipmentOn.value);
-            var sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/equipmentOn")));
+            var sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/settings/scrollView/equipmentOn")));
             Assert.Equal(0, (int)sent["setting"]["1"]);
         }
         finally
@@ -105,7 +116,7 @@ public class AccountTests
             Application.logMessageReceived += log;
             try
             {
-                Assert.True(game.Click(Settings + "/buttonsGrid/logout"));
+                Assert.True(game.Click(Settings + "/menu/buttonsGrid/logout"));
                 Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000));
             }
             finally

@@ -43,9 +43,9 @@ public class OtherTests
         try
         {
             AccountTests.OpenSettings(game);
-            Assert.True(game.Click(AccountTests.Settings + "/buttonsGrid/settings"));
+            Assert.True(game.Click(AccountTests.Settings + "/menu/buttonsGrid/settings"));
             // The toast rests hidden (a shown one keeps any other out): the settings change shows it.
-            Assert.True(game.Click(AccountTests.Settings + "/prioritySelectionOff"));
+            Assert.True(game.Click(AccountTests.Settings + "/settings/scrollView/prioritySelectionOff"));
             game.RunFrames(1);
             Toast toast = UI.UIManager.inst.toast;
             Assert.True(toast.gameObject.activeInHierarchy && toast.background.gameObject.activeSelf);
