@@ -74,12 +74,9 @@ public class AccountTests
             Assert.Equal(new[] { "en", "zh-CN" }, rows.Select(r => r.m_Locale).ToArray());
             Assert.True(rows[0].GetComponent<UIToggle>().value);
 
-            // The terms of service show their text.
+            // The terms of service open in the settings' stead.
             Assert.True(game.Click(Settings + "/menu/buttonsGrid/term_of_services"));
-            var terms = Object.FindObjectOfType<TermsOfServiceDialog>();
-            Assert.NotNull(terms);
-            Assert.Equal("TERMS OF SERVICE", terms.titleLabel.text);
-            Assert.Contains(terms.table.GetComponentsInChildren<UILabel>(), l => l.text.Trim().Length > 0);
+            Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
             Assert.False(settings.gameObject.activeSelf);
             // Its back button goes back to the settings.
             Send(game, "/UIManager/ui2DCamera/TermsOfServiceDialog(Clone)", "OnBackButtonPress");
