@@ -159,6 +159,6 @@ public class CityCircleBtnCollection
         Add("dk_detail", "icon_dragon_knight", "dragon_knight_chamber", () => UIManager.inst.OpenDlg("DragonKnight/DragonKnightProfileDlg", null, true, true, true));
         Add("dk_forge", "icon_forge", "id_forge", () => UIManager.inst.OpenDlg("Equipment/DragonKnightEquipmentTreasuryDialog", new EquipmentTreasuryDlg.Parameter { bagType = BagType.DragonKnight }, true, true, true));
         Add("dk_enhance", "icon_talent", "id_talent", () => UIManager.inst.OpenDlg("DragonKnight/DragonKnightTalentTreeDlg", null, true, true, true));
-        Add("dk_armory", "icon_armory", "id_armory", () => UIManager.inst.OpenDlg("PlayerProfile/DragonKnightEquipmentDialog", new PlayerEquipmentDialog.Parameter { bagType = BagType.DragonKnight }, true, true, true));
+        Add("dk_armory", "icon_armory", "id_armory", () => UIManager.inst.OpenDlg("PlayerProfile/DragonKnightEquipmentDialog", new PlayerEquipmentDialog.Parameter { equipmentType = HeroItemType.ARMOR, bagType = BagType.DragonKnight }, true, true, true));
     }
 }

@@ -130,6 +130,15 @@ public class DragonTests
             Assert.Single(stages[1].grid.GetComponentsInChildren<DragonKnightSkillItemRenderer>());
             game.CloseAll();
 
+            // The armory: the knight's armour slot, and on to the knight's forge.
+            Assert.True(TapCircle("dragon_knight", "icon_armory"));
+            Assert.NotNull(Open<PlayerEquipmentDialog>());
+            // It shows without an error (the restart box an exception opens).
+            Assert.Null(game.Find("/UIManager/ui2DOverlayCamera/NetErrorBlocker(Clone)"));
+            Send(Open<PlayerEquipmentDialog>().gameObject, "OnGotoForge");
+            Assert.NotNull(Open<EquipmentForgeDlg>());
+            game.CloseAll();
+
             // The talents: the three trees' titles, the knight's 3 points left; the knight's tree (the tab
             // it opens on) shows its two talents of dragon_knight_talent_tree.json, none learned yet.
             Assert.True(TapCircle("dragon_knight", "icon_talent"));
