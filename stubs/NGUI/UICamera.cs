@@ -157,7 +157,8 @@ public class UICamera : MonoBehaviour
 	/// <summary>
 	/// A tap on the object, as a finger gives it: OnPress(true), the focus, OnPress(false), then,
 	/// unless a handler cancelled it, onClick and the OnClick message. False when the touch could
-	/// not reach it (inactive, its collider off, or its layer taking no events).
+	/// not reach it (inactive, its collider off, or its layer taking no events), or when no script
+	/// on it takes a press or a click.
 	/// </summary>
 	internal static bool Tap(GameObject go)
 	{
@@ -215,7 +216,9 @@ public class UICamera : MonoBehaviour
 			currentTouchID = -100;
 			current = null;
 		}
-		return true;
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			if (mb != null && (Messages.Has(mb.GetType(), "OnClick") || Messages.Has(mb.GetType(), "OnPress"))) return true;
+		return false;
 	}
 
 	/// <summary>Typing into the input on the object (or the first one under it); false when there is none active.</summary>
