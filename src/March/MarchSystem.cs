@@ -10,6 +10,7 @@ namespace March
     /// Sends the player's march requests to the server and keeps one March (with its troop view)
     /// for every march in the march table while the kingdom or pit map is loaded. The views follow
     /// the table: a march that is created, updated or removed there is shown, moved or finished.
+    /// Each of the player's own marches keeps a timer job, which the timers over the map list.
     /// </summary>
     public class MarchSystem
     {
@@ -43,6 +44,13 @@ namespace March
         private const string RECALL_DIALOG = "MarchCallbackDlg";
 
         public Dictionary<long, global::March.March> marches = new Dictionary<long, global::March.March>();
+
+        /// <summary>
+        /// The timer job of each of the player's own marches, by march id: the event of the march's
+        /// leg, its times, and the data the timers over the map read ({"marchId", "marchData"}, and
+        /// "rally_id" for a march waiting in its rally).
+        /// </summary>
+        private readonly Dictionary<long, long> _timerJobs = new Dictionary<long, long>();
 
         private bool _isReady;
 
@@ -111,6 +119,11 @@ namespace March
         public void Dispose()
         {
             ExitScene();
+            List<long> timed = new List<long>(_timerJobs.Keys);
+            for (int i = 0; i < timed.Count; i++)
+            {
+                RemoveTimerJob(timed[i]);
+            }
             if (DBManager.inst != null && DBManager.inst.DB_March != null)
             {
                 DBManager.inst.DB_March.onDataCreate -= OnMarchCreate;
@@ -130,13 +143,80 @@ namespace March
             march.ReloadControler();
         }
 
+        private static JobEvent TimerEvent(MarchData.MarchState state)
+        {
+            switch (state)
+            {
+                case MarchData.MarchState.marching:
+                    return JobEvent.JOB_PVP_MARCHING;
+                case MarchData.MarchState.returning:
+                case MarchData.MarchState.scoutReturning:
+                    return JobEvent.JOB_PVP_RETURNING;
+                case MarchData.MarchState.gathering:
+                    return JobEvent.JOB_PVP_GATHERING;
+                case MarchData.MarchState.encamping:
+                case MarchData.MarchState.encamped:
+                    return JobEvent.JOB_PVP_ENCAMPING;
+                case MarchData.MarchState.reinforcing:
+                    return JobEvent.JOB_PVP_REINFORCING;
+                case MarchData.MarchState.rallying:
+                    return JobEvent.JOB_PVP_WAIT_RALLY;
+                case MarchData.MarchState.holding_wonder:
+                    return JobEvent.JOB_PVP_HODING_WONDER;
+                case MarchData.MarchState.defending_fortress:
+                    return JobEvent.JOB_PVP_DEFENDING_FORTRESS;
+                case MarchData.MarchState.demolishing_fortress:
+                    return JobEvent.JOB_PVP_DEMOLISHING_FORTRESS;
+                case MarchData.MarchState.building:
+                    return JobEvent.JOB_PVP_BUILDING;
+                default:
+                    return JobEvent.JOB_UNKNOWN;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the timer job of the player's march in step with its state and times: the same
+        /// leg moves its times, another leg takes a new job.
+        /// </summary>
+        private void UpdateTimerJob(long marchId)
+        {
+            MarchData data = DBManager.inst.DB_March.Get(marchId);
+            JobEvent evt = data != null && data.ownerUid == PlayerData.inst.uid ? TimerEvent(data.state) : JobEvent.JOB_UNKNOWN;
+            long jobId;
+            JobHandle job = _timerJobs.TryGetValue(marchId, out jobId) ? JobManager.Instance.GetJob(jobId) : null;
+            if (job != null && evt != JobEvent.JOB_UNKNOWN && job.GetJobEvent() == evt)
+            {
+                job.Reset(data.startTime, data.endTime);
+                return;
+            }
+            RemoveTimerJob(marchId);
+            if (evt == JobEvent.JOB_UNKNOWN)
+                return;
+            Hashtable table = new Hashtable { { "marchId", marchId }, { "marchData", data } };
+            if (evt == JobEvent.JOB_PVP_WAIT_RALLY)
+                table["rally_id"] = data.rallyId;
+            _timerJobs[marchId] = JobManager.Instance.CreateClientJob(evt, data.startTime, data.endTime, table, null);
+        }
+
+        private void RemoveTimerJob(long marchId)
+        {
+            long jobId;
+            if (_timerJobs.TryGetValue(marchId, out jobId))
+            {
+                _timerJobs.Remove(marchId);
+                JobManager.Instance.RemoveJob(jobId);
+            }
+        }
+
         private void OnMarchCreate(long marchId)
         {
+            UpdateTimerJob(marchId);
             AddMarch(marchId);
         }
 
         private void OnMarchUpdate(long marchId)
         {
+            UpdateTimerJob(marchId);
             if (!_isReady)
                 return;
             global::March.March march;
@@ -156,6 +236,7 @@ namespace March
 
         private void OnMarchRemove(long marchId)
         {
+            RemoveTimerJob(marchId);
             global::March.March march;
             if (marches.TryGetValue(marchId, out march))
             {

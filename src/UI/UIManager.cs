@@ -102,7 +102,8 @@ namespace UI
         }
 
         /// <summary>
-        /// Called once the player's data is loaded: builds the public HUD under the 2D camera.
+        /// Called once the player's data is loaded: builds the public HUD under the 2D camera and
+        /// lists the running marches' timers.
         /// </summary>
         public void Init()
         {
@@ -117,6 +118,7 @@ namespace UI
                 GameObject go = NGUITools.AddChild(ui2DCamera.gameObject, prefab);
                 _publicHUD = go.GetComponent<PublicHUD>();
                 _publicHUD.Focus();
+                timerHUD.InitTimerHud();
             }
             UpdatePublicHUD();
         }
@@ -132,6 +134,7 @@ namespace UI
             {
                 _publicHUD.Destroy();
                 _publicHUD = null;
+                timerHUD.Dispose();
             }
             CloseAllPopup(null);
             CloseDlg(null);

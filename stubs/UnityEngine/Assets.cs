@@ -145,7 +145,7 @@ namespace UnityEngine
             return type.IsAssignableFrom(typeof(TextAsset)) ? TextAsset.FromBytes(File.ReadAllBytes(file), name) : null;
         }
 
-        /// <summary>Resources.Load: the file's asset, else for a prefab (GameObject, Component or untyped) a blank placeholder, else null.</summary>
+        /// <summary>Resources.Load: the file's asset, else for a prefab (GameObject, Component or untyped, outside a folder of data files) a blank placeholder, else null.</summary>
         internal static Object Load(string path, Type type)
         {
             if (path == null) return null;
@@ -170,7 +170,7 @@ namespace UnityEngine
             {
                 Debug.LogWarning("Resources: cannot read " + path + ": " + e.Message);
             }
-            if (found == null && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+            if (found == null && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && !InDataFolder(path))
             {
                 // One placeholder a path, whatever type it is loaded as, as one prefab is one asset.
                 GameObject prefab;
@@ -190,6 +190,24 @@ namespace UnityEngine
             }
             if (found != null) lock (cache) cache[key] = found;
             return found;
+        }
+
+        /// <summary>Whether the asset's folder under Assets/Resources/ holds files and none of them a prefab (the map's
+        /// blocks, the languages): a missing asset there is a data file that is not there, which Unity answers null.</summary>
+        private static bool InDataFolder(string path)
+        {
+            string relative = Path.GetDirectoryName(path.Replace('\\', '/').TrimStart('/')) ?? "";
+            string dir = Path.Combine(Paths.ResourcesFolder, relative);
+            if (!Directory.Exists(dir)) dir = FindFolderIgnoringCase(Paths.ResourcesFolder, relative);
+            if (dir == null) return false;
+            bool any = false;
+            foreach (string f in Directory.GetFiles(dir))
+            {
+                if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
+                if (f.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) return false;
+                any = true;
+            }
+            return any;
         }
 
         private static Component PrefabComponent(GameObject prefab, Type type)
