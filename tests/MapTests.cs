@@ -24,9 +24,14 @@ public class MapTests
         Assert.True(UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", Console.Out) == null);
         Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
             && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
+        // The kingdom's info, where it shows, closes by its button.
+        if (game.Find(U + "InfoKingdom(Clone)") != null)
+            Assert.True(game.Click(U + "InfoKingdom(Clone)/closeBtn"));
         UI.UIManager.inst.CloseAllPopup();
         game.RunFrames(2);
     }
+
+    const string U = "/UIManager/ui2DCamera/";
 
     /// <summary>Closes what is open and takes the map button back to the city.</summary>
     void BackToCity()
@@ -110,13 +115,13 @@ public class MapTests
             Assert.Equal("X:98,Y:102", game.Find(Circle + "lblCoord").GetComponent<UILabel>().text);
             Assert.Equal("30,000", game.Find(Circle + "lblResCount").GetComponent<UILabel>().text);
             Assert.Equal("food_icon", game.Find(Circle + "usResType").GetComponent<UISprite>().spriteName);
-            Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + Circle.TrimEnd('/') + " OnBookmarkButtonPressed", Console.Out));
+            Assert.True(game.Click(Circle + "addButton"));
             game.RunFrames(2);
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
             Assert.Equal("98", create.m_X.text);
             Type(create.m_Input, "Farm");
             Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(create.m_Toggles[1].gameObject)));   // the second kind
-            create.OnCreatePressed();
+            Assert.True(game.Click(U + "BookmarkCreatePopup(Clone)/createBtn"));
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 98, 102)) != null));
             var sent = game.Received("Player:addBookmark").Last();
             Assert.Equal("Farm", (string)sent["name"]);
@@ -124,6 +129,37 @@ public class MapTests
             Assert.Equal(1, (int)sent["type"]);
             // The reply's toast (toast_bookmark_success) shows.
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StandardToast>().Any(t => t.gameObject.activeInHierarchy), 60));
+
+            // A second tile is bookmarked under its own place and name.
+            TapTile(96, 104);
+            Assert.True(game.Click(Circle + "addButton"));
+            game.RunFrames(2);
+            Type(UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>().m_Input, "Camp");
+            Assert.True(game.Click(U + "BookmarkCreatePopup(Clone)/createBtn"));
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 96, 104)) != null));
+            Assert.Equal("Camp", DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 96, 104)).markName);
+            Assert.Equal("Farm", DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 98, 102)).markName);
+
+            // A search far from the city, where no block of the map ships, goes there and passes the missing blocks by.
+            Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PopupSearchCoordinates\"}", Console.Out));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>() != null, 30));
+            search = UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>();
+            Type(search.XInput, "300");
+            Type(search.YInput, "400");
+            var thrown = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) thrown.Add(message); };
+            Application.logMessageReceived += log;
+            try
+            {
+                Assert.True(game.Click(U + "PopupSearchCoordinates(Clone)/GotoButton"));
+                game.RunFrames(30);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Equal("K: 1 X: 300 Y: 400", hud.mKingdomCoordinate.text);
+            Assert.Empty(thrown);
         }
         finally
         {
@@ -160,6 +196,12 @@ public class MapTests
         Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
     }
 
+    /// <summary>Clicks the button of the dialog (U + its path) and runs frames until the server took that action; its params.</summary>
+    System.Text.Json.Nodes.JsonObject Sent(string action, string button)
+    {
+        return Sent(action, () => Assert.True(game.Click(U + button)));
+    }
+
     /// <summary>Does what the player does and runs frames until the server took that action; its params.</summary>
     System.Text.Json.Nodes.JsonObject Sent(string action, Action act)
     {
@@ -177,12 +219,13 @@ public class MapTests
 
     const string Circle = "/PVPSystem(Clone)/Map/KingdomCircleMenu/KingdomTouchCircle(Clone)/";
 
-    /// <summary>A tap on the march's troops on the map (its view's collider, wired to OnTroopsViewClick)
-    /// opens the march's own circle.</summary>
+    /// <summary>A tap on the march's troops on the map (the loop's `tap` where its view's collider stands,
+    /// whose UIEventTrigger calls OnTroopsViewClick) opens the march's own circle.</summary>
     void OpenMarchCircle(long marchId)
     {
         var view = GameEngine.Instance.marchSystem.marches[marchId].troopsView;
-        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + UnityEngine.Headless.EngineLoop.PathOf(view.gameObject) + " OnTroopsViewClick", Console.Out));
+        Vector3 at = UI.UIManager.inst.tileCamera.GetComponent<Camera>().WorldToScreenPoint(view._clickCollider.bounds.center);
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap " + (int)at.x + " " + (int)at.y, Console.Out));
         game.RunFrames(2);
         Assert.Equal(CircleMode.Troop, KingdomTouchCircle.Instance.Para.mode);
     }
@@ -198,7 +241,7 @@ public class MapTests
             var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
             // The gather fills the march from the city's 170 troops, within the march capacity of 1,000.
             Assert.Equal("170 / 1,000", game.Find("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/troopCount").GetComponent<UILabel>().text);
-            alloc.OnMarchButtonClick();
+            Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march"));
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) != null));
             var sent = game.Received("PVP:startMarch").Last();
             Assert.Equal("gather", (string)sent["march_type"]);
@@ -207,6 +250,11 @@ public class MapTests
             var march = DB.DBManager.inst.DB_March.Get(103100);
             Assert.Equal(DB.MarchData.MarchType.gather, march.type);
             Assert.Equal(new Coordinate(1, 98, 102), march.targetLocation);
+            // Its timer over the map counts down its way, with the speed-up of a march on its way.
+            var timer = UnityEngine.Object.FindObjectsOfType<TimerRenderer>().Single(t => t.gameObject.activeInHierarchy);
+            Assert.Equal("icon_hud_marching", timer.m_Icon.spriteName);
+            Assert.Matches("^(01:00:00|00:59:)", timer.m_Duration.text);
+            Assert.True(timer.m_Speedup.gameObject.activeSelf);
 
             // The march's circle: its troops and its recall; no speed-up on its way (only an encamped or gathering march has it).
             OpenMarchCircle(103100);
@@ -220,7 +268,7 @@ public class MapTests
             Assert.True(ClickCircle(1));   // recall
             var recall = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
             Assert.Equal("100", recall.transform.Find("itemPrice").GetComponent<UILabel>().text);
-            var bought = Sent("Item:buyAndUseConsumableGoods", recall.OnBuyButtonClick);
+            var bought = Sent("Item:buyAndUseConsumableGoods", "MarchCallbackDlg(Clone)/BT_buy");
             Assert.Equal(103201, (int)bought["goods_id"]);
             Assert.Equal(103100, (long)bought["march_id"]);
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) == null));
@@ -242,7 +290,10 @@ public class MapTests
             TapTile(104, 96);
             Assert.Equal("WolfKing", KingdomTouchCircle.Instance.Para.tData.OwnerName);
             Assert.True(ClickCircle(1));   // reinforce
-            var sent = Sent("PVP:startReinforce", UnityEngine.Object.FindObjectOfType<MarchAllocDlg>().OnMarchButtonClick);
+            // The ally's embassy has room for 1,000: the reinforcement takes it, then marches.
+            game.RunFrames(5);
+            Assert.True(game.Click(U + "MarchAllocDlg(Clone)/POPUP_ReinforceCheck/BT_reinforce"));
+            var sent = Sent("PVP:startReinforce", "MarchAllocDlg(Clone)/BT_march");
             Assert.Equal(96, (int)sent["y"]);
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103102) != null));
             Assert.Equal(DB.MarchData.MarchType.reinforce, DB.DBManager.inst.DB_March.Get(103102).type);
@@ -250,7 +301,7 @@ public class MapTests
 
             OpenMarchCircle(103102);
             Assert.True(ClickCircle(1));   // recall
-            Sent("Item:buyAndUseConsumableGoods", UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>().OnBuyButtonClick);
+            Sent("Item:buyAndUseConsumableGoods", "MarchCallbackDlg(Clone)/BT_buy");
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103102) == null));
         }
         finally
@@ -272,7 +323,7 @@ public class MapTests
             Assert.True(ClickCircle(2));   // rally
             var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
             Assert.NotNull(alloc);
-            var sent = Sent("Rally:startRally", alloc.OnMarchButtonClick);
+            var sent = Sent("Rally:startRally", "MarchAllocDlg(Clone)/BT_march");
             Assert.Equal(104, (int)sent["x"]);
             Assert.Equal(104, (int)sent["y"]);
             Assert.True((int)sent["time"] > 0);
@@ -293,6 +344,8 @@ public class MapTests
             Assert.True(button != null && game.Click(button.Substring(0, button.LastIndexOf('/'))), game.Screen(Building));
             var slot = UnityEngine.Object.FindObjectsOfType<HallOfWarSlot>().Single(s => s.name == "00" && s.gameObject.activeInHierarchy);   // the list's first row
             Assert.Equal("Player10001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyOwnerName").text);
+            // Its target is the enemy's city.
+            Assert.Equal("Enemy103001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyTargetName").text);
         }
         finally
         {
@@ -311,7 +364,7 @@ public class MapTests
             EnterKingdom();
             TapTile(96, 104);
             Assert.True(ClickCircle(1));   // encamp
-            Sent("PVP:startMarch", UnityEngine.Object.FindObjectOfType<MarchAllocDlg>().OnMarchButtonClick);
+            Sent("PVP:startMarch", "MarchAllocDlg(Clone)/BT_march");
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103101) != null));
             Assert.Equal(DB.MarchData.MarchType.encamp, DB.DBManager.inst.DB_March.Get(103101).type);
             Assert.Equal(new Coordinate(1, 96, 104), DB.DBManager.inst.DB_March.Get(103101).targetLocation);
@@ -327,7 +380,7 @@ public class MapTests
 
             OpenMarchCircle(103101);
             Assert.True(ClickCircle(1));   // recall
-            Sent("Item:buyAndUseConsumableGoods", UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>().OnBuyButtonClick);
+            Sent("Item:buyAndUseConsumableGoods", "MarchCallbackDlg(Clone)/BT_buy");
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103101) == null));
         }
         finally
@@ -349,10 +402,9 @@ public class MapTests
             Assert.True(marker.BuyAndUseTeleport.gameObject.activeSelf);
             Assert.True(marker.BuyAndUseTeleport.isEnabled);
             Assert.Equal("200", marker.Price.text);
-            marker.OnConfirmPressed();
+            Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(marker.BuyAndUseTeleport.gameObject)));
             game.RunFrames(2);
-            var confirm = UnityEngine.Object.FindObjectOfType<GoldConsumePopup>();
-            var sent = Sent("Item:buyAndUseConsumableGoods", confirm.OnButtonClick);
+            var sent = Sent("Item:buyAndUseConsumableGoods", "GoldConsumePopup(Clone)/confirmButton");
             Assert.Equal(103202, (int)sent["goods_id"]);
             Assert.Equal(96, (int)sent["map_x"]);
             Assert.Equal(104, (int)sent["map_y"]);
@@ -374,6 +426,31 @@ public class MapTests
     }
 
     [Fact]
+    public void TheRandomTeleportFromTheBagMovesTheCityOnItsYes()
+    {
+        try
+        {
+            // The bag's random teleport (its row, then its use) asks first; its yes uses it.
+            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            game.RunFrames(2);
+            ItemRenderer item = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4008);
+            PrefabParts.Send(game, item.gameObject, "OnItemClickHandler", null);
+            PrefabParts.Send(game, item.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            var used = Sent("Item:useConsumableItem", "DoubleButtonPopup(Clone)/BTN_rightButton");
+            Assert.Equal(4008, (int)used["item_id"]);
+            // The city stands where the server put it.
+            Assert.True(game.RunUntil(() => PlayerData.inst.playerCityData.cityLocation.Equals(new Coordinate(1, 102, 102)), 100));
+        }
+        finally
+        {
+            // The city goes back where the other tests look for it, as the server would push it.
+            Push(new System.Collections.Hashtable {
+                { "city", new System.Collections.ArrayList { new System.Collections.Hashtable { { "city_id", 20001 }, { "uid", 10001 }, { "world_id", 1 }, { "map_x", 100 }, { "map_y", 100 } } } } });
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void AnEnemyCityIsScouted()
     {
         try
@@ -385,7 +462,7 @@ public class MapTests
             var confirm = UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>();
             Assert.Equal("104", confirm.transform.Find("coordinateX").GetComponent<UILabel>().text);
             Assert.Equal("100", confirm.transform.Find("cost").GetComponent<UILabel>().text);
-            var sent = Sent("PVP:startScout", confirm.OnScoutButtonPressed);
+            var sent = Sent("PVP:startScout", "scoutConfirmDlg(Clone)/BT_scout");
             Assert.Equal(104, (int)sent["x"]);
             Assert.Equal(104, (int)sent["y"]);
             Assert.Null(UnityEngine.Object.FindObjectOfType<ScoutConfirmDlg>());

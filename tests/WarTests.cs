@@ -25,29 +25,10 @@ public class WarTests
         return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
     }
 
-    /// <summary>What the server pushes to the player: tables of rows, and what it deletes.</summary>
-    static void Push(Hashtable data)
-    {
-        MessageInfo info = MessageHub.inst.PopMsgInfo();
-        info.Data = data;
-        info.TimeStamp = NetServerTime.inst.ServerTimestamp * 1000L + 1;
-        info.Ret = true;
-        MessageHub.inst.OnMessage(info);
-    }
-
     [Fact]
     public void TheWatchtowerListsAnIncomingAttackWithItsOwnerAndAsksForItsDetail()
     {
-        int now = NetServerTime.inst.ServerTimestamp;
-        Push(new Hashtable {
-            { "march", new ArrayList { new Hashtable {
-                { "march_id", 104201 }, { "type", "city_attack" }, { "state", "marching" }, { "world_id", 1 },
-                { "owner_uid", 104201 }, { "target_uid", PlayerData.inst.uid }, { "target_city_id", PlayerData.inst.cityId },
-                { "start_location", new Hashtable { { "k", 1 }, { "x", 110 }, { "y", 110 } } },
-                { "end_location", new Hashtable { { "k", 1 }, { "x", 100 }, { "y", 100 } } },
-                { "start_time", now - 10 }, { "end_time", now + 600 } } } },
-            { "watch_tower", new ArrayList { new Hashtable { { "event_id", 104201 }, { "type", "March" }, { "color", 1 }, { "urgent_level", 1 } } } },
-        });
+        // The player's state holds an attack on its way to the city.
         try
         {
             game.RunFrames(3);
@@ -76,8 +57,6 @@ public class WarTests
         }
         finally
         {
-            Push(new Hashtable { { "delete", new Hashtable { { "watch_tower", new ArrayList { 104201 } }, { "march", new ArrayList { 104201 } } } } });
-            game.RunFrames(3);
             WarSocialParts.Done(game);
         }
     }
@@ -129,10 +108,10 @@ public class WarTests
             Assert.True(signUp.isEnabled);
 
             // Signing up shows how many signed up already, then registers for the next round.
-            Assert.NotNull(game.RunUntilReceived("Abyss:getRegInfo", () => WarSocialParts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
+            Assert.NotNull(game.RunUntilReceived("Abyss:getRegInfo", () => Assert.True(game.Click(EngineLoop.PathOf(signUp.gameObject)))));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreSignUpPopup>() != null, 100));
             var popup = Object.FindObjectOfType<PitExploreSignUpPopup>();
-            var register = game.RunUntilReceived("Abyss:register", () => WarSocialParts.Send(popup.gameObject, "OnSignUpBtnPressed"));
+            var register = game.RunUntilReceived("Abyss:register", () => Assert.True(game.Click(EngineLoop.PathOf(popup.gameObject) + "/signUpBtn")));
             Assert.Equal(1, (int)register["round"]);
             // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
             Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
