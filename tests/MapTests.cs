@@ -574,6 +574,10 @@ public class MapTests
             Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
             Assert.NotNull(game.Find(Report + "disastrous"));
             Assert.Null(game.Find(Report + "infogroup"));
+            // Its troops' detail opens over it.
+            Assert.True(game.Click(Report + "btnGroup/troopDetailBtn"));
+            game.RunFrames(2);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<WarReportDetail>());
         }
         finally
         {
