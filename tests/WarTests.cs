@@ -49,7 +49,7 @@ public class WarTests
             Assert.False(panel.m_NoMarchLabel.gameObject.activeSelf);
             Assert.Equal("Raider104201", row.ownerNameLable.text);
 
-            var detail = game.RunUntilReceived("PVP:getIncomingMarchDetail", row.OnInfoClick);
+            var detail = game.RunUntilReceived("PVP:getIncomingMarchDetail", () => Assert.True(game.Click(EngineLoop.PathOf(row.m_InfoButton.gameObject))));
             Assert.Equal(104201, (long)detail["entity_id"]);
             Assert.Equal("city_attack", (string)detail["type"]);
             game.RunFrames(3);
