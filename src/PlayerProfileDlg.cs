@@ -415,7 +415,7 @@ public class PlayerProfileDlg : UI.Dialog
 
     public void OnButtonViewEquipmentEffectClicked()
     {
-        DB.HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.cityId);
+        DB.HeroData heroData = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
         DB.CityData cityData = PlayerData.inst.playerCityData;
         if (heroData != null && cityData != null)
         {

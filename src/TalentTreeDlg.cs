@@ -34,6 +34,29 @@ public class TalentTreeDlg : Dialog
     }
 
     /// <summary>
+    /// While open, the tree redraws when the player's talents or the lord's points change (a point spent).
+    /// </summary>
+    public override void OnOpen(UIControler.UIParameter orgParam)
+    {
+        base.OnOpen(orgParam);
+        DB.DBManager.inst.DB_Talent.onDataChanged += FreshTreeData;
+        DB.DBManager.inst.DB_hero.onDataChanged += OnHeroChanged;
+    }
+
+    public override void OnClose(UIControler.UIParameter orgParam)
+    {
+        base.OnClose(orgParam);
+        DB.DBManager.inst.DB_Talent.onDataChanged -= FreshTreeData;
+        DB.DBManager.inst.DB_hero.onDataChanged -= OnHeroChanged;
+    }
+
+    private void OnHeroChanged(long uid)
+    {
+        if (uid == PlayerData.inst.uid)
+            FreshTreeData();
+    }
+
+    /// <summary>
     /// Lays the tree's nodes (trees are numbered from 1) on slots made once and kept.
     /// </summary>
     private void FreshTreeData()

@@ -17,6 +17,11 @@ namespace DB
         /// </summary>
         private readonly Dictionary<int, long> _owned = new Dictionary<int, long>();
 
+        /// <summary>
+        /// Raised after rows of the player's talents came or went.
+        /// </summary>
+        public event System.Action onDataChanged;
+
         public bool IsTalentOwned(int talentId)
         {
             return _owned.ContainsKey(talentId);
@@ -42,6 +47,8 @@ namespace DB
                 return;
             for (int i = 0; i < rows.Count; i++)
                 Update(rows[i], updateTime);
+            if (onDataChanged != null)
+                onDataChanged();
         }
 
         public void RemoveDatas(object orgDatas, long updateTime)
@@ -57,6 +64,8 @@ namespace DB
                     && _owned.TryGetValue(talentId, out time) && updateTime >= time)
                     _owned.Remove(talentId);
             }
+            if (onDataChanged != null)
+                onDataChanged();
         }
     }
 }

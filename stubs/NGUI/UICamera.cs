@@ -1,4 +1,4 @@
-// Stand-in for the NGUI interface kit: UICamera, which turns touches into OnPress, OnClick and OnSelect messages; headless the touches come from the loop's click and type commands.
+// Stand-in for the NGUI interface kit: UICamera, which turns touches into OnPress, OnClick, OnDrag and OnSelect messages; headless the touches come from the loop's click, drag and type commands.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -221,6 +221,81 @@ public class UICamera : MonoBehaviour
 		return false;
 	}
 
+	/// <summary>
+	/// A drag on the object, as a finger gives it: OnPress(true), OnDragStart, OnDrag in five moves a frame apart
+	/// that add up to the delta (screen pixels), OnDragEnd, OnPress(false); no click. False as for a tap, or when
+	/// no script on it takes a press or a drag.
+	/// </summary>
+	internal static bool Drag(GameObject go, Vector2 delta)
+	{
+		if (go == null || !go.activeInHierarchy) return false;
+		Vector3 size = go.transform.lossyScale;
+		if (size.x == 0f || size.y == 0f) return false;
+		Collider col = go.GetComponent<Collider>();
+		if (col != null && !col.enabled) return false;
+		bool blocked;
+		UICamera uc = CameraFor(go, out blocked);
+		if (blocked) return false;
+		bool takes = false;
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			if (mb != null && (Messages.Has(mb.GetType(), "OnDrag") || Messages.Has(mb.GetType(), "OnPress"))) takes = true;
+
+		Camera cam = uc != null ? uc.cachedCamera : null;
+		Vector2 pos = Vector2.zero;
+		if (cam != null)
+		{
+			Vector3 sp = cam.WorldToScreenPoint(go.transform.position);
+			pos = new Vector2(sp.x, sp.y);
+		}
+		MouseOrTouch touch = new MouseOrTouch();
+		touch.pos = touch.lastPos = pos;
+		touch.current = touch.pressed = touch.dragged = go;
+		touch.pressTime = Time.unscaledTime;
+		touch.clickNotification = ClickNotification.None;
+		const int moves = 5;
+		try
+		{
+			Begin(uc, touch, go);
+			Notify(go, "OnPress", true);
+			Notify(go, "OnDragStart", null);
+			for (int i = 0; i < moves; i++)
+			{
+				Begin(uc, touch, go);
+				touch.delta = delta / moves;
+				touch.lastPos = touch.pos;
+				touch.pos += touch.delta;
+				touch.totalDelta += touch.delta;
+				if (onDrag != null) onDrag(go, touch.delta);
+				Notify(go, "OnDrag", touch.delta);
+				EngineLoop.RunFrame();
+			}
+			Begin(uc, touch, go);
+			Notify(go, "OnDragEnd", null);
+			Notify(go, "OnPress", false);
+		}
+		finally
+		{
+			touch.pressed = touch.dragged = null;
+			mTouches.Remove(0);
+			currentTouch = null;
+			currentTouchID = -100;
+			current = null;
+		}
+		return takes;
+	}
+
+	/// <summary>Makes the touch the current one, as each event of it is sent.</summary>
+	static void Begin(UICamera uc, MouseOrTouch touch, GameObject go)
+	{
+		current = uc;
+		currentCamera = uc != null ? uc.cachedCamera : null;
+		mTouches[0] = touch;
+		currentTouchID = 0;
+		currentTouch = touch;
+		lastTouchPosition = touch.pos;
+		hoveredObject = go;
+	}
+
 	/// <summary>Typing into the input on the object (or the first one under it); false when there is none active.</summary>
 	internal static bool TypeInto(GameObject go, string text)
 	{
@@ -233,7 +308,7 @@ public class UICamera : MonoBehaviour
 	}
 }
 
-/// <summary>Hands the loop's click and type commands to UICamera.</summary>
+/// <summary>Hands the loop's click, drag and type commands to UICamera.</summary>
 static class NGUIInputHooks
 {
 #pragma warning disable CA2255 // registering with the engine when the assembly loads is the point
@@ -241,6 +316,7 @@ static class NGUIInputHooks
 	internal static void Register()
 	{
 		EngineLoop.ClickHook = UICamera.Tap;
+		EngineLoop.DragHook = UICamera.Drag;
 		EngineLoop.TypeHook = UICamera.TypeInto;
 	}
 }

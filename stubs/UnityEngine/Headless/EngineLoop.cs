@@ -14,7 +14,7 @@ namespace UnityEngine.Headless
 
     /// <summary>
     /// Runs the frames of the stand-in engine and, between them, the commands of a TextReader:
-    /// <c>screen [path]</c>, <c>click path</c>, <c>type path text</c>, <c>send path method [arg]</c>, <c>tap x y</c>, <c>frames n</c>, <c>quit</c>.
+    /// <c>screen [path]</c>, <c>click path</c>, <c>type path text</c>, <c>send path method [arg]</c>, <c>tap x y</c>, <c>drag path dx dy</c>, <c>frames n</c>, <c>quit</c>.
     /// Paths go from a root, by name, "/Root/Child"; a quoted path may hold spaces; "Name[2]" is the third sibling of that name.
     /// </summary>
     public static class EngineLoop
@@ -32,6 +32,10 @@ namespace UnityEngine.Headless
 
         /// <summary>A touch at that screen point, as the gesture kit takes it (set by the FingerGestures stand-in).</summary>
         public static Action<Vector2> TapHook;
+
+        /// <summary>A finger put down on the object, moved by that many screen pixels and lifted, as NGUI's camera takes
+        /// it (set by the NGUI stand-in). True when a script on it took the drag.</summary>
+        public static Func<GameObject, Vector2, bool> DragHook;
 
         /// <summary>Typing text into the input on the object (set by the NGUI stand-in). True when there was an input.</summary>
         public static Func<GameObject, string, bool> TypeHook;
@@ -159,6 +163,20 @@ namespace UnityEngine.Headless
                     TapHook(new Vector2(x, y));
                     return null;
                 }
+                case "drag":
+                {
+                    string after, ys;
+                    float dx, dy;
+                    string path = NextToken(rest, out after);
+                    string xs = NextToken(after, out ys);
+                    if (!float.TryParse(xs, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dx)
+                        || !float.TryParse(ys, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dy))
+                        return "drag needs a path and a move dx dy";
+                    go = FindByPath(path);
+                    if (go == null) return "no active object at " + path;
+                    if (DragHook == null) return "nothing takes drags";
+                    return DragHook(go, new Vector2(dx, dy)) ? null : "nothing took the drag on " + PathOf(go);
+                }
                 case "frames":
                 {
                     int n;
@@ -170,7 +188,7 @@ namespace UnityEngine.Headless
                     Application.quitRequested = true;
                     return null;
                 default:
-                    return "unknown command " + cmd + " (screen, click, type, send, tap, frames, quit)";
+                    return "unknown command " + cmd + " (screen, click, type, send, tap, drag, frames, quit)";
             }
         }
 
