@@ -24,6 +24,8 @@ public class AccountTests
     }
 
     internal const string Settings = "/UIManager/ui2DCamera/SystemSettingDlg(Clone)";
+    const string Profile = "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)";
+    const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
 
     /// <summary>Opens a dialog by the game's own link that quests use, as the loop's `send /LinkerHub
     /// LHGotoDialog {"dType":...}` does; the link waits while the city camera zooms.</summary>
@@ -32,12 +34,18 @@ public class AccountTests
         Send(game, "/LinkerHub", "LHGotoDialog", "{\"dType\":\"" + dialog + "\"}");
     }
 
-    /// <summary>Opens the lord's profile by the game's own link (the HUD has no profile button) and waits
-    /// for it and its achievement reply.</summary>
+    /// <summary>Opens the lord's profile as a player does (the HUD has no profile button): the HUD's kingdom
+    /// button, the player's city at the map's centre, its circle's first button (the profile); waits for it
+    /// and its achievement reply.</summary>
     internal static PlayerProfileDlg OpenProfile(GameFixture game)
     {
         int sent = game.Received("Player:loadUserAchievement").Length;
-        Link(game, "PlayerProfile/PlayerProfileDlg");
+        Assert.True(game.Click(Hud + "/mKingdomBtn"));
+        Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+            && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
+        Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, TextWriter.Null));
+        game.RunFrames(5);
+        Assert.True(game.Click("/PVPSystem(Clone)/Map/KingdomCircleMenu/KingdomTouchCircle(Clone)/btnTemplate(Clone)"));
         Assert.True(game.RunUntil(() => game.Received("Player:loadUserAchievement").Length > sent, 300));
         var profile = Object.FindObjectOfType<PlayerProfileDlg>();
         Assert.NotNull(profile);
@@ -45,12 +53,21 @@ public class AccountTests
         return profile;
     }
 
+    /// <summary>Closes what is open and takes the HUD's kingdom button back to the city.</summary>
+    internal static void BackToCity(GameFixture game)
+    {
+        UI.UIManager.inst.CloseKingdomTouchCircle();
+        game.CloseAll();
+        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
+        Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
+    }
+
     /// <summary>The profile's settings button opens the settings dialog on its menu.</summary>
     internal static SettingDlg OpenSettings(GameFixture game)
     {
         OpenProfile(game);
-        Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnSettingBtPress");
-        game.RunFrames(1);
+        Assert.True(game.Click(Profile + "/buttonContainer/settingBt"));
         return Assert.IsType<SettingDlg>(Object.FindObjectOfType<SettingDlg>());
     }
 
@@ -79,8 +96,7 @@ public class AccountTests
             Assert.NotNull(Object.FindObjectOfType<TermsOfServiceDialog>());
             Assert.False(settings.gameObject.activeSelf);
             // Its back button goes back to the settings.
-            Send(game, "/UIManager/ui2DCamera/TermsOfServiceDialog(Clone)", "OnBackButtonPress");
-            game.RunFrames(1);
+            Assert.True(game.Click("/UIManager/ui2DCamera/TermsOfServiceDialog(Clone)/BT_Back"));
             Assert.True(settings.gameObject.activeSelf);
 
             // The settings tab shows its switches alone: the player turns the equipment display off; the server takes setting 1 = 0.
@@ -91,10 +107,14 @@ public class AccountTests
             Assert.True(settings.equipmentOn.value);
             var sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/settings/scrollView/equipmentOn")));
             Assert.Equal(0, (int)sent["setting"]["1"]);
+            // The reply keeps the setting, so the switch turned on again sends setting 1 = 1.
+            Assert.True(game.RunUntil(() => !PlayerData.inst.userData.IsSettingOn(1), 60));
+            sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/settings/scrollView/equipmentOn")));
+            Assert.Equal(1, (int)sent["setting"]["1"]);
         }
         finally
         {
-            game.CloseAll();
+            BackToCity(game);
         }
     }
 
@@ -129,7 +149,7 @@ public class AccountTests
         {
             // The new start's sign-in holds the mine's upgrade again; it ends as on the first run.
             game.PassTheOpening();
-            game.CloseAll();
+            BackToCity(game);
         }
     }
 
@@ -147,6 +167,12 @@ public class AccountTests
             // The server lists the guest account only: a guest binds no social account, so no row shows.
             Assert.False(AccountManager.Instance.HadBindInfo());
             Assert.Empty(dialog.m_BindingGrid.GetComponentsInChildren<AccountBindInfoRenderer>());
+            // Its account management and account switch open their popups, each closed by its button.
+            Assert.True(game.Click("/UIManager/ui2DCamera/AccountDialog(Clone)/accountManagementBtn"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/AccountManagementPopup(Clone)/closeBtn"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/AccountDialog(Clone)/switchAccountBtn"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/AccountSwitchPopup(Clone)/closeBtn"));
+            Assert.Null(Object.FindObjectOfType<AccountSwitchPopup>());
         }
         finally
         {
@@ -163,7 +189,7 @@ public class AccountTests
             // under its title, the kills from the player's profile reply.
             int loads = game.Received("player:loadUserProfile").Length;
             OpenProfile(game);
-            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnMoreInfoClick");
+            Assert.True(game.Click(Profile + "/buttonContainer/moreInfo"));
             Assert.True(game.RunUntil(() => game.Received("player:loadUserProfile").Length > loads, 300));
             game.RunFrames(5);
             var details = Object.FindObjectOfType<PlayerProfileDlgDetail>();
@@ -171,62 +197,77 @@ public class AccountTests
             Assert.Equal("0", details.info.killValue.text);
 
             // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
-            Send(game, EngineLoop.PathOf(details.gameObject), "OnChangePortraitClick");
-            game.RunFrames(1);
+            Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/selfView/changePortraitBtn"));
             var dialog = Object.FindObjectOfType<PlayerProfileChangePortraitDlg>();
+            string gallery = EngineLoop.PathOf(dialog.gameObject);
             Assert.Equal(new[] { "1", "2" }, dialog.galleryGrid.GetComponentsInChildren<PlayerProfilePortaitRender>().Select(r => r.name).ToArray());
             // The player holds no change item: buying one costs the shop item's 200 gold.
             Assert.Equal("200", dialog.mGetAndUseBtnValue.text);
             Assert.False(dialog.mGetAndUseBtn.isEnabled);
 
-            // The player swipes portrait 2 to the centre.
-            dialog.uiCenterOnChild.CenterOn(dialog.galleryGrid.transform.Find("2"));
+            // The player drags the gallery one portrait to the left: portrait 2 is centred and picked.
+            Assert.Null(EngineLoop.Execute("drag " + gallery + "/dragArea -200 0", TextWriter.Null));
             game.RunFrames(60);
+            Assert.Equal("2", dialog.uiCenterOnChild.centeredObject.name);
             Assert.True(dialog.mGetAndUseBtn.isEnabled);
-            Send(game, EngineLoop.PathOf(dialog.gameObject), "OnGetAndUseBtnPressed");
-            game.RunFrames(1);
-            var confirm = Object.FindObjectOfType<GoldConsumePopup>();
-            var request = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Send(game, EngineLoop.PathOf(confirm.gameObject), "OnButtonClick"));
+            Assert.True(game.Click(gallery + "/mGetAndUseBtn"));
+            var request = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click("/UIManager/ui2DCamera/GoldConsumePopup(Clone)/confirmButton")));
             Assert.Equal(100003, (int)request["goods_id"]);
             Assert.Equal(2, (int)request["portrait"]);
-            // On the reply the dialog goes back to the details, and the item's use is toasted.
+            // On the reply the lord wears portrait 2, the dialog goes back to the details, and the item's use is toasted.
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PlayerProfileChangePortraitDlg>() == null, 300));
+            Assert.Equal(2, PlayerData.inst.userData.portrait);
             Assert.True(details.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
         }
         finally
         {
-            game.CloseAll();
+            BackToCity(game);
         }
     }
 
+    /// <summary>The profile's rename button, the name typed, the server's check passed: the name to buy with gold.</summary>
+    PlayerProfileRenamePopup TypeName(string name)
+    {
+        Assert.True(game.Click(Profile + "/buttonContainer/renameBtn"));
+        game.RunFrames(5);
+        var popup = Object.FindObjectOfType<PlayerProfileRenamePopup>();
+        var check = game.RunUntilReceived("City:checkCityNameAvailable",
+            () => Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(popup.mPlayerNameInput.gameObject) + " " + name, TextWriter.Null)), 90);
+        Assert.Equal(name, (string)check["name"]);
+        Assert.True(game.RunUntil(() => popup.mGetAndUseBtn.isEnabled, 60));
+        return popup;
+    }
+
     [Fact]
-    public void ATypedNameIsCheckedWithTheServerAndAnEmptyOneIsNot()
+    public void ATypedNameBoughtRenamesTheLordAndAnEmptyOneIsNotChecked()
     {
         try
         {
-            OpenProfile(game);
-            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnRenameBtnClick");
-            game.RunFrames(5);
-            var popup = Object.FindObjectOfType<PlayerProfileRenamePopup>();
+            PlayerProfileDlg profile = OpenProfile(game);
+            var popup = TypeName("Lancelot");
             // No rename item held: the popup offers to buy one for the shop row's 300 gold.
             Assert.Equal("0", popup.mPropsOwnedValue.text);
-            Assert.True(popup.mGetAndUseBtn.gameObject.activeSelf);
-            string input = EngineLoop.PathOf(popup.mPlayerNameInput.gameObject);
-
-            var check = game.RunUntilReceived("City:checkCityNameAvailable",
-                () => Assert.Null(EngineLoop.Execute("type " + input + " Lancelot", TextWriter.Null)), 90);
-
-            Assert.Equal("Lancelot", (string)check["name"]);
-            Assert.True(game.RunUntil(() => popup.mGetAndUseBtn.isEnabled, 60));
+            Assert.False(popup.mUseBtn.gameObject.activeSelf);
 
             // The player erases the name: nothing is asked and the buttons go off.
             Assert.Null(game.RunUntilReceived("City:checkCityNameAvailable", () => popup.mPlayerNameInput.value = "", 90));
             Assert.False(popup.mGetAndUseBtn.isEnabled);
+
+            // Typed again and bought: the server renames the lord and the profile shows the new name.
+            Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(popup.mPlayerNameInput.gameObject) + " Lancelot", TextWriter.Null));
+            Assert.True(game.RunUntil(() => popup.mGetAndUseBtn.isEnabled, 90));
+            var buy = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click(EngineLoop.PathOf(popup.mGetAndUseBtn.gameObject))));
+            Assert.Equal(21001, (int)buy["goods_id"]);
+            Assert.True(game.RunUntil(() => profile.info.nameValue.text == "Lancelot", 300));
+
+            // The lord takes his name back the same way, for the tests after.
+            game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click(EngineLoop.PathOf(TypeName("Player10001").mGetAndUseBtn.gameObject))));
+            Assert.True(game.RunUntil(() => profile.info.nameValue.text == "Player10001", 300));
         }
         finally
         {
-            game.CloseAll();
+            BackToCity(game);
         }
     }
 
@@ -236,35 +277,40 @@ public class AccountTests
         try
         {
             OpenProfile(game);
-            Send(game, "/UIManager/ui2DCamera/PlayerProfileDlg(Clone)", "OnSkillBtnClick");
+            Assert.True(game.Click(Profile + "/buttonContainer/skillBtn"));
             var tree = Object.FindObjectOfType<TalentTreeDlg>();
             // Tree 1 of the skill table: food (learned at level 1 of 2) and wood, which requires it.
             const string Slots = "/UIManager/ui2DCamera/TalentTreeDlg(Clone)/slotsParent/";
             UILabel food = game.Find(Slots + "Talent_slot_21101").GetComponent<TalentSlot>().panel.talentLevel;
+            UILabel wood = game.Find(Slots + "Talent_slot_21102").GetComponent<TalentSlot>().panel.talentLevel;
             Assert.Equal("1/2", food.text);
             Assert.Equal(1f, food.color.a);   // shown, as a learnt talent's
-            Assert.Equal("0/2", game.Find(Slots + "Talent_slot_21102").GetComponent<TalentSlot>().panel.talentLevel.text);
+            Assert.Equal("0/2", wood.text);
             Assert.EndsWith(": 2", tree.talentLeftPoint.text);
 
-            // The wood slot's tap opens its enhance dialog at level 0 to 1; a point goes to wood level 1.
+            // The wood slot's tap opens its enhance dialog at level 0 to 1; its add button spends a point on wood level 1.
             Assert.True(game.Click(Slots + "Talent_slot_21102/icon"));
             var enhance = Object.FindObjectOfType<TalentEnhanceDlg>();
             Assert.True(enhance.lvluppart.activeSelf);
-            Assert.True(enhance.addPointBtn.GetComponent<UIButton>().isEnabled);
-            var spend = game.RunUntilReceived("Hero:activeSkill", () => Send(game, EngineLoop.PathOf(enhance.gameObject), "OnSpendPoint"));
+            var spend = game.RunUntilReceived("Hero:activeSkill", () => Assert.True(game.Click("/UIManager/ui2DCamera/TalentEnhanceDlg(Clone)/lvluppart/addPointBtn")));
             Assert.Equal(21121, (int)spend["skill_list"][0]);
-            // The reply owns wood level 1 and the dialog rebuilds on it: level 1 to 2, one point left.
+            // The reply owns wood level 1: the dialog rebuilds on it (level 1 to 2), and the tree behind shows
+            // wood at 1 of 2 and one point left.
             Assert.True(game.RunUntil(() => enhance.curLevel.text == "1", 300));
             Assert.Equal("2", enhance.nextLevel.text);
+            Assert.Equal("1/2", wood.text);
+            Assert.EndsWith(": 1", tree.talentLeftPoint.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/TalentEnhanceDlg(Clone)/closeBtn"));
+            Assert.Null(Object.FindObjectOfType<TalentEnhanceDlg>());
         }
         finally
         {
-            game.CloseAll();
+            BackToCity(game);
         }
     }
 
     [Fact]
-    public void TheProfilesLevelBarShowsTheLordsXpTowardTheNextLevel()
+    public void TheProfileShowsTheLordsLevelAndOpensAnEquipmentSlotAndTheEquipmentsEffect()
     {
         try
         {
@@ -274,10 +320,20 @@ public class AccountTests
             // 0 of the 100 xp to level 2, and full stamina.
             Assert.Equal("0/100", profile.expSlider.contextLable.text);
             Assert.Equal("100/100", profile.vitSlider.contextLable.text);
+
+            // The weapon's slot opens the lord's equipment dialog (the way to the forge).
+            Assert.True(game.Click(Profile + "/equipment/weapon"));
+            Assert.NotNull(Object.FindObjectOfType<PlayerEquipmentDialog>());
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/BT_Back"));
+            // The equipment's effect is the lord's (read by the player's uid): its popup opens, closed by its button.
+            Assert.True(game.Click(Profile + "/buttonContainer/viewEquipmentEffect"));
+            Assert.NotNull(Object.FindObjectOfType<EquipmentEffectPopup>());
+            Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentEffectPopup(Clone)/closeBtn"));
+            Assert.Null(Object.FindObjectOfType<EquipmentEffectPopup>());
         }
         finally
         {
-            game.CloseAll();
+            BackToCity(game);
         }
     }
 }

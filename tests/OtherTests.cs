@@ -58,7 +58,7 @@ public class OtherTests
         finally
         {
             SettingManager.Instance.IsPrioritySelectionOff = before;
-            game.CloseAll();
+            AccountTests.BackToCity(game);
         }
     }
 
