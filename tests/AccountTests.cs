@@ -272,6 +272,26 @@ public class AccountTests
     }
 
     [Fact]
+    public void ATypedMottoIsSentAndTheProfileShowsIt()
+    {
+        try
+        {
+            PlayerProfileDlg profile = OpenProfile(game);
+            Assert.True(game.Click(Profile + "/buttonContainer/changeMottoBtn"));
+            Assert.Null(EngineLoop.Execute("type /UIManager/ui2DCamera/PlayerProfileChangeMottoPopup(Clone)/inputLabel For the realm", TextWriter.Null));
+            var sent = game.RunUntilReceived("player:updateSignature", () => Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileChangeMottoPopup(Clone)/confirmBtn")));
+            Assert.Equal("For the realm", (string)sent["signature"]);
+            // On the reply the popup closes and the profile shows the lord's new motto.
+            Assert.True(game.RunUntil(() => profile.info.mottoValue.text == "For the realm", 300));
+            Assert.Null(Object.FindObjectOfType<PlayerProfileChangeMottoPopup>());
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    [Fact]
     public void TheTalentTreeShowsTheLordsTalentsAndASlotsEnhanceSpendsAPoint()
     {
         try
