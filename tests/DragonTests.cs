@@ -108,7 +108,7 @@ public class DragonTests
     }
 
     [Fact]
-    public void TheChamberShowsTheKnightsProfileSkillsAndTalentsAndTheCaveOpensTheDungeon()
+    public void TheChamberShowsTheKnightsProfileSkillsAndTalents()
     {
         try
         {
@@ -116,6 +116,10 @@ public class DragonTests
             var profile = Open<DragonKnightProfileDlg>();
             Assert.True(profile.summoned.activeSelf);
             Assert.False(profile.unSummon.activeSelf);
+            // Its table: the knight's attack, defence, health and magic, then his strength, intelligence, armour
+            // and constitution, from his base attributes (dragon_knight_profile.json's rows in their order).
+            Assert.Equal(new[] { "40", "20", "500", "30", "10", "8", "6", "12" },
+                profile.detailTable.GetComponentsInChildren<Icon>().Skip(1).Select(i => i.labels[1].text));
             Assert.Equal("2", profile.dragonKnightLevel.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
@@ -158,8 +162,18 @@ public class DragonTests
             Assert.True(game.RunUntil(() => slots[0].panel.talentLevel.text == "1/2", 60));
             Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 2"));
             Assert.Equal("+2%", talent.incBenefit.text);
+        }
+        finally
+        {
             game.CloseAll();
+        }
+    }
 
+    [Fact]
+    public void TheCavesDungeonIsEnteredItsChestRoomOpenedAndItsWayOutLeadsBackToTheCity()
+    {
+        try
+        {
             // The cave: the dungeon's entry with the knight's full stamina, the player's rank and the explorers' ranking.
             Assert.True(game.Click(EngineLoop.PathOf(Open<BuildingControllerDragonKnightCave>().gameObject)));
             Assert.True(game.RunUntil(() => Open<DragonKnightDungeonEntryPopup>() != null, 60));
@@ -169,6 +183,37 @@ public class DragonTests
             DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
             Assert.Equal(new[] { "(RT)Gawain", "Morgan" }, ranks.Select(r => r.playerName.text));
             Assert.True(entry.dungeonEnterButton.gameObject.activeSelf);
+
+            // A knight who has explored a floor picks the floor to start at (the first, the one offered).
+            Assert.True(game.Click(EngineLoop.PathOf(entry.dungeonEnterButton.gameObject)));
+            var pick = Open<DragonKnightDungeonPickFloorPopup>();
+            Assert.False(pick.dungeonEnterButton.isEnabled);
+            Assert.True(game.Click(EngineLoop.PathOf(pick.GetComponentInChildren<DungeonFloorPickItemRenderer>().dungeonFloorPickToggle.gameObject)));
+            var enter = game.RunUntilReceived("DragonKnight:enterNewDungeon", () => game.Click(EngineLoop.PathOf(pick.dungeonEnterButton.gameObject)));
+            Assert.Equal(1, (int)enter["level"]);
+
+            // The dungeon's first room holds a chest: the minimap marks it, the knight's bar shows his health and mana.
+            Assert.True(game.RunUntil(() => Open<MazeRoomChestItem>() != null && Open<MazeRoomChestItem>().GetComponentInChildren<UIButton>() != null, 300));
+            Assert.Equal(GameEngine.GameMode.DragonKnight, GameEngine.Instance.CurrentGameMode);
+            DragonKnightController dungeon = DragonKnightSystem.Instance.Controller;
+            Assert.Contains("sprite: icon_dungeons_mini_map_chest", game.Screen(EngineLoop.PathOf(dungeon.RoomHud.gameObject)));
+            Assert.Equal("500/500", dungeon.BattleHud.MyHUD.m_HealthNumber.text);
+            // A tap opens the chest; its popup's open takes its two of food into the bag and the room is done.
+            Assert.True(game.Click(EngineLoop.PathOf(Open<MazeRoomChestItem>().GetComponentInChildren<UIButton>().gameObject)));
+            Assert.True(game.RunUntil(() => Open<DungeonOpenChestPopup>() != null, 120));
+            Assert.Equal("X2", Label(Open<DungeonOpenChestPopup>(), "itemValue"));
+            Assert.NotNull(game.RunUntilReceived("dragonKnight:openDungeonChest", () => game.Click(EngineLoop.PathOf(Open<DungeonOpenChestPopup>().transform.Find("OnOpenBtnClick").gameObject))));
+            Assert.True(game.RunUntil(() => Open<DungeonOpenChestPopup>() == null, 60));
+            Assert.Equal(2, DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData().BagData[4004].count);
+            Assert.Null(Open<MazeRoomChestItem>());
+
+            // The settings' way out sends the rooms searched and goes back to the city.
+            Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
+            var setting = Open<DragonKnightDungeonSettingPopup>();
+            var go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(setting.transform.Find("OnStepOutBtnPressed").gameObject)));
+            Assert.Equal("[[0,0]]", go["path"].ToJsonString());
+            Assert.True(game.RunUntil(GameFixture.InCity, 600));
+            Assert.False(DragonKnightSystem.Instance.IsReady);
         }
         finally
         {
