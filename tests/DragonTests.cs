@@ -212,7 +212,8 @@ public class DragonTests
             var setting = Open<DragonKnightDungeonSettingPopup>();
             var go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(setting.transform.Find("OnStepOutBtnPressed").gameObject)));
             Assert.Equal("[[0,0]]", go["path"].ToJsonString());
-            Assert.True(game.RunUntil(GameFixture.InCity, 600));
+            // The city is laid again (the knight's mode disposed of it): its buildings are back.
+            Assert.True(game.RunUntil(() => GameFixture.InCity() && game.Find(City + "stronghold") != null, 1200));
             Assert.False(DragonKnightSystem.Instance.IsReady);
         }
         finally
