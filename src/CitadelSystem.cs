@@ -152,10 +152,12 @@ public class CitadelSystem : MonoBehaviour
     #region life
 
     /// <summary>
-    /// Loads the city's background and map and stands up the buildings; once done, callback.
+    /// Loads the city's background and map and stands up the buildings (in the shown system: one hidden
+    /// as another mode came is shown again); once done, callback.
     /// </summary>
     public IEnumerator PreloadCity(Action callback)
     {
+        gameObject.SetActive(true);
         if (_background == null)
         {
             _background = Instantiate(AssetManager.Instance.HandyLoad(GameEngine.bgPath)) as GameObject;

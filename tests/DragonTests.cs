@@ -170,7 +170,7 @@ public class DragonTests
     }
 
     [Fact]
-    public void TheCavesDungeonIsEnteredItsChestRoomOpenedAndItsWayOutLeadsBackToTheCity()
+    public void TheCavesDungeonIsEnteredItsChestOpenedItsFightWonAndItsWayOutLeadsBackToTheCity()
     {
         try
         {
@@ -207,11 +207,22 @@ public class DragonTests
             Assert.Equal(2, DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData().BagData[4004].count);
             Assert.Null(Open<MazeRoomChestItem>());
 
+            // The way on (right, 10 stamina) is the floor's exit, where a goblin waits: the fight's splash starts the
+            // fight, played round by round; won, the room is cleared and its stairs show, the knight's health as he ends.
+            string room = EngineLoop.PathOf(dungeon.RoomHud.gameObject);
+            Assert.True(game.Click(room + "/_ButtonRight"));
+            Assert.True(game.RunUntil(() => Open<DragonKnightBattleSplashPopup>() != null, 120));
+            Assert.Equal("90/110", dungeon.BattleHud.SpiritValue.text);
+            var battle = game.RunUntilReceived("dragonKnight:battle", () => game.Click(EngineLoop.PathOf(Open<DragonKnightBattleSplashPopup>().transform.Find("OnStartGame").gameObject)), 3000);
+            Assert.Equal(1, (int)battle["is_win"]);
+            Assert.True(game.RunUntil(() => game.Find(room + "/_ButtonDown") != null, 120));
+            Assert.Equal(battle["result"]["hp"] + "/500", dungeon.BattleHud.MyHUD.m_HealthNumber.text);
+
             // The settings' way out sends the rooms searched and goes back to the city.
             Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
             var setting = Open<DragonKnightDungeonSettingPopup>();
             var go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(setting.transform.Find("OnStepOutBtnPressed").gameObject)));
-            Assert.Equal("[[0,0]]", go["path"].ToJsonString());
+            Assert.Equal("[[0,0],[1,0]]", go["path"].ToJsonString());
             // The city is laid again (the knight's mode disposed of it): its buildings are back.
             Assert.True(game.RunUntil(() => GameFixture.InCity() && game.Find(City + "stronghold") != null, 1200));
             Assert.False(DragonKnightSystem.Instance.IsReady);
