@@ -108,7 +108,7 @@ public class DragonTests
     }
 
     [Fact]
-    public void TheChamberShowsTheKnightsProfileSkillsAndTalents()
+    public void TheChamberShowsTheKnightsProfileSkillsAndTalentsAndTheCaveOpensTheDungeon()
     {
         try
         {
@@ -162,6 +162,17 @@ public class DragonTests
             Assert.True(game.RunUntil(() => slots[0].panel.talentLevel.text == "1/2", 60));
             Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 2"));
             Assert.Equal("+2%", talent.incBenefit.text);
+            game.CloseAll();
+
+            // The cave: the dungeon's entry with the knight's full stamina, the player's rank and the explorers' ranking.
+            Assert.True(game.Click(EngineLoop.PathOf(Open<BuildingControllerDragonKnightCave>().gameObject)));
+            Assert.True(game.RunUntil(() => Open<DragonKnightDungeonEntryPopup>() != null, 60));
+            var entry = Open<DragonKnightDungeonEntryPopup>();
+            Assert.Equal("110/110", entry.dungeonSpirit.text);
+            Assert.EndsWith("3", entry.dungeonYourRank.text);
+            DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
+            Assert.Equal(new[] { "(RT)Gawain", "Morgan" }, ranks.Select(r => r.playerName.text));
+            Assert.True(entry.dungeonEnterButton.gameObject.activeSelf);
         }
         finally
         {
@@ -174,15 +185,10 @@ public class DragonTests
     {
         try
         {
-            // The cave: the dungeon's entry with the knight's full stamina, the player's rank and the explorers' ranking.
+            // The cave opens the dungeon's entry.
             Assert.True(game.Click(EngineLoop.PathOf(Open<BuildingControllerDragonKnightCave>().gameObject)));
             Assert.True(game.RunUntil(() => Open<DragonKnightDungeonEntryPopup>() != null, 60));
             var entry = Open<DragonKnightDungeonEntryPopup>();
-            Assert.Equal("110/110", entry.dungeonSpirit.text);
-            Assert.EndsWith("3", entry.dungeonYourRank.text);
-            DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
-            Assert.Equal(new[] { "(RT)Gawain", "Morgan" }, ranks.Select(r => r.playerName.text));
-            Assert.True(entry.dungeonEnterButton.gameObject.activeSelf);
 
             // A knight who has explored a floor picks the floor to start at (the first, the one offered).
             Assert.True(game.Click(EngineLoop.PathOf(entry.dungeonEnterButton.gameObject)));
