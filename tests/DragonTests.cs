@@ -224,11 +224,19 @@ public class DragonTests
             Assert.True(game.RunUntil(() => game.Find(room + "/_ButtonDown") != null, 120));
             Assert.Equal(battle["result"]["hp"] + "/500", dungeon.BattleHud.MyHUD.m_HealthNumber.text);
 
-            // The settings' way out sends the rooms searched and goes back to the city.
+            // The stairs, confirmed, send the rooms searched and take the knight down to the next floor's first room.
+            Assert.True(game.Click(room + "/_ButtonDown"));
+            var go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(Open<EnterNextFloorConfirmPopup>().transform.Find("OnButtonConfirmClicked").gameObject)));
+            Assert.Equal("[[0,0],[1,0]]", go["path"].ToJsonString());
+            Assert.True(game.RunUntil(() => game.Find(room + "/_ButtonForward") != null, 120));
+            Assert.Equal(2, (int)game.Received("DragonKnight:toDungeonNextLevel").Last()["level"]);
+
+            // The settings' way out sends the rooms searched there and goes back to the city.
             Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
             var setting = Open<DragonKnightDungeonSettingPopup>();
-            var go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(setting.transform.Find("OnStepOutBtnPressed").gameObject)));
-            Assert.Equal("[[0,0],[1,0]]", go["path"].ToJsonString());
+            go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(setting.transform.Find("OnStepOutBtnPressed").gameObject)));
+            Assert.Equal(2, (int)go["level"]);
+            Assert.Equal("[[0,0]]", go["path"].ToJsonString());
             // The city is laid again (the knight's mode disposed of it): its buildings are back.
             Assert.True(game.RunUntil(() => GameFixture.InCity() && game.Find(City + "stronghold") != null, 1200));
             Assert.False(DragonKnightSystem.Instance.IsReady);
