@@ -152,8 +152,8 @@ public class CitadelSystem : MonoBehaviour
     #region life
 
     /// <summary>
-    /// Loads the city's background and map and stands up the buildings (in the shown system: one hidden
-    /// as another mode came is shown again); once done, callback.
+    /// Shows the system again (leaving the city hid it), loads the city's background and map and stands up
+    /// the buildings in it; once done, callback.
     /// </summary>
     public IEnumerator PreloadCity(Action callback)
     {
