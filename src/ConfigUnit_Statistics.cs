@@ -186,8 +186,9 @@ public class ConfigUnit_Statistics
         List<Unit_StatisticsInfo> result = new List<Unit_StatisticsInfo>();
         foreach (Unit_StatisticsInfo info in datas.Values)
         {
-            if ((info.Requirement_ID_1 == buildingType && (int)info.Requirement_Value_1 == level) ||
-                (info.Requirement_ID_2 == buildingType && (int)info.Requirement_Value_2 == level))
+            // Requirement 1 names the building's config row (BarracksManager.IsUnitUnlocked reads its type).
+            BuildingInfo building = string.IsNullOrEmpty(info.Requirement_ID_1) ? null : ConfigManager.inst.DB_Building.GetData(int.Parse(info.Requirement_ID_1));
+            if (building != null && building.Type == buildingType && (int)info.Requirement_Value_1 == level)
             {
                 result.Add(info);
             }
