@@ -89,10 +89,10 @@ public class NetServerTime
 
     public void StartSyncTime()
     {
-        if (_syncing)
-            return;
         _syncing = true;
         _lastPing = ServerTimestamp;
+        // A restart's Oscillator.Dispose drops every listener, so the sign-in after it subscribes again (once).
+        Oscillator.Instance.secondEvent -= OnSecond;
         Oscillator.Instance.secondEvent += OnSecond;
     }
 

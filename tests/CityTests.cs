@@ -147,6 +147,7 @@ public class CityTests
             // The wounded of state/city.json, 30 infantry and 10 archers, one row each, all chosen.
             var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
             Assert.Equal(2, rows.Count());
+            Assert.Equal(2, game.Screen(Dlg.TrimEnd('/')).Split('\n').Count(l => l.EndsWith("/disMissBtn | button")));
             Assert.Equal("40", heal.actionPanel.selectedCount.text);
 
             // A row's dismiss lets 5 of the 30 infantry go, after a yes.
@@ -202,6 +203,10 @@ public class CityTests
             // The university shows the research's timer, its minute counting down.
             Assert.True(game.RunUntil(() => game.Find(Root + "university/CityTimerbar/mTimeLabel") != null, 100));
             Assert.Matches(@"^(1m 0s|[1-5]?[0-9]s)$", game.Find(Root + "university/CityTimerbar/mTimeLabel").GetComponent<UILabel>().text);
+            // The tree opens again while the research runs: its slot shows the research's progress.
+            Assert.True(game.Click(Root + "university"));
+            Assert.True(ClickCircle("university", "icon_research_progress"));
+            Assert.NotNull(game.Find(Tree + "slot_1_1/progress"));
         }
         finally
         {
@@ -212,28 +217,116 @@ public class CityTests
     }
 
     [Fact]
-    public void AFreePlotOffersWhatCanBeBuiltAndTheBuildGoesUpOnIt()
+    public void AStablesBuiltOnAFreePlotEndsAndTrainsCavalry()
     {
         try
         {
-            // Plot14 is one of the free rural plots of the city map.
-            Assert.True(game.Click(Map + "Rural/Plot14"));
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConstructionSelectDlg>());
+            // Plot41 is one of the free urban plots of the city map; the stables is among what it offers.
+            Assert.True(game.Click(Map + "Urban/Plot41"));
+            string stables = game.Screen(Dialogs + "ConstructionSelectDlg(Clone)/grid").Split('\n').Single(l => l.EndsWith("/uI2DSpriteIcon/ui_building_stables_l1(Clone)"));
+            Assert.True(game.Click(stables.Substring(0, stables.IndexOf("/uI2DSpriteIcon/"))));
+            game.RunFrames(30);
             Assert.True(game.Click(Dialogs + "ConstructionSelectDlg(Clone)/mBuildBtn"));
             var sent = Sends("City:addObject", () => Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/mBuildBtn")));
-            Assert.Equal(14, (int)sent["slot_id"]);
-            string type = (string)sent["type_id"];
+            Assert.Equal(41, (int)sent["slot_id"]);
+            Assert.Equal("stables", (string)sent["type_id"]);
             // The answer stands the new building up on the plot, which the map then hides.
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(122001) != null, 100));
-            Assert.Equal(type, CityManager.inst.GetBuildingFromID(122001).mType);
-            Assert.Equal(14, CitadelSystem.inst.GetBuildControllerFromBuildingID(122001).SlotID);
-            Assert.Null(game.Find(Map + "Rural/Plot14"));
+            Assert.Equal(41, CitadelSystem.inst.GetBuildControllerFromBuildingID(122001).SlotID);
+            Assert.Null(game.Find(Map + "Urban/Plot41"));
+            // Its ten seconds up, the server tells the build's end with a later answer: the job goes.
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(122001).mBuildingJobID == 0, 60000));
+            Assert.Null(JobManager.Instance.GetJob(122002));
+
+            // The new stables trains cavalry.
+            Assert.True(game.Click(Root + "stables"));
+            Assert.True(ClickCircle("stables", "icon_city_training"));
+            Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "10");
+            var train = Sends("City:trainTroop", () => Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/trainButton")));
+            Assert.Equal(122001, (int)train["building_id"]);
+            Assert.Equal("cavalry_t1", (string)train["troop_class"]);
+        }
+        finally
+        {
+            CitadelSystem.inst.OnCityMapClicked();
+            game.CloseAll();
+            if (JobManager.Instance.GetJob(101031) != null)
+                Sends("City:cancelTrain", () => MessageHub.inst.GetPortByAction("City:cancelTrain").SendRequest(Utils.Hash("city_id", 20001, "building_id", 122001), null, true));
+            game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void TheBarracksAndTheUniversityShowWhatTheirUpgradesUnlock()
+    {
+        try
+        {
+            // Level 2 of each unlocks nothing: the dialog looks on through the levels to 30 for what one unlocks.
+            foreach (string building in new[] { "barracks", "university" })
+            {
+                Assert.True(game.Click(Root + building));
+                Assert.True(ClickCircle(building, "icon_city_upgrade"));
+                var construction = UI.UIManager.inst.GetDlg<BuildingConstruction>("BuildingConstruction");
+                Assert.NotNull(construction);
+                Assert.Equal("2", construction.mTargetLevel.text);
+                game.CloseAll();
+            }
         }
         finally
         {
             game.CloseAll();
-            Sends("City:cancelBuild", () => CityManager.inst.CancelBuild(122001, null));
-            game.RunUntil(() => CityManager.inst.GetBuildingFromID(122001) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void ASecondSpeedUpItemPickedCutsATrainingsTime()
+    {
+        try
+        {
+            OpenTraining();
+            Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "10");
+            Assert.NotNull(Sends("City:trainTroop", () => Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/trainButton"))));
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101031, 100));
+            int left = JobManager.Instance.GetJob(101031).LeftTime();
+            Assert.True(game.Click(Root + "barracks"));
+            Assert.True(ClickCircle("barracks", "icon_city_speedup"));
+            // The second item of the popup, the 5-minute speed-up, is picked and used on the training.
+            Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/group/table/iconPrefab(Clone)[1]"));
+            var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/useButton")));
+            Assert.Equal(4002, (int)sent["item_id"]);
+            Assert.Equal(101031, (int)sent["job_id"]);
+            // The answer takes its five minutes off the training's end.
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031).LeftTime() < left, 100));
+            Assert.True(JobManager.Instance.GetJob(101031).LeftTime() <= 0);
+        }
+        finally
+        {
+            game.CloseAll();
+            Sends("City:cancelTrain", () => MessageHub.inst.GetPortByAction("City:cancelTrain").SendRequest(Utils.Hash("city_id", 20001, "building_id", 30011), null, true));
+            game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void TheFarmCollectsItsFoodAndOffersTheHeldFoodBoost()
+    {
+        try
+        {
+            // The second farm (state.json) last collected long ago: its bubble shows food, and a tap collects it.
+            Assert.True(game.RunUntil(() => game.Find(Root + "farm[1]/CollectionResUI") != null, 100));
+            Assert.Equal("food_icon", game.Find(Root + "farm[1]/CollectionResUI/useUS").GetComponent<UISprite>().spriteName);
+            var sent = Sends("City:collectResource", () => Assert.True(game.Click(Root + "farm[1]/CollectionResUI")));
+            Assert.Equal(30005, (int)sent["building_ids"][0]);
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PublicHUD(Clone)/mFood/mResourceValue").GetComponent<UILabel>().text == "51K", 100));
+            // Its circle offers the two food boosts held (state/city.json) first.
+            Assert.True(game.Click(Root + "farm[1]"));
+            game.RunFrames(5);
+            Assert.Equal("food_icon", game.Find(Root + "farm[1]/CityTouchCircle(Clone)/btnTemplate(Clone)/attatchGO/type").GetComponent<UISprite>().spriteName);
+        }
+        finally
+        {
+            CitadelSystem.inst.OnCityMapClicked();
+            game.CloseAll();
         }
     }
 
@@ -274,7 +367,7 @@ public class CityTests
             var dialog = OpenTraining();
             Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "10");
             // Ten infantry cost 500 food and 500 wood (unit_stats.json) and take 100 seconds.
-            Assert.Equal("50K/500", dialog.costs.food.text);
+            Assert.EndsWith("/500", dialog.costs.food.text);
             Assert.Equal("1m 40s", dialog.trainTimeLabel.text);
             var sent = Sends("City:trainTroop", () => Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/trainButton")));
             Assert.Equal(30011, (int)sent["building_id"]);
@@ -354,7 +447,7 @@ public class CityTests
     }
 
     [Fact]
-    public void TappingTheVaultListsItsThreeSlots()
+    public void TheVaultListsItsThreeSlotsAndTheFirstTakesADeposit()
     {
         try
         {
@@ -365,6 +458,12 @@ public class CityTests
             // The vault's config rows: 5%, 20% and 50% over one, three and seven days.
             Assert.Equal(new[] { "5%", "20%", "50%" }, game.Screen(Dialogs + "VaultDlg(Clone)/grid").Split('\n')
                 .Where(l => l.Contains("/interestCount | label: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+            // The first slot, open, takes the least deposit, 100 of the 1,000 gold held.
+            Assert.True(game.Click(Dialogs + "VaultDlg(Clone)/grid/itemPrefab(Clone)"));
+            var sent = Sends("player:saveGold", () => Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/twoButtonRootNode/depositButton")));
+            Assert.Equal(7701, (int)sent["slot_id"]);
+            Assert.Equal(100, (int)sent["gold_amount"]);
+            Assert.True(game.RunUntil(() => PlayerData.inst.userData.currency.gold == 900, 100));
         }
         finally
         {

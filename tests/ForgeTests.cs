@@ -49,14 +49,18 @@ public class ForgeTests
             Assert.Equal("LV 1[aaaaaa]/3", info.levelLabel.text);
             BackToCity(game);
 
-            // The hero's weapon slot holds nothing yet: the forge (built) is offered in place of the armory.
-            var slot = game.Link<PlayerEquipmentDialog>("PlayerProfile/PlayerEquipmentDlg",
-                "PlayerEquipmentDialog+Parameter", "{\"equipmentType\":\"WEAPON\",\"bagType\":\"Hero\"}");
-            var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
-            Assert.True(forge.gameObject.activeSelf);
+            // The profile's armour slot holds nothing yet: the forge (built) is offered in place of the armory,
+            // and lists the scroll held, the sword it forges picked.
+            game.Link<PlayerProfileDlg>("PlayerProfile/PlayerProfileDlg");
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipmentSlots/armor"));
+            var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<PlayerEquipmentDialog>());
             Assert.True(forge.isEnabled);
             PrefabParts.Click(game, forge.gameObject, null);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
+            var scrolls = UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>().scrollContent.content;
+            Assert.Equal(107301, scrolls.current.scrollInfo.internalId);
+            Assert.Equal("1", scrolls.current.amount.text);
+            Assert.Equal("00:01:00", scrolls.info.bottom.timeCost.text);
             BackToCity(game);
 
             // The armory's gems: the gem held shows its experience, and its refining lists the other gem to feed it.
@@ -72,8 +76,14 @@ public class ForgeTests
             Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
             BackToCity(game);
 
-            // The furnace melts a chip held into a rune.
-            var melt = game.Link<FurnaceItemsDlg>("Equipment/FurnaceItemsDlg");
+            // The furnace, the magic store's smelter, melts a chip held into a rune.
+            Assert.True(game.Click("/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/black_market"));
+            game.RunFrames(5);
+            Assert.True(game.Click("/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/black_market/CityTouchCircle(Clone)/btnTemplate(Clone)[1]"));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MagicStoreDialog(Clone)/OpenMagicSelter") != null, 60));
+            Assert.True(game.Click("/UIManager/ui2DCamera/MagicStoreDialog(Clone)/OpenMagicSelter"));
+            var melt = UnityEngine.Object.FindObjectOfType<FurnaceItemsDlg>();
+            Assert.Equal("MagicSelterDlg(Clone)", melt.name);
             FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
             Assert.Equal("10", chips.count.text);
             PrefabParts.Click(game, chips.gameObject, null);
