@@ -296,8 +296,8 @@ public class CityTests
             Assert.Equal(4002, (int)sent["item_id"]);
             Assert.Equal(101031, (int)sent["job_id"]);
             // The answer takes its five minutes off the training's end.
-            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031).LeftTime() < left, 100));
-            Assert.True(JobManager.Instance.GetJob(101031).LeftTime() <= 0);
+            Assert.Equal(1, (int)sent["amount"]);
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031).LeftTime() <= left - 200, 100));
         }
         finally
         {
