@@ -456,6 +456,7 @@ public class InitUserDataState : LoadBaseState
             if (payload.ContainsKey("annv_data") && payload["annv_data"]!= null)
             {
                 AnniversaryManager.Instance.SetUp(payload["annv_data"]);
+                AnniversaryIapPayload.Instance.IsOpen = true;
             }
 
             if (payload.ContainsKey("is_certifying_required") && payload["is_certifying_required"]!= null)

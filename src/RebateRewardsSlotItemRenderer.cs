@@ -127,7 +127,8 @@ public class RebateRewardsSlotItemRenderer : MonoBehaviour
 
                      ShowCollectEffect();
 
-                     UpdateUI();
+                     // The decode made the tiers anew: the row shows its own tier's new state.
+                     SetData(RebateByRechargePayload.Instance.RebateRewardsList.Find(x => x.Step == this.rebateRewards.Step));
                 }
             }, true
             );
