@@ -45,7 +45,7 @@ public class EventTests
             ActivityMainDlg hub = OpenEventsHub();
             Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is TimeLimtActivityUIData);
 
-            icon.SendMessage("OnClickHandler");
+            Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
             game.RunFrames(3);
             ActivityDetailDlg dlg = Object.FindObjectOfType<ActivityDetailDlg>();
             Assert.NotNull(dlg);
@@ -58,8 +58,11 @@ public class EventTests
             Assert.Equal(new[] { "100 X1", "300 X2", "600 X3" }, new[] { dlg.stepReward.stepReward1, dlg.stepReward.stepReward2, dlg.stepReward.stepReward3 }
                 .Select(r => ((IconData)r.data).contents[1] + " " + ((IconData)r.data).contents[2]).ToArray());
 
-            // The stage ranking: asked of the server, its rows listed under their stage.
-            Assert.NotNull(game.RunUntilReceived("activity:getStepRank", dlg.OnViewRankHistoryBtClick));
+            // The stage ranking's tab shows its view; its history is asked of the server, its rows listed under their stage.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("Tab_1").gameObject)));
+            Assert.True(dlg.tab2.activeSelf);
+            Assert.False(dlg.tab1.activeSelf);
+            Assert.NotNull(game.RunUntilReceived("activity:getStepRank", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("tab2/OnViewRankHistoryBtClick").gameObject)))));
             game.RunFrames(5);
             TimeLimitActivityRankPopup popup = Object.FindObjectOfType<TimeLimitActivityRankPopup>();
             Assert.NotNull(popup);
@@ -120,6 +123,12 @@ public class EventTests
             // The server drew slot 4 (ore): after its turns the wheel rests there, 3 slots of 45 degrees on.
             Assert.True(game.RunUntil(() => dlg.spinButton.enabled, 400));
             Assert.Equal(135f, dlg.turntable.transform.localEulerAngles.z, 1);
+            // The reply counted today's spin: the next one costs its price, which the player (no talus held)
+            // is offered to get; none goes out.
+            int spins = game.Received("casino:play").Length;
+            PrefabParts.Click(game, dlg.spinButton.gameObject, null);
+            Assert.NotNull(Object.FindObjectOfType<CasinoGetMorePopup>());
+            Assert.Equal(spins, game.Received("casino:play").Length);
         }
         finally
         {
@@ -132,6 +141,8 @@ public class EventTests
     {
         try
         {
+            // The login's state opens the anniversary: its HUD entry shows.
+            Assert.NotNull(game.Find("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryIapHUD/rootNode"));
             // In the anniversary's time (its game configs) the package and tournament sections are listed; the
             // package one, chosen at the start, opens its view on the server's answer: 2,500 gold topped up,
             // 4 props taken, more to take.
@@ -143,9 +154,9 @@ public class EventTests
             Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
 
             // The tournament tab hides the package view; the package tab asks again and shows it.
-            sections[1].SendMessage("OnCatalogClicked");
+            Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
             Assert.Null(game.Find(freeProps));
-            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => sections[0].SendMessage("OnCatalogClicked")));
+            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => Assert.True(game.Click(EngineLoop.PathOf(sections[0].gameObject)))));
             Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
             Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
         }
@@ -168,16 +179,25 @@ public class EventTests
             Assert.Equal("1,000", lot.curPriceText.text);
             Assert.Equal("x5", lot.curItemCount.text);
 
-            // The bid button offers what the input holds, the lead plus the least raise (1,050); the player confirms.
+            // The input holds the lead plus the least raise (1,050); the player types on. Digits past what the
+            // code reads as a number give the player's gold (1,000), below the least bid: refused, nothing asked.
             Assert.Equal("1050", lot.curBiddingInput.value);
+            string input = EngineLoop.PathOf(lot.curBiddingInput.gameObject);
+            Assert.Null(EngineLoop.Execute("type " + input + " 0000000", System.IO.TextWriter.Null));
+            Assert.Equal("1000", lot.curBiddingInput.value);
+            Assert.True(game.Click(EngineLoop.PathOf(lot.curBiddingButton.gameObject)));
+            game.RunFrames(2);
+            Assert.Null(Object.FindObjectOfType<ChooseConfirmationBox>());
+            // A 5 more makes 10,005, above the lead: the player confirms it.
+            Assert.Null(EngineLoop.Execute("type " + input + " 5", System.IO.TextWriter.Null));
             Assert.True(game.Click(EngineLoop.PathOf(lot.curBiddingButton.gameObject)));
             game.RunFrames(2);
             ChooseConfirmationBox confirm = Object.FindObjectOfType<ChooseConfirmationBox>();
             var bid = game.RunUntilReceived("auction:bid", () => Assert.True(game.Click(EngineLoop.PathOf(confirm.yesButton.gameObject))));
             Assert.Equal("107401", bid["auction_id"].ToString());
-            Assert.Equal("1050", bid["price"].ToString());
-            // The reply makes the player the leader at 1,050.
-            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,050"), 300));
+            Assert.Equal("10005", bid["price"].ToString());
+            // The reply makes the player the leader at 10,005.
+            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("10,005"), 300));
             Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
         }
         finally
@@ -285,6 +305,11 @@ public class EventTests
             Assert.True(popup.m_Slots[0].m_Today.activeSelf);
             Assert.True(popup.m_Collect.isEnabled);
             Assert.NotNull(PrefabParts.Click(game, popup.m_Collect.gameObject, "Player:signIn"));
+            // The reply signs today in: the collect goes out, no second sign-in today.
+            Assert.False(popup.m_Collect.isEnabled);
+            Assert.False(popup.m_Slots[0].m_Today.activeSelf);
+            PrefabParts.Click(game, popup.transform.Find("OnCloseButtonPressed").gameObject, null);
+            Assert.Null(Object.FindObjectOfType<SignPopup>());
         }
         finally
         {
@@ -306,6 +331,15 @@ public class EventTests
             Assert.Equal(2, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Length);
             Assert.Equal(2, dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Length);
             Assert.Equal(4, DB.DBManager.inst.DB_SevenDays.GetSaleItemDataRemain(1, 4005, 5));
+
+            // Day 5's tab (the bar's ninth button, its unchosen look) and the quests' tab: its quest is done, and claimed.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.daysBar.buttons[8])));
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.contentBar.buttons[2])));
+            Assert.Equal(4, dlg.daysBar.SelectedIndex);
+            SevenDaysQuestRenderer quest = dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Single();
+            Assert.Equal("23651", PrefabParts.Click(game, quest.claimBt.gameObject, "sevenDays:collectReward")["quest_id"].ToString());
+            // The reply marks it claimed: its claim goes.
+            Assert.False(quest.claimBt.gameObject.activeSelf);
         }
         finally
         {
@@ -330,7 +364,8 @@ public class EventTests
 
             // A confirm before the nine picks sends nothing: the pick hint flashes.
             int saves = game.Received("casino:saveLottery").Length;
-            PrefabParts.Send(game, dlg.gameObject, "OnPickConfirmBtnPressed", null);
+            GameObject confirm = dlg.transform.Find("OnPickConfirmBtnPressed").gameObject;
+            PrefabParts.Click(game, confirm, null);
             Assert.Equal(saves, game.Received("casino:saveLottery").Length);
 
             // Five of the first tier, then (the tier full, its tab moves on) four of the second.
@@ -339,13 +374,12 @@ public class EventTests
             {
                 LotteryDiyItemRenderer prize = null;
                 Assert.True(game.RunUntil(() => (prize = dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().FirstOrDefault(r => r.RewardData.id == id)) != null, 60));
-                prize.OnItemSingleClicked();
+                Assert.True(game.Click(EngineLoop.PathOf(prize.gameObject)));
                 game.RunFrames(40);
             }
             Assert.True(dlg.tabCategories[1].value);
-            dlg.OnPickConfirmBtnPressed();
-            game.RunFrames(2);
-            var saved = game.RunUntilReceived("casino:saveLottery", () => Object.FindObjectOfType<ChooseConfirmationBox>().OnYesHandler());
+            PrefabParts.Click(game, confirm, null);
+            var saved = game.RunUntilReceived("casino:saveLottery", () => Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<ChooseConfirmationBox>().yesButton.gameObject))));
             Assert.Equal(picks, saved["selected"].AsArray().Select(n => (int)n).ToArray());
             // The reply's nine cards, face down, on the play.
             LotteryDiyPlayDlg play = null;
@@ -354,11 +388,11 @@ public class EventTests
             LotteryDiyItemRendererEx[] cards = play.table.GetComponentsInChildren<LotteryDiyItemRendererEx>();
             Assert.Equal(9, cards.Length);
             // One draw for one of the lottery's props held (a VIP point item): the first card turns up the food.
-            Assert.Equal("1", PrefabParts.Send(game, cards[0].gameObject, "OnItemFrameClicked", "casino:open")["index"].ToString());
+            Assert.Equal("1", PrefabParts.Click(game, cards[0].itemFrame.gameObject, "casino:open")["index"].ToString());
             game.RunFrames(5);
             Assert.True(LotteryDiyPayload.Instance.LotteryData.LotteryPrevItemDict[1].isOpen);
             // The second gives one prop back: its bonus show ends on the prop and its count.
-            Assert.Equal("2", PrefabParts.Send(game, cards[1].gameObject, "OnItemFrameClicked", "casino:open")["index"].ToString());
+            Assert.Equal("2", PrefabParts.Click(game, cards[1].itemFrame.gameObject, "casino:open")["index"].ToString());
             Assert.True(game.RunUntil(() => play.rewardPropsCountText.text == "1" && play.rewardPropsTexture.gameObject.activeInHierarchy, 300));
         }
         finally
@@ -374,7 +408,7 @@ public class EventTests
         {
             ActivityMainDlg hub = OpenEventsHub();
             Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is FestivalActivityUIData);
-            icon.SendMessage("OnClickHandler");
+            Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
             game.RunFrames(3);
             // Its two rewards (1K food and wood) in two of its four slots.
             ActivityFestivalDlg dlg = Object.FindObjectOfType<ActivityFestivalDlg>();
@@ -393,7 +427,7 @@ public class EventTests
         {
             ActivityMainDlg hub = OpenEventsHub();
             Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is KnightActivityUIData);
-            icon.SendMessage("OnClickHandler");
+            Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
             game.RunFrames(3);
             // The invasion may be started (none opened yet): the start panel shows, as to a player below an
             // alliance's fourth title, who cannot start it.
@@ -416,8 +450,8 @@ public class EventTests
         var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
         game.RunFrames(2);
         ItemRenderer item = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == itemId);
-        PrefabParts.Send(game, item.gameObject, "OnItemClickHandler", null);
-        PrefabParts.Send(game, item.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+        PrefabParts.Click(game, item.gameObject, null);
+        PrefabParts.Click(game, item.GetComponentInParent<ItemGroupRenderer>().useBt.gameObject, null);
     }
 
     [Fact]
@@ -485,9 +519,15 @@ public class EventTests
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
             game.RunFrames(2);
             Assert.Equal(6, dlg.GetComponentsInChildren<DiceRewardSlot>().Count(r => r.transform.parent.name.StartsWith("_iconRewardNodes")));
-            // One throw for one of the two dice props held.
-            Assert.Equal("1", PrefabParts.Click(game, dlg.transform.Find("_buttonPlayOne").gameObject, "casino:crap")["number"].ToString());
-            game.RunFrames(60);
+            // One throw for the one dice prop held; the reply spends it, and the next throw asks for more instead.
+            GameObject one = dlg.transform.Find("_buttonPlayOne").gameObject;
+            Assert.Equal("1", PrefabParts.Click(game, one, "casino:crap")["number"].ToString());
+            game.RunFrames(200);
+            Assert.Equal(0, DicePayload.Instance.TempDiceData.PropsCount);
+            int throws = game.Received("casino:crap").Length;
+            PrefabParts.Click(game, one, null);
+            Assert.NotNull(Object.FindObjectOfType<CommonConfirmPopup>());
+            Assert.Equal(throws, game.Received("casino:crap").Length);
         }
         finally
         {
@@ -508,7 +548,7 @@ public class EventTests
             MarksmanRewardItemRenderer[] targets = dlg.itemParents.SelectMany(p => p.GetComponentsInChildren<MarksmanRewardItemRenderer>()).ToArray();
             Assert.Equal(3, targets.Length);
             // The first shot costs one of the five coins (1K wood) held; the reply opens the first target.
-            Assert.Equal("1", PrefabParts.Send(game, targets[0].gameObject, "OnMarkFrameClicked", "casino:luckyOpen")["index"].ToString());
+            Assert.Equal("1", PrefabParts.Click(game, targets[0].transform.Find("rewardFrameRootNode").gameObject, "casino:luckyOpen")["index"].ToString());
             game.RunFrames(90);
             Assert.Equal(1, MarksmanPayload.Instance.TempMarksmanData.RewardDataList[0].RewardOpenedStep);
             Assert.Equal(4, MarksmanPayload.Instance.TempMarksmanData.PropsCount);

@@ -23,7 +23,12 @@ public sealed class GameFixture : IDisposable
         if (missing != null) throw new InvalidOperationException("The game cannot start yet: not built: " + missing);
         if (!RunUntil(InCity)) throw new InvalidOperationException("The start did not reach the city:\n" + Screen());
         OpeningSteps = PassTheOpening();
+        // While the anniversary runs, its packages open over the city at the start; the player closes them.
+        if (RunUntil(() => Find(AnniversaryPackagesClose) != null, 300)) Click(AnniversaryPackagesClose);
+        RunFrames(2);
     }
+
+    const string AnniversaryPackagesClose = "/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/BT_Close";
 
     const string TutorialTalk = "/UIManager/ui2DOverlayCamera/TutorialB(Clone)/npcGroup";
 

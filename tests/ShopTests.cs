@@ -47,7 +47,7 @@ public class ShopTests
             Assert.Equal(ConfigManager.inst.DB_VIP_Level.levelDatas.Count + 1, vip.vipLevelTable.GetComponentsInChildren<VIPLevelUIEntry>().Length);
 
             // Its "VIP points now" leads where the HUD's gold does: the in-app store.
-            vip.OnClickVIPPointsNow();
+            Assert.True(game.Click(EngineLoop.PathOf(vip.transform.Find("OnClickVIPPointsNow").gameObject)));
             game.RunFrames(2);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
             BackToCity(game);
@@ -60,7 +60,7 @@ public class ShopTests
             Assert.False(row.buyBtn.gameObject.activeInHierarchy);
             Assert.True(game.Click(EngineLoop.PathOf(row.useBtn.gameObject)));
             var popup = UnityEngine.Object.FindObjectOfType<ItemUseOrBuyPopup>();
-            var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
+            var used = PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem");
             Assert.Equal(102001, (int)used["item_id"]);
             game.RunFrames(2);
             // The server's answer closes the popup (its toast shown).
@@ -74,7 +74,7 @@ public class ShopTests
             Assert.Equal("200", row.itemPrice.text);
             Assert.True(game.Click(EngineLoop.PathOf(row.buyBtn.gameObject)));
             popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
-            var bought = PrefabParts.Send(game, popup.gameObject, "OnBuyAndUseItem", "Item:buyAndUseConsumableGoods");
+            var bought = PrefabParts.Click(game, popup.buyAndUseBt.gameObject, "Item:buyAndUseConsumableGoods");
             Assert.Equal(102102, (int)bought["goods_id"]);
         }
         finally
@@ -91,18 +91,18 @@ public class ShopTests
             var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
-            PrefabParts.Send(game, food.gameObject, "OnItemClickHandler", null);
+            PrefabParts.Click(game, food.gameObject, null);
             var group = food.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.detailContent.activeSelf);
             Assert.True(group.useBt.gameObject.activeSelf);
-            // Five 1K food held: the count to use is asked first; the player holds + till it shows two.
-            PrefabParts.Send(game, group.gameObject, "OnUseItem", null);
+            // Five 1K food held: the count to use is asked first; a tap on + moves it one up, to two.
+            PrefabParts.Click(game, group.useBt.gameObject, null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal("/5", popup.maxCountLabel.text);
-            PrefabParts.Send(game, popup.gameObject, "OnAddItemDownHandler", null);
-            Assert.True(game.RunUntil(() => popup.inputCountLabel.value == "2", 300));
-            PrefabParts.Send(game, popup.gameObject, "OnAddItemUpHandler", null);
-            var used = PrefabParts.Send(game, popup.gameObject, "OnUseItem", "Item:useConsumableItem");
+            Assert.Equal("1", popup.inputCountLabel.value);
+            PrefabParts.Click(game, popup.rightButton.gameObject, null);
+            Assert.Equal("2", popup.inputCountLabel.value);
+            var used = PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem");
             Assert.Equal(4004, (int)used["item_id"]);
             Assert.Equal(2, (int)used["amount"]);
             game.RunFrames(2);
@@ -111,14 +111,14 @@ public class ShopTests
 
             // Ten chips make two of what five compose.
             ItemRenderer chip = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102005);
-            PrefabParts.Send(game, chip.gameObject, "OnItemClickHandler", null);
+            PrefabParts.Click(game, chip.gameObject, null);
             group = chip.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.composeBt.gameObject.activeSelf);
-            PrefabParts.Send(game, group.gameObject, "OnComposeItem", null);
+            PrefabParts.Click(game, group.composeBt.gameObject, null);
             var compose = UnityEngine.Object.FindObjectsOfType<ItemComposePopup>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal("2", compose.tarNum.text);
-            PrefabParts.Send(game, compose.spb.gameObject, "OnAdd", null);
-            var composed = PrefabParts.Send(game, compose.gameObject, "OnComposeBtnPressed", "Item:compose");
+            PrefabParts.Click(game, compose.spb.addButton.gameObject, null);
+            var composed = PrefabParts.Click(game, compose.useBtn.gameObject, "Item:compose");
             Assert.Equal(102301, (int)composed["compose_id"]);
             Assert.Equal(1, (int)composed["amount"]);
         }
@@ -181,7 +181,7 @@ public class ShopTests
             Assert.True(game.RunUntil(() => (slot = magic.GetComponentsInChildren<MagicStoreItemSlot>().FirstOrDefault(s => s.name == "item_slot_100")) != null, 120));
             Assert.Equal(3, slot.costValue);
             Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 2");
-            Assert.Equal(1, (int)PrefabParts.Send(game, slot.gameObject, "OnBuyClick", "magicStore:buyGoods")["slot_id"]);
+            Assert.Equal(1, (int)PrefabParts.Click(game, slot.transform.Find("BT_Buy").gameObject, "magicStore:buyGoods")["slot_id"]);
             // The reply: two runes left, the two 10K food held.
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Item.GetQuantity(102008) == 2, 60));
             Assert.Equal(2, DB.DBManager.inst.DB_Item.GetQuantity(102004));
@@ -194,14 +194,16 @@ public class ShopTests
             var box = UnityEngine.Object.FindObjectsOfType<StoreBuyAndUseDialog>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal("100", box.m_Price.text);
             Assert.Equal("500", box.m_totalPrice.text);
-            var five = PrefabParts.Send(game, box.gameObject, "OnBuy5", "Item:buyConsumableGoods");
+            var five = PrefabParts.Click(game, box.transform.Find("OnBuy5").gameObject, "Item:buyConsumableGoods");
             Assert.Equal(13001, (int)five["goods_id"]);
             Assert.Equal(5, (int)five["amount"]);
             // The five held, the box offers their use.
             Assert.True(game.RunUntil(() => box.m_UseButton.isEnabled, 60));
             Assert.EndsWith("]5[-]", box.m_OwnCount.text);
-            Assert.Equal(13001, (int)PrefabParts.Send(game, box.gameObject, "OnUse", "Item:useConsumableItem")["item_id"]);
+            Assert.Equal(13001, (int)PrefabParts.Click(game, box.m_UseButton.gameObject, "Item:useConsumableItem")["item_id"]);
             Assert.True(game.RunUntil(() => box.m_OwnCount.text.EndsWith("]4[-]"), 60));
+            PrefabParts.Click(game, box.transform.Find("OnCloseBtnPress").gameObject, null);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<StoreBuyAndUseDialog>());
         }
         finally
         {
@@ -296,7 +298,12 @@ public class ShopTests
             Press("/entries/RebateHUD", "OnRebateBtnPressed");
             var tiers = UnityEngine.Object.FindObjectOfType<RebateByRechargeDlg>().table.GetComponentsInChildren<RebateRewardsSlotItemRenderer>();
             Assert.Equal(2, tiers.Length);
-            Assert.Equal("2", Assert.Single(tiers, t => t.collectBtn.gameObject.activeSelf).rewardsInfo[0].itemCount.text);
+            RebateRewardsSlotItemRenderer reached = Assert.Single(tiers, t => t.collectBtn.gameObject.activeSelf);
+            Assert.Equal("2", reached.rewardsInfo[0].itemCount.text);
+            // Its collect: the reply counts the tier collected, and the row says so.
+            Assert.Equal("1", PrefabParts.Click(game, reached.collectBtn.gameObject, "PaymentReturn:gainPaymentReturnRewards")["step"].ToString());
+            Assert.False(reached.collectBtn.gameObject.activeSelf);
+            Assert.True(reached.collectedBtn.gameObject.activeSelf);
             BackToCity(game);
 
             // The daily recharge, shown on the HUD while its offers are not all bought: its popup asks for them.
@@ -306,6 +313,7 @@ public class ShopTests
             // Its three packages, by type: their discounts and their rewards, three a row.
             Assert.True(game.RunUntil(() => daily.discountArrary[2].text == "30%", 120));
             Assert.Equal(new[] { "50%", "40%", "30%" }, daily.discountArrary.Select(l => l.text).ToArray());
+            Assert.Equal(new[] { "$0.99", "$1.99", "$4.99" }, new[] { daily.prices[1].text, daily.prices[3].text, daily.prices[5].text });
             Assert.Equal(new[] { 1, 1, 2 }, daily.tableArray.Select(t => t.GetComponentsInChildren<IAPDailyRewardItemGroupRender>().Length).ToArray());
             // A package's buy asks the day's purchases again (no payment here: nothing is given); its close closes it.
             PrefabParts.Click(game, daily.buyButtons[0].gameObject, "DailyPackage:getStatusOfToday");
