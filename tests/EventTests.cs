@@ -141,23 +141,28 @@ public class EventTests
     {
         try
         {
-            // The login's state opens the anniversary: its HUD entry shows.
-            Assert.NotNull(game.Find("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryIapHUD/rootNode"));
-            // In the anniversary's time (its game configs) the package and tournament sections are listed; the
-            // package one, chosen at the start, opens its view on the server's answer: 2,500 gold topped up,
-            // 4 props taken, more to take.
+            // The login's state opens the anniversary: its HUD entry shows, and opens its packages.
+            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryIapHUD/rootNode"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AnniversaryIapMainDlg>() != null, 60));
+            Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/BT_Close"));
+            game.RunFrames(2);
+            // Its tournament entry opens the anniversary on the tournament: in the anniversary's time (its game
+            // configs) the package and tournament sections are listed, the package view hidden.
             const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
             AnniversaryMainDlg dlg = null;
-            Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => dlg = game.Link<AnniversaryMainDlg>("Anniversary/AnniversaryMainDlg")));
-            Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<AnniversaryMainDlg>()) != null, 60));
+            game.RunFrames(2);
             AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
             Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
-
-            // The tournament tab hides the package view; the package tab asks again and shows it.
-            Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
             Assert.Null(game.Find(freeProps));
+
+            // The package tab asks for the packages and shows them on the server's answer: 2,500 gold topped up,
+            // 4 props taken, more to take; the tournament tab hides them again.
             Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => Assert.True(game.Click(EngineLoop.PathOf(sections[0].gameObject)))));
             Assert.True(game.RunUntil(() => game.Find(freeProps) != null, 300));
+            Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
+            Assert.Null(game.Find(freeProps));
             Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
         }
         finally
@@ -323,7 +328,7 @@ public class EventTests
         try
         {
             // The HUD's seven days entry.
-            Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/SevenDaysHUD OnClickHandler", System.IO.TextWriter.Null));
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/SevenDaysHUD/rootNode"));
             game.RunFrames(2);
             SevenDaysDlg dlg = Object.FindObjectOfType<SevenDaysDlg>();
             Assert.Equal(0, dlg.daysBar.SelectedIndex);
@@ -354,7 +359,7 @@ public class EventTests
         {
             // The HUD's lottery entry asks for the lottery (casino:getDiyInfo); none drawn yet, the picking opens.
             Assert.NotNull(game.RunUntilReceived("casino:getDiyInfo", () =>
-                Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/LotteryDiyHUD OnEntranceClicked", System.IO.TextWriter.Null))));
+                Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/LotteryDiyHUD/rootNode"))));
             LotteryDiyPickDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<LotteryDiyPickDlg>()) != null, 300));
             game.RunFrames(2);
@@ -514,7 +519,7 @@ public class EventTests
         {
             // The HUD's dice entry asks for the dice (casino:getCrapsInfo), then opens them on its six rewards.
             Assert.NotNull(game.RunUntilReceived("casino:getCrapsInfo", () =>
-                Assert.Null(EngineLoop.Execute("send /UIManager/ui2DCamera/PublicHUD(Clone)/entries/DiceHUD OnEntranceClicked", System.IO.TextWriter.Null))));
+                Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/DiceHUD/rootNode"))));
             DicePlayDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
             game.RunFrames(2);

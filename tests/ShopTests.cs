@@ -26,10 +26,10 @@ public class ShopTests
 
     const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
 
-    /// <summary>Calls what the HUD's button at the path calls, as the loop's `send` does, and runs a frame.</summary>
-    void Press(string path, string method)
+    /// <summary>Taps the HUD's button at the path and runs a frame.</summary>
+    void Press(string path)
     {
-        Assert.Null(EngineLoop.Execute("send " + Hud + path + " " + method, System.IO.TextWriter.Null));
+        Assert.True(game.Click(Hud + path), path);
         game.RunFrames(2);
     }
 
@@ -219,7 +219,7 @@ public class ShopTests
             // The HUD's gold.
             long held = PlayerData.inst.userData.currency.gold;
             string shown = Utils.FormatThousands(held.ToString());
-            Press("", "OnRunesClicked");
+            Press("/mGoldValue");
             var iap = UnityEngine.Object.FindObjectOfType<IAPStoreDialog>();
             Assert.Equal(shown, iap.m_GoldCount.text);
             var gold = iap.m_Table.GetComponentsInChildren<IAPStoreGoldRenderer>().Single(r => r.GoldInfo.id == "gold_pack_1");
@@ -240,7 +240,7 @@ public class ShopTests
             Assert.Equal("50%", package.m_Panel.m_Discount.text);
             Assert.Equal("$9.99", package.m_Panel.m_Price2.text);
             BackToCity(game);
-            Press("/entries/IAPHUD", "OnIAPStoreClicked");
+            Press("/entries/IAPHUD/m_RootNode");
             var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
             Assert.Equal("$9.99", recommended.m_Panel.m_Price2.text);
             var order = PrefabParts.Click(game, recommended.m_Panel.transform.Find("buyButton").gameObject, "player:validateAndCreateOrder");
@@ -279,7 +279,7 @@ public class ShopTests
             BackToCity(game);
 
             // The limited-time rebate the server runs (player:paymentPackage): 120 of 500 gold topped up, three 10K food to win.
-            Press("/entries/IapRebateHUD", "OnIapRebateBtnPressed");
+            Press("/entries/IapRebateHUD/rootNode");
             var rebates = UnityEngine.Object.FindObjectOfType<IapRebatePopup>();
             Assert.Equal("120/500", rebates.progressDetail.text);
             Assert.Equal(0.24f, rebates.progressBar.value, 3);
@@ -287,7 +287,7 @@ public class ShopTests
             // Its close closes it; its recharge leads to the in-app store.
             PrefabParts.Click(game, rebates.transform.Find("closeBtn").gameObject, null);
             Assert.Null(UnityEngine.Object.FindObjectOfType<IapRebatePopup>());
-            Press("/entries/IapRebateHUD", "OnIapRebateBtnPressed");
+            Press("/entries/IapRebateHUD/rootNode");
             PrefabParts.Click(game, UnityEngine.Object.FindObjectOfType<IapRebatePopup>().transform.Find("rechargeBtn").gameObject, null);
             Assert.Null(UnityEngine.Object.FindObjectOfType<IapRebatePopup>());
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
@@ -295,7 +295,7 @@ public class ShopTests
 
             // The top-up rebate the server runs (PaymentReturn:getPaymentReturnInfo): 120 topped up, its two tiers
             // (100 and 500) listed, the first to collect.
-            Press("/entries/RebateHUD", "OnRebateBtnPressed");
+            Press("/entries/RebateHUD/rootNode");
             var tiers = UnityEngine.Object.FindObjectOfType<RebateByRechargeDlg>().table.GetComponentsInChildren<RebateRewardsSlotItemRenderer>();
             Assert.Equal(2, tiers.Length);
             RebateRewardsSlotItemRenderer reached = Assert.Single(tiers, t => t.collectBtn.gameObject.activeSelf);
@@ -308,7 +308,7 @@ public class ShopTests
 
             // The daily recharge, shown on the HUD while its offers are not all bought: its popup asks for them.
             Assert.True(game.Find(Hud + "/entries/IAPDailyRechargeHUD/m_RootNode") != null);
-            Assert.NotNull(game.RunUntilReceived("DailyPackage:getDailyPackages", () => Press("/entries/IAPDailyRechargeHUD", "OnIAPDailyRechargeBtnPressed")));
+            Assert.NotNull(game.RunUntilReceived("DailyPackage:getDailyPackages", () => Press("/entries/IAPDailyRechargeHUD/m_RootNode")));
             var daily = UnityEngine.Object.FindObjectOfType<IAPDailyRechargePopup>();
             // Its three packages, by type: their discounts and their rewards, three a row.
             Assert.True(game.RunUntil(() => daily.discountArrary[2].text == "30%", 120));
