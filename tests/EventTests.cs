@@ -426,6 +426,34 @@ public class EventTests
     }
 
     [Fact]
+    public void ThePersonalActivityInTheEventsHubShowsThePlayersRankAndItsRanking()
+    {
+        try
+        {
+            ActivityMainDlg hub = OpenEventsHub();
+            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is PersonalActivityUIData);
+            Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
+            game.RunFrames(3);
+            // The player's stage (stronghold 2) and rank (3) on the tabs; the ranking tab shows its view.
+            PersonalActivityDetailDlg dlg = Object.FindObjectOfType<PersonalActivityDetailDlg>();
+            Assert.EndsWith(" 2", dlg.tabLabels[0].text);
+            Assert.EndsWith(" 3", dlg.tabLabels[2].text);
+            Assert.True(dlg.detail.gameObject.activeSelf);
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.bar.buttons[2])));
+            Assert.True(dlg.stageRank.gameObject.activeSelf);
+            Assert.False(dlg.detail.gameObject.activeSelf);
+            // Its ranking, asked of the server, lists the player third.
+            Assert.NotNull(game.RunUntilReceived("activity:getSingleRank", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("OnViewRanking").gameObject)))));
+            game.RunFrames(5);
+            Assert.Contains(Object.FindObjectOfType<TimeLimitActivityRankPopup>().grid.GetComponentsInChildren<TimeLimitActivityRankItem>(), r => r.rank.text == "3" && r.name.text == "Player10001");
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void TheFallenKnightInTheEventsHubOpensItsEntry()
     {
         try
