@@ -47,13 +47,15 @@ public static class MapUtils
     }
 
     /// <summary>
-    /// The map can show the world the player's city stands in and the player's home kingdom, so
-    /// only their tiles can be gone to.
+    /// The map can show the world the player's city stands in, the player's home kingdom and the
+    /// kingdoms the server lists (the world map and the mini map go to them), so only their tiles
+    /// can be gone to.
     /// </summary>
     public static bool CanGotoTarget(int worldId)
     {
         return worldId == PlayerData.inst.playerCityData.cityLocation.K
-            || worldId == PlayerData.inst.userData.world_id;
+            || worldId == PlayerData.inst.userData.world_id
+            || PVPMapData.MapData.ActiveKingdoms.ContainsKey(worldId);
     }
 
     public static string GetAllianceBuildingPrefab(int buildingType)

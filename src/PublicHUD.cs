@@ -127,8 +127,9 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
-    /// The map button: from the city to the map the player's city stands on (the pit while the
-    /// player is in it, else the kingdom), from a map back to the city, behind the cloud cover.
+    /// The map button: from the city to the map the player's city stands on (the pit's, at the
+    /// city, as the pit's entry opens it while the player is in it, else the kingdom), from a map
+    /// back to the city, behind the cloud cover.
     /// </summary>
     public void OnKingdomMapBtnPressed()
     {
@@ -136,7 +137,12 @@ public class PublicHUD : UI.Hud
         switch (GameEngine.Instance.CurrentGameMode)
         {
             case GameEngine.GameMode.CityMode:
-                target = PlayerData.inst.IsInPit ? GameEngine.GameMode.PitMode : GameEngine.GameMode.PVPMode;
+                if (PlayerData.inst.IsInPit)
+                {
+                    PitExplorePayload.Instance.EnterPitExplore();
+                    return;
+                }
+                target = GameEngine.GameMode.PVPMode;
                 break;
             case GameEngine.GameMode.PVPMode:
             case GameEngine.GameMode.PitMode:
