@@ -373,6 +373,66 @@ public class MapTests
         }
     }
 
+    /// <summary>The search (the game's own link) to the kingdom's 100,100, its goto, and a tap there.</summary>
+    void SearchKingdomAndTap(int k)
+    {
+        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PopupSearchCoordinates\"}", Console.Out));
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>() != null, 30));
+        Type(UnityEngine.Object.FindObjectOfType<PopupSearchCoordinates>().KInput, k.ToString());
+        Assert.True(game.Click("/UIManager/ui2DCamera/PopupSearchCoordinates(Clone)/GotoButton"));
+        Assert.True(game.RunUntil(() => PVPMapData.MapData.GetBlockAt(new Coordinate(k, 100, 100))?.IsLoaded == true, 300));
+        TapCentre();
+    }
+
+    /// <summary>The join box's yes: the item's use goes out and its success restarts the game, which signs in
+    /// again and comes back into the city, now standing in the kingdom; its params.</summary>
+    System.Text.Json.Nodes.JsonObject JoinAndRestart(int k)
+    {
+        GameEngine before = GameEngine.Instance;
+        var used = Sent("Item:useConsumableItem", () => Assert.True(game.Click("/UIManager/ui2DCamera/MessageBoxWith2Buttons(Clone)/yesButton")));
+        Assert.True(game.RunUntil(() => GameEngine.Instance != before && GameFixture.InCity() && PlayerData.inst.playerCityData.cityLocation.K == k, 3000), game.Screen());
+        game.PassTheOpening();
+        return used;
+    }
+
+    [Fact]
+    public void ABeginnersJoinTakesTheCityIntoTheSecondKingdomAndBackHome()
+    {
+        string variant = game.Server.StateVariant;
+        try
+        {
+            EnterKingdom();
+            // The server lists a second kingdom; a city of level 5 or less with the beginner's teleport joins
+            // it from its terrain.
+            SearchKingdomAndTap(2);
+            Assert.Equal(new Coordinate(2, 100, 100), KingdomTouchCircle.Instance.Para.tData.Location);
+            Assert.Equal(TileType.Terrain, KingdomTouchCircle.Instance.Para.tData.TileType);
+            Assert.True(ClickCircle(0));   // join the kingdom
+            game.RunFrames(2);
+            var used = JoinAndRestart(2);
+            Assert.Equal(4011, (int)used["item_id"]);
+            Assert.Equal(2, (int)used["kingdom_id"]);
+            Assert.Equal(100, (int)used["map_x"]);
+            // The map opens in the second kingdom on the city.
+            EnterKingdom();
+            Assert.Equal("K: 2 X: 100 Y: 100", UI.UIManager.inst.publicHUD.mKingdomCoordinate.text);
+            TapCentre();
+            Assert.Equal(10001, KingdomTouchCircle.Instance.Para.tData.OwnerID);
+            UI.UIManager.inst.CloseKingdomTouchCircle();
+            // Home the same way.
+            SearchKingdomAndTap(1);
+            Assert.Equal(TileType.Terrain, KingdomTouchCircle.Instance.Para.tData.TileType);
+            Assert.True(ClickCircle(0));
+            game.RunFrames(2);
+            Assert.Equal(1, (int)JoinAndRestart(1)["kingdom_id"]);
+        }
+        finally
+        {
+            game.Server.StateVariant = variant;
+            BackToCity();
+        }
+    }
+
     [Fact]
     public void AnEnemyCityIsScouted()
     {

@@ -129,10 +129,10 @@ public class WarTests
             Assert.True(signUp.isEnabled);
 
             // Signing up shows how many signed up already, then registers for the next round.
-            Assert.NotNull(game.RunUntilReceived("Abyss:getRegInfo", () => WarSocialParts.Send(dlg.gameObject, "OnPitSignUpBtnPressed")));
+            Assert.NotNull(game.RunUntilReceived("Abyss:getRegInfo", () => Assert.True(game.Click(EngineLoop.PathOf(signUp.gameObject)))));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreSignUpPopup>() != null, 100));
             var popup = Object.FindObjectOfType<PitExploreSignUpPopup>();
-            var register = game.RunUntilReceived("Abyss:register", () => WarSocialParts.Send(popup.gameObject, "OnSignUpBtnPressed"));
+            var register = game.RunUntilReceived("Abyss:register", () => Assert.True(game.Click(EngineLoop.PathOf(popup.gameObject) + "/OnSignUpBtnPressed")));
             Assert.Equal(1, (int)register["round"]);
             // Signed up for a round that has not begun: the popup closes and there is nothing to enter yet.
             Assert.True(game.RunUntil(() => PitExplorePayload.Instance.CurrentActivitySigned && popup == null, 100));
@@ -147,9 +147,10 @@ public class WarTests
     }
 
     [Fact]
-    public void EnteringThePitRestartsTheGameWhichComesBackIntoTheCity()
+    public void EnteringThePitRestartsTheGameIntoThePitWhoseMapTheHudsButtonOpensOnTheCity()
     {
-        // The server plays a player signed up for the pit's first round, which runs now (replies/pit/).
+        // The server plays a player signed up for the pit's first round, which runs now (replies/pit/); the
+        // entry's reply puts the player in the pit (state/inpit/).
         string variant = game.Server.StateVariant;
         game.Server.StateVariant = "pit";
         try
@@ -159,18 +160,40 @@ public class WarTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<PitExploreDetailsDlg>() != null, 100));
             Assert.Equal(1, PitExplorePayload.Instance.CurrentActivityRound);
             Assert.True(PitExplorePayload.Instance.CurrentActivitySigned);
-            // The entry goes out; its success restarts the game, which signs in again and comes back into the city.
+            // The entry goes out; its success restarts the game, which signs in again and comes back into the
+            // city, now in the pit.
             GameEngine before = GameEngine.Instance;
-            int inits = game.Received("call init").Length;
-            Assert.NotNull(game.RunUntilReceived("Abyss:enter", () => WarSocialParts.Send(Object.FindObjectOfType<PitExploreDetailsDlg>().gameObject, "OnPitSignUpBtnPressed")));
-            Assert.True(game.RunUntil(() => game.Received("call init").Length > inits && GameEngine.Instance != before && GameFixture.InCity(), 3000), game.Screen());
+            string signUp = EngineLoop.PathOf(Object.FindObjectOfType<PitExploreDetailsDlg>().gameObject) + "/signUpButton";
+            Assert.NotNull(game.RunUntilReceived("Abyss:enter", () => Assert.True(game.Click(signUp))));
+            Assert.True(game.RunUntil(() => GameEngine.Instance != before && GameFixture.InCity(), 3000), game.Screen());
             Assert.Null(Object.FindObjectOfType<PitExploreDetailsDlg>());
+            Assert.True(PlayerData.inst.IsInPit);
+            game.PassTheOpening();
+            // The HUD's map button opens the pit's map on the city.
+            Coordinate city = PlayerData.inst.playerCityData.cityLocation;
+            Assert.Equal(new Coordinate(10001, 100, 100), city);
+            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PitMode
+                && PVPSystem.Instance.IsAvailable && PitMapData.MapData.GetBlockAt(city)?.IsLoaded == true, 600), game.Screen());
+            game.RunFrames(10);
+            Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
+            Assert.Equal(city, KingdomTouchCircle.Instance.Para.tData.Location);
+            Assert.Equal(PlayerData.inst.uid, KingdomTouchCircle.Instance.Para.tData.OwnerID);
         }
         finally
         {
+            // Nothing in the game leads out of the pit (nothing opens PitGoHomePopup): the game restarts as
+            // after the leave, with the server playing the player home again.
             game.Server.StateVariant = variant;
-            game.PassTheOpening();
             BackToCity();
+            if (PlayerData.inst.IsInPit)
+            {
+                GameEngine.Instance.MarkRestartGame(GameEngine.LoadMode.Lite);
+                Assert.True(game.RunUntil(() => GameFixture.InCity() && !PlayerData.inst.IsInPit, 3000), game.Screen());
+            }
+            game.PassTheOpening();
         }
     }
 
@@ -251,6 +274,70 @@ public class WarTests
             // Held by the king, under a day's protection.
             Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
             Assert.Matches("^(24:00|23:5[0-9]):", state.remainTime.text);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheWondersTitlesNameTheKingAndItsTreasuryListsTheKingdomsResources()
+    {
+        try
+        {
+            // The titles, asked for the kingdom: the king holds his, the others are free.
+            TapTileOnTheMap(98, 98);
+            var asked = game.RunUntilReceived("wonder:loadTitleInfo", () => Assert.True(ClickMapCircle(1)));
+            Assert.Equal(1, (int)asked["target_world_id"]);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<KingdomTitleDlg>() != null, 100));
+            game.RunFrames(1);
+            var rows = Object.FindObjectOfType<KingdomTitleDlg>().titleGrid.GetComponentsInChildren<UIButton>();
+            Assert.Equal(new[] { "King: King104301", "General", "Fool" }, rows.Select(r => r.GetComponentInChildren<UILabel>().text));
+            // A title's row shows what it gives.
+            Assert.True(game.Click(EngineLoop.PathOf(rows[1].gameObject)));
+            var info = Object.FindObjectOfType<KingdomTitleInfoPopup>();
+            Assert.Equal("General", info.titleName.text);
+            Assert.Equal("+10%", info.benefitGrid.GetComponentInChildren<KingdomTitleBenefitSlotRenderer>().benefitPercentage.text);
+            game.CloseAll();
+
+            // The treasury: the kingdom's coin and its four resources.
+            TapTileOnTheMap(98, 98);
+            Assert.Equal(1, (int)game.RunUntilReceived("king:loadTreasuryHouseData", () => Assert.True(ClickMapCircle(2)))["kingdom_id"]);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<KingdomTreasuryPopup>() != null, 100));
+            var treasury = Object.FindObjectOfType<KingdomTreasuryPopup>();
+            Assert.Equal("5,000", treasury.kingdomSilverAmount.text);
+            Assert.Equal(new[] { "food_icon", "wood_icon", "ore_icon", "silver_icon" },
+                treasury.grid.GetComponentsInChildren<KingdomTreasuryItemRenderer>().Select(r => r.resSprite.spriteName));
+            Assert.EndsWith("200,000[-]", treasury.grid.GetComponentInChildren<KingdomTreasuryItemRenderer>().resAmount.text);
+            Assert.True(game.Click(EngineLoop.PathOf(treasury.gameObject) + "/closeBtn"));
+            Assert.Null(Object.FindObjectOfType<KingdomTreasuryPopup>());
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheGveCampsAttackOpensItsBossWithItsTroopsAndTheCampsTimeLeft()
+    {
+        try
+        {
+            TapTileOnTheMap(102, 102);
+            Assert.Equal(TileType.GveCamp, KingdomTouchCircle.Instance.Para.tData.TileType);
+            // Its info, the fallen knight, and the attack, which asks for the camp.
+            var asked = game.RunUntilReceived("Map:loadGveCampInfo", () => Assert.True(ClickMapCircle(2)));
+            Assert.Equal(102, (int)asked["x"]);
+            Assert.Equal(102, (int)asked["y"]);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<GveBossDetailDialog>() != null, 100));
+            var dlg = Object.FindObjectOfType<GveBossDetailDialog>();
+            var boss = dlg.GetComponentsInChildren<GveBossItemRenderer>().Single();
+            Assert.Equal("Lv.5 Troll", boss.m_LevelAndName.text);
+            Assert.Equal("20,000", boss.m_TroopCount.text);
+            // The camp came ten minutes ago and stands an hour.
+            Assert.Matches("^00:(49|50):", dlg.m_Duration.text);
+            Assert.True(dlg.m_NoBossKilled.activeSelf);
         }
         finally
         {
