@@ -573,6 +573,7 @@ public class GameEngine : MonoBehaviour
         RebateByRechargePayload.Instance.Initialize();
         JackpotPayload.Instance.Initialize();
         SuperLoginPayload.Instance.Initialize();
+        KingdomBuffPayload.Instance.Initialize();
         LotteryDiyPayload.Instance.Initialize();
         MarksmanPayload.Instance.Initialize();
         DicePayload.Instance.Initialize();
