@@ -117,6 +117,8 @@ namespace UI
                 GameObject go = NGUITools.AddChild(ui2DCamera.gameObject, prefab);
                 _publicHUD = go.GetComponent<PublicHUD>();
                 _publicHUD.Focus();
+                // The mini chat in the HUD is a Hud of its own, shown once with it: it shows its channel's last lines.
+                go.GetComponentInChildren<ChatMiniDlg>().Focus();
             }
             UpdatePublicHUD();
         }
