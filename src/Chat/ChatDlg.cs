@@ -143,7 +143,7 @@ namespace Chat
                 chatScrollView.channel = null;
                 return;
             }
-            _channel.onNewMessage = OnNewMessage;
+            _channel.onNewMessage += OnNewMessage;
             _channel.LoadGroupMessage();
             _channel.ReadMessages();
             chatScrollView.channel = _channel;
@@ -239,8 +239,8 @@ namespace Chat
 
         private void ReleaseChannel()
         {
-            if (_channel != null && _channel.onNewMessage == (System.Action<ChatMessage>)OnNewMessage)
-                _channel.onNewMessage = null;
+            if (_channel != null)
+                _channel.onNewMessage -= OnNewMessage;
             _channel = null;
         }
     }
