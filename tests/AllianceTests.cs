@@ -55,18 +55,22 @@ public class AllianceTests
         try
         {
             var join = AllianceButton<AllianceJoinDlg>();
+            // The welcome popup, shown over the first join list of a run, closes by its close button.
+            if (UI.UIManager.inst.IsPopupExist("Alliance/AllianceJoinPopup"))
+                Assert.True(game.Click(Ui + "AllianceJoinPopup(Clone)/closeBtn"));
+            Assert.False(UI.UIManager.inst.IsPopupExist("Alliance/AllianceJoinPopup"));
             Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
             AllianceSearchItemRenderer row = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Single();
             Assert.Equal("[IWF]Iron Wolves", row.m_AllianceName.text);
             Assert.Equal("12/50", row.m_AllianceMembers.text);
             // The invitation of the player's state is counted on the invites button.
             Assert.Equal("1", join.m_BadgeCount.text);
-            // It lists Silver Hawks' invitation.
-            join.OnInviteApply();
+            // Its invites button lists Silver Hawks' invitation.
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/invites"));
             var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
             Assert.Equal(new[] { "Silver Hawks" }, invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Select(i => i.mAllianceName.text));
             Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
-            UI.UIManager.inst.BackToPreDlg();
+            Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
 
             Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
@@ -80,15 +84,15 @@ public class AllianceTests
             Assert.Equal(IronWolves, (long)game.Received("Alliance:joinAlliance").Last()["alliance_id"]);
             Assert.Equal("Iron Wolves", PlayerData.inst.allianceData.allianceName);
 
-            // Leaving: the alliance dialog's leave button, then the two steps of LeaveAllianceDlg.
+            // Leaving: the manage tab's leave button (the player is R1), then the two steps of LeaveAllianceDlg.
             game.CloseAll();
-            var main = AllianceButton<AllianceDlg>();
-            main.OnLeaveAllianceBtnPressed();
-            game.RunFrames(1);
-            LeaveAllianceDlg leave = Object.FindObjectOfType<LeaveAllianceDlg>();
-            leave.OnLeaveAlliancePressed();
-            Assert.True(leave.m_Step2.activeSelf);
-            leave.AreYouSureYes();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_VassalPage/leave"));
+            const string leave = "/UIManager/UI Root/AllianceLeaveDlg(Clone)";
+            Assert.True(game.Click(leave + "/m_Step1/leave"));
+            Assert.NotNull(game.Find(leave + "/m_Step2"));
+            Assert.True(game.Click(leave + "/m_Step2/yes"));
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 0 && !UI.UIManager.inst.IsDlgExist("Alliance/AllianceDlg"), 300));
             Assert.Equal(IronWolves, (long)game.Received("Alliance:leaveAlliance").Last()["alliance_id"]);
         }
@@ -105,8 +109,7 @@ public class AllianceTests
         {
             // The invites button lists Silver Hawks' invitation; its row's accept button answers it.
             AllianceButton<AllianceJoinDlg>();
-            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceJoinDlg(Clone) OnInviteApply", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/invites"));
             var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
             AllianceInvitesPanel row = invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Single();
             var answer = game.RunUntilReceived("Alliance:denyOrAcceptInviteByUser", () => Assert.True(game.Click(EngineLoop.PathOf(row.transform.Find("acceptBtn").gameObject))));
@@ -199,6 +202,9 @@ public class AllianceTests
             Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
             Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
             Assert.False(headers[1].m_Grid.gameObject.activeSelf);
+            // A tap on the R4 header opens its rank.
+            Assert.True(game.Click(EngineLoop.PathOf(headers[1].gameObject)));
+            Assert.Equal(new[] { "ShadowFang" }, headers[1].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
         }
         finally
         {
@@ -213,8 +219,8 @@ public class AllianceTests
         {
             JoinIronWolves();
             AllianceButton<AllianceDlg>();
-            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnDiplomacyBtnPressed", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_VassalPage/diplomacy"));
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceDiplomacyDlg"));
             // A member below the high lord sees its two tabs, on the enemies page (none yet).
             var diplomacy = UI.UIManager.inst.GetDlg<AllianceDiplomacyDlg>("Alliance/AllianceDiplomacyDlg");
@@ -225,11 +231,9 @@ public class AllianceTests
             Assert.True(game.Click(Ui + "AllianceDiplomacyDlg(Clone)/m_Tabs2/mTabs0/mNormal"));
             Assert.True(diplomacy.m_FriendsPage.activeSelf);
             Assert.False(diplomacy.m_EnemiesPage.activeSelf);
-            UI.UIManager.inst.BackToPreDlg();
-            game.RunFrames(1);
-            // The block list opens on its search page.
-            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnBlockListBtnPressed", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            // Its back button goes back to the alliance; the block list opens on its search page.
+            Assert.True(game.Click(Ui + "AllianceDiplomacyDlg(Clone)/BT_Back"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_VassalPage/blockList"));
             var block = UI.UIManager.inst.GetDlg<AllianceBlockListDlg>("Alliance/AllianceBlockingDlg");
             Assert.True(block.mSearchPage.activeSelf);
             Assert.False(block.mBlockPage.activeSelf);
@@ -250,8 +254,8 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = AllianceButton<AllianceDlg>();
-            main.OnMainHelpBtnPressed();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/help"));
             var help = UI.UIManager.inst.GetDlg<AllianceHelpRequestDlg>("Alliance/AllianceHelpRequestsDlg");
             System.Func<AllianceHelpRequestItem[]> rows = () => help.m_Table.GetComponentsInChildren<AllianceHelpRequestItem>();
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
@@ -260,7 +264,7 @@ public class AllianceTests
             Assert.Equal(new[] { "1/3", "1/4" }, rows().Select(r => r.m_HelpCountLabel.text));
             Assert.True(help.m_HelpAllButton.activeSelf);
 
-            help.OnHelpAllPressed();
+            Assert.True(game.Click(Ui + "AllianceHelpRequestsDlg(Clone)/m_HelpAllButton"));
             Assert.True(game.RunUntil(() => rows().Length == 1, 300));
             Assert.Equal(IronWolves, (long)game.Received("Alliance:helpMembers").Last()["alliance_id"]);
             Assert.Equal("Player10001", rows().Single().m_PlayerName.text);
@@ -268,9 +272,10 @@ public class AllianceTests
 
             // The chests: 2 to send today, and the 200 points so far earn 2 for tomorrow (100 earns
             // 2, 300 earns 3); the bar stands halfway between those marks, a fifth of it apart.
-            UI.UIManager.inst.BackToPreDlg();
-            main.OnButtonAllianceChestClicked();
-            var page = (AllianceChestPage)Field(UI.UIManager.inst.GetDlg<AllianceChestDialog>("AllianceChest/AllianceChestDialog"), "_AllianceChestPage");
+            Assert.True(game.Click(Ui + "AllianceHelpRequestsDlg(Clone)/BT_Back"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/_rootAllianceChestButton"));
+            var chests = UI.UIManager.inst.GetDlg<AllianceChestDialog>("AllianceChest/AllianceChestDialog");
+            var page = (AllianceChestPage)Field(chests, "_AllianceChestPage");
             Assert.True(game.RunUntil(() => ((UILabel)Field(page, "_LabelCurrentScore")).text == "200", 300));
             Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSend")).text);
             Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSendTomorrow")).text);
@@ -278,6 +283,10 @@ public class AllianceTests
             // Only R4 and R5 send them: the player sees the grey button.
             Assert.True(((UIButton)Field(page, "_ButtonSendGrey")).gameObject.activeSelf);
             Assert.False(((UIButton)Field(page, "_ButtonSend")).gameObject.activeSelf);
+            // The personal tab shows the personal page alone.
+            Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_TogglePersonalChest"));
+            Assert.True(((PersonalChestPage)Field(chests, "_PersonalChestPage")).gameObject.activeSelf);
+            Assert.False(page.gameObject.activeSelf);
         }
         finally
         {
@@ -304,9 +313,14 @@ public class AllianceTests
             Assert.Equal("4/10", boss.transform.Find("donateSliderText").GetComponent<UILabel>().text);
             Assert.Equal(0.4f, boss.transform.Find("donateSlider").GetComponent<UISlider>().value, 3);
 
-            boss.OnRightButtonClick();
-            game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_rightButton"));
             Assert.True(UI.UIManager.inst.IsPopupExist("Alliance/AllianceBossDonatePopup"));
+            // The player holds no boss energy: the donation is refused with a message, and nothing is sent.
+            int donations = game.Received("alliance:donateAllianceBoss").Length;
+            Assert.True(game.Click(Ui + "AllianceBossDonatePopup(Clone)/donateBtn"));
+            game.RunFrames(5);
+            Assert.NotNull(game.Find(Ui + "ChooseConfirmationBox(Clone)"));
+            Assert.Equal(donations, game.Received("alliance:donateAllianceBoss").Length);
 
             // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
             // points, second of the stage and fifth overall.
@@ -352,9 +366,13 @@ public class AllianceTests
             Assert.Equal("wood_icon", rows()[0].mNeedIcon.spriteName);
             Assert.True(trade.mRequestBadge.activeSelf);
             Assert.True(trade.mRequestBoxNormal.activeSelf);
+            const string dlg = Ui + "AllianceTradeDlg(Clone)";
+            // ShadowFang's send button opens the send-resources popup on the player's resources.
+            Assert.True(game.Click(EngineLoop.PathOf(rows()[0].mSendBtn)));
+            Assert.Equal("0/50,000", game.Find(Ui + "AllianceSendTradePopup(Clone)/wood/amount").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Ui + "AllianceSendTradePopup(Clone)/closeBtn"));
 
             // The player picks wood and asks; the request joins the list and the request box shows it is used.
-            const string dlg = Ui + "AllianceTradeDlg(Clone)";
             Assert.True(game.Click(dlg + "/mRequestType/mTabs1/mNormal"));
             var ask = game.RunUntilReceived("Alliance:askForTradeHelp", () => Assert.True(game.Click(dlg + "/mRequestBtn")));
             Assert.Equal("wood", (string)ask["class"]);
@@ -362,6 +380,15 @@ public class AllianceTests
             Assert.Equal("wood_icon", rows().Single(r => r.mPlayerName.text == "Player10001").mNeedIcon.spriteName);
             Assert.True(trade.mRequestBoxUsed.activeSelf);
             Assert.False(trade.mRequestBoxNormal.activeSelf);
+            // The request ends in a day: its time left counts down from under 24 hours.
+            game.RunFrames(2);
+            Assert.StartsWith("23h 59m", rows().Single(r => r.mPlayerName.text == "Player10001").mTimeLeft.text);
+
+            // The members tab shows the high lord and a header for each other rank with members (R4 ShadowFang, R1 the player).
+            Assert.True(game.Click(dlg + "/mTabs/mTabs1/mNormal"));
+            Assert.True(game.RunUntil(() => trade.mMemberTable.GetComponentsInChildren<AllianceMemberHeader>().Length == 2, 300));
+            Assert.Equal("WolfKing", trade.mHighLordPanel.m_LordName.text);
+            Assert.Equal("8", trade.mHighLordPanel.m_LordLevel.text);
             game.CloseAll();
             Assert.Null(game.Find(market + "/CityTouchCircle(Clone)"));
         }
@@ -377,8 +404,8 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = AllianceButton<AllianceDlg>();
-            main.OnDonationPressed();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/tech"));
             var tech = UI.UIManager.inst.GetDlg<AllianceTechDlg>("Alliance/AllianceTechDlg");
             var grid = (UIGrid)Field(tech, "panel.panel.panel.allianceGrid");
             System.Func<AllianceTechSlot[]> slots = () => grid.GetComponentsInChildren<AllianceTechSlot>();
@@ -406,8 +433,8 @@ public class AllianceTests
             UI.UIManager.inst.CloseAllPopup();
 
             // Back to the alliance dialog and on to its store.
-            UI.UIManager.inst.BackToPreDlg();
-            main.OnMainShopBtnPressed();
+            Assert.True(game.Click(Ui + "AllianceTechDlg(Clone)/BT_Back"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/store"));
             var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
             System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
@@ -418,9 +445,11 @@ public class AllianceTests
 
             // The player has no honor: the price is red and the item does not open the buy window.
             Assert.Equal(Color.red, speedup.m_ItemPrice.color);
-            speedup.OnItemClick();
-            game.RunFrames(1);
+            Assert.True(game.Click(EngineLoop.PathOf(speedup.gameObject)));
             Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
+            // The fund tab lists the fund's goods.
+            Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
+            Assert.NotEmpty(store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>());
         }
         finally
         {
@@ -478,6 +507,12 @@ public class AllianceTests
             ViewTile(100, 96, "icon_retrive");
             var takeBack = UI.UIManager.inst.GetDlg<AllianceWarehouseDlg>("Alliance/AllianceStorehouse");
             Assert.Equal("1,000", takeBack.m_warehouseFootCount_takeback.text);
+            // A typed amount of food enables the take-back, which sends the march for it.
+            Assert.False(takeBack.m_takebackButton.isEnabled);
+            Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceStorehouse(Clone)/m_foodCount 400", System.IO.TextWriter.Null));
+            Assert.True(takeBack.m_takebackButton.isEnabled);
+            var fetch = game.RunUntilReceived("PVP:startTradeWarehouse", () => Assert.True(game.Click(Ui + "AllianceStorehouse(Clone)/m_rootTakeback/m_takebackButton")));
+            Assert.Equal(400, (long)fetch["resources"]["food"]);
         }
         finally
         {

@@ -57,6 +57,9 @@ public class SocialTests
                 realm.messages.Skip(realm.messages.Count - 2).Select(m => m.senderName + ":" + m.chatText));
             game.RunFrames(2);
             Assert.Contains(dlg.chatScrollView.GetComponentsInChildren<UILabel>(), l => l.text.Contains("hail from afar"));
+            // Back in the city, the HUD's mini chat shows the realm's last line.
+            Assert.True(game.Click(ChatPath + "/BT_Close"));
+            Assert.Equal("hail from afar", game.Find("/UIManager/ui2DCamera/PublicHUD(Clone)/chatMiniDlg/msg1").GetComponent<UILabel>().text);
         }
         finally
         {
@@ -148,6 +151,29 @@ public class SocialTests
     }
 
     [Fact]
+    public void AMailRowOpensItsConversation()
+    {
+        try
+        {
+            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MailMainDlg(Clone)") != null, 60));
+            var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
+            MailListRender row = null;
+            Assert.True(game.RunUntil(() => (row = main.wc.GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.contentLable.text == "meet at the wonder at noon")) != null, 60));
+            // A tap on Friend104001's mail marks it read and opens the talk with him.
+            var read = game.RunUntilReceived("Mail:tagRead", () => Assert.True(game.Click(EngineLoop.PathOf(row.gameObject))));
+            Assert.NotNull(read);
+            var talk = UI.UIManager.inst.GetDlg<MailHistrotyDlg>("Mail/MailHistroryDlg");
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Mail/MailHistroryDlg"));
+            Assert.Equal("Friend104001", talk.titleLabel.text);
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
     public void TheLeaderboardsShowEachCategorysLeaderAndListItsRanks()
     {
         try
@@ -173,6 +199,15 @@ public class SocialTests
             Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length == 3, 100));
             Assert.Equal(new[] { "Strong104002", "Swift104003", "Player10001" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
             Assert.Equal("57", detail.myRank.text);
+
+            // Back on the leaderboards, an alliance row lists the alliances.
+            Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/BT_Back"));
+            Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<RankEntranceItem>().Length == RankEntranceItem.CATEGORY_MAX, 100));
+            RankEntranceItem allianceRow = dlg.grid.GetComponentsInChildren<RankEntranceItem>().First(r => r.isAllianceItem);
+            Assert.NotNull(game.RunUntilReceived("Alliance:loadAllianceLeaderboard", () => Assert.True(game.Click(EngineLoop.PathOf(allianceRow.gameObject)))));
+            detail = UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/LeaderBoardDetailDlg");
+            Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length == 2, 100));
+            Assert.Equal(new[] { "[IWF]Iron Wolves", "[SHK]Silver Hawks" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
         }
         finally
         {
