@@ -27,12 +27,10 @@ public class AllianceTests
         return owner;
     }
 
-    /// <summary>The HUD's alliance button (wired to PublicHUD.OnAllianceBtnPressed in its prefab): the
-    /// player's alliance, or the alliances to join.</summary>
+    /// <summary>The HUD's alliance button: the player's alliance, or the alliances to join.</summary>
     T AllianceButton<T>() where T : UI.Dialog
     {
-        Assert.Null(EngineLoop.Execute("send " + Hud + " OnAllianceBtnPressed", System.IO.TextWriter.Null));
-        game.RunFrames(1);
+        Assert.True(game.Click(Hud + "/mAllianceBtn"));
         return Object.FindObjectOfType<T>();
     }
 
@@ -479,7 +477,7 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
             Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
                 && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
             ViewTile(99, 97);
@@ -519,7 +517,7 @@ public class AllianceTests
             UI.UIManager.inst.CloseKingdomTouchCircle();
             LeaveAndCloseAll();
             if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-                EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null);
+                game.Click(Hud + "/mKingdomBtn");
             Assert.True(game.RunUntil(GameFixture.InCity));
         }
     }
