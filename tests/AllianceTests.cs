@@ -148,6 +148,44 @@ public class AllianceTests
             Assert.Equal("Braves", PlayerData.inst.allianceData.allianceName);
             Assert.Equal(PlayerData.inst.uid, PlayerData.inst.allianceData.GetHighLord().uid);
             Assert.Null(game.Find(popup));
+            // The high lord's manage tab customizes the alliance: its name section holds the name.
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_HighlordPage/customize"));
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceCustomizeDialog"));
+            Assert.Equal("Braves", game.Find(Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeName/m_NameInput").GetComponent<UIInput>().value);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void ARecommendedAlliancesDetailsShowItsMembersAndItsBoard()
+    {
+        const string detail = Ui + "AllianceJoinAndApplyDialog(Clone)";
+        try
+        {
+            var join = AllianceButton<AllianceJoinDlg>();
+            Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
+            Assert.True(game.Click(EngineLoop.PathOf(join.m_Grid.GetComponentInChildren<AllianceSearchItemRenderer>().gameObject)));
+            Assert.True(game.RunUntil(() => game.Find(detail) != null, 300));
+            // Its members: a header per rank, the high lord's open on WolfKing.
+            Assert.True(game.Click(detail + "/members"));
+            var members = UI.UIManager.inst.GetDlg<AllianceOtherMemberDialog>("Alliance/AllianceOtherMemberDialog");
+            Assert.True(game.RunUntil(() => members.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
+            Assert.Equal(new[] { "WolfKing" }, members.m_Table.GetComponentsInChildren<AllianceOtherMemberItemRenderer>().Select(r => r.m_MemberName.text));
+            Assert.True(game.Click(Ui + "AllianceOtherMemberDialog(Clone)/BT_Back"));
+            // Its board lists WolfKing's comment; the player's typed comment is posted and shows.
+            Assert.True(game.Click(detail + "/board"));
+            var board = UI.UIManager.inst.GetDlg<AllianceBoardDialog>("Alliance/AllianceBoardDialog");
+            Assert.True(game.RunUntil(() => board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length == 1, 300));
+            Assert.Equal("welcome, wolves", board.m_Table.GetComponentInChildren<AllianceBoardItemRenderer>().m_Text.text);
+            Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceBoardDialog(Clone)/m_Input hi all", System.IO.TextWriter.Null));
+            var comment = game.RunUntilReceived("Alliance:addComment", () => Assert.True(game.Click(Ui + "AllianceBoardDialog(Clone)/send")));
+            Assert.Equal("hi all", (string)comment["content"]);
+            Assert.Equal(2, board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length);
         }
         finally
         {
@@ -511,6 +549,10 @@ public class AllianceTests
             Assert.True(takeBack.m_takebackButton.isEnabled);
             var fetch = game.RunUntilReceived("PVP:startTradeWarehouse", () => Assert.True(game.Click(Ui + "AllianceStorehouse(Clone)/m_rootTakeback/m_takebackButton")));
             Assert.Equal(400, (long)fetch["resources"]["food"]);
+
+            // The temple's spell button opens its skills.
+            ViewTile(103, 97, "icon_spell");
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceTempleSkillDlg"));
         }
         finally
         {

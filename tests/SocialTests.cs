@@ -89,6 +89,44 @@ public class SocialTests
     }
 
     [Fact]
+    public void ThePlayerCreatesAChatRoomAndJoinsAFoundOne()
+    {
+        const string create = "/UIManager/ui2DCamera/ChatCreateRoomPopup(Clone)";
+        const string join = "/UIManager/ui2DCamera/ChatJoinRoomPopup(Clone)/joinRoomDlg";
+        try
+        {
+            // The rooms' tab; its create button: a typed name, checked with the server, then a title.
+            OpenChat();
+            Assert.True(game.Click(ChatPath + "/tabs/room"));
+            Assert.True(game.Click(ChatPath + "/roomViewController/content/createRoom"));
+            Assert.True(WarSocialParts.Type(game.Find(create + "/createDlg1/input"), "Wolves"));
+            Assert.True(game.RunUntil(() => game.Find(create + "/createDlg1/BT_Next").GetComponent<UIButton>().isEnabled, 300));
+            Assert.Equal("Wolves", (string)game.Received("Chat:checkRoomName").Last()["name"]);
+            Assert.True(game.Click(create + "/createDlg1/BT_Next"));
+            Assert.True(WarSocialParts.Type(game.Find(create + "/createDlg2/input"), "our den"));
+            var made = game.RunUntilReceived("Chat:createRoom", () => Assert.True(game.Click(create + "/createDlg2/done")));
+            Assert.Equal("Wolves", (string)made["name"]);
+            Assert.Equal("our den", (string)made["title"]);
+            // The join button: a search by name lists Bards' room; picked, done joins it.
+            Assert.True(game.Click(ChatPath + "/roomViewController/content/joinRoom"));
+            Assert.True(WarSocialParts.Type(game.Find(join + "/input"), "Bar"));
+            Assert.True(game.Click(join + "/search"));
+            Assert.True(game.RunUntil(() => game.Find(join + "/roomListTable/room_100") != null, 60));
+            Assert.True(game.Click(join + "/roomListTable/room_100"));
+            var joined = game.RunUntilReceived("Chat:joinRoom", () => Assert.True(game.Click(join + "/done")));
+            Assert.Equal(104602, (long)joined["room_id"]);
+            // The realm input's emoji button opens the emoji picker.
+            Assert.True(game.Click(ChatPath + "/tabs/kingdom"));
+            Assert.True(game.Click(ChatPath + "/inputContainer/normalEmoji"));
+            Assert.True(UI.UIManager.inst.IsPopupExist("Emoji/EmojiInputPopup"));
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
     public void TheBagsMegaphoneOpensTheRealmsChatAndCallsTheLineToIt()
     {
         try
