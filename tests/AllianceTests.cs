@@ -319,10 +319,17 @@ public class AllianceTests
             // Only R4 and R5 send them: the player sees the grey button.
             Assert.True(((UIButton)Field(page, "_ButtonSendGrey")).gameObject.activeSelf);
             Assert.False(((UIButton)Field(page, "_ButtonSend")).gameObject.activeSelf);
-            // The personal tab shows the personal page alone.
+            // The personal tab shows the personal page alone: the player's chest of 500 gold for 10 members.
             Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_TogglePersonalChest"));
-            Assert.True(((PersonalChestPage)Field(chests, "_PersonalChestPage")).gameObject.activeSelf);
+            var personal = (PersonalChestPage)Field(chests, "_PersonalChestPage");
             Assert.False(page.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => personal.GetComponentsInChildren<PersonalChestItem>().Length == 1, 30));
+            Assert.Equal("500", ((UILabel)Field(personal.GetComponentInChildren<PersonalChestItem>(), "_LabelTotalCount")).text);
+            // The library lists the chest WolfKing's alliance sent (TreasuryVault:getTreasuryVaultList).
+            var library = game.RunUntilReceived("TreasuryVault:getTreasuryVaultList", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ToggleChestLibrary")));
+            Assert.Equal(IronWolves, (long)library["alliance_id"]);
+            var vault = (ChestLibraryPage)Field(chests, "_ChestLibraryPage");
+            Assert.True(game.RunUntil(() => vault.GetComponentsInChildren<SendedChestItem>().Length == 1, 30));
         }
         finally
         {
