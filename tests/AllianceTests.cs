@@ -412,8 +412,15 @@ public class AllianceTests
             const string dlg = Ui + "AllianceTradeDlg(Clone)";
             // ShadowFang's send button opens the send-resources popup on the player's resources.
             Assert.True(game.Click(EngineLoop.PathOf(rows()[0].mSendBtn)));
-            Assert.Equal("0/50,000", game.Find(Ui + "AllianceSendTradePopup(Clone)/wood/amount").GetComponent<UILabel>().text);
-            Assert.True(game.Click(Ui + "AllianceSendTradePopup(Clone)/closeBtn"));
+            const string send = Ui + "AllianceSendTradePopup(Clone)";
+            Assert.Equal("0/50,000", game.Find(send + "/wood/amount").GetComponent<UILabel>().text);
+            // A typed amount of wood takes its share of the marketplace's load and enables the send.
+            Assert.False(game.Find(send + "/m_SendButton").GetComponent<UIButton>().isEnabled);
+            Assert.Null(EngineLoop.Execute("type " + send + "/woodSlider/input 500", System.IO.TextWriter.Null));
+            game.RunFrames(1);
+            Assert.Equal("500/10,000", game.Find(send + "/m_ResourcesLoad").GetComponent<UILabel>().text);
+            Assert.True(game.Find(send + "/m_SendButton").GetComponent<UIButton>().isEnabled);
+            Assert.True(game.Click(send + "/closeBtn"));
 
             // The player picks wood and asks; the request joins the list and the request box shows it is used.
             Assert.True(game.Click(dlg + "/mRequestType/mTabs1/mNormal"));
