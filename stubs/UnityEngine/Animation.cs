@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): Animator, Animation, clips, events and curves; headless, a state runs on the loop's clock.
+// Stand-in for the Unity engine (UnityEngine): Animator, Animation, clips, events and curves; headless, a state runs on the loop's clock
+// and raises its clip's events (those of its controller's clip of the state's name, the first clip for the default state) as it passes them.
 using System;
 using System.Collections.Generic;
 
@@ -35,13 +36,27 @@ namespace UnityEngine
         public float length { get { return m_Length; } }
     }
 
+    /// <summary>An animator's controller asset: its clips, the first that of the default state.</summary>
+    public class RuntimeAnimatorController : Object
+    {
+        [SerializeField] private AnimationClip[] m_AnimationClips = new AnimationClip[0];
+
+        public AnimationClip[] animationClips { get { return m_AnimationClips; } }
+    }
+
     /// <summary>
     /// Keeps the state the game sets: parameters and the playing state per layer. A state lasts one second
     /// (there are no clips to measure), its normalized time moving with the loop's clock and the speed.
+    /// Once rebound or played, the base layer's clip raises its events on the animator's object as its time
+    /// passes them.
     /// </summary>
     public class Animator : Behaviour
     {
         private const float StateLength = 1f;
+        private static readonly List<Animator> started = new List<Animator>();
+
+        [SerializeField] private RuntimeAnimatorController m_Controller;
+        private float raisedTo;
 
         private sealed class Layer
         {
@@ -56,6 +71,34 @@ namespace UnityEngine
         private bool playback;
 
         public float speed { get { Sync(); return m_Speed; } set { Sync(); m_Speed = value; } }
+
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
+
+        private void Started()
+        {
+            raisedTo = LayerAt(0).seconds;
+            if (!started.Contains(this)) started.Add(this);
+        }
+
+        /// <summary>Each frame: the events of the base layer's clip whose time the layer passed since the last frame.</summary>
+        internal static void RaiseEvents()
+        {
+            foreach (Animator a in started.ToArray())
+            {
+                if (a == null) { started.Remove(a); continue; }
+                if (a.m_Controller == null || !a.enabled || !a.gameObject.activeInHierarchy) continue;
+                a.Sync();
+                Layer l = a.LayerAt(0);
+                float from = a.raisedTo, to = l.seconds;
+                a.raisedTo = to;
+                AnimationClip clip = null;
+                foreach (AnimationClip c in a.m_Controller.animationClips)
+                    if (c != null && (StringToHash(c.name) == l.state || l.state == 0 && clip == null)) clip = c;
+                if (clip == null) continue;
+                foreach (AnimationEvent e in clip.events)
+                    if (e.time >= from && e.time < to) Messages.Send(a.gameObject, e.functionName, e);
+            }
+        }
 
         /// <summary>The hash Unity uses for state and parameter names (CRC-32 of the name).</summary>
         public static int StringToHash(string name)
@@ -99,6 +142,7 @@ namespace UnityEngine
             l.state = stateNameHash;
             if (!float.IsNegativeInfinity(normalizedTime)) l.seconds = normalizedTime * StateLength;
             else if (!same) l.seconds = 0f;
+            Started();
         }
 
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName, -1, 0f); }
@@ -140,6 +184,7 @@ namespace UnityEngine
             layers.Clear();
             parameters.Clear();
             syncedAt = Time.time;
+            Started();
         }
 
         public void StartPlayback() { Sync(); playback = true; }
@@ -168,11 +213,13 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Length;
         [SerializeField] private WrapMode m_WrapMode;
+        [SerializeField] private AnimationEvent[] m_Events = new AnimationEvent[0];
 
         public AnimationClip() { }
 
         public float length { get { return m_Length; } set { m_Length = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
+        public AnimationEvent[] events { get { return (AnimationEvent[])m_Events.Clone(); } set { m_Events = value != null ? (AnimationEvent[])value.Clone() : new AnimationEvent[0]; } }
     }
 
     /// <summary>A clip's playing state on an Animation component.</summary>

@@ -276,6 +276,7 @@ namespace UnityEngine
             Time.inFixedTimeStep = false;
             RunStarts();
             Broadcast("Update");
+            Animator.RaiseEvents();
             Invoker.Run();
             Coroutines.Run(Coroutines.Phase.Update);
             RunStarts();
