@@ -58,17 +58,25 @@ public class DragonTests
             // The skills: the dark panel holds the two dark groups; the assign button opens the skill bars.
             var skills = game.Link<DragonSkillDlg>("Dragon/DragonSkillDlg");
             Assert.Equal(2, skills.container[1].table.GetComponentsInChildren<DragonSkillItem>().Length);
-            Send(skills.gameObject, "DistributeSkill");
+            Tap(skills.assignButton.gameObject);
             var config = Open<DragonSkillConfigDialog>();
             game.RunFrames(1);
-            // The attack tab: the learned dark group, set on the bar by a double tap.
+            // The attack tab: the learned dark group; its tap shows its detail, whose button sets it on the bar.
             Assert.True(config.m_Toggles[0].value);
+            // Slots 3-8 open at dragon levels 4-9.
+            Assert.Equal("Lv. 9", config.m_SkillBar.m_Slots[7].m_SlotUnlockLevel.text);
             DragonSkillConfigSlot learned = config.m_DarkPanel.m_Grid.GetComponentsInChildren<DragonSkillConfigSlot>().Single();
             Assert.False(learned.m_Equipped.activeSelf);
-            var sent = game.RunUntilReceived("dragon:updateSkillColumn", () => Send(learned.gameObject, "OnDoubleClicked"));
-            Assert.Equal("[106511]", sent["skill_column"]["attack"].ToJsonString());
+            Assert.Equal("[106511]", SetOnTheBar(learned)["skill_column"]["attack"].ToJsonString());
             Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
             Assert.Equal(106511, config.m_SkillBar.m_Slots[0].dragonSkillID);
+            // The defend tab: the bar shows the skill set on it, not the attack's.
+            Tap(config.m_Toggles[1].gameObject);
+            learned = config.m_DarkPanel.m_Grid.GetComponentsInChildren<DragonSkillConfigSlot>().Single();
+            Assert.False(learned.m_Equipped.activeSelf);
+            Assert.Equal("[106511]", SetOnTheBar(learned)["skill_column"]["defend"].ToJsonString());
+            Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
+            Assert.Equal(new[] { 106511 }, PlayerData.inst.dragonData.Skills.GetSkillBar("defend"));
         }
         finally
         {
@@ -94,7 +102,7 @@ public class DragonTests
             // The scroll's itemlist row gives the cost its item icon.
             Assert.NotNull(enhance.transform.Find("_textureCostItemIcon/AdvancedItemIcon"));
 
-            var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => Send(enhance.gameObject, "OnButtonEnhanceSkillClicked"));
+            var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => Tap(enhance.transform.Find("_buttonEnhance").gameObject));
             Assert.Equal("106511", sent["skill_id"].ToString());
             // The reply gives the group its first star for 2 scrolls: 5% now, 10% next for 4, too few of the 1 left.
             Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "5%", 60));
@@ -119,7 +127,7 @@ public class DragonTests
             Assert.Equal("2", profile.dragonKnightLevel.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
-            Send(profile.gameObject, "OnSkillBtnClick");
+            Tap(profile.skillBtnLabel.transform.parent.gameObject);
             var skills = Open<DragonKnightSkillDlg>();
             // Stage 1 (to level 1) is mastered, stage 2 open at level 2, stage 3 (from level 6) locked,
             // and no stage after a locked one is shown.
@@ -135,7 +143,7 @@ public class DragonTests
             Assert.NotNull(Open<PlayerEquipmentDialog>());
             // It shows without an error (the restart box an exception opens).
             Assert.Null(game.Find("/UIManager/ui2DOverlayCamera/NetErrorBlocker(Clone)"));
-            Send(Open<PlayerEquipmentDialog>().gameObject, "OnGotoForge");
+            Tap(Open<PlayerEquipmentDialog>().transform.Find("m_GotoForgeButton").gameObject);
             Assert.NotNull(Open<EquipmentForgeDlg>());
             game.CloseAll();
 
@@ -158,6 +166,12 @@ public class DragonTests
             Assert.True(game.RunUntil(() => slots[0].panel.talentLevel.text == "1/2", 60));
             Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 2"));
             Assert.Equal("+2%", talent.incBenefit.text);
+            game.CloseAll();
+            // A locked talent (its tree's second, wanting the first) offers no learn button.
+            Assert.True(TapCircle("dragon_knight", "icon_talent"));
+            slots = Open<DragonKnightTalentTreeDlg>().GetComponentsInChildren<DragonKnightTalentSlot>().Where(s => s.talentTreeId != 0).ToArray();
+            Tap(slots[1].panel.icon.gameObject);
+            Assert.False(Open<DragonKnightTalentEnhancePopup>().addPointBtn.activeInHierarchy);
             game.CloseAll();
 
             // The cave: the dungeon's entry with the knight's full stamina, the player's rank and the explorers' ranking.
@@ -198,11 +212,18 @@ public class DragonTests
         }
     }
 
-    /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
-    void Send(GameObject go, string method)
+    /// <summary>Taps the object as the player does (its prefab wires the tap), then runs a frame.</summary>
+    void Tap(GameObject go)
     {
-        Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(go) + " " + method, TextWriter.Null));
-        game.RunFrames(1);
+        Assert.True(game.Click(EngineLoop.PathOf(go)), EngineLoop.PathOf(go));
+    }
+
+    /// <summary>Taps the skill's row, then its detail's button that sets it on the bar; the request's params.</summary>
+    System.Text.Json.Nodes.JsonObject SetOnTheBar(DragonSkillConfigSlot skill)
+    {
+        Tap(skill.gameObject);
+        Assert.True(game.RunUntil(() => Open<DragonSkillDetailPopup>() != null, 60));
+        return game.RunUntilReceived("dragon:updateSkillColumn", () => Tap(Open<DragonSkillDetailPopup>().m_Distribute.gameObject));
     }
 
     static string Label(Component owner, string name)

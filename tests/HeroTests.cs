@@ -22,11 +22,16 @@ public class HeroTests
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
-    /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
-    void Send(GameObject go, string method)
+    /// <summary>Taps the object as the player does (its prefab wires the tap), then runs a frame.</summary>
+    void Tap(GameObject go)
     {
-        Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(go) + " " + method, TextWriter.Null));
-        game.RunFrames(1);
+        Assert.True(game.Click(EngineLoop.PathOf(go)), EngineLoop.PathOf(go));
+    }
+
+    /// <summary>Taps the owner's child at that path.</summary>
+    void Tap(Component owner, string child)
+    {
+        Tap(owner.transform.Find(child).gameObject);
     }
 
     static MerlinTrialsRankSlot[] RankRows(MerlinTrialsRankDlg rank)
@@ -48,41 +53,40 @@ public class HeroTests
             Assert.Equal("3", list.totalLegend.text);
             LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
             Assert.Equal("320", row.legendPower.text);
-            Send(row.gameObject, "LegendIconClick");
+            Tap(row.gameObject);
             LegendDetailDlg detail = Open<LegendDetailDlg>();
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
-            UI.UIManager.inst.BackToPreDlg();
-            game.RunFrames(1);
+            Tap(detail, "BT_Back");
 
             // The summons: the two legends not recruited, for 1,000 and 50,000 silver; the first is summoned.
-            Send(list.gameObject, "GetMoreHeroes");
+            Tap(list, "GetMoreHeroes");
             var summon = Open<LegendRecruitment>();
             LegendCard card = Card(summon, 106002);
-            var sent = game.RunUntilReceived("Legend:recruit", () => Send(card.gameObject, "OnCardClicked"));
+            var sent = game.RunUntilReceived("Legend:recruit", () => Tap(card.gameObject));
             Assert.Equal("106002", sent["legend_config_id"].ToString());
             Assert.Equal("126001", sent["building_id"].ToString());
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null, 60));
             // Summoned, it leaves the summons.
             Assert.Null(Card(summon, 106002));
-            Send(summon.gameObject, "OpenHeroList");
+            Tap(summon, "OpenHeroList");
             game.RunFrames(1);
             // The free slot shows no legend's level.
             Assert.All(list.grid.GetComponentsInChildren<LegendItem>().Where(r => !r.content.activeSelf), r => Assert.False(r.legendLevel.gameObject.activeInHierarchy));
 
             // The first legend's experience: its devour tab offers the new one, whose 50 xp it takes.
             row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
-            Send(row.gameObject, "LegendIconClick");
-            Send(Open<LegendDetailDlg>().gameObject, "AddExp");
+            Tap(row.gameObject);
+            Tap(Open<LegendDetailDlg>(), "AddExp");
             var feed = Open<LegendAddExpAndDevourDialog>();
             Assert.True(game.Click(EngineLoop.PathOf(feed.m_Tabs.mTabs[1].mNormal)));
             LegendDevourSlot food = feed.m_DevourPage.m_Grid.GetComponentsInChildren<LegendDevourSlot>().Single();
             Assert.Equal(106002, food.GetLegendData().LegendID);
-            Send(food.gameObject, "OnClicked");
+            Tap(food.gameObject);
             Assert.True(feed.m_DevourPage.m_DevourButton.isEnabled);
-            Send(feed.m_DevourPage.gameObject, "OnDevourLegend");
-            var devour = game.RunUntilReceived("Legend:devour", () => Send(Open<DevourLegendPopup>().gameObject, "OnOkayButtonClicked"));
+            Tap(feed.m_DevourPage.m_DevourButton.gameObject);
+            var devour = game.RunUntilReceived("Legend:devour", () => Tap(Open<DevourLegendPopup>(), "OnOkayButtonClicked"));
             Assert.Equal("106001", devour["legend_id"].ToString());
             Assert.Equal("[106002]", devour["devoured_legends"].ToJsonString());
             // The reply: 200 xp for the first, the second gone.
@@ -114,7 +118,7 @@ public class HeroTests
             var summon = game.Link<LegendRecruitment>("Legend/LegendRecruitmentDlg");
             LegendCard card = Card(summon, 106003);
             Assert.StartsWith("[ff0000]50K[-]", card.reqCoinLbl.text);
-            Assert.Null(game.RunUntilReceived("Legend:recruit", () => Send(card.gameObject, "OnCardClicked"), 30));
+            Assert.Null(game.RunUntilReceived("Legend:recruit", () => Tap(card.gameObject), 30));
         }
         finally
         {
@@ -130,12 +134,12 @@ public class HeroTests
             // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
             var tower = game.Link<LegendTowerDlg>("Legend/LegendTowerDlg");
             LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
-            Send(slot.gameObject, "OnSlotClick");
+            Tap(slot.gameObject);
             var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
             Assert.Equal("Lv. 2", Label(defender, "level"));
             UIButton confirm = tower.transform.Find("BT_Confirm").GetComponent<UIButton>();
             Assert.True(confirm.isEnabled);
-            var sent = game.RunUntilReceived("Legend:defendAltar", () => Send(tower.gameObject, "OnConfirmClick"));
+            var sent = game.RunUntilReceived("Legend:defendAltar", () => Tap(confirm.gameObject));
             Assert.Equal("106001", sent["legend"].ToString());
             // The reply sets it defending: nothing is left to confirm.
             Assert.True(game.RunUntil(() => !confirm.isEnabled, 60));
@@ -160,15 +164,21 @@ public class HeroTests
             Assert.Contains(slots, s => Label(s, "_parliamentHeroItem/_LabelLevel") == "5");
             Assert.Equal("40/30", Label(summonable, "_progressText"));
 
-            Send(summonable.gameObject, "OnSummonButtonClicked");
+            Tap(summonable, "_summonButton");
             Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
             Assert.Equal("106102", game.Received("Legend:chipSummon").Last()["legend_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>() != null, 60));
+            // The draw's card turns face up (its clip's OnAnimationDone), then its close button shows.
+            var draw = UnityEngine.Object.FindObjectOfType<HeroRecruitLuckyDrawDialog>();
+            Assert.True(game.RunUntil(() => draw.m_CloseButton.gameObject.activeSelf, 120));
+            Assert.NotNull(draw.m_Rotator.m_CardFront.GetComponentInChildren<ParliamentHeroCard>());
             // The reply gives the card: back in the inventory, both heroes are cards, the new one at level 1.
-            UI.UIManager.inst.BackToPreDlg();
-            game.RunFrames(1);
+            Tap(draw.m_CloseButton.gameObject);
             Assert.Equal(new[] { "1", "5" }, dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform)
                 .Select(s => Label(s, "_parliamentHeroItem/_LabelLevel")).OrderBy(l => l));
+            // A card's tap shows it with its level's benefits, the hero book's rows.
+            Tap(dlg.GetComponentsInChildren<HeroInventorySlot>().First(s => s.transform.parent != dlg.transform && Label(s, "_parliamentHeroItem/_LabelLevel") == "5").gameObject);
+            Assert.Contains(Open<HeroInventoryInfoPopup>().GetComponentsInChildren<HeroBookBenefitItem>(), b => b.name.EndsWith("(Clone)"));
             game.CloseAll();
 
             // The council's first post (what its title's tap opens): of the two cards, the one of that post (parliament.json) is offered, appointed, then dismissed.
@@ -178,11 +188,11 @@ public class HeroTests
             Assert.True(appoint.activeSelf && !dismiss.activeSelf);
             // Its level benefit is one of benefits.json.
             Assert.DoesNotContain(post.GetComponentsInChildren<UILabel>(), l => l.text.Contains("unknow"));
-            Send(post.gameObject, "OnAssignButtonClicked");
+            Tap(appoint);
             Assert.True(game.RunUntil(() => dismiss.activeSelf && !appoint.activeSelf, 60));
             Assert.Equal("1", game.Received("Legend:appointLegend").Last()["position"].ToString());
             Assert.True(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
-            Send(post.gameObject, "OnDismissButtonClicked");
+            Tap(dismiss);
             Assert.True(game.RunUntil(() => appoint.activeSelf && !dismiss.activeSelf, 60));
             Assert.False(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
         }
@@ -201,10 +211,10 @@ public class HeroTests
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Assert.Equal(106201, item.ArtifactData.ArtifactId);
 
-            Send(item.gameObject, "OnButtonClicked");
+            Tap(item.gameObject);
             GameObject use = dlg.transform.Find("_buttonUse").gameObject;
             Assert.True(use.activeSelf);
-            Send(dlg.gameObject, "OnButtonUseClicked");
+            Tap(use);
             Assert.True(game.RunUntil(() => game.Received("Artifact:equip").Length > 0, 60));
             Assert.Equal("106201", game.Received("Artifact:equip").Last()["artifact_id"].ToString());
             // The reply puts the artifact in the hero's slot 1: the dialog offers to remove it.
@@ -213,13 +223,13 @@ public class HeroTests
             Assert.False(use.activeSelf);
 
             // Taking it off empties the slot again and offers to use it.
-            Send(dlg.gameObject, "OnButtonRemoveClicked");
+            Tap(dlg, "_buttonRemove");
             Assert.True(game.RunUntil(() => game.Received("Artifact:unequip").Length > 0, 60));
             Assert.True(game.RunUntil(() => use.activeSelf, 60));
             Assert.Null(PlayerData.inst.heroData.GetArtifactBySlotIndex(1));
 
             // The kingdom's artifacts: one held by the player (marked on the mini map), one by no one.
-            Send(dlg.gameObject, "OnButtonGotoArtifactRankClicked");
+            Tap(dlg, "OnButtonGotoArtifactRankClicked");
             Assert.True(game.RunUntil(() => game.Received("Artifact:loadArtifact").Length > 0, 60));
             Assert.Equal("1", game.Received("Artifact:loadArtifact").Last()["world_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactDlg>() != null, 60));
@@ -230,7 +240,7 @@ public class HeroTests
 
             // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
             var inventory = game.Link<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
-            Send(inventory.gameObject, "OnArtifactStoreBtnPressed");
+            Tap(inventory, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
             Assert.Equal("1,000", store.currency.text);
@@ -238,17 +248,26 @@ public class HeroTests
             Assert.DoesNotContain(store.specialSaleView.table.GetComponentsInChildren<UIButton>(), b => b.name.EndsWith("PriceButton"));
             ArtifactNormalSaleItemRenderer offer = store.table.GetComponentsInChildren<ArtifactNormalSaleItemRenderer>().Single();
             Assert.Equal("500", Label(offer, "artifactSalePrice"));
-            Send(offer.gameObject, "OnBuyBtnPressed");
+            Tap(offer, "buyButton");
             var confirm = UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>();
             // No sale: the plain price alone.
             Assert.True(confirm.artifactNoSpecialPrice.gameObject.activeInHierarchy);
             Assert.False(confirm.artifactSpecialPrice.gameObject.activeInHierarchy);
-            Send(confirm.gameObject, "OnBuyBtnPressed");
+            Tap(confirm, "OnBuyBtnPressed");
             Assert.True(game.RunUntil(() => game.Received("Artifact:buyArtifact").Length > 0, 60));
             Assert.Equal("106251", game.Received("Artifact:buyArtifact").Last()["config_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>() == null, 60));
             // The reply puts the bought artifact among the player's.
             Assert.True(game.RunUntil(() => PlayerData.inst.playerCityData.ArtifactsLimited.Values.Any(a => a.ArtifactId == 106202), 60));
+            // Back in the inventory it lists, unexpired; picked, it is equipped in its slot, then taken off.
+            Tap(store, "BT_Back");
+            Assert.True(game.RunUntil(() => inventory.table.GetComponentsInChildren<ArtifactBuyInventoryItemRenderer>().Length == 1, 60));
+            Tap(inventory.table.GetComponentInChildren<ArtifactBuyInventoryItemRenderer>().gameObject);
+            var equip = game.RunUntilReceived("Artifact:equipLimit", () => Tap(inventory.leftArtifactEquipButton.gameObject));
+            Assert.Equal("106202", equip["artifact_id"].ToString());
+            Assert.True(game.RunUntil(() => inventory.leftArtifactRemoveButton.gameObject.activeSelf, 60));
+            Assert.NotNull(game.RunUntilReceived("Artifact:unequipLimit", () => Tap(inventory.leftArtifactRemoveButton.gameObject)));
+            Assert.True(game.RunUntil(() => inventory.leftArtifactEquipButton.gameObject.activeSelf, 60));
         }
         finally
         {
@@ -264,7 +283,7 @@ public class HeroTests
             // The kingdom's artifact row ended both at time 0.
             var dlg = game.Link<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
-            Send(item.gameObject, "OnButtonClicked");
+            Tap(item.gameObject);
             Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
             Assert.False(dlg.transform.Find("_rootLeftProtectedTime").gameObject.activeSelf);
             Assert.False(dlg.transform.Find("_labelLeftCdTime").gameObject.activeSelf);
@@ -283,7 +302,7 @@ public class HeroTests
             var dlg = game.Link<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
             Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
             // Today's trial (day 0, the dragon's): its challenge opens the level behind the clouds.
-            Send(dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0].gameObject, "OnChallengeClick");
+            Tap(dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0], "_challenge");
             Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelDialog>() != null, 600));
             var level = Open<MerlinTrialsLevelDialog>();
             // The level's two cities of merlin_trials_main: the first beaten today, the second open to attack.
@@ -292,11 +311,15 @@ public class HeroTests
             Assert.True(cities[0]._monsterKilled.activeSelf);
             Assert.False(cities[1]._lockGo.activeSelf || cities[1]._monsterKilled.activeSelf);
 
-            Send(cities[1].gameObject, "OnAttackClick");
+            // The city's tap opens its circle menu (its buttons grow in a tenth of a second), whose attack opens the march.
+            game.RunFrames(300);
+            Tap(cities[1].gameObject);
+            game.RunFrames(10);
+            Tap(cities[1]._attackBtn.gameObject);
             var march = Open<MerlinTrialsMarchAllocDialog>();
             // Merlin:getCapacity: the trial's three troops of 1,000.
             Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
-            var sent = game.RunUntilReceived("Merlin:combat", () => Send(march.gameObject, "OnMarchClick"));
+            var sent = game.RunUntilReceived("Merlin:combat", () => Tap(march, "OnMarchClick"));
             Assert.Equal("91402", sent["battleId"].ToString());
             // Won: the day's second battle is done; the attack show plays over the level, then leaves it.
             Assert.True(game.RunUntil(() => MerlinTrialsHelper.inst.GetCompleteNumbers(0) == 2, 60));
@@ -306,7 +329,7 @@ public class HeroTests
             // The battle's report follows, won; closed, it marks the level complete and its second city beaten.
             var report = Open<MerlinTrialsWarReportPopup>();
             Assert.NotNull(report.transform.Find("_textureBattleResult/fx_AnniversaryKingWarPopup_win(Clone)"));
-            Send(report.gameObject, "OnCloseClicked");
+            Tap(report, "OnCloseClicked");
             Assert.NotNull(Open<MerlinTrialsLevelCompletePopup>());
             Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91402)._monsterKilled.activeSelf);
         }
@@ -331,31 +354,34 @@ public class HeroTests
             Assert.Equal("500", dlg._merlinCoinValue.text);
 
             // The total ranking: 12 players, ten a page, and the player's own rank.
-            Send(dlg.gameObject, "OnTotalRankClick");
+            Tap(dlg, "OnTotalRankClick");
             var rank = UnityEngine.Object.FindObjectOfType<MerlinTrialsRankDlg>();
             Assert.True(game.RunUntil(() => Label(rank, "_labelRankPageText") == "1/2", 60));
             Assert.Equal("total", game.Received("Merlin:getLeaderBoard").Last()["groupId"].ToString());
             Assert.Equal("14", Label(rank, "_labelYourRank"));
             Assert.Equal(10, RankRows(rank).Length);
-            Send(rank.gameObject, "OnNextClick");
+            Tap(rank, "OnNextClick");
             Assert.Equal("2/2", Label(rank, "_labelRankPageText"));
             Assert.Equal(new[] { "Knight11", "Knight12" }, RankRows(rank).Select(r => Label(r, "_labelPlayerName")));
-            UI.UIManager.inst.BackToPreDlg();
-            game.RunFrames(1);
+            Tap(rank, "BT_Back");
 
-            Send(dlg.gameObject, "OnRedeemClick");
+            Tap(dlg, "OnRedeemClick");
             var store = UnityEngine.Object.FindObjectOfType<MerlinExchangeStoreDlg>();
             MerlinExchangeSlot[] slots = store.GetComponentsInChildren<MerlinExchangeSlot>().Where(s => s.transform.parent != store.transform).ToArray();
             Assert.Equal(2, slots.Length);
-            Send(slots[0].gameObject, "OnExchangePressed");
+            Tap(slots[0].gameObject);
             var popup = UnityEngine.Object.FindObjectOfType<MerlinExchangePopup>();
             // One piece, for its 50 coins, to start with.
             Assert.Equal("50", Label(popup, "_labelMerlinCoinCount"));
-            Send(popup.gameObject, "OnExchangePressed");
+            // Two typed: two pieces for 100.
+            Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(popup.transform.Find("_inputExchangeCount").gameObject) + " 2", TextWriter.Null));
+            game.RunFrames(1);
+            Assert.Equal("100", Label(popup, "_labelMerlinCoinCount"));
+            Tap(popup, "_buttonExchange");
             Assert.True(game.RunUntil(() => game.Received("Merlin:buy").Length > 0, 60));
             Assert.Equal("91701", game.Received("Merlin:buy").Last()["shopId"].ToString());
-            Assert.Equal("1", game.Received("Merlin:buy").Last()["amount"].ToString());
-            Assert.True(game.RunUntil(() => Label(store, "_labelMerlinCoinCount") == "450", 60));
+            Assert.Equal("2", game.Received("Merlin:buy").Last()["amount"].ToString());
+            Assert.True(game.RunUntil(() => Label(store, "_labelMerlinCoinCount") == "400", 60));
         }
         finally
         {
