@@ -19,10 +19,14 @@ public class ArtifactSlot : MonoBehaviour
 
     private long _uid;
 
-    public void RefreshForPlayer(long uid)
+    /// <summary>
+    /// The slot of the lord of that city (the profile passes its city's id).
+    /// </summary>
+    public void RefreshForPlayer(long cityId)
     {
-        _uid = uid;
-        DB.HeroData heroData = DBManager.inst.DB_hero.Get(uid);
+        CityData city = DBManager.inst.DB_City.Get(cityId);
+        _uid = city != null ? city.uid : 0;
+        DB.HeroData heroData = DBManager.inst.DB_hero.Get(_uid);
         ArtifactData artifactData = heroData != null ? heroData.GetArtifactBySlotIndex(slotIndex) : null;
         ArtifactInfo artifactInfo = artifactData != null ? ConfigManager.inst.DB_Artifact.Get(artifactData.ArtifactId) : null;
         NGUITools.SetActive(emptyNode, artifactInfo == null);

@@ -207,7 +207,9 @@ public class HeroTests
     {
         try
         {
-            var dlg = game.Link<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
+            // The lord's profile: its first artifact slot opens the slot's artifacts.
+            Tap(AccountTests.OpenProfile(game), "allArtifactSlot0");
+            var dlg = Open<PlayerArtifactDialog>();
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Assert.Equal(106201, item.ArtifactData.ArtifactId);
 
@@ -238,8 +240,9 @@ public class HeroTests
             Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
             game.CloseAll();
 
-            // The artifact store (from the bought artifacts' inventory): the shop's artifact for 500 gold, bought.
-            var inventory = game.Link<ArtifactBuyInventoryDlg>("Artifact/ArtifactBuyInventoryDlg");
+            // The artifact store (from the bought artifacts' inventory, the profile's bought-artifact slot): the shop's artifact for 500 gold, bought.
+            Tap(AccountTests.OpenProfile(game), "artifactTimeLimitedSlot");
+            var inventory = Open<ArtifactBuyInventoryDlg>();
             Tap(inventory, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
@@ -271,7 +274,7 @@ public class HeroTests
         }
         finally
         {
-            game.CloseAll();
+            AccountTests.BackToCity(game);
         }
     }
 
