@@ -58,17 +58,25 @@ public class DragonTests
             // The skills: the dark panel holds the two dark groups; the assign button opens the skill bars.
             var skills = game.Link<DragonSkillDlg>("Dragon/DragonSkillDlg");
             Assert.Equal(2, skills.container[1].table.GetComponentsInChildren<DragonSkillItem>().Length);
-            Send(skills.gameObject, "DistributeSkill");
+            Tap(skills.assignButton.gameObject);
             var config = Open<DragonSkillConfigDialog>();
             game.RunFrames(1);
-            // The attack tab: the learned dark group, set on the bar by a double tap.
+            // The attack tab: the learned dark group; its tap shows its detail, whose button sets it on the bar.
             Assert.True(config.m_Toggles[0].value);
+            // Slots 3-8 open at dragon levels 4-9.
+            Assert.Equal("Lv. 9", config.m_SkillBar.m_Slots[7].m_SlotUnlockLevel.text);
             DragonSkillConfigSlot learned = config.m_DarkPanel.m_Grid.GetComponentsInChildren<DragonSkillConfigSlot>().Single();
             Assert.False(learned.m_Equipped.activeSelf);
-            var sent = game.RunUntilReceived("dragon:updateSkillColumn", () => Send(learned.gameObject, "OnDoubleClicked"));
-            Assert.Equal("[106511]", sent["skill_column"]["attack"].ToJsonString());
+            Assert.Equal("[106511]", SetOnTheBar(learned)["skill_column"]["attack"].ToJsonString());
             Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
             Assert.Equal(106511, config.m_SkillBar.m_Slots[0].dragonSkillID);
+            // The defend tab: the bar shows the skill set on it, not the attack's.
+            Tap(config.m_Toggles[1].gameObject);
+            learned = config.m_DarkPanel.m_Grid.GetComponentsInChildren<DragonSkillConfigSlot>().Single();
+            Assert.False(learned.m_Equipped.activeSelf);
+            Assert.Equal("[106511]", SetOnTheBar(learned)["skill_column"]["defend"].ToJsonString());
+            Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
+            Assert.Equal(new[] { 106511 }, PlayerData.inst.dragonData.Skills.GetSkillBar("defend"));
         }
         finally
         {
@@ -94,7 +102,7 @@ public class DragonTests
             // The scroll's itemlist row gives the cost its item icon.
             Assert.NotNull(enhance.transform.Find("_textureCostItemIcon/AdvancedItemIcon"));
 
-            var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => Send(enhance.gameObject, "OnButtonEnhanceSkillClicked"));
+            var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => Tap(enhance.transform.Find("_buttonEnhance").gameObject));
             Assert.Equal("106511", sent["skill_id"].ToString());
             // The reply gives the group its first star for 2 scrolls: 5% now, 10% next for 4, too few of the 1 left.
             Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "5%", 60));
@@ -116,10 +124,14 @@ public class DragonTests
             var profile = Open<DragonKnightProfileDlg>();
             Assert.True(profile.summoned.activeSelf);
             Assert.False(profile.unSummon.activeSelf);
+            // Its table: the knight's attack, defence, health and magic, then his strength, intelligence, armour
+            // and constitution, from his base attributes (dragon_knight_profile.json's rows in their order).
+            Assert.Equal(new[] { "40", "20", "500", "30", "10", "8", "6", "12" },
+                profile.detailTable.GetComponentsInChildren<Icon>().Skip(1).Select(i => i.labels[1].text));
             Assert.Equal("2", profile.dragonKnightLevel.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
-            Send(profile.gameObject, "OnSkillBtnClick");
+            Tap(profile.skillBtnLabel.transform.parent.gameObject);
             var skills = Open<DragonKnightSkillDlg>();
             // Stage 1 (to level 1) is mastered, stage 2 open at level 2, stage 3 (from level 6) locked,
             // and no stage after a locked one is shown.
@@ -135,7 +147,7 @@ public class DragonTests
             Assert.NotNull(Open<PlayerEquipmentDialog>());
             // It shows without an error (the restart box an exception opens).
             Assert.Null(game.Find("/UIManager/ui2DOverlayCamera/NetErrorBlocker(Clone)"));
-            Send(Open<PlayerEquipmentDialog>().gameObject, "OnGotoForge");
+            Tap(Open<PlayerEquipmentDialog>().transform.Find("m_GotoForgeButton").gameObject);
             Assert.NotNull(Open<EquipmentForgeDlg>());
             game.CloseAll();
 
@@ -159,6 +171,12 @@ public class DragonTests
             Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 2"));
             Assert.Equal("+2%", talent.incBenefit.text);
             game.CloseAll();
+            // A locked talent (its tree's second, wanting the first) offers no learn button.
+            Assert.True(TapCircle("dragon_knight", "icon_talent"));
+            slots = Open<DragonKnightTalentTreeDlg>().GetComponentsInChildren<DragonKnightTalentSlot>().Where(s => s.talentTreeId != 0).ToArray();
+            Tap(slots[1].panel.icon.gameObject);
+            Assert.False(Open<DragonKnightTalentEnhancePopup>().addPointBtn.activeInHierarchy);
+            game.CloseAll();
 
             // The cave: the dungeon's entry with the knight's full stamina, the player's rank and the explorers' ranking.
             Assert.True(game.Click(EngineLoop.PathOf(Open<BuildingControllerDragonKnightCave>().gameObject)));
@@ -169,6 +187,73 @@ public class DragonTests
             DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
             Assert.Equal(new[] { "(RT)Gawain", "Morgan" }, ranks.Select(r => r.playerName.text));
             Assert.True(entry.dungeonEnterButton.gameObject.activeSelf);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheCavesDungeonIsEnteredItsChestOpenedItsFightWonAndItsWayOutLeadsBackToTheCity()
+    {
+        try
+        {
+            // The cave opens the dungeon's entry.
+            Assert.True(game.Click(EngineLoop.PathOf(Open<BuildingControllerDragonKnightCave>().gameObject)));
+            Assert.True(game.RunUntil(() => Open<DragonKnightDungeonEntryPopup>() != null, 60));
+            var entry = Open<DragonKnightDungeonEntryPopup>();
+
+            // A knight who has explored a floor picks the floor to start at (the first, the one offered).
+            Assert.True(game.Click(EngineLoop.PathOf(entry.dungeonEnterButton.gameObject)));
+            var pick = Open<DragonKnightDungeonPickFloorPopup>();
+            Assert.False(pick.dungeonEnterButton.isEnabled);
+            Assert.True(game.Click(EngineLoop.PathOf(pick.GetComponentInChildren<DungeonFloorPickItemRenderer>().dungeonFloorPickToggle.gameObject)));
+            var enter = game.RunUntilReceived("DragonKnight:enterNewDungeon", () => game.Click(EngineLoop.PathOf(pick.dungeonEnterButton.gameObject)));
+            Assert.Equal(1, (int)enter["level"]);
+
+            // The dungeon's first room holds a chest: the minimap marks it, the knight's bar shows his health and mana.
+            Assert.True(game.RunUntil(() => Open<MazeRoomChestItem>() != null && Open<MazeRoomChestItem>().GetComponentInChildren<UIButton>() != null, 300));
+            Assert.Equal(GameEngine.GameMode.DragonKnight, GameEngine.Instance.CurrentGameMode);
+            DragonKnightController dungeon = DragonKnightSystem.Instance.Controller;
+            Assert.Contains("sprite: icon_dungeons_mini_map_chest", game.Screen(EngineLoop.PathOf(dungeon.RoomHud.gameObject)));
+            Assert.Equal("500/500", dungeon.BattleHud.MyHUD.m_HealthNumber.text);
+            // A tap opens the chest; its popup's open takes its two of food into the bag and the room is done.
+            Assert.True(game.Click(EngineLoop.PathOf(Open<MazeRoomChestItem>().GetComponentInChildren<UIButton>().gameObject)));
+            Assert.True(game.RunUntil(() => Open<DungeonOpenChestPopup>() != null, 120));
+            Assert.Equal("X2", Label(Open<DungeonOpenChestPopup>(), "itemValue"));
+            Assert.NotNull(game.RunUntilReceived("dragonKnight:openDungeonChest", () => game.Click(EngineLoop.PathOf(Open<DungeonOpenChestPopup>().transform.Find("OnOpenBtnClick").gameObject))));
+            Assert.True(game.RunUntil(() => Open<DungeonOpenChestPopup>() == null, 60));
+            Assert.Equal(2, DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData().BagData[4004].count);
+            Assert.Null(Open<MazeRoomChestItem>());
+
+            // The way on (right, 10 stamina) is the floor's exit, where a goblin waits: the fight's splash starts the
+            // fight, played round by round; won, the room is cleared and its stairs show, the knight's health as he ends.
+            string room = EngineLoop.PathOf(dungeon.RoomHud.gameObject);
+            Assert.True(game.Click(room + "/_ButtonRight"));
+            Assert.True(game.RunUntil(() => Open<DragonKnightBattleSplashPopup>() != null, 120));
+            Assert.Equal("90/110", dungeon.BattleHud.SpiritValue.text);
+            var battle = game.RunUntilReceived("dragonKnight:battle", () => game.Click(EngineLoop.PathOf(Open<DragonKnightBattleSplashPopup>().transform.Find("OnStartGame").gameObject)), 3000);
+            Assert.Equal(1, (int)battle["is_win"]);
+            Assert.True(game.RunUntil(() => game.Find(room + "/_ButtonDown") != null, 120));
+            Assert.Equal(battle["result"]["hp"] + "/500", dungeon.BattleHud.MyHUD.m_HealthNumber.text);
+
+            // The stairs, confirmed, send the rooms searched and take the knight down to the next floor's first room.
+            Assert.True(game.Click(room + "/_ButtonDown"));
+            var go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(Open<EnterNextFloorConfirmPopup>().transform.Find("OnButtonConfirmClicked").gameObject)));
+            Assert.Equal("[[0,0],[1,0]]", go["path"].ToJsonString());
+            Assert.True(game.RunUntil(() => game.Find(room + "/_ButtonForward") != null, 120));
+            Assert.Equal(2, (int)game.Received("DragonKnight:toDungeonNextLevel").Last()["level"]);
+
+            // The settings' way out sends the rooms searched there and goes back to the city.
+            Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
+            var setting = Open<DragonKnightDungeonSettingPopup>();
+            go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(setting.transform.Find("OnStepOutBtnPressed").gameObject)));
+            Assert.Equal(2, (int)go["level"]);
+            Assert.Equal("[[0,0]]", go["path"].ToJsonString());
+            // The city is laid again (the knight's mode disposed of it): its buildings are back.
+            Assert.True(game.RunUntil(() => GameFixture.InCity() && game.Find(City + "stronghold") != null, 1200));
+            Assert.False(DragonKnightSystem.Instance.IsReady);
         }
         finally
         {
@@ -198,11 +283,18 @@ public class DragonTests
         }
     }
 
-    /// <summary>What a button wired in the prefab does: calls the handler on the object, then runs a frame.</summary>
-    void Send(GameObject go, string method)
+    /// <summary>Taps the object as the player does (its prefab wires the tap), then runs a frame.</summary>
+    void Tap(GameObject go)
     {
-        Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(go) + " " + method, TextWriter.Null));
-        game.RunFrames(1);
+        Assert.True(game.Click(EngineLoop.PathOf(go)), EngineLoop.PathOf(go));
+    }
+
+    /// <summary>Taps the skill's row, then its detail's button that sets it on the bar; the request's params.</summary>
+    System.Text.Json.Nodes.JsonObject SetOnTheBar(DragonSkillConfigSlot skill)
+    {
+        Tap(skill.gameObject);
+        Assert.True(game.RunUntil(() => Open<DragonSkillDetailPopup>() != null, 60));
+        return game.RunUntilReceived("dragon:updateSkillColumn", () => Tap(Open<DragonSkillDetailPopup>().m_Distribute.gameObject));
     }
 
     static string Label(Component owner, string name)

@@ -119,6 +119,8 @@ namespace UI
                 _publicHUD = go.GetComponent<PublicHUD>();
                 _publicHUD.Focus();
                 timerHUD.InitTimerHud();
+                // The mini chat in the HUD is a Hud of its own, shown once with it: it shows its channel's last lines.
+                go.GetComponentInChildren<ChatMiniDlg>().Focus();
             }
             UpdatePublicHUD();
         }
