@@ -23,8 +23,6 @@ public sealed class GameFixture : IDisposable
         if (missing != null) throw new InvalidOperationException("The game cannot start yet: not built: " + missing);
         if (!RunUntil(InCity)) throw new InvalidOperationException("The start did not reach the city:\n" + Screen());
         OpeningSteps = PassTheOpening();
-        // While the anniversary runs, its packages open over the city at the start; the player closes them.
-        if (RunUntil(() => Find(AnniversaryPackagesClose) != null, 300)) Click(AnniversaryPackagesClose);
         RunFrames(2);
     }
 
@@ -37,7 +35,8 @@ public sealed class GameFixture : IDisposable
 
     /// <summary>What a new player does first: the mine's upgrade, running at the sign-in, ends shortly after
     /// (the start's loads answer it done); a building's finish opens the beginner tutorial where this device
-    /// has not finished it, and the player taps its talk box through. The steps shown, in order (none where
+    /// has not finished it, and the player taps its talk box through, then closes the anniversary's packages where
+    /// they open over the city. The steps shown, in order (none where
     /// the tutorial was finished before).</summary>
     public List<string> PassTheOpening()
     {
@@ -49,6 +48,8 @@ public sealed class GameFixture : IDisposable
             Click(TutorialTalk);
             RunFrames(30);
         }
+        // While the anniversary runs, its packages open over the city at the start; the player closes them.
+        if (RunUntil(() => Find(AnniversaryPackagesClose) != null, 300)) Click(AnniversaryPackagesClose);
         return shown;
     }
 
