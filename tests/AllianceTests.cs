@@ -27,12 +27,10 @@ public class AllianceTests
         return owner;
     }
 
-    /// <summary>The HUD's alliance button (wired to PublicHUD.OnAllianceBtnPressed in its prefab): the
-    /// player's alliance, or the alliances to join.</summary>
+    /// <summary>The HUD's alliance button: the player's alliance, or the alliances to join.</summary>
     T AllianceButton<T>() where T : UI.Dialog
     {
-        Assert.Null(EngineLoop.Execute("send " + Hud + " OnAllianceBtnPressed", System.IO.TextWriter.Null));
-        game.RunFrames(1);
+        Assert.True(game.Click(Hud + "/mAllianceBtn"));
         return Object.FindObjectOfType<T>();
     }
 
@@ -55,18 +53,22 @@ public class AllianceTests
         try
         {
             var join = AllianceButton<AllianceJoinDlg>();
+            // The welcome popup, shown over the first join list of a run, closes by its close button.
+            if (UI.UIManager.inst.IsPopupExist("Alliance/AllianceJoinPopup"))
+                Assert.True(game.Click(Ui + "AllianceJoinPopup(Clone)/closeBtn"));
+            Assert.False(UI.UIManager.inst.IsPopupExist("Alliance/AllianceJoinPopup"));
             Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
             AllianceSearchItemRenderer row = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Single();
             Assert.Equal("[IWF]Iron Wolves", row.m_AllianceName.text);
             Assert.Equal("12/50", row.m_AllianceMembers.text);
             // The invitation of the player's state is counted on the invites button.
             Assert.Equal("1", join.m_BadgeCount.text);
-            // It lists Silver Hawks' invitation.
-            join.OnInviteApply();
+            // Its invites button lists Silver Hawks' invitation.
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/invites"));
             var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
             Assert.Equal(new[] { "Silver Hawks" }, invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Select(i => i.mAllianceName.text));
             Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
-            UI.UIManager.inst.BackToPreDlg();
+            Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
 
             Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
@@ -80,15 +82,15 @@ public class AllianceTests
             Assert.Equal(IronWolves, (long)game.Received("Alliance:joinAlliance").Last()["alliance_id"]);
             Assert.Equal("Iron Wolves", PlayerData.inst.allianceData.allianceName);
 
-            // Leaving: the alliance dialog's leave button, then the two steps of LeaveAllianceDlg.
+            // Leaving: the manage tab's leave button (the player is R1), then the two steps of LeaveAllianceDlg.
             game.CloseAll();
-            var main = AllianceButton<AllianceDlg>();
-            main.OnLeaveAllianceBtnPressed();
-            game.RunFrames(1);
-            LeaveAllianceDlg leave = Object.FindObjectOfType<LeaveAllianceDlg>();
-            leave.OnLeaveAlliancePressed();
-            Assert.True(leave.m_Step2.activeSelf);
-            leave.AreYouSureYes();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_VassalPage/leave"));
+            const string leave = "/UIManager/UI Root/AllianceLeaveDlg(Clone)";
+            Assert.True(game.Click(leave + "/m_Step1/leave"));
+            Assert.NotNull(game.Find(leave + "/m_Step2"));
+            Assert.True(game.Click(leave + "/m_Step2/yes"));
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 0 && !UI.UIManager.inst.IsDlgExist("Alliance/AllianceDlg"), 300));
             Assert.Equal(IronWolves, (long)game.Received("Alliance:leaveAlliance").Last()["alliance_id"]);
         }
@@ -105,8 +107,7 @@ public class AllianceTests
         {
             // The invites button lists Silver Hawks' invitation; its row's accept button answers it.
             AllianceButton<AllianceJoinDlg>();
-            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceJoinDlg(Clone) OnInviteApply", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/invites"));
             var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
             AllianceInvitesPanel row = invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Single();
             var answer = game.RunUntilReceived("Alliance:denyOrAcceptInviteByUser", () => Assert.True(game.Click(EngineLoop.PathOf(row.transform.Find("acceptBtn").gameObject))));
@@ -147,6 +148,44 @@ public class AllianceTests
             Assert.Equal("Braves", PlayerData.inst.allianceData.allianceName);
             Assert.Equal(PlayerData.inst.uid, PlayerData.inst.allianceData.GetHighLord().uid);
             Assert.Null(game.Find(popup));
+            // The high lord's manage tab customizes the alliance: its name section holds the name.
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_HighlordPage/customize"));
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceCustomizeDialog"));
+            Assert.Equal("Braves", game.Find(Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeName/m_NameInput").GetComponent<UIInput>().value);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void ARecommendedAlliancesDetailsShowItsMembersAndItsBoard()
+    {
+        const string detail = Ui + "AllianceJoinAndApplyDialog(Clone)";
+        try
+        {
+            var join = AllianceButton<AllianceJoinDlg>();
+            Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
+            Assert.True(game.Click(EngineLoop.PathOf(join.m_Grid.GetComponentInChildren<AllianceSearchItemRenderer>().gameObject)));
+            Assert.True(game.RunUntil(() => game.Find(detail) != null, 300));
+            // Its members: a header per rank, the high lord's open on WolfKing.
+            Assert.True(game.Click(detail + "/members"));
+            var members = UI.UIManager.inst.GetDlg<AllianceOtherMemberDialog>("Alliance/AllianceOtherMemberDialog");
+            Assert.True(game.RunUntil(() => members.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
+            Assert.Equal(new[] { "WolfKing" }, members.m_Table.GetComponentsInChildren<AllianceOtherMemberItemRenderer>().Select(r => r.m_MemberName.text));
+            Assert.True(game.Click(Ui + "AllianceOtherMemberDialog(Clone)/BT_Back"));
+            // Its board lists WolfKing's comment; the player's typed comment is posted and shows.
+            Assert.True(game.Click(detail + "/board"));
+            var board = UI.UIManager.inst.GetDlg<AllianceBoardDialog>("Alliance/AllianceBoardDialog");
+            Assert.True(game.RunUntil(() => board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length == 1, 300));
+            Assert.Equal("welcome, wolves", board.m_Table.GetComponentInChildren<AllianceBoardItemRenderer>().m_Text.text);
+            Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceBoardDialog(Clone)/m_Input hi all", System.IO.TextWriter.Null));
+            var comment = game.RunUntilReceived("Alliance:addComment", () => Assert.True(game.Click(Ui + "AllianceBoardDialog(Clone)/send")));
+            Assert.Equal("hi all", (string)comment["content"]);
+            Assert.Equal(2, board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length);
         }
         finally
         {
@@ -199,6 +238,9 @@ public class AllianceTests
             Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
             Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
             Assert.False(headers[1].m_Grid.gameObject.activeSelf);
+            // A tap on the R4 header opens its rank.
+            Assert.True(game.Click(EngineLoop.PathOf(headers[1].gameObject)));
+            Assert.Equal(new[] { "ShadowFang" }, headers[1].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
         }
         finally
         {
@@ -213,8 +255,8 @@ public class AllianceTests
         {
             JoinIronWolves();
             AllianceButton<AllianceDlg>();
-            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnDiplomacyBtnPressed", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_VassalPage/diplomacy"));
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceDiplomacyDlg"));
             // A member below the high lord sees its two tabs, on the enemies page (none yet).
             var diplomacy = UI.UIManager.inst.GetDlg<AllianceDiplomacyDlg>("Alliance/AllianceDiplomacyDlg");
@@ -225,11 +267,9 @@ public class AllianceTests
             Assert.True(game.Click(Ui + "AllianceDiplomacyDlg(Clone)/m_Tabs2/mTabs0/mNormal"));
             Assert.True(diplomacy.m_FriendsPage.activeSelf);
             Assert.False(diplomacy.m_EnemiesPage.activeSelf);
-            UI.UIManager.inst.BackToPreDlg();
-            game.RunFrames(1);
-            // The block list opens on its search page.
-            Assert.Null(EngineLoop.Execute("send " + Ui + "AllianceDlg(Clone) OnBlockListBtnPressed", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            // Its back button goes back to the alliance; the block list opens on its search page.
+            Assert.True(game.Click(Ui + "AllianceDiplomacyDlg(Clone)/BT_Back"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_VassalPage/blockList"));
             var block = UI.UIManager.inst.GetDlg<AllianceBlockListDlg>("Alliance/AllianceBlockingDlg");
             Assert.True(block.mSearchPage.activeSelf);
             Assert.False(block.mBlockPage.activeSelf);
@@ -250,8 +290,8 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = AllianceButton<AllianceDlg>();
-            main.OnMainHelpBtnPressed();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/help"));
             var help = UI.UIManager.inst.GetDlg<AllianceHelpRequestDlg>("Alliance/AllianceHelpRequestsDlg");
             System.Func<AllianceHelpRequestItem[]> rows = () => help.m_Table.GetComponentsInChildren<AllianceHelpRequestItem>();
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
@@ -260,7 +300,7 @@ public class AllianceTests
             Assert.Equal(new[] { "1/3", "1/4" }, rows().Select(r => r.m_HelpCountLabel.text));
             Assert.True(help.m_HelpAllButton.activeSelf);
 
-            help.OnHelpAllPressed();
+            Assert.True(game.Click(Ui + "AllianceHelpRequestsDlg(Clone)/m_HelpAllButton"));
             Assert.True(game.RunUntil(() => rows().Length == 1, 300));
             Assert.Equal(IronWolves, (long)game.Received("Alliance:helpMembers").Last()["alliance_id"]);
             Assert.Equal("Player10001", rows().Single().m_PlayerName.text);
@@ -268,9 +308,10 @@ public class AllianceTests
 
             // The chests: 2 to send today, and the 200 points so far earn 2 for tomorrow (100 earns
             // 2, 300 earns 3); the bar stands halfway between those marks, a fifth of it apart.
-            UI.UIManager.inst.BackToPreDlg();
-            main.OnButtonAllianceChestClicked();
-            var page = (AllianceChestPage)Field(UI.UIManager.inst.GetDlg<AllianceChestDialog>("AllianceChest/AllianceChestDialog"), "_AllianceChestPage");
+            Assert.True(game.Click(Ui + "AllianceHelpRequestsDlg(Clone)/BT_Back"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/_rootAllianceChestButton"));
+            var chests = UI.UIManager.inst.GetDlg<AllianceChestDialog>("AllianceChest/AllianceChestDialog");
+            var page = (AllianceChestPage)Field(chests, "_AllianceChestPage");
             Assert.True(game.RunUntil(() => ((UILabel)Field(page, "_LabelCurrentScore")).text == "200", 300));
             Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSend")).text);
             Assert.Equal("x2", ((UILabel)Field(page, "_LabelChestCountToSendTomorrow")).text);
@@ -278,6 +319,17 @@ public class AllianceTests
             // Only R4 and R5 send them: the player sees the grey button.
             Assert.True(((UIButton)Field(page, "_ButtonSendGrey")).gameObject.activeSelf);
             Assert.False(((UIButton)Field(page, "_ButtonSend")).gameObject.activeSelf);
+            // The personal tab shows the personal page alone: the player's chest of 500 gold for 10 members.
+            Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_TogglePersonalChest"));
+            var personal = (PersonalChestPage)Field(chests, "_PersonalChestPage");
+            Assert.False(page.gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => personal.GetComponentsInChildren<PersonalChestItem>().Length == 1, 30));
+            Assert.Equal("500", ((UILabel)Field(personal.GetComponentInChildren<PersonalChestItem>(), "_LabelTotalCount")).text);
+            // The library lists the chest WolfKing's alliance sent (TreasuryVault:getTreasuryVaultList).
+            var library = game.RunUntilReceived("TreasuryVault:getTreasuryVaultList", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ToggleChestLibrary")));
+            Assert.Equal(IronWolves, (long)library["alliance_id"]);
+            var vault = (ChestLibraryPage)Field(chests, "_ChestLibraryPage");
+            Assert.True(game.RunUntil(() => vault.GetComponentsInChildren<SendedChestItem>().Length == 1, 30));
         }
         finally
         {
@@ -304,9 +356,14 @@ public class AllianceTests
             Assert.Equal("4/10", boss.transform.Find("donateSliderText").GetComponent<UILabel>().text);
             Assert.Equal(0.4f, boss.transform.Find("donateSlider").GetComponent<UISlider>().value, 3);
 
-            boss.OnRightButtonClick();
-            game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_rightButton"));
             Assert.True(UI.UIManager.inst.IsPopupExist("Alliance/AllianceBossDonatePopup"));
+            // The player holds no boss energy: the donation is refused with a message, and nothing is sent.
+            int donations = game.Received("alliance:donateAllianceBoss").Length;
+            Assert.True(game.Click(Ui + "AllianceBossDonatePopup(Clone)/donateBtn"));
+            game.RunFrames(5);
+            Assert.NotNull(game.Find(Ui + "ChooseConfirmationBox(Clone)"));
+            Assert.Equal(donations, game.Received("alliance:donateAllianceBoss").Length);
 
             // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
             // points, second of the stage and fifth overall.
@@ -352,9 +409,20 @@ public class AllianceTests
             Assert.Equal("wood_icon", rows()[0].mNeedIcon.spriteName);
             Assert.True(trade.mRequestBadge.activeSelf);
             Assert.True(trade.mRequestBoxNormal.activeSelf);
+            const string dlg = Ui + "AllianceTradeDlg(Clone)";
+            // ShadowFang's send button opens the send-resources popup on the player's resources.
+            Assert.True(game.Click(EngineLoop.PathOf(rows()[0].mSendBtn)));
+            const string send = Ui + "AllianceSendTradePopup(Clone)";
+            Assert.Equal("0/50,000", game.Find(send + "/wood/amount").GetComponent<UILabel>().text);
+            // A typed amount of wood takes its share of the marketplace's load and enables the send.
+            Assert.False(game.Find(send + "/m_SendButton").GetComponent<UIButton>().isEnabled);
+            Assert.Null(EngineLoop.Execute("type " + send + "/woodSlider/input 500", System.IO.TextWriter.Null));
+            game.RunFrames(1);
+            Assert.Equal("500/10,000", game.Find(send + "/m_ResourcesLoad").GetComponent<UILabel>().text);
+            Assert.True(game.Find(send + "/m_SendButton").GetComponent<UIButton>().isEnabled);
+            Assert.True(game.Click(send + "/closeBtn"));
 
             // The player picks wood and asks; the request joins the list and the request box shows it is used.
-            const string dlg = Ui + "AllianceTradeDlg(Clone)";
             Assert.True(game.Click(dlg + "/mRequestType/mTabs1/mNormal"));
             var ask = game.RunUntilReceived("Alliance:askForTradeHelp", () => Assert.True(game.Click(dlg + "/mRequestBtn")));
             Assert.Equal("wood", (string)ask["class"]);
@@ -362,6 +430,15 @@ public class AllianceTests
             Assert.Equal("wood_icon", rows().Single(r => r.mPlayerName.text == "Player10001").mNeedIcon.spriteName);
             Assert.True(trade.mRequestBoxUsed.activeSelf);
             Assert.False(trade.mRequestBoxNormal.activeSelf);
+            // The request ends in a day: its time left counts down from under 24 hours.
+            game.RunFrames(2);
+            Assert.StartsWith("23h 59m", rows().Single(r => r.mPlayerName.text == "Player10001").mTimeLeft.text);
+
+            // The members tab shows the high lord and a header for each other rank with members (R4 ShadowFang, R1 the player).
+            Assert.True(game.Click(dlg + "/mTabs/mTabs1/mNormal"));
+            Assert.True(game.RunUntil(() => trade.mMemberTable.GetComponentsInChildren<AllianceMemberHeader>().Length == 2, 300));
+            Assert.Equal("WolfKing", trade.mHighLordPanel.m_LordName.text);
+            Assert.Equal("8", trade.mHighLordPanel.m_LordLevel.text);
             game.CloseAll();
             Assert.Null(game.Find(market + "/CityTouchCircle(Clone)"));
         }
@@ -377,8 +454,8 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            var main = AllianceButton<AllianceDlg>();
-            main.OnDonationPressed();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/tech"));
             var tech = UI.UIManager.inst.GetDlg<AllianceTechDlg>("Alliance/AllianceTechDlg");
             var grid = (UIGrid)Field(tech, "panel.panel.panel.allianceGrid");
             System.Func<AllianceTechSlot[]> slots = () => grid.GetComponentsInChildren<AllianceTechSlot>();
@@ -406,8 +483,8 @@ public class AllianceTests
             UI.UIManager.inst.CloseAllPopup();
 
             // Back to the alliance dialog and on to its store.
-            UI.UIManager.inst.BackToPreDlg();
-            main.OnMainShopBtnPressed();
+            Assert.True(game.Click(Ui + "AllianceTechDlg(Clone)/BT_Back"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/store"));
             var store = UI.UIManager.inst.GetDlg<AllianceStore>("Alliance/AllianceStore");
             System.Func<AllianceStoreHonorItem[]> rows = () => store.m_HonorPanel.m_Grid.GetComponentsInChildren<AllianceStoreHonorItem>();
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
@@ -418,9 +495,11 @@ public class AllianceTests
 
             // The player has no honor: the price is red and the item does not open the buy window.
             Assert.Equal(Color.red, speedup.m_ItemPrice.color);
-            speedup.OnItemClick();
-            game.RunFrames(1);
+            Assert.True(game.Click(EngineLoop.PathOf(speedup.gameObject)));
             Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
+            // The fund tab lists the fund's goods.
+            Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
+            Assert.NotEmpty(store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>());
         }
         finally
         {
@@ -450,7 +529,7 @@ public class AllianceTests
         try
         {
             JoinIronWolves();
-            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
             Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
                 && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
             ViewTile(99, 97);
@@ -478,13 +557,23 @@ public class AllianceTests
             ViewTile(100, 96, "icon_retrive");
             var takeBack = UI.UIManager.inst.GetDlg<AllianceWarehouseDlg>("Alliance/AllianceStorehouse");
             Assert.Equal("1,000", takeBack.m_warehouseFootCount_takeback.text);
+            // A typed amount of food enables the take-back, which sends the march for it.
+            Assert.False(takeBack.m_takebackButton.isEnabled);
+            Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceStorehouse(Clone)/m_foodCount 400", System.IO.TextWriter.Null));
+            Assert.True(takeBack.m_takebackButton.isEnabled);
+            var fetch = game.RunUntilReceived("PVP:startTradeWarehouse", () => Assert.True(game.Click(Ui + "AllianceStorehouse(Clone)/m_rootTakeback/m_takebackButton")));
+            Assert.Equal(400, (long)fetch["resources"]["food"]);
+
+            // The temple's spell button opens its skills.
+            ViewTile(103, 97, "icon_spell");
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceTempleSkillDlg"));
         }
         finally
         {
             UI.UIManager.inst.CloseKingdomTouchCircle();
             LeaveAndCloseAll();
             if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-                EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null);
+                game.Click(Hud + "/mKingdomBtn");
             Assert.True(game.RunUntil(GameFixture.InCity));
         }
     }

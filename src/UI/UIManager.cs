@@ -102,7 +102,8 @@ namespace UI
         }
 
         /// <summary>
-        /// Called once the player's data is loaded: builds the public HUD under the 2D camera.
+        /// Called once the player's data is loaded: builds the public HUD under the 2D camera and
+        /// lists the running marches' timers.
         /// </summary>
         public void Init()
         {
@@ -117,6 +118,9 @@ namespace UI
                 GameObject go = NGUITools.AddChild(ui2DCamera.gameObject, prefab);
                 _publicHUD = go.GetComponent<PublicHUD>();
                 _publicHUD.Focus();
+                timerHUD.InitTimerHud();
+                // The mini chat in the HUD is a Hud of its own, shown once with it: it shows its channel's last lines.
+                go.GetComponentInChildren<ChatMiniDlg>().Focus();
             }
             UpdatePublicHUD();
         }
@@ -132,6 +136,7 @@ namespace UI
             {
                 _publicHUD.Destroy();
                 _publicHUD = null;
+                timerHUD.Dispose();
             }
             CloseAllPopup(null);
             CloseDlg(null);
