@@ -179,6 +179,8 @@ public class HeroTests
             // A card's tap shows it with its level's benefits, the hero book's rows.
             Tap(dlg.GetComponentsInChildren<HeroInventorySlot>().First(s => s.transform.parent != dlg.transform && Label(s, "_parliamentHeroItem/_LabelLevel") == "5").gameObject);
             Assert.Contains(Open<HeroInventoryInfoPopup>().GetComponentsInChildren<HeroBookBenefitItem>(), b => b.name.EndsWith("(Clone)"));
+            // Level 5 of its quality's 50: none of the 600 xp to level 6 yet.
+            Assert.Equal("0/600", Label(Open<HeroInventoryInfoPopup>(), "_levelProgressText"));
             game.CloseAll();
 
             // The council's first post (what its title's tap opens): of the two cards, the one of that post (parliament.json) is offered, appointed, then dismissed.
