@@ -257,6 +257,30 @@ public class CityTests
     }
 
     [Fact]
+    public void TheHousesInfoDemolishesItOverHalfItsBuildTime()
+    {
+        try
+        {
+            Assert.True(game.Click(Root + "house"));
+            Assert.True(ClickCircle("house", "icon_city_info"));
+            Assert.True(game.Click(Dialogs + "ResourceBuildingInfoDlg(Clone)/leftBtn"));
+            Assert.True(game.Click(Dialogs + "DestroyConfirmPopup(Clone)/normalButton"));
+            var sent = Sends("City:deconstructObject", () => Assert.True(game.Click(Dialogs + "DestroyFinalConfirmPopup(Clone)/yesButton")));
+            Assert.Equal(30008, (int)sent["building_id"]);
+            Assert.False((bool)sent["instant"]);
+            // The answer's job runs on the house: its timer shows.
+            Assert.True(game.RunUntil(() => game.Find(Root + "house/CityTimerbar/mTimeLabel") != null, 100));
+            Assert.Equal(JobEvent.JOB_BUILDING_DECONSTRUCTION, JobManager.Instance.GetJob(101041).GetJobEvent());
+        }
+        finally
+        {
+            game.CloseAll();
+            Sends("City:cancelBuild", () => CityManager.inst.CancelDeconstruct(30008, null));
+            game.RunUntil(() => JobManager.Instance.GetJob(101041) == null, 100);
+        }
+    }
+
+    [Fact]
     public void TheBarracksAndTheUniversityShowWhatTheirUpgradesUnlock()
     {
         try
