@@ -281,6 +281,29 @@ public class CityTests
     }
 
     [Fact]
+    public void TheWallsDefenseRisesAndTheMilitaryTentShowsItsInfo()
+    {
+        try
+        {
+            Assert.True(game.Click(Root + "walls"));
+            Assert.True(ClickCircle("walls", "icon_defend"));
+            var sent = Sends("City:addCityDefenseValue", () => Assert.True(game.Click(Dialogs + "WallDefense(Clone)/m_IncreaseDefense")));
+            Assert.Equal(20001, (int)sent["city_id"]);
+            // The answer raises the city's defense by the config's ten.
+            Assert.True(game.RunUntil(() => game.Find(Dialogs + "WallDefense(Clone)/m_DefenseLabel").GetComponent<UILabel>().text.EndsWith("1,010/2,000"), 60));
+            game.CloseAll();
+
+            Assert.True(game.Click(Root + "military_tent"));
+            Assert.True(ClickCircle("military_tent", "icon_city_info"));
+            Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<MilitaryTentBuildingInfoDlg>().levelLabel.text);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void TheBarracksAndTheUniversityShowWhatTheirUpgradesUnlock()
     {
         try
