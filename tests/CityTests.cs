@@ -478,7 +478,7 @@ public class CityTests
     }
 
     [Fact]
-    public void TappingTheHUDsWoodOffersTheItemsThatGiveWood()
+    public void TappingTheHUDsWoodOffersTheItemsThatGiveWoodAndOneIsUsed()
     {
         try
         {
@@ -486,6 +486,16 @@ public class CityTests
             var dialog = UnityEngine.Object.FindObjectOfType<UserOrBuyResourceItemsDlg>();
             Assert.NotNull(dialog);
             Assert.Equal(1, dialog.SelectedIndex);
+            // The wood tab's first row, the five 1K wood held: its use asks the count, then uses one.
+            const string Row = "/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/grid/itemPrefab(Clone)";
+            Assert.Equal("5", game.Find(Row + "/count").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Row + "/useContent/useButton"));
+            var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click("/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/useContent/useBt")));
+            Assert.Equal(4005, (int)sent["item_id"]);
+            Assert.True(game.RunUntil(() => game.Find(Row + "/count").GetComponent<UILabel>().text == "4", 60));
+            // The food tab lists the items that give food.
+            Assert.True(game.Click("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/bar/buttons0"));
+            Assert.Equal(0, dialog.SelectedIndex);
         }
         finally
         {
