@@ -52,7 +52,7 @@ public class ForgeTests
             // The profile's armour slot holds nothing yet: the forge (built) is offered in place of the armory,
             // and lists the scroll held, the sword it forges picked.
             game.Link<PlayerProfileDlg>("PlayerProfile/PlayerProfileDlg");
-            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipmentSlots/armor"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/armor"));
             var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(UnityEngine.Object.FindObjectOfType<PlayerEquipmentDialog>());
             Assert.True(forge.isEnabled);
