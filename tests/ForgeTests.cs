@@ -51,7 +51,7 @@ public class ForgeTests
 
             // The profile's armour slot holds nothing yet: the forge (built) is offered in place of the armory,
             // and lists the scroll held, the sword it forges picked.
-            game.Link<PlayerProfileDlg>("PlayerProfile/PlayerProfileDlg");
+            AccountTests.OpenProfile(game);
             Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/armor"));
             var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(UnityEngine.Object.FindObjectOfType<PlayerEquipmentDialog>());
@@ -61,6 +61,7 @@ public class ForgeTests
             Assert.Equal(107301, scrolls.current.scrollInfo.internalId);
             Assert.Equal("1", scrolls.current.amount.text);
             Assert.Equal("00:01:00", scrolls.info.bottom.timeCost.text);
+            AccountTests.BackToCity(game);
             BackToCity(game);
 
             // The armory's gems: the gem held shows its experience, and its refining lists the other gem to feed it.
