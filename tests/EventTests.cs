@@ -80,8 +80,11 @@ public class EventTests
     {
         try
         {
-            // The player's farmer achievement (two farms) is complete: its row offers the claim.
-            AchievementDlg dlg = game.Link<AchievementDlg>("Achievement/AchievementDlg");
+            // The profile's achievements button; the player's farmer achievement (two farms) is complete: its row offers the claim.
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/buttonContainer/achievementBt"));
+            AchievementDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<AchievementDlg>()) != null, 300));
             game.RunFrames(2);
             AchievementItemRenderer row = Assert.Single(dlg.container.GetComponentsInChildren<AchievementItemRenderer>(), r => r.AchievementId != 0);
             Assert.Equal(107201, row.AchievementId);
@@ -100,7 +103,7 @@ public class EventTests
         }
         finally
         {
-            BackToCity();
+            AccountTests.BackToCity(game);
         }
     }
 
@@ -245,7 +248,10 @@ public class EventTests
     {
         try
         {
-            TradingHallDlg dlg = game.Link<TradingHallDlg>("TradingHall/TradingHallDlg");
+            // The black market's trading hall button (the login's exchange switch on).
+            game.TapCircle(Map + "black_market", "icon_trading_hall");
+            TradingHallDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<TradingHallDlg>()) != null, 300));
             game.RunFrames(2);
             TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);

@@ -52,7 +52,10 @@ public class ShopTests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
             BackToCity(game);
 
-            var points = game.Link<VIPPointItemsDlg>("VIP/VIPPointItemsDlg");
+            // The VIP base's add-points button lists the VIP point items.
+            game.Link<VIPBacePopup>("VIP/VipBaseDlg");
+            Assert.True(game.Click("/UIManager/ui2DCamera/VipBaseDlg(Clone)/addVIPPointBtn"));
+            var points = UnityEngine.Object.FindObjectOfType<VIPPointItemsDlg>();
             game.RunFrames(1);
             VIPListItem row = points.items[0];
             Assert.Equal("x2", row.ownNum.text);
@@ -66,8 +69,10 @@ public class ShopTests
             // The server's answer closes the popup (its toast shown).
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>(), p => p.gameObject.activeInHierarchy);
 
-            // A VIP time item not owned is bought and used at its shop price.
-            var times = game.Link<VIPItemsDlg>("VIP/VIPItemsDlg");
+            // A VIP time item not owned (the VIP base's activate button lists them) is bought and used at its shop price.
+            Assert.True(game.Click("/UIManager/ui2DCamera/VIPPointItemsDlg(Clone)/BT_Back"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/VipBaseDlg(Clone)/activeBtn"));
+            var times = UnityEngine.Object.FindObjectOfType<VIPItemsDlg>();
             game.RunFrames(1);
             row = times.items[0];
             Assert.Equal("x0", row.ownNum.text);
@@ -135,7 +140,8 @@ public class ShopTests
         {
             // The VIP time item, none held: its popup offers to buy and use it, not to use it.
             Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(102002));
-            game.Link<VIPItemsDlg>("VIP/VIPItemsDlg");
+            game.Link<VIPBacePopup>("VIP/VipBaseDlg");
+            Assert.True(game.Click("/UIManager/ui2DCamera/VipBaseDlg(Clone)/activeBtn"));
             Assert.True(game.Click("/UIManager/ui2DCamera/VIPItemsDlg(Clone)/grid/itemPrefab(Clone)/buyBtn"));
             game.RunFrames(2);
             const string Popup = "/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/";
