@@ -194,6 +194,39 @@ public class AllianceTests
     }
 
     [Fact]
+    public void TheHighLordPlacesATurretFromTheAlliancesBuildings()
+    {
+        const string popup = Ui + "AllianceCreatePopup(Clone)";
+        const string turret = "/PVPSystem(Clone)/Map/ALLIANCE_TURRET(Clone)";
+        try
+        {
+            // A new alliance's high lord (R5) places its buildings.
+            AllianceButton<AllianceJoinDlg>();
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
+            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput Braves", System.IO.TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find(popup + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled, 300));
+            Assert.True(game.Click(popup + "/m_CreateGoldButton"));
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 25001, 300));
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/city"));
+            // The forts' tab lists the fortress and the turret; the turret's button takes the map to place it.
+            AllianceBuildingItem item = null;
+            Assert.True(game.RunUntil(() => (item = Object.FindObjectsOfType<AllianceBuildingItem>().FirstOrDefault(i => i.BuildingConfigId == 25105)) != null, 60));
+            Assert.True(game.Click(EngineLoop.PathOf(item.transform.Find("button").gameObject)));
+            Assert.True(game.RunUntil(() => game.Find(turret) != null, 600));
+            var place = game.RunUntilReceived("map:placeAllianceBuilding", () => Assert.True(game.Click(turret + "/confirm")));
+            Assert.Equal(25105, (int)place["config_id"]);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+            if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+                game.Click(Hud + "/mKingdomBtn");
+            Assert.True(game.RunUntil(GameFixture.InCity));
+        }
+    }
+
+    [Fact]
     public void AnEmptyAllianceNameIsNotSent()
     {
         const string popup = Ui + "AllianceCreatePopup(Clone)";
