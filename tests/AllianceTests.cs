@@ -382,8 +382,7 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<ActivityMainDlg>() != null, 300));
             game.RunFrames(3);
             Icon entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceBossActivityUIData);
-            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
             var boss = UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
             // The portal of the join's reply holds 4 of the 10 energy (alliance_boss_donate_energy_max).
             Assert.Equal("4/10", boss.transform.Find("donateSliderText").GetComponent<UILabel>().text);
@@ -401,11 +400,11 @@ public class AllianceTests
             // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
             // points, second of the stage and fifth overall.
             UI.UIManager.inst.CloseAllPopup();
-            UI.UIManager.inst.BackToPreDlg();
             game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_Back"));
             entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
-            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
-            game.RunFrames(2);
+            Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
+            game.RunFrames(1);
             var hunt = UI.UIManager.inst.GetDlg<AllianceActivityDetailDlg>("Activity/AllianceEventlDlg");
             Assert.True(hunt.tab1.activeSelf);
             Assert.EndsWith(" 150", hunt.tabLabels[0].text);

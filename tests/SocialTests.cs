@@ -216,12 +216,11 @@ public class SocialTests
     {
         try
         {
-            // The player's profile (the game's own link) and its leaderboard button.
-            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PlayerProfile/PlayerProfileDlg\"}", TextWriter.Null));
-            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)") != null, 60));
+            // The player's profile (from his city on the map) and its leaderboard button.
+            AccountTests.OpenProfile(game);
             RankBoardDlg dlg = null;
             Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard", () =>
-                WarSocialParts.Send(game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)"), "OnLeaderBoradBtPress")));
+                Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/buttonContainer/leaderBoradBt"))));
             dlg = UI.UIManager.inst.GetDlg<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg");
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
@@ -249,7 +248,7 @@ public class SocialTests
         }
         finally
         {
-            WarSocialParts.Done(game);
+            AccountTests.BackToCity(game);
         }
     }
 }
