@@ -21,7 +21,7 @@ public class MapTests
     /// frames until the map's blocks came in.</summary>
     void EnterKingdom()
     {
-        Assert.True(UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", Console.Out) == null);
+        Assert.True(game.Click(Hud + "/mKingdomBtn"));
         Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
             && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
         // The kingdom's info, where it shows, closes by its button.
@@ -39,13 +39,13 @@ public class MapTests
         UI.UIManager.inst.CloseKingdomTouchCircle();
         game.CloseAll();
         if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-            UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", Console.Out);
+            game.Click(Hud + "/mKingdomBtn");
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
     }
 
     /// <summary>The mail (the game's own link), its battle report category, and the row of the mail:
     /// `send /LinkerHub LHGotoDialog {"dType":"Mail/MailMainDlg"}`, `click .../MailMainDlg(Clone)/BattleReport`,
-    /// `send .../MailMainDlg(Clone)/scrollView/wc/<row> OnClickToRead`.</summary>
+    /// `click .../MailMainDlg(Clone)/scrollView/wc/<row>`.</summary>
     void OpenReportMail(long mailId)
     {
         const string Mail = "/UIManager/ui2DCamera/MailMainDlg(Clone)";
@@ -55,7 +55,7 @@ public class MapTests
         Assert.True(game.Click(Mail + "/BattleReport"));
         MailListRender row = null;
         Assert.True(game.RunUntil(() => (row = game.Find(Mail).GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mail != null && r.mail.mailID == mailId)) != null, 60), game.Screen(Mail));
-        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + UnityEngine.Headless.EngineLoop.PathOf(row.gameObject) + " OnClickToRead", Console.Out));
+        Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(row.gameObject)));
     }
 
     /// <summary>A tap on the screen's centre, where the map looks (the loop's `tap 640 360`).</summary>
@@ -174,7 +174,7 @@ public class MapTests
         {
             EnterKingdom();
             Assert.NotNull(game.RunUntilReceived("wonder:loadWonderMapData", () =>
-                Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send " + Hud + " OnMiniMapBtnPressed", Console.Out))));
+                Assert.True(game.Click(Hud + "/mKingdomPart/miniMapBtn"))));
             Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom != null, 100));
             Assert.Equal(1, MiniMapSystem.Instance.TheCamera.Kingdom.WorldID);
             Assert.True(UI.UIManager.inst.publicHUD.mMiniMapPart.activeInHierarchy);
@@ -634,10 +634,13 @@ public class MapTests
             Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
             Assert.NotNull(game.Find(Report + "disastrous"));
             Assert.Null(game.Find(Report + "infogroup"));
-            // Its troops' detail opens over it.
+            // Its troops' detail opens over it, and goes back by its button.
             Assert.True(game.Click(Report + "btnGroup/troopDetailBtn"));
             game.RunFrames(2);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<WarReportDetail>());
+            var detail = UnityEngine.Object.FindObjectOfType<WarReportDetail>();
+            Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(detail.gameObject) + "/backBtn"));
+            game.RunFrames(2);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<WarReportDetail>());
         }
         finally
         {
