@@ -241,6 +241,9 @@ public class AllianceTests
             game.RunFrames(30);
             Assert.Equal(before, game.Received("Alliance:createAlliance").Length);
             Assert.Equal(0, PlayerData.inst.allianceId);
+            // Its close button closes it.
+            Assert.True(game.Click(popup + "/closeBtn"));
+            Assert.False(UI.UIManager.inst.IsPopupExist("Alliance/AllianceCreatePopup"));
         }
         finally
         {
