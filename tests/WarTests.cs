@@ -172,7 +172,7 @@ public class WarTests
             // The HUD's map button opens the pit's map on the city.
             Coordinate city = PlayerData.inst.playerCityData.cityLocation;
             Assert.Equal(new Coordinate(10001, 100, 100), city);
-            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
             Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PitMode
                 && PVPSystem.Instance.IsAvailable && PitMapData.MapData.GetBlockAt(city)?.IsLoaded == true, 600), game.Screen());
             game.RunFrames(10);
@@ -201,7 +201,7 @@ public class WarTests
     void TapTileOnTheMap(int x, int y)
     {
         if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode)
-            Assert.Null(EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null));
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
         Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
             && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
         UI.UIManager.inst.CloseAllPopup();
@@ -220,7 +220,7 @@ public class WarTests
     {
         game.CloseAll();
         if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-            EngineLoop.Execute("send " + Hud + " OnKingdomMapBtnPressed", System.IO.TextWriter.Null);
+            game.Click(Hud + "/mKingdomBtn");
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
     }
 
