@@ -282,7 +282,7 @@ public class WarTests
     }
 
     [Fact]
-    public void TheWondersTitlesNameTheKingAndItsTreasuryListsTheKingdomsResources()
+    public void TheWondersTitlesNameTheKingAndItsTreasuryListsTheKingdomsResourcesAndAllotments()
     {
         try
         {
@@ -310,6 +310,12 @@ public class WarTests
             Assert.Equal(new[] { "food_icon", "wood_icon", "ore_icon", "silver_icon" },
                 treasury.grid.GetComponentsInChildren<KingdomTreasuryItemRenderer>().Select(r => r.resSprite.spriteName));
             Assert.EndsWith("200,000[-]", treasury.grid.GetComponentInChildren<KingdomTreasuryItemRenderer>().resAmount.text);
+            // Its allotments: the king's to a lord, with what he gave.
+            Assert.True(game.Click(EngineLoop.PathOf(treasury.gameObject) + "/OnViewAllotBtnPressed"));
+            var record = Object.FindObjectOfType<KingdomTreasuryRecordItemRenderer>();
+            Assert.EndsWith("King King104301 allotted to WolfKing", record.recordDesc.text);
+            Assert.Equal(2, record.grid.GetComponentsInChildren<KingdomTreasuryItemRenderer>().Length);
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<KingdomTreasuryRecordPopup>().gameObject) + "/OnCloseBtnPressed"));
             Assert.True(game.Click(EngineLoop.PathOf(treasury.gameObject) + "/closeBtn"));
             Assert.Null(Object.FindObjectOfType<KingdomTreasuryPopup>());
         }
