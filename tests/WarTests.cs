@@ -351,6 +351,87 @@ public class WarTests
         }
     }
 
+    /// <summary>The lord signs in again (the settings' log-out) as the server now plays him (a variant of his state).</summary>
+    void SignInAgainAs(string variant)
+    {
+        game.Server.StateVariant = variant;
+        AccountTests.OpenSettings(game);
+        GameEngine before = GameEngine.Instance;
+        Assert.True(game.Click(AccountTests.Settings + "/menu/buttonsGrid/logout"));
+        Assert.True(game.RunUntil(() => GameEngine.Instance != before && GameFixture.InCity(), 3000), game.Screen());
+        game.PassTheOpening();
+    }
+
+    /// <summary>Clicks the map circle's button that shows the sprite.</summary>
+    bool ClickMapCircle(string sprite)
+    {
+        string circle = EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject);
+        string line = game.Screen(circle).Split('\n').FirstOrDefault(l => l.Contains("/btnTemplate(Clone)") && l.EndsWith("sprite: " + sprite));
+        return line != null && game.Click(line.Substring(0, line.LastIndexOf('/')));
+    }
+
+    [Fact]
+    public void TheKingRenamesTheKingdomTitlesALordSendsHimAGiftAndSeesTheKingdomsBuff()
+    {
+        string variant = game.Server.StateVariant;
+        try
+        {
+            SignInAgainAs("king");
+            Assert.True(PlayerData.inst.userData.IsKing);
+            // A buff of the kingdom runs: the HUD's badge opens the buffs.
+            string badge = Hud + "/entries/KingdomBuffHUD/rootNode/buffTexture";
+            Assert.True(game.RunUntil(() => game.Find(badge) != null, 100));
+            Assert.NotNull(game.RunUntilReceived("Wonder:getKingdomBuffList", () => Assert.True(game.Click(badge))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<KingdomBuffSubItemRenderer>() != null, 100));
+            Assert.Equal("+10%", Object.FindObjectOfType<KingdomBuffSubItemRenderer>().buffValue.text);
+            game.RunFrames(10);   // the list lays itself out a moment after it opens
+            Assert.True(game.Click("/UIManager/ui2DCamera/KingdomBuffPopup(Clone)/OnCloseBtnPressed"));
+
+            // The wonder's circle offers the king his settings: the kingdom's new name, typed and confirmed.
+            TapTileOnTheMap(98, 98);
+            Assert.True(ClickMapCircle("icon_kingdom_settings"));
+            WonderSettingDlg settings = null;
+            Assert.True(game.RunUntil(() => (settings = Object.FindObjectOfType<WonderSettingDlg>()) != null
+                && game.Find(EngineLoop.PathOf(settings.gameObject) + "/input_changeName").GetComponent<UIInput>().value == "Highlands", 100));
+            string dlg = EngineLoop.PathOf(settings.gameObject);
+            Assert.True(WarSocialParts.Type(game.Find(dlg + "/input_changeName"), "Realm"));
+            Assert.True(game.Click(dlg + "/BT_ChangeName"));
+            var renamed = game.RunUntilReceived("wonder:changeKingdomName", () => Assert.True(game.Click("/UIManager/ui2DCamera/DoubleButtonPopup(Clone)/BTN_rightButton")));
+            Assert.Equal("HighlandsRealm", (string)renamed["kingdom_name"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Wonder.Get(1).Name == "HighlandsRealm", 100));
+            game.CloseAll();
+
+            // A lord's city offers the king its titles: the lord is made General.
+            TapTileOnTheMap(104, 104);
+            Assert.True(ClickMapCircle("icon_officical_position"));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<KingdomTitleDlg>() != null, 100));
+            game.RunFrames(1);
+            var general = Object.FindObjectOfType<KingdomTitleDlg>().titleGrid.GetComponentsInChildren<UIButton>()[1];
+            var appointed = game.RunUntilReceived("wonder:appointTitle", () => Assert.True(game.Click(EngineLoop.PathOf(general.gameObject))));
+            Assert.Equal(2, (int)appointed["title_id"]);
+            Assert.Equal(103001, (long)appointed["target_uid"]);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<KingdomTitleDlg>().titleGrid.GetComponentsInChildren<UILabel>().Any(l => l.text == "General: Enemy103001"), 100));
+            game.CloseAll();
+
+            // And his profile a gift of the king's: three a day, one sent before.
+            TapTileOnTheMap(104, 104);
+            Assert.True(ClickMapCircle("icon_kingdom_profile"));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PlayerProfileDlgDetail(Clone)/btnSendWonderGift") != null, 100));
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlgDetail(Clone)/btnSendWonderGift"));
+            WonderGiftItem gift = null;
+            Assert.True(game.RunUntil(() => (gift = Object.FindObjectOfType<WonderGiftItem>()) != null && gift.GetComponentsInChildren<UILabel>().Any(l => l.text.EndsWith("2/3")), 100));
+            var sent = game.RunUntilReceived("wonder:sendKingGiftPackage", () => Assert.True(game.Click(EngineLoop.PathOf(gift.gameObject) + "/m_buttonSend")));
+            Assert.Equal(24501, (int)sent["package_id"]);
+            Assert.Equal(103001, (long)sent["target_uid"]);
+            Assert.True(game.RunUntil(() => gift.GetComponentsInChildren<UILabel>().Any(l => l.text.EndsWith("1/3")), 100));
+        }
+        finally
+        {
+            BackToCity();
+            SignInAgainAs(variant);
+        }
+    }
+
     /// <summary>Clicks the map circle's button of that index.</summary>
     bool ClickMapCircle(int index)
     {
