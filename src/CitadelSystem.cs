@@ -152,10 +152,12 @@ public class CitadelSystem : MonoBehaviour
     #region life
 
     /// <summary>
-    /// Loads the city's background and map and stands up the buildings; once done, callback.
+    /// Shows the system again (leaving the city hid it), loads the city's background and map and stands up
+    /// the buildings in it; once done, callback.
     /// </summary>
     public IEnumerator PreloadCity(Action callback)
     {
+        gameObject.SetActive(true);
         if (_background == null)
         {
             _background = Instantiate(AssetManager.Instance.HandyLoad(GameEngine.bgPath)) as GameObject;
