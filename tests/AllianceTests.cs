@@ -194,6 +194,39 @@ public class AllianceTests
     }
 
     [Fact]
+    public void TheHighLordPlacesATurretFromTheAlliancesBuildings()
+    {
+        const string popup = Ui + "AllianceCreatePopup(Clone)";
+        const string turret = "/PVPSystem(Clone)/Map/ALLIANCE_TURRET(Clone)";
+        try
+        {
+            // A new alliance's high lord (R5) places its buildings.
+            AllianceButton<AllianceJoinDlg>();
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
+            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput Braves", System.IO.TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find(popup + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled, 300));
+            Assert.True(game.Click(popup + "/m_CreateGoldButton"));
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 25001, 300));
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/city"));
+            // The forts' tab lists the fortress and the turret; the turret's button takes the map to place it.
+            AllianceBuildingItem item = null;
+            Assert.True(game.RunUntil(() => (item = Object.FindObjectsOfType<AllianceBuildingItem>().FirstOrDefault(i => i.BuildingConfigId == 25105)) != null, 60));
+            Assert.True(game.Click(EngineLoop.PathOf(item.transform.Find("button").gameObject)));
+            Assert.True(game.RunUntil(() => game.Find(turret) != null, 600));
+            var place = game.RunUntilReceived("map:placeAllianceBuilding", () => Assert.True(game.Click(turret + "/confirm")));
+            Assert.Equal(25105, (int)place["config_id"]);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+            if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+                game.Click(Hud + "/mKingdomBtn");
+            Assert.True(game.RunUntil(GameFixture.InCity));
+        }
+    }
+
+    [Fact]
     public void AnEmptyAllianceNameIsNotSent()
     {
         const string popup = Ui + "AllianceCreatePopup(Clone)";
@@ -208,6 +241,9 @@ public class AllianceTests
             game.RunFrames(30);
             Assert.Equal(before, game.Received("Alliance:createAlliance").Length);
             Assert.Equal(0, PlayerData.inst.allianceId);
+            // Its close button closes it.
+            Assert.True(game.Click(popup + "/closeBtn"));
+            Assert.False(UI.UIManager.inst.IsPopupExist("Alliance/AllianceCreatePopup"));
         }
         finally
         {
@@ -349,8 +385,7 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<ActivityMainDlg>() != null, 300));
             game.RunFrames(3);
             Icon entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceBossActivityUIData);
-            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
-            game.RunFrames(1);
+            Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
             var boss = UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
             // The portal of the join's reply holds 4 of the 10 energy (alliance_boss_donate_energy_max).
             Assert.Equal("4/10", boss.transform.Find("donateSliderText").GetComponent<UILabel>().text);
@@ -368,11 +403,11 @@ public class AllianceTests
             // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
             // points, second of the stage and fifth overall.
             UI.UIManager.inst.CloseAllPopup();
-            UI.UIManager.inst.BackToPreDlg();
             game.RunFrames(1);
+            Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_Back"));
             entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
-            Assert.Null(EngineLoop.Execute("send " + EngineLoop.PathOf(entry.gameObject) + " OnClickHandler", System.IO.TextWriter.Null));
-            game.RunFrames(2);
+            Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
+            game.RunFrames(1);
             var hunt = UI.UIManager.inst.GetDlg<AllianceActivityDetailDlg>("Activity/AllianceEventlDlg");
             Assert.True(hunt.tab1.activeSelf);
             Assert.EndsWith(" 150", hunt.tabLabels[0].text);
