@@ -137,8 +137,9 @@ public class SocialTests
             game.RunFrames(2);
             var store = UI.UIManager.inst.GetDlg<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             ItemRenderer megaphone = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 25001);
-            WarSocialParts.Send(megaphone.gameObject, "OnItemClickHandler");
-            WarSocialParts.Send(megaphone.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem");
+            Assert.True(game.Click(EngineLoop.PathOf(megaphone.gameObject)));
+            game.RunFrames(2);
+            Assert.True(game.Click(EngineLoop.PathOf(megaphone.GetComponentInParent<ItemGroupRenderer>().useBt.gameObject)));
             game.RunFrames(1);
             var dlg = UI.UIManager.inst.GetDlg<Chat.ChatDlg>("ChatDlg");
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("ChatDlg"));
