@@ -49,10 +49,10 @@ public class ForgeTests
             Assert.Equal("LV 1[aaaaaa]/3", info.levelLabel.text);
             BackToCity(game);
 
-            // The profile's armour slot holds nothing yet: the forge (built) is offered in place of the armory,
+            // The profile's helmet slot holds nothing: the forge (built) is offered in place of the armory,
             // and lists the scroll held, the sword it forges picked.
             AccountTests.OpenProfile(game);
-            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/armor"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/helmet"));
             var forge = (UIButton)typeof(PlayerEquipmentDialog).GetField("m_GotoForgeButton", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(UnityEngine.Object.FindObjectOfType<PlayerEquipmentDialog>());
             Assert.True(forge.isEnabled);
@@ -64,9 +64,14 @@ public class ForgeTests
             AccountTests.BackToCity(game);
             BackToCity(game);
 
-            // The armory's gems: the gem held shows its experience, and its refining lists the other gem to feed it.
-            var treasury = game.Link<EquipmentTreasuryDlg>("Equipment/EquipmentTreasuryDlg",
-                "EquipmentTreasuryDlg+Parameter", "{\"bagType\":\"Hero\",\"selectedGemId\":102901}");
+            // The armory, from the armour slot's piece held; its gem tab: the gem held shows its experience,
+            // and its refining lists the other gem to feed it.
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/armor"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/m_GotoArmoryButton"));
+            var treasury = UnityEngine.Object.FindObjectOfType<EquipmentTreasuryDlg>();
+            Assert.True(treasury.equipmentContent.gameObject.activeSelf);
+            Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons6"));
             Assert.True(treasury.gemContent.gameObject.activeSelf);
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
             Assert.Equal("2/" + GemManager.Instance.GetGemBagCapacity(), treasury.gemContent.capacity.text);
@@ -75,6 +80,7 @@ public class ForgeTests
             var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
             Assert.NotNull(refine);
             Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
+            AccountTests.BackToCity(game);
             BackToCity(game);
 
             // The furnace, the magic store's smelter, melts a chip held into a rune.
