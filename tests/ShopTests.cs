@@ -189,8 +189,8 @@ public class ShopTests
 
             // The buy-and-use box of a shop item, as a legend's skill points' + offers it (BuyAndUsePopup): five at once.
             var legends = game.Link<LegendListDlg>("Legend/LegendListDlg");
-            PrefabParts.Send(game, legends.grid.GetComponentsInChildren<LegendItem>().First(r => r.content.activeSelf).gameObject, "LegendIconClick", null);
-            PrefabParts.Send(game, UnityEngine.Object.FindObjectOfType<LegendDetailDlg>().gameObject, "OnAddBtnPress", null);
+            Assert.True(game.Click(EngineLoop.PathOf(legends.grid.GetComponentsInChildren<LegendItem>().First(r => r.content.activeSelf).gameObject)));
+            Assert.True(game.Click(EngineLoop.PathOf(UnityEngine.Object.FindObjectOfType<LegendDetailDlg>().transform.Find("OnAddBtnPress").gameObject)));
             var box = UnityEngine.Object.FindObjectsOfType<StoreBuyAndUseDialog>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal("100", box.m_Price.text);
             Assert.Equal("500", box.m_totalPrice.text);
