@@ -114,8 +114,9 @@ public class HeroTests
     {
         try
         {
-            // 50,000 silver asked, 10,000 held: the card's tap sends nothing.
-            var summon = game.Link<LegendRecruitment>("Legend/LegendRecruitmentDlg");
+            // The list's button to more legends opens the summons: 50,000 silver asked, 10,000 held: the card's tap sends nothing.
+            Tap(game.Link<LegendListDlg>("Legend/LegendListDlg"), "GetMoreHeroes");
+            var summon = Open<LegendRecruitment>();
             LegendCard card = Card(summon, 106003);
             Assert.StartsWith("[ff0000]50K[-]", card.reqCoinLbl.text);
             Assert.Null(game.RunUntilReceived("Legend:recruit", () => Tap(card.gameObject), 30));
@@ -286,7 +287,8 @@ public class HeroTests
         try
         {
             // The kingdom's artifact row ended both at time 0.
-            var dlg = game.Link<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
+            Tap(AccountTests.OpenProfile(game), "allArtifactSlot0");
+            var dlg = Open<PlayerArtifactDialog>();
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Tap(item.gameObject);
             Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
@@ -295,7 +297,7 @@ public class HeroTests
         }
         finally
         {
-            game.CloseAll();
+            AccountTests.BackToCity(game);
         }
     }
 
