@@ -337,8 +337,12 @@ public class HeroTests
             var report = Open<MerlinTrialsWarReportPopup>();
             Assert.NotNull(report.transform.Find("_textureBattleResult/fx_AnniversaryKingWarPopup_win(Clone)"));
             Tap(report, "OnCloseClicked");
-            Assert.NotNull(Open<MerlinTrialsLevelCompletePopup>());
             Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91402)._monsterKilled.activeSelf);
+            Tap(Open<MerlinTrialsLevelCompletePopup>(), "OnConfirmClick");
+            Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelCompletePopup>() == null, 60));
+            // The level's back leads, behind the clouds, to the trials again.
+            Tap(level, "BT_Back");
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MelinTrialLevelDlg(Clone)") == null && game.Find("/UIManager/ui2DCamera/MerlinTrialsDialog(Clone)") != null, 600));
         }
         finally
         {
