@@ -241,10 +241,11 @@ public class HeroTests
             var kingdom = UnityEngine.Object.FindObjectOfType<ArtifactDlg>();
             Assert.Equal(2, kingdom.grid.GetComponentsInChildren<ArtifactSlotItemRenderer>().Length);
             Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
-            game.CloseAll();
+            Tap(kingdom, "BT_Back");
+            Tap(dlg, "BT_Back");
 
             // The artifact store (from the bought artifacts' inventory, the profile's bought-artifact slot): the shop's artifact for 500 gold, bought.
-            Tap(AccountTests.OpenProfile(game), "artifactTimeLimitedSlot");
+            Tap(Open<PlayerProfileDlg>(), "artifactTimeLimitedSlot");
             var inventory = Open<ArtifactBuyInventoryDlg>();
             Tap(inventory, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
