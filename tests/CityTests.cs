@@ -257,6 +257,53 @@ public class CityTests
     }
 
     [Fact]
+    public void TheHousesInfoDemolishesItOverHalfItsBuildTime()
+    {
+        try
+        {
+            Assert.True(game.Click(Root + "house"));
+            Assert.True(ClickCircle("house", "icon_city_info"));
+            Assert.True(game.Click(Dialogs + "ResourceBuildingInfoDlg(Clone)/leftBtn"));
+            Assert.True(game.Click(Dialogs + "DestroyConfirmPopup(Clone)/normalButton"));
+            var sent = Sends("City:deconstructObject", () => Assert.True(game.Click(Dialogs + "DestroyFinalConfirmPopup(Clone)/yesButton")));
+            Assert.Equal(30008, (int)sent["building_id"]);
+            Assert.False((bool)sent["instant"]);
+            // The answer's job runs on the house: its timer shows.
+            Assert.True(game.RunUntil(() => game.Find(Root + "house/CityTimerbar/mTimeLabel") != null, 100));
+            Assert.Equal(JobEvent.JOB_BUILDING_DECONSTRUCTION, JobManager.Instance.GetJob(101041).GetJobEvent());
+        }
+        finally
+        {
+            game.CloseAll();
+            Sends("City:cancelBuild", () => CityManager.inst.CancelDeconstruct(30008, null));
+            game.RunUntil(() => JobManager.Instance.GetJob(101041) == null, 100);
+        }
+    }
+
+    [Fact]
+    public void TheWallsDefenseRisesAndTheMilitaryTentShowsItsInfo()
+    {
+        try
+        {
+            Assert.True(game.Click(Root + "walls"));
+            Assert.True(ClickCircle("walls", "icon_defend"));
+            var sent = Sends("City:addCityDefenseValue", () => Assert.True(game.Click(Dialogs + "WallDefense(Clone)/m_IncreaseDefense")));
+            Assert.Equal(20001, (int)sent["city_id"]);
+            // The answer raises the city's defense by the config's ten.
+            Assert.True(game.RunUntil(() => game.Find(Dialogs + "WallDefense(Clone)/m_DefenseLabel").GetComponent<UILabel>().text.EndsWith("1,010/2,000"), 60));
+            game.CloseAll();
+
+            Assert.True(game.Click(Root + "military_tent"));
+            Assert.True(ClickCircle("military_tent", "icon_city_info"));
+            Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<MilitaryTentBuildingInfoDlg>().levelLabel.text);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void TheBarracksAndTheUniversityShowWhatTheirUpgradesUnlock()
     {
         try
@@ -431,7 +478,7 @@ public class CityTests
     }
 
     [Fact]
-    public void TappingTheHUDsWoodOffersTheItemsThatGiveWood()
+    public void TappingTheHUDsWoodOffersTheItemsThatGiveWoodAndOneIsUsed()
     {
         try
         {
@@ -439,6 +486,16 @@ public class CityTests
             var dialog = UnityEngine.Object.FindObjectOfType<UserOrBuyResourceItemsDlg>();
             Assert.NotNull(dialog);
             Assert.Equal(1, dialog.SelectedIndex);
+            // The wood tab's first row, the five 1K wood held: its use asks the count, then uses one.
+            const string Row = "/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/grid/itemPrefab(Clone)";
+            Assert.Equal("5", game.Find(Row + "/count").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Row + "/useContent/useButton"));
+            var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click("/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/useContent/useBt")));
+            Assert.Equal(4005, (int)sent["item_id"]);
+            Assert.True(game.RunUntil(() => game.Find(Row + "/count").GetComponent<UILabel>().text == "4", 60));
+            // The food tab lists the items that give food.
+            Assert.True(game.Click("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/bar/buttons0"));
+            Assert.Equal(0, dialog.SelectedIndex);
         }
         finally
         {

@@ -137,8 +137,9 @@ public class SocialTests
             game.RunFrames(2);
             var store = UI.UIManager.inst.GetDlg<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             ItemRenderer megaphone = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 25001);
-            WarSocialParts.Send(megaphone.gameObject, "OnItemClickHandler");
-            WarSocialParts.Send(megaphone.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem");
+            Assert.True(game.Click(EngineLoop.PathOf(megaphone.gameObject)));
+            game.RunFrames(2);
+            Assert.True(game.Click(EngineLoop.PathOf(megaphone.GetComponentInParent<ItemGroupRenderer>().useBt.gameObject)));
             game.RunFrames(1);
             var dlg = UI.UIManager.inst.GetDlg<Chat.ChatDlg>("ChatDlg");
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("ChatDlg"));
@@ -216,12 +217,11 @@ public class SocialTests
     {
         try
         {
-            // The player's profile (the game's own link) and its leaderboard button.
-            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PlayerProfile/PlayerProfileDlg\"}", TextWriter.Null));
-            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)") != null, 60));
+            // The player's profile (from his city on the map) and its leaderboard button.
+            AccountTests.OpenProfile(game);
             RankBoardDlg dlg = null;
             Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboard", () =>
-                WarSocialParts.Send(game.Find("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)"), "OnLeaderBoradBtPress")));
+                Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/buttonContainer/leaderBoradBt"))));
             dlg = UI.UIManager.inst.GetDlg<RankBoardDlg>("LeaderBoard/LeaderRankBoardDlg");
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<UILabel>().Any(l => l.text == "Strong104002"), 100));
             RankEntranceItem[] rows = dlg.grid.GetComponentsInChildren<RankEntranceItem>();
@@ -249,7 +249,7 @@ public class SocialTests
         }
         finally
         {
-            WarSocialParts.Done(game);
+            AccountTests.BackToCity(game);
         }
     }
 }
