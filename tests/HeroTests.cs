@@ -114,8 +114,9 @@ public class HeroTests
     {
         try
         {
-            // 50,000 silver asked, 10,000 held: the card's tap sends nothing.
-            var summon = game.Link<LegendRecruitment>("Legend/LegendRecruitmentDlg");
+            // The list's button to more legends opens the summons: 50,000 silver asked, 10,000 held: the card's tap sends nothing.
+            Tap(game.Link<LegendListDlg>("Legend/LegendListDlg"), "GetMoreHeroes");
+            var summon = Open<LegendRecruitment>();
             LegendCard card = Card(summon, 106003);
             Assert.StartsWith("[ff0000]50K[-]", card.reqCoinLbl.text);
             Assert.Null(game.RunUntilReceived("Legend:recruit", () => Tap(card.gameObject), 30));
@@ -240,10 +241,11 @@ public class HeroTests
             var kingdom = UnityEngine.Object.FindObjectOfType<ArtifactDlg>();
             Assert.Equal(2, kingdom.grid.GetComponentsInChildren<ArtifactSlotItemRenderer>().Length);
             Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
-            game.CloseAll();
+            Tap(kingdom, "BT_Back");
+            Tap(dlg, "BT_Back");
 
             // The artifact store (from the bought artifacts' inventory, the profile's bought-artifact slot): the shop's artifact for 500 gold, bought.
-            Tap(AccountTests.OpenProfile(game), "artifactTimeLimitedSlot");
+            Tap(Open<PlayerProfileDlg>(), "artifactTimeLimitedSlot");
             var inventory = Open<ArtifactBuyInventoryDlg>();
             Tap(inventory, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
@@ -286,7 +288,8 @@ public class HeroTests
         try
         {
             // The kingdom's artifact row ended both at time 0.
-            var dlg = game.Link<PlayerArtifactDialog>(ArtifactSlot.ARTIFACT_DIALOG, "PlayerArtifactDialog+Parameter", "{\"ArtifactSlotIndex\":1}");
+            Tap(AccountTests.OpenProfile(game), "allArtifactSlot0");
+            var dlg = Open<PlayerArtifactDialog>();
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Tap(item.gameObject);
             Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
@@ -295,7 +298,7 @@ public class HeroTests
         }
         finally
         {
-            game.CloseAll();
+            AccountTests.BackToCity(game);
         }
     }
 
@@ -335,8 +338,12 @@ public class HeroTests
             var report = Open<MerlinTrialsWarReportPopup>();
             Assert.NotNull(report.transform.Find("_textureBattleResult/fx_AnniversaryKingWarPopup_win(Clone)"));
             Tap(report, "OnCloseClicked");
-            Assert.NotNull(Open<MerlinTrialsLevelCompletePopup>());
             Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91402)._monsterKilled.activeSelf);
+            Tap(Open<MerlinTrialsLevelCompletePopup>(), "OnConfirmClick");
+            Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelCompletePopup>() == null, 60));
+            // The level's back leads, behind the clouds, to the trials again.
+            Tap(level, "BT_Back");
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MelinTrialLevelDlg(Clone)") == null && game.Find("/UIManager/ui2DCamera/MerlinTrialsDialog(Clone)") != null, 600));
         }
         finally
         {
