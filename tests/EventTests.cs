@@ -184,25 +184,25 @@ public class EventTests
             Assert.Equal("1,000", lot.curPriceText.text);
             Assert.Equal("x5", lot.curItemCount.text);
 
-            // The input holds the lead plus the least raise (1,050); the player types on. Digits past what the
-            // code reads as a number give the player's gold (1,000), below the least bid: refused, nothing asked.
+            // The input holds the lead plus the least raise (1,050); a tap on it selects it, so what the player types
+            // replaces it. 500, below the least bid: refused, nothing asked.
             Assert.Equal("1050", lot.curBiddingInput.value);
             string input = EngineLoop.PathOf(lot.curBiddingInput.gameObject);
-            Assert.Null(EngineLoop.Execute("type " + input + " 0000000", System.IO.TextWriter.Null));
-            Assert.Equal("1000", lot.curBiddingInput.value);
+            Assert.Null(EngineLoop.Execute("type " + input + " 500", System.IO.TextWriter.Null));
+            Assert.Equal("500", lot.curBiddingInput.value);
             Assert.True(game.Click(EngineLoop.PathOf(lot.curBiddingButton.gameObject)));
             game.RunFrames(2);
             Assert.Null(Object.FindObjectOfType<ChooseConfirmationBox>());
-            // A 5 more makes 10,005, above the lead: the player confirms it.
-            Assert.Null(EngineLoop.Execute("type " + input + " 5", System.IO.TextWriter.Null));
+            // 1,100, above it: the player confirms it.
+            Assert.Null(EngineLoop.Execute("type " + input + " 1100", System.IO.TextWriter.Null));
             Assert.True(game.Click(EngineLoop.PathOf(lot.curBiddingButton.gameObject)));
             game.RunFrames(2);
             ChooseConfirmationBox confirm = Object.FindObjectOfType<ChooseConfirmationBox>();
             var bid = game.RunUntilReceived("auction:bid", () => Assert.True(game.Click(EngineLoop.PathOf(confirm.yesButton.gameObject))));
             Assert.Equal("107401", bid["auction_id"].ToString());
-            Assert.Equal("10005", bid["price"].ToString());
-            // The reply makes the player the leader at 10,005.
-            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("10,005"), 300));
+            Assert.Equal("1100", bid["price"].ToString());
+            // The reply makes the player the leader at 1,100.
+            Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,100"), 300));
             Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
         }
         finally

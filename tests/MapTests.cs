@@ -75,10 +75,9 @@ public class MapTests
         MessageHub.inst.OnMessage(info);
     }
 
-    /// <summary>Clears the input and types into it as the player does.</summary>
+    /// <summary>Types into the input as the player does (a tap on it selects its text, which the typing replaces).</summary>
     static void Type(UIInput input, string text)
     {
-        input.value = "";
         Assert.Null(UnityEngine.Headless.EngineLoop.Execute("type " + UnityEngine.Headless.EngineLoop.PathOf(input.gameObject) + " " + text, Console.Out));
     }
 

@@ -19,6 +19,8 @@ public class UIInput : MonoBehaviour, IDescribe
 	public int characterLimit = 0;
 	/// <summary>PlayerPrefs key under which the text is kept between runs (empty: not kept).</summary>
 	public string savedAs;
+	/// <summary>Whether a touch that selects the field selects all its text, so that what is typed replaces it.</summary>
+	public bool selectAllTextOnFocus = true;
 	public OnValidate onValidate;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -148,14 +150,15 @@ public class UIInput : MonoBehaviour, IDescribe
 	protected virtual void Update() { }
 
 	/// <summary>
-	/// Types the text into the field as a player would: focuses it, inserts each character that
+	/// Types the text into the field as a player would: focuses it (selecting all its text where
+	/// selectAllTextOnFocus, so the first character typed replaces it), inserts each character that
 	/// onValidate and the character limit let through ('\n' ends the typing), then submits like the
 	/// return key and lets go of the focus.
 	/// </summary>
 	internal void Type(string typed)
 	{
 		isSelected = true;
-		string text = value;
+		string text = selectAllTextOnFocus ? "" : value;
 		foreach (char ch in typed ?? "")
 		{
 			if (ch == '\n' || ch == '\r') break;
