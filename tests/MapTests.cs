@@ -560,23 +560,25 @@ public class MapTests
     }
 
     [Fact]
-    public void TheAllianceWarDialogAsksForTheWarListAndOffersToJoinAnAlliance()
+    public void TheAlliancesWarRallyButtonAsksForTheWarList()
     {
+        game.JoinAlliance(105001);
         try
         {
-            // The game's own link to the war dialog (`link Alliance/AllianceWarMainDlg`).
-            Sent("Alliance:loadWarList", () => Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Alliance/AllianceWarMainDlg\"}", Console.Out)));
+            // The HUD's alliance button opens the player's alliance; its overview's war rally button the war dialog.
+            Assert.True(game.Click(U + "PublicHUD(Clone)/mAllianceBtn"));
+            Sent("Alliance:loadWarList", "AllianceDlg(Clone)/mOverviewRoot/warRally");
             var war = UnityEngine.Object.FindObjectOfType<AllianceWar_MainDlg>();
-            // The war tab of a player with no alliance: no wars, and the way to join one instead of the list.
+            // The war tab of a member: the alliance has no wars, and no offer to join one shows.
             const string Dlg = "/UIManager/ui2DCamera/AllianceWarMainDlg(Clone)/";
-            Assert.True(game.RunUntil(() => game.Find(Dlg + "mainPanel") == null, 30));
+            Assert.True(game.RunUntil(() => game.Find(Dlg + "JoinAllianceContainer") == null, 30));
             Assert.True(war.gameObject.activeInHierarchy);
             Assert.NotNull(game.Find(Dlg + "Tag_Combat"));
             Assert.NotNull(game.Find(Dlg + "NoWarContainer"));
-            Assert.NotNull(game.Find(Dlg + "JoinAllianceContainer"));
         }
         finally
         {
+            game.LeaveAlliance();
             BackToCity();
         }
     }
