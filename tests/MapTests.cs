@@ -43,16 +43,18 @@ public class MapTests
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
     }
 
-    /// <summary>The mail (the game's own link), its battle report category, and the row of the mail:
-    /// `send /LinkerHub LHGotoDialog {"dType":"Mail/MailMainDlg"}`, `click .../MailMainDlg(Clone)/BattleReport`,
-    /// `click .../MailMainDlg(Clone)/scrollView/wc/<row>`.</summary>
+    /// <summary>The mail on its battle reports, from the anniversary tournament's history (the HUD's tournament
+    /// entry, the tournament, its history, its view-mail button), and the row of the mail.</summary>
     void OpenReportMail(long mailId)
     {
-        const string Mail = "/UIManager/ui2DCamera/MailMainDlg(Clone)";
-        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", Console.Out));
+        const string Mail = U + "MailMainDlg(Clone)", Annv = U + "AnniversaryMainDlg(Clone)/";
+        Assert.True(game.Click(U + "PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
+        Assert.True(game.RunUntil(() => game.Find(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]") != null, 60));
+        Assert.True(game.Click(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]"));
+        Sent("anniversary:getChallengeHistory", "AnniversaryMainDlg(Clone)/Root/Top/Btn_histroy");
+        Assert.True(game.Click(U + "AllianceMagicWarLogPop(Clone)/_viewMailButton"));
         Assert.True(game.RunUntil(() => game.Find(Mail) != null, 60));
         game.RunFrames(10);
-        Assert.True(game.Click(Mail + "/BattleReport"));
         MailListRender row = null;
         Assert.True(game.RunUntil(() => (row = game.Find(Mail).GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mail != null && r.mail.mailID == mailId)) != null, 60), game.Screen(Mail));
         Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(row.gameObject)));
