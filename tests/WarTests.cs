@@ -366,7 +366,7 @@ public class WarTests
             game.RunFrames(10);   // the list lays itself out a moment after it opens
             Assert.True(game.Click("/UIManager/ui2DCamera/KingdomBuffPopup(Clone)/OnCloseBtnPressed"));
 
-            // The wonder's circle offers the king his settings: the kingdom's new name, typed and confirmed.
+            // The wonder's circle offers the king his settings: the kingdom's new name, typed over the old and confirmed.
             TapTileOnTheMap(98, 98);
             Assert.True(ClickMapCircle("icon_kingdom_settings"));
             WonderSettingDlg settings = null;
@@ -376,8 +376,8 @@ public class WarTests
             Assert.True(WarSocialParts.Type(game.Find(dlg + "/input_changeName"), "Realm"));
             Assert.True(game.Click(dlg + "/BT_ChangeName"));
             var renamed = game.RunUntilReceived("wonder:changeKingdomName", () => Assert.True(game.Click("/UIManager/ui2DCamera/DoubleButtonPopup(Clone)/BTN_rightButton")));
-            Assert.Equal("HighlandsRealm", (string)renamed["kingdom_name"]);
-            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Wonder.Get(1).Name == "HighlandsRealm", 100));
+            Assert.Equal("Realm", (string)renamed["kingdom_name"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Wonder.Get(1).Name == "Realm", 100));
             game.CloseAll();
 
             // A lord's city offers the king its titles: the lord is made General.
