@@ -43,16 +43,18 @@ public class MapTests
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
     }
 
-    /// <summary>The mail (the game's own link), its battle report category, and the row of the mail:
-    /// `send /LinkerHub LHGotoDialog {"dType":"Mail/MailMainDlg"}`, `click .../MailMainDlg(Clone)/BattleReport`,
-    /// `click .../MailMainDlg(Clone)/scrollView/wc/<row>`.</summary>
+    /// <summary>The mail on its battle reports, from the anniversary tournament's history (the HUD's tournament
+    /// entry, the tournament, its history, its view-mail button), and the row of the mail.</summary>
     void OpenReportMail(long mailId)
     {
-        const string Mail = "/UIManager/ui2DCamera/MailMainDlg(Clone)";
-        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", Console.Out));
+        const string Mail = U + "MailMainDlg(Clone)", Annv = U + "AnniversaryMainDlg(Clone)/";
+        Assert.True(game.Click(U + "PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
+        Assert.True(game.RunUntil(() => game.Find(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]") != null, 60));
+        Assert.True(game.Click(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]"));
+        Sent("anniversary:getChallengeHistory", "AnniversaryMainDlg(Clone)/Root/Top/Btn_histroy");
+        Assert.True(game.Click(U + "AllianceMagicWarLogPop(Clone)/_viewMailButton"));
         Assert.True(game.RunUntil(() => game.Find(Mail) != null, 60));
         game.RunFrames(10);
-        Assert.True(game.Click(Mail + "/BattleReport"));
         MailListRender row = null;
         Assert.True(game.RunUntil(() => (row = game.Find(Mail).GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mail != null && r.mail.mailID == mailId)) != null, 60), game.Screen(Mail));
         Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(row.gameObject)));
@@ -75,10 +77,9 @@ public class MapTests
         MessageHub.inst.OnMessage(info);
     }
 
-    /// <summary>Clears the input and types into it as the player does.</summary>
+    /// <summary>Types into the input as the player does (a tap on it selects its text, which the typing replaces).</summary>
     static void Type(UIInput input, string text)
     {
-        input.value = "";
         Assert.Null(UnityEngine.Headless.EngineLoop.Execute("type " + UnityEngine.Headless.EngineLoop.PathOf(input.gameObject) + " " + text, Console.Out));
     }
 
@@ -561,23 +562,25 @@ public class MapTests
     }
 
     [Fact]
-    public void TheAllianceWarDialogAsksForTheWarListAndOffersToJoinAnAlliance()
+    public void TheAlliancesWarRallyButtonAsksForTheWarList()
     {
+        game.JoinAlliance(105001);
         try
         {
-            // The game's own link to the war dialog (`link Alliance/AllianceWarMainDlg`).
-            Sent("Alliance:loadWarList", () => Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Alliance/AllianceWarMainDlg\"}", Console.Out)));
+            // The HUD's alliance button opens the player's alliance; its overview's war rally button the war dialog.
+            Assert.True(game.Click(U + "PublicHUD(Clone)/mAllianceBtn"));
+            Sent("Alliance:loadWarList", "AllianceDlg(Clone)/mOverviewRoot/warRally");
             var war = UnityEngine.Object.FindObjectOfType<AllianceWar_MainDlg>();
-            // The war tab of a player with no alliance: no wars, and the way to join one instead of the list.
+            // The war tab of a member: the alliance has no wars, and no offer to join one shows.
             const string Dlg = "/UIManager/ui2DCamera/AllianceWarMainDlg(Clone)/";
-            Assert.True(game.RunUntil(() => game.Find(Dlg + "mainPanel") == null, 30));
+            Assert.True(game.RunUntil(() => game.Find(Dlg + "JoinAllianceContainer") == null, 30));
             Assert.True(war.gameObject.activeInHierarchy);
             Assert.NotNull(game.Find(Dlg + "Tag_Combat"));
             Assert.NotNull(game.Find(Dlg + "NoWarContainer"));
-            Assert.NotNull(game.Find(Dlg + "JoinAllianceContainer"));
         }
         finally
         {
+            game.LeaveAlliance();
             BackToCity();
         }
     }
