@@ -148,6 +148,21 @@ public sealed class GameFixture : IDisposable
         Xunit.Assert.True(RunUntil(() => PlayerData.inst.allianceId == allianceId, 300));
     }
 
+    /// <summary>The mail, on its battle reports, as a player opens it: the one tap of the first commit that leads to it
+    /// is the view-mail button of the anniversary tournament's history (the HUD's tournament entry, the tournament, its
+    /// history).</summary>
+    public void OpenMail()
+    {
+        const string U = "/UIManager/ui2DCamera/", Annv = U + "AnniversaryMainDlg(Clone)/";
+        Xunit.Assert.True(Click(U + "PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
+        Xunit.Assert.True(RunUntil(() => Find(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]") != null, 60));
+        Xunit.Assert.True(Click(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]"));
+        Xunit.Assert.NotNull(RunUntilReceived("anniversary:getChallengeHistory", () => Xunit.Assert.True(Click(Annv + "Root/Top/Btn_histroy"))));
+        Xunit.Assert.True(Click(U + "AllianceMagicWarLogPop(Clone)/_viewMailButton"));
+        Xunit.Assert.True(RunUntil(() => Find(U + "MailMainDlg(Clone)") != null, 60));
+        RunFrames(10);
+    }
+
     /// <summary>Leaves the player's alliance, if any, as the alliance dialog's leave does.</summary>
     public void LeaveAlliance()
     {

@@ -43,18 +43,11 @@ public class MapTests
         Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
     }
 
-    /// <summary>The mail on its battle reports, from the anniversary tournament's history (the HUD's tournament
-    /// entry, the tournament, its history, its view-mail button), and the row of the mail.</summary>
+    /// <summary>The mail on its battle reports (GameFixture.OpenMail), and the row of the mail.</summary>
     void OpenReportMail(long mailId)
     {
-        const string Mail = U + "MailMainDlg(Clone)", Annv = U + "AnniversaryMainDlg(Clone)/";
-        Assert.True(game.Click(U + "PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
-        Assert.True(game.RunUntil(() => game.Find(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]") != null, 60));
-        Assert.True(game.Click(Annv + "_catalogTable/_catalogItemPrefab(Clone)[1]"));
-        Sent("anniversary:getChallengeHistory", "AnniversaryMainDlg(Clone)/Root/Top/Btn_histroy");
-        Assert.True(game.Click(U + "AllianceMagicWarLogPop(Clone)/_viewMailButton"));
-        Assert.True(game.RunUntil(() => game.Find(Mail) != null, 60));
-        game.RunFrames(10);
+        const string Mail = U + "MailMainDlg(Clone)";
+        game.OpenMail();
         MailListRender row = null;
         Assert.True(game.RunUntil(() => (row = game.Find(Mail).GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mail != null && r.mail.mailID == mailId)) != null, 60), game.Screen(Mail));
         Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(row.gameObject)));

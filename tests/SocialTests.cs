@@ -163,9 +163,9 @@ public class SocialTests
         const string compose = "/UIManager/ui2DCamera/MailComposeDlg(Clone)";
         try
         {
-            // The game's own link opens the mail; its compose button the compose dialog.
-            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", TextWriter.Null));
-            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MailMainDlg(Clone)") != null, 60));
+            // The mail (on its messages by its Message toggle); its compose button opens the compose dialog.
+            game.OpenMail();
+            Assert.True(game.Click("/UIManager/ui2DCamera/MailMainDlg(Clone)/Message"));
             var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
             Assert.True(game.Click(EngineLoop.PathOf(main.composeBtn.gameObject)));
             // Each name typed and submitted joins the recipients.
@@ -194,8 +194,9 @@ public class SocialTests
     {
         try
         {
-            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"Mail/MailMainDlg\"}", TextWriter.Null));
-            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MailMainDlg(Clone)") != null, 60));
+            // The mail opens on its battle reports; its Message toggle shows the players' messages.
+            game.OpenMail();
+            Assert.True(game.Click("/UIManager/ui2DCamera/MailMainDlg(Clone)/Message"));
             var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
             MailListRender row = null;
             Assert.True(game.RunUntil(() => (row = main.wc.GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.contentLable.text == "meet at the wonder at noon")) != null, 60));
