@@ -155,46 +155,63 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A tap on the object, as a finger gives it: OnPress(true), the focus, OnPress(false), then,
-	/// unless a handler cancelled it, onClick and the OnClick message. False when the touch could
-	/// not reach it (inactive, its collider off, or its layer taking no events), or when no script
-	/// on it takes a press or a click.
+	/// The interface camera a touch on the object goes through; false when the touch cannot reach it
+	/// (inactive, drawn at no size, its collider off, or its layer taking no events).
 	/// </summary>
-	internal static bool Tap(GameObject go)
+	static bool Reaches(GameObject go, out UICamera uc)
 	{
+		uc = null;
 		if (go == null || !go.activeInHierarchy) return false;
 		// What is drawn at no size (a scale of 0 on an axis, as a closed circle's spare buttons) takes no touch.
 		Vector3 size = go.transform.lossyScale;
 		if (size.x == 0f || size.y == 0f) return false;
 		Collider col = go.GetComponent<Collider>();
 		if (col != null && !col.enabled) return false;
+		bool blocked;
+		uc = CameraFor(go, out blocked);
+		return !blocked;
+	}
+
+	/// <summary>Whether a script on the object has a handler of one of those messages.</summary>
+	static bool Takes(GameObject go, string message, string other)
+	{
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			if (mb != null && (Messages.Has(mb.GetType(), message) || Messages.Has(mb.GetType(), other))) return true;
+		return false;
+	}
+
+	/// <summary>A finger's touch put down on the object, where the camera shows it.</summary>
+	static MouseOrTouch TouchOn(UICamera uc, GameObject go)
+	{
+		Camera cam = uc != null ? uc.cachedCamera : null;
+		Vector2 pos = Vector2.zero;
+		if (cam != null)
+		{
+			Vector3 sp = cam.WorldToScreenPoint(go.transform.position);
+			pos = new Vector2(sp.x, sp.y);
+		}
+		MouseOrTouch touch = new MouseOrTouch();
+		touch.pos = touch.lastPos = pos;
+		touch.current = touch.pressed = go;
+		touch.pressTime = Time.unscaledTime;
+		return touch;
+	}
+
+	/// <summary>
+	/// A tap on the object, as a finger gives it: OnPress(true), the focus, OnPress(false), then,
+	/// unless a handler cancelled it, onClick and the OnClick message. False when the touch could
+	/// not reach it (Reaches, or a disabled button on it), or when no script on it takes a press or a click.
+	/// </summary>
+	internal static bool Tap(GameObject go)
+	{
+		UICamera uc;
+		if (!Reaches(go, out uc)) return false;
 		// A disabled button turns its collider off; without a collider it blocks the touch itself.
 		foreach (UIButton b in go.GetComponents<UIButton>())
 			if (b.enabled && !b.isEnabled) return false;
-		bool blocked;
-		UICamera uc = CameraFor(go, out blocked);
-		if (blocked) return false;
 
-		current = uc;
-		currentCamera = uc != null ? uc.cachedCamera : null;
-		Vector2 pos = Vector2.zero;
-		if (currentCamera != null)
-		{
-			Vector3 sp = currentCamera.WorldToScreenPoint(go.transform.position);
-			pos = new Vector2(sp.x, sp.y);
-		}
-
-		MouseOrTouch touch = new MouseOrTouch();
-		touch.pos = touch.lastPos = pos;
-		touch.current = go;
-		touch.pressed = go;
-		touch.pressTime = Time.unscaledTime;
-		mTouches[0] = touch;
-		currentTouchID = 0;
-		currentTouch = touch;
-		lastTouchPosition = pos;
-		hoveredObject = go;
-
+		MouseOrTouch touch = TouchOn(uc, go);
+		Begin(uc, touch, go);
 		try
 		{
 			Notify(go, "OnPress", true);
@@ -216,9 +233,7 @@ public class UICamera : MonoBehaviour
 			currentTouchID = -100;
 			current = null;
 		}
-		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-			if (mb != null && (Messages.Has(mb.GetType(), "OnClick") || Messages.Has(mb.GetType(), "OnPress"))) return true;
-		return false;
+		return Takes(go, "OnClick", "OnPress");
 	}
 
 	/// <summary>
@@ -228,29 +243,12 @@ public class UICamera : MonoBehaviour
 	/// </summary>
 	internal static bool Drag(GameObject go, Vector2 delta)
 	{
-		if (go == null || !go.activeInHierarchy) return false;
-		Vector3 size = go.transform.lossyScale;
-		if (size.x == 0f || size.y == 0f) return false;
-		Collider col = go.GetComponent<Collider>();
-		if (col != null && !col.enabled) return false;
-		bool blocked;
-		UICamera uc = CameraFor(go, out blocked);
-		if (blocked) return false;
-		bool takes = false;
-		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-			if (mb != null && (Messages.Has(mb.GetType(), "OnDrag") || Messages.Has(mb.GetType(), "OnPress"))) takes = true;
+		UICamera uc;
+		if (!Reaches(go, out uc)) return false;
+		bool takes = Takes(go, "OnDrag", "OnPress");
 
-		Camera cam = uc != null ? uc.cachedCamera : null;
-		Vector2 pos = Vector2.zero;
-		if (cam != null)
-		{
-			Vector3 sp = cam.WorldToScreenPoint(go.transform.position);
-			pos = new Vector2(sp.x, sp.y);
-		}
-		MouseOrTouch touch = new MouseOrTouch();
-		touch.pos = touch.lastPos = pos;
-		touch.current = touch.pressed = touch.dragged = go;
-		touch.pressTime = Time.unscaledTime;
+		MouseOrTouch touch = TouchOn(uc, go);
+		touch.dragged = go;
 		touch.clickNotification = ClickNotification.None;
 		const int moves = 5;
 		try
