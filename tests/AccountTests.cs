@@ -53,16 +53,6 @@ public class AccountTests
         return profile;
     }
 
-    /// <summary>Closes what is open and takes the HUD's kingdom button back to the city.</summary>
-    internal static void BackToCity(GameFixture game)
-    {
-        UI.UIManager.inst.CloseKingdomTouchCircle();
-        game.CloseAll();
-        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-            Assert.True(game.Click(Hud + "/mKingdomBtn"));
-        Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
-    }
-
     /// <summary>The profile's settings button opens the settings dialog on its menu.</summary>
     internal static SettingDlg OpenSettings(GameFixture game)
     {
@@ -114,7 +104,7 @@ public class AccountTests
         }
         finally
         {
-            BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -149,7 +139,7 @@ public class AccountTests
         {
             // The new start's sign-in holds the mine's upgrade again; it ends as on the first run.
             game.PassTheOpening();
-            BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -222,7 +212,7 @@ public class AccountTests
         }
         finally
         {
-            BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -267,7 +257,7 @@ public class AccountTests
         }
         finally
         {
-            BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -287,7 +277,7 @@ public class AccountTests
         }
         finally
         {
-            BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -325,7 +315,7 @@ public class AccountTests
         }
         finally
         {
-            BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -353,7 +343,7 @@ public class AccountTests
         }
         finally
         {
-            BackToCity(game);
+            game.BackToCity();
         }
     }
 }

@@ -220,9 +220,7 @@ public class AllianceTests
         finally
         {
             LeaveAndCloseAll();
-            if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-                game.Click(Hud + "/mKingdomBtn");
-            Assert.True(game.RunUntil(GameFixture.InCity));
+            game.BackToCity();
         }
     }
 
@@ -607,9 +605,7 @@ public class AllianceTests
         {
             UI.UIManager.inst.CloseKingdomTouchCircle();
             LeaveAndCloseAll();
-            if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-                game.Click(Hud + "/mKingdomBtn");
-            Assert.True(game.RunUntil(GameFixture.InCity));
+            game.BackToCity();
         }
     }
 }

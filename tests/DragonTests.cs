@@ -58,7 +58,7 @@ public class DragonTests
             // The skills: the dark panel holds the two dark groups; the assign button opens the skill bars.
             var skills = game.Link<DragonSkillDlg>("Dragon/DragonSkillDlg");
             Assert.Equal(2, skills.container[1].table.GetComponentsInChildren<DragonSkillItem>().Length);
-            Tap(skills.assignButton.gameObject);
+            game.Tap(skills.assignButton.gameObject);
             var config = Open<DragonSkillConfigDialog>();
             game.RunFrames(1);
             // The attack tab: the learned dark group; its tap shows its detail, whose button sets it on the bar.
@@ -71,7 +71,7 @@ public class DragonTests
             Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
             Assert.Equal(106511, config.m_SkillBar.m_Slots[0].dragonSkillID);
             // The defend tab: the bar shows the skill set on it, not the attack's.
-            Tap(config.m_Toggles[1].gameObject);
+            game.Tap(config.m_Toggles[1].gameObject);
             learned = config.m_DarkPanel.m_Grid.GetComponentsInChildren<DragonSkillConfigSlot>().Single();
             Assert.False(learned.m_Equipped.activeSelf);
             Assert.Equal("[106511]", SetOnTheBar(learned)["skill_column"]["defend"].ToJsonString());
@@ -102,7 +102,7 @@ public class DragonTests
             // The scroll's itemlist row gives the cost its item icon.
             Assert.NotNull(enhance.transform.Find("_textureCostItemIcon/AdvancedItemIcon"));
 
-            var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => Tap(enhance.transform.Find("_buttonEnhance").gameObject));
+            var sent = game.RunUntilReceived("Dragon:upgradeSkillStar", () => game.Tap(enhance.transform.Find("_buttonEnhance").gameObject));
             Assert.Equal("106511", sent["skill_id"].ToString());
             // The reply gives the group its first star for 2 scrolls: 5% now, 10% next for 4, too few of the 1 left.
             Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "5%", 60));
@@ -131,7 +131,7 @@ public class DragonTests
             Assert.Equal("2", profile.dragonKnightLevel.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
-            Tap(profile.skillBtnLabel.transform.parent.gameObject);
+            game.Tap(profile.skillBtnLabel.transform.parent.gameObject);
             var skills = Open<DragonKnightSkillDlg>();
             // Stage 1 (to level 1) is mastered, stage 2 open at level 2, stage 3 (from level 6) locked,
             // and no stage after a locked one is shown.
@@ -147,7 +147,7 @@ public class DragonTests
             Assert.NotNull(Open<PlayerEquipmentDialog>());
             // It shows without an error (the restart box an exception opens).
             Assert.Null(game.Find("/UIManager/ui2DOverlayCamera/NetErrorBlocker(Clone)"));
-            Tap(Open<PlayerEquipmentDialog>().transform.Find("m_GotoForgeButton").gameObject);
+            game.Tap(Open<PlayerEquipmentDialog>().transform.Find("m_GotoForgeButton").gameObject);
             Assert.NotNull(Open<EquipmentForgeDlg>());
             game.CloseAll();
 
@@ -174,7 +174,7 @@ public class DragonTests
             // A locked talent (its tree's second, wanting the first) offers no learn button.
             Assert.True(TapCircle("dragon_knight", "icon_talent"));
             slots = Open<DragonKnightTalentTreeDlg>().GetComponentsInChildren<DragonKnightTalentSlot>().Where(s => s.talentTreeId != 0).ToArray();
-            Tap(slots[1].panel.icon.gameObject);
+            game.Tap(slots[1].panel.icon.gameObject);
             Assert.False(Open<DragonKnightTalentEnhancePopup>().addPointBtn.activeInHierarchy);
             game.CloseAll();
 
@@ -283,18 +283,12 @@ public class DragonTests
         }
     }
 
-    /// <summary>Taps the object as the player does (its prefab wires the tap), then runs a frame.</summary>
-    void Tap(GameObject go)
-    {
-        Assert.True(game.Click(EngineLoop.PathOf(go)), EngineLoop.PathOf(go));
-    }
-
     /// <summary>Taps the skill's row, then its detail's button that sets it on the bar; the request's params.</summary>
     System.Text.Json.Nodes.JsonObject SetOnTheBar(DragonSkillConfigSlot skill)
     {
-        Tap(skill.gameObject);
+        game.Tap(skill.gameObject);
         Assert.True(game.RunUntil(() => Open<DragonSkillDetailPopup>() != null, 60));
-        return game.RunUntilReceived("dragon:updateSkillColumn", () => Tap(Open<DragonSkillDetailPopup>().m_Distribute.gameObject));
+        return game.RunUntilReceived("dragon:updateSkillColumn", () => game.Tap(Open<DragonSkillDetailPopup>().m_Distribute.gameObject));
     }
 
     static string Label(Component owner, string name)

@@ -103,7 +103,7 @@ public class EventTests
         }
         finally
         {
-            AccountTests.BackToCity(game);
+            game.BackToCity();
         }
     }
 

@@ -61,7 +61,7 @@ public class ForgeTests
             Assert.Equal(107301, scrolls.current.scrollInfo.internalId);
             Assert.Equal("1", scrolls.current.amount.text);
             Assert.Equal("00:01:00", scrolls.info.bottom.timeCost.text);
-            AccountTests.BackToCity(game);
+            game.BackToCity();
             BackToCity(game);
 
             // The armory, from the armour slot's piece held; its gem tab: the gem held shows its experience,
@@ -80,7 +80,7 @@ public class ForgeTests
             var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
             Assert.NotNull(refine);
             Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
-            AccountTests.BackToCity(game);
+            game.BackToCity();
             BackToCity(game);
 
             // The furnace, the magic store's smelter, melts a chip held into a rune.

@@ -148,6 +148,23 @@ public sealed class GameFixture : IDisposable
         Xunit.Assert.True(RunUntil(() => PlayerData.inst.allianceId == allianceId, 300));
     }
 
+    /// <summary>Closes the map's circle and every dialog, and from a map takes the HUD's kingdom button back to the
+    /// city; waits for the city.</summary>
+    public void BackToCity()
+    {
+        UI.UIManager.inst.CloseKingdomTouchCircle();
+        CloseAll();
+        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
+            Xunit.Assert.True(Click("/UIManager/ui2DCamera/PublicHUD(Clone)/mKingdomBtn"));
+        Xunit.Assert.True(RunUntil(InCity), Screen());
+    }
+
+    /// <summary>A tap on the object, which must take it.</summary>
+    public void Tap(GameObject go)
+    {
+        Xunit.Assert.True(Click(EngineLoop.PathOf(go)), EngineLoop.PathOf(go));
+    }
+
     /// <summary>The mail, on its battle reports, as a player opens it: the one tap of the first commit that leads to it
     /// is the view-mail button of the anniversary tournament's history (the HUD's tournament entry, the tournament, its
     /// history).</summary>

@@ -22,16 +22,10 @@ public class HeroTests
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
-    /// <summary>Taps the object as the player does (its prefab wires the tap), then runs a frame.</summary>
-    void Tap(GameObject go)
-    {
-        Assert.True(game.Click(EngineLoop.PathOf(go)), EngineLoop.PathOf(go));
-    }
-
     /// <summary>Taps the owner's child at that path.</summary>
     void Tap(Component owner, string child)
     {
-        Tap(owner.transform.Find(child).gameObject);
+        game.Tap(owner.transform.Find(child).gameObject);
     }
 
     static MerlinTrialsRankSlot[] RankRows(MerlinTrialsRankDlg rank)
@@ -53,7 +47,7 @@ public class HeroTests
             Assert.Equal("3", list.totalLegend.text);
             LegendItem row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
             Assert.Equal("320", row.legendPower.text);
-            Tap(row.gameObject);
+            game.Tap(row.gameObject);
             LegendDetailDlg detail = Open<LegendDetailDlg>();
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
@@ -64,7 +58,7 @@ public class HeroTests
             Tap(list, "GetMoreHeroes");
             var summon = Open<LegendRecruitment>();
             LegendCard card = Card(summon, 106002);
-            var sent = game.RunUntilReceived("Legend:recruit", () => Tap(card.gameObject));
+            var sent = game.RunUntilReceived("Legend:recruit", () => game.Tap(card.gameObject));
             Assert.Equal("106002", sent["legend_config_id"].ToString());
             Assert.Equal("126001", sent["building_id"].ToString());
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null, 60));
@@ -77,15 +71,15 @@ public class HeroTests
 
             // The first legend's experience: its devour tab offers the new one, whose 50 xp it takes.
             row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
-            Tap(row.gameObject);
+            game.Tap(row.gameObject);
             Tap(Open<LegendDetailDlg>(), "AddExp");
             var feed = Open<LegendAddExpAndDevourDialog>();
             Assert.True(game.Click(EngineLoop.PathOf(feed.m_Tabs.mTabs[1].mNormal)));
             LegendDevourSlot food = feed.m_DevourPage.m_Grid.GetComponentsInChildren<LegendDevourSlot>().Single();
             Assert.Equal(106002, food.GetLegendData().LegendID);
-            Tap(food.gameObject);
+            game.Tap(food.gameObject);
             Assert.True(feed.m_DevourPage.m_DevourButton.isEnabled);
-            Tap(feed.m_DevourPage.m_DevourButton.gameObject);
+            game.Tap(feed.m_DevourPage.m_DevourButton.gameObject);
             var devour = game.RunUntilReceived("Legend:devour", () => Tap(Open<DevourLegendPopup>(), "OnOkayButtonClicked"));
             Assert.Equal("106001", devour["legend_id"].ToString());
             Assert.Equal("[106002]", devour["devoured_legends"].ToJsonString());
@@ -119,7 +113,7 @@ public class HeroTests
             var summon = Open<LegendRecruitment>();
             LegendCard card = Card(summon, 106003);
             Assert.StartsWith("[ff0000]50K[-]", card.reqCoinLbl.text);
-            Assert.Null(game.RunUntilReceived("Legend:recruit", () => Tap(card.gameObject), 30));
+            Assert.Null(game.RunUntilReceived("Legend:recruit", () => game.Tap(card.gameObject), 30));
         }
         finally
         {
@@ -135,12 +129,12 @@ public class HeroTests
             // The hero altar's tower: the idle legend is offered; picked and confirmed, it defends.
             var tower = game.Link<LegendTowerDlg>("Legend/LegendTowerDlg");
             LegendSlot slot = tower.GetComponentsInChildren<LegendSlot>().Single(s => s.legendId == 106001);
-            Tap(slot.gameObject);
+            game.Tap(slot.gameObject);
             var defender = tower.GetComponentInChildren<LegendTowerDenfeseSlot>();
             Assert.Equal("Lv. 2", Label(defender, "level"));
             UIButton confirm = tower.transform.Find("BT_Confirm").GetComponent<UIButton>();
             Assert.True(confirm.isEnabled);
-            var sent = game.RunUntilReceived("Legend:defendAltar", () => Tap(confirm.gameObject));
+            var sent = game.RunUntilReceived("Legend:defendAltar", () => game.Tap(confirm.gameObject));
             Assert.Equal("106001", sent["legend"].ToString());
             // The reply sets it defending: nothing is left to confirm.
             Assert.True(game.RunUntil(() => !confirm.isEnabled, 60));
@@ -174,11 +168,11 @@ public class HeroTests
             Assert.True(game.RunUntil(() => draw.m_CloseButton.gameObject.activeSelf, 120));
             Assert.NotNull(draw.m_Rotator.m_CardFront.GetComponentInChildren<ParliamentHeroCard>());
             // The reply gives the card: back in the inventory, both heroes are cards, the new one at level 1.
-            Tap(draw.m_CloseButton.gameObject);
+            game.Tap(draw.m_CloseButton.gameObject);
             Assert.Equal(new[] { "1", "5" }, dlg.GetComponentsInChildren<HeroInventorySlot>().Where(s => s.transform.parent != dlg.transform)
                 .Select(s => Label(s, "_parliamentHeroItem/_LabelLevel")).OrderBy(l => l));
             // A card's tap shows it with its level's benefits, the hero book's rows.
-            Tap(dlg.GetComponentsInChildren<HeroInventorySlot>().First(s => s.transform.parent != dlg.transform && Label(s, "_parliamentHeroItem/_LabelLevel") == "5").gameObject);
+            game.Tap(dlg.GetComponentsInChildren<HeroInventorySlot>().First(s => s.transform.parent != dlg.transform && Label(s, "_parliamentHeroItem/_LabelLevel") == "5").gameObject);
             Assert.Contains(Open<HeroInventoryInfoPopup>().GetComponentsInChildren<HeroBookBenefitItem>(), b => b.name.EndsWith("(Clone)"));
             // Level 5 of its quality's 50: none of the 600 xp to level 6 yet.
             Assert.Equal("0/600", Label(Open<HeroInventoryInfoPopup>(), "_levelProgressText"));
@@ -191,11 +185,11 @@ public class HeroTests
             Assert.True(appoint.activeSelf && !dismiss.activeSelf);
             // Its level benefit is one of benefits.json.
             Assert.DoesNotContain(post.GetComponentsInChildren<UILabel>(), l => l.text.Contains("unknow"));
-            Tap(appoint);
+            game.Tap(appoint);
             Assert.True(game.RunUntil(() => dismiss.activeSelf && !appoint.activeSelf, 60));
             Assert.Equal("1", game.Received("Legend:appointLegend").Last()["position"].ToString());
             Assert.True(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
-            Tap(dismiss);
+            game.Tap(dismiss);
             Assert.True(game.RunUntil(() => appoint.activeSelf && !dismiss.activeSelf, 60));
             Assert.False(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
         }
@@ -216,10 +210,10 @@ public class HeroTests
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
             Assert.Equal(106201, item.ArtifactData.ArtifactId);
 
-            Tap(item.gameObject);
+            game.Tap(item.gameObject);
             GameObject use = dlg.transform.Find("_buttonUse").gameObject;
             Assert.True(use.activeSelf);
-            Tap(use);
+            game.Tap(use);
             Assert.True(game.RunUntil(() => game.Received("Artifact:equip").Length > 0, 60));
             Assert.Equal("106201", game.Received("Artifact:equip").Last()["artifact_id"].ToString());
             // The reply puts the artifact in the hero's slot 1: the dialog offers to remove it.
@@ -269,16 +263,16 @@ public class HeroTests
             // Back in the inventory it lists, unexpired; picked, it is equipped in its slot, then taken off.
             Tap(store, "BT_Back");
             Assert.True(game.RunUntil(() => inventory.table.GetComponentsInChildren<ArtifactBuyInventoryItemRenderer>().Length == 1, 60));
-            Tap(inventory.table.GetComponentInChildren<ArtifactBuyInventoryItemRenderer>().gameObject);
-            var equip = game.RunUntilReceived("Artifact:equipLimit", () => Tap(inventory.leftArtifactEquipButton.gameObject));
+            game.Tap(inventory.table.GetComponentInChildren<ArtifactBuyInventoryItemRenderer>().gameObject);
+            var equip = game.RunUntilReceived("Artifact:equipLimit", () => game.Tap(inventory.leftArtifactEquipButton.gameObject));
             Assert.Equal("106202", equip["artifact_id"].ToString());
             Assert.True(game.RunUntil(() => inventory.leftArtifactRemoveButton.gameObject.activeSelf, 60));
-            Assert.NotNull(game.RunUntilReceived("Artifact:unequipLimit", () => Tap(inventory.leftArtifactRemoveButton.gameObject)));
+            Assert.NotNull(game.RunUntilReceived("Artifact:unequipLimit", () => game.Tap(inventory.leftArtifactRemoveButton.gameObject)));
             Assert.True(game.RunUntil(() => inventory.leftArtifactEquipButton.gameObject.activeSelf, 60));
         }
         finally
         {
-            AccountTests.BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -291,14 +285,14 @@ public class HeroTests
             Tap(AccountTests.OpenProfile(game), "allArtifactSlot0");
             var dlg = Open<PlayerArtifactDialog>();
             ArtifactItem item = dlg.GetComponentsInChildren<ArtifactItem>().Single(i => i.ArtifactData != null && i.transform.parent.name == "_artifactItemContainer");
-            Tap(item.gameObject);
+            game.Tap(item.gameObject);
             Assert.True(dlg.transform.Find("_rootArtifactDetail").gameObject.activeSelf);
             Assert.False(dlg.transform.Find("_rootLeftProtectedTime").gameObject.activeSelf);
             Assert.False(dlg.transform.Find("_labelLeftCdTime").gameObject.activeSelf);
         }
         finally
         {
-            AccountTests.BackToCity(game);
+            game.BackToCity();
         }
     }
 
@@ -321,9 +315,9 @@ public class HeroTests
 
             // The city's tap opens its circle menu (its buttons grow in a tenth of a second), whose attack opens the march.
             game.RunFrames(300);
-            Tap(cities[1].gameObject);
+            game.Tap(cities[1].gameObject);
             game.RunFrames(10);
-            Tap(cities[1]._attackBtn.gameObject);
+            game.Tap(cities[1]._attackBtn.gameObject);
             var march = Open<MerlinTrialsMarchAllocDialog>();
             // Merlin:getCapacity: the trial's three troops of 1,000.
             Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
@@ -381,7 +375,7 @@ public class HeroTests
             var store = UnityEngine.Object.FindObjectOfType<MerlinExchangeStoreDlg>();
             MerlinExchangeSlot[] slots = store.GetComponentsInChildren<MerlinExchangeSlot>().Where(s => s.transform.parent != store.transform).ToArray();
             Assert.Equal(2, slots.Length);
-            Tap(slots[0].gameObject);
+            game.Tap(slots[0].gameObject);
             var popup = UnityEngine.Object.FindObjectOfType<MerlinExchangePopup>();
             // One piece, for its 50 coins, to start with.
             Assert.Equal("50", Label(popup, "_labelMerlinCoinCount"));

@@ -33,16 +33,6 @@ public class MapTests
 
     const string U = "/UIManager/ui2DCamera/";
 
-    /// <summary>Closes what is open and takes the map button back to the city.</summary>
-    void BackToCity()
-    {
-        UI.UIManager.inst.CloseKingdomTouchCircle();
-        game.CloseAll();
-        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-            game.Click(Hud + "/mKingdomBtn");
-        Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
-    }
-
     /// <summary>The mail on its battle reports (GameFixture.OpenMail), and the row of the mail.</summary>
     void OpenReportMail(long mailId)
     {
@@ -157,7 +147,7 @@ public class MapTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -176,7 +166,7 @@ public class MapTests
         finally
         {
             if (MiniMapSystem.Instance != null) MiniMapSystem.Instance.Close();
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -269,7 +259,7 @@ public class MapTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -301,7 +291,7 @@ public class MapTests
         finally
         {
             game.LeaveAlliance();
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -331,7 +321,7 @@ public class MapTests
             Assert.True(GameEngine.Instance.marchSystem.marches.ContainsKey(103121), "the rally's march is not on the map");
 
             // The war rally's hall of war lists it, led by the player.
-            BackToCity();
+            game.BackToCity();
             const string Building = "/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/war_rally";
             Assert.True(game.Click(Building));
             string button = game.Screen(Building).Split('\n').FirstOrDefault(l => l.Contains("CityTouchCircle") && l.EndsWith("sprite: icon_rally"));
@@ -346,7 +336,7 @@ public class MapTests
             Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable {
                 { "rally", new System.Collections.ArrayList { 103120 } }, { "march", new System.Collections.ArrayList { 103121 } } } } });
             game.LeaveAlliance();
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -379,7 +369,7 @@ public class MapTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -415,7 +405,7 @@ public class MapTests
             Push(new System.Collections.Hashtable {
                 { "city", new System.Collections.ArrayList { new System.Collections.Hashtable { { "city_id", 20001 }, { "uid", 10001 }, { "world_id", 1 }, { "map_x", 100 }, { "map_y", 100 } } } },
                 { "user", new System.Collections.ArrayList { new System.Collections.Hashtable { { "uid", 10001 }, { "currency", new System.Collections.Hashtable { { "gold", 1000 } } } } } } });
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -475,7 +465,7 @@ public class MapTests
         finally
         {
             game.Server.StateVariant = variant;
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -500,7 +490,7 @@ public class MapTests
             // The city goes back where the other tests look for it, as the server would push it.
             Push(new System.Collections.Hashtable {
                 { "city", new System.Collections.ArrayList { new System.Collections.Hashtable { { "city_id", 20001 }, { "uid", 10001 }, { "world_id", 1 }, { "map_x", 100 }, { "map_y", 100 } } } } });
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -529,7 +519,7 @@ public class MapTests
         {
             // The scouts come home, as the server pushes it.
             Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable { { "march", new System.Collections.ArrayList { 103110 } } } } });
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -550,7 +540,7 @@ public class MapTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -574,7 +564,7 @@ public class MapTests
         finally
         {
             game.LeaveAlliance();
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -593,7 +583,7 @@ public class MapTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -614,7 +604,7 @@ public class MapTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -640,7 +630,7 @@ public class MapTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 }

@@ -58,7 +58,7 @@ public class OtherTests
         finally
         {
             SettingManager.Instance.IsPrioritySelectionOff = before;
-            AccountTests.BackToCity(game);
+            game.BackToCity();
         }
     }
 

@@ -250,7 +250,7 @@ public class SocialTests
         }
         finally
         {
-            AccountTests.BackToCity(game);
+            game.BackToCity();
         }
     }
 }

@@ -121,7 +121,7 @@ public class WarTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -166,7 +166,7 @@ public class WarTests
             // Nothing in the game leads out of the pit (nothing opens PitGoHomePopup): the game restarts as
             // after the leave, with the server playing the player home again.
             game.Server.StateVariant = variant;
-            BackToCity();
+            game.BackToCity();
             if (PlayerData.inst.IsInPit)
             {
                 GameEngine.Instance.MarkRestartGame(GameEngine.LoadMode.Lite);
@@ -193,15 +193,6 @@ public class WarTests
     }
 
     const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
-
-    /// <summary>Back from the map to the city, no dialog open.</summary>
-    void BackToCity()
-    {
-        game.CloseAll();
-        if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
-            game.Click(Hud + "/mKingdomBtn");
-        Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
-    }
 
     [Fact]
     public void AMonstersKingdomBossAndWorldBossDialogsOpenFromTheirTiles()
@@ -234,7 +225,7 @@ public class WarTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -256,7 +247,7 @@ public class WarTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -300,7 +291,7 @@ public class WarTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -326,7 +317,7 @@ public class WarTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
         }
     }
 
@@ -406,7 +397,7 @@ public class WarTests
         }
         finally
         {
-            BackToCity();
+            game.BackToCity();
             SignInAgainAs(variant);
         }
     }
