@@ -146,7 +146,7 @@ public class MarchSpeedUpPopup : Popup
 			MarchData data = m_Parameter.marchData;
 			// The state is checked again before spending gold. A march that can no longer be sped
 			// up just closes the popup.
-			if (data == null || (data.state & ( MarchData.MarchState.encamped | MarchData.MarchState.gathering)) == 0)
+			if (data == null || (data.state & ( MarchData.MarchState.marching | MarchData.MarchState.returning | MarchData.MarchState.encamped | MarchData.MarchState.gathering)) == 0)
 			{
 				OnClosePressed();
 				return;
@@ -179,7 +179,7 @@ public class MarchSpeedUpPopup : Popup
 				data.marchId).ownerUid);
 			postData.Add("march_type", "pvp");
 			
-			if (data == null || (data.state & ( MarchData.MarchState.encamped | MarchData.MarchState.gathering)) == 0)
+			if (data == null || (data.state & ( MarchData.MarchState.marching | MarchData.MarchState.returning | MarchData.MarchState.encamped | MarchData.MarchState.gathering)) == 0)
 			{
 				OnClosePressed();
 				return;
@@ -208,11 +208,11 @@ public class MarchSpeedUpPopup : Popup
 
 	void Update()
 	{
-		// Closes when the march is missing, done, neither encamped nor gathering, or already past
-		// its end time.
+		// Closes when the march is missing, done, neither on its way, encamped nor gathering, or
+		// already past its end time.
 		if (m_Parameter.marchData == null || 
 			m_Parameter.marchData.state == MarchData.MarchState.done ||
-			(m_Parameter.marchData.state & ( MarchData.MarchState.encamped | MarchData.MarchState.gathering)) == 0 ||
+			(m_Parameter.marchData.state & ( MarchData.MarchState.marching | MarchData.MarchState.returning | MarchData.MarchState.encamped | MarchData.MarchState.gathering)) == 0 ||
 			m_Parameter.marchData.endTime - NetServerTime.inst.ServerTimestamp <= 0)
 		{
 			OnClosePressed();

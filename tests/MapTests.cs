@@ -238,7 +238,12 @@ public class MapTests
             var timer = UnityEngine.Object.FindObjectsOfType<TimerRenderer>().Single(t => t.gameObject.activeInHierarchy);
             Assert.Equal("icon_hud_marching", timer.m_Icon.spriteName);
             Assert.Matches("^(01:00:00|00:59:)", timer.m_Duration.text);
-            Assert.True(timer.m_Speedup.gameObject.activeSelf);
+            // Its speed-up, the shop's 50% march speed-up bought and used, halves the time left.
+            game.Tap(timer.m_Speedup.gameObject);
+            var speedUp = Sent("Item:buyAndUseConsumableGoods", "MarchSpeedUpPopup(Clone)/m_Grid/item/m_GoldPanel/m_BuyButton");
+            Assert.Equal(103203, (int)speedUp["goods_id"]);
+            Assert.True(game.RunUntil(() => timer.m_Duration.text.StartsWith("00:29:") || timer.m_Duration.text == "00:30:00"), timer.m_Duration.text);
+            UI.UIManager.inst.CloseAllPopup();
 
             // The march's circle: its troops and its recall; no speed-up on its way (only an encamped or gathering march has it).
             OpenMarchCircle(103100);
