@@ -250,7 +250,8 @@ public class MapTests
             Assert.False(ClickCircle(2));
             Assert.True(ClickCircle(0));   // troops
             Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
-            UI.UIManager.inst.CloseAllPopup();
+            Assert.True(game.Click(U + "MarchDetailPopUp(Clone)/OnCloseHandler"));
+            game.RunFrames(2);
 
             // On its way out the march comes back with the recall item, which the player buys for 100 gold.
             OpenMarchCircle(103100);
@@ -483,8 +484,8 @@ public class MapTests
             var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer item = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4008);
-            PrefabParts.Send(game, item.gameObject, "OnItemClickHandler", null);
-            PrefabParts.Send(game, item.GetComponentInParent<ItemGroupRenderer>().gameObject, "OnUseItem", null);
+            game.Tap(item.gameObject);
+            game.Tap(item.GetComponentInParent<ItemGroupRenderer>().useBt.gameObject);
             var used = Sent("Item:useConsumableItem", "DoubleButtonPopup(Clone)/BTN_rightButton");
             Assert.Equal(4008, (int)used["item_id"]);
             // The city stands where the server put it.

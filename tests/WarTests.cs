@@ -244,6 +244,8 @@ public class WarTests
             // Held by the king, under a day's protection.
             Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
             Assert.Matches("^(24:00|23:5[0-9]):", state.remainTime.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/KingdomStatePopup(Clone)/OnCloseHandler"));
+            Assert.True(game.RunUntil(() => state == null || !state.gameObject.activeInHierarchy, 10));
         }
         finally
         {
