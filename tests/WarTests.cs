@@ -53,7 +53,10 @@ public class WarTests
             Assert.Equal(104201, (long)detail["entity_id"]);
             Assert.Equal("city_attack", (string)detail["type"]);
             game.RunFrames(3);
-            Assert.True(Object.FindObjectOfType<WatchTowerDetailPopup>().gameObject.activeInHierarchy);
+            var popup = Object.FindObjectOfType<WatchTowerDetailPopup>();
+            Assert.True(popup.gameObject.activeInHierarchy);
+            Assert.True(game.Click("/UIManager/ui2DCamera/WatchTowerDetailPopup(Clone)/OnCloseBtnClick"));
+            Assert.True(game.RunUntil(() => popup == null || !popup.gameObject.activeInHierarchy, 10));
         }
         finally
         {
