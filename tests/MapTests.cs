@@ -586,6 +586,8 @@ public class MapTests
             Assert.True(report.gameObject.activeInHierarchy);
             var lord = report.GetComponentInChildren<DefaultPlayerComponent>();
             Assert.EndsWith("900", lord.cityDefence);
+            Assert.True(game.Click(U + "ScoutReportPopup(Clone)/closeBtn"));
+            Assert.True(game.RunUntil(() => report == null || !report.gameObject.activeInHierarchy, 10));
         }
         finally
         {

@@ -147,6 +147,9 @@ public class ShopTests
             const string Popup = "/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/";
             Assert.Null(game.Find(Popup + "useContent/useBt"));
             Assert.NotNull(game.Find(Popup + "buyContent/buyAndUseBt"));
+            // Its close closes it.
+            Assert.True(game.Click(Popup + "OnCloseHandler"));
+            Assert.True(game.RunUntil(() => game.Find(Popup + "buyContent/buyAndUseBt") == null, 10));
             // Nor does the bag's use go out for it.
             int before = game.Received("Item:useConsumableItem").Length;
             ItemBag.Instance.UseItem(102002, 1, null, null);
