@@ -274,6 +274,8 @@ public class WarTests
             var info = Object.FindObjectOfType<KingdomTitleInfoPopup>();
             Assert.Equal("General", info.titleName.text);
             Assert.Equal("+10%", info.benefitGrid.GetComponentInChildren<KingdomTitleBenefitSlotRenderer>().benefitPercentage.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/KingdomTitleInfoPopup(Clone)/OnCloseBtnClicked"));
+            Assert.True(game.RunUntil(() => info == null || !info.gameObject.activeInHierarchy, 10));
             game.CloseAll();
 
             // The treasury: the kingdom's coin and its four resources.
