@@ -397,11 +397,17 @@ public class AllianceTests
             game.RunFrames(5);
             Assert.NotNull(game.Find(Ui + "ChooseConfirmationBox(Clone)"));
             Assert.Equal(donations, game.Received("alliance:donateAllianceBoss").Length);
+            Assert.True(game.Click(Ui + "ChooseConfirmationBox(Clone)/okButton"));
+            Assert.True(game.Click(Ui + "AllianceBossDonatePopup(Clone)/closeBtn"));
+            // The ranking lists the members by their damage to the boss, and the player stays in the alliance.
+            Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_viewRandking"));
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceBossRankingItemRenderer>().Length == 2, 300));
+            Assert.Equal(new[] { "WolfKing", "ShadowFang" }, Object.FindObjectsOfType<AllianceBossRankingItemRenderer>().OrderBy(r => r.rank.text).Select(r => r.playerName.text));
+            Assert.Equal(IronWolves, PlayerData.inst.allianceId);
+            Assert.True(game.Click(Ui + "AllianceBossRankingPopup(Clone)/closeBtn"));
 
             // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
             // points, second of the stage and fifth overall.
-            UI.UIManager.inst.CloseAllPopup();
-            game.RunFrames(1);
             Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_Back"));
             entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
             Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
