@@ -519,7 +519,7 @@ public class AllianceTests
             var popup = Object.FindObjectOfType<AllianceTechDonateDlg>();
             Assert.Equal(new[] { "food_icon", "1000" }, new[] { popup.donateItems[0].resourceIcon.spriteName, popup.donateItems[0].donateValue.text });
             Assert.True(game.RunUntil(() => popup.exp.text == "60/200", 300));
-            UI.UIManager.inst.CloseAllPopup();
+            Assert.True(game.Click(Ui + "AllianceTechDonatePopUp(Clone)/closeBtn"));
 
             // Back to the alliance dialog and on to its store.
             Assert.True(game.Click(Ui + "AllianceTechDlg(Clone)/BT_Back"));
