@@ -359,11 +359,18 @@ public class AllianceTests
             Assert.False(page.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => personal.GetComponentsInChildren<PersonalChestItem>().Length == 1, 30));
             Assert.Equal("500", ((UILabel)Field(personal.GetComponentInChildren<PersonalChestItem>(), "_LabelTotalCount")).text);
+            // Its send sends it: the sent chest shows, and the row offers its view instead.
+            Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_PersonalChestPage/_Container/_PersonalChestItemTemplate(Clone)/_rootSend/send"));
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.IsPopupExist("AllianceChest/PersonalChestPopup"), 300));
+            Assert.True(game.Click(Ui + "PersonalChestPopup(Clone)/closeBtn"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceChestDialog(Clone)/_PersonalChestPage/_Container/_PersonalChestItemTemplate(Clone)/_rootView/view") != null, 30));
             // The library lists the chest WolfKing's alliance sent (TreasuryVault:getTreasuryVaultList).
             var library = game.RunUntilReceived("TreasuryVault:getTreasuryVaultList", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ToggleChestLibrary")));
             Assert.Equal(IronWolves, (long)library["alliance_id"]);
             var vault = (ChestLibraryPage)Field(chests, "_ChestLibraryPage");
             Assert.True(game.RunUntil(() => vault.GetComponentsInChildren<SendedChestItem>().Length == 1, 30));
+            Assert.True(EngineLoop.Click(vault.GetComponentInChildren<SendedChestItem>().transform.Find("_buttonView").gameObject));
+            Assert.True(game.Click(Ui + "AllianceChestPopup(Clone)/closeBtn"));
         }
         finally
         {
