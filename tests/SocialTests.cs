@@ -150,6 +150,7 @@ public class SocialTests
             Assert.Equal(25001, (int)used["item_id"]);
             Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
             Assert.True(game.RunUntil(() => realm.messages.Any(m => m.chatText == "hear me all"), 30));
+            Assert.True(game.RunUntil(() => dlg.inputContainer.megaphoneCount.text == "2", 30));
         }
         finally
         {
