@@ -68,6 +68,9 @@ public class EventTests
             Assert.NotNull(popup);
             Assert.Equal(new[] { "1 [ASH] Lord Ash", "2 Player10001" }, popup.grid.GetComponentsInChildren<TimeLimitActivityRankItem>()
                 .Where(r => r.rank.text.Length > 0).Select(r => r.rank.text + " " + r.name.text).ToArray());
+            Assert.True(game.Click(EngineLoop.PathOf(popup.gameObject) + "/OnCloseHandler"));
+            game.RunFrames(2);
+            Assert.Null(Object.FindObjectOfType<TimeLimitActivityRankPopup>());
         }
         finally
         {
@@ -147,6 +150,13 @@ public class EventTests
             // The login's state opens the anniversary: its HUD entry shows, and opens its packages.
             Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryIapHUD/rootNode"))));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AnniversaryIapMainDlg>() != null, 60));
+            // Its free props: the claim takes those the top-ups earned, and the top-up button shows in its place.
+            const string props = "/UIManager/ui2DCamera/AnniversaryIapPropsPopup(Clone)/";
+            Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/OnMorePropsClicked"));
+            Assert.True(game.RunUntil(() => game.Find(props + "topupClaimButton") != null, 60));
+            Assert.NotNull(game.RunUntilReceived("anniversary:claim", () => Assert.True(game.Click(props + "topupClaimButton"))));
+            Assert.True(game.RunUntil(() => game.Find(props + "topupButton") != null, 60));
+            Assert.True(game.Click(props + "OnCloseBtnPressed"));
             Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/BT_Close"));
             game.RunFrames(2);
             // Its tournament entry opens the anniversary on the tournament: in the anniversary's time (its game
