@@ -359,11 +359,18 @@ public class AllianceTests
             Assert.False(page.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => personal.GetComponentsInChildren<PersonalChestItem>().Length == 1, 30));
             Assert.Equal("500", ((UILabel)Field(personal.GetComponentInChildren<PersonalChestItem>(), "_LabelTotalCount")).text);
+            // Its send sends it: the sent chest shows, and the row offers its view instead.
+            Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_PersonalChestPage/_Container/_PersonalChestItemTemplate(Clone)/_rootSend/send"));
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.IsPopupExist("AllianceChest/PersonalChestPopup"), 300));
+            Assert.True(game.Click(Ui + "PersonalChestPopup(Clone)/closeBtn"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceChestDialog(Clone)/_PersonalChestPage/_Container/_PersonalChestItemTemplate(Clone)/_rootView/view") != null, 30));
             // The library lists the chest WolfKing's alliance sent (TreasuryVault:getTreasuryVaultList).
             var library = game.RunUntilReceived("TreasuryVault:getTreasuryVaultList", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ToggleChestLibrary")));
             Assert.Equal(IronWolves, (long)library["alliance_id"]);
             var vault = (ChestLibraryPage)Field(chests, "_ChestLibraryPage");
             Assert.True(game.RunUntil(() => vault.GetComponentsInChildren<SendedChestItem>().Length == 1, 30));
+            Assert.True(EngineLoop.Click(vault.GetComponentInChildren<SendedChestItem>().transform.Find("_buttonView").gameObject));
+            Assert.True(game.Click(Ui + "AllianceChestPopup(Clone)/closeBtn"));
         }
         finally
         {
@@ -397,11 +404,17 @@ public class AllianceTests
             game.RunFrames(5);
             Assert.NotNull(game.Find(Ui + "ChooseConfirmationBox(Clone)"));
             Assert.Equal(donations, game.Received("alliance:donateAllianceBoss").Length);
+            Assert.True(game.Click(Ui + "ChooseConfirmationBox(Clone)/okButton"));
+            Assert.True(game.Click(Ui + "AllianceBossDonatePopup(Clone)/closeBtn"));
+            // The ranking lists the members by their damage to the boss, and the player stays in the alliance.
+            Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_viewRandking"));
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceBossRankingItemRenderer>().Length == 2, 300));
+            Assert.Equal(new[] { "WolfKing", "ShadowFang" }, Object.FindObjectsOfType<AllianceBossRankingItemRenderer>().OrderBy(r => r.rank.text).Select(r => r.playerName.text));
+            Assert.Equal(IronWolves, PlayerData.inst.allianceId);
+            Assert.True(game.Click(Ui + "AllianceBossRankingPopup(Clone)/closeBtn"));
 
             // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
             // points, second of the stage and fifth overall.
-            UI.UIManager.inst.CloseAllPopup();
-            game.RunFrames(1);
             Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_Back"));
             entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
             Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
@@ -513,7 +526,7 @@ public class AllianceTests
             var popup = Object.FindObjectOfType<AllianceTechDonateDlg>();
             Assert.Equal(new[] { "food_icon", "1000" }, new[] { popup.donateItems[0].resourceIcon.spriteName, popup.donateItems[0].donateValue.text });
             Assert.True(game.RunUntil(() => popup.exp.text == "60/200", 300));
-            UI.UIManager.inst.CloseAllPopup();
+            Assert.True(game.Click(Ui + "AllianceTechDonatePopUp(Clone)/closeBtn"));
 
             // Back to the alliance dialog and on to its store.
             Assert.True(game.Click(Ui + "AllianceTechDlg(Clone)/BT_Back"));
