@@ -103,6 +103,8 @@ public class CityTests
             Assert.Equal(4001, (int)sent["item_id"]);
             Assert.Equal(10, (int)sent["amount"]);
             Assert.Equal(101001, (int)sent["job_id"]);
+            Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/OnCloseHandler"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>());
         }
         finally
         {
@@ -453,6 +455,8 @@ public class CityTests
                 .Where(l => l.Contains("/count | label: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
             game.RunFrames(10);
             Assert.Equal(before, game.Received("City:trainTroop").Length);
+            Assert.True(game.Click(Dialogs + "BuildingResPopUp(Clone)/OnCloseBtnPressed"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingResPopUp>());
         }
         finally
         {

@@ -152,6 +152,8 @@ public class ForgeTests
             var anim = popup.m_RootNode.GetComponentInChildren<WishWellAnimController>();
             Assert.Equal("2,000", anim.m_Quantity.text);
             Assert.Equal("x2", anim.m_Critical.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/WishWellPopup(Clone)/OnCloseButtonPressed"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<WishWellPopup>());
         }
         finally
         {
