@@ -497,6 +497,7 @@ public class CityTests
             var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click("/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/useContent/useBt")));
             Assert.Equal(4005, (int)sent["item_id"]);
             Assert.True(game.RunUntil(() => game.Find(Row + "/count").GetComponent<UILabel>().text == "4", 60));
+            Assert.Equal("51K", game.Find("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/wood").GetComponent<UILabel>().text);
             // The food tab lists the items that give food.
             Assert.True(game.Click("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/bar/buttons0"));
             Assert.Equal(0, dialog.SelectedIndex);
