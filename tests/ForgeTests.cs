@@ -114,6 +114,7 @@ public class ForgeTests
             Assert.Equal(102003, (int)PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem")["item_id"]);
             // The list is built again on the reply: the row shows the two left.
             Assert.True(game.RunUntil(() => steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().SingleOrDefault()?.count.text == "2", 60));
+            Assert.Equal(100, PlayerData.inst.userData.currency.steel);
         }
         finally
         {
