@@ -114,6 +114,7 @@ public class ForgeTests
             Assert.Equal(102003, (int)PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem")["item_id"]);
             // The list is built again on the reply: the row shows the two left.
             Assert.True(game.RunUntil(() => steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().SingleOrDefault()?.count.text == "2", 60));
+            Assert.Equal(100, PlayerData.inst.userData.currency.steel);
         }
         finally
         {
@@ -152,6 +153,8 @@ public class ForgeTests
             var anim = popup.m_RootNode.GetComponentInChildren<WishWellAnimController>();
             Assert.Equal("2,000", anim.m_Quantity.text);
             Assert.Equal("x2", anim.m_Critical.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/WishWellPopup(Clone)/OnCloseButtonPressed"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<WishWellPopup>());
         }
         finally
         {
