@@ -115,6 +115,28 @@ public class ForgeTests
             // The list is built again on the reply: the row shows the two left.
             Assert.True(game.RunUntil(() => steel.grid.GetComponentsInChildren<ShortCutItemRenderer>().SingleOrDefault()?.count.text == "2", 60));
             Assert.Equal(100, PlayerData.inst.userData.currency.steel);
+            BackToCity(game);
+
+            // The sword forged: its scroll's forge lacks the 100 steel (the profile's load tells none), bought
+            // with gold; the forge's minute runs, then its bubble collects the sword into the bag.
+            const string U = "/UIManager/ui2DCamera/";
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/helmet"));
+            Assert.True(game.Click(U + "PlayerEquipmentDlg(Clone)/m_GotoForgeButton"));
+            Assert.True(game.Click(U + "EquipmentForgeDlg(Clone)/scrollContent/content/info/bottom/normalBtn"));
+            var sent = PrefabParts.Click(game, game.Find(U + "BuildingResPopUp(Clone)/actionBtn"), "Blacksmith:forge");
+            Assert.Equal(107301, (int)sent["scroll_id"]);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
+            game.BackToCity();
+            Assert.NotNull(game.Find(Buildings + "forge/CityTimerbar"));
+            // The server tells the forging's end with the first answer after its minute (a ping).
+            Assert.True(game.RunUntil(() => game.Find(Buildings + "forge/CollectionUI") != null, 200000));
+            PrefabParts.Click(game, game.Find(Buildings + "forge/CollectionUI"), "Blacksmith:collect");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<EquipmentForgeSuccessfullyPopup>() != null, 60));
+            Assert.Equal(107201, DB.DBManager.inst.GetInventory(BagType.Hero).GetMyItemByItemID(1002).internalId);
+            Assert.Null(game.Find(Buildings + "forge/CollectionUI"));
+            Assert.True(game.Click(U + "EquipmentForgeSuccessfullyPopup(Clone)/OnCloseBtnClick"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<EquipmentForgeSuccessfullyPopup>());
         }
         finally
         {
