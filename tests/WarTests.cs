@@ -55,6 +55,9 @@ public class WarTests
             game.RunFrames(3);
             var popup = Object.FindObjectOfType<WatchTowerDetailPopup>();
             Assert.True(popup.gameObject.activeInHierarchy);
+            // A level 1 watchtower shows the attacker's part: his name and the march's purpose.
+            var info = popup.contentTable.GetComponentInChildren<PlayerWithMarchInfoComponent>();
+            Assert.Equal(new[] { "Raider104201", "Attack" }, new[] { info.icon.labels[0].text, info.icon.labels[2].text });
             Assert.True(game.Click("/UIManager/ui2DCamera/WatchTowerDetailPopup(Clone)/OnCloseBtnClick"));
             Assert.True(game.RunUntil(() => popup == null || !popup.gameObject.activeInHierarchy, 10));
         }
