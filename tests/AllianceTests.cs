@@ -609,6 +609,22 @@ public class AllianceTests
             Assert.True(takeBack.m_takebackButton.isEnabled);
             var fetch = game.RunUntilReceived("PVP:startTradeWarehouse", () => Assert.True(game.Click(Ui + "AllianceStorehouse(Clone)/m_rootTakeback/m_takebackButton")));
             Assert.Equal(400, (long)fetch["resources"]["food"]);
+            // The march sets out from the city to the storehouse, its timer over the map counting its way.
+            Assert.True(game.RunUntil(() => GameEngine.Instance.marchSystem.marches.ContainsKey(103130), 60));
+            var march = DB.DBManager.inst.DB_March.Get(103130);
+            Assert.Equal(DB.MarchData.MarchType.fetch_warehouse, march.type);
+            Assert.Equal(new Coordinate(1, 100, 96), march.targetLocation);
+            var timer = Object.FindObjectsOfType<TimerRenderer>().Single(t => t.gameObject.activeInHierarchy);
+            Assert.Equal("icon_hud_marching", timer.m_Icon.spriteName);
+            // A tap on its troops opens its circle, whose recall (the recall item bought) brings it home.
+            var view = GameEngine.Instance.marchSystem.marches[103130].troopsView;
+            Vector3 at = UI.UIManager.inst.tileCamera.GetComponent<Camera>().WorldToScreenPoint(view._clickCollider.bounds.center);
+            Assert.Null(EngineLoop.Execute("tap " + (int)at.x + " " + (int)at.y, System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            Assert.True(game.Click(EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject) + "/btnTemplate(Clone)[1]"));
+            var recall = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click(Ui + "MarchCallbackDlg(Clone)/BT_buy")));
+            Assert.Equal(103130, (long)recall["march_id"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103130) == null && !GameEngine.Instance.marchSystem.marches.ContainsKey(103130)));
 
             // The temple's spell button opens its skills.
             ViewTile(103, 97, "icon_spell");
