@@ -207,18 +207,27 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => game.Find(popup + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled, 300));
             Assert.True(game.Click(popup + "/m_CreateGoldButton"));
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 25001, 300));
-            AllianceButton<AllianceDlg>();
-            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/city"));
-            // The forts' tab lists the fortress and the turret; the turret's button takes the map to place it.
+            // A free tile's circle (102,100, beside the city) places an alliance building there: the alliance's
+            // buildings, whose forts' tab lists the fortress and the turret; the turret's button takes the map to place it.
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+                && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
+            ViewTile(102, 100, "icon_kingdom_alliance_fort");
             AllianceBuildingItem item = null;
             Assert.True(game.RunUntil(() => (item = Object.FindObjectsOfType<AllianceBuildingItem>().FirstOrDefault(i => i.BuildingConfigId == 25105)) != null, 60));
             Assert.True(game.Click(EngineLoop.PathOf(item.transform.Find("button").gameObject)));
             Assert.True(game.RunUntil(() => game.Find(turret) != null, 600));
             var place = game.RunUntilReceived("map:placeAllianceBuilding", () => Assert.True(game.Click(turret + "/confirm")));
-            Assert.Equal(25105, (int)place["config_id"]);
+            Assert.Equal(new[] { 25105, 102, 100 }, new[] { (int)place["config_id"], (int)place["x"], (int)place["y"] });
+            // The turret the reply tells stands on that tile, unbuilt.
+            TileData tile = PVPMapData.MapData.GetTileAt(1, 102, 100);
+            Assert.True(game.RunUntil(() => tile.TileType == TileType.AllianceFortress && tile.FortressData != null, 60));
+            Assert.Equal(new object[] { 25105, "unComplete" }, new object[] { tile.FortressData.ConfigId, tile.FortressData.State });
+            Assert.True(game.RunUntil(() => game.Find("/PVPSystem(Clone)/Map/Fortress/tiles_alliance_building_1") != null, 60));
         }
         finally
         {
+            UI.UIManager.inst.CloseKingdomTouchCircle();
             LeaveAndCloseAll();
             game.BackToCity();
         }
