@@ -53,7 +53,10 @@ public class WarTests
             Assert.Equal(104201, (long)detail["entity_id"]);
             Assert.Equal("city_attack", (string)detail["type"]);
             game.RunFrames(3);
-            Assert.True(Object.FindObjectOfType<WatchTowerDetailPopup>().gameObject.activeInHierarchy);
+            var popup = Object.FindObjectOfType<WatchTowerDetailPopup>();
+            Assert.True(popup.gameObject.activeInHierarchy);
+            Assert.True(game.Click("/UIManager/ui2DCamera/WatchTowerDetailPopup(Clone)/OnCloseBtnClick"));
+            Assert.True(game.RunUntil(() => popup == null || !popup.gameObject.activeInHierarchy, 10));
         }
         finally
         {
@@ -244,6 +247,8 @@ public class WarTests
             // Held by the king, under a day's protection.
             Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
             Assert.Matches("^(24:00|23:5[0-9]):", state.remainTime.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/KingdomStatePopup(Clone)/OnCloseHandler"));
+            Assert.True(game.RunUntil(() => state == null || !state.gameObject.activeInHierarchy, 10));
         }
         finally
         {
@@ -269,6 +274,8 @@ public class WarTests
             var info = Object.FindObjectOfType<KingdomTitleInfoPopup>();
             Assert.Equal("General", info.titleName.text);
             Assert.Equal("+10%", info.benefitGrid.GetComponentInChildren<KingdomTitleBenefitSlotRenderer>().benefitPercentage.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/KingdomTitleInfoPopup(Clone)/OnCloseBtnClicked"));
+            Assert.True(game.RunUntil(() => info == null || !info.gameObject.activeInHierarchy, 10));
             game.CloseAll();
 
             // The treasury: the kingdom's coin and its four resources.
