@@ -278,9 +278,13 @@ public class EventTests
             Assert.True(game.Click(EngineLoop.PathOf(prices[0].transform.Find("buyButton").gameObject)));
             game.RunFrames(2);
             TradingHallBuyPopup popup = Object.FindObjectOfType<TradingHallBuyPopup>();
-            string count = popup.transform.Find("_buyInput/label").GetComponent<UILabel>().text;
-            var buy = game.RunUntilReceived("exchange:buy", () => Assert.True(game.Click(EngineLoop.PathOf(popup.transform.Find("_buyButton").gameObject))));
-            Assert.Equal("23401 100 " + count, buy["exchange_id"] + " " + buy["price"] + " " + buy["amount"]);
+            string path = EngineLoop.PathOf(popup.gameObject) + "/";
+            // The count (from all 5 at that price) follows the slider dragged back and the plus, and the total the count.
+            Assert.Null(EngineLoop.Execute("drag " + path + "_buyProgressBar -60 0", System.IO.TextWriter.Null));
+            Assert.True(game.Click(path + "OnSliderPlusBtnDown"));
+            Assert.Equal("3 300", popup.transform.Find("_buyInput/label").GetComponent<UILabel>().text + " " + popup.transform.Find("_labelTotalPrice").GetComponent<UILabel>().text);
+            var buy = game.RunUntilReceived("exchange:buy", () => Assert.True(game.Click(path + "_buyButton")));
+            Assert.Equal("23401 100 3", buy["exchange_id"] + " " + buy["price"] + " " + buy["amount"]);
             // The reply sells the price at 100 out: the popup closes and the good lists 110 alone.
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<TradingHallBuyPopup>() == null, 300));
             game.RunFrames(2);
