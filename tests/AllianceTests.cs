@@ -589,6 +589,11 @@ public class AllianceTests
                 && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
             ViewTile(99, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceFortressDetailDlg"));
+            // Its one slot, empty (no hidden template shown), joins it: the reinforcement's march.
+            var fortress = Object.FindObjectOfType<AllianceFortressDetailDlg>();
+            var slot = Assert.Single(fortress.container.GetComponentsInChildren<AllianceFortressSlotItem>());
+            Assert.True(game.Click(EngineLoop.PathOf(slot.emtpyItem.joinBt.gameObject)));
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("MarchAllocDlg"), 60));
             ViewTile(103, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
