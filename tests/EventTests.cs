@@ -466,6 +466,13 @@ public class EventTests
             Assert.NotNull(game.RunUntilReceived("activity:getSingleRank", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("OnViewRanking").gameObject)))));
             game.RunFrames(5);
             Assert.Contains(Object.FindObjectOfType<TimeLimitActivityRankPopup>().grid.GetComponentsInChildren<TimeLimitActivityRankItem>(), r => r.rank.text == "3" && r.name.text == "Player10001");
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<TimeLimitActivityRankPopup>().transform.Find("OnCloseHandler").gameObject)));
+            // Its overall rewards: the first rank's tier and its reward, and no blank template among them.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("OnViewTotalRewards").gameObject)));
+            game.RunFrames(3);
+            TimeLimitAllRewardPopup rewards = Object.FindObjectOfType<TimeLimitAllRewardPopup>();
+            Assert.Equal(new[] { "Rank 1", "1,000 Ore X5" }, rewards.GetComponentsInChildren<Icon>().Select(i => string.Join(" ", i.labels.Select(l => l.text))).ToArray());
+            Assert.True(game.Click(EngineLoop.PathOf(rewards.transform.Find("OnCloseBtnClick").gameObject)));
         }
         finally
         {
