@@ -187,6 +187,19 @@ public class DragonTests
             DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
             Assert.Equal(new[] { "(RT)Gawain", "Morgan" }, ranks.Select(r => r.playerName.text));
             Assert.True(entry.dungeonEnterButton.gameObject.activeSelf);
+            // No cooldown runs (its end time is past), so its panel with the speed-up is hidden.
+            Assert.False(entry.dungeonEndTime.transform.parent.gameObject.activeSelf);
+            // The ranking's rewards: a row a rank of dungeon_ranking_reward.json (the first's two items, the second's one).
+            game.Tap(entry.transform.Find("OnViewRewardsBtnPressed").gameObject);
+            var rewards = Open<DragonKnightDungeonRewardsPopup>();
+            Assert.Equal(new[] { 2, 1 }, rewards.table.GetComponentsInChildren<DungeonRewardItemRenderer>().Select(r => r.GetComponentsInChildren<DungeonRewardSubItemRenderer>().Length));
+            game.Tap(rewards.transform.Find("OnCloseBtnPressed").gameObject);
+            // The finish of a run: outside one, its use of the item and its purchase are off.
+            game.Tap(entry.transform.Find("OnDungeonFinishBtnPressed").gameObject);
+            var finish = Open<DragonKnightDungeonFinishPopup>();
+            Assert.False(finish.useItemButton.isEnabled || finish.useGoldButton.isEnabled);
+            game.Tap(finish.transform.Find("OnCloseBtnPressed").gameObject);
+            Assert.Null(Open<DragonKnightDungeonFinishPopup>());
         }
         finally
         {
