@@ -176,6 +176,18 @@ public class HeroTests
             Assert.Contains(Open<HeroInventoryInfoPopup>().GetComponentsInChildren<HeroBookBenefitItem>(), b => b.name.EndsWith("(Clone)"));
             // Level 5 of its quality's 50: none of the 600 xp to level 6 yet.
             Assert.Equal("0/600", Label(Open<HeroInventoryInfoPopup>(), "_levelProgressText"));
+            // Its level-up offers the experience items held: none, so its hint shows and its use is off.
+            var info = Open<HeroInventoryInfoPopup>();
+            Tap(info, "_levelUpButton");
+            var levelUp = Open<HeroCardLevelUpPopup>();
+            Assert.True(levelUp.transform.Find("_NoItemsHintGo").gameObject.activeSelf);
+            Assert.False(levelUp.transform.Find("_ConfirmButton").GetComponent<UIButton>().isEnabled);
+            Tap(levelUp, "OnCloseClicked");
+            // Its star upgrade: none of the second star's 20 fragments held, so a notice says so and nothing is asked.
+            Assert.Equal("0/20", Label(info, "_heroStarProgressText"));
+            Tap(info, "_heroStarUpgradeButton");
+            Assert.NotNull(Open<CommonConfirmPopup>());
+            Assert.Empty(game.Received("Legend:upgradeStar"));
             game.CloseAll();
 
             // The council's first post (what its title's tap opens): of the two cards, the one of that post (parliament.json) is offered, appointed, then dismissed.
