@@ -211,6 +211,9 @@ public class WarTests
             Assert.True(monster.gameObject.activeInHierarchy);
             Assert.Equal("1000", monster.power.text);
             Assert.Equal("5", monster.spirit.text);
+            // Its find asks for the nearest monster the player can fight and closes the dialog for the map.
+            Assert.NotNull(game.RunUntilReceived("map:findNearbyMaxLevelMonsterUserCanFight", () => Assert.True(game.Click(EngineLoop.PathOf(monster.gameObject) + "/OnFindMonsterHandler"))));
+            Assert.True(game.RunUntil(() => monster == null || !monster.gameObject.activeInHierarchy, 60));
             game.CloseAll();
             // The kingdom boss keeps 80,000 of its 100,000 troops.
             TapTileOnTheMap(104, 98);
