@@ -99,9 +99,12 @@ public class CityTests
             // The ten 1-minute speed-ups held are offered first, all of them: ten minutes off.
             Assert.Equal("10", popup.inputLabel.value);
             Assert.Equal("00:10:00", popup.normalTime.text);
+            // The count's minus takes one off: nine of them used.
+            Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/countContent/OnRemoveButtonPress"));
+            Assert.Equal("9", popup.inputLabel.value);
             var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/useButton")));
             Assert.Equal(4001, (int)sent["item_id"]);
-            Assert.Equal(10, (int)sent["amount"]);
+            Assert.Equal(9, (int)sent["amount"]);
             Assert.Equal(101001, (int)sent["job_id"]);
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/OnCloseHandler"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>());
