@@ -69,6 +69,10 @@ public class AllianceTests
             Assert.Equal(new[] { "Silver Hawks" }, invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Select(i => i.mAllianceName.text));
             Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
             Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
+            // The search lists the alliances of the typed name.
+            Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceJoinDlg(Clone)/m_SearchInput Iron", System.IO.TextWriter.Null));
+            Assert.Equal("Iron", (string)game.RunUntilReceived("Alliance:searchAllianceByUser", () => Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/search")))["context"]);
+            Assert.True(game.RunUntil(() => (row = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().SingleOrDefault()) != null, 300));
 
             Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
