@@ -196,6 +196,11 @@ public class EventTests
             AuctionItemRenderer lot = Assert.Single(Object.FindObjectOfType<AuctionHallDlg>().table.GetComponentsInChildren<AuctionItemRenderer>());
             Assert.Equal("1,000", lot.curPriceText.text);
             Assert.Equal("x5", lot.curItemCount.text);
+            // The gold of lost bids (200) drawn back: auction:returnGold, none left to draw.
+            AuctionHallDlg hall = Object.FindObjectOfType<AuctionHallDlg>();
+            Assert.Equal("200", hall.returnGoldAmount.text);
+            game.RunUntilReceived("auction:returnGold", () => Assert.True(game.Click(EngineLoop.PathOf(hall.returnGoldButton.gameObject))));
+            Assert.True(game.RunUntil(() => hall.returnGoldAmount.text == "0", 60));
 
             // The input holds the lead plus the least raise (1,050); a tap on it selects it, so what the player types
             // replaces it. 500, below the least bid: refused, nothing asked.
