@@ -133,34 +133,7 @@ public class BuildingControllerDragonKnight : BuildingControllerNew
 			return;
 		}
 
-		// Creates the bubble once while equipment waits for collection and closes it once none is
-		// left; repeated calls are idempotent.
-		if (EquipmentManager.Instance.HasUnCollectedEquipment(BagType.DragonKnight))
-        {
-            if (!m_CollectionUI)
-            {
-				CityCircleBtnPara p = new CityCircleBtnPara(AtlasType.Gui_2, "btn_finish_forging", "id_build", new EventDelegate(delegate () { 
-					EquipmentManager.Instance.CollectEquipment(BagType.DragonKnight, (ret, orgData) => {
-						if (ret)
-							{
-								Hashtable hashtable = orgData as Hashtable;
-								UIManager.inst.OpenPopup("Equipment/EquipmentForgeSuccessfullyPopup",
-									new EquipmentForgeSuccessfullyPopup.Parameter { bagType= BagType.DragonKnight, equipmenItemID = int.Parse(hashtable["item_id"].ToString()) });
-							}
-					});
-				}));
-
-				m_CollectionUI = CollectionUIManager.Instance.OpenCollectionUI(transform, p, CollectionUI.CollectionType.TrainSoldier);
-            }
-        }
-        else
-        {
-            if (m_CollectionUI)
-            {
-                m_CollectionUI.Close();
-                m_CollectionUI = null;
-            }
-        }
+		m_CollectionUI = UpdateEquipmentCollectionUI(m_CollectionUI, BagType.DragonKnight);
     }
 
 	public override void AddActionButton(ref List<CityCircleBtnPara> ftl)

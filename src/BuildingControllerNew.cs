@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.Collections;
+using UI;
 using Pathfinding.Serialization.JsonFx;
 
 public class BuildingControllerNew : BuildingController
@@ -149,6 +151,43 @@ public class BuildingControllerNew : BuildingController
     {
         public string key = "tutorial_step";
         public string value;
+    }
+
+    /// <summary>
+    /// The bubble over the building that collects the bag's forged equipment (Blacksmith:collect or
+    /// the knight's) and shows the piece: returns the bubble now shown, or null once none is left.
+    /// </summary>
+    protected CollectionUI UpdateEquipmentCollectionUI(CollectionUI m_CollectionUI, BagType bagType)
+    {
+		// Creates the bubble once while equipment waits for collection and closes it once none is
+		// left; repeated calls are idempotent.
+		if (EquipmentManager.Instance.HasUnCollectedEquipment(bagType))
+        {
+            if (!m_CollectionUI)
+            {
+				CityCircleBtnPara p = new CityCircleBtnPara(AtlasType.Gui_2, "btn_finish_forging", "id_build", new EventDelegate(delegate () { 
+					EquipmentManager.Instance.CollectEquipment(bagType, (ret, orgData) => {
+						if (ret)
+							{
+								Hashtable hashtable = orgData as Hashtable;
+								UIManager.inst.OpenPopup("Equipment/EquipmentForgeSuccessfullyPopup",
+									new EquipmentForgeSuccessfullyPopup.Parameter { bagType= bagType, equipmenItemID = int.Parse(hashtable["item_id"].ToString()) });
+							}
+					});
+				}));
+
+				m_CollectionUI = CollectionUIManager.Instance.OpenCollectionUI(transform, p, CollectionUI.CollectionType.TrainSoldier);
+            }
+        }
+        else
+        {
+            if (m_CollectionUI)
+            {
+                m_CollectionUI.Close();
+                m_CollectionUI = null;
+            }
+        }
+		return m_CollectionUI;
     }
 
     public class BIFormat
