@@ -635,10 +635,7 @@ public class AllianceTests
             var timer = Object.FindObjectsOfType<TimerRenderer>().Single(t => t.gameObject.activeInHierarchy);
             Assert.Equal("icon_hud_marching", timer.m_Icon.spriteName);
             // A tap on its troops opens its circle, whose recall (the recall item bought) brings it home.
-            var view = GameEngine.Instance.marchSystem.marches[103130].troopsView;
-            Vector3 at = UI.UIManager.inst.tileCamera.GetComponent<Camera>().WorldToScreenPoint(view._clickCollider.bounds.center);
-            Assert.Null(EngineLoop.Execute("tap " + (int)at.x + " " + (int)at.y, System.IO.TextWriter.Null));
-            game.RunFrames(2);
+            game.OpenMarchCircle(103130);
             Assert.True(game.Click(EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject) + "/btnTemplate(Clone)[1]"));
             var recall = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click(Ui + "MarchCallbackDlg(Clone)/BT_buy")));
             Assert.Equal(103130, (long)recall["march_id"]);

@@ -159,6 +159,16 @@ public sealed class GameFixture : IDisposable
         Xunit.Assert.True(RunUntil(InCity), Screen());
     }
 
+    /// <summary>A tap on the march's troops on the map, which opens its circle.</summary>
+    public void OpenMarchCircle(long marchId)
+    {
+        var view = GameEngine.Instance.marchSystem.marches[marchId].troopsView;
+        Vector3 at = UI.UIManager.inst.tileCamera.GetComponent<Camera>().WorldToScreenPoint(view._clickCollider.bounds.center);
+        Xunit.Assert.Null(EngineLoop.Execute("tap " + (int)at.x + " " + (int)at.y, Console.Out));
+        RunFrames(2);
+        Xunit.Assert.Equal(CircleMode.Troop, KingdomTouchCircle.Instance.Para.mode);
+    }
+
     /// <summary>A tap on the object, which must take it.</summary>
     public void Tap(GameObject go)
     {

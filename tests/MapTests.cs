@@ -205,15 +205,6 @@ public class MapTests
 
     /// <summary>A tap on the march's troops on the map (the loop's `tap` where its view's collider stands,
     /// whose UIEventTrigger calls OnTroopsViewClick) opens the march's own circle.</summary>
-    void OpenMarchCircle(long marchId)
-    {
-        var view = GameEngine.Instance.marchSystem.marches[marchId].troopsView;
-        Vector3 at = UI.UIManager.inst.tileCamera.GetComponent<Camera>().WorldToScreenPoint(view._clickCollider.bounds.center);
-        Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap " + (int)at.x + " " + (int)at.y, Console.Out));
-        game.RunFrames(2);
-        Assert.Equal(CircleMode.Troop, KingdomTouchCircle.Instance.Para.mode);
-    }
-
     [Fact]
     public void AGatherMarchGoesOutAndItsCircleShowsItsTroopsAndRecallsIt()
     {
@@ -246,7 +237,7 @@ public class MapTests
             UI.UIManager.inst.CloseAllPopup();
 
             // The march's circle: its troops and its recall; no speed-up on its way (only an encamped or gathering march has it).
-            OpenMarchCircle(103100);
+            game.OpenMarchCircle(103100);
             Assert.False(ClickCircle(2));
             Assert.True(ClickCircle(0));   // troops
             Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
@@ -254,7 +245,7 @@ public class MapTests
             game.RunFrames(2);
 
             // On its way out the march comes back with the recall item, which the player buys for 100 gold.
-            OpenMarchCircle(103100);
+            game.OpenMarchCircle(103100);
             Assert.True(ClickCircle(1));   // recall
             var recall = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
             Assert.Equal("100", recall.transform.Find("itemPrice").GetComponent<UILabel>().text);
@@ -289,7 +280,7 @@ public class MapTests
             Assert.Equal(DB.MarchData.MarchType.reinforce, DB.DBManager.inst.DB_March.Get(103102).type);
             Assert.Equal(new Coordinate(1, 104, 96), DB.DBManager.inst.DB_March.Get(103102).targetLocation);
 
-            OpenMarchCircle(103102);
+            game.OpenMarchCircle(103102);
             Assert.True(ClickCircle(1));   // recall
             Sent("Item:buyAndUseConsumableGoods", "MarchCallbackDlg(Clone)/BT_buy");
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103102) == null));
@@ -368,7 +359,7 @@ public class MapTests
             game.RunFrames(5);
             Assert.Equal(before, game.Received("PVP:startMarch").Length);
 
-            OpenMarchCircle(103101);
+            game.OpenMarchCircle(103101);
             Assert.True(ClickCircle(1));   // recall
             Sent("Item:buyAndUseConsumableGoods", "MarchCallbackDlg(Clone)/BT_buy");
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103101) == null));
