@@ -123,6 +123,16 @@ public class MapTests
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 96, 104)) != null));
             Assert.Equal("Camp", DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 96, 104)).markName);
             Assert.Equal("Farm", DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 98, 102)).markName);
+            // A bookmarked tile's circle edits its bookmark: another name and kind.
+            TapTile(98, 102);
+            Assert.True(game.Click(Circle + "editButton"));
+            var update = UnityEngine.Object.FindObjectOfType<BookmarkUpdatePopup>();
+            Assert.Equal("Farm", update.m_Input.value);
+            Type(update.m_Input, "Field");
+            Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(update.m_Toggles[2].gameObject)));
+            var modified = Sent("Player:modifyBookmark", "BookmarkUpdatePopup(Clone)/OnUpdatePressed");
+            Assert.Equal("Field", (string)modified["name"]);
+            Assert.Equal(2, (int)modified["type"]);
 
             // A search far from the city, where no block of the map ships, goes there and passes the missing blocks by.
             Assert.Null(UnityEngine.Headless.EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"PopupSearchCoordinates\"}", Console.Out));
@@ -236,23 +246,21 @@ public class MapTests
             Assert.True(game.RunUntil(() => timer.m_Duration.text.StartsWith("00:29:") || timer.m_Duration.text == "00:30:00"), timer.m_Duration.text);
             UI.UIManager.inst.CloseAllPopup();
 
-            // The march's circle: its troops and its recall; no speed-up on its way (only an encamped or gathering march has it).
+            // The march's circle: its troops; no speed-up on its way (only an encamped or gathering march has it).
             game.OpenMarchCircle(103100);
             Assert.False(ClickCircle(2));
             Assert.True(ClickCircle(0));   // troops
             Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
-            Assert.True(game.Click(U + "MarchDetailPopUp(Clone)/OnCloseHandler"));
-            game.RunFrames(2);
 
-            // On its way out the march comes back with the recall item, which the player buys for 100 gold.
-            game.OpenMarchCircle(103100);
-            Assert.True(ClickCircle(1));   // recall
+            // On its way out the march comes back (its troops' recall button) with the recall item, which the player buys for 100 gold.
+            Assert.True(game.Click(U + "MarchDetailPopUp(Clone)/table/troopPrefab(Clone)/repatriateButton"));
             var recall = UnityEngine.Object.FindObjectOfType<MarchCallbackDlg>();
             Assert.Equal("100", recall.transform.Find("itemPrice").GetComponent<UILabel>().text);
             var bought = Sent("Item:buyAndUseConsumableGoods", "MarchCallbackDlg(Clone)/BT_buy");
             Assert.Equal(103201, (int)bought["goods_id"]);
             Assert.Equal(103100, (long)bought["march_id"]);
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) == null));
+            Assert.True(game.Click(U + "MarchDetailPopUp(Clone)/OnCloseHandler"));
         }
         finally
         {
@@ -304,10 +312,17 @@ public class MapTests
             Assert.True(ClickCircle(2));   // rally
             var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
             Assert.NotNull(alloc);
+            // The rally's wait: its second choice, 15 minutes, ticked and set.
+            const string Timer = "MarchAllocDlg(Clone)/POPUP_RallyTimerSet/";
+            Assert.True(game.Click(U + Timer + "checkersContainers1"));
+            Assert.NotNull(game.Find(U + Timer + "checkers1"));
+            Assert.Null(game.Find(U + Timer + "checkers0"));
+            Assert.True(game.Click(U + Timer + "BT_set"));
+            Assert.Null(game.Find(U + Timer.TrimEnd('/')));
             var sent = Sent("Rally:startRally", "MarchAllocDlg(Clone)/BT_march");
             Assert.Equal(104, (int)sent["x"]);
             Assert.Equal(104, (int)sent["y"]);
-            Assert.True((int)sent["time"] > 0);
+            Assert.Equal(900, (int)sent["time"]);
             // The rally of one's own stands on the enemy city, waiting the time chosen, with its leader's march.
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Rally.Get(103120) != null, 100));
             var rally = DB.DBManager.inst.DB_Rally.Get(103120);
@@ -327,6 +342,18 @@ public class MapTests
             Assert.Equal("Player10001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyOwnerName").text);
             // Its target is the enemy's city.
             Assert.Equal("Enemy103001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyTargetName").text);
+            // Its detail: the wait left and the member, the leader with his troops; its back leads to the hall, whose back closes it.
+            Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(slot.gameObject) + "/BT_detail"));
+            const string Rally = U + "RallyDlg(Clone)/";
+            Assert.StartsWith("00:1", game.Find(Rally + "rallyLeftText").GetComponent<UILabel>().text);
+            Assert.Equal("Player10001", game.Find(Rally + "rallySlotTable/00/playerName").GetComponent<UILabel>().text);
+            Assert.Equal("170", game.Find(Rally + "rallySlotTable/00/troopCount").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Rally + "BT_Back"));
+            game.RunFrames(2);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<PopupRallyDlg>());
+            Assert.True(game.Click(U + "PopupHallOfWarDlg(Clone)/BT_back"));
+            game.RunFrames(2);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<PopupHallOfWarDlg>());
         }
         finally
         {

@@ -60,6 +60,10 @@ public class WarTests
             Assert.Equal(new[] { "Raider104201", "Attack" }, new[] { info.icon.labels[0].text, info.icon.labels[2].text });
             Assert.True(game.Click("/UIManager/ui2DCamera/WatchTowerDetailPopup(Clone)/OnCloseBtnClick"));
             Assert.True(game.RunUntil(() => popup == null || !popup.gameObject.activeInHierarchy, 10));
+            // The dialog's back closes it.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/m_BackButton"));
+            game.RunFrames(2);
+            Assert.Null(Object.FindObjectOfType<WatchtowerMarchesDialog>());
         }
         finally
         {
@@ -221,6 +225,9 @@ public class WarTests
             Assert.True(kingdomBoss.gameObject.activeInHierarchy);
             Assert.True(game.RunUntil(() => kingdomBoss.progressDesc.text != "", 100));   // with the attacks of the day, asked as it opens
             Assert.Equal("80.00%", kingdomBoss.progressDesc.text);
+            // No attack yet today: its attack opens the march's dialog.
+            Assert.True(game.Click(EngineLoop.PathOf(kingdomBoss.gameObject) + "/attackBt"));
+            Assert.NotNull(Object.FindObjectOfType<MarchAllocDlg>());
             game.CloseAll();
             TapTileOnTheMap(98, 96);
             var worldBoss = Object.FindObjectOfType<WorldBossDetaillDlg>();
@@ -236,6 +243,92 @@ public class WarTests
         {
             game.BackToCity();
         }
+    }
+
+    const string U = "/UIManager/ui2DCamera/";
+
+    /// <summary>The number of troops the march's dialog says it takes.</summary>
+    string MarchTroops()
+    {
+        return game.Find(U + "MarchAllocDlg(Clone)/troopCount").GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void AMonsterIsAttackedWithTheTroopsChosenAndASecondAttackIsRefusedWhileItsMarchHoldsTheOnlySlot()
+    {
+        try
+        {
+            // The monster's attack opens the march's dialog, filled from the city's 170 troops.
+            TapTileOnTheMap(102, 98);
+            Assert.True(game.Click(U + "PVEMonsterDetailDialog(Clone)/attackBt"));
+            const string Alloc = U + "MarchAllocDlg(Clone)/";
+            Assert.Equal("170 / 1,000", MarchTroops());
+            // The quick queue takes them all off, a row's plus adds one, the boost fills the march again.
+            Assert.True(game.Click(Alloc + "BT_quickQueue"));
+            Assert.Equal("0 / 1,000", MarchTroops());
+            Assert.True(game.Click(Alloc + "listParent/troop_100/BT_increase"));
+            Assert.Equal("1", game.Find(Alloc + "listParent/troop_100/LB_troopCurrentCount").GetComponent<UILabel>().text);
+            Assert.Equal("1 / 1,000", MarchTroops());
+            Assert.True(game.Click(Alloc + "BT_boost"));
+            Assert.Equal("170 / 1,000", MarchTroops());
+            var sent = game.RunUntilReceived("PVP:startMarch", () => Assert.True(game.Click(Alloc + "BT_march")));
+            Assert.Equal("monster_attack", (string)sent["march_type"]);
+            Assert.Equal(98, (int)sent["y"]);
+            // Its timer shows over the map.
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<TimerRenderer>().Any(t => t.gameObject.activeInHierarchy && t.m_Description.text == "To X:102 Y:98"), 30));
+
+            // The city's one march slot is taken: a second attack is refused with the code's message, and nothing is sent.
+            int before = game.Received("PVP:startMarch").Length;
+            game.CloseAll();
+            TapTileOnTheMap(102, 98);
+            Assert.True(game.Click(U + "PVEMonsterDetailDialog(Clone)/attackBt"));
+            Assert.Null(Object.FindObjectOfType<MarchAllocDlg>());
+            Assert.StartsWith("All your march slots are in use", UI.UIManager.inst.toast.label.text);
+            game.RunFrames(5);
+            Assert.Equal(before, game.Received("PVP:startMarch").Length);
+        }
+        finally
+        {
+            // The march comes home, as the server pushes it.
+            Push(new Hashtable { { "delete", new Hashtable { { "march", new ArrayList { 103100 } } } } });
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
+    public void AnAllianceMembersAttackOnTheWorldBossStartsARallyOnIt()
+    {
+        game.JoinAlliance(105001);
+        try
+        {
+            TapTileOnTheMap(98, 96);
+            Assert.True(game.Click(U + "WorldBossDetaillDlg(Clone)/attackBt"));
+            // The rally's march: its wait asked first (the first choice, 5 minutes, ticked).
+            Assert.NotNull(game.Find(U + "MarchAllocDlg(Clone)/POPUP_RallyTimerSet/checkers0"));
+            Assert.True(game.Click(U + "MarchAllocDlg(Clone)/POPUP_RallyTimerSet/BT_set"));
+            var sent = game.RunUntilReceived("Rally:startGveRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march")));
+            Assert.Equal(300, (int)sent["time"]);
+            Assert.Equal(96, (int)sent["y"]);
+            // The rally stands on the boss, its leader's march waiting its time.
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Rally.Get(103122) != null, 100));
+            Assert.Equal(DB.MarchData.MarchType.gve_rally, DB.DBManager.inst.DB_March.Get(103123).type);
+        }
+        finally
+        {
+            Push(new Hashtable { { "delete", new Hashtable { { "rally", new ArrayList { 103122 } }, { "march", new ArrayList { 103123 } } } } });
+            game.LeaveAlliance();
+            game.BackToCity();
+        }
+    }
+
+    /// <summary>What the server pushes to the player: tables of rows.</summary>
+    static void Push(Hashtable data)
+    {
+        MessageInfo info = MessageHub.inst.PopMsgInfo();
+        info.Data = data;
+        info.TimeStamp = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        info.Ret = true;
+        MessageHub.inst.OnMessage(info);
     }
 
     [Fact]
@@ -327,6 +420,9 @@ public class WarTests
             // The camp came ten minutes ago and stands an hour.
             Assert.Matches("^00:(49|50):", dlg.m_Duration.text);
             Assert.True(dlg.m_NoBossKilled.activeSelf);
+            // The row's frame unfolds the boss's troops.
+            Assert.True(game.Click(EngineLoop.PathOf(boss.m_CollapsedFrame)));
+            Assert.Equal("20,000", boss.m_TroopGrid.GetComponentInChildren<GveBossTroopRenderer>().m_TroopCount.text);
         }
         finally
         {
