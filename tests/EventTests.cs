@@ -71,6 +71,14 @@ public class EventTests
             Assert.True(game.Click(EngineLoop.PathOf(popup.gameObject) + "/OnCloseHandler"));
             game.RunFrames(2);
             Assert.Null(Object.FindObjectOfType<TimeLimitActivityRankPopup>());
+            // The stage's all rewards: the first rank's five 1,000 food.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.stageRank.gameObject) + "/OnViewAllRewardBtnClick"));
+            TimeLimitAllRewardPopup all = Object.FindObjectOfType<TimeLimitAllRewardPopup>();
+            Assert.Equal("X5", ((IconData)Assert.Single(all.table.GetComponentsInChildren<Icon>(), i => i.name.StartsWith("template1")).data).contents[1]);
+            Assert.True(game.Click(EngineLoop.PathOf(all.gameObject) + "/OnCloseBtnClick"));
+            // The overall ranking's strongest history asks for the overall ranks.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("Tab_2").gameObject)));
+            Assert.NotNull(game.RunUntilReceived("activity:getTotalRank", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.totalRank.gameObject) + "/OnStrongestHistoryBtnClick"))));
         }
         finally
         {
@@ -177,6 +185,11 @@ public class EventTests
             Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
             Assert.Null(game.Find(freeProps));
             Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
+            // The tournament's worship leaderboard (anniversary:getLeaderboard): its leader, and the player second.
+            Assert.Equal("worship", game.RunUntilReceived("anniversary:getLeaderboard", () =>
+                Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_kingArena/OnShowWorkshipLeaderBorad")))["name"].ToString());
+            game.RunFrames(2);
+            Assert.Equal("2", UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/WorldLeaderBoardDetailDlg").myRank.text);
         }
         finally
         {
@@ -302,6 +315,37 @@ public class EventTests
     }
 
     [Fact]
+    public void TheTradingHallsSellTabShelvesAGoodTheBagHoldsAndTakesItBack()
+    {
+        try
+        {
+            game.TapCircle(Map + "black_market", "icon_trading_hall");
+            TradingHallDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<TradingHallDlg>()) != null, 300));
+            string hall = EngineLoop.PathOf(dlg.gameObject) + "/";
+            Assert.True(game.Click(hall + "_tabCategories1"));
+            game.RunFrames(5);
+            // The hall's goods the bag holds are offered; the first one's sale: 150 a piece, 3 (the total 450).
+            PrefabParts.Click(game, game.Find(hall + "_rightTabContent/shelfGoods/_shelfGrid/_shelfItemPrefab(Clone)"), null);
+            string sale = EngineLoop.PathOf(Object.FindObjectOfType<TradingHallSellPopup>().gameObject) + "/";
+            Assert.Null(EngineLoop.Execute("type " + sale + "_priceInput 150", System.IO.TextWriter.Null));
+            Assert.Null(EngineLoop.Execute("type " + sale + "_amountInput 3", System.IO.TextWriter.Null));
+            Assert.Equal("450", game.Find(sale + "_labelTotalPrice").GetComponent<UILabel>().text);
+            var sold = game.RunUntilReceived("exchange:sell", () => Assert.True(game.Click(sale + "OnSellBtnPressed")));
+            Assert.Equal("150 3", sold["price"] + " " + sold["amount"]);
+            // The reply lists it; its take-back (exchange:retrieveGoods) clears the list.
+            TradingHallSellGoodSlot listing = null;
+            Assert.True(game.RunUntil(() => (listing = dlg.GetComponentInChildren<TradingHallSellGoodSlot>()) != null, 60));
+            PrefabParts.Click(game, listing._buttonValidRetrieve.gameObject, "exchange:retrieveGoods");
+            Assert.True(game.RunUntil(() => dlg.GetComponentInChildren<TradingHallSellGoodSlot>() == null, 60));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void DailyActivesListTheDaysTasks()
     {
         try
@@ -313,9 +357,17 @@ public class EventTests
             game.RunFrames(3);
             Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
             Assert.Equal("0", dlg.currentPoint.text);
+            // The gather task's row opens its detail (0 of its 25 points); its goto closes the tasks and marks the kingdom button.
+            PrefabParts.Click(game, dlg.grid.GetComponentsInChildren<DailyActivyItem>()[0].gameObject, null);
+            DailyActiveDetailPopup detail = Object.FindObjectOfType<DailyActiveDetailPopup>();
+            Assert.Equal("0/25", detail.normalLabel.text);
+            PrefabParts.Click(game, detail.gotoBt.gameObject, null);
+            Assert.Null(Object.FindObjectOfType<DailyActivesDlg>());
+            Assert.NotNull(UI.UIManager.inst.publicHUD.mKingdomBtn.GetComponentInChildren<HintPrefab>());
         }
         finally
         {
+            LinkerHub.Instance.DisposeHintAnyway();
             BackToCity();
         }
     }
@@ -338,6 +390,11 @@ public class EventTests
             // The reply signs today in: the collect goes out, no second sign-in today.
             Assert.False(popup.m_Collect.isEnabled);
             Assert.False(popup.m_Slots[0].m_Today.activeSelf);
+            // Day 7's tap lists its two rewards (its drop group's VIP points and five 1,000 food).
+            PrefabParts.Click(game, popup.m_Slots[6].gameObject, null);
+            SignRewardPopup day7 = Object.FindObjectOfType<SignRewardPopup>();
+            Assert.Equal(new[] { "x 1", "x 5" }, day7.m_Grid.GetComponentsInChildren<SignRewardItemRenderer>().Select(r => r.m_ItemCount.text).ToArray());
+            PrefabParts.Click(game, day7.transform.Find("OnClosePopupPressed").gameObject, null);
             PrefabParts.Click(game, popup.transform.Find("OnCloseButtonPressed").gameObject, null);
             Assert.Null(Object.FindObjectOfType<SignPopup>());
         }
@@ -361,6 +418,11 @@ public class EventTests
             Assert.Equal(2, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Length);
             Assert.Equal(2, dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Length);
             Assert.Equal(4, DB.DBManager.inst.DB_SevenDays.GetSaleItemDataRemain(1, 4005, 5));
+            // Day 1 is earned: its reward's claim (sevenDays:welfare) takes it, and goes.
+            GameObject welfare = dlg.stores.rewards.rewardbt.gameObject;
+            PrefabParts.Click(game, welfare, "sevenDays:welfare");
+            game.RunFrames(2);
+            Assert.False(welfare.activeSelf);
 
             // Day 5's tab (the bar's ninth button, its unchosen look) and the quests' tab: its quest is done, and claimed.
             Assert.True(game.Click(EngineLoop.PathOf(dlg.daysBar.buttons[8])));
@@ -502,6 +564,12 @@ public class EventTests
             Assert.True(dlg.AbleToStartPanel.activeInHierarchy);
             Assert.True(dlg.AbleToStartR123.activeSelf);
             Assert.False(dlg.AbleToStartR4.activeSelf);
+            // Its rewards open on the points tab: the one tier (500 fund, 200 honour, five 1,000 food), not reached at 0 points.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/ViewRewardsBtnPressed"));
+            game.RunFrames(2);
+            var tier = Assert.Single(Object.FindObjectOfType<ActivityFallenKnightRewardDlg>().table1.GetComponentsInChildren<FallenKnightScoreReqItemRenderer>());
+            Assert.Equal(new[] { "500", "200", "5" }, tier.itemIconInfos.Take(3).Select(i => i.itemNumber.text).ToArray());
+            Assert.True(tier.resultUnachieved.gameObject.activeSelf);
         }
         finally
         {
@@ -584,6 +652,10 @@ public class EventTests
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
             game.RunFrames(2);
             Assert.Equal(6, dlg.GetComponentsInChildren<DiceRewardSlot>().Count(r => r.transform.parent.name.StartsWith("_iconRewardNodes")));
+            // The day's free refresh (casino:refreshCraps) draws new rewards; the next one costs gold.
+            PrefabParts.Click(game, dlg.transform.Find("_buttonRefreshFree").gameObject, "casino:refreshCraps");
+            game.RunFrames(2);
+            Assert.True(dlg.transform.Find("_buttonRefresh").gameObject.activeSelf);
             // One throw for the one dice prop held; the reply spends it, and the next throw asks for more instead.
             GameObject one = dlg.transform.Find("_buttonPlayOne").gameObject;
             Assert.Equal("1", PrefabParts.Click(game, one, "casino:crap")["number"].ToString());
