@@ -40,6 +40,32 @@ public class AllianceTests
         game.JoinAlliance(IronWolves);
     }
 
+    /// <summary>Types the text into the input at the path, as the loop's `type` does.</summary>
+    static void Type(string path, string text)
+    {
+        Assert.Null(EngineLoop.Execute("type " + path + " " + text, System.IO.TextWriter.Null));
+    }
+
+    /// <summary>The recipient of the mail compose that a tap opened; its back button closes it.</summary>
+    string ComposedToAndBack()
+    {
+        string to = game.Find(Ui + "MailComposeDlg(Clone)/recipientParent/0/recipient").GetComponent<UILabel>().text;
+        Assert.True(game.Click(Ui + "MailComposeDlg(Clone)/BT_Back"));
+        return to;
+    }
+
+    /// <summary>Creates Braves, as the join list's create does: the player becomes its high lord.</summary>
+    void CreateBraves()
+    {
+        const string popup = Ui + "AllianceCreatePopup(Clone)";
+        AllianceButton<AllianceJoinDlg>();
+        Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
+        Type(popup + "/m_NameInput", "Braves");
+        Assert.True(game.RunUntil(() => game.Find(popup + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled, 300));
+        Assert.True(game.Click(popup + "/m_CreateGoldButton"));
+        Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 25001, 300));
+    }
+
     /// <summary>Back to the start's state: no alliance, no dialog or popup.</summary>
     void LeaveAndCloseAll()
     {
@@ -158,6 +184,10 @@ public class AllianceTests
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_HighlordPage/customize"));
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceCustomizeDialog"));
             Assert.Equal("Braves", game.Find(Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeName/m_NameInput").GetComponent<UIInput>().value);
+            // Its slogan's save sends the typed slogan, which the alliance then holds.
+            Type(Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeSlogan/m_MessageInput", "Brave hearts");
+            Assert.Equal("Brave hearts", (string)game.RunUntilReceived("Alliance:setupAllianceInfo", () => Assert.True(game.Click(Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeSlogan/OnSave")))["public_message"]);
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.publicMessage == "Brave hearts", 60));
         }
         finally
         {
@@ -175,6 +205,9 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
             Assert.True(game.Click(EngineLoop.PathOf(join.m_Grid.GetComponentInChildren<AllianceSearchItemRenderer>().gameObject)));
             Assert.True(game.RunUntil(() => game.Find(detail) != null, 300));
+            // Its contact-leader composes a mail to WolfKing.
+            Assert.True(game.Click(detail + "/m_ContactLeaderButton"));
+            Assert.Equal("WolfKing", ComposedToAndBack());
             // Its members: a header per rank, the high lord's open on WolfKing.
             Assert.True(game.Click(detail + "/members"));
             var members = UI.UIManager.inst.GetDlg<AllianceOtherMemberDialog>("Alliance/AllianceOtherMemberDialog");
@@ -190,6 +223,10 @@ public class AllianceTests
             var comment = game.RunUntilReceived("Alliance:addComment", () => Assert.True(game.Click(Ui + "AllianceBoardDialog(Clone)/send")));
             Assert.Equal("hi all", (string)comment["content"]);
             Assert.Equal(2, board.m_Table.GetComponentsInChildren<AllianceBoardItemRenderer>().Length);
+            // A comment's row opens its author's menu, whose mail composes to him.
+            Assert.True(game.Click(Ui + "AllianceBoardDialog(Clone)/m_Table/m_OtherPrefab"));
+            Assert.True(game.Click(Ui + "AllianceBoardMenuPopup(Clone)/m_Grid/m_Mail"));
+            Assert.Equal("WolfKing", ComposedToAndBack());
         }
         finally
         {
@@ -200,17 +237,11 @@ public class AllianceTests
     [Fact]
     public void TheHighLordPlacesATurretFromTheAlliancesBuildings()
     {
-        const string popup = Ui + "AllianceCreatePopup(Clone)";
         const string turret = "/PVPSystem(Clone)/Map/ALLIANCE_TURRET(Clone)";
         try
         {
             // A new alliance's high lord (R5) places its buildings.
-            AllianceButton<AllianceJoinDlg>();
-            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
-            Assert.Null(EngineLoop.Execute("type " + popup + "/m_NameInput Braves", System.IO.TextWriter.Null));
-            Assert.True(game.RunUntil(() => game.Find(popup + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled, 300));
-            Assert.True(game.Click(popup + "/m_CreateGoldButton"));
-            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId == 25001, 300));
+            CreateBraves();
             // A free tile's circle (102,100, beside the city) places an alliance building there: the alliance's
             // buildings, whose forts' tab lists the fortress and the turret; the turret's button takes the map to place it.
             Assert.True(game.Click(Hud + "/mKingdomBtn"));
@@ -285,6 +316,15 @@ public class AllianceTests
             Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
             Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
             Assert.False(headers[1].m_Grid.gameObject.activeSelf);
+            // WolfKing's row opens his options: their mail composes to him, their close closes them.
+            string wolf = EngineLoop.PathOf(headers[0].m_Grid.GetComponentInChildren<AllianceMemberItemRenderer>().gameObject);
+            const string options = Ui + "AllianceMemberOptionPopup(Clone)";
+            Assert.True(game.Click(wolf));
+            Assert.True(game.Click(options + "/m_Right/m_Mail"));
+            Assert.Equal("WolfKing", ComposedToAndBack());
+            Assert.True(game.Click(wolf));
+            Assert.True(game.Click(options + "/closeBtn"));
+            Assert.False(UI.UIManager.inst.IsPopupExist("Alliance/AllianceMemberOptionPopup"));
             // A tap on the R4 header opens its rank.
             Assert.True(game.Click(EngineLoop.PathOf(headers[1].gameObject)));
             Assert.Equal(new[] { "ShadowFang" }, headers[1].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
@@ -320,10 +360,22 @@ public class AllianceTests
             var block = UI.UIManager.inst.GetDlg<AllianceBlockListDlg>("Alliance/AllianceBlockingDlg");
             Assert.True(block.mSearchPage.activeSelf);
             Assert.False(block.mBlockPage.activeSelf);
+            // A typed name enables the search, which lists the lords found; a row's block blocks him.
+            const string dlg = Ui + "AllianceBlockingDlg(Clone)", found = dlg + "/mSearchPage/mScrollView/mTable/mSearchItemPrefab[1]";
+            Type(dlg + "/mSearchPage/mSearchInput", "Ene");
+            Assert.Equal("Ene", (string)game.RunUntilReceived("Alliance:searchUserByAlliance", () => Assert.True(game.Click(dlg + "/mSearchPage/mSearchButton")))["context"]);
+            Assert.True(game.RunUntil(() => game.Find(found) != null, 60));
+            Assert.Equal(103001, (long)game.RunUntilReceived("Alliance:banByAdmin", () => Assert.True(game.Click(found + "/block")))["banned_uid"]);
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.members.Get(103001) != null, 60));
             // Its second tab shows the blocked members.
             Assert.True(game.Click(Ui + "AllianceBlockingDlg(Clone)/mTabs/mTabs1/mNormal"));
             Assert.True(block.mBlockPage.activeSelf);
             Assert.False(block.mSearchPage.activeSelf);
+            // It lists the blocked lord, whose unblock takes him off.
+            const string blocked = dlg + "/mBlockPage/mScrollView/mTable/mBlockedMemberItemPrefab[1]";
+            Assert.Equal("Enemy103001", game.Find(blocked + "/mName").GetComponent<UILabel>().text);
+            Assert.True(game.Click(blocked + "/unblock"));
+            Assert.True(game.RunUntil(() => game.Find(blocked) == null, 60));
         }
         finally
         {
@@ -508,12 +560,119 @@ public class AllianceTests
     }
 
     [Fact]
+    public void TheHighLordChangesTheAnnouncementInvitesALordAndMakesASearchedAllianceAnEnemy()
+    {
+        const string dlg = Ui + "AllianceDiplomacyDlg(Clone)", found = dlg + "/m_SearchPage/m_SearchScrollView/m_SearchTable/m_SearchItemPrefab[1]";
+        try
+        {
+            CreateBraves();
+            // The overview's announcement takes the typed text.
+            var main = AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/m_ChangeAnnouncementBtn"));
+            Type(Ui + "AllianceChangePublicMessagePopup(Clone)/inputLabel", "Rally at dawn");
+            Assert.True(game.Click(Ui + "AllianceChangePublicMessagePopup(Clone)/confirmBtn"));
+            Assert.True(game.RunUntil(() => main.mOverviewRoot.m_AllianceNoticeLabel.text == "Rally at dawn", 60));
+            // The manage page's invite lists the lords found; one's row invites him, once confirmed.
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_HighlordPage/invite"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceInviteDialog(Clone)/m_Grid/m_ItemPrefab[1]") != null, 60));
+            Assert.True(game.Click(Ui + "AllianceInviteDialog(Clone)/m_Grid/m_ItemPrefab[1]"));
+            Assert.Equal(103001, (long)game.RunUntilReceived("Alliance:allianceSendInvite", () => Assert.True(game.Click(Ui + "AllianceInviteConfirmPopup(Clone)/yesButton")))["invite_uid"]);
+            Assert.True(game.Click(Ui + "AllianceInviteDialog(Clone)/BT_Back"));
+            // The high lord's diplomacy searches the typed name; the found alliance's enemy tab, once confirmed,
+            // makes it an enemy, listed on the enemies' tab, whose neutral ends it.
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_HighlordPage/diplomacy"));
+            Type(dlg + "/m_SearchPage/m_SearchInput", "Iron");
+            Assert.Equal("Iron", (string)game.RunUntilReceived("Alliance:searchAllianceByUser", () => Assert.True(game.Click(dlg + "/m_SearchPage/m_SearchButton")))["context"]);
+            Assert.True(game.RunUntil(() => game.Find(found) != null, 60));
+            Assert.Equal("(IWF) Iron Wolves", game.Find(found + "/mAllianceName").GetComponent<UILabel>().text);
+            Assert.True(game.Click(found + "/mTabs/mTabs2/mNormal"));
+            var enemy = game.RunUntilReceived("Alliance:setDiplomacyRelationship", () => Assert.True(game.Click(dlg + "/enemyPopup/yesBtn")));
+            Assert.Equal(new object[] { "enemy", 105001L }, new object[] { (string)enemy["relationship"], (long)enemy["alliance_id"] });
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.diplomacy.Get(105001) != null, 60));
+            const string listed = dlg + "/m_EnemiesPage/m_EnemyScrollView/m_EnemyTable/mEnemyItemPrefab[1]";
+            Assert.True(game.Click(dlg + "/m_Tabs4/mTabs3/mNormal"));
+            Assert.True(game.RunUntil(() => game.Find(listed) != null, 60));
+            Assert.True(game.Click(listed + "/mTabs/mTabs1/mNormal"));
+            Assert.True(game.Click(dlg + "/neutralPopup/yesBtn"));
+            Assert.True(game.RunUntil(() => game.Find(listed) == null, 60));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void AnUsurperDemotesAMemberAndPromotesHimBack()
+    {
+        const string options = Ui + "AllianceMemberOptionPopup(Clone)";
+        try
+        {
+            JoinIronWolves();
+            // The usurp makes the player high lord; ShadowFang's options (R4) offer his demotion, not his promotion.
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_VassalPage/usurp"));
+            Assert.True(game.Click(Ui + "AllianceUsurpPopup(Clone)/yesButton"));
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.members.Get(PlayerData.inst.uid).title == 6, 300));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/members"));
+            const string r4 = Ui + "AllianceDlg(Clone)/mMemberRoot/m_Table/m_HeaderPrefab[1]";
+            Assert.True(game.RunUntil(() => game.Find(r4) != null, 300));
+            Assert.True(game.Click(r4));
+            Assert.True(game.Click(r4 + "/m_Grid/m_ItemPrefab[1]"));
+            Assert.Null(game.Find(options + "/m_Left/m_Promote"));
+            // Its demotion, once confirmed, sets him R3; the options then offer his promotion, which sets him R4 again.
+            Assert.True(game.Click(options + "/m_Left/m_Demote"));
+            var demote = game.RunUntilReceived("Alliance:setMemberRank", () => Assert.True(game.Click(Ui + "AllianceDemotePopup(Clone)/yesButton")));
+            Assert.Equal(new[] { 105103L, 3 }, new[] { (long)demote["uid"], (long)demote["title"] });
+            Assert.True(game.RunUntil(() => game.Find(options + "/m_Left/m_Promote") != null, 60));
+            Assert.Equal(3, PlayerData.inst.allianceData.members.Get(105103).title);
+            Assert.True(game.Click(options + "/m_Left/m_Promote"));
+            Assert.Equal(4, (int)game.RunUntilReceived("Alliance:setMemberRank", () => Assert.True(game.Click(Ui + "AlliancePromotePopup(Clone)/yesButton")))["title"]);
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.members.Get(105103).title == 4, 60));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheWarDialogsMagicTabLeadsToTheMagicLogWhoseViewMailOpensTheMail()
+    {
+        const string war = Ui + "AllianceWarMainDlg(Clone)";
+        try
+        {
+            JoinIronWolves();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/warRally"));
+            // It opens on the wars' tab, whose log button is the war log's.
+            Assert.True(game.RunUntil(() => game.Find(war + "/BT_WarLog") != null && game.Find(war + "/BT_MagicLog") == null, 60));
+            // The magic tab asks for the alliance's magic and shows its log button (none cast: its empty list).
+            Assert.NotNull(game.RunUntilReceived("AllianceTemple:loadMagic", () => Assert.True(game.Click(war + "/OnSkillEventSelect"))));
+            Assert.NotNull(game.Find(war + "/NoSkillContainer"));
+            Assert.NotNull(game.RunUntilReceived("AllianceTemple:loadHistory", () => Assert.True(game.Click(war + "/BT_MagicLog"))));
+            Assert.True(game.Click(Ui + "AllianceMagicWarLogPop(Clone)/_viewMailButton"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "MailMainDlg(Clone)") != null, 60));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
     public void TheResearchShowsItsDonationProgressAndTheHonorStoreItsStock()
     {
         try
         {
             JoinIronWolves();
             AllianceButton<AllianceDlg>();
+            // The overview's donation ranking lists the members by their donations.
+            Assert.NotNull(game.RunUntilReceived("Alliance:getRank", () => Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/donateRanking"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceDonateRankItem>().Length == 2, 60));
+            Assert.True(game.Click(Ui + "AllianceTechDonateRankPop(Clone)/closeBtn"));
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/tech"));
             var tech = UI.UIManager.inst.GetDlg<AllianceTechDlg>("Alliance/AllianceTechDlg");
             var grid = (UIGrid)Field(tech, "panel.panel.panel.allianceGrid");
@@ -559,6 +718,9 @@ public class AllianceTests
             // The fund tab lists the fund's goods.
             Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
             Assert.NotEmpty(store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>());
+            // Its record lists the fund's purchases.
+            Assert.Equal(1, (int)game.RunUntilReceived("allianceStore:getStoreHistory", () => Assert.True(game.Click(Ui + "AllianceStore(Clone)/m_FundPanel/OnShowRecord")))["type"]);
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceStoreHistoryRenderer>().Length == 1, 60));
         }
         finally
         {
