@@ -108,6 +108,16 @@ public class DragonTests
             Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "5%", 60));
             Assert.Equal("[ff0000ff]1[ffffffff]/4", Label(enhance, "_labelCostItemCount"));
             Assert.False(enhance.transform.Find("_buttonEnhance").GetComponent<UIButton>().isEnabled);
+
+            // The group's reset and the reset-all each open their item's confirmation, whose button buys and uses it; the
+            // replies take the stars off and give the scrolls back, so a star can be taken again before the reset-all.
+            Assert.Equal("106551", Reset(groups[0].transform.Find("_buttonReset").gameObject)["goods_id"].ToString());
+            Assert.True(game.RunUntil(() => Label(enhance, "_labelCurrentBonus") == "0%", 60));
+            Assert.NotNull(game.RunUntilReceived("Dragon:upgradeSkillStar", () => game.Tap(enhance.transform.Find("_buttonEnhance").gameObject)));
+            Assert.True(game.RunUntil(() => enhance.transform.Find("_buttonResetAll").GetComponent<UIButton>().isEnabled, 60));
+            Assert.Equal("106552", Reset(enhance.transform.Find("_buttonResetAll").gameObject)["goods_id"].ToString());
+            Assert.True(game.RunUntil(() => !PlayerData.inst.dragonData.HaveSkillGroupEnhanced(), 60));
+            Assert.Equal("[ffffffff]3/2", Label(enhance, "_labelCostItemCount"));
         }
         finally
         {
@@ -200,6 +210,30 @@ public class DragonTests
             Assert.False(finish.useItemButton.isEnabled || finish.useGoldButton.isEnabled);
             game.Tap(finish.transform.Find("OnCloseBtnPressed").gameObject);
             Assert.Null(Open<DragonKnightDungeonFinishPopup>());
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void ATypedNameBoughtAndUsedRenamesTheKnight()
+    {
+        try
+        {
+            // The profile's rename: the typed name is checked, then the rename item is bought with gold and used on it.
+            Assert.True(TapCircle("dragon_knight", "icon_dragon_knight"));
+            game.Tap(Open<DragonKnightProfileDlg>().summoned.transform.Find("OnChangeNameBtnClick").gameObject);
+            var rename = Open<DragonKnightProfileRenamePopup>();
+            game.RunFrames(10);
+            Assert.NotNull(game.RunUntilReceived("City:checkCityNameAvailable", () =>
+                Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(rename.mPlayerNameInput.gameObject) + " Percival", TextWriter.Null)), 120));
+            Assert.True(game.RunUntil(() => rename.mGetAndUseBtn.isEnabled, 60));
+            var sent = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => game.Tap(rename.mGetAndUseBtn.gameObject));
+            Assert.Equal("21011", sent["goods_id"].ToString());
+            Assert.Equal("Percival", sent["name"].ToString());
+            Assert.True(game.RunUntil(() => PlayerData.inst.dragonKnightData.Name == "Percival" && Open<DragonKnightProfileRenamePopup>() == null, 60));
         }
         finally
         {
@@ -302,6 +336,14 @@ public class DragonTests
         game.Tap(skill.gameObject);
         Assert.True(game.RunUntil(() => Open<DragonSkillDetailPopup>() != null, 60));
         return game.RunUntilReceived("dragon:updateSkillColumn", () => game.Tap(Open<DragonSkillDetailPopup>().m_Distribute.gameObject));
+    }
+
+    /// <summary>Taps a reset, then its confirmation's button; the params of the purchase it sends.</summary>
+    System.Text.Json.Nodes.JsonObject Reset(GameObject button)
+    {
+        game.Tap(button);
+        Assert.True(game.RunUntil(() => Open<UseOrBuyAndUseItemPopup>() != null, 60));
+        return game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => game.Tap(Open<UseOrBuyAndUseItemPopup>().actionBtn.gameObject));
     }
 
     static string Label(Component owner, string name)

@@ -104,6 +104,31 @@ public class HeroTests
     }
 
     [Fact]
+    public void ASummonedLegendIsDismissedAfterItsConfirm()
+    {
+        try
+        {
+            // A legend summoned, then its detail's dismiss: the confirm's yes sends Legend:disband, whose reply takes it
+            // away, and the detail goes back to the list.
+            LegendListDlg list = game.Link<LegendListDlg>("Legend/LegendListDlg");
+            Tap(list, "GetMoreHeroes");
+            game.Tap(Card(Open<LegendRecruitment>(), 106002).gameObject);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null, 60));
+            Tap(Open<LegendRecruitment>(), "OpenHeroList");
+            game.RunFrames(1);
+            game.Tap(list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106002 && r.content.activeSelf).gameObject);
+            Tap(Open<LegendDetailDlg>(), "dismissButton");
+            var sent = game.RunUntilReceived("Legend:disband", () => Tap(Open<DoubleButtonPopup>(), "BTN_rightButton"));
+            Assert.Equal("106002", sent["legend_id"].ToString());
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) == null && Open<LegendDetailDlg>() == null, 60));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void ALegendTheSilverCannotPayIsNotSummoned()
     {
         try
