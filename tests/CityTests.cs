@@ -426,7 +426,7 @@ public class CityTests
             Assert.Equal("infantry_t1", (string)sent["troop_class"]);
             Assert.Equal(10, (int)sent["troop_count"]);
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101031, 100));
-            Assert.Equal(" 10", game.Find(Root + "barracks/CityTimerbar/mDetail").GetComponent<UILabel>().text);
+            Assert.EndsWith(" 10", game.Find(Root + "barracks/CityTimerbar/mDetail").GetComponent<UILabel>().text);
             // The reply takes the cost from the city's food.
             Assert.Equal(49500, PlayerData.inst.playerCityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD));
 

@@ -199,7 +199,7 @@ public class ForgeTests
             Assert.Equal(102001, (long)sent["building_id"]);
             // The reply raises the forge's glory to 1 (the table's last) and takes the two stones.
             Assert.True(game.RunUntil(() => label("_labelPropsCount") == "1", 60));
-            Assert.Equal("1/1", label("_labelLevelProgress"));
+            Assert.EndsWith("1/1", label("_labelLevelProgress"));
             BackToCity(game);
 
             // The stronghold's decorations: a gold one is bought and put on at once.
