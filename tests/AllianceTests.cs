@@ -441,6 +441,15 @@ public class AllianceTests
             Assert.Equal("150", hunt.stepReward.currentScore.text);
             // Its rewards: a speed-up of each stage's target (items 4001-4003 of the step's row).
             Assert.Equal(new[] { 4001, 4002, 4003 }, hunt.stepReward.containter.table.GetComponentsInChildren<Icon>().Select(i => (int)((IconData)i.data).Data));
+            // The members' points list them by their points; the stage's tab, its rank history the alliances by rank.
+            const string hunts = Ui + "AllianceEventlDlg(Clone)";
+            Assert.NotNull(game.RunUntilReceived("activity:getAllianceMemberScore", () => Assert.True(game.Click(hunts + "/OnViewPlayerScore"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AlliancMemeberScoreItem>().OrderBy(i => i.index.text).Select(i => i.userName.text).SequenceEqual(new[] { "WolfKing", "Player10001" }), 60));
+            Assert.True(game.Click(Ui + "AllianceEventParticipationPopup(Clone)/OnCloaseHandler"));
+            Assert.True(game.Click(hunts + "/bar/buttons2"));
+            Assert.True(hunt.tab2.activeSelf && !hunt.tab1.activeSelf);
+            Assert.NotNull(game.RunUntilReceived("activity:getAllianceStepRank", () => Assert.True(game.Click(hunts + "/tab2/OnViewRankHistoryBtClick"))));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "ActivityRankPopup(Clone)").GetComponentsInChildren<UILabel>().Any(l => l.text == "[IWF] Iron Wolves"), 60));
         }
         finally
         {
@@ -492,12 +501,19 @@ public class AllianceTests
             // The request ends in a day: its time left counts down from under 24 hours.
             game.RunFrames(2);
             Assert.StartsWith("23h 59m", rows().Single(r => r.mPlayerName.text == "Player10001").mTimeLeft.text);
+            // Its cancel takes it off the list again; the high lord's panel is not on the requests page.
+            Assert.NotNull(game.RunUntilReceived("Alliance:cancelTradeHelp", () => Assert.True(game.Click(EngineLoop.PathOf(rows().Single(r => r.mPlayerName.text == "Player10001").mCancelBtn)))));
+            Assert.True(game.RunUntil(() => rows().Length == 1, 60));
+            Assert.False(trade.mHighLordPanel.gameObject.activeInHierarchy);
 
             // The members tab shows the high lord and a header for each other rank with members (R4 ShadowFang, R1 the player).
             Assert.True(game.Click(dlg + "/mTabs/mTabs1/mNormal"));
             Assert.True(game.RunUntil(() => trade.mMemberTable.GetComponentsInChildren<AllianceMemberHeader>().Length == 2, 300));
             Assert.Equal("WolfKing", trade.mHighLordPanel.m_LordName.text);
             Assert.Equal("8", trade.mHighLordPanel.m_LordLevel.text);
+            // The high lord's info button sends to him.
+            Assert.True(game.Click(EngineLoop.PathOf(trade.mHighLordPanel.m_InfoButton.gameObject)));
+            Assert.NotNull(game.Find(send));
             game.CloseAll();
             Assert.Null(game.Find(market + "/CityTouchCircle(Clone)"));
         }

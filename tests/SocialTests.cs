@@ -115,6 +115,18 @@ public class SocialTests
             Assert.True(game.Click(join + "/roomListTable/room_100"));
             var joined = game.RunUntilReceived("Chat:joinRoom", () => Assert.True(game.Click(join + "/done")));
             Assert.Equal(104602, (long)joined["room_id"]);
+            // The joined room lists; its channel's manager, on its management tab, leaves it (Chat:leaveRoom), and the list loses it.
+            const string rooms = ChatPath + "/roomViewController";
+            System.Func<ChannelBar> bards = () => UnityEngine.Object.FindObjectsOfType<ChannelBar>().FirstOrDefault(b => b.roomName.text == "Bards");
+            Assert.True(game.RunUntil(() => bards() != null, 30));
+            Assert.True(game.Click(EngineLoop.PathOf(bards().gameObject)));
+            Assert.True(game.Click(rooms + "/BT_ChannelManager"));
+            const string manage = "/UIManager/ui2DCamera/ChatRoomControllerPopUp(Clone)/chatRoomController";
+            Assert.True(game.Click(manage + "/TAG_ManageUnSelected"));
+            Assert.True(game.Click(manage + "/manageList/Table/1_LeaveContainer/Btn_Leave"));
+            Assert.NotNull(game.RunUntilReceived("Chat:leaveRoom", () => Assert.True(game.Click("/UIManager/ui2DCamera/MessageBoxWith2Buttons(Clone)/yesButton"))));
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_room.Get(104602) == null, 30));
+            OpenChat();
             // The realm input's emoji button opens the emoji picker.
             Assert.True(game.Click(ChatPath + "/tabs/kingdom"));
             Assert.True(game.Click(ChatPath + "/inputContainer/normalEmoji"));
@@ -200,13 +212,20 @@ public class SocialTests
             Assert.True(game.Click("/UIManager/ui2DCamera/MailMainDlg(Clone)/Message"));
             var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
             MailListRender row = null;
-            Assert.True(game.RunUntil(() => (row = main.wc.GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.contentLable.text == "meet at the wonder at noon")) != null, 60));
-            // A tap on Friend104001's mail marks it read and opens the talk with him.
+            Assert.True(game.RunUntil(() => (row = main.wc.GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.contentLable.text == "a song for the feast?")) != null, 60));
+            // A tap on Bard104701's mail marks it read and opens the talk with him.
             var read = game.RunUntilReceived("Mail:tagRead", () => Assert.True(game.Click(EngineLoop.PathOf(row.gameObject))));
             Assert.NotNull(read);
             var talk = UI.UIManager.inst.GetDlg<MailHistrotyDlg>("Mail/MailHistroryDlg");
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Mail/MailHistroryDlg"));
-            Assert.Equal("Friend104001", talk.titleLabel.text);
+            Assert.Equal("Bard104701", talk.titleLabel.text);
+            // A typed reply enables the send, goes to him and is listed in the talk.
+            const string history = "/UIManager/ui2DCamera/MailHistroryDlg(Clone)";
+            Assert.False(talk.sendBtn.isEnabled);
+            Assert.True(WarSocialParts.Type(game.Find(history + "/inputLabel"), "gladly, at dusk"));
+            var sent = game.RunUntilReceived("Mail:sendMail", () => Assert.True(game.Click(history + "/sendBtn")));
+            Assert.Equal(new long[] { 104701 }, sent["to_uids"].AsArray().Select(u => (long)u));
+            Assert.True(game.RunUntil(() => talk.contentTable.GetComponentsInChildren<MailEntryView>().Select(e => e.contentLabel.text).SequenceEqual(new[] { "a song for the feast?", "gladly, at dusk" }), 60));
         }
         finally
         {
@@ -239,6 +258,13 @@ public class SocialTests
             Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length == 3, 100));
             Assert.Equal(new[] { "Strong104002", "Swift104003", "Player10001" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
             Assert.Equal("57", detail.myRank.text);
+            // A row opens its player's info, whose look-up opens his profile.
+            Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/tabel/index=1"));
+            Assert.Equal("Swift104003.K1", game.Find("/UIManager/ui2DCamera/LeaderBoardPlayerInfo(Clone)/playerName").GetComponent<UILabel>().text);
+            var info = game.RunUntilReceived("Player:loadUserBasicInfo", () => Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardPlayerInfo(Clone)/lookupBtn")));
+            Assert.Equal(104003, (long)info["target_uid"]);
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("PlayerProfile/PlayerProfileDlgDetail"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlgDetail(Clone)/BT_Back"));
 
             // Back on the leaderboards, an alliance row lists the alliances.
             Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/BT_Back"));
@@ -248,6 +274,11 @@ public class SocialTests
             detail = UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/LeaderBoardDetailDlg");
             Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length == 2, 100));
             Assert.Equal(new[] { "[IWF]Iron Wolves", "[SHK]Silver Hawks" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
+            // The world button opens the world's leaderboards.
+            Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/BT_Back"));
+            Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboardForGlobal", () => Assert.True(game.Click("/UIManager/ui2DCamera/LeaderRankBoardDlg(Clone)/OnButtonWorldRankClicked"))));
+            var world = UI.UIManager.inst.GetDlg<RankBoardDlg>("LeaderBoard/WorldLeaderRankBoardDlg");
+            Assert.True(game.RunUntil(() => world.grid.GetComponentsInChildren<RankEntranceItem>()[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text == "Titan204001", 100));
         }
         finally
         {
