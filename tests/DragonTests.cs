@@ -234,6 +234,7 @@ public class DragonTests
             Assert.Equal("21011", sent["goods_id"].ToString());
             Assert.Equal("Percival", sent["name"].ToString());
             Assert.True(game.RunUntil(() => PlayerData.inst.dragonKnightData.Name == "Percival" && Open<DragonKnightProfileRenamePopup>() == null, 60));
+            Assert.True(game.RunUntil(() => Open<DragonKnightProfileDlg>().dragonKnightNameLabel.text == "Percival", 30));
         }
         finally
         {
