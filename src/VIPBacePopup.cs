@@ -110,6 +110,7 @@ public class VIPBacePopup : Dialog
         activeBtn.onClick.Add(new EventDelegate(OnActiveBtnClick));
         activingBtn.onClick.Add(new EventDelegate(OnActiveBtnClick));
         addVIPPointBtn.onClick.Add(new EventDelegate(OnAddPointBtnClick));
+        helpBtn.onClick.Add(new EventDelegate(OnHelpBtnClick));
     }
     private void RemoveEvtListener()
     {
