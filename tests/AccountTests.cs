@@ -161,6 +161,14 @@ public class AccountTests
             Assert.True(game.Click("/UIManager/ui2DCamera/AccountDialog(Clone)/accountManagementBtn"));
             Assert.True(game.Click("/UIManager/ui2DCamera/AccountManagementPopup(Clone)/closeBtn"));
             Assert.True(game.Click("/UIManager/ui2DCamera/AccountDialog(Clone)/switchAccountBtn"));
+            // Its Game Center (shown on any platform but Android): the guest account is bound to none, so two
+            // warnings come first; then the sign-in answers that the service is not there.
+            Assert.True(game.Click("/UIManager/ui2DCamera/AccountSwitchPopup(Clone)/gcButton"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/ChooseConfirmationBox(Clone)/yesButton"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/ChooseConfirmationBox(Clone)/yesButton"));
+            game.RunFrames(2);
+            Assert.Equal("This sign-in service is not available.", game.Find("/UIManager/ui2DCamera/ChooseConfirmationBox(Clone)/message").GetComponent<UILabel>().text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/ChooseConfirmationBox(Clone)/okButton"));
             Assert.True(game.Click("/UIManager/ui2DCamera/AccountSwitchPopup(Clone)/closeBtn"));
             Assert.Null(Object.FindObjectOfType<AccountSwitchPopup>());
         }
@@ -185,6 +193,8 @@ public class AccountTests
             var details = Object.FindObjectOfType<PlayerProfileDlgDetail>();
             Assert.Equal(12, details.detailTableSelf.transform.childCount);
             Assert.Equal("0", details.info.killValue.text);
+            // The rows carry their texts: the power of the troops from the reply.
+            Assert.Contains(details.detailTableSelf.GetComponentsInChildren<UILabel>(), l => l.text == "450");
 
             // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
             Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/selfView/changePortraitBtn"));
@@ -194,6 +204,11 @@ public class AccountTests
             // The player holds no change item: buying one costs the shop item's 200 gold.
             Assert.Equal("200", dialog.mGetAndUseBtnValue.text);
             Assert.False(dialog.mGetAndUseBtn.isEnabled);
+            // Its upload opens the custom portrait's upload: the device's pictures offer none here, and its close closes it.
+            Assert.True(game.Click(gallery + "/mButtonUploadIcon"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/UpLoadCustomIconPopup(Clone)/OnPickImageClicked"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/UpLoadCustomIconPopup(Clone)/OnButtonCloseClicked"));
+            Assert.Null(Object.FindObjectOfType<UpLoadCustomIconPopup>());
 
             // The player drags the gallery one portrait to the left: portrait 2 is centred and picked.
             Assert.Null(EngineLoop.Execute("drag " + gallery + "/dragArea -200 0", TextWriter.Null));

@@ -102,9 +102,13 @@ public class CityTests
             // The count's minus takes one off: nine of them used.
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/countContent/OnRemoveButtonPress"));
             Assert.Equal("9", popup.inputLabel.value);
+            // A count typed moves the count's bar to it; the minus then takes one off that: two used.
+            Type(Dialogs + "SpeedUpPopUp(Clone)/countContent/inputLabel", "3");
+            Assert.Equal(0.3f, popup.countProgress.value, 3);
+            Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/countContent/OnRemoveButtonPress"));
             var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/useButton")));
             Assert.Equal(4001, (int)sent["item_id"]);
-            Assert.Equal(9, (int)sent["amount"]);
+            Assert.Equal(2, (int)sent["amount"]);
             Assert.Equal(101001, (int)sent["job_id"]);
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/OnCloseHandler"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>());
@@ -175,6 +179,11 @@ public class CityTests
             Assert.True(game.RunUntil(() => game.Find(Root + "hospital/CityTimerbar/mDetail") != null, 100));
             Assert.Equal("Healing 35", game.Find(Root + "hospital/CityTimerbar/mDetail").GetComponent<UILabel>().text);
             Assert.StartsWith("3m ", game.Find(Root + "hospital/CityTimerbar/mTimeLabel").GetComponent<UILabel>().text);
+            // Opened again while it heals, the dialog shows the healing's part, whose cancel (after a yes) takes it back.
+            game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
+            Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/OnCanelBtnClick"));
+            Assert.NotNull(Sends("City:cancelHealing", () => Assert.True(game.Click(Dialogs + "CancelHealConfirmPopup(Clone)/OnYesBtnClick"))));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100));
         }
         finally
         {
@@ -301,6 +310,11 @@ public class CityTests
             Assert.True(game.Click(Root + "military_tent"));
             Assert.True(ClickCircle("military_tent", "icon_city_info"));
             Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<MilitaryTentBuildingInfoDlg>().levelLabel.text);
+            // Its more info (the base dialog's right button) opens the tent's levels, closed by their button.
+            Assert.True(game.Click(Dialogs + "MilitaryTentBuildingInfoDlg(Clone)/rightBtn"));
+            Assert.Equal(3, UnityEngine.Object.FindObjectOfType<BuildingInfoMoreInfoBasePopup>().elementGrid.transform.childCount);
+            Assert.True(game.Click(Dialogs + "BuildingInfoMoreInfoBasePopup(Clone)/OnClosePressed"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingInfoMoreInfoBasePopup>());
         }
         finally
         {
@@ -504,6 +518,13 @@ public class CityTests
             // The food tab lists the items that give food.
             Assert.True(game.Click("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/bar/buttons0"));
             Assert.Equal(0, dialog.SelectedIndex);
+            // The ore tab lists the 1K ore that the shop sells (none held): bought and used at once, the ore rises.
+            Assert.True(game.Click("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/bar/buttons4"));
+            Assert.Equal("20", game.Find(Row + "/price").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Row + "/buyContent/buyButton"));
+            sent = Sends("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click("/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/buyContent/buyAndUseBt")));
+            Assert.Equal(104006, (int)sent["goods_id"]);
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/ore").GetComponent<UILabel>().text == "11K", 60));
         }
         finally
         {
@@ -529,6 +550,28 @@ public class CityTests
             Assert.Equal(7701, (int)sent["slot_id"]);
             Assert.Equal(100, (int)sent["gold_amount"]);
             Assert.True(game.RunUntil(() => PlayerData.inst.userData.currency.gold == 900, 100));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheStrongholdsCityInfoShowsTheCitysFiguresAndAResourcesDetails()
+    {
+        try
+        {
+            Assert.True(game.Click(Root + "stronghold"));
+            Assert.True(ClickCircle("stronghold", "city_info"));
+            // The food panel: the income, the upkeep, the food held and the capacity.
+            var food = UnityEngine.Object.FindObjectOfType<CityInfoDlg>().mFoodPanel.GetComponent<LabelBinder>();
+            Assert.Equal(Utils.FormatThousands(((long)PlayerData.inst.playerCityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD)).ToString()), food.mLabels[2].text);
+            // A tap on it opens its details: a row for each of the two farms.
+            Assert.True(game.Click(Dialogs + "CityInfoDlg(Clone)/mFoodPanel"));
+            Assert.Equal(2, UnityEngine.Object.FindObjectOfType<CityInfoDetailDlg>().mResourcesSubPage.mBuildingItems.Count);
+            Assert.True(game.Click(Dialogs + "CityInfoDetail(Clone)/OnCloseBtnPressed"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<CityInfoDetailDlg>());
         }
         finally
         {

@@ -71,6 +71,9 @@ public class ForgeTests
             Assert.True(game.Click("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/m_GotoArmoryButton"));
             var treasury = UnityEngine.Object.FindObjectOfType<EquipmentTreasuryDlg>();
             Assert.True(treasury.equipmentContent.gameObject.activeSelf);
+            // Its scrolls tab lists the sword's scroll held.
+            Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons2"));
+            Assert.Equal(107301, treasury.scrollContent.content.current.scrollInfo.internalId);
             Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons6"));
             Assert.True(treasury.gemContent.gameObject.activeSelf);
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
@@ -137,6 +140,23 @@ public class ForgeTests
             Assert.Null(game.Find(Buildings + "forge/CollectionUI"));
             Assert.True(game.Click(U + "EquipmentForgeSuccessfullyPopup(Clone)/OnCloseBtnClick"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<EquipmentForgeSuccessfullyPopup>());
+            BackToCity(game);
+
+            // The armour slot holds two pieces now, the state's and the sword: the one picked is put on, the other
+            // takes its place, then that is taken off.
+            const string Piece = U + "PlayerEquipmentDlg(Clone)/m_RightNormal/";
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/armor"));
+            int first = (int)PrefabParts.Click(game, game.Find(Piece + "m_EquipButton"), "Hero:equip")["item_id"];
+            Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == first, 60));
+            var other = UnityEngine.Object.FindObjectsOfType<HeroItemSlot>().Single(s => s.transform.parent.name == "m_ItemGrid" && s.ItemData.itemId != first);
+            Assert.True(game.Click(EngineLoop.PathOf(other.gameObject)));
+            var replace = PrefabParts.Click(game, game.Find(Piece + "m_ReplaceButton"), "Hero:replaceEquipment");
+            Assert.Equal(first, (int)replace["old_item_id"]);
+            Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == (int)other.ItemData.itemId, 60));
+            Assert.Equal(other.ItemData.itemId, (int)PrefabParts.Click(game, game.Find(Piece + "m_UnequipButton"), "Hero:unequip")["item_id"]);
+            Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == 0 && game.Find(Piece + "m_EquipButton") != null, 60));
+            game.BackToCity();
         }
         finally
         {

@@ -126,6 +126,15 @@ public class ShopTests
             var composed = PrefabParts.Click(game, compose.useBtn.gameObject, "Item:compose");
             Assert.Equal(102301, (int)composed["compose_id"]);
             Assert.Equal(1, (int)composed["amount"]);
+            BackToCity(game);
+
+            // The bag's second tab, the general items: the VIP points held, and not the food.
+            store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            Assert.True(game.Click("/UIManager/ui2DCamera/ItemStoreDlg(Clone)/itemStore/buttonBar/buttons2"));
+            game.RunFrames(2);
+            var general = store.itemStore.GetComponentsInChildren<ItemRenderer>().Select(r => r.ItemID).ToList();
+            Assert.Contains(102001, general);
+            Assert.DoesNotContain(4004, general);
         }
         finally
         {
@@ -181,6 +190,12 @@ public class ShopTests
             var bought = PrefabParts.Click(game, popup.buybutton.gameObject, "Item:buyConsumableGoods");
             Assert.Equal(102104, (int)bought["goods_id"]);
             Assert.Equal(1, (int)bought["amount"]);
+            // The shop's second tab, the general goods: the VIP points, and not the food.
+            Assert.True(game.Click("/UIManager/ui2DCamera/ItemStoreDlg(Clone)/shop/buttonBar/buttons2"));
+            game.RunFrames(2);
+            var goods = store.shop.GetComponentsInChildren<ShopItemRenderer>().Select(r => r.Shop_ID).ToList();
+            Assert.Contains(102101, goods);
+            Assert.DoesNotContain(102104, goods);
             BackToCity(game);
 
             // The black market's magic store loads its goods on its next second: two 10K food for three of the five runes held.
@@ -194,6 +209,10 @@ public class ShopTests
             // The reply: two runes left, the two 10K food held.
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Item.GetQuantity(102008) == 2, 60));
             Assert.Equal(2, DB.DBManager.inst.DB_Item.GetQuantity(102004));
+            // The day's first refresh is free: sent at once, it puts five 1K ore in the slot for two runes.
+            PrefabParts.Click(game, game.Find("/UIManager/ui2DCamera/MagicStoreDialog(Clone)/BT_refresh"), "magicStore:refreshGoods");
+            Assert.True(game.RunUntil(() => slot.costValue == 2, 120));
+            Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 5");
             BackToCity(game);
 
             // The buy-and-use box of a shop item, as a legend's skill points' + offers it (BuyAndUsePopup): five at once.
