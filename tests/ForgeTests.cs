@@ -82,7 +82,13 @@ public class ForgeTests
             PrefabParts.Click(game, treasury.gemContent.refineBtn.gameObject, null);
             var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
             Assert.NotNull(refine);
-            Assert.Single(refine.GetComponentsInChildren<GemEnhanceComponent>().Where(c => c.gameObject.activeSelf && c.name != "_ItemComponentTemplate"));
+            var feed = refine.GetComponentsInChildren<GemEnhanceComponent>().Single(c => c.gameObject.activeSelf);
+            // The other gem picked is fed to it, after the confirmation: the refined gem's experience rises.
+            Assert.True(game.Click(EngineLoop.PathOf(feed.toggle.gameObject)));
+            Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentGemRefineDlg(Clone)/OnEnhanceConfirmClick"));
+            var fed = PrefabParts.Click(game, game.Find("/UIManager/ui2DCamera/EquipmentGemEnhanceConfirmPopup(Clone)/OnConfirmBtnClick"), "UserGem:upgradeGem");
+            Assert.Equal(feed.gemData.ID, (long)fed["ate_ids"][0]);
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/EquipmentGemRefineDlg(Clone)/_TopInfo/_Slider/_ExpLabel").GetComponent<UILabel>().text == "30/100", 60));
             game.BackToCity();
             BackToCity(game);
 
