@@ -51,7 +51,7 @@ public class EquipmentTreasuryDlg : UI.Dialog
     }
 
     /// <summary>
-    /// gemContent is not disposed here; it is only disposed when tabs switch.
+    /// gemContent is disposed here too, so its gem handlers do not outlive the hidden dialog.
     /// </summary>
     public void Dispose()
     {
@@ -60,6 +60,7 @@ public class EquipmentTreasuryDlg : UI.Dialog
         scrollContent.Dispose();
         scrollChipContent.Dispose();
         materialContent.Dispose();
+        gemContent.Dispose();
     }
 
     /// <summary>
