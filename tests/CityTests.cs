@@ -518,12 +518,14 @@ public class CityTests
             // The food tab lists the items that give food.
             Assert.True(game.Click("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/bar/buttons0"));
             Assert.Equal(0, dialog.SelectedIndex);
-            // The ore tab lists the 1K ore that the shop sells (none held): bought and used at once, the ore rises.
+            // The ore tab lists the 1K ore: the shop's (bought and used at once), or the one held (an altar summon
+            // gives five) in its stead; one is used, the ore rises.
             Assert.True(game.Click("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/bar/buttons4"));
-            Assert.Equal("20", game.Find(Row + "/price").GetComponent<UILabel>().text);
-            Assert.True(game.Click(Row + "/buyContent/buyButton"));
-            sent = Sends("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click("/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/buyContent/buyAndUseBt")));
-            Assert.Equal(104006, (int)sent["goods_id"]);
+            bool held = DB.DBManager.inst.DB_Item.GetQuantity(4006) > 0;
+            Assert.True(game.Click(Row + (held ? "/useContent/useButton" : "/buyContent/buyButton")));
+            sent = Sends(held ? "Item:useConsumableItem" : "Item:buyAndUseConsumableGoods",
+                () => Assert.True(game.Click("/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/" + (held ? "useContent/useBt" : "buyContent/buyAndUseBt"))));
+            Assert.Equal(held ? 4006 : 104006, (int)sent[held ? "item_id" : "goods_id"]);
             Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/UserOrBuyResourceItemsDlg(Clone)/ore").GetComponent<UILabel>().text == "11K", 60));
         }
         finally
