@@ -32,7 +32,7 @@ public class PitRewardItem : MonoBehaviour
             {
                 continue;
             }
-            IconData data = new IconData(info.ImagePath, "x" + Utils.FormatThousands(values[i].ToString()));
+            IconData data = new IconData(info.ImagePath, new[] { "x" + Utils.FormatThousands(values[i].ToString()) });
             data.Data = ids[i];
             icon.FeedData(data);
             icon.OnIconClickDelegate = onClick;

@@ -499,7 +499,7 @@ public class PlayerProfileDlgDetail:Dialog
 			GameObject item = NGUITools.AddChild (detailTable.gameObject, contentTemplate.gameObject);
 			item.SetActive(true);
 			//特殊处理非城市建筑战斗力字段
-			item.GetComponent<Icon>().FeedData(new IconData(null,  info.Name, args.ContainsKey(info.ID) ? args [info.ID].ToString():info.ID));
+			item.GetComponent<Icon>().FeedData(new IconData(null,  new[] { info.Name, args.ContainsKey(info.ID) ? args [info.ID].ToString():info.ID }));
 		}
 
 		//更新击杀数字段
@@ -532,7 +532,7 @@ public class PlayerProfileDlgDetail:Dialog
 			ConfigPlayerProfileInfo info = list [i];
 			GameObject item = NGUITools.AddChild (detailTable.gameObject, contentTemplate.gameObject);
 			item.SetActive(true);
-			item.GetComponent<Icon>().FeedData(new IconData(null,  info.Name, info.DisplayContent));
+			item.GetComponent<Icon>().FeedData(new IconData(null,  new[] { info.Name, info.DisplayContent }));
 		}
 	}
 
@@ -546,7 +546,7 @@ public class PlayerProfileDlgDetail:Dialog
 		item.SetActive(true);
 		// The localisation key is built from the category, for example "power" gives
 		// "lord_details_power_subtitle".
-		item.GetComponent<Icon>().FeedData(new IconData(null,  Utils.XLAT(string.Format("lord_details_{0}_subtitle",title))));
+		item.GetComponent<Icon>().FeedData(new IconData(null,  new[] { Utils.XLAT(string.Format("lord_details_{0}_subtitle",title)) }));
 	}
 	#endregion
 

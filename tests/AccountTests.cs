@@ -195,6 +195,8 @@ public class AccountTests
             Assert.Equal("0", details.info.killValue.text);
             // The rows carry their texts: the power of the troops from the reply.
             Assert.Contains(details.detailTableSelf.GetComponentsInChildren<UILabel>(), l => l.text == "450");
+            // Each row shows its title or its stat's name in its first label.
+            Assert.All(details.detailTableSelf.GetComponentsInChildren<Icon>(), row => Assert.NotEqual("", row.labels[0].text));
 
             // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
             Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/selfView/changePortraitBtn"));
