@@ -577,6 +577,62 @@ public class EventTests
         }
     }
 
+    [Fact]
+    public void AnAlliancesLeaderStartsTheFallenKnightsInvasionAtTheDifficultyHeSteps()
+    {
+        const string Ui = "/UIManager/ui2DCamera/", Create = Ui + "AllianceCreatePopup(Clone)";
+        try
+        {
+            // A created alliance (the join list's create, as README row 25): its high lord sees the leader's start panel.
+            Assert.True(game.Click(Ui + "PublicHUD(Clone)/mAllianceBtn"));
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/m_CreateGoldButton"));
+            Assert.Null(EngineLoop.Execute("type " + Create + "/m_NameInput Braves", System.IO.TextWriter.Null));
+            Assert.True(game.RunUntil(() => game.Find(Create + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled, 300));
+            Assert.True(game.Click(Create + "/m_CreateGoldButton"));
+            Assert.True(game.RunUntil(() => PlayerData.inst.allianceId != 0, 300));
+            game.CloseAll();
+            ActivityMainDlg hub = OpenEventsHub();
+            Assert.True(game.Click(EngineLoop.PathOf(hub.group.TotalIcons.Single(i => ((IconData)i.data).Data is KnightActivityUIData).gameObject)));
+            game.RunFrames(3);
+            ActivityFallenKnightDlg dlg = Object.FindObjectOfType<ActivityFallenKnightDlg>();
+            string r4 = EngineLoop.PathOf(dlg.AbleToStartR4), going = EngineLoop.PathOf(dlg.OnGoingPanel);
+            // The alliance's top score (100) opens difficulty 2 of the two; the steps go down to 1 and back.
+            Assert.Equal("2", dlg.DifficultyLevelLabel.text);
+            Assert.True(game.Click(r4 + "/DecreaseDifficultyLevel"));
+            Assert.Equal("1", dlg.DifficultyLevelLabel.text);
+            Assert.True(game.Click(r4 + "/IncreaseDifficultyLevel"));
+            Assert.Equal("2", dlg.DifficultyLevelLabel.text);
+            Assert.True(game.Click(r4 + "/DecreaseDifficultyLevel"));
+            // The start's popup: its close, then again its start at difficulty 1, whose reply runs the invasion.
+            Assert.True(game.Click(r4 + "/BeginToEngage"));
+            Assert.True(game.Click(Ui + "StartConfirmationPopup(Clone)/OnCloseButtonPressed"));
+            Assert.Null(game.Find(Ui + "StartConfirmationPopup(Clone)"));
+            Assert.True(game.Click(r4 + "/BeginToEngage"));
+            var start = game.RunUntilReceived("alliance:startKnightAttack", () => Assert.True(game.Click(Ui + "StartConfirmationPopup(Clone)/StartFallenKnightActivity")));
+            Assert.Equal(1, (int)start["difficult"]);
+            Assert.True(game.RunUntil(() => dlg.OnGoingPanel.activeInHierarchy && game.Find(Ui + "StartConfirmationPopup(Clone)") == null, 120));
+            game.RunFrames(40);
+            Assert.Equal(new[] { "104", "96", "x3" }, new[] { dlg.KnightLocationX.text, dlg.KnightLocationY.text, dlg.FallenKnightTroopConut.text });
+            // The running panel's battle details: the alliance war's events tab.
+            Assert.True(game.Click(going + "/OnBattleDetailsBtnClick"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceWarMainDlg(Clone)/Tag_Event") != null, 60));
+            Assert.True(game.Click(Ui + "AllianceWarMainDlg(Clone)/BT_Back"));
+            // The knight's location takes the map there.
+            Assert.True(game.RunUntil(() => game.Find(going + "/GotoFallenKnightDispatchLocation") != null, 30));
+            Assert.True(game.Click(going + "/GotoFallenKnightDispatchLocation"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && PVPSystem.Instance.IsReady
+                && PVPSystem.Instance.Map.CurrentKXY.X == 104 && PVPSystem.Instance.Map.CurrentKXY.Y == 96, 600));
+        }
+        finally
+        {
+            game.LeaveAlliance();
+            game.BackToCity();
+            // The events' state asked again: no invasion runs.
+            OpenEventsHub();
+            BackToCity();
+        }
+    }
+
     /// <summary>The bag by the game's link; the item's row picked and its use pressed.</summary>
     void UseFromBag(int itemId)
     {
