@@ -548,6 +548,12 @@ public class CityTests
                 .Where(l => l.Contains("/interestCount | label: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
             // The first slot, open, takes the least deposit, 100 of the 1,000 gold held.
             Assert.True(game.Click(Dialogs + "VaultDlg(Clone)/grid/itemPrefab(Clone)"));
+            // The amount's + moves its bar one gold up, its - one down again.
+            var popup = UnityEngine.Object.FindObjectOfType<VaultDepositWithdrawPopup>();
+            Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderPlusBtnDown"));
+            Assert.Equal("101", popup.depositGoldAmountText.text);
+            Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderSubtractBtnDown"));
+            Assert.Equal("100", popup.depositGoldAmountText.text);
             var sent = Sends("player:saveGold", () => Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/twoButtonRootNode/depositButton")));
             Assert.Equal(7701, (int)sent["slot_id"]);
             Assert.Equal(100, (int)sent["gold_amount"]);
