@@ -197,6 +197,11 @@ public class AccountTests
             Assert.Contains(details.detailTableSelf.GetComponentsInChildren<UILabel>(), l => l.text == "450");
             // Each row shows its title or its stat's name in its first label.
             Assert.All(details.detailTableSelf.GetComponentsInChildren<Icon>(), row => Assert.NotEqual("", row.labels[0].text));
+            // Its copy button puts the lord's name on the clipboard.
+            GUIUtility.systemCopyBuffer = "";
+            Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/onCopyNameClick"));
+            Assert.NotEqual("", GUIUtility.systemCopyBuffer);
+            Assert.Equal(PlayerData.inst.userData.userName, GUIUtility.systemCopyBuffer);
 
             // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
             Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/selfView/changePortraitBtn"));
