@@ -141,6 +141,10 @@ public class DragonTests
             Assert.Equal("2", profile.dragonKnightLevel.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
+            // The view of his equipment's effect (he wears none) opens and closes.
+            game.Tap(profile.transform.Find("OnButtonViewEquipmentEffectClicked").gameObject);
+            game.Tap(Open<EquipmentEffectPopup>().transform.Find("closeBtn").gameObject);
+            Assert.Null(Open<EquipmentEffectPopup>());
             game.Tap(profile.skillBtnLabel.transform.parent.gameObject);
             var skills = Open<DragonKnightSkillDlg>();
             // Stage 1 (to level 1) is mastered, stage 2 open at level 2, stage 3 (from level 6) locked,
@@ -274,6 +278,20 @@ public class DragonTests
             Assert.True(game.RunUntil(() => Open<DungeonOpenChestPopup>() == null, 60));
             Assert.Equal(2, DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData().BagData[4004].count);
             Assert.Null(Open<MazeRoomChestItem>());
+            // The bag shows the food; its cell's discard sends one of two (dragonKnight:discardBagItem), one left.
+            game.Tap(dungeon.BattleHud.BagButton.gameObject);
+            var bag = Open<DragonKnightDungeonInventoryPopup>();
+            game.Tap(bag.div.GetComponentInChildren<DungenItemRender>().gameObject);
+            game.Tap(bag.info.transform.Find("OnDiscardBtnClick").gameObject);
+            var discard = game.RunUntilReceived("dragonKnight:discardBagItem", () => game.Tap(Open<DungeonInventoryDiscardPopup>().useBt.gameObject));
+            Assert.Equal(1, (int)discard["count"]);
+            Assert.True(game.RunUntil(() => Open<DungeonInventoryDiscardPopup>() == null, 60));
+            Assert.Equal("1", bag.div.GetComponentInChildren<DungenItemRender>().amountLabel.text);
+            game.Tap(bag.transform.Find("OnCloseBtnClick").gameObject);
+            // The dungeon's items: none held, its hint shows.
+            game.Tap(dungeon.BattleHud.ItemButotn.gameObject);
+            Assert.True(Open<DragonKnightTemporaryItemPopup>().m_NoItems.activeSelf);
+            game.Tap(Open<DragonKnightTemporaryItemPopup>().transform.Find("OnClosePressed").gameObject);
 
             // The way on (right, 10 stamina) is the floor's exit, where a goblin waits: the fight's splash starts the
             // fight, played round by round; won, the room is cleared and its stairs show, the knight's health as he ends.

@@ -183,6 +183,10 @@ public class HeroTests
             // The owned card shows its level; the other hero shows its fragments against its quality's summon count.
             Assert.Contains(slots, s => Label(s, "_parliamentHeroItem/_LabelLevel") == "5");
             Assert.Equal("40/30", Label(summonable, "_progressText"));
+            // Its row shows its fragments' detail, which closes.
+            game.Tap(summonable.gameObject);
+            Tap(Open<HeroFragmentDetailPopup>(), "OnButtonCloseClicked");
+            Assert.Null(Open<HeroFragmentDetailPopup>());
 
             Tap(summonable, "_summonButton");
             Assert.True(game.RunUntil(() => game.Received("Legend:chipSummon").Length > 0, 60));
@@ -354,8 +358,17 @@ public class HeroTests
             game.RunFrames(300);
             game.Tap(cities[1].gameObject);
             game.RunFrames(10);
-            game.Tap(cities[1]._attackBtn.gameObject);
+            // Its monster's detail offers the attack too (the march, whose back leads to the level again).
+            game.Tap(cities[1]._checkBtn.gameObject);
+            Tap(Open<MerlinTrialsMonsterDetailPopup>(), "_attackGo");
             var march = Open<MerlinTrialsMarchAllocDialog>();
+            Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
+            Tap(march, "BT_Back");
+            Assert.Null(Open<MerlinTrialsMarchAllocDialog>());
+            game.Tap(cities[1].gameObject);
+            game.RunFrames(10);
+            game.Tap(cities[1]._attackBtn.gameObject);
+            march = Open<MerlinTrialsMarchAllocDialog>();
             // Merlin:getCapacity: the trial's three troops of 1,000.
             Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
             var sent = game.RunUntilReceived("Merlin:combat", () => Tap(march, "OnMarchClick"));
@@ -415,6 +428,11 @@ public class HeroTests
             game.Tap(slots[0].gameObject);
             var popup = UnityEngine.Object.FindObjectOfType<MerlinExchangePopup>();
             // One piece, for its 50 coins, to start with.
+            Assert.Equal("50", Label(popup, "_labelMerlinCoinCount"));
+            // The + and - move the count a step each.
+            Tap(popup, "OnSliderPlusBtnDown");
+            Assert.Equal("100", Label(popup, "_labelMerlinCoinCount"));
+            Tap(popup, "OnSliderSubtractBtnDown");
             Assert.Equal("50", Label(popup, "_labelMerlinCoinCount"));
             // Two typed: two pieces for 100.
             Assert.Null(EngineLoop.Execute("type " + EngineLoop.PathOf(popup.transform.Find("_inputExchangeCount").gameObject) + " 2", TextWriter.Null));
