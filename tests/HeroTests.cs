@@ -108,12 +108,15 @@ public class HeroTests
     {
         try
         {
-            // A legend summoned, then its detail's dismiss: the confirm's yes sends Legend:disband, whose reply takes it
-            // away, and the detail goes back to the list.
+            // A legend summoned from its card's detail (its info), which goes back to the summons, then its detail's
+            // dismiss: the confirm's yes sends Legend:disband, whose reply takes it away, and the detail goes back to the list.
             LegendListDlg list = game.Link<LegendListDlg>("Legend/LegendListDlg");
             Tap(list, "GetMoreHeroes");
-            game.Tap(Card(Open<LegendRecruitment>(), 106002).gameObject);
-            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null, 60));
+            game.Tap(Card(Open<LegendRecruitment>(), 106002).infoBtn);
+            Assert.Equal("1000", Open<LegendRecruitDlg>().costSliver.text);
+            var recruit = game.RunUntilReceived("Legend:recruit", () => Tap(Open<LegendRecruitDlg>(), "recruitButton"));
+            Assert.Equal("106002", recruit["legend_config_id"].ToString());
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null && Open<LegendRecruitDlg>() == null, 60));
             Tap(Open<LegendRecruitment>(), "OpenHeroList");
             game.RunFrames(1);
             game.Tap(list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106002 && r.content.activeSelf).gameObject);
