@@ -776,6 +776,11 @@ public class AllianceTests
             var slot = Assert.Single(fortress.container.GetComponentsInChildren<AllianceFortressSlotItem>());
             Assert.True(game.Click(EngineLoop.PathOf(slot.emtpyItem.joinBt.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("MarchAllocDlg"), 60));
+            // Its features (the circle's info button): the burning and the alliance level's three benefits.
+            ViewTile(99, 97, "icon_fort_info");
+            Assert.Equal(4, Object.FindObjectOfType<AllianceFortressViewPopup>().m_Grid.GetComponentsInChildren<AllianceFortressBenefitRenderer>().Length);
+            Assert.True(game.Click(Ui + "AllianceFortViewFunction(Clone)/OnCloseButtonPressed"));
+            Assert.Null(game.Find(Ui + "AllianceFortViewFunction(Clone)"));
             ViewTile(103, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
@@ -822,6 +827,20 @@ public class AllianceTests
             // The temple's spell button opens its skills.
             ViewTile(103, 97, "icon_spell");
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceTempleSkillDlg"));
+
+            // The alliance's buildings, on their storehouse and hospital tab, list the storehouse placed: its
+            // coordinates take the map to it.
+            UI.UIManager.inst.CloseKingdomTouchCircle();
+            game.CloseAll();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceDlg(Clone)/mOverviewRoot/city") != null, 60));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/city"));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceBuildingItem>() != null, 60));
+            Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons4"));
+            var store = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Storehouse");
+            Assert.True(game.Click(EngineLoop.PathOf(store.coordinatesLabel.gameObject)));
+            Assert.True(game.RunUntil(() => PVPSystem.Instance.Map.CurrentKXY.Equals(new Coordinate(1, 100, 96)), 300));
+            Assert.Null(Object.FindObjectOfType<AllianceCityDlg>());
         }
         finally
         {
