@@ -436,6 +436,11 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => vault.GetComponentsInChildren<SendedChestItem>().Length == 1, 30));
             Assert.True(EngineLoop.Click(vault.GetComponentInChildren<SendedChestItem>().transform.Find("_buttonView").gameObject));
             Assert.True(game.Click(Ui + "AllianceChestPopup(Clone)/closeBtn"));
+            // Its history lists the chests the player took: WolfKing's.
+            Assert.NotNull(game.RunUntilReceived("TreasuryVault:getUserTreasuryHistory", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ChestLibraryPage/OnButtonViewHistoryClicked"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceChestHistoryItem>().Any(i => ((UILabel)Field(i, "_LabelFromName")).text == "WolfKing"), 30));
+            Assert.True(game.Click(Ui + "AllianceChestHistoryPopup(Clone)/OnButtonCloseClicked"));
+            Assert.Null(game.Find(Ui + "AllianceChestHistoryPopup(Clone)"));
         }
         finally
         {
