@@ -625,7 +625,7 @@ public class AllianceTests
     }
 
     [Fact]
-    public void AnUsurperDemotesAMemberAndPromotesHimBack()
+    public void AnUsurperDemotesAMemberPromotesHimBackAndBuysFromTheFund()
     {
         const string options = Ui + "AllianceMemberOptionPopup(Clone)";
         try
@@ -652,6 +652,21 @@ public class AllianceTests
             Assert.True(game.Click(options + "/m_Left/m_Promote"));
             Assert.Equal(4, (int)game.RunUntilReceived("Alliance:setMemberRank", () => Assert.True(game.Click(Ui + "AlliancePromotePopup(Clone)/yesButton")))["title"]);
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.members.Get(105103).title == 4, 60));
+
+            // The high lord buys for the alliance's store from its fund: the speed-up's window, one more (400), one
+            // less (200), its buy (AllianceStore:addItemToStore): 4,800 of the fund's 5,000 left.
+            const string fundBuy = Ui + "AllianceFundBuyDialog(Clone)";
+            Assert.True(game.Click(options + "/closeBtn"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/overview"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/store"));
+            Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
+            Assert.True(game.Click(Ui + "AllianceStore(Clone)/m_FundPanel/m_Grid/m_ItemPrefab(Clone)"));
+            Assert.True(game.Click(fundBuy + "/OnAdd"));
+            Assert.Equal("400", game.Find(fundBuy + "/m_FundPrice").GetComponent<UILabel>().text);
+            Assert.True(game.Click(fundBuy + "/OnSubstract"));
+            var added = game.RunUntilReceived("AllianceStore:addItemToStore", () => Assert.True(game.Click(fundBuy + "/m_BuyButton")));
+            Assert.Equal(new[] { 105301, 1 }, new[] { (int)added["internalId"], (int)added["quantity"] });
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceStore(Clone)/m_FundPanel/m_Fund").GetComponent<UILabel>().text == "4,800", 60));
         }
         finally
         {
@@ -732,10 +747,13 @@ public class AllianceTests
             Assert.Equal("50", speedup.m_ItemPrice.text);
             Assert.Equal("5", speedup.m_ItemQuantity.text);
 
-            // The player has no honor: the price is red and the item does not open the buy window.
-            Assert.Equal(Color.red, speedup.m_ItemPrice.color);
+            // The donation earned the tier's 50 honor: the 400 of the teleport stay red, the speed-up opens its buy
+            // window, whose buy takes one (AllianceStore:buyAllianceStoreItem): 4 left, the honor spent.
+            Assert.Equal(Color.red, rows().Single(r => r._itemId == 4008).m_ItemPrice.color);
             Assert.True(game.Click(EngineLoop.PathOf(speedup.gameObject)));
-            Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
+            var bought = game.RunUntilReceived("AllianceStore:buyAllianceStoreItem", () => Assert.True(game.Click(Ui + "AllianceHonorBuyDialog(Clone)/m_BuyButton")));
+            Assert.Equal(new[] { 105301, 1 }, new[] { (int)bought["internalId"], (int)bought["quantity"] });
+            Assert.True(game.RunUntil(() => speedup.m_ItemQuantity.text == "4" && PlayerData.inst.userData.currency.honor == 0, 60));
             // The fund tab lists the fund's goods.
             Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
             Assert.NotEmpty(store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>());
