@@ -274,6 +274,11 @@ public class SocialTests
             detail = UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/LeaderBoardDetailDlg");
             Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length == 2, 100));
             Assert.Equal(new[] { "[IWF]Iron Wolves", "[SHK]Silver Hawks" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
+            // A row opens its alliance's details (Alliance:getAllianceDetailInfo), its leader named.
+            Assert.Equal(105002, (long)game.RunUntilReceived("Alliance:getAllianceDetailInfo", () => Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/tabel/index=1")))["alliance_id"]);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AllianceJoinAndApplyDialog>() != null, 60));
+            Assert.Equal("HawkLord", game.Find("/UIManager/ui2DCamera/AllianceJoinAndApplyDialog(Clone)/m_LeaderName").GetComponent<UILabel>().text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/AllianceJoinAndApplyDialog(Clone)/BT_Back"));
             // The world button opens the world's leaderboards.
             Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/BT_Back"));
             Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboardForGlobal", () => Assert.True(game.Click("/UIManager/ui2DCamera/LeaderRankBoardDlg(Clone)/OnButtonWorldRankClicked"))));
