@@ -625,7 +625,7 @@ public class AllianceTests
     }
 
     [Fact]
-    public void AnUsurperDemotesAMemberPromotesHimBackAndBuysFromTheFund()
+    public void AnUsurperDemotesAMemberAndPromotesHimBack()
     {
         const string options = Ui + "AllianceMemberOptionPopup(Clone)";
         try
