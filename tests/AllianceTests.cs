@@ -436,6 +436,11 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => vault.GetComponentsInChildren<SendedChestItem>().Length == 1, 30));
             Assert.True(EngineLoop.Click(vault.GetComponentInChildren<SendedChestItem>().transform.Find("_buttonView").gameObject));
             Assert.True(game.Click(Ui + "AllianceChestPopup(Clone)/closeBtn"));
+            // Its history lists the chests the player took: WolfKing's.
+            Assert.NotNull(game.RunUntilReceived("TreasuryVault:getUserTreasuryHistory", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ChestLibraryPage/OnButtonViewHistoryClicked"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceChestHistoryItem>().Any(i => ((UILabel)Field(i, "_LabelFromName")).text == "WolfKing"), 30));
+            Assert.True(game.Click(Ui + "AllianceChestHistoryPopup(Clone)/OnButtonCloseClicked"));
+            Assert.Null(game.Find(Ui + "AllianceChestHistoryPopup(Clone)"));
         }
         finally
         {
@@ -647,6 +652,21 @@ public class AllianceTests
             Assert.True(game.Click(options + "/m_Left/m_Promote"));
             Assert.Equal(4, (int)game.RunUntilReceived("Alliance:setMemberRank", () => Assert.True(game.Click(Ui + "AlliancePromotePopup(Clone)/yesButton")))["title"]);
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.members.Get(105103).title == 4, 60));
+
+            // The high lord buys for the alliance's store from its fund: the speed-up's window, one more (400), one
+            // less (200), its buy (AllianceStore:addItemToStore): 4,800 of the fund's 5,000 left.
+            const string fundBuy = Ui + "AllianceFundBuyDialog(Clone)";
+            Assert.True(game.Click(options + "/closeBtn"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/overview"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/store"));
+            Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
+            Assert.True(game.Click(Ui + "AllianceStore(Clone)/m_FundPanel/m_Grid/m_ItemPrefab(Clone)"));
+            Assert.True(game.Click(fundBuy + "/OnAdd"));
+            Assert.Equal("400", game.Find(fundBuy + "/m_FundPrice").GetComponent<UILabel>().text);
+            Assert.True(game.Click(fundBuy + "/OnSubstract"));
+            var added = game.RunUntilReceived("AllianceStore:addItemToStore", () => Assert.True(game.Click(fundBuy + "/m_BuyButton")));
+            Assert.Equal(new[] { 105301, 1 }, new[] { (int)added["internalId"], (int)added["quantity"] });
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceStore(Clone)/m_FundPanel/m_Fund").GetComponent<UILabel>().text == "4,800", 60));
         }
         finally
         {
@@ -727,10 +747,13 @@ public class AllianceTests
             Assert.Equal("50", speedup.m_ItemPrice.text);
             Assert.Equal("5", speedup.m_ItemQuantity.text);
 
-            // The player has no honor: the price is red and the item does not open the buy window.
-            Assert.Equal(Color.red, speedup.m_ItemPrice.color);
+            // The donation earned the tier's 50 honor: the 400 of the teleport stay red, the speed-up opens its buy
+            // window, whose buy takes one (AllianceStore:buyAllianceStoreItem): 4 left, the honor spent.
+            Assert.Equal(Color.red, rows().Single(r => r._itemId == 4008).m_ItemPrice.color);
             Assert.True(game.Click(EngineLoop.PathOf(speedup.gameObject)));
-            Assert.False(UI.UIManager.inst.IsPopupExist("AllianceHonorBuyDialog"));
+            var bought = game.RunUntilReceived("AllianceStore:buyAllianceStoreItem", () => Assert.True(game.Click(Ui + "AllianceHonorBuyDialog(Clone)/m_BuyButton")));
+            Assert.Equal(new[] { 105301, 1 }, new[] { (int)bought["internalId"], (int)bought["quantity"] });
+            Assert.True(game.RunUntil(() => speedup.m_ItemQuantity.text == "4" && PlayerData.inst.userData.currency.honor == 0, 60));
             // The fund tab lists the fund's goods.
             Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
             Assert.NotEmpty(store.m_FundPanel.m_Grid.GetComponentsInChildren<AllianceStoreFundItem>());
@@ -776,6 +799,11 @@ public class AllianceTests
             var slot = Assert.Single(fortress.container.GetComponentsInChildren<AllianceFortressSlotItem>());
             Assert.True(game.Click(EngineLoop.PathOf(slot.emtpyItem.joinBt.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("MarchAllocDlg"), 60));
+            // Its features (the circle's info button): the burning and the alliance level's three benefits.
+            ViewTile(99, 97, "icon_fort_info");
+            Assert.Equal(4, Object.FindObjectOfType<AllianceFortressViewPopup>().m_Grid.GetComponentsInChildren<AllianceFortressBenefitRenderer>().Length);
+            Assert.True(game.Click(Ui + "AllianceFortViewFunction(Clone)/OnCloseButtonPressed"));
+            Assert.Null(game.Find(Ui + "AllianceFortViewFunction(Clone)"));
             ViewTile(103, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
@@ -822,6 +850,20 @@ public class AllianceTests
             // The temple's spell button opens its skills.
             ViewTile(103, 97, "icon_spell");
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceTempleSkillDlg"));
+
+            // The alliance's buildings, on their storehouse and hospital tab, list the storehouse placed: its
+            // coordinates take the map to it.
+            UI.UIManager.inst.CloseKingdomTouchCircle();
+            game.CloseAll();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceDlg(Clone)/mOverviewRoot/city") != null, 60));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/city"));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceBuildingItem>() != null, 60));
+            Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons4"));
+            var store = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Storehouse");
+            Assert.True(game.Click(EngineLoop.PathOf(store.coordinatesLabel.gameObject)));
+            Assert.True(game.RunUntil(() => PVPSystem.Instance.Map.CurrentKXY.Equals(new Coordinate(1, 100, 96)), 300));
+            Assert.Null(Object.FindObjectOfType<AllianceCityDlg>());
         }
         finally
         {
