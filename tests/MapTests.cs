@@ -604,6 +604,19 @@ public class MapTests
             Assert.True(report.gameObject.activeInHierarchy);
             var lord = report.GetComponentInChildren<DefaultPlayerComponent>();
             Assert.EndsWith("900", lord.cityDefence);
+            // Its star makes it a favourite (Mail:tagFavorite): the lit star shows and the delete hides; the lit star undoes it.
+            const string Report = U + "ScoutReportPopup(Clone)/";
+            int tags = game.Received("Mail:tagFavorite").Length;
+            Assert.True(game.Click(Report + "favBaseIcon"));
+            Assert.True(game.RunUntil(() => game.Received("Mail:tagFavorite").Length == tags + 1, 30));
+            Assert.Null(game.Find(Report + "delIcon"));
+            Assert.True(game.Click(Report + "favIcon"));
+            Assert.True(game.RunUntil(() => game.Received("Mail:tagFavorite").Length == tags + 2, 30));
+            Assert.NotNull(game.Find(Report + "delIcon"));
+            // Its share, with no alliance: the code's toast (an earlier one put away first).
+            UI.UIManager.inst.toast.Hide();
+            Assert.True(game.Click(Report + "shareIcon"));
+            Assert.True(UI.UIManager.inst.toast.gameObject.activeInHierarchy);
             Assert.True(game.Click(U + "ScoutReportPopup(Clone)/closeBtn"));
             Assert.True(game.RunUntil(() => report == null || !report.gameObject.activeInHierarchy, 10));
         }
@@ -637,6 +650,7 @@ public class MapTests
     [Fact]
     public void ABattleReportFromTheMailShowsTheRoutedAttack()
     {
+        game.JoinAlliance(105001);
         try
         {
             // The report of an attack on 104,104 that was routed comes with the server's mail list; the player opens it there.
@@ -653,9 +667,14 @@ public class MapTests
             Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(detail.gameObject) + "/backBtn"));
             game.RunFrames(2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<WarReportDetail>());
+            // Its share puts the report in the alliance's chat, under the defender's name.
+            Chat.ChatChannel channel = GameEngine.Instance.ChatManager.allianceChannel;
+            Assert.True(game.Click(Report + "shareIcon"));
+            Assert.True(game.RunUntil(() => channel.messages.Any(m => m.traceData.type == ChatTraceData.TraceType.WarReport_Attack), 60));
         }
         finally
         {
+            game.LeaveAlliance();
             game.BackToCity();
         }
     }
