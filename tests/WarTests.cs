@@ -57,6 +57,8 @@ public class WarTests
             Assert.True(popup.gameObject.activeInHierarchy);
             // A level 1 watchtower shows the attacker's part: his name and the march's purpose.
             var info = popup.contentTable.GetComponentInChildren<PlayerWithMarchInfoComponent>();
+            // Only the section laid in the table shows: its template, empty, does not.
+            Assert.Same(info, Assert.Single(popup.GetComponentsInChildren<PlayerWithMarchInfoComponent>()));
             Assert.Equal(new[] { "Raider104201", "Attack" }, new[] { info.icon.labels[0].text, info.icon.labels[2].text });
             Assert.True(game.Click("/UIManager/ui2DCamera/WatchTowerDetailPopup(Clone)/OnCloseBtnClick"));
             Assert.True(game.RunUntil(() => popup == null || !popup.gameObject.activeInHierarchy, 10));
@@ -518,33 +520,54 @@ public class WarTests
     }
 
     [Fact]
-    public void TheWorldBossShowsItsHealthAndThePlayersDamageWhileItRuns()
+    public void TheWorldBossShowsItsHealthAndThePlayersDamageWhileItRunsItsRankingAndItsAttackTheMapOnTheBoss()
     {
         try
         {
-            // The event's times, as the events hub loads them: it runs now.
-            Assert.NotNull(game.RunUntilReceived("WorldBoss:loadActivity", () => WorldBossActivityPayload.Instance.RequestNextActivityTime(null, Utils.Hash("kingdom_id", 1))));
-            Assert.True(game.RunUntil(() => ActivityManager.Intance.worldBoss.IsStart(), 100));
-
-            // Its entry asks for the boss of the player's kingdom and opens on it once the server says it is ready.
-            var entry = new WorldBossActivityUIData { Data = ActivityManager.Intance.worldBoss };
-            var asked = game.RunUntilReceived("worldBoss:loadBossInfo", entry.DisplayActivityDetail);
-            Assert.Equal(1, (int)asked["kingdom_id"]);
-            Assert.True(game.RunUntil(() => Object.FindObjectOfType<WorldBossActivityDetailsDlg>() != null, 100));
-            var dlg = Object.FindObjectOfType<WorldBossActivityDetailsDlg>();
-
+            // The events hub lists the running event (the server's events state holds it); its entry asks for the
+            // boss of the player's kingdom and opens on it once the server says it is ready.
+            WorldBossActivityDetailsDlg dlg = OpenWorldBossEvent();
             Assert.True(dlg.bossInfo.activeSelf);
             Assert.False(dlg.bossBanner.gameObject.activeSelf);
-            Assert.Equal("30.00%", dlg.bossExp.text);
-            Assert.Equal(0.3f, dlg.slider.value, 3);
+            Assert.Equal("80.00%", dlg.bossExp.text);
+            Assert.Equal(0.8f, dlg.slider.value, 3);
             Assert.EndsWith("12345", dlg.myDamage.text);
             Assert.EndsWith("7", dlg.myRank.text);
             Assert.True(dlg.attackBtn.isEnabled);
+
+            // Its damage rankings: WorldBoss:getRank, the rows and the player's own rank.
+            Assert.NotNull(game.RunUntilReceived("WorldBoss:getRank", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/buttonGroup/OnViewRankBtnClicked"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<LeaderBoardDetailDlg>()?.myRank.text == "7", 100));
+            Assert.Contains(Object.FindObjectOfType<LeaderBoardDetailDlg>().GetComponentsInChildren<UILabel>(), l => l.text == "Strong104002");
+            game.CloseAll();
+
+            // Its attack takes the map to the boss, whose tile's tap opens it.
+            dlg = OpenWorldBossEvent();
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.attackBtn.gameObject)));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady, 600));
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.publicHUD.mKingdomCoordinate.text == "K: 1 X: 104 Y: 98", 600));
+            Assert.Null(Object.FindObjectOfType<WorldBossActivityDetailsDlg>());
+            // The map's button takes the player back to the city.
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/mKingdomBtn"));
+            Assert.True(game.RunUntil(GameFixture.InCity, 600));
         }
         finally
         {
             WarSocialParts.Done(game);
-            ActivityManager.Intance.worldBoss.Decode(new Hashtable { { "start_time", 0 }, { "end_time", 0 } });
         }
+    }
+
+    WorldBossActivityDetailsDlg OpenWorldBossEvent()
+    {
+        Assert.True(game.Click("/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/activity"));
+        ActivityMainDlg hub = null;
+        Assert.True(game.RunUntil(() => (hub = Object.FindObjectOfType<ActivityMainDlg>()) != null, 300));
+        game.RunFrames(3);
+        Icon entry = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is WorldBossActivityUIData);
+        var asked = game.RunUntilReceived("worldBoss:loadBossInfo", () => Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject))));
+        Assert.Equal(1, (int)asked["kingdom_id"]);
+        WorldBossActivityDetailsDlg dlg = null;
+        Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<WorldBossActivityDetailsDlg>()) != null, 100));
+        return dlg;
     }
 }
