@@ -94,6 +94,20 @@ public class WarTests
             Assert.Single(dlg.GetComponentsInChildren<KingSkillItem>());
             // Only the king may write the message.
             Assert.Null(game.Find(EngineLoop.PathOf(dlg.gameObject) + "/_buttonModifyMessage"));
+            // The skills' history: the gold skill's use.
+            Assert.NotNull(game.RunUntilReceived("king:loadKingSkillLog", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/OnButtonShowHistoryClicked"))));
+            var history = Object.FindObjectOfType<KingSkillHistoryPopup>();
+            Assert.True(game.RunUntil(() => history.GetComponentsInChildren<KingSkillHistoryItem>().Length == 1, 100));
+            Assert.True(game.Click(EngineLoop.PathOf(history.gameObject) + "/OnButtonCloseClicked"));
+            // A skill's row shows what it costs and needs; a lord may not use it.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/_table/_kingSkillItemTemplate(Clone)"));
+            var skill = Object.FindObjectOfType<KingSkillInfoPopup>();
+            game.RunFrames(1);
+            var needs = skill.GetComponentsInChildren<KingSkillDetailItem>().Select(d => d.GetComponentInChildren<UILabel>().text).ToArray();
+            Assert.Equal(4, needs.Length);
+            Assert.EndsWith("500", needs[0]);
+            Assert.False(game.Find(EngineLoop.PathOf(skill.gameObject) + "/_rootForNormalMode/_buttonUse").GetComponent<UIButton>().isEnabled);
+            Assert.True(game.Click(EngineLoop.PathOf(skill.gameObject) + "/OnButtonCloseClicked"));
         }
         finally
         {
@@ -128,6 +142,16 @@ public class WarTests
             Assert.False(signUp.isEnabled);
             // The score the player collected stays as it was.
             Assert.Equal("350", labels["_labelTotalCollect"].text);
+
+            // The past round's ranks, and the ranks' rewards.
+            string details = EngineLoop.PathOf(dlg.gameObject);
+            Assert.NotNull(game.RunUntilReceived("Abyss:getRankHistory", () => Assert.True(game.Click(details + "/OnViewRankBtnPressed"))));
+            PitExploreViewRankPopup ranks = null;
+            Assert.True(game.RunUntil(() => (ranks = Object.FindObjectOfType<PitExploreViewRankPopup>()) != null, 100));
+            Assert.Equal(new[] { "King204301", "Player10001" }, ranks.GetComponentsInChildren<UILabel>().Where(l => l.name == "_labelRankName").Select(l => l.text));
+            Assert.True(game.Click(EngineLoop.PathOf(ranks.gameObject) + "/OnCloseBtnPressed"));
+            Assert.True(game.Click(details + "/OnViewRewardsBtnPressed"));
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<PitAllRewardPopup>().gameObject) + "/OnButtonCloseClicked"));
         }
         finally
         {
@@ -346,6 +370,13 @@ public class WarTests
             // Held by the king, under a day's protection.
             Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
             Assert.Matches("^(24:00|23:5[0-9]):", state.remainTime.text);
+            // Its tabs: the records, then the past kings.
+            string popup = EngineLoop.PathOf(state.gameObject);
+            Assert.NotNull(game.RunUntilReceived("wonder:loadWonderLog", () => Assert.True(game.Click(popup + "/bar/buttons2"))));
+            Assert.True(game.RunUntil(() => state.recoders.GetComponentsInChildren<WonderRecordItem>().Length == 1, 100));
+            Assert.NotNull(game.RunUntilReceived("wonder:loadKingHistory", () => Assert.True(game.Click(popup + "/bar/buttons4"))));
+            Assert.True(game.RunUntil(() => state.hallOfFame.GetComponentsInChildren<WonderKingItem>().Any(k => k.userName.text == "King104301"), 100));
+            Assert.False(state.recoders.gameObject.activeInHierarchy);
             Assert.True(game.Click("/UIManager/ui2DCamera/KingdomStatePopup(Clone)/OnCloseHandler"));
             Assert.True(game.RunUntil(() => state == null || !state.gameObject.activeInHierarchy, 10));
         }
@@ -503,6 +534,34 @@ public class WarTests
             Assert.Equal(24501, (int)sent["package_id"]);
             Assert.Equal(103001, (long)sent["target_uid"]);
             Assert.True(game.RunUntil(() => gift.GetComponentsInChildren<UILabel>().Any(l => l.text.EndsWith("1/3")), 100));
+            // The gifts' log: the one sent before.
+            Assert.NotNull(game.RunUntilReceived("wonder:loadKingGiftLog", () => Assert.True(game.Click("/UIManager/ui2DCamera/WonderGiftDlg(Clone)/OnButtonGiftLogClicked"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<WonderGiftHistoryItem>() != null, 100));
+            Assert.True(game.Click("/UIManager/ui2DCamera/WonderGiftHistoryPopup(Clone)/OnButtonCloseClicked"));
+            game.CloseAll();
+
+            // An allotment to him from the treasury: the typed wood leaves room for one food of the day's ten.
+            TapTileOnTheMap(104, 104);
+            Assert.NotNull(game.RunUntilReceived("king:getUserTreasuryResourceAssignInfo", () => Assert.True(ClickMapCircle("icon_allot_res"))));
+            string allot = "/UIManager/ui2DCamera/KingAllotResDlg(Clone)";
+            Assert.True(game.RunUntil(() => game.Find(allot + "/m_myFoodCount_store").GetComponent<UILabel>().text == "200K", 100));
+            Assert.True(WarSocialParts.Type(game.Find(allot + "/m_foodCount"), "6"));
+            Assert.True(WarSocialParts.Type(game.Find(allot + "/m_woodCount"), "9"));
+            Assert.Equal("1", game.Find(allot + "/m_foodCount").GetComponent<UIInput>().value);
+            Assert.Equal("10/10", game.Find(allot + "/limit").GetComponent<UILabel>().text);
+            var allotted = game.RunUntilReceived("king:assignTreasuryResource", () => Assert.True(game.Click(allot + "/button")));
+            Assert.Equal(103001, (long)allotted["target_uid"]);
+            Assert.Equal(9, (long)allotted["resource"]["wood"]);
+            Assert.True(game.RunUntil(() => game.Find(allot) == null, 100));
+
+            // His hall: the gold skill used, the kingdom's coin spent and the skill on its cooldown.
+            Assert.NotNull(game.RunUntilReceived("king:loadHallOfKingData", () => Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"HallOfKing/HallOfKingDlg\"}", System.IO.TextWriter.Null))));
+            game.RunFrames(2);
+            Assert.True(game.Click("/UIManager/ui2DCamera/HallOfKingDlg(Clone)/_table/_kingSkillItemTemplate(Clone)"));
+            game.RunFrames(1);
+            Assert.NotNull(game.RunUntilReceived("king:castKingSkill", () => Assert.True(game.Click("/UIManager/ui2DCamera/KingSkillInfoPopup(Clone)/_rootForNormalMode/_buttonUse"))));
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/HallOfKingDlg(Clone)/_labelKingdomSilver").GetComponent<UILabel>().text.EndsWith("4500"), 100));
+            Assert.Equal(1, DB.DBManager.inst.DB_HallOfKing.Get(1).GetSkillUsedTimes(104801));
         }
         finally
         {
