@@ -850,6 +850,12 @@ public class AllianceTests
             // The temple's spell button opens its skills.
             ViewTile(103, 97, "icon_spell");
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceTempleSkillDlg"));
+            // Its donation goes to the temple's research at level 0 (AllianceTech:donate): 100 of its 1,000.
+            Assert.True(game.Click(Ui + "AllianceTempleSkillDlg(Clone)/m_buttonDonate"));
+            var gift = game.RunUntilReceived("AllianceTech:donate", () => Assert.True(game.Click(Ui + "AllianceTechDonatePopUp(Clone)/donateItems0/donate")));
+            Assert.Equal(105930, (int)gift["research_id"]);
+            Assert.True(game.Click(Ui + "AllianceTechDonatePopUp(Clone)/closeBtn"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceTempleSkillDlg(Clone)/m_labelExp").GetComponent<UILabel>().text.StartsWith("100/1000"), 30));
 
             // The alliance's buildings, on their storehouse and hospital tab, list the storehouse placed: its
             // coordinates take the map to it.
