@@ -685,6 +685,12 @@ public class AllianceTests
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/warRally"));
             // It opens on the wars' tab, whose log button is the war log's.
             Assert.True(game.RunUntil(() => game.Find(war + "/BT_WarLog") != null && game.Find(war + "/BT_MagicLog") == null, 60));
+            // The war log (Alliance:loadWarLog, none), its update asks again, its close closes it.
+            const string log = Ui + "AllianceWarLogPop(Clone)";
+            Assert.NotNull(game.RunUntilReceived("Alliance:loadWarLog", () => Assert.True(game.Click(war + "/BT_WarLog"))));
+            Assert.NotNull(game.RunUntilReceived("Alliance:loadWarLog", () => Assert.True(game.Click(log + "/OnUpdateLog"))));
+            Assert.True(game.Click(log + "/BT_Close"));
+            Assert.True(game.RunUntil(() => game.Find(log) == null, 10));
             // The magic tab asks for the alliance's magic and shows its log button (none cast: its empty list).
             Assert.NotNull(game.RunUntilReceived("AllianceTemple:loadMagic", () => Assert.True(game.Click(war + "/OnSkillEventSelect"))));
             Assert.NotNull(game.Find(war + "/NoSkillContainer"));

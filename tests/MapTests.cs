@@ -354,6 +354,22 @@ public class MapTests
             Assert.True(game.Click(U + "PopupHallOfWarDlg(Clone)/BT_back"));
             game.RunFrames(2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<PopupHallOfWarDlg>());
+
+            // On the map, the rally's timer's view opens its own detail (Alliance:loadWarDetail, its limit): the troops
+            // against the limit, the member's row; a tap on that row unfolds his troops, on the locked slot tells why.
+            EnterKingdom();
+            Sent("Alliance:loadWarDetail", () => Assert.True(game.Click("/UIManager/timerHUD/m_Table/m_ItemPrefab(Clone)/m_View")));
+            const string Detail = U + "AllianceRallyDetialDlg(Clone)/";
+            Assert.True(game.RunUntil(() => game.Find(Detail + "info/troopsCount")?.GetComponent<UILabel>().text == "170/1,000", 30));
+            Assert.Equal("Player10001", game.Find(Detail + "container/tabel/itemPrefab/joinItem/playerName").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Detail + "container/tabel/itemPrefab"));
+            Assert.Equal("100", game.Find(Detail + "container/tabel/itemPrefab/joinItem/OpenContent/marchInfo/skillGroup/table/iconPrefab(Clone)/labels1").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Detail + "container/tabel/itemPrefab[1]"));
+            Assert.True(UI.UIManager.inst.toast.gameObject.activeInHierarchy);
+            // Its disband, confirmed: Rally:cancelRally, the rally gone and the detail closed.
+            Assert.True(game.Click(Detail + "info/disband"));
+            Sent("Rally:cancelRally", "DoubleButtonPopup(Clone)/BTN_rightButton");
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Rally.Get(103120) == null && game.Find(Detail.TrimEnd('/')) == null, 60));
         }
         finally
         {

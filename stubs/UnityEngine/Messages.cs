@@ -194,15 +194,17 @@ namespace UnityEngine
             Call(target, m, null);
         }
 
-        /// <summary>StartCoroutine(string): calls the method for the IEnumerator it returns.</summary>
+        /// <summary>StartCoroutine(string): calls the method for the IEnumerator it returns (one returning none is just called).</summary>
         internal static IEnumerator CallForEnumerator(MonoBehaviour target, string name, object value)
         {
             MethodInfo m = Pick(target.GetType(), name, value, value != null);
-            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) return null;
+            if (m == null) return null;
             ParameterInfo[] ps = m.GetParameters();
             object[] args = ps.Length == 0 ? null : new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
             try
             {
+                // A method that yields nothing is called once, as Unity does, and its coroutine ends at once.
+                if (!typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) { m.Invoke(target, args); return new object[0].GetEnumerator(); }
                 return (IEnumerator)m.Invoke(target, args);
             }
             catch (TargetInvocationException e)
