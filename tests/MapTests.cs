@@ -363,7 +363,8 @@ public class MapTests
             Assert.True(game.RunUntil(() => game.Find(Detail + "info/troopsCount")?.GetComponent<UILabel>().text == "170/1,000", 30));
             Assert.Equal("Player10001", game.Find(Detail + "container/tabel/itemPrefab/joinItem/playerName").GetComponent<UILabel>().text);
             Assert.True(game.Click(Detail + "container/tabel/itemPrefab"));
-            Assert.Equal("100", game.Find(Detail + "container/tabel/itemPrefab/joinItem/OpenContent/marchInfo/skillGroup/table/iconPrefab(Clone)/labels1").GetComponent<UILabel>().text);
+            var troops = game.Find(Detail + "container/tabel/itemPrefab/joinItem/OpenContent/marchInfo/skillGroup/table").GetComponentsInChildren<UILabel>().Where(l => l.name == "labels1");
+            Assert.Equal(new[] { "100", "20", "50" }, troops.Select(l => l.text).OrderBy(t => t));
             Assert.True(game.Click(Detail + "container/tabel/itemPrefab[1]"));
             Assert.True(UI.UIManager.inst.toast.gameObject.activeInHierarchy);
             // Its disband, confirmed: Rally:cancelRally, the rally gone and the detail closed.
