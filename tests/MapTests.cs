@@ -619,7 +619,8 @@ public class MapTests
             game.RunFrames(2);
             var report = UnityEngine.Object.FindObjectOfType<ScoutReportPopup>();
             Assert.True(report.gameObject.activeInHierarchy);
-            var lord = report.GetComponentInChildren<DefaultPlayerComponent>();
+            // The lord shows once: his row, made from its template, which stays hidden.
+            var lord = Assert.Single(report.GetComponentsInChildren<DefaultPlayerComponent>());
             Assert.EndsWith("900", lord.cityDefence);
             // Its star makes it a favourite (Mail:tagFavorite): the lit star shows and the delete hides; the lit star undoes it.
             const string Report = U + "ScoutReportPopup(Clone)/";
@@ -677,6 +678,8 @@ public class MapTests
             Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
             Assert.NotNull(game.Find(Report + "disastrous"));
             Assert.Null(game.Find(Report + "infogroup"));
+            // Nor do the boosts' rows show, their templates left empty by a disastrous report.
+            Assert.Empty(UnityEngine.Object.FindObjectOfType<WarReportPopup>().GetComponentsInChildren<BoostInfo>());
             // Its troops' detail opens over it, and goes back by its button.
             Assert.True(game.Click(Report + "btnGroup/troopDetailBtn"));
             game.RunFrames(2);
