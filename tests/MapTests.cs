@@ -691,6 +691,12 @@ public class MapTests
             Chat.ChatChannel channel = GameEngine.Instance.ChatManager.allianceChannel;
             Assert.True(game.Click(Report + "shareIcon"));
             Assert.True(game.RunUntil(() => channel.messages.Any(m => m.traceData.type == ChatTraceData.TraceType.WarReport_Attack), 60));
+            // The alliance's chat shows it once, its history (which holds it too) loaded as the tab opens.
+            game.CloseAll();
+            Assert.True(game.Click(U + "PublicHUD(Clone)/chatMiniDlg/bg"));
+            Assert.True(game.Click(U + "ChatDlg(Clone)/tabs/alliance"));
+            game.RunFrames(10);
+            Assert.Single(channel.messages, m => m.traceData.type == ChatTraceData.TraceType.WarReport_Attack);
         }
         finally
         {

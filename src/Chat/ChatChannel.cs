@@ -112,7 +112,8 @@ namespace Chat
                     continue;
                 ChatMessage message = new ChatMessage();
                 message.Decode(content.Body);
-                if (!ChatUtils.CheckMessageShouldHide(message))
+                // A line sent or pushed here before the history came is in the history too.
+                if (!ChatUtils.CheckMessageShouldHide(message) && !messages.Exists(m => m.senderUid == message.senderUid && m.sendTime == message.sendTime && m.chatText == message.chatText))
                     history.Add(message);
             }
             messages.InsertRange(0, history);
