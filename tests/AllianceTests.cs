@@ -814,6 +814,13 @@ public class AllianceTests
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
+            // Its heal: no heal runs, so the running heal's part (its progress, time left and cost) stays hidden.
+            ViewTile(97, 97, "icon_alliance_heal");
+            string heal = game.Screen(Ui + "AllianceHospitalHealDlg(Clone)");
+            Assert.Contains("OnQuickSelectClicked", heal);
+            Assert.DoesNotContain("m_healingSlider", heal);
+            Assert.DoesNotContain("m_leftHealingTimeLabel", heal);
+            Assert.DoesNotContain("m_instantFinishHealingCost", heal);
             ViewTile(101, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingGatherDetailDlg"));
 
