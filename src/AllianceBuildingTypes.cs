@@ -2,8 +2,8 @@ namespace MapHUDAlliance
 {
     /// <summary>
     /// The alliance buildings by the type of their config row (AllianceBuildingStaticInfo.type):
-    /// fortress (City) and turret (Flag), warehouse, the four resource buildings, temple,
-    /// hospital and the boss portal.
+    /// fortress (City) and turret (Flag), warehouse, the four resource buildings, the boss portal,
+    /// hospital and temple (the dragon altar), as AllianceBuildingItem numbers them.
     /// </summary>
     public enum SubType
     {
@@ -14,9 +14,9 @@ namespace MapHUDAlliance
         AllianceLumberyard = 4,
         AllianceMiner = 5,
         AllianceWorker = 6,
-        AllianceTemple = 7,
+        AllianceBoss = 7,
         AllianceHospital = 8,
-        AllianceBoss = 9,
+        AllianceTemple = 9,
     }
 
     /// <summary>

@@ -878,6 +878,12 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceDlg(Clone)/mOverviewRoot/city") != null, 60));
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/city"));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceBuildingItem>() != null, 60));
+            // The portal and altar tab lists the portal placed, at its coordinates.
+            Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons6"));
+            var portal = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Portal");
+            Assert.True(portal.coordinatesLabel.gameObject.activeInHierarchy);
+            Assert.Equal("X:120 Y:130", portal.coordinatesLabel.text);
+            Assert.False(portal.button.gameObject.activeInHierarchy);
             Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons4"));
             var store = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Storehouse");
             Assert.True(game.Click(EngineLoop.PathOf(store.coordinatesLabel.gameObject)));
