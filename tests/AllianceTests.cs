@@ -814,6 +814,13 @@ public class AllianceTests
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
+            // Its heal: no heal runs, so the running heal's part (its progress, time left and cost) stays hidden.
+            ViewTile(97, 97, "icon_alliance_heal");
+            string heal = game.Screen(Ui + "AllianceHospitalHealDlg(Clone)");
+            Assert.Contains("OnQuickSelectClicked", heal);
+            Assert.DoesNotContain("m_healingSlider", heal);
+            Assert.DoesNotContain("m_leftHealingTimeLabel", heal);
+            Assert.DoesNotContain("m_instantFinishHealingCost", heal);
             ViewTile(101, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingGatherDetailDlg"));
 
@@ -871,6 +878,12 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceDlg(Clone)/mOverviewRoot/city") != null, 60));
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/city"));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceBuildingItem>() != null, 60));
+            // The portal and altar tab lists the portal placed, at its coordinates.
+            Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons6"));
+            var portal = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Portal");
+            Assert.True(portal.coordinatesLabel.gameObject.activeInHierarchy);
+            Assert.Equal("X:120 Y:130", portal.coordinatesLabel.text);
+            Assert.False(portal.button.gameObject.activeInHierarchy);
             Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons4"));
             var store = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Storehouse");
             Assert.True(game.Click(EngineLoop.PathOf(store.coordinatesLabel.gameObject)));
