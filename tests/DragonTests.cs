@@ -58,6 +58,16 @@ public class DragonTests
             // The skills: the dark panel holds the two dark groups; the assign button opens the skill bars.
             var skills = game.Link<DragonSkillDlg>("Dragon/DragonSkillDlg");
             Assert.Equal(2, skills.container[1].table.GetComponentsInChildren<DragonSkillItem>().Length);
+            // The light group's first level wants a light point the dragon lacks: its get-more buys and uses the light item.
+            game.Tap(skills.container[0].table.GetComponentInChildren<DragonSkillItem>().gameObject);
+            DragonSkillRequire light = Open<DragonSkillUpgradePopup>().items[4];
+            Assert.Equal("[FF0000FF]0[-]/1", light.contentLabel.text);
+            game.Tap(light.getMoreButton.gameObject);
+            var bought = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => game.Tap(Open<ItemUseOrBuyPopup>().buyAndUseBt.gameObject));
+            Assert.Equal("106554", bought["goods_id"].ToString());
+            Assert.True(game.RunUntil(() => light.contentLabel.text == "100/1", 60));
+            Assert.False(light.getMoreButton.gameObject.activeSelf);
+            game.Tap(Open<DragonSkillUpgradePopup>().transform.Find("OnCloseButtonClick").gameObject);
             game.Tap(skills.assignButton.gameObject);
             var config = Open<DragonSkillConfigDialog>();
             game.RunFrames(1);

@@ -540,6 +540,12 @@ public class EventTests
             TimeLimitAllRewardPopup rewards = Object.FindObjectOfType<TimeLimitAllRewardPopup>();
             Assert.Equal(new[] { "Rank 1", "1,000 Ore X5" }, rewards.GetComponentsInChildren<Icon>().Select(i => string.Join(" ", i.labels.Select(l => l.text))).ToArray());
             Assert.True(game.Click(EngineLoop.PathOf(rewards.transform.Find("OnCloseBtnClick").gameObject)));
+            // Its how-to: a row for each of its two stages.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/OnViewHowToGetPoints"));
+            game.RunFrames(2);
+            var howTo = Object.FindObjectOfType<AllianceActivityRequirementPopup>();
+            Assert.Equal(2, howTo.grid.GetComponentsInChildren<AllianceRequirementItem>().Length);
+            Assert.True(game.Click(EngineLoop.PathOf(howTo.gameObject) + "/OnCloaseHandler"));
         }
         finally
         {
