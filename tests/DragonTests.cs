@@ -32,6 +32,12 @@ public class DragonTests
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
+    /// <summary>The row of the armoury's scrolls tab that makes that piece of the knight's.</summary>
+    static GameObject KnightsScroll(EquipmentTreasuryDlg treasury, int equipment)
+    {
+        return treasury.scrollContent.content.grid.GetComponentsInChildren<EquipmentScrollComponent>().Single(r => r.scrollInfo.equipmenID == equipment).gameObject;
+    }
+
     [Fact]
     public void TheLairShowsTheDragonsPropertiesAndSkillsAndASkillIsSetOnTheAttackBar()
     {
@@ -151,8 +157,9 @@ public class DragonTests
             Assert.Equal("2", profile.dragonKnightLevel.text);
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
-            // The view of his equipment's effect (he wears none) opens and closes.
+            // The view of his equipment's effect: the one benefit of the armour he wears.
             game.Tap(profile.transform.Find("OnButtonViewEquipmentEffectClicked").gameObject);
+            Assert.Single(Open<EquipmentEffectPopup>().GetComponentsInChildren<EquipmentEffectDetailItem>());
             game.Tap(Open<EquipmentEffectPopup>().transform.Find("closeBtn").gameObject);
             Assert.Null(Open<EquipmentEffectPopup>());
             game.Tap(profile.skillBtnLabel.transform.parent.gameObject);
@@ -166,12 +173,34 @@ public class DragonTests
             Assert.Single(stages[1].grid.GetComponentsInChildren<DragonKnightSkillItemRenderer>());
             game.CloseAll();
 
-            // The armory: the knight's armour slot, and on to the knight's forge.
+            // The armory: the knight's two armour pieces, the worn one first. The other's replace puts it on, its
+            // take-off leaves the slot empty, its equip puts it on again.
             Assert.True(TapCircle("dragon_knight", "icon_armory"));
-            Assert.NotNull(Open<PlayerEquipmentDialog>());
-            // It shows without an error (the restart box an exception opens).
-            Assert.Null(game.Find("/UIManager/ui2DOverlayCamera/NetErrorBlocker(Clone)"));
-            game.Tap(Open<PlayerEquipmentDialog>().transform.Find("m_GotoForgeButton").gameObject);
+            string armory = EngineLoop.PathOf(Open<PlayerEquipmentDialog>().gameObject);
+            Assert.True(game.Click(armory + "/m_ItemGrid/m_ItemRenderer(Clone)[1]"));
+            var replace = game.RunUntilReceived("dragonKnight:replaceEquipment", () => Assert.True(game.Click(armory + "/m_RightNormal/m_ReplaceButton")));
+            Assert.Equal("2001 2002", replace["old_item_id"] + " " + replace["new_item_id"]);
+            Assert.True(game.RunUntil(() => game.Find(armory + "/m_RightNormal/m_UnequipButton") != null, 60));
+            Assert.NotNull(game.RunUntilReceived("dragonKnight:unequip", () => Assert.True(game.Click(armory + "/m_RightNormal/m_UnequipButton"))));
+            Assert.True(game.RunUntil(() => game.Find(armory + "/m_RightNormal/m_EquipButton") != null, 60));
+            Assert.NotNull(game.RunUntilReceived("dragonKnight:equip", () => Assert.True(game.Click(armory + "/m_RightNormal/m_EquipButton"))));
+            Assert.True(game.RunUntil(() => PlayerData.inst.dragonKnightData.equipments.GetSlotEquipID(1) == 2002, 60));
+            // On to his armoury's scrolls: the armour's scroll leads to the enhance of the armour held, to its last level.
+            game.Tap(Open<PlayerEquipmentDialog>().transform.Find("m_GotoArmoryButton").gameObject);
+            var treasury = Open<EquipmentTreasuryDlg>();
+            game.Tap(treasury.tabBar.bar.buttons[2]);
+            game.Tap(KnightsScroll(treasury, 106701));
+            Assert.True(game.Click(EngineLoop.PathOf(treasury.scrollContent.gameObject) + "/content/info/normal/OnGogoForgeClick"));
+            var enhance = Open<EquipmentEnhanceDlg>();
+            Assert.NotNull(game.RunUntilReceived("dragonKnight:enhanceEquip", () => game.Tap(enhance.enhanceBtn.gameObject)));
+            Assert.True(game.RunUntil(() => enhance.maxLevelRoot.activeSelf, 60));
+            game.CloseAll();
+            // The helmet's scroll, whose piece he lacks, leads to his forge.
+            Assert.True(TapCircle("dragon_knight", "icon_forge"));
+            treasury = Open<EquipmentTreasuryDlg>();
+            game.Tap(treasury.tabBar.bar.buttons[2]);
+            game.Tap(KnightsScroll(treasury, 106702));
+            Assert.True(game.Click(EngineLoop.PathOf(treasury.scrollContent.gameObject) + "/content/info/normal/OnGogoForgeClick"));
             Assert.NotNull(Open<EquipmentForgeDlg>());
             game.CloseAll();
 
@@ -321,7 +350,13 @@ public class DragonTests
             Assert.True(game.RunUntil(() => game.Find(room + "/_ButtonForward") != null, 120));
             Assert.Equal(2, (int)game.Received("DragonKnight:toDungeonNextLevel").Last()["level"]);
 
-            // The settings' way out sends the rooms searched there and goes back to the city.
+            // The settings' skill setting lists the knight's active skill; the settings' way out sends the rooms
+            // searched there and goes back to the city.
+            Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
+            game.Tap(Open<DragonKnightDungeonSettingPopup>().m_SkillButton.gameObject);
+            var skills = Open<DragonKnightSkillSettingPopup>();
+            Assert.Equal(106614, Assert.Single(skills.grid.GetComponentsInChildren<DragonKnightSkillSettingItemRenderer>()).TalentInfo.internalId);
+            game.Tap(skills.transform.Find("OnCloseBtnPressed").gameObject);
             Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
             var setting = Open<DragonKnightDungeonSettingPopup>();
             go = game.RunUntilReceived("DragonKnight:dungeonGo", () => game.Click(EngineLoop.PathOf(setting.transform.Find("OnStepOutBtnPressed").gameObject)));
