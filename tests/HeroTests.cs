@@ -52,6 +52,13 @@ public class HeroTests
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
+            // Its skill: the icon shows the skill's text; the upgrade (100 silver) takes it to its second, last level.
+            LegendSkillItem skill = detail.skills[0];
+            game.Tap(skill.skillIcon.gameObject);
+            Tap(Open<CommonDetailDlg>(), "OnCloseHandler");
+            var upgrade = game.RunUntilReceived("Legend:upgradeSkill", () => game.Tap(skill.upgradeButton.gameObject));
+            Assert.Equal("106302", upgrade["skill_id"].ToString());
+            Assert.True(game.RunUntil(() => !skill.upgradeContent.activeSelf, 60));
             Tap(detail, "BT_Back");
 
             // The summons: the two legends not recruited, for 1,000 and 50,000 silver; the first is summoned.
@@ -114,6 +121,9 @@ public class HeroTests
             Tap(list, "GetMoreHeroes");
             game.Tap(Card(Open<LegendRecruitment>(), 106002).infoBtn);
             Assert.Equal("1000", Open<LegendRecruitDlg>().costSliver.text);
+            // Its skill, in its skills' tab: the icon shows the skill's text.
+            game.Tap(Assert.Single(Open<LegendRecruitDlg>().skillList.GetComponentsInChildren<LegendSkillNormalItem>()).skillIcon.gameObject);
+            Tap(Open<CommonDetailDlg>(), "OnCloseHandler");
             var recruit = game.RunUntilReceived("Legend:recruit", () => Tap(Open<LegendRecruitDlg>(), "recruitButton"));
             Assert.Equal("106002", recruit["legend_config_id"].ToString());
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) != null && Open<LegendRecruitDlg>() == null, 60));
