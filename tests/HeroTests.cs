@@ -218,18 +218,21 @@ public class HeroTests
             Assert.Contains(Open<HeroInventoryInfoPopup>().GetComponentsInChildren<HeroBookBenefitItem>(), b => b.name.EndsWith("(Clone)"));
             // Level 5 of its quality's 50: none of the 600 xp to level 6 yet.
             Assert.Equal("0/600", Label(Open<HeroInventoryInfoPopup>(), "_levelProgressText"));
-            // Its level-up offers the experience items held: none, so its hint shows and its use is off.
+            // Its level-up offers the experience item held: one picked (its +) and used gives the card 100 xp.
             var info = Open<HeroInventoryInfoPopup>();
             Tap(info, "_levelUpButton");
             var levelUp = Open<HeroCardLevelUpPopup>();
-            Assert.True(levelUp.transform.Find("_NoItemsHintGo").gameObject.activeSelf);
-            Assert.False(levelUp.transform.Find("_ConfirmButton").GetComponent<UIButton>().isEnabled);
+            Assert.False(levelUp.transform.Find("_NoItemsHintGo").gameObject.activeSelf);
+            Tap(levelUp, "_Grid/_Template(Clone)/_ProcessBar/addButton");
+            var used = game.RunUntilReceived("Item:useMultiConsumableItem", () => Tap(levelUp, "_ConfirmButton"));
+            Assert.Equal("{\"106156\":1}", used["items"].ToJsonString());
+            Assert.True(game.RunUntil(() => Label(info, "_levelProgressText") == "100/600", 60));
             Tap(levelUp, "OnCloseClicked");
-            // Its star upgrade: none of the second star's 20 fragments held, so a notice says so and nothing is asked.
-            Assert.Equal("0/20", Label(info, "_heroStarProgressText"));
-            Tap(info, "_heroStarUpgradeButton");
-            Assert.NotNull(Open<CommonConfirmPopup>());
-            Assert.Empty(game.Received("Legend:upgradeStar"));
+            // Its star upgrade: the second star's 20 fragments held, it is asked for and the card takes its second star.
+            Assert.Equal("20/20", Label(info, "_heroStarProgressText"));
+            var star = game.RunUntilReceived("Legend:upgradeStar", () => Tap(info, "_heroStarUpgradeButton"));
+            Assert.Equal("106101", star["legend_id"].ToString());
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).Star == 2, 60));
             game.CloseAll();
 
             // The council's first post (what its title's tap opens): of the two cards, the one of that post (parliament.json) is offered, appointed, then dismissed.
