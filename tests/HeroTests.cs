@@ -364,9 +364,15 @@ public class HeroTests
             Tap(dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0], "_challenge");
             Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelDialog>() != null, 600));
             var level = Open<MerlinTrialsLevelDialog>();
-            // The level's two cities of merlin_trials_main: the first beaten today, the second open to attack.
+            // Its second level, three battles done today: its two cities of merlin_trials_main, the first beaten, the second
+            // open to attack. Its left arrow leads to the first level, both beaten; the right arrow back.
             MerlinTrialCityItem[] cities = level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>();
-            Assert.Equal(new[] { 91401, 91402 }, cities.Select(c => c.BattleId));
+            Assert.Equal(new[] { 91415, 91416 }, cities.Select(c => c.BattleId));
+            game.Tap(level._leftArrow.gameObject);
+            Assert.True(game.RunUntil(() => level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().All(c => c.BattleId < 91403 && c._monsterKilled.activeSelf), 300));
+            game.Tap(level._rightArrow.gameObject);
+            Assert.True(game.RunUntil(() => level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Any(c => c.BattleId == 91416), 300));
+            cities = level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>();
             Assert.True(cities[0]._monsterKilled.activeSelf);
             Assert.False(cities[1]._lockGo.activeSelf || cities[1]._monsterKilled.activeSelf);
 
@@ -388,9 +394,9 @@ public class HeroTests
             // Merlin:getCapacity: the trial's three troops of 1,000.
             Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
             var sent = game.RunUntilReceived("Merlin:combat", () => Tap(march, "OnMarchClick"));
-            Assert.Equal("91402", sent["battleId"].ToString());
-            // Won: the day's second battle is done; the attack show plays over the level, then leaves it.
-            Assert.True(game.RunUntil(() => MerlinTrialsHelper.inst.GetCompleteNumbers(0) == 2, 60));
+            Assert.Equal("91416", sent["battleId"].ToString());
+            // Won: the day's fourth battle is done; the attack show plays over the level, then leaves it.
+            Assert.True(game.RunUntil(() => MerlinTrialsHelper.inst.GetCompleteNumbers(0) == 4, 60));
             Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() != null, 60));
             Assert.True(game.RunUntil(() => Open<AnniversaryAttackShowPopup>() == null, 1200));
             Assert.True(level.gameObject.activeInHierarchy);
@@ -398,9 +404,18 @@ public class HeroTests
             var report = Open<MerlinTrialsWarReportPopup>();
             Assert.NotNull(report.transform.Find("_textureBattleResult/fx_AnniversaryKingWarPopup_win(Clone)"));
             Tap(report, "OnCloseClicked");
-            Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91402)._monsterKilled.activeSelf);
+            Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91416)._monsterKilled.activeSelf);
             Tap(Open<MerlinTrialsLevelCompletePopup>(), "OnConfirmClick");
             Assert.True(game.RunUntil(() => Open<MerlinTrialsLevelCompletePopup>() == null, 60));
+            // Its mystery shop (open an hour) lists its pack at its package's price; its buy goes to the store, which
+            // answers unpaid: the blocker lifts at once.
+            Tap(level, "_mysteryRoot/OnMysteryRewardClick");
+            var shop = Open<MerlinMysteryStorePopup>();
+            MerlinMysterySlot pack = Assert.Single(shop.GetComponentsInChildren<MerlinMysterySlot>());
+            Assert.Equal("$1.99", Label(pack, "_labelItemPrice"));
+            Tap(pack, "OnBuyPressed");
+            Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
+            Tap(shop, "OnClosePressed");
             // The level's back leads, behind the clouds, to the trials again.
             Tap(level, "BT_Back");
             Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MelinTrialLevelDlg(Clone)") == null && game.Find("/UIManager/ui2DCamera/MerlinTrialsDialog(Clone)") != null, 600));
@@ -417,12 +432,12 @@ public class HeroTests
         try
         {
             var dlg = game.Link<MerlinTrialsDialog>("MerlinTrials/MerlinTrialsDialog");
-            // Merlin:getStatus: day 0 is on, one battle of it done and its daily chest waiting.
+            // Merlin:getStatus: day 0 is on, three battles of it done and its daily chest waiting.
             Assert.True(game.RunUntil(() => dlg._grid.GetComponentsInChildren<MerlinTrialElement>().Length == MerlinTrialsHelper.MAX_DAY, 60));
             MerlinTrialElement today = dlg._grid.GetComponentsInChildren<MerlinTrialElement>()[0];
             Assert.True(today._dailyChest.activeSelf);
             Assert.False(today._maskGO.activeSelf);
-            Assert.Equal(1, MerlinTrialsHelper.inst.GetCompleteNumbers(0));
+            Assert.Equal(3, MerlinTrialsHelper.inst.GetCompleteNumbers(0));
             Assert.Equal("500", dlg._merlinCoinValue.text);
 
             // The total ranking: 12 players, ten a page, and the player's own rank.
