@@ -408,6 +408,7 @@ public class ClientMailStorage : IMailStorage
 		case MailType.MAIL_TYPE_PVP_SCOUT_REPORT:
 		case MailType.MAIL_TYPE_PVE_BATTLE_REPORT:
         case MailType.MAIL_TYPE_ANNI_BATTLE_REPORT:
+		case MailType.MAIL_TYPE_ALLIANCE_TRADE_ARRIVED:
 		{
 			mail = new WarMessage();
 		}

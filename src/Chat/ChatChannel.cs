@@ -83,11 +83,12 @@ namespace Chat
         }
 
         /// <summary>
-        /// Asks once for the channel's latest lines; they go before the lines already here.
+        /// Asks once for the channel's latest lines; they go before the lines already here. Not
+        /// before the push connection holds: the request would be dropped unanswered.
         /// </summary>
         public void LoadGroupMessage()
         {
-            if (_historyRequested || channelId == 0)
+            if (_historyRequested || channelId == 0 || !PushManager.inst.IsConnected)
                 return;
             _historyRequested = true;
             if (isPrivate)

@@ -42,6 +42,7 @@ namespace Chat
         {
             Machine = new NLPMachine();
             PushManager.inst.onChatMessage += OnPushMessage;
+            PushManager.inst.ConnectCallback += OnConnected;
             GameEngine.Instance.OnGameModeStarted += OnGameModeStarted;
             DBManager.inst.DB_room.onDataChanged += OnRoomChanged;
             DBManager.inst.DB_room.onMemberChanged += OnRoomMemberChanged;
@@ -140,6 +141,7 @@ namespace Chat
         public void Dispose()
         {
             PushManager.inst.onChatMessage -= OnPushMessage;
+            PushManager.inst.ConnectCallback -= OnConnected;
             if (GameEngine.Instance != null)
                 GameEngine.Instance.OnGameModeStarted -= OnGameModeStarted;
             if (DBManager.inst != null)
@@ -160,6 +162,20 @@ namespace Chat
         {
             if (!_connectAsked)
                 ReConnect();
+        }
+
+        /// <summary>
+        /// Once connected, the realm's and the alliance's lines said before come in (the mini chat
+        /// shows them).
+        /// </summary>
+        private void OnConnected(bool connected)
+        {
+            if (!connected)
+                return;
+            if (kingdomChannel != null)
+                kingdomChannel.LoadGroupMessage();
+            if (allianceChannel != null)
+                allianceChannel.LoadGroupMessage();
         }
 
         /// <summary>

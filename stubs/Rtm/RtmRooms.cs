@@ -3,9 +3,12 @@
 // users are signed in, delivers a message sent to a room to every other signed-in client (the
 // room's listeners; rooms are joined by the game server, not by the client) and a message sent to
 // a user to that user's clients, and answers history queries. What a user missed while signed
-// out is kept as unread.
+// out is kept as unread. It starts with the history it kept before the game (history.json, built in:
+// lines other players said in the realm's and an alliance's rooms).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json.Linq;
 using Rtm.Connection;
 using Thrift.Collections;
 
@@ -22,6 +25,25 @@ namespace Rtm.Rpc
         static readonly List<RtmGateClient> signedIn = new List<RtmGateClient>();
         static readonly Dictionary<long, HashSet<long>> unreadFrom = new Dictionary<long, HashSet<long>>();
         static long lastMid;
+
+        static RtmRooms()
+        {
+            using (Stream file = typeof(RtmRooms).Assembly.GetManifestResourceStream("Rtm.history.json"))
+            using (StreamReader reader = new StreamReader(file))
+            {
+                foreach (JProperty room in ((JObject)JObject.Parse(reader.ReadToEnd())["rooms"]).Properties())
+                    foreach (JToken line in room.Value)
+                        ListOf(rooms, long.Parse(room.Name)).Add(new MsgContent
+                        {
+                            Mid = ++lastMid,
+                            Msg_type = ToRoom,
+                            From_xid = (long)line["from"],
+                            To_xid = long.Parse(room.Name),
+                            Mtype = (byte)line["mtype"],
+                            Body = line["body"].ToString(Newtonsoft.Json.Formatting.None),
+                        });
+            }
+        }
 
         internal static void SignIn(RtmGateClient client)
         {
