@@ -581,6 +581,31 @@ public class AllianceTests
     }
 
     [Fact]
+    public void ATradeMailOpensItsReportWhosePlaceTakesTheMapToTheSender()
+    {
+        const string report = Ui + "AllianceTradePopup(Clone)";
+        try
+        {
+            // The mail's alliance mails hold a trade's arrival: its row opens the report, the sender and the resources.
+            game.OpenMail();
+            Assert.True(game.Click(Ui + "MailMainDlg(Clone)/Alliance"));
+            var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
+            MailListRender row = null;
+            Assert.True(game.RunUntil(() => (row = main.wc.GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mailTitle.text == "Resources Arrived")) != null, 60));
+            Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
+            Assert.Equal("WolfKing", game.Find(report + "/ai/labels0").GetComponent<UILabel>().text);
+            Assert.Equal(new[] { "+5K", "+3K", "+0", "+0" }, game.Find(report + "/ric/grid").GetComponentsInChildren<Icon>().Select(i => i.labels[1].text));
+            // His place takes the map there.
+            Assert.True(game.Click(report + "/OnLocationCliked"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode, 300));
+        }
+        finally
+        {
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
     public void TheHighLordChangesTheAnnouncementInvitesALordAndMakesASearchedAllianceAnEnemy()
     {
         const string dlg = Ui + "AllianceDiplomacyDlg(Clone)", found = dlg + "/m_SearchPage/m_SearchScrollView/m_SearchTable/m_SearchItemPrefab[1]";

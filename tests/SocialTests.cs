@@ -127,10 +127,126 @@ public class SocialTests
             Assert.NotNull(game.RunUntilReceived("Chat:leaveRoom", () => Assert.True(game.Click("/UIManager/ui2DCamera/MessageBoxWith2Buttons(Clone)/yesButton"))));
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_room.Get(104602) == null, 30));
             OpenChat();
-            // The realm input's emoji button opens the emoji picker.
+            // The player's own room's manager lists its applicant (Bard104701), whose accept makes him a member.
+            Assert.True(game.Click(ChatPath + "/tabs/room"));
+            Assert.True(game.Click(EngineLoop.PathOf(UnityEngine.Object.FindObjectsOfType<ChannelBar>().First(b => b.roomName.text == "Wolves").gameObject)));
+            Assert.True(game.Click(rooms + "/BT_ChannelManager"));
+            Assert.True(game.Click(manage + "/TAG_ManageUnSelected"));
+            const string applications = manage + "/manageList/Table/2_ApplicationContainer";
+            Assert.True(game.Click(applications + "/BaseInfoContainer/Btn_expand"));
+            game.RunFrames(30);
+            var accepted = game.RunUntilReceived("Chat:acceptOrDenyApply", () => Assert.True(game.Click(applications + "/MemberContainer/member100/Btn_Accept")));
+            Assert.Equal(104701, (long)accepted["be_uid"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_room.Get(104601).members[104701].title == DB.ChatRoomMember.Title.member, 30));
+            Assert.True(game.Click("/UIManager/ui2DCamera/ChatRoomControllerPopUp(Clone)/chatRoomController/OnCloseClick"));
+            // The realm input's emoji button opens the emoji picker; an emoji picked goes into the line sent.
             Assert.True(game.Click(ChatPath + "/tabs/kingdom"));
             Assert.True(game.Click(ChatPath + "/inputContainer/normalEmoji"));
             Assert.True(UI.UIManager.inst.IsPopupExist("Emoji/EmojiInputPopup"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/EmojiInputPopup(Clone)/grid/0/grid/3"));
+            Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt"));
+            Assert.Equal("#003", GameEngine.Instance.ChatManager.kingdomChannel.GetLastMessage(0).chatText);
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    /// <summary>A tap on the portrait of a line the player of that name said, which opens his menu.</summary>
+    void OpenSendersMenu(string name)
+    {
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ChatBar>().Any(b => b.nameLabel.text == name), 30));
+        Assert.True(game.Click(EngineLoop.PathOf(UnityEngine.Object.FindObjectsOfType<ChatBar>().First(b => b.nameLabel.text == name).portrait.gameObject)));
+        Assert.True(UI.UIManager.inst.IsPopupExist(ChatMenuPopup.POP_TYPE));
+    }
+
+    const string Menu = "/UIManager/ui2DCamera/ChatMenuPopup(Clone)/buttonContainer/";
+
+    [Fact]
+    public void AnotherPlayersLineOpensHisMenuWhoseProfileMailAndBlockServeHim()
+    {
+        try
+        {
+            // The realm's lines said before the player came (the messaging service's history): Strong104002's
+            // portrait opens his menu; its profile shows him.
+            OpenChat();
+            OpenSendersMenu("Strong104002");
+            Assert.Equal(104002, (long)game.RunUntilReceived("Player:loadUserBasicInfo", () => Assert.True(game.Click(Menu + "profile")))["target_uid"]);
+            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/PlayerProfileDlgDetail(Clone)/nameValue")?.GetComponent<UILabel>().text == "Strong104002", 30));
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlgDetail(Clone)/BT_Back"));
+            // Its mail writes to him.
+            OpenSendersMenu("Strong104002");
+            Assert.True(game.Click(Menu + "sendMail"));
+            Assert.Equal("Strong104002", game.Find("/UIManager/ui2DCamera/MailComposeDlg(Clone)/recipientParent/0/recipient").GetComponent<UILabel>().text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/MailComposeDlg(Clone)/BT_Back"));
+            // Its block blocks him: his menu then offers the unblock, which lifts it.
+            OpenSendersMenu("Strong104002");
+            Assert.Equal("block", (string)game.RunUntilReceived("Player:blockOrUnblockContacts", () => Assert.True(game.Click(Menu + "blockBtn")))["operate"]);
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Contacts.blocking.Contains(104002), 30));
+            OpenSendersMenu("Strong104002");
+            Assert.Null(game.Find(Menu + "blockBtn"));
+            Assert.Equal("unblock", (string)game.RunUntilReceived("Player:blockOrUnblockContacts", () => Assert.True(game.Click(Menu + "unblockBtn")))["operate"]);
+            Assert.True(game.RunUntil(() => !DB.DBManager.inst.DB_Contacts.blocking.Contains(104002), 30));
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void AnotherPlayersMenuReportsHisAvatarAndMutesHimAndAnAdminsReportsTheAdmin()
+    {
+        const string U = "/UIManager/ui2DCamera/";
+        try
+        {
+            // Strong104002 has an avatar of his own: the menu's report, confirmed, reports it.
+            OpenChat();
+            OpenSendersMenu("Strong104002");
+            Assert.True(game.Click(Menu + "buttonReportIcon"));
+            Assert.Equal(104002, (long)game.RunUntilReceived("Player:reportIcon", () => Assert.True(game.Click(U + "MessageBoxWith1Button(Clone)/okayButton")))["report_uid"]);
+            // The player is a chat admin: the menu's mute shows the player's mute, whose unmute lifts it.
+            OpenSendersMenu("Strong104002");
+            Assert.NotNull(game.RunUntilReceived("Player:loadUserBasicInfo", () => Assert.True(game.Click(Menu + "muteBtn"))));
+            Assert.True(game.RunUntil(() => game.Find(U + "ChatMutePopup(Clone)") != null, 30));
+            Assert.Equal("Strong104002", game.Find(U + "ChatMutePopup(Clone)/nameLabel").GetComponent<UILabel>().text);
+            Assert.Equal(104002, (long)game.RunUntilReceived("Player:unmute", () => Assert.True(game.Click(U + "ChatMutePopup(Clone)/OnUnBanBtnClicked")))["target_uid"]);
+            // Swift104003 is an admin: his menu offers his report alone, which sends the typed reason.
+            OpenSendersMenu("Swift104003");
+            Assert.Null(game.Find(Menu + "profile"));
+            Assert.True(game.Click(Menu + "reportAdminBtn"));
+            Assert.True(WarSocialParts.Type(game.Find(U + "ChatReportAdminPopup(Clone)/contentInputLabel"), "mutes me for nothing"));
+            var report = game.RunUntilReceived("Player:reportAdmin", () => Assert.True(game.Click(U + "ChatReportAdminPopup(Clone)/OnReportAdminBtnClicked")));
+            Assert.Equal(104003, (long)report["target_uid"]);
+            Assert.Equal("mutes me for nothing", (string)report["content"]);
+        }
+        finally
+        {
+            WarSocialParts.Done(game);
+        }
+    }
+
+    [Fact]
+    public void TheNewFriendMarkOpensTheChatWhoseRoomsInvitationIsAcceptedAndApplicationCancelled()
+    {
+        const string popup = "/UIManager/ui2DCamera/ChatRoomApplyOrInvitePopup(Clone)";
+        try
+        {
+            // Hunters invited the player: the mini chat's mark opens the chat; the rooms' invitations list it.
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/chatMiniDlg/newFriendContainer"));
+            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("ChatDlg"));
+            Assert.True(game.Click(ChatPath + "/tabs/room"));
+            Assert.True(game.Click(ChatPath + "/roomViewController/content/OnInviteOrApplyClick"));
+            Assert.Equal("Hunters", game.Find(popup + "/contentGrid/inviteRender(Clone)/roomIcon/labels0").GetComponent<UILabel>().text);
+            // Its accept makes the player a member: the room lists.
+            var accepted = game.RunUntilReceived("Chat:acceptOrDenyInvite", () => Assert.True(game.Click(popup + "/contentGrid/inviteRender(Clone)/acceptBtn")));
+            Assert.Equal("accept", (string)accepted["cmd"]);
+            Assert.True(game.RunUntil(() => ChatRoomManager.ChattingRooms().Any(r => r.roomName == "Hunters"), 30));
+            // The applications' tab lists the player's own to Scribes; its cancel takes it back.
+            Assert.True(game.Click(popup + "/tabs/mTabs1/mNormal"));
+            Assert.NotNull(game.RunUntilReceived("Chat:cancelApply", () => Assert.True(game.Click(popup + "/contentGrid/applyRender(Clone)/cancelApplyBtn"))));
+            Assert.True(game.RunUntil(() => !ChatRoomManager.HasApplying(), 30));
         }
         finally
         {
