@@ -3,7 +3,8 @@ using UI;
 
 /// <summary>
 /// A temple skill's card (itemId, a row of ConfigManager.DB_TempleSkill): its icon, name and
-/// effect, and the alliance that cast it on the player's side when shown from the war list.
+/// effect, and the alliance that cast it on the player's side when shown from the war list; its
+/// cast, from the temple's skills (the map's target selection for a skill that asks a target).
 /// </summary>
 public class SkillInfoPopup : Popup
 {
@@ -22,12 +23,15 @@ public class SkillInfoPopup : Popup
     public UILabel m_Description;
     public UILabel m_Attacker;
 
+    private int m_ItemId;
+
     public override void OnShow(UIControler.UIParameter orgParam)
     {
         base.OnShow(orgParam);
         Parameter param = orgParam as Parameter;
         if (param == null)
             return;
+        m_ItemId = param.itemId;
         TempleSkillInfo skill = ConfigManager.inst.DB_TempleSkill.GetById(param.itemId);
         if (skill != null)
         {
@@ -39,6 +43,26 @@ public class SkillInfoPopup : Popup
         m_Attacker.gameObject.SetActive(attacker != null);
         if (attacker != null)
             m_Attacker.text = attacker.allianceFullName;
+    }
+
+    /// <summary>
+    /// A skill on the player's own alliance is cast at once; one that asks a target closes the
+    /// dialogs for the map's single target casting, whose selection sends the cast.
+    /// </summary>
+    public void OnCastPressed()
+    {
+        TempleSkillInfo skill = ConfigManager.inst.DB_TempleSkill.GetById(m_ItemId);
+        if (skill == null)
+            return;
+        if (skill.NeedSelection)
+        {
+            UIManager.inst.CloseDlg(null);
+            UIManager.inst.CloseAllPopup();
+            PVPSystem.Instance.Map.EnterSingleSpellMode(skill);
+            return;
+        }
+        UIManager.inst.ClosePopup(ID);
+        MessageHub.inst.GetPortByAction(PortType.ALLIANCE_TEMPLE_CASTSPELL).SendRequest(Utils.Hash("config_id", skill.internalId), null, true);
     }
 
     public void OnClosePressed()
