@@ -84,8 +84,10 @@ public class AllianceTests
                 Assert.True(game.Click(Ui + "AllianceJoinPopup(Clone)/closeBtn"));
             Assert.False(UI.UIManager.inst.IsPopupExist("Alliance/AllianceJoinPopup"));
             Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length > 0, 300));
-            AllianceSearchItemRenderer row = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Single();
-            Assert.Equal("[IWF]Iron Wolves", row.m_AllianceName.text);
+            // Iron Wolves, and Stone Bears (private: an application's).
+            var rows = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>();
+            Assert.Equal(new[] { "[IWF]Iron Wolves", "[STB]Stone Bears" }, rows.Select(r => r.m_AllianceName.text));
+            AllianceSearchItemRenderer row = rows[0];
             Assert.Equal("12/50", row.m_AllianceMembers.text);
             // The invitation of the player's state is counted on the invites button.
             Assert.Equal("1", join.m_BadgeCount.text);
@@ -98,7 +100,8 @@ public class AllianceTests
             // The search lists the alliances of the typed name.
             Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceJoinDlg(Clone)/m_SearchInput Iron", System.IO.TextWriter.Null));
             Assert.Equal("Iron", (string)game.RunUntilReceived("Alliance:searchAllianceByUser", () => Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/search")))["context"]);
-            Assert.True(game.RunUntil(() => (row = join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().SingleOrDefault()) != null, 300));
+            Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length == 1, 300));
+            row = join.m_Grid.GetComponentInChildren<AllianceSearchItemRenderer>();
 
             Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceJoinAndApplyDialog"), 300));
@@ -328,6 +331,13 @@ public class AllianceTests
             // A tap on the R4 header opens its rank.
             Assert.True(game.Click(EngineLoop.PathOf(headers[1].gameObject)));
             Assert.Equal(new[] { "ShadowFang" }, headers[1].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
+            // The overview's log lists the members' entries: Wanderer joined; its row opens the members.
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/overview"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/log"));
+            const string entry = Ui + "AllianceLogPopup(Clone)/logPageRender/m_ScrollView/wc/0";
+            Assert.True(game.RunUntil(() => game.Find(entry) != null && game.Find(entry + "/content").GetComponent<UILabel>().text == "Wanderer joined the alliance", 60));
+            Assert.True(game.Click(entry));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceDlg>() != null && Object.FindObjectOfType<AllianceDlg>().mMemberRoot.gameObject.activeSelf, 60));
         }
         finally
         {
@@ -456,12 +466,16 @@ public class AllianceTests
             JoinIronWolves();
             // The events building opens the events hub; its alliance boss entry (Iron Wolves' portal is
             // complete) opens the portal's details.
-            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<BuildingControllerActivity>().gameObject)));
-            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ActivityMainDlg>() != null, 300));
-            game.RunFrames(3);
-            Icon entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceBossActivityUIData);
-            Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
-            var boss = UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
+            System.Func<AllianceBossDetailsDlg> portal = () =>
+            {
+                Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<BuildingControllerActivity>().gameObject)));
+                Assert.True(game.RunUntil(() => Object.FindObjectOfType<ActivityMainDlg>() != null, 300));
+                game.RunFrames(3);
+                Icon icon = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceBossActivityUIData);
+                Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
+                return UI.UIManager.inst.GetDlg<AllianceBossDetailsDlg>("Alliance/AllianceBossDetailsDlg");
+            };
+            var boss = portal();
             // The portal of the join's reply holds 4 of the 10 energy (alliance_boss_donate_energy_max).
             Assert.Equal("4/10", boss.transform.Find("donateSliderText").GetComponent<UILabel>().text);
             Assert.Equal(0.4f, boss.transform.Find("donateSlider").GetComponent<UISlider>().value, 3);
@@ -486,7 +500,7 @@ public class AllianceTests
             // Back in the hub, the alliance event's entry opens its first stage: 150 of its 100/300/600
             // points, second of the stage and fifth overall.
             Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_Back"));
-            entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
+            Icon entry = Object.FindObjectOfType<ActivityMainDlg>().group.TotalIcons.Single(i => ((IconData)i.data).Data is AllianceActivityUIData);
             Assert.True(game.Click(EngineLoop.PathOf(entry.gameObject)));
             game.RunFrames(1);
             var hunt = UI.UIManager.inst.GetDlg<AllianceActivityDetailDlg>("Activity/AllianceEventlDlg");
@@ -507,10 +521,30 @@ public class AllianceTests
             Assert.True(hunt.tab2.activeSelf && !hunt.tab1.activeSelf);
             Assert.NotNull(game.RunUntilReceived("activity:getAllianceStepRank", () => Assert.True(game.Click(hunts + "/tab2/OnViewRankHistoryBtClick"))));
             Assert.True(game.RunUntil(() => game.Find(Ui + "ActivityRankPopup(Clone)").GetComponentsInChildren<UILabel>().Any(l => l.text == "[IWF] Iron Wolves"), 60));
+
+            // The portal's tap on the map (98,100) asks for its boss (alliance:loadBoss): summoned, its details offer
+            // the portal's fight, and the ranking's rewards list each rank's share of the boss' fund, honor and items.
+            game.CloseAll();
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && PVPMapData.MapData.IsLoaded));
+            PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, 98, 100), false);
+            Assert.True(game.RunUntil(() => PVPMapData.MapData.GetTileAt(1, 98, 100) != null, 300));
+            game.RunFrames(3);
+            Assert.NotNull(game.RunUntilReceived("alliance:loadBoss", () => Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null))));
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_AllianceBoss.GetAllianceBossData() != null, 60));
+            game.BackToCity();
+            Assert.Equal("alliance_portal_uppercase_enter_portal", portal().transform.Find("BT_rightButtonText").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Ui + "AllianceBossDetailsDlg(Clone)/BT_viewRandking"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceBossRankingPopup(Clone)/viewRewardBtn").GetComponent<UIButton>().isEnabled, 300));
+            Assert.True(game.Click(Ui + "AllianceBossRankingPopup(Clone)/viewRewardBtn"));
+            var ranks = Object.FindObjectsOfType<AllianceBossRewardItemRenderer>().OrderBy(r => r.subtitle.text).ToArray();
+            Assert.Equal(new[] { "Rank 1", "Rank 2" }, ranks.Select(r => r.subtitle.text));
+            Assert.Equal(new[] { "200", "100", "2" }, ranks[0].itemIconInfos.Select(i => i.itemNumber.text));
         }
         finally
         {
             LeaveAndCloseAll();
+            game.BackToCity();
         }
     }
 
@@ -625,6 +659,74 @@ public class AllianceTests
     }
 
     [Fact]
+    public void TheHighLordApprovesAnApplicantAndAcceptsAFriendshipInvitation()
+    {
+        const string candidates = Ui + "AllianceDlg(Clone)/mMemberRoot/m_Table/m_CandidatePrefab", options = Ui + "AllianceMemberOptionPopup(Clone)";
+        const string dlg = Ui + "AllianceDiplomacyDlg(Clone)", invite = dlg + "/m_InvitesRecieverPage/m_InviteScrollView/m_InviteTable/mReceivedInviteItemPrefab[1]";
+        try
+        {
+            CreateBraves();
+            // The applicants' header holds Wanderer; his options show his application's message.
+            var main = AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/members"));
+            Assert.True(game.RunUntil(() => game.Find(candidates) != null, 300));
+            Assert.Equal("1", game.Find(candidates + "/m_Members").GetComponent<UILabel>().text);
+            Assert.True(game.Click(candidates));
+            Assert.True(game.Click(candidates + "/m_Grid/m_ItemPrefab[1]"));
+            Assert.True(game.Click(options + "/m_Left/m_Application"));
+            Assert.Equal("I gather fast and fight hard", game.Find(Ui + "MessageBoxWith1Button(Clone)/content").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Ui + "MessageBoxWith1Button(Clone)/okayButton"));
+            // Their approve makes him an R1.
+            var approve = game.RunUntilReceived("Alliance:AcceptOrDenyApplyByAlliance", () => Assert.True(game.Click(options + "/m_Left/m_Approve")));
+            Assert.Equal(new[] { 105105L, 1 }, new[] { (long)approve["uid"], (long)approve["accept"] });
+            Assert.True(game.RunUntil(() => game.Find(candidates + "/m_Members").GetComponent<UILabel>().text == "0", 60));
+            Assert.Equal(1, PlayerData.inst.allianceData.members.Get(105105).title);
+            // The diplomacy's invites hold Silver Hawks' invitation, whose accept, once confirmed, makes them friends.
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/manage"));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mManageRoot/m_HighlordPage/diplomacy"));
+            Assert.True(game.Click(dlg + "/m_Tabs4/mTabs2/mNormal"));
+            Assert.Equal("(SHK) Silver Hawks", game.Find(invite + "/mAllianceName").GetComponent<UILabel>().text);
+            Assert.True(game.Click(invite + "/mAcceptBtn"));
+            var accept = game.RunUntilReceived("Alliance:manageDiplomacyInvite", () => Assert.True(game.Click(invite + "/mAcceptInvitePopup/yesBtn")));
+            Assert.Equal(new object[] { "accept", 105002L }, new object[] { (string)accept["operate"], (long)accept["alliance_id"] });
+            Assert.True(game.RunUntil(() => game.Find(invite) == null, 60));
+            Assert.True(game.Click(dlg + "/m_Tabs4/mTabs1/mNormal"));
+            Assert.Equal("(SHK) Silver Hawks", game.Find(dlg + "/m_FriendsPage/m_FriendScrollView/m_FriendTable/mFriendItemPrefab[1]/mAllianceName").GetComponent<UILabel>().text);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
+    public void APrivateAlliancesApplicationTakesAMessageAndItsCancelWithdrawsIt()
+    {
+        const string detail = Ui + "AllianceJoinAndApplyDialog(Clone)";
+        try
+        {
+            // Stone Bears, the second recommended, take applications: its apply opens the application's message.
+            var join = AllianceButton<AllianceJoinDlg>();
+            Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length == 2, 300));
+            Assert.True(game.Click(EngineLoop.PathOf(join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>()[1].gameObject)));
+            Assert.True(game.RunUntil(() => game.Find(detail + "/m_ApplyButton") != null, 300));
+            Assert.Equal(105011, (long)game.RunUntilReceived("Alliance:applyAlliance", () => Assert.True(game.Click(detail + "/m_ApplyButton")))["alliance_id"]);
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceApplication(Clone)") != null, 60));
+            Type(Ui + "AllianceApplication(Clone)/m_Message", "Let me in");
+            Assert.Equal("Let me in", (string)game.RunUntilReceived("Alliance:applyComment", () => Assert.True(game.Click(Ui + "AllianceApplication(Clone)/OnSendPressed")))["comment"]);
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceApplication(Clone)") == null, 60));
+            // The pending application shows its cancel, which withdraws it.
+            Assert.True(game.RunUntil(() => game.Find(detail + "/m_CancelButton") != null, 60));
+            Assert.NotNull(game.RunUntilReceived("Alliance:revokeApplyByUser", () => Assert.True(game.Click(detail + "/m_CancelButton"))));
+            Assert.True(game.RunUntil(() => game.Find(detail + "/m_ApplyButton") != null, 60));
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
     public void AnUsurperDemotesAMemberAndPromotesHimBack()
     {
         const string options = Ui + "AllianceMemberOptionPopup(Clone)";
@@ -691,9 +793,15 @@ public class AllianceTests
             Assert.NotNull(game.RunUntilReceived("Alliance:loadWarLog", () => Assert.True(game.Click(log + "/OnUpdateLog"))));
             Assert.True(game.Click(log + "/BT_Close"));
             Assert.True(game.RunUntil(() => game.Find(log) == null, 10));
-            // The magic tab asks for the alliance's magic and shows its log button (none cast: its empty list).
+            // The magic tab asks for the alliance's magic: Silver Hawks' Chains on the player, whose skill button shows
+            // the card of the interrupt that answers it, naming them.
             Assert.NotNull(game.RunUntilReceived("AllianceTemple:loadMagic", () => Assert.True(game.Click(war + "/OnSkillEventSelect"))));
-            Assert.NotNull(game.Find(war + "/NoSkillContainer"));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceWar_MainDlg_Skill_Defense_Slot>() != null, 60));
+            Assert.Null(game.Find(war + "/NoSkillContainer"));
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<AllianceWar_MainDlg_Skill_Defense_Slot>().gameObject) + "/OnSkillButtonClick"));
+            Assert.Equal(new[] { "Interrupt", "(SHK) Silver Hawks" }, new[] { "m_Name", "m_Attacker" }.Select(l => game.Find(Ui + "DragonAltarSkillInfoPopup(Clone)/" + l).GetComponent<UILabel>().text));
+            Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/closeBtn"));
+            // Its log button opens the magic war log, whose view-mail opens the mail.
             Assert.NotNull(game.RunUntilReceived("AllianceTemple:loadHistory", () => Assert.True(game.Click(war + "/BT_MagicLog"))));
             Assert.True(game.Click(Ui + "AllianceMagicWarLogPop(Clone)/_viewMailButton"));
             Assert.True(game.RunUntil(() => game.Find(Ui + "MailMainDlg(Clone)") != null, 60));
@@ -882,13 +990,57 @@ public class AllianceTests
             Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons6"));
             var portal = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Portal");
             Assert.True(portal.coordinatesLabel.gameObject.activeInHierarchy);
-            Assert.Equal("X:120 Y:130", portal.coordinatesLabel.text);
+            Assert.Equal("X:98 Y:100", portal.coordinatesLabel.text);
             Assert.False(portal.button.gameObject.activeInHierarchy);
             Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons4"));
             var store = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Storehouse");
             Assert.True(game.Click(EngineLoop.PathOf(store.coordinatesLabel.gameObject)));
             Assert.True(game.RunUntil(() => PVPSystem.Instance.Map.CurrentKXY.Equals(new Coordinate(1, 100, 96)), 300));
             Assert.Null(Object.FindObjectOfType<AllianceCityDlg>());
+        }
+        finally
+        {
+            UI.UIManager.inst.CloseKingdomTouchCircle();
+            LeaveAndCloseAll();
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheTemplesSpellsCastChainsOnACityWhichTheWarsMagicTabShows()
+    {
+        const string skills = Ui + "AllianceTempleSkillDlg(Clone)", group = skills + "/m_tableSkillGroup/m_skillGroupTemplate(Clone)";
+        try
+        {
+            JoinIronWolves();
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+                && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded));
+            // The temple's spells read the alliance's mana of the altar's cap (so the elixir is offered) and list
+            // a spell of each group.
+            ViewTile(103, 97, "icon_spell");
+            Assert.Equal("400/1000", game.Find(skills + "/m_labelManaPoint").GetComponent<UILabel>().text);
+            Assert.True(game.Find(skills + "/m_buttonUseElixir").GetComponent<UIButton>().isEnabled);
+            Assert.Equal(new[] { "100", "150", "200" }, Object.FindObjectsOfType<AllianceTempleSkillItem>().Select(i => i.GetComponentInChildren<UILabel>().text).OrderBy(t => t));
+            // Swift Mending, on the alliance itself, casts from its card at once.
+            Assert.True(game.Click(group + "/m_developSkillContainer/m_skillItemTemplate(Clone)"));
+            Assert.Equal(105955, (int)game.RunUntilReceived("AllianceTemple:castSpell", () => Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/OnCastPressed")))["config_id"]);
+            // Chains' cast asks its target on the map: Enemy103001's city, whose selection casts it there.
+            Assert.True(game.Click(group + "/m_attackSkillContainer/m_skillItemTemplate(Clone)"));
+            Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/OnCastPressed"));
+            Assert.Equal("Chains", game.Find(Ui + "SINGLE_CAST_SPELL(Clone)/m_SkillName").GetComponent<UILabel>().text);
+            PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, 104, 104), false);
+            game.RunFrames(3);
+            Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
+            var cast = game.RunUntilReceived("AllianceTemple:castSpell", () => Assert.True(game.Click("/PVPSystem(Clone)/Map/SINGLE_CAST_SPELL_SELECTION(Clone)/m_CastButton")));
+            Assert.Equal(new[] { 105956, 104, 104 }, new[] { (int)cast["config_id"], (int)cast["target"]["x"], (int)cast["target"]["y"] });
+            Assert.Null(game.Find(Ui + "SINGLE_CAST_SPELL(Clone)"));
+            // The war's magic tab shows the cast on Enemy103001.
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/warRally"));
+            Assert.True(game.Click(Ui + "AllianceWarMainDlg(Clone)/OnSkillEventSelect"));
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceWar_MainDlg_Skill_Slot>().Any(s => s.name.StartsWith("Slot_")
+                && s.transform.Find("skillName").GetComponent<UILabel>().text == "Chains" && s.transform.Find("singlePlayerName").GetComponent<UILabel>().text == "Enemy103001"), 60));
         }
         finally
         {
