@@ -176,7 +176,7 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
                 panel.singlePlayerName.text = userData.userName;
             }
 
-            CityData cityData = DBManager.inst.DB_City.Get(userData.uid);
+            CityData cityData = DBManager.inst.DB_City.GetByUid(userData.uid);
             if (cityData != null)
             {
                 panel.singlePlayerLocation.text = cityData.cityLocation.ToString();

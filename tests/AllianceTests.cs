@@ -1039,8 +1039,13 @@ public class AllianceTests
             AllianceButton<AllianceDlg>();
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/warRally"));
             Assert.True(game.Click(Ui + "AllianceWarMainDlg(Clone)/OnSkillEventSelect"));
-            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AllianceWar_MainDlg_Skill_Slot>().Any(s => s.name.StartsWith("Slot_")
-                && s.transform.Find("skillName").GetComponent<UILabel>().text == "Chains" && s.transform.Find("singlePlayerName").GetComponent<UILabel>().text == "Enemy103001"), 60));
+            AllianceWar_MainDlg_Skill_Slot chains = null;
+            Assert.True(game.RunUntil(() => (chains = Object.FindObjectsOfType<AllianceWar_MainDlg_Skill_Slot>().FirstOrDefault(s => s.name.StartsWith("Slot_")
+                && s.transform.Find("skillName").GetComponent<UILabel>().text == "Chains" && s.transform.Find("singlePlayerName").GetComponent<UILabel>().text == "Enemy103001")) != null, 60));
+            // It reads his city's coordinates, and its go-to takes the map there (the dialog closes).
+            Assert.Equal("K:1 X:104 Y:104", chains.transform.Find("singlePlayerLocation").GetComponent<UILabel>().text);
+            Assert.True(game.Click(EngineLoop.PathOf(chains.gameObject) + "/BT_Goto"));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceWar_MainDlg>() == null, 60));
         }
         finally
         {
