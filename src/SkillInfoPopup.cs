@@ -4,7 +4,8 @@ using UI;
 /// <summary>
 /// A temple skill's card (itemId, a row of ConfigManager.DB_TempleSkill): its icon, name and
 /// effect, and the alliance that cast it on the player's side when shown from the war list; its
-/// cast, from the temple's skills (the map's target selection for a skill that asks a target).
+/// cast, when looked at from the temple's skills (the map's target selection for a skill that asks
+/// a target).
 /// </summary>
 public class SkillInfoPopup : Popup
 {
@@ -22,6 +23,7 @@ public class SkillInfoPopup : Popup
     public UILabel m_Name;
     public UILabel m_Description;
     public UILabel m_Attacker;
+    public UIButton m_Cast;
 
     private int m_ItemId;
 
@@ -43,6 +45,7 @@ public class SkillInfoPopup : Popup
         m_Attacker.gameObject.SetActive(attacker != null);
         if (attacker != null)
             m_Attacker.text = attacker.allianceFullName;
+        m_Cast.gameObject.SetActive(param.attackingAllianceId == 0);
     }
 
     /// <summary>

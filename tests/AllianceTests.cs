@@ -799,6 +799,7 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceWar_MainDlg_Skill_Defense_Slot>() != null, 60));
             Assert.Null(game.Find(war + "/NoSkillContainer"));
             Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<AllianceWar_MainDlg_Skill_Defense_Slot>().gameObject) + "/OnSkillButtonClick"));
+            Assert.Null(game.Find(Ui + "DragonAltarSkillInfoPopup(Clone)/m_Cast"));
             Assert.Equal(new[] { "Interrupt", "(SHK) Silver Hawks" }, new[] { "m_Name", "m_Attacker" }.Select(l => game.Find(Ui + "DragonAltarSkillInfoPopup(Clone)/" + l).GetComponent<UILabel>().text));
             Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/closeBtn"));
             // Its log button opens the magic war log, whose view-mail opens the mail.
@@ -1024,10 +1025,10 @@ public class AllianceTests
             Assert.Equal(new[] { "100", "150", "200" }, Object.FindObjectsOfType<AllianceTempleSkillItem>().Select(i => i.GetComponentInChildren<UILabel>().text).OrderBy(t => t));
             // Swift Mending, on the alliance itself, casts from its card at once.
             Assert.True(game.Click(group + "/m_developSkillContainer/m_skillItemTemplate(Clone)"));
-            Assert.Equal(105955, (int)game.RunUntilReceived("AllianceTemple:castSpell", () => Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/OnCastPressed")))["config_id"]);
+            Assert.Equal(105955, (int)game.RunUntilReceived("AllianceTemple:castSpell", () => Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/m_Cast")))["config_id"]);
             // Chains' cast asks its target on the map: Enemy103001's city, whose selection casts it there.
             Assert.True(game.Click(group + "/m_attackSkillContainer/m_skillItemTemplate(Clone)"));
-            Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/OnCastPressed"));
+            Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/m_Cast"));
             Assert.Equal("Chains", game.Find(Ui + "SINGLE_CAST_SPELL(Clone)/m_SkillName").GetComponent<UILabel>().text);
             PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, 104, 104), false);
             game.RunFrames(3);
