@@ -591,16 +591,20 @@ public class MapTests
         game.JoinAlliance(105001);
         try
         {
-            // The HUD's alliance button opens the player's alliance; its overview's war rally button the war dialog.
+            // The HUD's alliance button opens the player's alliance; its overview's war rally button the war dialog, which
+            // asks for the list where the last ask (another test's) is ten seconds old.
+            game.RunFrames(300);
             Assert.True(game.Click(U + "PublicHUD(Clone)/mAllianceBtn"));
             Sent("Alliance:loadWarList", "AllianceDlg(Clone)/mOverviewRoot/warRally");
             var war = UnityEngine.Object.FindObjectOfType<AllianceWar_MainDlg>();
-            // The war tab of a member: the alliance has no wars, and no offer to join one shows.
+            // The war tab of a member: the alliance's wars (WolfKing's rally, HawkLord's on the player, Raider104201's raid),
+            // and no offer to join one shows.
             const string Dlg = "/UIManager/ui2DCamera/AllianceWarMainDlg(Clone)/";
             Assert.True(game.RunUntil(() => game.Find(Dlg + "JoinAllianceContainer") == null, 30));
             Assert.True(war.gameObject.activeInHierarchy);
             Assert.NotNull(game.Find(Dlg + "Tag_Combat"));
-            Assert.NotNull(game.Find(Dlg + "NoWarContainer"));
+            Assert.Null(game.Find(Dlg + "NoWarContainer"));
+            Assert.NotNull(game.Find(Dlg + "list/Slot_1002"));
         }
         finally
         {

@@ -215,10 +215,7 @@ public class WarTests
     /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
     void TapTileOnTheMap(int x, int y)
     {
-        if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode)
-            Assert.True(game.Click(Hud + "/mKingdomBtn"));
-        Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
-            && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
+        EnterMap();
         UI.UIManager.inst.CloseAllPopup();
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
         game.RunFrames(10);
@@ -226,6 +223,15 @@ public class WarTests
         Assert.True(game.RunUntil(() => PVPMapData.MapData.GetBlockAt(new Coordinate(1, x, y))?.IsLoaded == true, 300));
         Assert.Null(EngineLoop.Execute("tap " + Screen.width / 2 + " " + Screen.height / 2, System.IO.TextWriter.Null));
         game.RunFrames(2);
+    }
+
+    /// <summary>The HUD's map button (from the city), and frames until the map's blocks came in.</summary>
+    void EnterMap()
+    {
+        if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode)
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
+        Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+            && PVPSystem.Instance.IsAvailable && PVPSystem.Instance.IsReady && PVPMapData.MapData.IsLoaded), game.Screen());
     }
 
     const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)";
@@ -628,5 +634,89 @@ public class WarTests
         WorldBossActivityDetailsDlg dlg = null;
         Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<WorldBossActivityDetailsDlg>()) != null, 100));
         return dlg;
+    }
+
+    const string RallyDetail = U + "AllianceRallyDetialDlg(Clone)/container/tabel/";
+
+    /// <summary>The HUD's alliance button, its overview's war rally (Alliance:loadWarList, unless it came within ten
+    /// seconds): the path of the war list's row of that kind.</summary>
+    string WarListRow<T>() where T : AllianceWar_MainDlg_Slot
+    {
+        game.CloseAll();
+        Assert.True(game.Click(Hud + "/mAllianceBtn"));
+        Assert.True(game.Click(U + "AllianceDlg(Clone)/mOverviewRoot/warRally"));
+        T row = null;
+        Assert.True(game.RunUntil(() => (row = Object.FindObjectsOfType<T>().FirstOrDefault(r => r.gameObject.activeInHierarchy)) != null, 60));
+        return EngineLoop.PathOf(row.gameObject);
+    }
+
+    [Fact]
+    public void AMemberJoinsWolfKingsRallyFromTheWarListAndSendsBackTheReinforcementOfTheRallyOnHisCity()
+    {
+        game.JoinAlliance(105001);
+        try
+        {
+            // On the map (where a march's speed-up finds it), WolfKing's rally's detail: a free slot's join.
+            EnterMap();
+            Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
+            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt") != null, 60));
+            Assert.True(game.Click(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt"));
+            var join = game.RunUntilReceived("Rally:joinRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march")));
+            Assert.Equal(107701, (long)join["rally_id"]);
+            // His march in it, on its way: its speed-up.
+            Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
+            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/joinItem/playerName")?.GetComponent<UILabel>().text == "Player10001", 60));
+            Assert.True(game.Click(RallyDetail + "itemPrefab[1]/joinItem/speedUpBt"));
+            Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/closeButton"));
+            // HawkLord's rally on the player: WolfKing's reinforcement on its way, sent back.
+            Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Defense>() + "/Background/ClickIcon"));
+            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab/joinItem/playerName")?.GetComponent<UILabel>().text == "WolfKing", 60));
+            Assert.True(game.Click(RallyDetail + "itemPrefab"));
+            Assert.True(game.Click(RallyDetail + "itemPrefab/joinItem/OpenContent/sendBack/disband"));
+            var back = game.RunUntilReceived("PVP:sendIncomingReinforceBack", () => Assert.True(game.Click(U + "DoubleButtonPopup(Clone)/BTN_rightButton")));
+            Assert.Equal(107714, (long)back["march_id"]);
+            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab") == null, 60));
+            // Raider104201's raid: its raider's side takes the map to where he set out.
+            Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_March_Defense>() + "/RightContainer"));
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.publicHUD.mKingdomCoordinate.text == "K: 1 X: 110 Y: 110", 600));
+        }
+        finally
+        {
+            game.LeaveAlliance();
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheHallOfWarOpensWolfKingsLockedSlotsUnlockAndListsTheRallyOnTheAllianceWhoseGotoMovesTheMap()
+    {
+        game.JoinAlliance(105001);
+        try
+        {
+            // The war list brings the alliance's rallies; the war rally's hall of war lists WolfKing's.
+            WarListRow<AllianceWar_MainDlg_City_Rally_Defense>();
+            game.CloseAll();
+            game.TapCircle(City + "war_rally", "icon_rally");
+            const string Hall = U + "PopupHallOfWarDlg(Clone)/", Rally = U + "RallyDlg(Clone)/";
+            Assert.True(game.Click(Hall + "rallyTable/00/BT_detail"));
+            // Its fourth slot, the first locked: its unlock, with no war commission held, by gold (Rally:unlockSlot).
+            Assert.True(game.Click(Rally + "rallySlotTable/03/BT_UnlockSlot"));
+            var unlock = game.RunUntilReceived("Rally:unlockSlot", () => Assert.True(game.Click(Rally + "rallyUnlockSlotWithCoinDlg/UnlockSlot")));
+            Assert.Equal(107701, (long)unlock["rally_id"]);
+            Assert.True(game.RunUntil(() => game.Find(Rally + "rallySlotTable/03/BT_TapToJoin") != null, 30));
+            // The defense tab: HawkLord's rally on the player; its leader's go-to.
+            Assert.True(game.Click(Rally + "BT_Back"));
+            Assert.True(game.Click(Hall + "normalContainer/ClickWarDefenseToggle"));
+            Assert.True(game.Click(Hall + "defenseTalbe/00/BT_detail"));
+            Assert.Equal("HawkLord", game.Find(U + "DefenseDlg(Clone)/ownerCityName").GetComponent<UILabel>().text);
+            Assert.True(game.Click(U + "DefenseDlg(Clone)/OnOwnerCityGotoButtonClick"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+                && UI.UIManager.inst.publicHUD.mKingdomCoordinate.text == "K: 1 X: 108 Y: 100", 600));
+        }
+        finally
+        {
+            game.LeaveAlliance();
+            game.BackToCity();
+        }
     }
 }
