@@ -668,9 +668,9 @@ public class WarTests
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/joinItem/playerName")?.GetComponent<UILabel>().text == "Player10001", 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab[1]/joinItem/speedUpBt"));
             Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/closeButton"));
-            // HawkLord's rally on the player: WolfKing's reinforcement on its way, sent back.
+            // HawkLord's rally on the player: ShadowFang's reinforcement on its way, sent back.
             Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Defense>() + "/Background/ClickIcon"));
-            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab/joinItem/playerName")?.GetComponent<UILabel>().text == "WolfKing", 60));
+            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab/joinItem/playerName")?.GetComponent<UILabel>().text == "ShadowFang", 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab"));
             Assert.True(game.Click(RallyDetail + "itemPrefab/joinItem/OpenContent/sendBack/disband"));
             var back = game.RunUntilReceived("PVP:sendIncomingReinforceBack", () => Assert.True(game.Click(U + "DoubleButtonPopup(Clone)/BTN_rightButton")));
