@@ -1,5 +1,6 @@
 // Jobs 21-24, war: the watchtower (an incoming attack), the world boss, the hall of king and the pit's
-// sign-up, from their dialogs as the player opens them, against the server stand-in.
+// sign-up, from their dialogs as the player opens them, against the server stand-in; and the alliance's rallies of
+// job 18 (an ally's rally joined from the war list, a rally on the alliance).
 using System.Collections;
 using System.Linq;
 using UnityEngine;
