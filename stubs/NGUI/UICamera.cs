@@ -1,4 +1,4 @@
-// Stand-in for the NGUI interface kit: UICamera, which turns touches into OnPress, OnClick, OnDrag and OnSelect messages; headless the touches come from the loop's click, drag and type commands.
+// Stand-in for the NGUI interface kit: UICamera, which turns touches into OnPress, OnClick, OnDrag and OnSelect messages; headless the touches come from the loop's click, drag, press, release and type commands.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -53,10 +53,14 @@ public class UICamera : MonoBehaviour
 
 	static readonly MouseOrTouch[] mMouse = { new MouseOrTouch(), new MouseOrTouch(), new MouseOrTouch() };
 	static readonly Dictionary<int, MouseOrTouch> mTouches = new Dictionary<int, MouseOrTouch>();
+	/// <summary>The fingers the loop's press holds down (ids 1 and up), the last put down last, and their cameras.</summary>
+	static readonly List<KeyValuePair<int, UICamera>> mHeld = new List<KeyValuePair<int, UICamera>>();
 	static GameObject mSelected;
 
 	/// <summary>Layers whose objects this camera sends events to (of those it draws).</summary>
 	public LayerMask eventReceiverMask = -1;
+	/// <summary>Seconds a finger is held before it is a long press, which lifts with no click.</summary>
+	public float tooltipDelay = 1f;
 
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
 
@@ -198,42 +202,105 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A tap on the object, as a finger gives it: OnPress(true), the focus, OnPress(false), then,
-	/// unless a handler cancelled it, onClick and the OnClick message. False when the touch could
-	/// not reach it (Reaches, or a disabled button on it), or when no script on it takes a press or a click.
+	/// The interface camera a touch on the object goes through; false as for Reaches, or when a disabled button
+	/// is on it (a disabled button turns its collider off; without a collider it blocks the touch itself).
+	/// </summary>
+	static bool Touchable(GameObject go, out UICamera uc)
+	{
+		if (!Reaches(go, out uc)) return false;
+		foreach (UIButton b in go.GetComponents<UIButton>())
+			if (b.enabled && !b.isEnabled) return false;
+		return true;
+	}
+
+	/// <summary>
+	/// A tap on the object, as a finger gives it: OnPress(true), the focus, then what the finger's lift gives.
+	/// False when the touch could not reach it (Touchable), or when no script on it takes a press or a click.
 	/// </summary>
 	internal static bool Tap(GameObject go)
 	{
 		UICamera uc;
-		if (!Reaches(go, out uc)) return false;
-		// A disabled button turns its collider off; without a collider it blocks the touch itself.
-		foreach (UIButton b in go.GetComponents<UIButton>())
-			if (b.enabled && !b.isEnabled) return false;
+		if (!Touchable(go, out uc)) return false;
 
 		MouseOrTouch touch = TouchOn(uc, go);
-		Begin(uc, touch, go);
+		Begin(uc, touch, go, 0);
 		try
 		{
 			Notify(go, "OnPress", true);
 			selectedObject = go;
 			currentTouch = touch;
-			Notify(go, "OnPress", false);
-			if (touch.clickNotification != ClickNotification.None && touch.pressed == go)
-			{
-				if (onClick != null) onClick(go);
-				currentTouch = touch;
-				Notify(go, "OnClick", null);
-			}
+			Lift(touch, go);
+		}
+		finally { End(touch, 0); }
+		return Takes(go, "OnClick", "OnPress");
+	}
+
+	/// <summary>
+	/// A finger's lift from the object it pressed: OnPress(false), then, unless a handler cancelled it, onClick
+	/// and the OnClick message.
+	/// </summary>
+	static void Lift(MouseOrTouch touch, GameObject go)
+	{
+		Notify(go, "OnPress", false);
+		if (touch.clickNotification != ClickNotification.None && touch.pressed == go)
+		{
+			if (onClick != null) onClick(go);
+			currentTouch = touch;
+			Notify(go, "OnClick", null);
+		}
+	}
+
+	/// <summary>
+	/// A finger put down on the object and held, as the loop's press gives it: OnPress(true) and the focus; a
+	/// later Release lifts it. False as for a tap.
+	/// </summary>
+	internal static bool Press(GameObject go)
+	{
+		UICamera uc;
+		if (!Touchable(go, out uc)) return false;
+
+		int id = 1;
+		while (mTouches.ContainsKey(id)) id++;
+		MouseOrTouch touch = TouchOn(uc, go);
+		mHeld.Add(new KeyValuePair<int, UICamera>(id, uc));
+		Begin(uc, touch, go, id);
+		try
+		{
+			Notify(go, "OnPress", true);
+			selectedObject = go;
 		}
 		finally
 		{
-			touch.pressed = null;
-			mTouches.Remove(0);
 			currentTouch = null;
 			currentTouchID = -100;
 			current = null;
 		}
 		return Takes(go, "OnClick", "OnPress");
+	}
+
+	/// <summary>
+	/// Lifts the finger held on the object (null: the one put down last): OnPress(false), then the click as for a
+	/// tap, but none after a long press (held tooltipDelay or longer), as NGUI's camera takes it. False when no
+	/// finger is held there.
+	/// </summary>
+	internal static bool Release(GameObject go)
+	{
+		for (int i = mHeld.Count - 1; i >= 0; i--)
+		{
+			int id = mHeld[i].Key;
+			MouseOrTouch touch = mTouches[id];
+			if (go != null && touch.pressed != go) continue;
+			UICamera uc = mHeld[i].Value;
+			mHeld.RemoveAt(i);
+			GameObject pressed = touch.pressed;
+			if (Time.unscaledTime - touch.pressTime >= (uc != null ? uc.tooltipDelay : 1f))
+				touch.clickNotification = ClickNotification.None;
+			Begin(uc, touch, pressed, id);
+			try { Lift(touch, pressed); }
+			finally { End(touch, id); }
+			return true;
+		}
+		return false;
 	}
 
 	/// <summary>
@@ -253,12 +320,12 @@ public class UICamera : MonoBehaviour
 		const int moves = 5;
 		try
 		{
-			Begin(uc, touch, go);
+			Begin(uc, touch, go, 0);
 			Notify(go, "OnPress", true);
 			Notify(go, "OnDragStart", null);
 			for (int i = 0; i < moves; i++)
 			{
-				Begin(uc, touch, go);
+				Begin(uc, touch, go, 0);
 				touch.delta = delta / moves;
 				touch.lastPos = touch.pos;
 				touch.pos += touch.delta;
@@ -267,31 +334,34 @@ public class UICamera : MonoBehaviour
 				Notify(go, "OnDrag", touch.delta);
 				EngineLoop.RunFrame();
 			}
-			Begin(uc, touch, go);
+			Begin(uc, touch, go, 0);
 			Notify(go, "OnDragEnd", null);
 			Notify(go, "OnPress", false);
 		}
-		finally
-		{
-			touch.pressed = touch.dragged = null;
-			mTouches.Remove(0);
-			currentTouch = null;
-			currentTouchID = -100;
-			current = null;
-		}
+		finally { End(touch, 0); }
 		return takes;
 	}
 
-	/// <summary>Makes the touch the current one, as each event of it is sent.</summary>
-	static void Begin(UICamera uc, MouseOrTouch touch, GameObject go)
+	/// <summary>Makes the touch (finger id) the current one, as each event of it is sent.</summary>
+	static void Begin(UICamera uc, MouseOrTouch touch, GameObject go, int id)
 	{
 		current = uc;
 		currentCamera = uc != null ? uc.cachedCamera : null;
-		mTouches[0] = touch;
-		currentTouchID = 0;
+		mTouches[id] = touch;
+		currentTouchID = id;
 		currentTouch = touch;
 		lastTouchPosition = touch.pos;
 		hoveredObject = go;
+	}
+
+	/// <summary>The finger lifted: its touch let go of and no touch current.</summary>
+	static void End(MouseOrTouch touch, int id)
+	{
+		touch.pressed = touch.dragged = null;
+		mTouches.Remove(id);
+		currentTouch = null;
+		currentTouchID = -100;
+		current = null;
 	}
 
 	/// <summary>Typing into the input on the object (or the first one under it); false when there is none active.</summary>
@@ -306,7 +376,7 @@ public class UICamera : MonoBehaviour
 	}
 }
 
-/// <summary>Hands the loop's click, drag and type commands to UICamera.</summary>
+/// <summary>Hands the loop's click, drag, press, release and type commands to UICamera.</summary>
 static class NGUIInputHooks
 {
 #pragma warning disable CA2255 // registering with the engine when the assembly loads is the point
@@ -315,6 +385,8 @@ static class NGUIInputHooks
 	{
 		EngineLoop.ClickHook = UICamera.Tap;
 		EngineLoop.DragHook = UICamera.Drag;
+		EngineLoop.PressHook = UICamera.Press;
+		EngineLoop.ReleaseHook = UICamera.Release;
 		EngineLoop.TypeHook = UICamera.TypeInto;
 	}
 }

@@ -14,7 +14,8 @@ namespace UnityEngine.Headless
 
     /// <summary>
     /// Runs the frames of the stand-in engine and, between them, the commands of a TextReader:
-    /// <c>screen [path]</c>, <c>click path</c>, <c>type path text</c>, <c>send path method [arg]</c>, <c>tap x y</c>, <c>drag path dx dy</c>, <c>frames n</c>, <c>quit</c>.
+    /// <c>screen [path]</c>, <c>click path</c>, <c>type path text</c>, <c>send path method [arg]</c>, <c>tap x y</c>, <c>drag path dx dy</c>,
+    /// <c>press path</c>, <c>release [path]</c>, <c>frames n</c>, <c>quit</c>.
     /// Paths go from a root, by name, "/Root/Child"; a quoted path may hold spaces; "Name[2]" is the third sibling of that name.
     /// </summary>
     public static class EngineLoop
@@ -36,6 +37,14 @@ namespace UnityEngine.Headless
         /// <summary>A finger put down on the object, moved by that many screen pixels and lifted, as NGUI's camera takes
         /// it (set by the NGUI stand-in). True when a script on it took the drag.</summary>
         public static Func<GameObject, Vector2, bool> DragHook;
+
+        /// <summary>A finger put down on the object and held, as NGUI's camera takes it (set by the NGUI stand-in). True
+        /// when a script on it took the press.</summary>
+        public static Func<GameObject, bool> PressHook;
+
+        /// <summary>The finger held on the object (null: the one put down last) lifted (set by the NGUI stand-in). True
+        /// when one was held there.</summary>
+        public static Func<GameObject, bool> ReleaseHook;
 
         /// <summary>Typing text into the input on the object (set by the NGUI stand-in). True when there was an input.</summary>
         public static Func<GameObject, string, bool> TypeHook;
@@ -177,6 +186,16 @@ namespace UnityEngine.Headless
                     if (DragHook == null) return "nothing takes drags";
                     return DragHook(go, new Vector2(dx, dy)) ? null : "nothing took the drag on " + PathOf(go);
                 }
+                case "press":
+                    go = FindByPath(Unquote(rest));
+                    if (go == null) return "no active object at " + rest;
+                    if (PressHook == null) return "nothing takes presses";
+                    return PressHook(go) ? null : "nothing took the press on " + PathOf(go);
+                case "release":
+                    go = null;
+                    if (rest.Length > 0 && (go = FindByPath(Unquote(rest))) == null) return "no active object at " + rest;
+                    if (ReleaseHook == null) return "nothing takes presses";
+                    return ReleaseHook(go) ? null : "no finger held" + (go != null ? " on " + PathOf(go) : "");
                 case "frames":
                 {
                     int n;
@@ -188,7 +207,7 @@ namespace UnityEngine.Headless
                     Application.quitRequested = true;
                     return null;
                 default:
-                    return "unknown command " + cmd + " (screen, click, type, send, tap, drag, frames, quit)";
+                    return "unknown command " + cmd + " (screen, click, type, send, tap, drag, press, release, frames, quit)";
             }
         }
 
