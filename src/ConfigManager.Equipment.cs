@@ -60,18 +60,15 @@ public partial class ConfigManager
     }
 
     /// <summary>
-    /// The hero's table is read from fileName, the dragon knight's from "dragon_knight_" + fileName;
-    /// BagType.None has no equipment table and gives null.
+    /// The dragon knight's table is read from "dragon_knight_" + fileName, the hero's from fileName, which
+    /// BagType.None reads too (the trading hall looks up any good's item there, equipment or not).
     /// </summary>
     private T GetBagTable<T>(BagType bagType, string fileName, System.Action<T, object> build) where T : new()
     {
-        switch (bagType)
+        if (bagType == BagType.DragonKnight)
         {
-            case BagType.Hero:
-                return GetTable<T>(fileName, build);
-            case BagType.DragonKnight:
-                return GetTable<T>("dragon_knight_" + fileName, build);
+            return GetTable<T>("dragon_knight_" + fileName, build);
         }
-        return default(T);
+        return GetTable<T>(fileName, build);
     }
 }
