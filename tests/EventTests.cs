@@ -729,6 +729,33 @@ public class EventTests
     }
 
     [Fact]
+    public void TheDicesScoreRewardHeldShowsItsPointsTillItIsLetGo()
+    {
+        try
+        {
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/DiceHUD/rootNode"));
+            DicePlayDlg dlg = null;
+            Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
+            game.RunFrames(2);
+            // The slot of a score reward held down: its custom tip shows the points; let go, it closes.
+            DiceRewardSlot score = dlg.GetComponentsInChildren<DiceRewardSlot>()
+                .First(r => r.transform.parent.name.StartsWith("_iconRewardNodes") && r.transform.Find("_labelRewardScore").GetComponent<UILabel>().text != "");
+            string points = score.transform.Find("_labelRewardScore").GetComponent<UILabel>().text;
+            Assert.True(game.Press(EngineLoop.PathOf(score.gameObject)));
+            game.RunFrames(40);
+            var tip = Object.FindObjectOfType<ItemTipPopup>();
+            Assert.True(tip.customInfo.gameObject.activeInHierarchy);
+            Assert.Contains(tip.customInfo.GetComponentsInChildren<UILabel>(), l => l.text == points);
+            Assert.True(game.Release());
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ItemTipPopup>() == null, 5));
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
     public void TheMarksmanAtTheTavernShootsOnce()
     {
         try

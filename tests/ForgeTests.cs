@@ -171,6 +171,33 @@ public class ForgeTests
     }
 
     [Fact]
+    public void APieceHeldInTheProfilesEquipmentShowsItsTipTillItIsLetGo()
+    {
+        try
+        {
+            // The armour slot's piece held down: after half a second its tip shows, the piece's equipment part
+            // in the tip's first column; let go, the tip closes.
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/armor"));
+            HeroItemSlot row = UnityEngine.Object.FindObjectsOfType<HeroItemSlot>().First(s => s.transform.parent.name == "m_ItemGrid");
+            Assert.True(game.Press(EngineLoop.PathOf(row.gameObject)));
+            game.RunFrames(5);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ItemTipPopup>());
+            game.RunFrames(35);
+            var tip = UnityEngine.Object.FindObjectOfType<ItemTipPopup>();
+            Assert.True(tip.equipInfo.gameObject.activeInHierarchy);
+            Assert.Same(tip.containers[0].table.transform, tip.equipInfo.transform.parent);
+            Assert.Equal(row.ItemData.itemId, tip.equipInfo.equipComponent.componentData.itemId);
+            Assert.True(game.Release());
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemTipPopup>() == null, 5));
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    [Fact]
     public void TheWishingWellShowsItsYieldsAndGrantsAWishForGold()
     {
         try

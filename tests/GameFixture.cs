@@ -94,6 +94,24 @@ public sealed class GameFixture : IDisposable
         return taken;
     }
 
+    /// <summary>Puts a finger down on the active object at the path and holds it, as the loop's `press` does, then
+    /// runs a frame; false when there is no such object or nothing took the press.</summary>
+    public bool Press(string path)
+    {
+        GameObject go = Find(path);
+        bool taken = go != null && EngineLoop.PressHook(go);
+        EngineLoop.RunFrame();
+        return taken;
+    }
+
+    /// <summary>Lifts the finger held, as the loop's `release` does, then runs a frame; false when none was held.</summary>
+    public bool Release()
+    {
+        bool lifted = EngineLoop.ReleaseHook(null);
+        EngineLoop.RunFrame();
+        return lifted;
+    }
+
     /// <summary>Opens a dialog as the game does (Prefab/UI/Dialogs/&lt;dialogType&gt;) and runs a frame.</summary>
     public T OpenDialog<T>(string dialogType, UI.UIControler.UIParameter param = null) where T : UI.Dialog
     {
