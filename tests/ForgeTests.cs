@@ -193,6 +193,7 @@ public class ForgeTests
         }
         finally
         {
+            game.BackToCity();
             BackToCity(game);
         }
     }

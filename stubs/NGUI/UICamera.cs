@@ -296,7 +296,8 @@ public class UICamera : MonoBehaviour
 			if (Time.unscaledTime - touch.pressTime >= (uc != null ? uc.tooltipDelay : 1f))
 				touch.clickNotification = ClickNotification.None;
 			Begin(uc, touch, pressed, id);
-			try { Lift(touch, pressed); }
+			// As NGUI's camera does, a pressed object gone meanwhile is sent nothing.
+			try { if (pressed != null) Lift(touch, pressed); }
 			finally { End(touch, id); }
 			return true;
 		}
