@@ -119,8 +119,9 @@ public class EventTests
     }
 
     [Fact]
-    public void TheCasinoWheelSpinsFreeOnceADayAndStopsOnTheSlotTheServerDrew()
+    public void TheCasinoWheelsFreeSpinStopsOnTheChestTheServerDrewWhoseFirstCardIsFree()
     {
+        string variant = game.Server.StateVariant;
         try
         {
             // The tavern's fortune teller: no chest pending (casino:getChest), the wheel opens.
@@ -134,18 +135,31 @@ public class EventTests
 
             Assert.NotNull(PrefabParts.Click(game, dlg.spinButton.gameObject, "casino:play"));
             Assert.False(dlg.spinButton.enabled);
-            // The server drew slot 4 (ore): after its turns the wheel rests there, 3 slots of 45 degrees on.
-            Assert.True(game.RunUntil(() => dlg.spinButton.enabled, 400));
-            Assert.Equal(135f, dlg.turntable.transform.localEulerAngles.z, 1);
-            // The reply counted today's spin: the next one costs its price, which the player (no talus held)
-            // is offered to get; none goes out.
-            int spins = game.Received("casino:play").Length;
-            PrefabParts.Click(game, dlg.spinButton.gameObject, null);
-            Assert.NotNull(Object.FindObjectOfType<CasinoGetMorePopup>());
-            Assert.Equal(spins, game.Received("casino:play").Length);
+            // The server drew slot 3, a chest: the wheel rests there, 2 slots of 45 degrees on, and the card pick
+            // opens on the chest now pending.
+            CasinoPickCardDlg pick = null;
+            Assert.True(game.RunUntil(() => (pick = Object.FindObjectOfType<CasinoPickCardDlg>()) != null, 600));
+            Assert.Equal(90f, dlg.turntable.transform.localEulerAngles.z, 1);
+            game.RunFrames(5);
+            // The first card is free: a tap on the third flips it (casino:openCell), the next costs a rune stone.
+            Assert.Equal("3", PrefabParts.Click(game, pick.cardItemInfo[2].sprite.gameObject, "casino:openCell")["cellIndex"].ToString());
+            Assert.False(pick.cardItemInfo[2].sprite.GetComponent<UIButton>().enabled);
+            Assert.Equal("1", pick.cardItemInfo[5].label.text);
+            // None held: the get-more popup offers the casino store's cards, which sell the rune stone.
+            PrefabParts.Click(game, pick.cardItemInfo[5].sprite.gameObject, null);
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CasinoGetMorePopup>().gameObject) + "/OnGetMoreBtnPressed"));
+            game.RunFrames(3);
+            CasinoPropsItemRenderer good = Assert.Single(Object.FindObjectOfType<CasinoStoreDlg>().grid.GetComponentsInChildren<CasinoPropsItemRenderer>());
+            Assert.Equal("Rune Stone", good.item.labels[0].text);
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CasinoStoreDlg>().gameObject) + "/BT_Back"));
+            // The chest given up (casino:closeChest), the wheel again: its next spin costs talus, none held, offered.
+            Assert.True(game.Click(EngineLoop.PathOf(pick.giveupButton.gameObject)));
+            Assert.NotNull(game.RunUntilReceived("casino:closeChest", () => Assert.True(game.Click("/UIManager/ui2DCamera/ConfirmationPopup(Clone)/okayBtn"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<CasinoGetMorePopup>() != null, 60));
         }
         finally
         {
+            game.Server.StateVariant = variant;
             BackToCity();
         }
     }
@@ -721,6 +735,16 @@ public class EventTests
             PrefabParts.Click(game, one, null);
             Assert.NotNull(Object.FindObjectOfType<CommonConfirmPopup>());
             Assert.Equal(throws, game.Received("casino:crap").Length);
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CommonConfirmPopup>().gameObject) + "/OnCloseButtonClicked"));
+            // The throw's 10 points open the first of the score's two boxes: one of its rewards chosen and exchanged.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/OnScorePressed"));
+            DicePointsBoxSlot[] boxes = Object.FindObjectOfType<DicePointExchangePopup>().table.GetComponentsInChildren<DicePointsBoxSlot>();
+            Assert.Equal(2, boxes.Length);
+            Assert.False(boxes[1].button.isEnabled);
+            Assert.True(game.Click(EngineLoop.PathOf(boxes[0].UIRewards[0].gameObject)));
+            var exchange = PrefabParts.Click(game, boxes[0].button.gameObject, "casino:exchangeCrapsReward");
+            Assert.Equal(new[] { "1", "1" }, new[] { exchange["line"].ToString(), exchange["index"].ToString() });
+            Assert.False(boxes[0].button.gameObject.activeSelf);
         }
         finally
         {
