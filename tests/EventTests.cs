@@ -172,6 +172,17 @@ public class EventTests
             // The login's state opens the anniversary: its HUD entry shows, and opens its packages.
             Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryIapHUD/rootNode"))));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AnniversaryIapMainDlg>() != null, 60));
+            // Its one catalog, named by its price, lists its package, five left; its trade for tokens (none held)
+            // offers the cash buy, and its detail lists its two rewards.
+            const string iap = "/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/", package = iap + "_iapPackageTable/_iapPackageItemPrefab(Clone)/";
+            Assert.Equal("$4.99", game.Find(iap + "_catalogTable/_catalogItemPrefab(Clone)/_labelSelected").GetComponent<UILabel>().text);
+            Assert.Equal("Anniversary Chest", game.Find(package + "_labelIapPackageName").GetComponent<UILabel>().text);
+            Assert.EndsWith("5", game.Find(package + "_labelIapPackageRemained").GetComponent<UILabel>().text);
+            Assert.True(game.Click(package + "OnPropsBuyClicked"));
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CommonConfirmPopup>().gameObject) + "/OnCloseButtonClicked"));
+            Assert.True(game.Click(package + "OnDetailCashBuyClicked"));
+            Assert.Equal(2, Object.FindObjectOfType<AnniversaryIapPopup>().m_Grid.GetComponentsInChildren<IAPStoreContentRenderer>().Length);
+            Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapBuyPopup(Clone)/OnClosePressed"));
             // Its free props: the claim takes those the top-ups earned, and the top-up button shows in its place.
             const string props = "/UIManager/ui2DCamera/AnniversaryIapPropsPopup(Clone)/";
             Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/OnMorePropsClicked"));
@@ -182,14 +193,15 @@ public class EventTests
             Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/BT_Close"));
             game.RunFrames(2);
             // Its tournament entry opens the anniversary on the tournament: in the anniversary's time (its game
-            // configs) the package and tournament sections are listed, the package view hidden.
+            // configs) the package, tournament and community sections are listed, the package view hidden.
             const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
             Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
             AnniversaryMainDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<AnniversaryMainDlg>()) != null, 60));
             game.RunFrames(2);
             AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
-            Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
+            Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT, AnniversaryCatalog.CatalogType.COMMUNITY_EVENT },
+                sections.Select(c => c.CurrentCatalogType).ToArray());
             Assert.Null(game.Find(freeProps));
 
             // The package tab asks for the packages and shows them on the server's answer: 2,500 gold topped up,
@@ -199,11 +211,55 @@ public class EventTests
             Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
             Assert.Null(game.Find(freeProps));
             Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
+            // The community section lists its three prizes.
+            Assert.True(game.Click(EngineLoop.PathOf(sections[2].gameObject)));
+            CommunityEventsController community = Object.FindObjectOfType<CommunityEventsController>();
+            Assert.Equal(new[] { "5", "10", "1" }, community.awardRenderers.Select(r => r.itemCount.text).ToArray());
+            Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
             // The tournament's worship leaderboard (anniversary:getLeaderboard): its leader, and the player second.
             Assert.Equal("worship", game.RunUntilReceived("anniversary:getLeaderboard", () =>
                 Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_kingArena/OnShowWorkshipLeaderBorad")))["name"].ToString());
             game.RunFrames(2);
             Assert.Equal("2", UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/WorldLeaderBoardDetailDlg").myRank.text);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheAnniversaryTournamentsHolderIsPraisedAndChallengedForHisTitle()
+    {
+        try
+        {
+            const string U = "/UIManager/ui2DCamera/", arena = U + "AnniversaryMainDlg(Clone)/_kingArena/";
+            Assert.True(game.Click(U + "PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
+            Assert.True(game.RunUntil(() => game.Find(U + "AnniversaryMainDlg(Clone)/_catalogTable/_catalogItemPrefab(Clone)[1]") != null, 60));
+            Assert.NotNull(game.RunUntilReceived("anniversary:getKingsConflictList", () => Assert.True(game.Click(U + "AnniversaryMainDlg(Clone)/_catalogTable/_catalogItemPrefab(Clone)[1]"))));
+            game.RunFrames(2);
+            // Its three titles: Strong104002 holds the first, mysterious troops the others.
+            AnniversaryKingItem[] kings = Object.FindObjectOfType<AnniversaryKingArena>().kings;
+            Assert.Equal(new[] { "Champion Strong104002.K1", "Knight Mysterious Troops", "Squire Mysterious Troops" }, kings.Select(k => k.title.text + " " + k.userName.text).ToArray());
+            // Each title's reward is listed.
+            Assert.True(game.Click(U + "AnniversaryMainDlg(Clone)/Root/Top/Btn_reward"));
+            Assert.Equal(3, Object.FindObjectOfType<AnniversaryRewardPopup>().rewards.Count(r => r.grid.GetComponentsInChildren<Icon>().Length == 1));
+            Assert.True(game.Click(U + "AnniversaryKingRewardPopup(Clone)/OnCloseHandler"));
+            // The holder praised once a day (anniversary:worshipKing): his praise button goes.
+            Assert.Equal("1", game.RunUntilReceived("anniversary:worshipKing", () => Assert.True(game.Click(arena + "kings0/worshipBt")))["slot"].ToString());
+            Assert.True(game.RunUntil(() => !kings[0].worshipBt.activeSelf, 60));
+            // His challenge shows his troops, then the march's dialog sends the player's (anniversary:challengeKing); the
+            // battle is shown, then its result: lost.
+            Assert.True(game.Click(arena + "kings0/challengeBt"));
+            Assert.Equal("100", Object.FindObjectOfType<AnniversaryKingDetailPopup>().troopCount.text);
+            Assert.True(game.Click(U + "AnniversaryKingDetailPopup(Clone)/challengeBt"));
+            Assert.True(game.RunUntil(() => game.Find(U + "AnniversarySendMarchDlg(Clone)/sendBt") != null, 60));
+            var challenge = game.RunUntilReceived("anniversary:challengeKing", () => Assert.True(game.Click(U + "AnniversarySendMarchDlg(Clone)/sendBt")));
+            Assert.Equal("104002", challenge["kuid"].ToString());
+            AnniversaryBattleResultPopup result = null;
+            Assert.True(game.RunUntil(() => (result = Object.FindObjectOfType<AnniversaryBattleResultPopup>()) != null, 1200));
+            Assert.Equal("event_1_year_tournament_defeat_announcement", result.announcement.text);
+            Assert.True(game.Click(U + "BattleResultPopup(Clone)/OnCloseBtnClicked"));
         }
         finally
         {
