@@ -569,7 +569,7 @@ public class EventTests
         try
         {
             ActivityMainDlg hub = OpenEventsHub();
-            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is FestivalActivityUIData);
+            Icon icon = hub.group.TotalIcons.First(i => ((IconData)i.data).Data is FestivalActivityUIData);
             Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
             game.RunFrames(3);
             // Its two rewards (1K food and wood) in two of its four slots.
@@ -579,6 +579,65 @@ public class EventTests
         finally
         {
             BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheExchangeFestivalsShopTakesItsTokensForAGoodAndRefreshes()
+    {
+        try
+        {
+            ActivityMainDlg hub = OpenEventsHub();
+            Icon icon = hub.group.TotalIcons.Last(i => ((IconData)i.data).Data is FestivalActivityUIData);
+            Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
+            // Its entrance's exchange opens its shop (activity:loadItems): three goods, the 20 tokens held.
+            string shop = EngineLoop.PathOf(hub.festivalShop.gameObject);
+            Assert.NotNull(game.RunUntilReceived("activity:loadItems", () => Assert.True(game.Click(EngineLoop.PathOf(hub.festivalEntrance.gameObject) + "/BT_Exchange"))));
+            game.RunFrames(2);
+            Assert.Equal(3, hub.festivalShop.GetComponentsInChildren<ActivityFestivalShopSlot>().Length);
+            Assert.Equal("20", game.Find(shop + "/costValue").GetComponent<UILabel>().text);
+            // The first good for its 5 tokens (activity:exchange), then the free refresh (activity:refresh): the next costs 5.
+            Assert.Equal("1", game.RunUntilReceived("activity:exchange", () => Assert.True(game.Click(shop + "/slotContainer/100/BT_Buy")))["slot_id"].ToString());
+            Assert.True(game.RunUntil(() => game.Find(shop + "/costValue").GetComponent<UILabel>().text == "15", 60));
+            Assert.NotNull(game.RunUntilReceived("activity:refresh", () => Assert.True(game.Click(shop + "/BT_FreeRefresh"))));
+            Assert.True(game.RunUntil(() => game.Find(shop + "/BT_Refresh") != null, 60));
+            Assert.Equal("5", game.Find(shop + "/LB_RefreshCost").GetComponent<UILabel>().text);
+            // Back to the entrance, and back to the hub's events.
+            Assert.True(game.Click(shop + "/BT_Back"));
+            Assert.True(game.Click(EngineLoop.PathOf(hub.festivalEntrance.gameObject) + "/BT_Back"));
+            Assert.True(hub.group.gameObject.activeSelf);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheFestivalsVisitorStandsOnTheMapAndAMarchVisitsHim()
+    {
+        try
+        {
+            // On the map the visitor stands at 96,100, four tiles left of the city the map opens on.
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/mKingdomBtn"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && PVPSystem.Instance.IsReady
+                && PVPMapData.MapData.GetTileAt(1, 96, 100)?.TileType == TileType.EventVisitNPC));
+            UI.UIManager.inst.CloseAllPopup();
+            game.RunFrames(2);
+            Assert.Null(EngineLoop.Execute("tap 240 360", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            FestivalVisitDlg dlg = Object.FindObjectOfType<FestivalVisitDlg>();
+            Assert.Equal(new[] { "Spring Peddler", "1,000 Food", "1,000 Ore" }, new[] { dlg.m_Name.text, dlg.m_RewardNames[0].text, dlg.m_RewardNames[1].text });
+            // Its visit sends a march to him (PVP:startVisitNpc).
+            var visit = game.RunUntilReceived("PVP:startVisitNpc", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/OnVisitButtonClick")));
+            Assert.Equal(new[] { "96", "100" }, new[] { visit["x"].ToString(), visit["y"].ToString() });
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103130)?.type == DB.MarchData.MarchType.visit_npc, 60));
+        }
+        finally
+        {
+            // The visit's march comes home, as the server pushes it.
+            MapTests.Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable { { "march", new System.Collections.ArrayList { 103130 } } } } });
+            game.BackToCity();
         }
     }
 

@@ -51,7 +51,7 @@ public class MapTests
     }
 
     /// <summary>What the server pushes to the player: tables of rows.</summary>
-    static void Push(System.Collections.Hashtable data)
+    internal static void Push(System.Collections.Hashtable data)
     {
         MessageInfo info = MessageHub.inst.PopMsgInfo();
         info.Data = data;
