@@ -696,9 +696,21 @@ public class EventTests
             // Its rewards open on the points tab: the one tier (500 fund, 200 honour, five 1,000 food), not reached at 0 points.
             Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/ViewRewardsBtnPressed"));
             game.RunFrames(2);
-            var tier = Assert.Single(Object.FindObjectOfType<ActivityFallenKnightRewardDlg>().table1.GetComponentsInChildren<FallenKnightScoreReqItemRenderer>());
+            ActivityFallenKnightRewardDlg rewards = Object.FindObjectOfType<ActivityFallenKnightRewardDlg>();
+            var tier = Assert.Single(rewards.table1.GetComponentsInChildren<FallenKnightScoreReqItemRenderer>());
             Assert.Equal(new[] { "500", "200", "5" }, tier.itemIconInfos.Take(3).Select(i => i.itemNumber.text).ToArray());
             Assert.True(tier.resultUnachieved.gameObject.activeSelf);
+            // The alliance ranking's tab: the first rank's rewards (1,000 fund, 500 honour, ten 1,000 food); all its
+            // brackets (ranks 1 and 2-10), and the last invasion's ranking, Iron Wolves first.
+            string path = EngineLoop.PathOf(rewards.gameObject);
+            Assert.True(game.Click(path + "/tabCategories1"));
+            Assert.Equal(new[] { "1,000", "500", "10" }, rewards.itemTabPage2.Take(3).Select(i => i.itemNumber.text).ToArray());
+            Assert.True(game.Click(path + "/ViewAllRewardsRank"));
+            Assert.Equal(2, Object.FindObjectOfType<FallenKnightRewardsPopup>().table.GetComponentsInChildren<FallenKnightRankRewardItemRenderer>().Length);
+            Assert.True(game.Click("/UIManager/ui2DCamera/FallenKnightRewardsPopup(Clone)/OnCloseBtnPressed"));
+            Assert.True(game.Click(path + "/ViewAllianceRanking"));
+            var ranking = Assert.Single(Object.FindObjectOfType<FallenKnightAllianceRankPopup>().table.GetComponentsInChildren<FallenKnightRankListItemRenderer>());
+            Assert.Equal("Iron Wolves", ranking.subItemInfos[0].displayedNameLabel.text);
         }
         finally
         {
@@ -742,6 +754,8 @@ public class EventTests
             Assert.True(game.RunUntil(() => dlg.OnGoingPanel.activeInHierarchy && game.Find(Ui + "StartConfirmationPopup(Clone)") == null, 120));
             game.RunFrames(40);
             Assert.Equal(new[] { "104", "96", "x3" }, new[] { dlg.KnightLocationX.text, dlg.KnightLocationY.text, dlg.FallenKnightTroopConut.text });
+            // The first wave's ten seconds on, the first knight comes: his name shows.
+            Assert.True(game.RunUntil(() => dlg.FallenKnightName.text == "Fallen Knight", 600));
             // The running panel's battle details: the alliance war's events tab.
             Assert.True(game.Click(going + "/OnBattleDetailsBtnClick"));
             Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceWarMainDlg(Clone)/Tag_Event") != null, 60));
