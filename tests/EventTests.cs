@@ -631,12 +631,12 @@ public class EventTests
             // Its visit sends a march to him (PVP:startVisitNpc).
             var visit = game.RunUntilReceived("PVP:startVisitNpc", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/OnVisitButtonClick")));
             Assert.Equal(new[] { "96", "100" }, new[] { visit["x"].ToString(), visit["y"].ToString() });
-            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103130)?.type == DB.MarchData.MarchType.visit_npc, 60));
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103140)?.type == DB.MarchData.MarchType.visit_npc, 60));
         }
         finally
         {
             // The visit's march comes home, as the server pushes it.
-            MapTests.Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable { { "march", new System.Collections.ArrayList { 103130 } } } } });
+            MapTests.Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable { { "march", new System.Collections.ArrayList { 103140 } } } } });
             game.BackToCity();
         }
     }
