@@ -119,8 +119,9 @@ public class EventTests
     }
 
     [Fact]
-    public void TheCasinoWheelSpinsFreeOnceADayAndStopsOnTheSlotTheServerDrew()
+    public void TheCasinoWheelsFreeSpinStopsOnTheChestTheServerDrewWhoseFirstCardIsFree()
     {
+        string variant = game.Server.StateVariant;
         try
         {
             // The tavern's fortune teller: no chest pending (casino:getChest), the wheel opens.
@@ -134,18 +135,31 @@ public class EventTests
 
             Assert.NotNull(PrefabParts.Click(game, dlg.spinButton.gameObject, "casino:play"));
             Assert.False(dlg.spinButton.enabled);
-            // The server drew slot 4 (ore): after its turns the wheel rests there, 3 slots of 45 degrees on.
-            Assert.True(game.RunUntil(() => dlg.spinButton.enabled, 400));
-            Assert.Equal(135f, dlg.turntable.transform.localEulerAngles.z, 1);
-            // The reply counted today's spin: the next one costs its price, which the player (no talus held)
-            // is offered to get; none goes out.
-            int spins = game.Received("casino:play").Length;
-            PrefabParts.Click(game, dlg.spinButton.gameObject, null);
-            Assert.NotNull(Object.FindObjectOfType<CasinoGetMorePopup>());
-            Assert.Equal(spins, game.Received("casino:play").Length);
+            // The server drew slot 3, a chest: the wheel rests there, 2 slots of 45 degrees on, and the card pick
+            // opens on the chest now pending.
+            CasinoPickCardDlg pick = null;
+            Assert.True(game.RunUntil(() => (pick = Object.FindObjectOfType<CasinoPickCardDlg>()) != null, 600));
+            Assert.Equal(90f, dlg.turntable.transform.localEulerAngles.z, 1);
+            game.RunFrames(5);
+            // The first card is free: a tap on the third flips it (casino:openCell), the next costs a rune stone.
+            Assert.Equal("3", PrefabParts.Click(game, pick.cardItemInfo[2].sprite.gameObject, "casino:openCell")["cellIndex"].ToString());
+            Assert.False(pick.cardItemInfo[2].sprite.GetComponent<UIButton>().enabled);
+            Assert.Equal("1", pick.cardItemInfo[5].label.text);
+            // None held: the get-more popup offers the casino store's cards, which sell the rune stone.
+            PrefabParts.Click(game, pick.cardItemInfo[5].sprite.gameObject, null);
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CasinoGetMorePopup>().gameObject) + "/OnGetMoreBtnPressed"));
+            game.RunFrames(3);
+            CasinoPropsItemRenderer good = Assert.Single(Object.FindObjectOfType<CasinoStoreDlg>().grid.GetComponentsInChildren<CasinoPropsItemRenderer>());
+            Assert.Equal("Rune Stone", good.item.labels[0].text);
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CasinoStoreDlg>().gameObject) + "/BT_Back"));
+            // The chest given up (casino:closeChest), the wheel again: its next spin costs talus, none held, offered.
+            Assert.True(game.Click(EngineLoop.PathOf(pick.giveupButton.gameObject)));
+            Assert.NotNull(game.RunUntilReceived("casino:closeChest", () => Assert.True(game.Click("/UIManager/ui2DCamera/ConfirmationPopup(Clone)/okayBtn"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<CasinoGetMorePopup>() != null, 60));
         }
         finally
         {
+            game.Server.StateVariant = variant;
             BackToCity();
         }
     }
@@ -158,6 +172,17 @@ public class EventTests
             // The login's state opens the anniversary: its HUD entry shows, and opens its packages.
             Assert.NotNull(game.RunUntilReceived("anniversary:getPackageInfo", () => Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryIapHUD/rootNode"))));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AnniversaryIapMainDlg>() != null, 60));
+            // Its one catalog, named by its price, lists its package, five left; its trade for tokens (none held)
+            // offers the cash buy, and its detail lists its two rewards.
+            const string iap = "/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/", package = iap + "_iapPackageTable/_iapPackageItemPrefab(Clone)/";
+            Assert.Equal("$4.99", game.Find(iap + "_catalogTable/_catalogItemPrefab(Clone)/_labelSelected").GetComponent<UILabel>().text);
+            Assert.Equal("Anniversary Chest", game.Find(package + "_labelIapPackageName").GetComponent<UILabel>().text);
+            Assert.EndsWith("5", game.Find(package + "_labelIapPackageRemained").GetComponent<UILabel>().text);
+            Assert.True(game.Click(package + "OnPropsBuyClicked"));
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CommonConfirmPopup>().gameObject) + "/OnCloseButtonClicked"));
+            Assert.True(game.Click(package + "OnDetailCashBuyClicked"));
+            Assert.Equal(2, Object.FindObjectOfType<AnniversaryIapPopup>().m_Grid.GetComponentsInChildren<IAPStoreContentRenderer>().Length);
+            Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapBuyPopup(Clone)/OnClosePressed"));
             // Its free props: the claim takes those the top-ups earned, and the top-up button shows in its place.
             const string props = "/UIManager/ui2DCamera/AnniversaryIapPropsPopup(Clone)/";
             Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/OnMorePropsClicked"));
@@ -168,14 +193,15 @@ public class EventTests
             Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/BT_Close"));
             game.RunFrames(2);
             // Its tournament entry opens the anniversary on the tournament: in the anniversary's time (its game
-            // configs) the package and tournament sections are listed, the package view hidden.
+            // configs) the package, tournament and community sections are listed, the package view hidden.
             const string freeProps = "/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_iapView/_objHasFreeProps";
             Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
             AnniversaryMainDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<AnniversaryMainDlg>()) != null, 60));
             game.RunFrames(2);
             AnniversaryCatalog[] sections = dlg.transform.Find("_catalogTable").GetComponentsInChildren<AnniversaryCatalog>();
-            Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT }, sections.Select(c => c.CurrentCatalogType).ToArray());
+            Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT, AnniversaryCatalog.CatalogType.COMMUNITY_EVENT },
+                sections.Select(c => c.CurrentCatalogType).ToArray());
             Assert.Null(game.Find(freeProps));
 
             // The package tab asks for the packages and shows them on the server's answer: 2,500 gold topped up,
@@ -185,11 +211,55 @@ public class EventTests
             Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
             Assert.Null(game.Find(freeProps));
             Assert.Equal(2500, AnniversaryIapPayload.Instance.AnnvIapData.PayGoldNum);
+            // The community section lists its three prizes.
+            Assert.True(game.Click(EngineLoop.PathOf(sections[2].gameObject)));
+            CommunityEventsController community = Object.FindObjectOfType<CommunityEventsController>();
+            Assert.Equal(new[] { "5", "10", "1" }, community.awardRenderers.Select(r => r.itemCount.text).ToArray());
+            Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
             // The tournament's worship leaderboard (anniversary:getLeaderboard): its leader, and the player second.
             Assert.Equal("worship", game.RunUntilReceived("anniversary:getLeaderboard", () =>
                 Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_kingArena/OnShowWorkshipLeaderBorad")))["name"].ToString());
             game.RunFrames(2);
             Assert.Equal("2", UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/WorldLeaderBoardDetailDlg").myRank.text);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheAnniversaryTournamentsHolderIsPraisedAndChallengedForHisTitle()
+    {
+        try
+        {
+            const string U = "/UIManager/ui2DCamera/", arena = U + "AnniversaryMainDlg(Clone)/_kingArena/";
+            Assert.True(game.Click(U + "PublicHUD(Clone)/entries/AnniversaryTournamentHUD/rootNode"));
+            Assert.True(game.RunUntil(() => game.Find(U + "AnniversaryMainDlg(Clone)/_catalogTable/_catalogItemPrefab(Clone)[1]") != null, 60));
+            Assert.NotNull(game.RunUntilReceived("anniversary:getKingsConflictList", () => Assert.True(game.Click(U + "AnniversaryMainDlg(Clone)/_catalogTable/_catalogItemPrefab(Clone)[1]"))));
+            game.RunFrames(2);
+            // Its three titles: Strong104002 holds the first, mysterious troops the others.
+            AnniversaryKingItem[] kings = Object.FindObjectOfType<AnniversaryKingArena>().kings;
+            Assert.Equal(new[] { "Champion Strong104002.K1", "Knight Mysterious Troops", "Squire Mysterious Troops" }, kings.Select(k => k.title.text + " " + k.userName.text).ToArray());
+            // Each title's reward is listed.
+            Assert.True(game.Click(U + "AnniversaryMainDlg(Clone)/Root/Top/Btn_reward"));
+            Assert.Equal(3, Object.FindObjectOfType<AnniversaryRewardPopup>().rewards.Count(r => r.grid.GetComponentsInChildren<Icon>().Length == 1));
+            Assert.True(game.Click(U + "AnniversaryKingRewardPopup(Clone)/OnCloseHandler"));
+            // The holder praised once a day (anniversary:worshipKing): his praise button goes.
+            Assert.Equal("1", game.RunUntilReceived("anniversary:worshipKing", () => Assert.True(game.Click(arena + "kings0/worshipBt")))["slot"].ToString());
+            Assert.True(game.RunUntil(() => !kings[0].worshipBt.activeSelf, 60));
+            // His challenge shows his troops, then the march's dialog sends the player's (anniversary:challengeKing); the
+            // battle is shown, then its result: lost.
+            Assert.True(game.Click(arena + "kings0/challengeBt"));
+            Assert.Equal("100", Object.FindObjectOfType<AnniversaryKingDetailPopup>().troopCount.text);
+            Assert.True(game.Click(U + "AnniversaryKingDetailPopup(Clone)/challengeBt"));
+            Assert.True(game.RunUntil(() => game.Find(U + "AnniversarySendMarchDlg(Clone)/sendBt") != null, 60));
+            var challenge = game.RunUntilReceived("anniversary:challengeKing", () => Assert.True(game.Click(U + "AnniversarySendMarchDlg(Clone)/sendBt")));
+            Assert.Equal("104002", challenge["kuid"].ToString());
+            AnniversaryBattleResultPopup result = null;
+            Assert.True(game.RunUntil(() => (result = Object.FindObjectOfType<AnniversaryBattleResultPopup>()) != null, 1200));
+            Assert.Equal("event_1_year_tournament_defeat_announcement", result.announcement.text);
+            Assert.True(game.Click(U + "BattleResultPopup(Clone)/OnCloseBtnClicked"));
         }
         finally
         {
@@ -499,7 +569,7 @@ public class EventTests
         try
         {
             ActivityMainDlg hub = OpenEventsHub();
-            Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is FestivalActivityUIData);
+            Icon icon = hub.group.TotalIcons.First(i => ((IconData)i.data).Data is FestivalActivityUIData);
             Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
             game.RunFrames(3);
             // Its two rewards (1K food and wood) in two of its four slots.
@@ -509,6 +579,65 @@ public class EventTests
         finally
         {
             BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheExchangeFestivalsShopTakesItsTokensForAGoodAndRefreshes()
+    {
+        try
+        {
+            ActivityMainDlg hub = OpenEventsHub();
+            Icon icon = hub.group.TotalIcons.Last(i => ((IconData)i.data).Data is FestivalActivityUIData);
+            Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
+            // Its entrance's exchange opens its shop (activity:loadItems): three goods, the 20 tokens held.
+            string shop = EngineLoop.PathOf(hub.festivalShop.gameObject);
+            Assert.NotNull(game.RunUntilReceived("activity:loadItems", () => Assert.True(game.Click(EngineLoop.PathOf(hub.festivalEntrance.gameObject) + "/BT_Exchange"))));
+            game.RunFrames(2);
+            Assert.Equal(3, hub.festivalShop.GetComponentsInChildren<ActivityFestivalShopSlot>().Length);
+            Assert.Equal("20", game.Find(shop + "/costValue").GetComponent<UILabel>().text);
+            // The first good for its 5 tokens (activity:exchange), then the free refresh (activity:refresh): the next costs 5.
+            Assert.Equal("1", game.RunUntilReceived("activity:exchange", () => Assert.True(game.Click(shop + "/slotContainer/100/BT_Buy")))["slot_id"].ToString());
+            Assert.True(game.RunUntil(() => game.Find(shop + "/costValue").GetComponent<UILabel>().text == "15", 60));
+            Assert.NotNull(game.RunUntilReceived("activity:refresh", () => Assert.True(game.Click(shop + "/BT_FreeRefresh"))));
+            Assert.True(game.RunUntil(() => game.Find(shop + "/BT_Refresh") != null, 60));
+            Assert.Equal("5", game.Find(shop + "/LB_RefreshCost").GetComponent<UILabel>().text);
+            // Back to the entrance, and back to the hub's events.
+            Assert.True(game.Click(shop + "/BT_Back"));
+            Assert.True(game.Click(EngineLoop.PathOf(hub.festivalEntrance.gameObject) + "/BT_Back"));
+            Assert.True(hub.group.gameObject.activeSelf);
+        }
+        finally
+        {
+            BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheFestivalsVisitorStandsOnTheMapAndAMarchVisitsHim()
+    {
+        try
+        {
+            // On the map the visitor stands at 96,100, four tiles left of the city the map opens on.
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/mKingdomBtn"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode && PVPSystem.Instance.IsReady
+                && PVPMapData.MapData.GetTileAt(1, 96, 100)?.TileType == TileType.EventVisitNPC));
+            UI.UIManager.inst.CloseAllPopup();
+            game.RunFrames(2);
+            Assert.Null(EngineLoop.Execute("tap 240 360", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            FestivalVisitDlg dlg = Object.FindObjectOfType<FestivalVisitDlg>();
+            Assert.Equal(new[] { "Spring Peddler", "1,000 Food", "1,000 Ore" }, new[] { dlg.m_Name.text, dlg.m_RewardNames[0].text, dlg.m_RewardNames[1].text });
+            // Its visit sends a march to him (PVP:startVisitNpc).
+            var visit = game.RunUntilReceived("PVP:startVisitNpc", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/OnVisitButtonClick")));
+            Assert.Equal(new[] { "96", "100" }, new[] { visit["x"].ToString(), visit["y"].ToString() });
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103140)?.type == DB.MarchData.MarchType.visit_npc, 60));
+        }
+        finally
+        {
+            // The visit's march comes home, as the server pushes it.
+            MapTests.Push(new System.Collections.Hashtable { { "delete", new System.Collections.Hashtable { { "march", new System.Collections.ArrayList { 103140 } } } } });
+            game.BackToCity();
         }
     }
 
@@ -573,9 +702,21 @@ public class EventTests
             // Its rewards open on the points tab: the one tier (500 fund, 200 honour, five 1,000 food), not reached at 0 points.
             Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/ViewRewardsBtnPressed"));
             game.RunFrames(2);
-            var tier = Assert.Single(Object.FindObjectOfType<ActivityFallenKnightRewardDlg>().table1.GetComponentsInChildren<FallenKnightScoreReqItemRenderer>());
+            ActivityFallenKnightRewardDlg rewards = Object.FindObjectOfType<ActivityFallenKnightRewardDlg>();
+            var tier = Assert.Single(rewards.table1.GetComponentsInChildren<FallenKnightScoreReqItemRenderer>());
             Assert.Equal(new[] { "500", "200", "5" }, tier.itemIconInfos.Take(3).Select(i => i.itemNumber.text).ToArray());
             Assert.True(tier.resultUnachieved.gameObject.activeSelf);
+            // The alliance ranking's tab: the first rank's rewards (1,000 fund, 500 honour, ten 1,000 food); all its
+            // brackets (ranks 1 and 2-10), and the last invasion's ranking, Iron Wolves first.
+            string path = EngineLoop.PathOf(rewards.gameObject);
+            Assert.True(game.Click(path + "/tabCategories1"));
+            Assert.Equal(new[] { "1,000", "500", "10" }, rewards.itemTabPage2.Take(3).Select(i => i.itemNumber.text).ToArray());
+            Assert.True(game.Click(path + "/ViewAllRewardsRank"));
+            Assert.Equal(2, Object.FindObjectOfType<FallenKnightRewardsPopup>().table.GetComponentsInChildren<FallenKnightRankRewardItemRenderer>().Length);
+            Assert.True(game.Click("/UIManager/ui2DCamera/FallenKnightRewardsPopup(Clone)/OnCloseBtnPressed"));
+            Assert.True(game.Click(path + "/ViewAllianceRanking"));
+            var ranking = Assert.Single(Object.FindObjectOfType<FallenKnightAllianceRankPopup>().table.GetComponentsInChildren<FallenKnightRankListItemRenderer>());
+            Assert.Equal("Iron Wolves", ranking.subItemInfos[0].displayedNameLabel.text);
         }
         finally
         {
@@ -619,6 +760,8 @@ public class EventTests
             Assert.True(game.RunUntil(() => dlg.OnGoingPanel.activeInHierarchy && game.Find(Ui + "StartConfirmationPopup(Clone)") == null, 120));
             game.RunFrames(40);
             Assert.Equal(new[] { "104", "96", "x3" }, new[] { dlg.KnightLocationX.text, dlg.KnightLocationY.text, dlg.FallenKnightTroopConut.text });
+            // The first wave's ten seconds on, the first knight comes: his name shows.
+            Assert.True(game.RunUntil(() => dlg.FallenKnightName.text == "Fallen Knight", 600));
             // The running panel's battle details: the alliance war's events tab.
             Assert.True(game.Click(going + "/OnBattleDetailsBtnClick"));
             Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceWarMainDlg(Clone)/Tag_Event") != null, 60));
@@ -727,6 +870,16 @@ public class EventTests
             PrefabParts.Click(game, one, null);
             Assert.NotNull(Object.FindObjectOfType<CommonConfirmPopup>());
             Assert.Equal(throws, game.Received("casino:crap").Length);
+            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<CommonConfirmPopup>().gameObject) + "/OnCloseButtonClicked"));
+            // The throw's 10 points open the first of the score's two boxes: one of its rewards chosen and exchanged.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/OnScorePressed"));
+            DicePointsBoxSlot[] boxes = Object.FindObjectOfType<DicePointExchangePopup>().table.GetComponentsInChildren<DicePointsBoxSlot>();
+            Assert.Equal(2, boxes.Length);
+            Assert.False(boxes[1].button.isEnabled);
+            Assert.True(game.Click(EngineLoop.PathOf(boxes[0].UIRewards[0].gameObject)));
+            var exchange = PrefabParts.Click(game, boxes[0].button.gameObject, "casino:exchangeCrapsReward");
+            Assert.Equal(new[] { "1", "1" }, new[] { exchange["line"].ToString(), exchange["index"].ToString() });
+            Assert.False(boxes[0].button.gameObject.activeSelf);
         }
         finally
         {
