@@ -408,6 +408,9 @@ public class ClientMailStorage : IMailStorage
 		case MailType.MAIL_TYPE_PVP_SCOUT_REPORT:
 		case MailType.MAIL_TYPE_PVE_BATTLE_REPORT:
         case MailType.MAIL_TYPE_ANNI_BATTLE_REPORT:
+		case MailType.MAIL_TYPE_GATHERING_REPORT:
+		case MailType.MAIL_TYPE_ALLIANCE_TELEPORT:
+		case MailType.MAIL_TYPE_ALLIANCE_SYS_INVITE_TELEPORT:
 		{
 			mail = new WarMessage();
 		}
