@@ -33,11 +33,13 @@ public class MapTests
 
     const string U = "/UIManager/ui2DCamera/";
 
-    /// <summary>The mail on its battle reports (GameFixture.OpenMail), and the row of the mail.</summary>
-    void OpenReportMail(long mailId)
+    /// <summary>The mail on its battle reports (GameFixture.OpenMail) or on the tab named, and the row of the mail.</summary>
+    void OpenReportMail(long mailId, string tab = null)
     {
         const string Mail = U + "MailMainDlg(Clone)";
         game.OpenMail();
+        if (tab != null)
+            Assert.True(game.Click(Mail + "/" + tab));
         MailListRender row = null;
         Assert.True(game.RunUntil(() => (row = game.Find(Mail).GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mail != null && r.mail.mailID == mailId)) != null, 60), game.Screen(Mail));
         Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(row.gameObject)));
@@ -697,6 +699,64 @@ public class MapTests
             Assert.True(game.Click(U + "ChatDlg(Clone)/tabs/alliance"));
             game.RunFrames(10);
             Assert.Single(channel.messages, m => m.traceData.type == ChatTraceData.TraceType.WarReport_Attack);
+        }
+        finally
+        {
+            game.LeaveAlliance();
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
+    public void AGatherReportFromTheMailShowsTheFoodGatheredAndItsClaimTakesTheAttachment()
+    {
+        try
+        {
+            // The report of a gather on the farm at 98,102 comes with the server's mail list, its silver found attached.
+            OpenReportMail(103602);
+            game.RunFrames(2);
+            const string Report = U + "GatherReportPopup(Clone)/";
+            Assert.Equal("Lv.1 farm_kingdom_name", game.Find(Report + "tileNameLabel").GetComponent<UILabel>().text);
+            Assert.Equal("30,000", game.Find(Report + "resourceComponent/foodLabel").GetComponent<UILabel>().text);
+            // Its claim (Mail:gainAttachment) gives the silver, and the claim turns off.
+            Assert.NotNull(game.RunUntilReceived("Mail:gainAttachment", () => Assert.True(game.Click(Report + "btnCollectionBase"))));
+            Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Item.GetQuantity(4007) == 1, 30));
+            Assert.False(game.Find(Report + "btnCollectionBase").GetComponent<UIButton>().isEnabled);
+            // Its go-to takes the map to the farm.
+            Assert.True(game.Click(Report + "OnLocationClicked"));
+            Assert.True(game.RunUntil(() => UI.UIManager.inst.publicHUD.mKingdomCoordinate.text == "K: 1 X: 98 Y: 102", 600), game.Screen());
+        }
+        finally
+        {
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
+    public void TheTeleportInvitationsFromTheMailWriteToTheLordAndOpenTheTeleportAtTheLeadersCity()
+    {
+        game.JoinAlliance(105001);
+        try
+        {
+            // WolfKing's invitation, in the alliance's tab: his name; its reply opens the compose to him.
+            OpenReportMail(105104, "Alliance");
+            game.RunFrames(2);
+            Assert.Equal("WolfKing", game.Find(U + "TeleportInvitePopup(Clone)/ai/labels0").GetComponent<UILabel>().text);
+            Assert.True(game.Click(U + "TeleportInvitePopup(Clone)/OnMailTo"));
+            game.RunFrames(5);
+            Assert.Equal("WolfKing", game.Find(U + "MailComposeDlg(Clone)/recipientParent/0/recipient").GetComponent<UILabel>().text);
+            game.CloseAll();
+            // The system's invitation to Iron Wolves: its teleport loads the leader's city and opens the teleport there.
+            OpenReportMail(105105, "Alliance");
+            game.RunFrames(2);
+            const string Invite = U + "SystemTeleportInvitePopup(Clone)/";
+            Assert.Equal("(IWF)Iron Wolves", game.Find(Invite + "m_AllianceName").GetComponent<UILabel>().text);
+            Assert.NotNull(game.RunUntilReceived("Player:loadUserBasicInfo", () => Assert.True(game.Click(Invite + "m_TeleportButton"))));
+            GameObject highlight = null;
+            Assert.True(game.RunUntil(() => (highlight = game.Find("/PVPSystem(Clone)/Map/TELEPORT_HIGHLIGHT(Clone)")) != null, 600), game.Screen());
+            DynamicMapData map = PVPMapData.MapData;
+            Assert.Equal(map.ConvertWorldCoordinateToPixelPosition(map.ConvertTileKXYToWorldCoordinate(new Coordinate(1, 104, 96))), highlight.transform.localPosition);
+            Assert.True(game.Click("/PVPSystem(Clone)/Map/TELEPORT_HIGHLIGHT(Clone)/CancelButton"));
         }
         finally
         {
