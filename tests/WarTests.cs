@@ -130,6 +130,8 @@ public class WarTests
             Assert.True(dlg.gameObject.activeInHierarchy);
             var labels = dlg.GetComponentsInChildren<UILabel>().ToDictionary(l => l.name);
             Assert.Equal("350", labels["_labelTotalCollect"].text);
+            // Of the score's rewards (abyss_collect_reward), the one of 100 is reached: its tip counts one.
+            Assert.Equal("1", labels["_labelCount"].text);
             var signUp = labels["_buttonLabelPitSignUp"].GetComponentInParent<UIButton>();
             Assert.True(signUp.isEnabled);
 
@@ -153,7 +155,9 @@ public class WarTests
             Assert.Equal(new[] { "King204301", "Player10001" }, ranks.GetComponentsInChildren<UILabel>().Where(l => l.name == "_labelRankName").Select(l => l.text));
             Assert.True(game.Click(EngineLoop.PathOf(ranks.gameObject) + "/OnCloseBtnPressed"));
             Assert.True(game.Click(details + "/OnViewRewardsBtnPressed"));
-            Assert.True(game.Click(EngineLoop.PathOf(Object.FindObjectOfType<PitAllRewardPopup>().gameObject) + "/OnButtonCloseClicked"));
+            var rewards = Object.FindObjectOfType<PitAllRewardPopup>();
+            Assert.Equal(new[] { "1", "2-10" }, rewards.GetComponentsInChildren<PitRewardItem>().Select(r => r.m_RankLabel.text));
+            Assert.True(game.Click(EngineLoop.PathOf(rewards.gameObject) + "/OnButtonCloseClicked"));
         }
         finally
         {
@@ -196,6 +200,20 @@ public class WarTests
             Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
             Assert.Equal(city, KingdomTouchCircle.Instance.Para.tData.Location);
             Assert.Equal(PlayerData.inst.uid, KingdomTouchCircle.Instance.Para.tData.OwnerID);
+            // A pit mine two tiles off (the city's circle put away) takes a gather march, whose speed-up is the
+            // pit's own, priced by the pit.
+            UI.UIManager.inst.CloseKingdomTouchCircle();
+            Assert.Null(EngineLoop.Execute("tap " + (Screen.width / 2 + 200) + " " + (Screen.height / 2 - 100), System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            Assert.Equal(TileType.PitMine, KingdomTouchCircle.Instance.Para.tData.TileType);
+            Assert.True(ClickMapCircle(0));
+            Assert.NotNull(game.RunUntilReceived("PVP:startMarch", () => Assert.True(game.Click("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/BT_march"))));
+            const string Timer = "/UIManager/timerHUD/m_Table/m_ItemPrefab(Clone)/m_Speedup";
+            Assert.True(game.RunUntil(() => game.Find(Timer) != null, 60));
+            Assert.True(game.Click(Timer));
+            const string SpeedUp = "/UIManager/ui2DCamera/MarchSpeedUpPopup(Clone)/m_PitGrid/item/";
+            Assert.Equal("50", game.Find(SpeedUp + "m_ItemPrice").GetComponent<UILabel>().text);
+            Assert.NotNull(game.RunUntilReceived("Abyss:marchSpeedUp", () => Assert.True(game.Click(SpeedUp + "m_BuyButton"))));
         }
         finally
         {
@@ -381,6 +399,31 @@ public class WarTests
             Assert.False(state.recoders.gameObject.activeInHierarchy);
             Assert.True(game.Click("/UIManager/ui2DCamera/KingdomStatePopup(Clone)/OnCloseHandler"));
             Assert.True(game.RunUntil(() => state == null || !state.gameObject.activeInHierarchy, 10));
+        }
+        finally
+        {
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
+    public void AWonderTowersCircleShowsItsStateAndRecords()
+    {
+        try
+        {
+            TapTileOnTheMap(96, 98);
+            Assert.Equal(TileType.WonderTower, KingdomTouchCircle.Instance.Para.tData.TileType);
+            // The tower's state, asked for the tower: its name and holder.
+            var asked = game.RunUntilReceived("wonder:loadWonderTowerData", () => Assert.True(ClickMapCircle(0)));
+            Assert.Equal(1, (int)asked["tower_id"]);
+            var state = Object.FindObjectOfType<WonderStatePopup>();
+            Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
+            Assert.Equal("North Tower", state.title.text);
+            // Its records' tab.
+            string popup = EngineLoop.PathOf(state.gameObject);
+            Assert.NotNull(game.RunUntilReceived("wonder:loadWonderTowerLog", () => Assert.True(game.Click(popup + "/bar/buttons2"))));
+            Assert.True(game.RunUntil(() => state.recoders.GetComponentsInChildren<WonderRecordItem>().Length == 1, 100));
+            Assert.True(game.Click(popup + "/OnCloseHandler"));
         }
         finally
         {
