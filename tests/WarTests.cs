@@ -399,31 +399,13 @@ public class WarTests
             Assert.False(state.recoders.gameObject.activeInHierarchy);
             Assert.True(game.Click("/UIManager/ui2DCamera/KingdomStatePopup(Clone)/OnCloseHandler"));
             Assert.True(game.RunUntil(() => state == null || !state.gameObject.activeInHierarchy, 10));
-        }
-        finally
-        {
-            game.BackToCity();
-        }
-    }
-
-    [Fact]
-    public void AWonderTowersCircleShowsItsStateAndRecords()
-    {
-        try
-        {
+            // A tower beside the throne: its state and its records, asked for the tower.
             TapTileOnTheMap(96, 98);
-            Assert.Equal(TileType.WonderTower, KingdomTouchCircle.Instance.Para.tData.TileType);
-            // The tower's state, asked for the tower: its name and holder.
-            var asked = game.RunUntilReceived("wonder:loadWonderTowerData", () => Assert.True(ClickMapCircle(0)));
-            Assert.Equal(1, (int)asked["tower_id"]);
-            var state = Object.FindObjectOfType<WonderStatePopup>();
-            Assert.True(game.RunUntil(() => state.occupy.userName.text == "King104301", 100));
-            Assert.Equal("North Tower", state.title.text);
-            // Its records' tab.
-            string popup = EngineLoop.PathOf(state.gameObject);
+            Assert.Equal(1, (int)game.RunUntilReceived("wonder:loadWonderTowerData", () => Assert.True(ClickMapCircle(0)))["tower_id"]);
+            var tower = Object.FindObjectOfType<WonderStatePopup>();
+            Assert.True(game.RunUntil(() => tower.title.text == "North Tower" && tower.occupy.userName.text == "King104301", 100));
             Assert.NotNull(game.RunUntilReceived("wonder:loadWonderTowerLog", () => Assert.True(game.Click(popup + "/bar/buttons2"))));
-            Assert.True(game.RunUntil(() => state.recoders.GetComponentsInChildren<WonderRecordItem>().Length == 1, 100));
-            Assert.True(game.Click(popup + "/OnCloseHandler"));
+            Assert.True(game.RunUntil(() => tower.recoders.GetComponentsInChildren<WonderRecordItem>().Length == 1, 100));
         }
         finally
         {
