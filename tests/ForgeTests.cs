@@ -29,6 +29,12 @@ public class ForgeTests
         game.RunFrames(2);
     }
 
+    /// <summary>The text of the toast showing, or null.</summary>
+    string Toast()
+    {
+        return game.Find("/UIManager/ui2DOverlayCamera/StandardToast(Clone)/content")?.GetComponent<UILabel>().text;
+    }
+
     static void BackToCity(GameFixture game)
     {
         UI.UIManager.inst.CloseDlg();
@@ -79,6 +85,10 @@ public class ForgeTests
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
             Assert.Equal("2/" + GemManager.Instance.GetGemBagCapacity(), treasury.gemContent.capacity.text);
             Assert.True(treasury.gemContent.refineBtn.isEnabled);
+            // The gem handbook lists the attack gems, levels 1 and 2, under their category.
+            Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/gemHandbookBtn"));
+            Assert.Equal(new[] { "+1", "+2" }, UnityEngine.Object.FindObjectOfType<EquipmentGemHandbookPopup>().GetComponentsInChildren<GemHandbookComponent>().Select(c => c.level.text));
+            Assert.True(game.Click("/UIManager/ui2DCamera/EquipGemHandbookPopup(Clone)/OnCloseBtnClicked"));
             PrefabParts.Click(game, treasury.gemContent.refineBtn.gameObject, null);
             var refine = UnityEngine.Object.FindObjectOfType<EquipmentGemRefineDlg>();
             Assert.NotNull(refine);
@@ -155,6 +165,10 @@ public class ForgeTests
             Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/armor"));
             int first = (int)PrefabParts.Click(game, game.Find(Piece + "m_EquipButton"), "Hero:equip")["item_id"];
             Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == first, 60));
+            Assert.True(game.RunUntil(() => Toast() == "Equipment put on.", 60));
+            // The sword is of a suit: its one-piece benefit is reached, its two-piece one not.
+            Assert.Equal(new[] { "(1/1)", "(1/2)" }, UnityEngine.Object.FindObjectOfType<EquipmentSuitItem>().GetComponentsInChildren<EquipmentSuitBenefitItem>()
+                .Select(b => b.transform.Find("_labelCondition").GetComponent<UILabel>().text));
             var other = UnityEngine.Object.FindObjectsOfType<HeroItemSlot>().Single(s => s.transform.parent.name == "m_ItemGrid" && s.ItemData.itemId != first);
             Assert.True(game.Click(EngineLoop.PathOf(other.gameObject)));
             var replace = PrefabParts.Click(game, game.Find(Piece + "m_ReplaceButton"), "Hero:replaceEquipment");
@@ -162,6 +176,27 @@ public class ForgeTests
             Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == (int)other.ItemData.itemId, 60));
             Assert.Equal(other.ItemData.itemId, (int)PrefabParts.Click(game, game.Find(Piece + "m_UnequipButton"), "Hero:unequip")["item_id"]);
             Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == 0 && game.Find(Piece + "m_EquipButton") != null, 60));
+            Assert.True(game.RunUntil(() => Toast() == "Equipment taken off.", 600));
+            game.BackToCity();
+            BackToCity(game);
+
+            // The armory's chips tab: the sword scroll's chip held, ten of the five a scroll takes, synthesizes the
+            // scroll; its success popup synthesizes again, and its view shows the scroll on the scrolls tab.
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/armor"));
+            Assert.True(game.Click(U + "PlayerEquipmentDlg(Clone)/m_GotoArmoryButton"));
+            Assert.True(game.Click(U + "EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons0"));
+            Assert.Equal("[FFFFFF]10[-]/5", game.Find(U + "EquipmentTreasuryDlg(Clone)/scrollChipContent/grid/template(Clone)/amount").GetComponent<UILabel>().text);
+            Assert.Equal(107501, (int)PrefabParts.Click(game, game.Find(U + "EquipmentTreasuryDlg(Clone)/scrollChipContent/synthesizeBtn"), "Blacksmith:combineScroll")["chip_id"]);
+            Assert.True(game.RunUntil(() => game.Find(U + "SynthesizeSuccessfullyPopup(Clone)/synthesizeBtn") != null, 60));
+            PrefabParts.Click(game, game.Find(U + "SynthesizeSuccessfullyPopup(Clone)/synthesizeBtn"), "Blacksmith:combineScroll");
+            Assert.True(game.RunUntil(() => game.Find(U + "SynthesizeSuccessfullyPopup(Clone)/OnViewBtnClick") != null, 60));
+            Assert.True(game.Click(U + "SynthesizeSuccessfullyPopup(Clone)/OnViewBtnClick"));
+            // The tab shows at once, the scroll is picked a tenth of a second later.
+            game.RunFrames(30);
+            var armory = UnityEngine.Object.FindObjectOfType<EquipmentTreasuryDlg>();
+            Assert.True(armory.scrollContent.gameObject.activeSelf);
+            Assert.Equal(107301, armory.scrollContent.content.current.scrollInfo.internalId);
             game.BackToCity();
         }
         finally
@@ -201,6 +236,18 @@ public class ForgeTests
             var anim = popup.m_RootNode.GetComponentInChildren<WishWellAnimController>();
             Assert.Equal("2,000", anim.m_Quantity.text);
             Assert.Equal("x2", anim.m_Critical.text);
+
+            // With no free gem left, the well offers the three gems held: two of them are used, and are the well's.
+            const string Use = "/UIManager/ui2DCamera/UseItemPopup(Clone)/";
+            Assert.True(game.Click("/UIManager/ui2DCamera/WishWellPopup(Clone)/m_AddButton"));
+            Assert.True(game.Click(Use + "OnAdd"));
+            Assert.True(game.Click(Use + "OnAdd"));
+            Assert.True(game.Click(Use + "OnSubstract"));
+            Assert.Equal("2", game.Find(Use + "m_Input").GetComponent<UIInput>().value);
+            var used = PrefabParts.Click(game, game.Find(Use + "m_UseButton"), "Item:useConsumableItem");
+            Assert.Equal(122301, (int)used["item_id"]);
+            Assert.Equal(2, (int)used["amount"]);
+            Assert.True(game.RunUntil(() => popup.m_GemCount.text.EndsWith(": 2") && !popup.m_AddButton.gameObject.activeSelf, 60));
             Assert.True(game.Click("/UIManager/ui2DCamera/WishWellPopup(Clone)/OnCloseButtonPressed"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<WishWellPopup>());
         }
@@ -226,6 +273,10 @@ public class ForgeTests
             // The reply raises the forge's glory to 1 (the table's last) and takes the two stones.
             Assert.True(game.RunUntil(() => label("_labelPropsCount") == "1", 60));
             Assert.EndsWith("1/1", label("_labelLevelProgress"));
+            // Its help tells of the glory (help_inside's row).
+            Assert.True(game.Click("/UIManager/ui2DCamera/BuildingGloryUpgradeDlg(Clone)/OnGloryHelpBtnPressed"));
+            Assert.Equal("help_construction_prestige_title", game.Find("/UIManager/ui2DCamera/HelpPopup(Clone)/title").GetComponent<UILabel>().text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/HelpPopup(Clone)/OnCloseClick"));
             BackToCity(game);
 
             // The stronghold's decorations: a gold one is bought and put on at once.
