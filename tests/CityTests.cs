@@ -33,6 +33,12 @@ public class CityTests
         game.RunFrames(1);
     }
 
+    /// <summary>The idle effects shown on the building.</summary>
+    int IdleEffects(string building)
+    {
+        return game.Screen(Root + building).Split('\n').Count(l => l.EndsWith("/fx_jianzhukongxian"));
+    }
+
     /// <summary>Opens the barracks' train dialog from its touch circle.</summary>
     TrainTroopDlg OpenTraining()
     {
@@ -430,6 +436,9 @@ public class CityTests
     {
         try
         {
+            // The idle barracks shows its idle effect once, however long it idles.
+            game.RunFrames(120);
+            Assert.Equal(1, IdleEffects("barracks"));
             var dialog = OpenTraining();
             Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "10");
             // Ten infantry cost 500 food and 500 wood (unit_stats.json) and take 100 seconds.
@@ -441,6 +450,8 @@ public class CityTests
             Assert.Equal(10, (int)sent["troop_count"]);
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101031, 100));
             Assert.EndsWith(" 10", game.Find(Root + "barracks/CityTimerbar/mDetail").GetComponent<UILabel>().text);
+            // While it trains, the idle effect goes.
+            Assert.True(game.RunUntil(() => IdleEffects("barracks") == 0, 60));
             // The reply takes the cost from the city's food.
             Assert.Equal(49500, PlayerData.inst.playerCityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD));
 
@@ -618,6 +629,122 @@ public class CityTests
         finally
         {
             game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void TheEmbassyShowsAnAllysReinforcementOnBothTabsAndSendsItHome()
+    {
+        const string Embassy = Dialogs + "EmbassyDlg(Clone)/";
+        const string Row = Embassy + "specificContainer/troops/scrollView/table/slot_1000/";
+        try
+        {
+            // The embassy's circle opens its info, its level's room for reinforcements.
+            game.TapCircle(Root + "embassy", "icon_city_info");
+            Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().levelLabel.text);
+            game.CloseAll();
+            // With no alliance, the embassy (the game's link) offers the alliances to join.
+            game.Link<PopupEmbassyDlg>("EmbassyDlg");
+            Assert.True(game.Click(Embassy + "JoinAllianceContainer/OnJoinAllianceClick"));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AllianceJoinDlg>() != null, 60));
+            game.CloseAll();
+
+            // In an alliance, the reinforcements: an ally's 200 infantry and 100 archers, of the embassy's room of 1,000.
+            game.JoinAlliance(105001);
+            Assert.True(game.Click(Dialogs + "PublicHUD(Clone)/mAllianceBtn"));
+            Assert.True(game.RunUntil(() => game.Find(Dialogs + "AllianceDlg(Clone)/mOverviewRoot/reinforcements") != null, 60));
+            Assert.NotNull(Sends("PVP:getReinforceList", () => Assert.True(game.Click(Dialogs + "AllianceDlg(Clone)/mOverviewRoot/reinforcements"))));
+            Assert.True(game.RunUntil(() => game.Find(Embassy + "summaryContainer/reinforcements/total")?.GetComponent<UILabel>().text == "300/1000", 60));
+            Assert.Equal(new[] { "100", "200" }, UnityEngine.Object.FindObjectOfType<PopupEmbassyDlg>().GetComponentsInChildren<EmbassySlotBarDetail>()
+                .Select(d => d.transform.Find("troopCount").GetComponent<UILabel>().text).OrderBy(t => t));
+            // The other tab: a row a march, the ally's, sent home on its yes; then all.
+            Assert.NotNull(Sends("Alliance:getAllianceMemberInfo", () => Assert.True(game.Click(Embassy + "tagContainer/OnTagSpecificClick"))));
+            Assert.True(game.RunUntil(() => game.Find(Row + "playerName")?.GetComponent<UILabel>().text == "WolfKing", 60));
+            Assert.Equal("300", game.Find(Row + "troopCount").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Row + "BT_SendTroopsHome"));
+            Assert.Equal(105101, (long)Sends("City:sendEmbassyTroopsBack", () => Assert.True(game.Click(Dialogs + "DoubleButtonPopup(Clone)/BTN_rightButton")))["back_uid"]);
+            Assert.True(game.RunUntil(() => game.Find(Row) == null, 60));
+            Assert.True(game.Click(Embassy + "specificContainer/OnSendAllTroopsHomeClick"));
+            Assert.NotNull(Sends("City:sendEmbassyAllTroopsBack", () => Assert.True(game.Click(Dialogs + "DoubleButtonPopup(Clone)/BTN_rightButton"))));
+            // The list lays its rows out a moment after it is built again.
+            game.RunFrames(10);
+            Assert.True(game.Click(Embassy + "BT_Close"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<PopupEmbassyDlg>());
+        }
+        finally
+        {
+            game.CloseAll();
+            game.LeaveAlliance();
+        }
+    }
+
+    [Fact]
+    public void TheFortressShowsItsTrapRoomAndTrainsTraps()
+    {
+        try
+        {
+            game.TapCircle(Root + "fortress", "icon_city_info");
+            var info = UnityEngine.Object.FindObjectOfType<TrapBuildingInfoDlg>();
+            Assert.Equal("[B4B4B4]1,000[-][54AE07]+0[-]", info.valueLabel1.text);
+            Assert.Equal("[B4B4B4]100[-][54AE07]+0[-]", info.valueLabel2.text);
+            game.CloseAll();
+
+            // Its training trains traps, a hundred at most at once; the training is cancelled as the barracks'.
+            game.TapCircle(Root + "fortress", "icon_city_training");
+            Assert.Equal("/100", UnityEngine.Object.FindObjectOfType<TrainTroopDlg>().limitLabel.text);
+            Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "10");
+            var sent = Sends("City:trainTroop", () => Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/trainButton")));
+            Assert.Equal(101006, (int)sent["building_id"]);
+            Assert.Equal("trap_t1", (string)sent["troop_class"]);
+            Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(101006).mTrainingJobID == 101031, 100));
+            game.TapCircle(Root + "fortress", "icon_city_training");
+            Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/cancelButton"));
+            Assert.NotNull(Sends("City:cancelTrain", () => Assert.True(game.Click(Dialogs + "CancelTrainPopup(Clone)/m_OkayButton"))));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100));
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void ATroopSetSavedAtTheParadeGroundFillsTheMarchDialog()
+    {
+        const string Alloc = Dialogs + "MarchAllocDlg(Clone)/";
+        Action openGather = () =>
+        {
+            WarTests.TapTileOnTheMap(game, 98, 102);
+            Assert.True(game.Click("/PVPSystem(Clone)/Map/KingdomCircleMenu/KingdomTouchCircle(Clone)/btnTemplate(Clone)[1]"));
+            Assert.True(game.RunUntil(() => game.Find(Alloc + "troopCount") != null, 60));
+        };
+        try
+        {
+            // A gather's march dialog, no set saved yet, leads to the parade ground.
+            openGather();
+            Assert.True(game.Click(Alloc + "emptyMarchData/OnGotoParadeGround"));
+            Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
+            Assert.True(game.Click(Root + "parade_ground"));
+            Assert.Equal("170/170", game.Find(Dialogs + "ParadeGroundDlg(Clone)/totalTroopsCount").GetComponent<UILabel>().text);
+            // Its first set slot: three archers saved.
+            Assert.True(game.Click(Dialogs + "ParadeGroundDlg(Clone)/slots0"));
+            TroopSlider archers = UnityEngine.Object.FindObjectOfType<MarchResetDlg>().list.Single(t => t.troopInfo.ID == "ranged_t1");
+            for (int i = 0; i < 3; i++)
+                game.Tap(archers.BT_increase.gameObject);
+            var saved = Sends("city:setTroopMarshalling", () => Assert.True(game.Click(Dialogs + "MarchResetDlg(Clone)/button")));
+            Assert.Equal(3, (int)saved["troop_marshalling"]["1"]["troops"]["ranged_t1"]);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MarchResetDlg>() == null, 60));
+            game.CloseAll();
+
+            // The march dialog's first set fills the march with them; the third set is not unlocked.
+            openGather();
+            Assert.True(game.Click(Alloc + "marchBar/slot1"));
+            Assert.Equal("3 / 1,000", game.Find(Alloc + "troopCount").GetComponent<UILabel>().text);
+            Assert.False(game.Find(Alloc + "marchBar/slot3").GetComponent<UIButton>().isEnabled);
+        }
+        finally
+        {
+            game.BackToCity();
         }
     }
 }

@@ -212,8 +212,10 @@ public class WarTests
         }
     }
 
+    void TapTileOnTheMap(int x, int y) => TapTileOnTheMap(game, x, y);
+
     /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
-    void TapTileOnTheMap(int x, int y)
+    internal static void TapTileOnTheMap(GameFixture game, int x, int y)
     {
         if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode)
             Assert.True(game.Click(Hud + "/mKingdomBtn"));
