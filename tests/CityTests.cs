@@ -636,7 +636,7 @@ public class CityTests
     public void TheEmbassyShowsAnAllysReinforcementOnBothTabsAndSendsItHome()
     {
         const string Embassy = Dialogs + "EmbassyDlg(Clone)/";
-        const string Row = Embassy + "specificContainer/troops/scrollView/table/slot_1000/";
+        const string Table = Embassy + "specificContainer/troops/scrollView/table";
         try
         {
             // The embassy's circle opens its info, its level's room for reinforcements.
@@ -659,11 +659,13 @@ public class CityTests
                 .Select(d => d.transform.Find("troopCount").GetComponent<UILabel>().text).OrderBy(t => t));
             // The other tab: a row a march, the ally's, sent home on its yes; then all.
             Assert.NotNull(Sends("Alliance:getAllianceMemberInfo", () => Assert.True(game.Click(Embassy + "tagContainer/OnTagSpecificClick"))));
-            Assert.True(game.RunUntil(() => game.Find(Row + "playerName")?.GetComponent<UILabel>().text == "WolfKing", 60));
+            // (beside a reinforcement on its way, where the war list was loaded)
+            string Row = null;
+            Assert.True(game.RunUntil(() => (Row = game.RowWhere(Table, "playerName", "WolfKing") + "/") != "/", 60));
             Assert.Equal("300", game.Find(Row + "troopCount").GetComponent<UILabel>().text);
             Assert.True(game.Click(Row + "BT_SendTroopsHome"));
             Assert.Equal(105101, (long)Sends("City:sendEmbassyTroopsBack", () => Assert.True(game.Click(Dialogs + "DoubleButtonPopup(Clone)/BTN_rightButton")))["back_uid"]);
-            Assert.True(game.RunUntil(() => game.Find(Row) == null, 60));
+            Assert.True(game.RunUntil(() => game.RowWhere(Table, "playerName", "WolfKing") == null, 60));
             Assert.True(game.Click(Embassy + "specificContainer/OnSendAllTroopsHomeClick"));
             Assert.NotNull(Sends("City:sendEmbassyAllTroopsBack", () => Assert.True(game.Click(Dialogs + "DoubleButtonPopup(Clone)/BTN_rightButton"))));
             // The list lays its rows out a moment after it is built again.

@@ -78,6 +78,21 @@ public sealed class GameFixture : IDisposable
         return EngineLoop.FindByPath(path);
     }
 
+    /// <summary>The path of the active child of the object at `parent` whose label at `label` below it reads `text`,
+    /// or null: a list's row found by what it shows, whatever its place.</summary>
+    public string RowWhere(string parent, string label, string text)
+    {
+        GameObject list = Find(parent.TrimEnd('/'));
+        if (list == null) return null;
+        foreach (Transform row in list.transform)
+        {
+            Transform shown = row.Find(label);
+            if (row.gameObject.activeInHierarchy && shown != null && shown.gameObject.activeInHierarchy && shown.GetComponent<UILabel>()?.text == text)
+                return EngineLoop.PathOf(row.gameObject);
+        }
+        return null;
+    }
+
     /// <summary>What the loop's `screen` command shows: every active object, or those under a path.</summary>
     public string Screen(string path = null)
     {

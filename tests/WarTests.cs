@@ -236,7 +236,7 @@ public class WarTests
     /// <summary>The HUD's map button, frames until the map's blocks came in, and a tap on the tile's place.</summary>
     internal static void TapTileOnTheMap(GameFixture game, int x, int y)
     {
-        EnterMap();
+        EnterMap(game);
         UI.UIManager.inst.CloseAllPopup();
         PVPSystem.Instance.Map.GotoLocation(new Coordinate(1, x, y), false);
         game.RunFrames(10);
@@ -247,7 +247,7 @@ public class WarTests
     }
 
     /// <summary>The HUD's map button (from the city), and frames until the map's blocks came in.</summary>
-    void EnterMap()
+    static void EnterMap(GameFixture game)
     {
         if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.CityMode)
             Assert.True(game.Click(Hud + "/mKingdomBtn"));
@@ -685,7 +685,7 @@ public class WarTests
         try
         {
             // On the map (where a march's speed-up finds it), WolfKing's rally's detail: a free slot's join.
-            EnterMap();
+            EnterMap(game);
             Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt") != null, 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt"));
@@ -698,12 +698,14 @@ public class WarTests
             Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/closeButton"));
             // HawkLord's rally on the player: ShadowFang's reinforcement on its way, sent back.
             Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Defense>() + "/Background/ClickIcon"));
-            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab/joinItem/playerName")?.GetComponent<UILabel>().text == "ShadowFang", 60));
-            Assert.True(game.Click(RallyDetail + "itemPrefab"));
-            Assert.True(game.Click(RallyDetail + "itemPrefab/joinItem/OpenContent/sendBack/disband"));
+            // (beside the reinforcements that arrived in his embassy, where the embassy's list was loaded)
+            string shadow = null;
+            Assert.True(game.RunUntil(() => (shadow = game.RowWhere(RallyDetail, "joinItem/playerName", "ShadowFang")) != null, 60));
+            Assert.True(game.Click(shadow));
+            Assert.True(game.Click(shadow + "/joinItem/OpenContent/sendBack/disband"));
             var back = game.RunUntilReceived("PVP:sendIncomingReinforceBack", () => Assert.True(game.Click(U + "DoubleButtonPopup(Clone)/BTN_rightButton")));
             Assert.Equal(107714, (long)back["march_id"]);
-            Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab") == null, 60));
+            Assert.True(game.RunUntil(() => game.RowWhere(RallyDetail, "joinItem/playerName", "ShadowFang") == null, 60));
             // Raider104201's raid: its raider's side takes the map to where he set out.
             Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_March_Defense>() + "/RightContainer"));
             Assert.True(game.RunUntil(() => UI.UIManager.inst.publicHUD.mKingdomCoordinate.text == "K: 1 X: 110 Y: 110", 600));
