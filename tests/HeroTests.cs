@@ -228,8 +228,9 @@ public class HeroTests
             Assert.Equal("{\"106156\":1}", used["items"].ToJsonString());
             Assert.True(game.RunUntil(() => Label(info, "_levelProgressText") == "100/600", 60));
             Tap(levelUp, "OnCloseClicked");
-            // Its star upgrade: the second star's 20 fragments held, it is asked for and the card takes its second star.
-            Assert.Equal("20/20", Label(info, "_heroStarProgressText"));
+            // Its star upgrade: the second star's 20 fragments held (30 once its card was opened), it is asked for and the
+            // card takes its second star.
+            Assert.Equal(DB.DBManager.inst.DB_Item.GetQuantity(106151) + "/20", Label(info, "_heroStarProgressText"));
             var star = game.RunUntilReceived("Legend:upgradeStar", () => Tap(info, "_heroStarUpgradeButton"));
             Assert.Equal("106101", star["legend_id"].ToString());
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).Star == 2, 60));
@@ -249,6 +250,48 @@ public class HeroTests
             game.Tap(dismiss);
             Assert.True(game.RunUntil(() => appoint.activeSelf && !dismiss.activeSelf, 60));
             Assert.False(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
+        }
+        finally
+        {
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void AHeroCardIsOpenedFromTheBagAndADailyPackagesCardHeldShowsItsHero()
+    {
+        try
+        {
+            // The bag's general items hold the card of the council's first hero: its use opens it; the hero owned, the
+            // draw turns up ten of his fragments, and the card leaves the bag.
+            var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            Assert.True(game.Click("/UIManager/ui2DCamera/ItemStoreDlg(Clone)/itemStore/buttonBar/buttons2"));
+            game.RunFrames(2);
+            ItemRenderer card = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 106152);
+            game.Tap(card.gameObject);
+            var opened = game.RunUntilReceived("Legend:openHeroCard", () => game.Tap(card.GetComponentInParent<ItemGroupRenderer>().useBt.gameObject));
+            Assert.Equal("106152", opened["item_id"].ToString());
+            HeroRecruitLuckyDrawDialog draw = null;
+            Assert.True(game.RunUntil(() => (draw = Open<HeroRecruitLuckyDrawDialog>()) != null && draw.m_CloseButton.gameObject.activeSelf, 120));
+            Assert.Equal("X10", Label(draw.m_Rotator.m_CardFront.GetComponentInChildren<ParliamentHeroCard>(), "_LabelFragmentCount"));
+            game.Tap(draw.m_CloseButton.gameObject);
+            Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(106152));
+            game.CloseAll();
+
+            // The day's first package offers such a card: held, its tip shows the hero, whose tap shows his fragments' detail.
+            const string Daily = "/UIManager/ui2DCamera/IAPDailyRechargePopup(Clone)/tableArray0/itemGroupPrefab(Clone)/itemRender2";
+            const string Hud = "/UIManager/ui2DCamera/PublicHUD(Clone)/entries/IAPDailyRechargeHUD/m_RootNode";
+            Assert.True(game.RunUntil(() => game.Find(Hud) != null, 600));
+            Assert.True(game.Click(Hud));
+            Assert.True(game.RunUntil(() => game.Find(Daily) != null, 120));
+            Assert.True(game.Press(Daily));
+            game.RunFrames(40);
+            ItemTipHeroInfo tip = Open<ItemTipPopup>().heroInfo;
+            Assert.True(tip.normal.activeInHierarchy);
+            Assert.Equal(ConfigManager.inst.DB_ParliamentHero.Get(106101).Name, Label(tip.heroSlot, "_heroNameText"));
+            game.Tap(tip.heroSlot.gameObject);
+            Assert.NotNull(Open<HeroFragmentDetailPopup>());
+            Assert.True(game.Release());
         }
         finally
         {
