@@ -355,7 +355,13 @@ public class DragonTests
             Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
             game.Tap(Open<DragonKnightDungeonSettingPopup>().m_SkillButton.gameObject);
             var skills = Open<DragonKnightSkillSettingPopup>();
-            Assert.Equal(106614, Assert.Single(skills.grid.GetComponentsInChildren<DragonKnightSkillSettingItemRenderer>()).TalentInfo.internalId);
+            var active = Assert.Single(skills.grid.GetComponentsInChildren<DragonKnightSkillSettingItemRenderer>());
+            Assert.Equal(106614, active.TalentInfo.internalId);
+            // Its icon dragged onto the first slot (150 left, 200 up) assigns it there; the reply marks it assigned.
+            var assign = game.RunUntilReceived("dragonKnight:setSkill", () =>
+                Assert.Null(EngineLoop.Execute("drag " + EngineLoop.PathOf(active.skillTexture.gameObject) + " -150 200", TextWriter.Null)));
+            Assert.Equal("{\"1\":106614}", assign["skills"].ToJsonString());
+            Assert.True(game.RunUntil(() => active.skillAssignedHint.gameObject.activeSelf, 60));
             game.Tap(skills.transform.Find("OnCloseBtnPressed").gameObject);
             Assert.True(game.Click(EngineLoop.PathOf(dungeon.BattleHud.SettingButton.gameObject)));
             var setting = Open<DragonKnightDungeonSettingPopup>();

@@ -324,6 +324,8 @@ public class UICamera : MonoBehaviour
 			Begin(uc, touch, go, 0);
 			Notify(go, "OnPress", true);
 			Notify(go, "OnDragStart", null);
+			// The drag goes on with what the drag start named dragged (a drag-drop item's copy, where it drags one).
+			GameObject dragged = touch.dragged != null ? touch.dragged : go;
 			for (int i = 0; i < moves; i++)
 			{
 				Begin(uc, touch, go, 0);
@@ -331,16 +333,40 @@ public class UICamera : MonoBehaviour
 				touch.lastPos = touch.pos;
 				touch.pos += touch.delta;
 				touch.totalDelta += touch.delta;
-				if (onDrag != null) onDrag(go, touch.delta);
-				Notify(go, "OnDrag", touch.delta);
+				if (onDrag != null) onDrag(dragged, touch.delta);
+				Notify(dragged, "OnDrag", touch.delta);
 				EngineLoop.RunFrame();
 			}
 			Begin(uc, touch, go, 0);
-			Notify(go, "OnDragEnd", null);
+			// Lifted, the finger is over the object its camera finds under it (the surface a drag-drop item drops on).
+			hoveredObject = Under(uc, go, touch.totalDelta);
+			Notify(dragged, "OnDragEnd", null);
 			Notify(go, "OnPress", false);
 		}
 		finally { End(touch, 0); }
 		return takes;
+	}
+
+	/// <summary>
+	/// What lies under the finger lifted after it moved that far from the object it pressed. Headless the interface lies
+	/// in its plane a unit a pixel, the screen's centre at its origin, where its camera sees no depth: the collider there
+	/// (the finger kept on the screen), of an active object the same camera takes touches for, the last laid where
+	/// several are (drawn over the others); null for none.
+	/// </summary>
+	static GameObject Under(UICamera uc, GameObject pressed, Vector2 moved)
+	{
+		Vector3 at = pressed.transform.position + new Vector3(moved.x, moved.y, 0f);
+		at.x = Mathf.Clamp(at.x, -Screen.width / 2f, Screen.width / 2f);
+		at.y = Mathf.Clamp(at.y, -Screen.height / 2f, Screen.height / 2f);
+		GameObject found = null;
+		foreach (Collider c in Object.FindObjectsOfType<Collider>())
+		{
+			Bounds b = c.bounds;
+			UICamera other;
+			if (c.enabled && at.x >= b.min.x && at.x <= b.max.x && at.y >= b.min.y && at.y <= b.max.y && Reaches(c.gameObject, out other) && other == uc)
+				found = c.gameObject;
+		}
+		return found;
 	}
 
 	/// <summary>Makes the touch (finger id) the current one, as each event of it is sent.</summary>

@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Dragged by the touch that pressed it: the drag start lifts it (or a copy, with cloneOnDrag),
-/// the drag moves it and the drag end drops it on the object under the touch. Headless no
-/// command drags, so only code calls these.
+/// the drag moves it and the drag end drops it on the object under the touch (the loop's drag).
 /// </summary>
 public class UIDragDropItem : MonoBehaviour
 {
@@ -61,13 +60,16 @@ public class UIDragDropItem : MonoBehaviour
 		OnDragDropRelease(UICamera.hoveredObject);
 	}
 
-	/// <summary>Lifting: remembers the parent to return to and stops the scroll view from taking the drag.</summary>
+	/// <summary>Lifting: remembers the parent to return to, stops the scroll view from taking the drag and turns its
+	/// collider off, so the finger finds what lies under it.</summary>
 	protected virtual void OnDragDropStart()
 	{
 		if (mTrans == null) mTrans = transform;
 		mParent = mTrans.parent;
 		UIDragScrollView dsv = GetComponent<UIDragScrollView>();
 		if (dsv != null) dsv.enabled = false;
+		Collider col = GetComponent<Collider>();
+		if (col != null) col.enabled = false;
 	}
 
 	/// <summary>Moving: follows the drag.</summary>
@@ -86,6 +88,8 @@ public class UIDragDropItem : MonoBehaviour
 		}
 		UIDragScrollView dsv = GetComponent<UIDragScrollView>();
 		if (dsv != null) dsv.enabled = true;
+		Collider col = GetComponent<Collider>();
+		if (col != null) col.enabled = true;
 		if (mParent != null && mTrans.parent != mParent) mTrans.parent = mParent;
 		if (mTouch != null && mTouch.dragged == gameObject) mTouch.dragged = null;
 	}
