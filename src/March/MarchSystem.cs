@@ -7,9 +7,10 @@ using UI;
 namespace March
 {
     /// <summary>
-    /// Sends the player's march requests to the server and keeps one March (with its troop view)
-    /// for every march in the march table while the kingdom or pit map is loaded. The views follow
-    /// the table: a march that is created, updated or removed there is shown, moved or finished.
+    /// Sends the player's march requests to the server and keeps one March for every march in the
+    /// march table, its troop view while the kingdom or pit map is loaded (a speed-up opened in the
+    /// city finds the march too). The views follow the table: a march that is created, updated or
+    /// removed there is shown, moved or finished.
     /// Each of the player's own marches keeps a timer job, which the timers over the map list.
     /// </summary>
     public class MarchSystem
@@ -102,17 +103,19 @@ namespace March
         }
 
         /// <summary>
-        /// Called when the map is left: every view is released and the missiles are unloaded.
+        /// Called when the map is left: every view is released and the missiles are unloaded; the
+        /// marches the table still holds are kept without their views.
         /// </summary>
         public void ExitScene()
         {
             _isReady = false;
-            List<global::March.March> list = new List<global::March.March>(marches.Values);
-            for (int i = 0; i < list.Count; i++)
+            List<long> ids = new List<long>(marches.Keys);
+            for (int i = 0; i < ids.Count; i++)
             {
-                list[i].DeleteView();
+                marches[ids[i]].DeleteView();
+                if (DBManager.inst.DB_March.Get(ids[i]) == null)
+                    marches.Remove(ids[i]);
             }
-            marches.Clear();
             MissileSystemManager.Instance.UnloadAll();
         }
 
@@ -132,15 +135,24 @@ namespace March
             }
         }
 
+        /// <summary>
+        /// Keeps a March for the march (a view only on the map); one kept from the city gets its view
+        /// once the map is loaded.
+        /// </summary>
         private void AddMarch(long marchId)
         {
-            if (!_isReady || marches.ContainsKey(marchId))
+            global::March.March march;
+            if (!marches.TryGetValue(marchId, out march))
+            {
+                march = new global::March.March(marchId);
+                if (march.marchData == null)
+                    return;
+                marches.Add(marchId, march);
+            }
+            else if (march.troopsView != null)
                 return;
-            global::March.March march = new global::March.March(marchId);
-            if (march.marchData == null)
-                return;
-            marches.Add(marchId, march);
-            march.ReloadControler();
+            if (_isReady)
+                march.ReloadControler();
         }
 
         private static JobEvent TimerEvent(MarchData.MarchState state)
