@@ -682,19 +682,30 @@ public class WarTests
         game.JoinAlliance(105001);
         try
         {
-            // On the map (where a march's speed-up finds it), WolfKing's rally's detail: a free slot's join.
-            EnterMap();
+            // In the city, WolfKing's rally's detail: a free slot's join.
             Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt") != null, 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt"));
             var join = game.RunUntilReceived("Rally:joinRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march")));
             Assert.Equal(107701, (long)join["rally_id"]);
-            // His march in it, on its way: its speed-up.
-            Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
+            // The war list asked again ten seconds on: his march in it, on its way; its speed-up, in the city.
+            game.CloseAll();
+            game.RunFrames(300);
+            string rally = null;
+            Assert.NotNull(game.RunUntilReceived("Alliance:loadWarList", () => rally = WarListRow<AllianceWar_MainDlg_City_Rally_Attack>()));
+            game.RunFrames(5);
+            Assert.True(game.Click(rally + "/Background/ClickIcon"));
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/joinItem/playerName")?.GetComponent<UILabel>().text == "Player10001", 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab[1]/joinItem/speedUpBt"));
+            var speedUp = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/m_Grid/item/m_GoldPanel/m_BuyButton")));
+            Assert.Equal(107703, (long)speedUp["march_id"]);
+            // His time left halves (ten minutes).
+            Assert.True(game.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(game.Find(U + "MarchSpeedUpPopup(Clone)/m_Timer").GetComponent<UILabel>().text, "^00:0[45]:"), 30));
             Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/closeButton"));
-            // HawkLord's rally on the player: ShadowFang's reinforcement on its way, sent back.
+            // On the map his march shows; HawkLord's rally on the player: ShadowFang's reinforcement on its way, sent back.
+            game.CloseAll();
+            EnterMap();
+            Assert.NotNull(GameEngine.Instance.marchSystem.marches[107703].troopsView);
             Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Defense>() + "/Background/ClickIcon"));
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab/joinItem/playerName")?.GetComponent<UILabel>().text == "ShadowFang", 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab"));
