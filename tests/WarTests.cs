@@ -676,6 +676,18 @@ public class WarTests
         return EngineLoop.PathOf(row.gameObject);
     }
 
+    /// <summary>The war list's row of that kind once the list is asked anew (the last ask, maybe another test's, ten
+    /// seconds old) and its answer taken.</summary>
+    string AskedWarListRow<T>() where T : AllianceWar_MainDlg_Slot
+    {
+        game.CloseAll();
+        game.RunFrames(300);
+        string row = null;
+        Assert.NotNull(game.RunUntilReceived("Alliance:loadWarList", () => row = WarListRow<T>()));
+        game.RunFrames(5);
+        return row;
+    }
+
     [Fact]
     public void AMemberJoinsWolfKingsRallyFromTheWarListAndSendsBackTheReinforcementOfTheRallyOnHisCity()
     {
@@ -683,18 +695,13 @@ public class WarTests
         try
         {
             // In the city, WolfKing's rally's detail: a free slot's join.
-            Assert.True(game.Click(WarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
+            Assert.True(game.Click(AskedWarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt") != null, 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt"));
             var join = game.RunUntilReceived("Rally:joinRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march")));
             Assert.Equal(107701, (long)join["rally_id"]);
             // The war list asked again ten seconds on: his march in it, on its way; its speed-up, in the city.
-            game.CloseAll();
-            game.RunFrames(300);
-            string rally = null;
-            Assert.NotNull(game.RunUntilReceived("Alliance:loadWarList", () => rally = WarListRow<AllianceWar_MainDlg_City_Rally_Attack>()));
-            game.RunFrames(5);
-            Assert.True(game.Click(rally + "/Background/ClickIcon"));
+            Assert.True(game.Click(AskedWarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/joinItem/playerName")?.GetComponent<UILabel>().text == "Player10001", 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab[1]/joinItem/speedUpBt"));
             var speedUp = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/m_Grid/item/m_GoldPanel/m_BuyButton")));
@@ -731,7 +738,7 @@ public class WarTests
         try
         {
             // The war list brings the alliance's rallies; the war rally's hall of war lists WolfKing's.
-            WarListRow<AllianceWar_MainDlg_City_Rally_Defense>();
+            AskedWarListRow<AllianceWar_MainDlg_City_Rally_Defense>();
             game.CloseAll();
             game.TapCircle(City + "war_rally", "icon_rally");
             const string Hall = U + "PopupHallOfWarDlg(Clone)/", Rally = U + "RallyDlg(Clone)/";
