@@ -334,6 +334,10 @@ public class AccountTests
             Assert.EndsWith(": 1", tree.talentLeftPoint.text);
             Assert.True(game.Click("/UIManager/ui2DCamera/TalentEnhanceDlg(Clone)/closeBtn"));
             Assert.Null(Object.FindObjectOfType<TalentEnhanceDlg>());
+            // The tree's back shows the profile again.
+            Assert.True(game.Click("/UIManager/ui2DCamera/TalentTreeDlg(Clone)/BT_Back"));
+            Assert.Null(Object.FindObjectOfType<TalentTreeDlg>());
+            Assert.NotNull(game.Find(Profile + "/buttonContainer/viewEquipmentEffect"));
         }
         finally
         {

@@ -105,9 +105,11 @@ public class CityTests
             // The ten 1-minute speed-ups held are offered first, all of them: ten minutes off.
             Assert.Equal("10", popup.inputLabel.value);
             Assert.Equal("00:10:00", popup.normalTime.text);
-            // The count's minus takes one off: nine of them used.
+            // The count's minus takes one off, its plus puts it back.
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/countContent/OnRemoveButtonPress"));
             Assert.Equal("9", popup.inputLabel.value);
+            Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/countContent/OnAddButtonPress"));
+            Assert.Equal("10", popup.inputLabel.value);
             // A count typed moves the count's bar to it; the minus then takes one off that: two used.
             Type(Dialogs + "SpeedUpPopUp(Clone)/countContent/inputLabel", "3");
             Assert.Equal(0.3f, popup.countProgress.value, 3);
@@ -243,8 +245,8 @@ public class CityTests
         {
             // Plot41 is one of the free urban plots of the city map; the stables is among what it offers.
             Assert.True(game.Click(Map + "Urban/Plot41"));
-            string stables = game.Screen(Dialogs + "ConstructionSelectDlg(Clone)/grid").Split('\n').Single(l => l.EndsWith("/uI2DSpriteIcon/ui_building_stables_l1(Clone)"));
-            Assert.True(game.Click(stables.Substring(0, stables.IndexOf("/uI2DSpriteIcon/"))));
+            string stables = game.Screen(Dialogs + "ConstructionSelectDlg(Clone)/grid").Split('\n').Single(l => l.EndsWith("/mBuildingName | label: stables_name"));
+            Assert.True(game.Click(stables.Substring(0, stables.IndexOf("/mBuildingName"))));
             game.RunFrames(30);
             Assert.True(game.Click(Dialogs + "ConstructionSelectDlg(Clone)/mBuildBtn"));
             var sent = Sends("City:addObject", () => Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/mBuildBtn")));
@@ -341,7 +343,8 @@ public class CityTests
                 var construction = UI.UIManager.inst.GetDlg<BuildingConstruction>("BuildingConstruction");
                 Assert.NotNull(construction);
                 Assert.Equal("2", construction.mTargetLevel.text);
-                game.CloseAll();
+                Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/BT_Close"));
+                Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingConstruction>());
             }
         }
         finally
@@ -642,7 +645,8 @@ public class CityTests
             // The embassy's circle opens its info, its level's room for reinforcements.
             game.TapCircle(Root + "embassy", "icon_city_info");
             Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().levelLabel.text);
-            game.CloseAll();
+            Assert.True(game.Click(Dialogs + "EmbassyBuildingInfoDlg(Clone)/BT_Close"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>());
             // With no alliance, the embassy (the game's link) offers the alliances to join.
             game.Link<PopupEmbassyDlg>("EmbassyDlg");
             Assert.True(game.Click(Embassy + "JoinAllianceContainer/OnJoinAllianceClick"));
