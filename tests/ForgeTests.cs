@@ -214,6 +214,10 @@ public class ForgeTests
             // in the tip's first column; let go, the tip closes.
             AccountTests.OpenProfile(game);
             Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/armor"));
+            // The piece picked shows its benefit.
+            var benefit = game.Find("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/m_BenefitTable/m_BenefitRenderer(Clone)").GetComponent<HeroItemBenefitRenderer>();
+            Assert.Equal("Infantry Health", benefit.m_Title.text);
+            Assert.Contains("+5.00 %", benefit.m_Degree.text);
             HeroItemSlot row = UnityEngine.Object.FindObjectsOfType<HeroItemSlot>().First(s => s.transform.parent.name == "m_ItemGrid");
             Assert.True(game.Press(EngineLoop.PathOf(row.gameObject)));
             game.RunFrames(5);
@@ -223,6 +227,10 @@ public class ForgeTests
             Assert.True(tip.equipInfo.gameObject.activeInHierarchy);
             Assert.Same(tip.containers[0].table.transform, tip.equipInfo.transform.parent);
             Assert.Equal(row.ItemData.itemId, tip.equipInfo.equipComponent.componentData.itemId);
+            // Its benefit follows it in the tip.
+            var tipBenefit = tip.benefitContent.grid.GetComponentInChildren<EquipmentBenefitComponent>();
+            Assert.Equal("Infantry Health", tipBenefit.descriptionLabel.text);
+            Assert.Contains("+5.00 %", tipBenefit.valueLabel.text);
             Assert.True(game.Release());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemTipPopup>() == null, 5));
         }
@@ -301,9 +309,10 @@ public class ForgeTests
             // The reply raises the forge's glory to 1 (the table's last) and takes the two stones.
             Assert.True(game.RunUntil(() => label("_labelPropsCount") == "1", 60));
             Assert.EndsWith("1/1", label("_labelLevelProgress"));
-            // Its help tells of the glory (help_inside's row).
+            // Its help tells of the glory (help_inside's row): its title and description.
             Assert.True(game.Click("/UIManager/ui2DCamera/BuildingGloryUpgradeDlg(Clone)/OnGloryHelpBtnPressed"));
-            Assert.Equal("help_construction_prestige_title", game.Find("/UIManager/ui2DCamera/HelpPopup(Clone)/title").GetComponent<UILabel>().text);
+            Assert.Equal("Building Glory", game.Find("/UIManager/ui2DCamera/HelpPopup(Clone)/title").GetComponent<UILabel>().text);
+            Assert.StartsWith("Use glory stones", game.Find("/UIManager/ui2DCamera/HelpPopup(Clone)/description").GetComponent<UILabel>().text);
             Assert.True(game.Click("/UIManager/ui2DCamera/HelpPopup(Clone)/OnCloseClick"));
             BackToCity(game);
 
