@@ -146,6 +146,11 @@ public class SocialTests
             Assert.True(game.Click("/UIManager/ui2DCamera/EmojiInputPopup(Clone)/grid/0/grid/3"));
             Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt"));
             Assert.Equal("#003", GameEngine.Instance.ChatManager.kingdomChannel.GetLastMessage(0).chatText);
+            // The picker has no close of its own: a close of all popups (the create-room popup's first step's) takes it.
+            Assert.True(game.Click(ChatPath + "/tabs/room"));
+            Assert.True(game.Click(rooms + "/content/createRoom"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/ChatCreateRoomPopup(Clone)/createDlg1/close"));
+            Assert.True(UI.UIManager.inst.IsPopupClear);
         }
         finally
         {
