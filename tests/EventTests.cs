@@ -711,6 +711,8 @@ public class EventTests
             string path = EngineLoop.PathOf(rewards.gameObject);
             Assert.True(game.Click(path + "/tabCategories1"));
             Assert.Equal(new[] { "1,000", "500", "10" }, rewards.itemTabPage2.Take(3).Select(i => i.itemNumber.text).ToArray());
+            // The points tab's page goes with its tab.
+            Assert.False(tier.gameObject.activeInHierarchy);
             Assert.True(game.Click(path + "/ViewAllRewardsRank"));
             Assert.Equal(2, Object.FindObjectOfType<FallenKnightRewardsPopup>().table.GetComponentsInChildren<FallenKnightRankRewardItemRenderer>().Length);
             Assert.True(game.Click("/UIManager/ui2DCamera/FallenKnightRewardsPopup(Clone)/OnCloseBtnPressed"));
