@@ -201,11 +201,13 @@ public class WarTests
             Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
             Assert.Equal(city, KingdomTouchCircle.Instance.Para.tData.Location);
             Assert.Equal(PlayerData.inst.uid, KingdomTouchCircle.Instance.Para.tData.OwnerID);
-            // A pit mine two tiles off (the city's circle put away) takes a gather march, whose speed-up is the
-            // pit's own, priced by the pit.
-            UI.UIManager.inst.CloseKingdomTouchCircle();
-            Assert.Null(EngineLoop.Execute("tap " + (Screen.width / 2 + 200) + " " + (Screen.height / 2 - 100), System.IO.TextWriter.Null));
-            game.RunFrames(2);
+            // A pit mine two tiles off (the first tap puts the city's circle away) takes a gather march, whose
+            // speed-up is the pit's own, priced by the pit.
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Null(EngineLoop.Execute("tap " + (Screen.width / 2 + 200) + " " + (Screen.height / 2 - 100), System.IO.TextWriter.Null));
+                game.RunFrames(2);
+            }
             Assert.Equal(TileType.PitMine, KingdomTouchCircle.Instance.Para.tData.TileType);
             Assert.True(ClickMapCircle(0));
             Assert.NotNull(game.RunUntilReceived("PVP:startMarch", () => Assert.True(game.Click("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/BT_march"))));
@@ -215,6 +217,12 @@ public class WarTests
             const string SpeedUp = "/UIManager/ui2DCamera/MarchSpeedUpPopup(Clone)/m_PitGrid/item/";
             Assert.Equal("50", game.Find(SpeedUp + "m_ItemPrice").GetComponent<UILabel>().text);
             Assert.NotNull(game.RunUntilReceived("Abyss:marchSpeedUp", () => Assert.True(game.Click(SpeedUp + "m_BuyButton"))));
+            // The popup, which kept the map on the troops (near the city), closed, a free tile's tap opens its circle.
+            Assert.True(game.Click("/UIManager/ui2DCamera/MarchSpeedUpPopup(Clone)/closeButton"));
+            Assert.Null(EngineLoop.Execute("tap 240 160", System.IO.TextWriter.Null));
+            game.RunFrames(2);
+            Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
+            Assert.Equal(new Coordinate(10001, 96, 104), KingdomTouchCircle.Instance.Para.tData.Location);
         }
         finally
         {
