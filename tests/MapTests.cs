@@ -33,16 +33,24 @@ public class MapTests
 
     const string U = "/UIManager/ui2DCamera/";
 
-    /// <summary>The mail on its battle reports (GameFixture.OpenMail) or on the tab named, and the row of the mail.</summary>
-    void OpenReportMail(long mailId, string tab = null)
+    /// <summary>The mail on its battle reports (GameFixture.OpenMail), and the row of the mail.</summary>
+    void OpenReportMail(long mailId)
     {
         const string Mail = U + "MailMainDlg(Clone)";
         game.OpenMail();
-        if (tab != null)
-            Assert.True(game.Click(Mail + "/" + tab));
         MailListRender row = null;
         Assert.True(game.RunUntil(() => (row = game.Find(Mail).GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.mail != null && r.mail.mailID == mailId)) != null, 60), game.Screen(Mail));
         Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(row.gameObject)));
+    }
+
+    /// <summary>The mail (as in 19) on its alliance tab, and the tap on its row n (`wc/n`), which shows that mail at each opening.</summary>
+    void OpenAllianceMail(int row, long mailId)
+    {
+        const string Mail = U + "MailMainDlg(Clone)";
+        game.OpenMail();
+        Assert.True(game.Click(Mail + "/Alliance"));
+        Assert.True(game.RunUntil(() => game.Find(Mail + "/scrollView/wc/" + row)?.GetComponent<MailListRender>().mail?.mailID == mailId, 60), game.Screen(Mail));
+        Assert.True(game.Click(Mail + "/scrollView/wc/" + row));
     }
 
     /// <summary>A tap on the screen's centre, where the map looks (the loop's `tap 640 360`).</summary>
@@ -246,13 +254,23 @@ public class MapTests
             var speedUp = Sent("Item:buyAndUseConsumableGoods", "MarchSpeedUpPopup(Clone)/m_Grid/item/m_GoldPanel/m_BuyButton");
             Assert.Equal(103203, (int)speedUp["goods_id"]);
             Assert.True(game.RunUntil(() => timer.m_Duration.text.StartsWith("00:29:") || timer.m_Duration.text == "00:30:00"), timer.m_Duration.text);
-            UI.UIManager.inst.CloseAllPopup();
+            // The popup keeps the map on the troops while it is open; its close lets the map go.
+            Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/closeButton"));
 
-            // The march's circle: its troops; no speed-up on its way (only an encamped or gathering march has it).
+            // The march's circle: its troops (their detail closes the circle); no speed-up on its way (only an encamped or gathering march has it).
             game.OpenMarchCircle(103100);
             Assert.False(ClickCircle(2));
             Assert.True(ClickCircle(0));   // troops
             Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
+            Assert.False(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
+            Assert.True(game.Click(U + "MarchDetailPopUp(Clone)/OnCloseHandler"));
+            // Its target takes the map there, where it stays; the troops, off the centre now, open the circle again.
+            game.OpenMarchCircle(103100);
+            Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject) + "/troopG/lblTargetPos"));
+            game.RunFrames(30);
+            Assert.Equal("K: 1 X: 98 Y: 102", game.Find(Hud + "/mKingdomCoordinate").GetComponent<UILabel>().text);
+            game.OpenMarchCircle(103100);
+            Assert.True(ClickCircle(0));   // troops
 
             // On its way out the march comes back (its troops' recall button) with the recall item, which the player buys for 100 gold.
             Assert.True(game.Click(U + "MarchDetailPopUp(Clone)/table/troopPrefab(Clone)/repatriateButton"));
@@ -743,7 +761,7 @@ public class MapTests
         try
         {
             // WolfKing's invitation, in the alliance's tab: his name; its reply opens the compose to him.
-            OpenReportMail(105104, "Alliance");
+            OpenAllianceMail(1, 105104);
             game.RunFrames(2);
             Assert.Equal("WolfKing", game.Find(U + "TeleportInvitePopup(Clone)/ai/labels0").GetComponent<UILabel>().text);
             Assert.True(game.Click(U + "TeleportInvitePopup(Clone)/OnMailTo"));
@@ -751,7 +769,7 @@ public class MapTests
             Assert.Equal("WolfKing", game.Find(U + "MailComposeDlg(Clone)/recipientParent/0/recipient").GetComponent<UILabel>().text);
             game.CloseAll();
             // The system's invitation to Iron Wolves: its teleport loads the leader's city and opens the teleport there.
-            OpenReportMail(105105, "Alliance");
+            OpenAllianceMail(2, 105105);
             game.RunFrames(2);
             const string Invite = U + "SystemTeleportInvitePopup(Clone)/";
             Assert.Equal("(IWF)Iron Wolves", game.Find(Invite + "m_AllianceName").GetComponent<UILabel>().text);
