@@ -643,8 +643,9 @@ public class CityTests
             game.TapCircle(Root + "embassy", "icon_city_info");
             Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().levelLabel.text);
             game.CloseAll();
-            // With no alliance, the embassy (the game's link) offers the alliances to join.
+            // With no alliance, the embassy (the game's link) offers the alliances to join, and no send-all-home.
             game.Link<PopupEmbassyDlg>("EmbassyDlg");
+            Assert.DoesNotContain("OnSendAllTroopsHomeClick", game.Screen(Embassy.TrimEnd('/')));
             Assert.True(game.Click(Embassy + "JoinAllianceContainer/OnJoinAllianceClick"));
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<AllianceJoinDlg>() != null, 60));
             game.CloseAll();
@@ -666,7 +667,7 @@ public class CityTests
             Assert.True(game.Click(Row + "BT_SendTroopsHome"));
             Assert.Equal(105101, (long)Sends("City:sendEmbassyTroopsBack", () => Assert.True(game.Click(Dialogs + "DoubleButtonPopup(Clone)/BTN_rightButton")))["back_uid"]);
             Assert.True(game.RunUntil(() => game.RowWhere(Table, "playerName", "WolfKing") == null, 60));
-            Assert.True(game.Click(Embassy + "specificContainer/OnSendAllTroopsHomeClick"));
+            Assert.True(game.Click(Embassy + "tagContainer/OnSendAllTroopsHomeClick"));
             Assert.NotNull(Sends("City:sendEmbassyAllTroopsBack", () => Assert.True(game.Click(Dialogs + "DoubleButtonPopup(Clone)/BTN_rightButton"))));
             // The list lays its rows out a moment after it is built again.
             game.RunFrames(10);
