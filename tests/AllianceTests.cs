@@ -444,7 +444,7 @@ public class AllianceTests
             Assert.Equal(IronWolves, (long)library["alliance_id"]);
             var vault = (ChestLibraryPage)Field(chests, "_ChestLibraryPage");
             Assert.True(game.RunUntil(() => vault.GetComponentsInChildren<SendedChestItem>().Length == 1, 30));
-            Assert.True(EngineLoop.Click(vault.GetComponentInChildren<SendedChestItem>().transform.Find("_buttonView").gameObject));
+            Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ChestLibraryPage/_ScrollView/wc/3/_buttonView"));
             Assert.True(game.Click(Ui + "AllianceChestPopup(Clone)/closeBtn"));
             // Its history lists the chests the player took: WolfKing's.
             Assert.NotNull(game.RunUntilReceived("TreasuryVault:getUserTreasuryHistory", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ChestLibraryPage/OnButtonViewHistoryClicked"))));
