@@ -194,7 +194,7 @@ public class DragonTests
             var enhance = Open<EquipmentEnhanceDlg>();
             Assert.NotNull(game.RunUntilReceived("dragonKnight:enhanceEquip", () => game.Tap(enhance.enhanceBtn.gameObject)));
             Assert.True(game.RunUntil(() => enhance.maxLevelRoot.activeSelf, 60));
-            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DOverlayCamera/StandardToast(Clone)/content")?.GetComponent<UILabel>().text == "Equipment enhanced.", 600));
+            Assert.True(game.RunUntil(() => game.Toast() == "Equipment enhanced.", 600));
             game.CloseAll();
             // The helmet's scroll, whose piece he lacks, leads to his forge.
             Assert.True(TapCircle("dragon_knight", "icon_forge"));

@@ -29,12 +29,6 @@ public class ForgeTests
         game.RunFrames(2);
     }
 
-    /// <summary>The text of the toast showing, or null.</summary>
-    string Toast()
-    {
-        return game.Find("/UIManager/ui2DOverlayCamera/StandardToast(Clone)/content")?.GetComponent<UILabel>().text;
-    }
-
     static void BackToCity(GameFixture game)
     {
         UI.UIManager.inst.CloseDlg();
@@ -165,7 +159,7 @@ public class ForgeTests
             Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/armor"));
             int first = (int)PrefabParts.Click(game, game.Find(Piece + "m_EquipButton"), "Hero:equip")["item_id"];
             Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == first, 60));
-            Assert.True(game.RunUntil(() => Toast() == "Equipment put on.", 60));
+            Assert.True(game.RunUntil(() => game.Toast() == "Equipment put on.", 60));
             // The sword is of a suit: its one-piece benefit is reached, its two-piece one not.
             Assert.Equal(new[] { "(1/1)", "(1/2)" }, UnityEngine.Object.FindObjectOfType<EquipmentSuitItem>().GetComponentsInChildren<EquipmentSuitBenefitItem>()
                 .Select(b => b.transform.Find("_labelCondition").GetComponent<UILabel>().text));
@@ -176,7 +170,7 @@ public class ForgeTests
             Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == (int)other.ItemData.itemId, 60));
             Assert.Equal(other.ItemData.itemId, (int)PrefabParts.Click(game, game.Find(Piece + "m_UnequipButton"), "Hero:unequip")["item_id"]);
             Assert.True(game.RunUntil(() => PlayerData.inst.heroData.equipments.GetSlotEquipID(1) == 0 && game.Find(Piece + "m_EquipButton") != null, 60));
-            Assert.True(game.RunUntil(() => Toast() == "Equipment taken off.", 600));
+            Assert.True(game.RunUntil(() => game.Toast() == "Equipment taken off.", 600));
             game.BackToCity();
             BackToCity(game);
 

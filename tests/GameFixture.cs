@@ -78,6 +78,12 @@ public sealed class GameFixture : IDisposable
         return EngineLoop.FindByPath(path);
     }
 
+    /// <summary>The text of the toast showing, or null.</summary>
+    public string Toast()
+    {
+        return Find("/UIManager/ui2DOverlayCamera/StandardToast(Clone)/content")?.GetComponent<UILabel>().text;
+    }
+
     /// <summary>The path of the active child of the object at `parent` whose label at `label` below it reads `text`,
     /// or null: a list's row found by what it shows, whatever its place.</summary>
     public string RowWhere(string parent, string label, string text)

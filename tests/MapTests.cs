@@ -716,7 +716,7 @@ public class MapTests
             Assert.True(game.Click(Report + "shareIcon"));
             Assert.True(game.RunUntil(() => channel.messages.Any(m => m.traceData.type == ChatTraceData.TraceType.WarReport_Attack), 60));
             // Its toast tells of the share (after any toast before it).
-            Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DOverlayCamera/StandardToast(Clone)/content")?.GetComponent<UILabel>().text == "Report shared with your alliance.", 600));
+            Assert.True(game.RunUntil(() => game.Toast() == "Report shared with your alliance.", 600));
             // The alliance's chat shows it once, its history (which holds it too) loaded as the tab opens.
             game.CloseAll();
             Assert.True(game.Click(U + "PublicHUD(Clone)/chatMiniDlg/bg"));
