@@ -517,6 +517,11 @@ public class AllianceTests
             Assert.NotNull(game.RunUntilReceived("activity:getAllianceMemberScore", () => Assert.True(game.Click(hunts + "/OnViewPlayerScore"))));
             Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AlliancMemeberScoreItem>().OrderBy(i => i.index.text).Select(i => i.userName.text).SequenceEqual(new[] { "WolfKing", "Player10001" }), 60));
             Assert.True(game.Click(Ui + "AllianceEventParticipationPopup(Clone)/OnCloaseHandler"));
+            // The how-to lists the stage's two ways to score.
+            Assert.True(game.Click(hunts + "/OnViewRequirements"));
+            Assert.Equal(new[] { "10 points for every 1 monster defeated", "1 point for every 1000 resources gathered" },
+                game.Find(Ui + "AllianceEventHowToPopup(Clone)/grid").GetComponentsInChildren<AllianceRequirementItem>().Select(i => i.content.text));
+            Assert.True(game.Click(Ui + "AllianceEventHowToPopup(Clone)/OnCloaseHandler"));
             Assert.True(game.Click(hunts + "/bar/buttons2"));
             Assert.True(hunt.tab2.activeSelf && !hunt.tab1.activeSelf);
             Assert.NotNull(game.RunUntilReceived("activity:getAllianceStepRank", () => Assert.True(game.Click(hunts + "/tab2/OnViewRankHistoryBtClick"))));

@@ -363,10 +363,18 @@ public class EventTests
             Transform offers = dlg.transform.Find("_buyGoodView/_buyTable");
             TradingHallBuyGoodSlot[] prices = offers.GetComponentsInChildren<TradingHallBuyGoodSlot>();
             Assert.Equal(new[] { "100", "110" }, prices.Select(p => p.transform.Find("_labelItemUnitPrice").GetComponent<UILabel>().text).ToArray());
+            // The good's icon, tapped, shows its item's tip; so does the purchase's, in its place.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/_buyGoodView/_itemIconRenderer"));
+            game.RunFrames(2);
+            var tip = Object.FindObjectOfType<ItemTipPopup>();
+            Assert.Equal("1,000 Food", tip.normalInfo.itemName.text);
             Assert.True(game.Click(EngineLoop.PathOf(prices[0].transform.Find("buyButton").gameObject)));
             game.RunFrames(2);
             TradingHallBuyPopup popup = Object.FindObjectOfType<TradingHallBuyPopup>();
             string path = EngineLoop.PathOf(popup.gameObject) + "/";
+            Assert.True(game.Click(path + "_itemIconRenderer"));
+            game.RunFrames(2);
+            Assert.True(tip == null && Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text == "1,000 Food");
             // The count (from all 5 at that price) follows the slider dragged back and the plus, and the total the count.
             Assert.Null(EngineLoop.Execute("drag " + path + "_buyProgressBar -60 0", System.IO.TextWriter.Null));
             Assert.True(game.Click(path + "OnSliderPlusBtnDown"));
@@ -427,6 +435,13 @@ public class EventTests
             game.RunFrames(3);
             Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
             Assert.Equal("0", dlg.currentPoint.text);
+            // The first chest lists its rewards; its item's row, tapped, shows the item's tip.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/progressBarContainer/chestPrefab(Clone)"));
+            var chest = Object.FindObjectOfType<DailyActiveRewardListPopup>();
+            Assert.True(game.Click(EngineLoop.PathOf(chest.table.GetComponentsInChildren<DailyActivyRewardItem>().Single(i => i.itemIcon.gameObject.activeSelf).gameObject)));
+            game.RunFrames(2);
+            Assert.Equal("1,000 Food", Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
+            Assert.True(game.Click(EngineLoop.PathOf(chest.gameObject) + "/OnCloseHandler"));
             // The gather task's row opens its detail (0 of its 25 points); its goto closes the tasks and marks the kingdom button.
             PrefabParts.Click(game, dlg.grid.GetComponentsInChildren<DailyActivyItem>()[0].gameObject, null);
             DailyActiveDetailPopup detail = Object.FindObjectOfType<DailyActiveDetailPopup>();

@@ -459,6 +459,15 @@ public class HeroTests
             Tap(pack, "OnBuyPressed");
             Assert.False(UI.UIManager.inst.manualBlocker.activeSelf);
             Tap(shop, "OnClosePressed");
+            // Its history's battle (Merlin:getLogs) opens its report (Merlin:getOneLog), dated as the log's time.
+            Tap(level, "OnHistoryClick");
+            MerlinTrialsHistorySlot log = null;
+            Assert.True(game.RunUntil(() => (log = Open<MerlinTrialsHistorySlot>()) != null, 60));
+            game.RunUntilReceived("Merlin:getOneLog", () => Tap(log, "OnDetailPress"));
+            Assert.True(game.RunUntil(() => Open<MerlinTrialsWarReportPopup>() != null, 60));
+            Assert.StartsWith("2023-11-1", Label(Open<MerlinTrialsWarReportPopup>(), "time"));
+            Tap(Open<MerlinTrialsWarReportPopup>(), "OnCloseClicked");
+            Tap(Open<MerlinTrialsHistoryPopup>(), "OnClosePress");
             // The level's back leads, behind the clouds, to the trials again.
             Tap(level, "BT_Back");
             Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/MelinTrialLevelDlg(Clone)") == null && game.Find("/UIManager/ui2DCamera/MerlinTrialsDialog(Clone)") != null, 600));
