@@ -73,7 +73,17 @@ public class DragonTests
             Assert.Equal("106554", bought["goods_id"].ToString());
             Assert.True(game.RunUntil(() => light.contentLabel.text == "100/1", 60));
             Assert.False(light.getMoreButton.gameObject.activeSelf);
-            game.Tap(Open<DragonSkillUpgradePopup>().transform.Find("OnCloseButtonClick").gameObject);
+            // The point pays for the group's level 1, then its level 2 (dragon:upgradeSkill): its row shows level 2.
+            DragonSkillUpgradePopup upgrade = Open<DragonSkillUpgradePopup>();
+            Assert.NotNull(game.RunUntilReceived("dragon:upgradeSkill", () => game.Tap(upgrade.upgradeBtn.gameObject)));
+            Assert.True(game.RunUntil(() => upgrade.levelLabel.text == "2", 60));
+            Assert.Equal("106515", game.RunUntilReceived("dragon:upgradeSkill", () => game.Tap(upgrade.upgradeBtn.gameObject))["skill_id"].ToString());
+            Assert.True(game.RunUntil(() => skills.container[0].table.GetComponentInChildren<DragonSkillItem>().skillLev.text == "2", 60));
+            game.Tap(upgrade.transform.Find("OnCloseButtonClick").gameObject);
+            // The reset opens the reset-all's purchase.
+            game.Tap(skills.resetButton.gameObject);
+            Assert.Equal("dragon_skill_reset_skill_title", Open<UseOrBuyAndUseItemPopup>().titleLabel.text);
+            game.Tap(Open<UseOrBuyAndUseItemPopup>().transform.Find("OnCloseButtonClick").gameObject);
             game.Tap(skills.assignButton.gameObject);
             var config = Open<DragonSkillConfigDialog>();
             game.RunFrames(1);
@@ -258,6 +268,35 @@ public class DragonTests
         finally
         {
             game.CloseAll();
+        }
+    }
+
+    [Fact]
+    public void APlayerWithNoKnightSummonsOneOfTheGenderChosen()
+    {
+        string variant = game.Server.StateVariant;
+        try
+        {
+            // The server plays a player whose dragon is at level 10 and who has no knight: the chamber's bubble
+            // opens the profile on its summon, the male chosen.
+            WarTests.SignInAgainAs(game, "noknight");
+            Assert.True(game.RunUntil(() => game.Find(City + "dragon_knight/CollectionUI") != null, 60));
+            Assert.True(game.Click(City + "dragon_knight/CollectionUI"));
+            var profile = Open<DragonKnightProfileDlg>();
+            Assert.True(profile.unSummon.activeSelf);
+            Assert.True(profile.maleToggle.value);
+            // The female chosen: the male's toggle goes off and the preview shows her.
+            game.Tap(profile.femaleToggle.gameObject);
+            Assert.False(profile.maleToggle.value);
+            Assert.True(game.RunUntil(() => profile.preview.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("DragonKnightFemale")), 60));
+            var summon = game.RunUntilReceived("DragonKnight:summon", () => game.Tap(profile.transform.Find("unSummon/OnSummonBtnClick").gameObject));
+            Assert.Equal("f", summon["gender"].ToString());
+            Assert.True(game.RunUntil(() => profile.summoned.activeSelf && !profile.unSummon.activeSelf, 60));
+        }
+        finally
+        {
+            game.CloseAll();
+            WarTests.SignInAgainAs(game, variant);
         }
     }
 

@@ -506,7 +506,7 @@ public class WarTests
     }
 
     /// <summary>The lord signs in again (the settings' log-out) as the server now plays him (a variant of his state).</summary>
-    void SignInAgainAs(string variant)
+    internal static void SignInAgainAs(GameFixture game, string variant)
     {
         game.Server.StateVariant = variant;
         AccountTests.OpenSettings(game);
@@ -530,7 +530,7 @@ public class WarTests
         string variant = game.Server.StateVariant;
         try
         {
-            SignInAgainAs("king");
+            SignInAgainAs(game, "king");
             Assert.True(PlayerData.inst.userData.IsKing);
             // A buff of the kingdom runs: the HUD's badge opens the buffs.
             string badge = Hud + "/entries/KingdomBuffHUD/rootNode/buffTexture";
@@ -610,7 +610,7 @@ public class WarTests
         finally
         {
             game.BackToCity();
-            SignInAgainAs(variant);
+            SignInAgainAs(game, variant);
         }
     }
 
