@@ -166,6 +166,8 @@ public class CityTests
             Assert.Equal(2, rows.Count());
             Assert.Equal(2, game.Screen(Dlg.TrimEnd('/')).Split('\n').Count(l => l.EndsWith("/disMissBtn | button")));
             Assert.Equal("40", heal.actionPanel.selectedCount.text);
+            // The hospital's room (state/city.json's healing capacity): 40 of 50.
+            Assert.Equal("40/50", heal.capacityLabel.text);
 
             // A row's dismiss lets 5 of the 30 infantry go, after a yes.
             string infantry = rows.First(l => l.EndsWith("label: 30"));
@@ -189,6 +191,9 @@ public class CityTests
             Assert.StartsWith("3m ", game.Find(Root + "hospital/CityTimerbar/mTimeLabel").GetComponent<UILabel>().text);
             // Opened again while it heals, the dialog shows the healing's part, whose cancel (after a yes) takes it back.
             game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
+            // Its timer's speed-up asks the gold for the time left, then spends it.
+            Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/timerHUDUIItem/speedUpBt"));
+            Assert.NotNull(Sends("City:speedUpByGold", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton"))));
             Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/OnCanelBtnClick"));
             Assert.NotNull(Sends("City:cancelHealing", () => Assert.True(game.Click(Dialogs + "CancelHealConfirmPopup(Clone)/OnYesBtnClick"))));
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100));
@@ -216,6 +221,8 @@ public class CityTests
             Assert.Contains(game.Screen(Tree.TrimEnd('/')).Split('\n'), l => l.StartsWith(Tree + "line_"));
             Assert.True(game.Click(Tree + "slot_1_1"));
             Assert.Equal("1m 0s", game.Find(Detail + "mConstructionTimeNormal").GetComponent<UILabel>().text);
+            // No research runs: the timer and its speed-up do not show.
+            Assert.False(UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>().timerHUDUIItem.gameObject.activeInHierarchy);
             Assert.Equal("50,000/100", game.Find(Detail + "mFoodReqBtn[1]/mRequirementLabel").GetComponent<UILabel>().text);
             var sent = Sends("Research:startResearch", () => Assert.True(game.Click(Detail + "mBuildBtn")));
             Assert.Equal(101111, (int)sent["research_id"]);
@@ -620,6 +627,8 @@ public class CityTests
             Assert.True(game.Click(Row));
             // The two 1-day attack boosts held (state/city.json), offered for use.
             Assert.Equal(1, UnityEngine.Object.FindObjectOfType<BoostsItemsDlg>().items.size);
+            // Its row's icon names the item and counts those held.
+            Assert.Equal(new[] { "1-Day Attack Boost", "x2" }, new[] { "labels0", "labels2" }.Select(l => game.Find(Dialogs + "Boosts_Items(Clone)/grid/itemPrefab(Clone)/icon/" + l).GetComponent<UILabel>().text));
             var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "Boosts_Items(Clone)/grid/itemPrefab(Clone)/useBtn")));
             Assert.Equal(5201, (int)sent["item_id"]);
             Assert.Equal(1, (int)sent["amount"]);

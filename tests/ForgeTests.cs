@@ -61,6 +61,8 @@ public class ForgeTests
             Assert.Equal(107301, scrolls.current.scrollInfo.internalId);
             Assert.Equal("1", scrolls.current.amount.text);
             Assert.Equal("00:01:00", scrolls.info.bottom.timeCost.text);
+            // No forging runs: its timer does not show.
+            Assert.False(scrolls.info.bottom.timerHUDUIItem.gameObject.activeInHierarchy);
             game.BackToCity();
             BackToCity(game);
 

@@ -96,6 +96,7 @@ public class ShopTests
             var store = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
             game.RunFrames(2);
             ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
+            Assert.Equal("5", food.labels[0].text);
             PrefabParts.Click(game, food.gameObject, null);
             var group = food.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.detailContent.activeSelf);
@@ -113,6 +114,7 @@ public class ShopTests
             game.RunFrames(2);
             // The server's reply carries the count left, three.
             Assert.Equal(3, DB.DBManager.inst.DB_Item.GetQuantity(4004));
+            Assert.True(game.RunUntil(() => food.labels[0].text == "3", 30));
 
             // Ten chips make two of what five compose.
             ItemRenderer chip = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102005);
@@ -328,6 +330,12 @@ public class ShopTests
             Assert.Equal(2, tiers.Length);
             RebateRewardsSlotItemRenderer reached = Assert.Single(tiers, t => t.collectBtn.gameObject.activeSelf);
             Assert.Equal("2", reached.rewardsInfo[0].itemCount.text);
+            // Its reward held shows its tip (the 1K food) till it is let go.
+            Assert.True(game.Press(EngineLoop.PathOf(reached.rewardsInfo[0].itemTexture.transform.parent.gameObject)));
+            game.RunFrames(40);
+            Assert.Equal("1,000 Food", UnityEngine.Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
+            Assert.True(game.Release());
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemTipPopup>() == null, 5));
             // Its collect: the reply counts the tier collected, and the row says so.
             Assert.Equal("1", PrefabParts.Click(game, reached.collectBtn.gameObject, "PaymentReturn:gainPaymentReturnRewards")["step"].ToString());
             Assert.False(reached.collectBtn.gameObject.activeSelf);
@@ -342,6 +350,7 @@ public class ShopTests
             Assert.True(game.RunUntil(() => daily.discountArrary[2].text == "30%", 120));
             Assert.Equal(new[] { "50%", "40%", "30%" }, daily.discountArrary.Select(l => l.text).ToArray());
             Assert.Equal(new[] { "$0.99", "$1.99", "$4.99" }, new[] { daily.prices[1].text, daily.prices[3].text, daily.prices[5].text });
+            Assert.False(daily.subscribeButton.gameObject.activeInHierarchy);
             Assert.Equal(new[] { 1, 1, 2 }, daily.tableArray.Select(t => t.GetComponentsInChildren<IAPDailyRewardItemGroupRender>().Length).ToArray());
             // A package's buy asks the day's purchases again (no payment here: nothing is given); its close closes it.
             PrefabParts.Click(game, daily.buyButtons[0].gameObject, "DailyPackage:getStatusOfToday");
