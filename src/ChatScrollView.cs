@@ -115,6 +115,11 @@ public class ChatScrollView : MonoBehaviour
         MessageHub.inst.GetPortByAction("Player:mod").AddEvent(OnMod);
     }
 
+    public void OnDestroy()
+    {
+        MessageHub.inst.GetPortByAction("Player:mod").RemoveEvent(OnMod);
+    }
+
     public void Release()
     {
         foreach (Node node in barList)
