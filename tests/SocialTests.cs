@@ -204,6 +204,7 @@ public class SocialTests
     public void AnotherPlayersMenuReportsHisAvatarAndMutesHimAndAnAdminsReportsTheAdmin()
     {
         const string U = "/UIManager/ui2DCamera/";
+        var other = new Rtm.Rpc.TRtmClient(new Rtm.Connection.TSocketClient("rtm"), null, 0, 0, 0);
         try
         {
             // Strong104002 has an avatar of his own: the menu's report, confirmed, reports it.
@@ -217,6 +218,11 @@ public class SocialTests
             Assert.True(game.RunUntil(() => game.Find(U + "ChatMutePopup(Clone)") != null, 30));
             Assert.Equal("Strong104002", game.Find(U + "ChatMutePopup(Clone)/nameLabel").GetComponent<UILabel>().text);
             Assert.Equal(104002, (long)game.RunUntilReceived("Player:unmute", () => Assert.True(game.Click(U + "ChatMutePopup(Clone)/OnUnBanBtnClicked")))["target_uid"]);
+            // A ban mutes him for its minutes.
+            OpenSendersMenu("Strong104002");
+            Assert.True(game.Click(Menu + "muteBtn"));
+            Assert.True(game.RunUntil(() => game.Find(U + "ChatMutePopup(Clone)") != null, 30));
+            Assert.Equal(3600, (long)game.RunUntilReceived("Player:mute", () => Assert.True(game.Click(U + "ChatMutePopup(Clone)/ban60")))["time"]);
             // Swift104003 is an admin: his menu offers his report alone, which sends the typed reason.
             OpenSendersMenu("Swift104003");
             Assert.Null(game.Find(Menu + "profile"));
@@ -225,9 +231,25 @@ public class SocialTests
             var report = game.RunUntilReceived("Player:reportAdmin", () => Assert.True(game.Click(U + "ChatReportAdminPopup(Clone)/OnReportAdminBtnClicked")));
             Assert.Equal(104003, (long)report["target_uid"]);
             Assert.Equal("mutes me for nothing", (string)report["content"]);
+            // With the chat closed, another player (one no other test hears) says a line; in the chat opened again,
+            // his menu's mod takes his lines away.
+            Assert.True(game.Click(ChatPath + "/BT_Close"));
+            other.AsyncConnect(null);
+            game.RunFrames(2);
+            other.client.Auth(NetApi.inst.PushSystemId, 104801, "chat-104801", null);
+            game.RunFrames(2);
+            Chat.ChatChannel realm = GameEngine.Instance.ChatManager.kingdomChannel;
+            var line = new Chat.ChatMessage { senderUid = 104801, senderName = "Rude104801", chatText = "you all stink", receiveChannelId = realm.channelId };
+            other.client.SendGroup(realm.channelId, (byte)RtmPushSystem.MTYPE_NORMAL, Utils.Object2Json(line.Encode()), null);
+            Assert.True(game.RunUntil(() => realm.messages.Any(m => m.chatText == "you all stink"), 30));
+            OpenChat();
+            OpenSendersMenu("Rude104801");
+            Assert.Equal(104801, (long)game.RunUntilReceived("Player:mod", () => Assert.True(game.Click(Menu + "modButton")))["opp_uid"]);
+            Assert.True(game.RunUntil(() => !UnityEngine.Object.FindObjectsOfType<ChatBar>().Any(b => b.nameLabel.text == "Rude104801"), 30));
         }
         finally
         {
+            other.Close();
             WarSocialParts.Done(game);
         }
     }
@@ -260,23 +282,14 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheBagsMegaphoneOpensTheRealmsChatAndCallsTheLineToIt()
+    public void TheChatsMegaphoneCallsTheLineToTheRealm()
     {
         try
         {
-            // The player's bag (the item store's tab, reached by the game's link) holds 3 megaphones; using
-            // one opens the realm's chat with the megaphone on.
-            Assert.Null(EngineLoop.Execute("send /LinkerHub LHGotoDialog {\"dType\":\"ItemStore/ItemStoreDlg\"}", TextWriter.Null));
-            game.RunFrames(2);
-            var store = UI.UIManager.inst.GetDlg<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
-            ItemRenderer megaphone = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 25001);
-            Assert.True(game.Click(EngineLoop.PathOf(megaphone.gameObject)));
-            game.RunFrames(2);
-            Assert.True(game.Click(EngineLoop.PathOf(megaphone.GetComponentInParent<ItemGroupRenderer>().useBt.gameObject)));
-            game.RunFrames(1);
-            var dlg = UI.UIManager.inst.GetDlg<Chat.ChatDlg>("ChatDlg");
-            Assert.True(UI.UIManager.inst.IsTheCurrentDialog("ChatDlg"));
+            // The player holds 3 megaphones; the realm chat's megaphone button turns the megaphone on.
+            var dlg = OpenChat();
             Assert.Equal("3", dlg.inputContainer.megaphoneCount.text);
+            Assert.True(game.Click(ChatPath + "/inputContainer/normalMegaphone"));
             Assert.True(dlg.inputContainer.megaphoneActive.activeSelf);
             Assert.True(WarSocialParts.Type(dlg.inputContainer.normalInput.gameObject, "hear me all"));
             var used = game.RunUntilReceived("Item:useConsumableItem", () => Assert.True(game.Click(ChatPath + "/inputContainer/normalSendBt")));
@@ -302,8 +315,13 @@ public class SocialTests
             Assert.True(game.Click("/UIManager/ui2DCamera/MailMainDlg(Clone)/Message"));
             var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
             Assert.True(game.Click(EngineLoop.PathOf(main.composeBtn.gameObject)));
-            // Each name typed and submitted joins the recipients.
-            Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Friend104001"));
+            // A contact picked in the contacts' selection joins the recipients, and so does each name typed and submitted.
+            const string friend = "/UIManager/ui2DCamera/MailSelectContactPopup(Clone)/m_Grid/m_ItemPrefab/m_Toggle";
+            Assert.True(game.Click(compose + "/selectContactButton"));
+            Assert.True(game.RunUntil(() => game.Find(friend) != null, 60));
+            Assert.True(game.Click(friend));
+            Assert.True(game.Click("/UIManager/ui2DCamera/MailSelectContactPopup(Clone)/OnConfirm"));
+            Assert.Equal("Friend104001", game.Find(compose + "/recipientParent/0/recipient").GetComponent<UILabel>().text);
             Assert.True(WarSocialParts.Type(game.Find(compose + "/inputLabel"), "Bard104701"));
             Assert.True(WarSocialParts.Type(game.Find(compose + "/mailContentInputLabel"), "see you"));
             game.RunFrames(2);
