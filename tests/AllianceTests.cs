@@ -740,7 +740,15 @@ public class AllianceTests
             Type(Ui + "AllianceApplication(Clone)/m_Message", "Let me in");
             Assert.Equal("Let me in", (string)game.RunUntilReceived("Alliance:applyComment", () => Assert.True(game.Click(Ui + "AllianceApplication(Clone)/OnSendPressed")))["comment"]);
             Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceApplication(Clone)") == null, 60));
-            // The pending application shows its cancel, which withdraws it.
+            // The pending application shows its cancel; the invites' sent tab lists it too.
+            Assert.True(game.RunUntil(() => game.Find(detail + "/m_CancelButton") != null, 60));
+            Assert.True(game.Click(detail + "/BT_Back"));
+            Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/invites"));
+            Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/tabs/mTabs1/mNormal"));
+            Assert.Equal("Stone Bears", game.Find(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/mApplicantsRoot/sentTable/mApplicantItemPrefab[1]/mAllianceName").GetComponent<UILabel>().text);
+            Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
+            // The detail's cancel withdraws it.
+            Assert.True(game.Click(EngineLoop.PathOf(join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>()[1].gameObject)));
             Assert.True(game.RunUntil(() => game.Find(detail + "/m_CancelButton") != null, 60));
             Assert.NotNull(game.RunUntilReceived("Alliance:revokeApplyByUser", () => Assert.True(game.Click(detail + "/m_CancelButton"))));
             Assert.True(game.RunUntil(() => game.Find(detail + "/m_ApplyButton") != null, 60));
@@ -785,6 +793,14 @@ public class AllianceTests
             const string fundBuy = Ui + "AllianceFundBuyDialog(Clone)";
             Assert.True(game.Click(options + "/closeBtn"));
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/overview"));
+            // The high lord marks a research (the slot below its last level shows the mark button): the mark shows.
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/tech"));
+            AllianceTechSlot slot = null;
+            Assert.True(game.RunUntil(() => (slot = Object.FindObjectsOfType<AllianceTechSlot>().FirstOrDefault(s => ((UIButton)Field(s, "panel.BT_Mark")).gameObject.activeInHierarchy)) != null, 300));
+            var mark = game.RunUntilReceived("AllianceTech:mark", () => Assert.True(game.Click(EngineLoop.PathOf(slot.gameObject) + "/BT_Mark")));
+            Assert.Equal((int)Field(slot, "_researchId"), (int)mark["research_id"]);
+            Assert.True(game.RunUntil(() => ((UISprite)Field(slot, "panel.techMarkSprite")).gameObject.activeSelf, 60));
+            Assert.True(game.Click(Ui + "AllianceTechDlg(Clone)/BT_Back"));
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/store"));
             Assert.True(game.Click(Ui + "AllianceStore(Clone)/fund"));
             Assert.True(game.Click(Ui + "AllianceStore(Clone)/m_FundPanel/m_Grid/m_ItemPrefab(Clone)"));
