@@ -158,10 +158,12 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
-    /// The map's mini map button: the overview map, made and opened as MiniMapSystem says.
+    /// The map's mini map button: the overview map, made and opened as MiniMapSystem says, in the map's
+    /// place (its tap on a kingdom shows the map again).
     /// </summary>
     public void OnMiniMapBtnPressed()
     {
+        PVPSystem.Instance.Hide();
         MiniMapSystem.Init();
         MiniMapSystem.Instance.Open();
     }

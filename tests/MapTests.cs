@@ -164,6 +164,10 @@ public class MapTests
             }
             Assert.Equal("K: 1 X: 300 Y: 400", hud.mKingdomCoordinate.text);
             Assert.Empty(thrown);
+            // The city lies to the left: the home marker's arrow there takes the map back to it.
+            Assert.True(game.Click(Hud + "/CityLocationMarker/m_Arrow1"));
+            game.RunFrames(3);
+            Assert.Equal("K: 1 X: 100 Y: 100", hud.mKingdomCoordinate.text);
         }
         finally
         {
@@ -182,6 +186,14 @@ public class MapTests
             Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom != null, 100));
             Assert.Equal(1, MiniMapSystem.Instance.TheCamera.Kingdom.WorldID);
             Assert.True(UI.UIManager.inst.publicHUD.mMiniMapPart.activeInHierarchy);
+            // Kingdom 2 lies to the right: its arrow switches the mini map there; a tap on its square takes the map there.
+            Assert.NotNull(game.RunUntilReceived("wonder:loadWonderMapData", () =>
+                Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap 1050 200", Console.Out))));
+            Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom.WorldID == 2, 100));
+            game.RunFrames(200);
+            TapCentre();
+            Assert.True(game.RunUntil(() => MiniMapSystem.Instance == null && UI.UIManager.inst.publicHUD.mKingdomPart.activeInHierarchy, 300));
+            Assert.Equal(2, PVPSystem.Instance.Map.CurrentKXY.K);
         }
         finally
         {
