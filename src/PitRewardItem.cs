@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// One row of the pit's rank rewards: the rank range and an icon per rewarded item with its
-/// amount. An icon's data carries the item id for its tips.
+/// amount (not its name, which the icon would write over the amount). An icon's data carries the item id for its tips.
 /// </summary>
 public class PitRewardItem : MonoBehaviour
 {
@@ -34,6 +34,7 @@ public class PitRewardItem : MonoBehaviour
             }
             IconData data = new IconData(info.ImagePath, new[] { "x" + Utils.FormatThousands(values[i].ToString()) });
             data.Data = ids[i];
+            icon.StopAutoFillName();
             icon.FeedData(data);
             icon.OnIconClickDelegate = onClick;
             icon.OnIconPressDelegate = onPress;

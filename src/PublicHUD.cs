@@ -210,15 +210,12 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
-    /// Writes where the kingdom map is centred; the label changes only when the place does.
+    /// Writes where the kingdom map is centred (the map's jumps set its place before they move it, so the
+    /// label is written even where the place was already set).
     /// </summary>
     public void UpdateKingdomCoordinate(Coordinate current, Coordinate last)
     {
         if (mKingdomCoordinate == null)
-        {
-            return;
-        }
-        if (current.Equals(last) && !string.IsNullOrEmpty(mKingdomCoordinate.text))
         {
             return;
         }

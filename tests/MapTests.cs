@@ -702,24 +702,24 @@ public class MapTests
     }
 
     [Fact]
-    public void ABattleReportFromTheMailShowsTheRoutedAttack()
+    public void ABattleReportFromTheMailShowsTheLostAttackAndItsTroops()
     {
         game.JoinAlliance(105001);
         try
         {
-            // The report of an attack on 104,104 that was routed comes with the server's mail list; the player opens it there.
+            // The report of an attack on 104,104 that was lost comes with the server's mail list; the player opens it there.
             OpenReportMail(103600);
             game.RunFrames(2);
             const string Report = "/UIManager/ui2DCamera/WarReportPopup(Clone)/";
             Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
-            Assert.NotNull(game.Find(Report + "disastrous"));
-            Assert.Null(game.Find(Report + "infogroup"));
-            // Nor do the boosts' rows show, their templates left empty by a disastrous report.
-            Assert.Empty(UnityEngine.Object.FindObjectOfType<WarReportPopup>().GetComponentsInChildren<BoostInfo>());
-            // Its troops' detail opens over it, and goes back by its button.
+            Assert.Null(game.Find(Report + "disastrous"));
+            Assert.Equal("Enemy103001", game.Find(Report + "infogroup/otherwaroverview/playername").GetComponent<UILabel>().text);
+            // Its troops' detail opens over it: a row a kind of each side's troops (the dead of the player's
+            // infantry, then the defender's infantry and ranged); it goes back by its button.
             Assert.True(game.Click(Report + "btnGroup/troopDetailBtn"));
             game.RunFrames(2);
             var detail = UnityEngine.Object.FindObjectOfType<WarReportDetail>();
+            Assert.Equal(new[] { "25", "20", "0" }, detail.GetComponentsInChildren<SoldierInfo>().Select(row => row.killed.text));
             Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(detail.gameObject) + "/backBtn"));
             game.RunFrames(2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<WarReportDetail>());

@@ -158,6 +158,8 @@ public class WarTests
             Assert.True(game.Click(details + "/OnViewRewardsBtnPressed"));
             var rewards = Object.FindObjectOfType<PitAllRewardPopup>();
             Assert.Equal(new[] { "1", "2-10" }, rewards.GetComponentsInChildren<PitRewardItem>().Select(r => r.m_RankLabel.text));
+            // Each item's icon reads its count.
+            Assert.Equal(new[] { "x2", "x5", "x1", "x2" }, rewards.GetComponentsInChildren<Icon>().Select(icon => icon.labels[0].text));
             Assert.True(game.Click(EngineLoop.PathOf(rewards.gameObject) + "/OnButtonCloseClicked"));
         }
         finally
