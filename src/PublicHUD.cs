@@ -158,10 +158,12 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
-    /// The map's mini map button: the overview map, made and opened as MiniMapSystem says.
+    /// The map's mini map button: the overview map, made and opened as MiniMapSystem says, in the map's
+    /// place (its tap on a kingdom shows the map again).
     /// </summary>
     public void OnMiniMapBtnPressed()
     {
+        PVPSystem.Instance.Hide();
         MiniMapSystem.Init();
         MiniMapSystem.Instance.Open();
     }
@@ -208,15 +210,12 @@ public class PublicHUD : UI.Hud
     }
 
     /// <summary>
-    /// Writes where the kingdom map is centred; the label changes only when the place does.
+    /// Writes where the kingdom map is centred (the map's jumps set its place before they move it, so the
+    /// label is written even where the place was already set).
     /// </summary>
     public void UpdateKingdomCoordinate(Coordinate current, Coordinate last)
     {
         if (mKingdomCoordinate == null)
-        {
-            return;
-        }
-        if (current.Equals(last) && !string.IsNullOrEmpty(mKingdomCoordinate.text))
         {
             return;
         }

@@ -164,6 +164,10 @@ public class MapTests
             }
             Assert.Equal("K: 1 X: 300 Y: 400", hud.mKingdomCoordinate.text);
             Assert.Empty(thrown);
+            // The city lies to the left: the home marker's arrow there takes the map back to it.
+            Assert.True(game.Click(Hud + "/CityLocationMarker/m_Arrow1"));
+            game.RunFrames(3);
+            Assert.Equal("K: 1 X: 100 Y: 100", hud.mKingdomCoordinate.text);
         }
         finally
         {
@@ -182,6 +186,14 @@ public class MapTests
             Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom != null, 100));
             Assert.Equal(1, MiniMapSystem.Instance.TheCamera.Kingdom.WorldID);
             Assert.True(UI.UIManager.inst.publicHUD.mMiniMapPart.activeInHierarchy);
+            // Kingdom 2 lies to the right: its arrow switches the mini map there; a tap on its square takes the map there.
+            Assert.NotNull(game.RunUntilReceived("wonder:loadWonderMapData", () =>
+                Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap 1050 200", Console.Out))));
+            Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom.WorldID == 2, 100));
+            game.RunFrames(200);
+            TapCentre();
+            Assert.True(game.RunUntil(() => MiniMapSystem.Instance == null && UI.UIManager.inst.publicHUD.mKingdomPart.activeInHierarchy, 300));
+            Assert.Equal(2, PVPSystem.Instance.Map.CurrentKXY.K);
         }
         finally
         {
@@ -690,24 +702,24 @@ public class MapTests
     }
 
     [Fact]
-    public void ABattleReportFromTheMailShowsTheRoutedAttack()
+    public void ABattleReportFromTheMailShowsTheLostAttackAndItsTroops()
     {
         game.JoinAlliance(105001);
         try
         {
-            // The report of an attack on 104,104 that was routed comes with the server's mail list; the player opens it there.
+            // The report of an attack on 104,104 that was lost comes with the server's mail list; the player opens it there.
             OpenReportMail(103600);
             game.RunFrames(2);
             const string Report = "/UIManager/ui2DCamera/WarReportPopup(Clone)/";
             Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
-            Assert.NotNull(game.Find(Report + "disastrous"));
-            Assert.Null(game.Find(Report + "infogroup"));
-            // Nor do the boosts' rows show, their templates left empty by a disastrous report.
-            Assert.Empty(UnityEngine.Object.FindObjectOfType<WarReportPopup>().GetComponentsInChildren<BoostInfo>());
-            // Its troops' detail opens over it, and goes back by its button.
+            Assert.Null(game.Find(Report + "disastrous"));
+            Assert.Equal("Enemy103001", game.Find(Report + "infogroup/otherwaroverview/playername").GetComponent<UILabel>().text);
+            // Its troops' detail opens over it: a row a kind of each side's troops (the dead of the player's
+            // infantry, then the defender's infantry and ranged); it goes back by its button.
             Assert.True(game.Click(Report + "btnGroup/troopDetailBtn"));
             game.RunFrames(2);
             var detail = UnityEngine.Object.FindObjectOfType<WarReportDetail>();
+            Assert.Equal(new[] { "25", "20", "0" }, detail.GetComponentsInChildren<SoldierInfo>().Select(row => row.killed.text));
             Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(detail.gameObject) + "/backBtn"));
             game.RunFrames(2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<WarReportDetail>());
