@@ -309,6 +309,10 @@ public class AllianceTests
             Assert.Equal("WolfKing", main.mOverviewRoot.m_HighlordName.text);
             // 1,800 xp at level 3 (from 1,000) of 4 (from 3,000).
             Assert.Equal("800 / 2,000", main.mOverviewRoot.m_AllianceExpLabel.text);
+            // The newsfeed's expand asks for the alliance's news and lists them after the announcement.
+            game.RunUntilReceived("Alliance:loadAllianceDynamic", () => Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/m_RightPanel/OnExpandNewsfeed")));
+            Assert.True(game.RunUntil(() => main.mOverviewRoot.m_Newsfeed.m_Table.GetComponentsInChildren<AllianceFeedComponent>().Length == 2, 60));
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/m_Newsfeed/OnCollapseNewsfeed"));
 
             // The members tab asks for the member list and shows a header per rank, the high lord's open.
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/members"));
