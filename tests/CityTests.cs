@@ -55,6 +55,12 @@ public class CityTests
         return game.RunUntil(() => game.Received(action).Length > before, 300) ? game.Received(action).Last() : null;
     }
 
+    /// <summary>Has the player's state answered again (the well's load answers it): the city's troops and buildings as they started.</summary>
+    void StateAsItStarted()
+    {
+        Sends("Wishing:loadData", () => MessageHub.inst.GetPortByAction("Wishing:loadData").SendRequest(null, null, true));
+    }
+
     [Fact]
     public void UpgradingAFarmQueuesItsBuildAndCancellingTakesItBack()
     {
@@ -120,12 +126,19 @@ public class CityTests
             Assert.Equal(101001, (int)sent["job_id"]);
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/OnCloseHandler"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>());
+            // The circle's gold speed-up, confirmed, ends the upgrade: the farm stands at level 2.
+            Assert.True(game.Click(Root + "farm"));
+            Assert.True(ClickCircle("farm", "gold_speed_up"));
+            Assert.NotNull(Sends("City:speedUpByGold", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton"))));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101001) == null && CityManager.inst.GetBuildingFromID(30004).mLevel == 2, 100));
         }
         finally
         {
             game.CloseAll();
-            Sends("City:cancelBuild", () => CityManager.inst.CancelBuild(30004, null));
+            if (JobManager.Instance.GetJob(101001) != null)
+                Sends("City:cancelBuild", () => CityManager.inst.CancelBuild(30004, null));
             game.RunUntil(() => JobManager.Instance.GetJob(101001) == null, 100);
+            StateAsItStarted();
         }
     }
 
@@ -191,18 +204,23 @@ public class CityTests
             Assert.StartsWith("3m ", game.Find(Root + "hospital/CityTimerbar/mTimeLabel").GetComponent<UILabel>().text);
             // Opened again while it heals, the dialog shows the healing's part, whose cancel (after a yes) takes it back.
             game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
-            // Its timer's speed-up asks the gold for the time left, then spends it.
-            Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/timerHUDUIItem/speedUpBt"));
-            Assert.NotNull(Sends("City:speedUpByGold", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton"))));
             Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/OnCanelBtnClick"));
             Assert.NotNull(Sends("City:cancelHealing", () => Assert.True(game.Click(Dialogs + "CancelHealConfirmPopup(Clone)/OnYesBtnClick"))));
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100));
+            // Healed again, its timer's speed-up asks the gold for the time left, then spends it: the healing ends, the troops back in the city.
+            Assert.NotNull(Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/normalBtn"))));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) != null, 100));
+            game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
+            Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/timerHUDUIItem/speedUpBt"));
+            Assert.NotNull(Sends("City:speedUpByGold", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton"))));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) == null && CityManager.inst.MyCityData.cityTroops.GetTroopsCount("infantry_t1") == 125, 100));
         }
         finally
         {
             game.CloseAll();
             Sends("City:cancelHealing", () => MessageHub.inst.GetPortByAction("City:cancelHealing").SendRequest(Utils.Hash("city_id", 20001, "building_id", "30010", "job_id", 101011), null, true));
             game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100);
+            StateAsItStarted();
         }
     }
 
@@ -236,6 +254,11 @@ public class CityTests
             Assert.True(game.Click(Root + "university"));
             Assert.True(ClickCircle("university", "icon_research_progress"));
             Assert.NotNull(game.Find(Tree + "slot_1_1/progress"));
+            // Its slot's speed-up, for gold, ends the research: farming stands at its first level.
+            Assert.True(game.Click(Tree + "slot_1_1"));
+            Assert.True(game.Click(Dialogs + "ResearchingStatePopup(Clone)/speedupBtn"));
+            Assert.NotNull(Sends("City:speedUpByGold", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton"))));
+            Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch == null && game.Find(Tree + "slot_1_1").GetComponent<TechSlot>().rankLabel.text == "1/2", 100));
         }
         finally
         {
@@ -361,7 +384,7 @@ public class CityTests
     }
 
     [Fact]
-    public void ASecondSpeedUpItemPickedCutsATrainingsTime()
+    public void ASecondSpeedUpItemPickedEndsATraining()
     {
         try
         {
@@ -369,7 +392,6 @@ public class CityTests
             Type(Dialogs + "TrainTroopDlg(Clone)/countInput", "10");
             Assert.NotNull(Sends("City:trainTroop", () => Assert.True(game.Click(Dialogs + "TrainTroopDlg(Clone)/trainButton"))));
             Assert.True(game.RunUntil(() => CityManager.inst.GetBuildingFromID(30011).mTrainingJobID == 101031, 100));
-            int left = JobManager.Instance.GetJob(101031).LeftTime();
             Assert.True(game.Click(Root + "barracks"));
             Assert.True(ClickCircle("barracks", "icon_city_speedup"));
             // The second item of the popup, the 5-minute speed-up, is picked and used on the training.
@@ -377,15 +399,17 @@ public class CityTests
             var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/useButton")));
             Assert.Equal(4002, (int)sent["item_id"]);
             Assert.Equal(101031, (int)sent["job_id"]);
-            // The answer takes its five minutes off the training's end.
+            // The answer takes its five minutes off the training's end, which ends it: the ten infantry join the city's.
             Assert.Equal(1, (int)sent["amount"]);
-            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031).LeftTime() <= left - 200, 100));
+            Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031) == null && CityManager.inst.MyCityData.cityTroops.GetTroopsCount("infantry_t1") == 110, 100));
         }
         finally
         {
             game.CloseAll();
-            Sends("City:cancelTrain", () => MessageHub.inst.GetPortByAction("City:cancelTrain").SendRequest(Utils.Hash("city_id", 20001, "building_id", 30011), null, true));
+            if (JobManager.Instance.GetJob(101031) != null)
+                Sends("City:cancelTrain", () => MessageHub.inst.GetPortByAction("City:cancelTrain").SendRequest(Utils.Hash("city_id", 20001, "building_id", 30011), null, true));
             game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100);
+            StateAsItStarted();
         }
     }
 

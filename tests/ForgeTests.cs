@@ -138,14 +138,20 @@ public class ForgeTests
             AccountTests.OpenProfile(game);
             Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/helmet"));
             Assert.True(game.Click(U + "PlayerEquipmentDlg(Clone)/m_GotoForgeButton"));
-            Assert.True(game.Click(U + "EquipmentForgeDlg(Clone)/scrollContent/content/info/bottom/normalBtn"));
+            Assert.True(game.Click(U + "EquipmentForgeDlg(Clone)/scrollContent/content/info/bottom/normal/normalBtn"));
             var sent = PrefabParts.Click(game, game.Find(U + "BuildingResPopUp(Clone)/actionBtn"), "Blacksmith:forge");
             Assert.Equal(107301, (int)sent["scroll_id"]);
             Assert.Null(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>());
             game.BackToCity();
             Assert.NotNull(game.Find(Buildings + "forge/CityTimerbar"));
-            // The server tells the forging's end with the first answer after its minute (a ping).
-            Assert.True(game.RunUntil(() => game.Find(Buildings + "forge/CollectionUI") != null, 200000));
+            // The forge opened again shows the forging's timer, not its buttons; the timer's speed-up, for gold, ends it.
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/helmet"));
+            Assert.True(game.Click(U + "PlayerEquipmentDlg(Clone)/m_GotoForgeButton"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<EquipmentForgeDlg>().scrollContent.content.info.bottom.normalBtn.gameObject.activeInHierarchy);
+            Assert.NotNull(game.RunUntilReceived("City:speedUpByGold", () => Assert.True(game.Click(U + "EquipmentForgeDlg(Clone)/scrollContent/content/info/bottom/forging/timerHUDUIItem/speedUpBt"))));
+            game.BackToCity();
+            Assert.True(game.RunUntil(() => game.Find(Buildings + "forge/CollectionUI") != null, 100));
             PrefabParts.Click(game, game.Find(Buildings + "forge/CollectionUI"), "Blacksmith:collect");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<EquipmentForgeSuccessfullyPopup>() != null, 60));
             Assert.Equal(107201, DB.DBManager.inst.GetInventory(BagType.Hero).GetMyItemByItemID(1002).internalId);
