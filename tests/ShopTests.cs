@@ -187,6 +187,10 @@ public class ShopTests
 
             ShopItemRenderer food = store.shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102104);
             Assert.Equal("20", food.priceLabel.text);
+            // A good's tap shows its detail in the tip's place.
+            Assert.True(game.Click(EngineLoop.PathOf(food.gameObject)));
+            game.RunFrames(2);
+            Assert.True(store.shop.shopItemDetail.gameObject.activeSelf);
             PrefabParts.Click(game, food.buyButton.gameObject, null);
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             var bought = PrefabParts.Click(game, popup.buybutton.gameObject, "Item:buyConsumableGoods");
