@@ -1093,6 +1093,9 @@ public class AllianceTests
             Assert.Equal("K:1 X:104 Y:104", chains.transform.Find("singlePlayerLocation").GetComponent<UILabel>().text);
             Assert.True(game.Click(EngineLoop.PathOf(chains.gameObject) + "/BT_Goto"));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceWar_MainDlg>() == null, 60));
+            // While the alliance's spell charges, the temple's circle offers the altar's power-up.
+            ViewTile(103, 97, "icon_spell_charge");
+            Assert.NotNull(Object.FindObjectOfType<PowerUpPopup>());
         }
         finally
         {
