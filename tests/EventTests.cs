@@ -435,13 +435,14 @@ public class EventTests
             game.RunFrames(3);
             Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
             Assert.Equal("0", dlg.currentPoint.text);
-            // The first chest lists its rewards; its item's row, tapped, shows the item's tip.
+            // The first chest lists its rewards; its item's row, tapped, shows the item's tip, which the next tap closes.
             Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/progressBarContainer/chestPrefab(Clone)"));
             var chest = Object.FindObjectOfType<DailyActiveRewardListPopup>();
             Assert.True(game.Click(EngineLoop.PathOf(chest.table.GetComponentsInChildren<DailyActivyRewardItem>().Single(i => i.itemIcon.gameObject.activeSelf).gameObject)));
             game.RunFrames(2);
             Assert.Equal("1,000 Food", Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
             Assert.True(game.Click(EngineLoop.PathOf(chest.gameObject) + "/OnCloseHandler"));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ItemTipPopup>() == null, 5));
             // The gather task's row opens its detail (0 of its 25 points); its goto closes the tasks and marks the kingdom button.
             PrefabParts.Click(game, dlg.grid.GetComponentsInChildren<DailyActivyItem>()[0].gameObject, null);
             DailyActiveDetailPopup detail = Object.FindObjectOfType<DailyActiveDetailPopup>();
