@@ -97,6 +97,8 @@ public class ShopTests
             game.RunFrames(2);
             ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
             Assert.Equal("5", food.labels[0].text);
+            // No tile shows a mark of being picked, nor a cooldown (none runs).
+            Assert.DoesNotContain(store.itemStore.GetComponentsInChildren<ItemRenderer>(), r => r.selectedImage.gameObject.activeInHierarchy || r.labelCdTime.gameObject.activeInHierarchy);
             PrefabParts.Click(game, food.gameObject, null);
             var group = food.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.detailContent.activeSelf);
@@ -106,6 +108,8 @@ public class ShopTests
             var popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             Assert.Equal("/5", popup.maxCountLabel.text);
             Assert.Equal("1", popup.inputCountLabel.value);
+            // The buy panel's parts stay hidden in use.
+            Assert.DoesNotContain(new Component[] { popup.buytitle, popup.buyIcon, popup.buyProgressBar, popup.price, popup.buyAndUsePrice }, c => c.gameObject.activeInHierarchy);
             PrefabParts.Click(game, popup.rightButton.gameObject, null);
             Assert.Equal("2", popup.inputCountLabel.value);
             var used = PrefabParts.Click(game, popup.useBt.gameObject, "Item:useConsumableItem");
@@ -256,6 +260,8 @@ public class ShopTests
             Press("/mGoldValue");
             var iap = UnityEngine.Object.FindObjectOfType<IAPStoreDialog>();
             Assert.Equal(shown, iap.m_GoldCount.text);
+            // Each dialog's row templates stay hidden beside their rows.
+            Assert.False(iap.m_PackagePrefab.activeInHierarchy || iap.m_GoldPrefab.activeInHierarchy);
             var gold = iap.m_Table.GetComponentsInChildren<IAPStoreGoldRenderer>().Single(r => r.GoldInfo.id == "gold_pack_1");
             Assert.Equal("500", gold.m_Quantity.text);
             Assert.Equal("+100", gold.m_Addition.text);
@@ -317,6 +323,7 @@ public class ShopTests
             var rebates = UnityEngine.Object.FindObjectOfType<IapRebatePopup>();
             Assert.Equal("120/500", rebates.progressDetail.text);
             Assert.Equal(0.24f, rebates.progressBar.value, 3);
+            Assert.False(rebates.itemPrefab.activeInHierarchy);
             Assert.Equal("3", rebates.table.GetComponentsInChildren<IapRebateRewardItemRenderer>().Single().itemCount.text);
             // Its close closes it; its recharge leads to the in-app store.
             PrefabParts.Click(game, rebates.transform.Find("closeBtn").gameObject, null);
@@ -330,7 +337,9 @@ public class ShopTests
             // The top-up rebate the server runs (PaymentReturn:getPaymentReturnInfo): 120 topped up, its two tiers
             // (100 and 500) listed, the first to collect.
             Press("/entries/RebateHUD/rootNode");
-            var tiers = UnityEngine.Object.FindObjectOfType<RebateByRechargeDlg>().table.GetComponentsInChildren<RebateRewardsSlotItemRenderer>();
+            var rebate = UnityEngine.Object.FindObjectOfType<RebateByRechargeDlg>();
+            Assert.False(rebate.itemPrefab.activeInHierarchy || rebate.chestPrefab.gameObject.activeInHierarchy);
+            var tiers = rebate.table.GetComponentsInChildren<RebateRewardsSlotItemRenderer>();
             Assert.Equal(2, tiers.Length);
             RebateRewardsSlotItemRenderer reached = Assert.Single(tiers, t => t.collectBtn.gameObject.activeSelf);
             Assert.Equal("2", reached.rewardsInfo[0].itemCount.text);
@@ -354,7 +363,7 @@ public class ShopTests
             Assert.True(game.RunUntil(() => daily.discountArrary[2].text == "30%", 120));
             Assert.Equal(new[] { "50%", "40%", "30%" }, daily.discountArrary.Select(l => l.text).ToArray());
             Assert.Equal(new[] { "$0.99", "$1.99", "$4.99" }, new[] { daily.prices[1].text, daily.prices[3].text, daily.prices[5].text });
-            Assert.False(daily.subscribeButton.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(new[] { daily.itemGroupPrefab, daily.extralRewardsPrefab, daily.subscribeButton.gameObject, daily.subscribeLabel.gameObject, daily.subscribeDescription.gameObject }, o => o.activeInHierarchy);
             Assert.Equal(new[] { 1, 1, 2 }, daily.tableArray.Select(t => t.GetComponentsInChildren<IAPDailyRewardItemGroupRender>().Length).ToArray());
             // A package's buy asks the day's purchases again (no payment here: nothing is given); its close closes it.
             PrefabParts.Click(game, daily.buyButtons[0].gameObject, "DailyPackage:getStatusOfToday");
