@@ -932,7 +932,7 @@ public class EventTests
     }
 
     [Fact]
-    public void TheMarksmanAtTheTavernShootsOnce()
+    public void TheMarksmanAtTheTavernShootsOnceThenLacksCoins()
     {
         try
         {
@@ -948,6 +948,10 @@ public class EventTests
             game.RunFrames(90);
             Assert.Equal(1, MarksmanPayload.Instance.TempMarksmanData.RewardDataList[0].RewardOpenedStep);
             Assert.Equal(4, MarksmanPayload.Instance.TempMarksmanData.PropsCount);
+            // The second shot costs five: the coins lacking are offered, from the store.
+            PrefabParts.Click(game, targets[1].transform.Find("rewardFrameRootNode").gameObject, null);
+            Assert.True(game.Click("/UIManager/ui2DCamera/GetMorePropsPopup(Clone)/OnGetMoreButtonClicked"));
+            Assert.NotNull(Object.FindObjectOfType<IAPStoreDialog>());
         }
         finally
         {

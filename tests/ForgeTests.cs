@@ -98,6 +98,46 @@ public class ForgeTests
             game.BackToCity();
             BackToCity(game);
 
+            // The sword held has a gem slot open at its enhance 0: the gem in the bag is embedded, shown in the slot;
+            // then taken out by the reclaim held, by a reclaim bought, and at last destroyed.
+            const string U = "/UIManager/ui2DCamera/";
+            const string Slot = U + "PlayerEquipmentDlg(Clone)/m_equipmentGemContainer/EquipmentGemItem(Clone)/grid/slotTemplate(Clone)";
+            Func<string> slot = () => game.Find(Slot + "/label").GetComponent<UILabel>().text;
+            Action embed = () =>
+            {
+                Assert.True(game.Click(Slot));
+                Assert.True(game.Click(U + "EquipmentGemInsetPopup(Clone)/m_Grid/m_GemItemSlot(Clone)/m_Toggle"));
+                Assert.Equal(102901, (long)PrefabParts.Click(game, game.Find(U + "EquipmentGemInsetPopup(Clone)/OnEmbedGemPressed"), "UserGem:inlayGem")["gem_id"]);
+                Assert.True(game.RunUntil(() => slot() == "+1", 60));
+            };
+            AccountTests.OpenProfile(game);
+            Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/armor"));
+            embed();
+            Assert.True(game.Click(Slot));
+            Assert.Equal(102012, (int)PrefabParts.Click(game, game.Find(U + "EquipmentGemRemovePopup(Clone)/m_Reclaim/OnReclaimPressed"), "Item:useConsumableItem")["item_id"]);
+            Assert.True(game.RunUntil(() => slot() == "", 60));
+            embed();
+            Assert.True(game.Click(Slot));
+            PrefabParts.Click(game, game.Find(U + "EquipmentGemRemovePopup(Clone)/m_BuyAndUse/OnBuyAndUsePressed"), "Item:buyAndUseConsumableGoods");
+            Assert.True(game.RunUntil(() => slot() == "", 60));
+            embed();
+            Assert.True(game.Click(Slot));
+            PrefabParts.Click(game, game.Find(U + "EquipmentGemRemovePopup(Clone)/OnDestroyPressed"), "UserGem:destroyGem");
+            Assert.True(game.RunUntil(() => slot() == "" && DB.DBManager.inst.DB_Gems.GetGemData(102901) == null, 60));
+            game.BackToCity();
+            BackToCity(game);
+
+            // A gem held in the bag, used: its popup's go-to-armory opens the armory.
+            var bag = game.Link<ItemStoreAndShopDlg>("ItemStore/ItemStoreDlg");
+            ItemRenderer gem = bag.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102009);
+            PrefabParts.Click(game, gem.gameObject, null);
+            PrefabParts.Click(game, gem.GetComponentInParent<ItemGroupRenderer>().useBt.gameObject, "Item:useConsumableItem");
+            Assert.True(game.RunUntil(() => game.Find(U + "GemUsedDetailPopup(Clone)/_ConfirmButton") != null, 60));
+            Assert.True(game.Click(U + "GemUsedDetailPopup(Clone)/_ConfirmButton"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentTreasuryDlg>());
+            game.BackToCity();
+            BackToCity(game);
+
             // The furnace, the magic store's smelter, melts a chip held into a rune.
             Assert.True(game.Click("/CitadelSystem/CityMapPrefabs(Clone)/MapRoot/buildings/black_market"));
             game.RunFrames(5);
@@ -134,7 +174,6 @@ public class ForgeTests
 
             // The sword forged: its scroll's forge lacks the 100 steel (the profile's load tells none), bought
             // with gold; the forge's minute runs, then its bubble collects the sword into the bag.
-            const string U = "/UIManager/ui2DCamera/";
             AccountTests.OpenProfile(game);
             Assert.True(game.Click(U + "PlayerProfileDlg(Clone)/equipment/helmet"));
             Assert.True(game.Click(U + "PlayerEquipmentDlg(Clone)/m_GotoForgeButton"));
