@@ -93,6 +93,8 @@ public class DragonTests
             Assert.Equal("Lv. 9", config.m_SkillBar.m_Slots[7].m_SlotUnlockLevel.text);
             DragonSkillConfigSlot learned = config.m_DarkPanel.m_Grid.GetComponentsInChildren<DragonSkillConfigSlot>().Single();
             Assert.False(learned.m_Equipped.activeSelf);
+            // The panels' row templates stay hidden: no blank row (nor its equipped mark) shows beside the rows.
+            Assert.False(config.m_LightPanel.m_ItemPrefab.activeSelf || config.m_DarkPanel.m_ItemPrefab.activeSelf);
             Assert.Equal("[106511]", SetOnTheBar(learned)["skill_column"]["attack"].ToJsonString());
             Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
             Assert.Equal(106511, config.m_SkillBar.m_Slots[0].dragonSkillID);
@@ -168,7 +170,7 @@ public class DragonTests
             // 150 xp between the level-2 (100) and level-3 (300) totals of dragon_knight_level.json.
             Assert.Equal("50/200", Label(profile, "xpValue"));
             // The view of his equipment's effect: the one benefit of the armour he wears.
-            game.Tap(profile.transform.Find("OnButtonViewEquipmentEffectClicked").gameObject);
+            game.Tap(profile.summoned.transform.Find("OnButtonViewEquipmentEffectClicked").gameObject);
             Assert.Single(Open<EquipmentEffectPopup>().GetComponentsInChildren<EquipmentEffectDetailItem>());
             game.Tap(Open<EquipmentEffectPopup>().transform.Find("closeBtn").gameObject);
             Assert.Null(Open<EquipmentEffectPopup>());
@@ -220,7 +222,8 @@ public class DragonTests
             Assert.True(TapCircle("dragon_knight", "icon_talent"));
             var talents = Open<DragonKnightTalentTreeDlg>();
             Assert.Contains(talents.GetComponentsInChildren<UILabel>(), l => l.text.EndsWith(": 3"));
-            DragonKnightTalentSlot[] slots = talents.GetComponentsInChildren<DragonKnightTalentSlot>().Where(s => s.talentTreeId != 0).ToArray();
+            // The slot template stays hidden: only the tree's own slots show.
+            DragonKnightTalentSlot[] slots = talents.GetComponentsInChildren<DragonKnightTalentSlot>();
             Assert.Equal(new[] { 106601, 106602 }, slots.Select(s => s.talentTreeId));
             Assert.Equal(new[] { "0/2", "0/1" }, slots.Select(s => s.panel.talentLevel.text));
             // A talent's slot opens its popup, whose learn button asks for its first level; the reply
@@ -228,6 +231,8 @@ public class DragonTests
             Assert.True(game.Click(EngineLoop.PathOf(slots[0].panel.icon.gameObject)));
             var talent = Open<DragonKnightTalentEnhancePopup>();
             Assert.True(talent.lvluppart.activeSelf);
+            // It shows its copy of the slot alone, not the blank template beside it.
+            Assert.Equal(106601, Assert.Single(talent.GetComponentsInChildren<DragonKnightTalentSlot>()).talentTreeId);
             Assert.Equal("+1%", talent.incBenefit.text);
             var learn = game.RunUntilReceived("DragonKnight:activeTalent", () => game.Click(EngineLoop.PathOf(talent.addPointBtn)));
             Assert.Equal("[106611]", learn["talent_list"].ToJsonString());
@@ -285,6 +290,9 @@ public class DragonTests
             var profile = Open<DragonKnightProfileDlg>();
             Assert.True(profile.unSummon.activeSelf);
             Assert.True(profile.maleToggle.value);
+            // The knight's own part (his skill, talent and equipment buttons, his experience) is hidden till he is summoned.
+            string shown = game.Screen(EngineLoop.PathOf(profile.gameObject));
+            Assert.All(new[] { "skillBtn", "OnTalentBtnClidk", "OnButtonViewEquipmentEffectClicked", "slider", "xpValue" }, part => Assert.DoesNotContain("/" + part, shown));
             // The female chosen: the male's toggle goes off and the preview shows her.
             game.Tap(profile.femaleToggle.gameObject);
             Assert.False(profile.maleToggle.value);

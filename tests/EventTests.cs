@@ -66,8 +66,10 @@ public class EventTests
             game.RunFrames(5);
             TimeLimitActivityRankPopup popup = Object.FindObjectOfType<TimeLimitActivityRankPopup>();
             Assert.NotNull(popup);
+            // The container and row templates stay hidden: no blank row shows beside the ranks.
+            Assert.False(popup.containerPrefab.gameObject.activeSelf);
             Assert.Equal(new[] { "1 [ASH] Lord Ash", "2 Player10001" }, popup.grid.GetComponentsInChildren<TimeLimitActivityRankItem>()
-                .Where(r => r.rank.text.Length > 0).Select(r => r.rank.text + " " + r.name.text).ToArray());
+                .Select(r => r.rank.text + " " + r.name.text).ToArray());
             Assert.True(game.Click(EngineLoop.PathOf(popup.gameObject) + "/OnCloseHandler"));
             game.RunFrames(2);
             Assert.Null(Object.FindObjectOfType<TimeLimitActivityRankPopup>());
