@@ -144,10 +144,10 @@ public class TroopDetailItem : MonoBehaviour, IRecycle {
         {
             NGUITools.SetActive(noDragon, true);
         }
-        // Visibility is set again after the dragon data is fed, so the altar-report rules override
-        // the settings above.
-        dragonUI.FeedData<DragonSkillForWarReportComponentData>(d.dragondata);
+        // Visibility is set again, so the altar-report rules override the settings above; the
+        // dragon data is fed after them, so a side without a dragon hides its dragon part.
         AdjustWarReportDisplay(d);
+        dragonUI.FeedData<DragonSkillForWarReportComponentData>(d.dragondata);
     }
 
     private void LayoutLegend(List<Hashtable> legend,string name)

@@ -465,7 +465,11 @@ public class HeroTests
             Assert.True(game.RunUntil(() => (log = Open<MerlinTrialsHistorySlot>()) != null, 60));
             game.RunUntilReceived("Merlin:getOneLog", () => Tap(log, "OnDetailPress"));
             Assert.True(game.RunUntil(() => Open<MerlinTrialsWarReportPopup>() != null, 60));
-            Assert.StartsWith("2023-11-1", Label(Open<MerlinTrialsWarReportPopup>(), "time"));
+            var logged = Open<MerlinTrialsWarReportPopup>();
+            Assert.StartsWith("2023-11-1", Label(logged, "time"));
+            // Its troops: the player's 100 infantry, 5 dead, 5 wounded, 90 back, 50 killed; no claim nor labels of its own.
+            Assert.Equal(new[] { "5", "5", "90", "50" }, new[] { "killed", "wounded", "survived", "kill" }.Select(l => Label(logged.mytroopoverview, l)));
+            Assert.True(logged.btnCollectionBase == null && logged.winLbl == null && logged.lossLbl == null);
             Tap(Open<MerlinTrialsWarReportPopup>(), "OnCloseClicked");
             Tap(Open<MerlinTrialsHistoryPopup>(), "OnClosePress");
             // The level's back leads, behind the clouds, to the trials again.

@@ -191,6 +191,10 @@ public class MapTests
                 Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap 1050 200", Console.Out))));
             Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom.WorldID == 2, 100));
             game.RunFrames(200);
+            // Only the arrow back to kingdom 1 (left) shows, its kingdom's name and flag with it; the others' stay hidden.
+            MiniMapController square = MiniMapSystem.Instance.TheCamera.Center;
+            Assert.True(square.LeftLabel.gameObject.activeInHierarchy && square.LeftSprite.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(new Component[] { square.RightLabel, square.RightSprite, square.TopLabel, square.TopSprite, square.BottomLabel, square.BottomSprite }, part => part.gameObject.activeInHierarchy);
             TapCentre();
             Assert.True(game.RunUntil(() => MiniMapSystem.Instance == null && UI.UIManager.inst.publicHUD.mKingdomPart.activeInHierarchy, 300));
             Assert.Equal(2, PVPSystem.Instance.Map.CurrentKXY.K);
@@ -658,6 +662,9 @@ public class MapTests
             // The lord shows once: his row, made from its template, which stays hidden.
             var lord = Assert.Single(report.GetComponentsInChildren<DefaultPlayerComponent>());
             Assert.EndsWith("900", lord.cityDefence);
+            // His level and place; his card holds no troop count, and the report no claim (it holds no attachment).
+            Assert.Equal(new[] { "Lv.10", "[u]X:104 Y:104[-]" }, new[] { lord.lvLabel.text, lord.kxyLabel.text });
+            Assert.True(lord.troopAmountLabel == null && report.btnCollectionBase == null);
             // Its star makes it a favourite (Mail:tagFavorite): the lit star shows and the delete hides; the lit star undoes it.
             const string Report = U + "ScoutReportPopup(Clone)/";
             int tags = game.Received("Mail:tagFavorite").Length;
@@ -714,12 +721,17 @@ public class MapTests
             Assert.Equal("K:1 X:104 Y:104", game.Find(Report + "coordinate").GetComponent<UILabel>().text);
             Assert.Null(game.Find(Report + "disastrous"));
             Assert.Equal("Enemy103001", game.Find(Report + "infogroup/otherwaroverview/playername").GetComponent<UILabel>().text);
+            // It holds no attachment: no claim; its outcome shows in its header, in no labels of its own.
+            var battle = UnityEngine.Object.FindObjectOfType<WarReportPopup>();
+            Assert.True(battle.btnCollectionBase == null && battle.winLbl == null && battle.lossLbl == null);
             // Its troops' detail opens over it: a row a kind of each side's troops (the dead of the player's
             // infantry, then the defender's infantry and ranged); it goes back by its button.
             Assert.True(game.Click(Report + "btnGroup/troopDetailBtn"));
             game.RunFrames(2);
             var detail = UnityEngine.Object.FindObjectOfType<WarReportDetail>();
             Assert.Equal(new[] { "25", "20", "0" }, detail.GetComponentsInChildren<SoldierInfo>().Select(row => row.killed.text));
+            // Neither side has a dragon: each shows its no-dragon mark, not the dragon's part.
+            Assert.All(detail.GetComponentsInChildren<TroopDetailItem>(), side => Assert.True(side.noDragon.activeSelf && !side.dragonUI.gameObject.activeSelf));
             Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(detail.gameObject) + "/backBtn"));
             game.RunFrames(2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<WarReportDetail>());
