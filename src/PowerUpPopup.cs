@@ -183,7 +183,7 @@ public class PowerUpPopup : Popup
 
     protected void UpdateUI()
     {
-        m_labelPower.text = string.Format("{0}/{1}({2:0.00%})", CurrentPower + CurrentSelectCount, MaxPower, (float)CurrentPower / MaxPower);
+        m_labelPower.text = string.Format("{0}/{1}({2:0.00%})", TargetPower, MaxPower, (float)CurrentPower / MaxPower);
         m_sliderPowerCurrent.value = (float)CurrentPower / MaxPower;
         m_sliderPowerTarget.value = (float)TargetPower / MaxPower;
 

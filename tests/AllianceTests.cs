@@ -96,6 +96,8 @@ public class AllianceTests
             var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
             Assert.Equal(new[] { "Silver Hawks" }, invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Select(i => i.mAllianceName.text));
             Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
+            // Neither page's no-data message shows: the invites' has a row, the empty sent page's lies in its hidden page.
+            Assert.Equal(new[] { false, false }, new[] { invites.mAllianceInvitesPage.mNoDataMessage.activeInHierarchy, invites.mApplicationsSentPage.mNoDataMessage.activeInHierarchy });
             Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
             // The search lists the alliances of the typed name.
             Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceJoinDlg(Clone)/m_SearchInput Iron", System.IO.TextWriter.Null));
@@ -1090,6 +1092,12 @@ public class AllianceTests
             AllianceButton<AllianceDlg>();
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/warRally"));
             Assert.True(game.Click(Ui + "AllianceWarMainDlg(Clone)/OnSkillEventSelect"));
+            // Swift Mending's row, charging, offers its power-up: the altar's charge.
+            AllianceWar_MainDlg_Skill_Slot mending = null;
+            Assert.True(game.RunUntil(() => (mending = Object.FindObjectsOfType<AllianceWar_MainDlg_Skill_Slot>().FirstOrDefault(s => s.name.StartsWith("Slot_")
+                && s.transform.Find("skillName").GetComponent<UILabel>().text == "Swift Mending")) != null, 60));
+            Assert.True(game.Click(EngineLoop.PathOf(mending.gameObject) + "/BT_PowerUp"));
+            Assert.True(game.Click(Ui + "DragonAltarPowerUpPopup(Clone)/OnCloseButtonClicked"));
             AllianceWar_MainDlg_Skill_Slot chains = null;
             Assert.True(game.RunUntil(() => (chains = Object.FindObjectsOfType<AllianceWar_MainDlg_Skill_Slot>().FirstOrDefault(s => s.name.StartsWith("Slot_")
                 && s.transform.Find("skillName").GetComponent<UILabel>().text == "Chains" && s.transform.Find("singlePlayerName").GetComponent<UILabel>().text == "Enemy103001")) != null, 60));
@@ -1097,9 +1105,17 @@ public class AllianceTests
             Assert.Equal("K:1 X:104 Y:104", chains.transform.Find("singlePlayerLocation").GetComponent<UILabel>().text);
             Assert.True(game.Click(EngineLoop.PathOf(chains.gameObject) + "/BT_Goto"));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceWar_MainDlg>() == null, 60));
-            // While the alliance's spell charges, the temple's circle offers the altar's power-up.
+            // While the alliance's spell charges, the temple's circle offers the altar's power-up: Swift Mending's
+            // charge of 100, the one elixir held (10 a piece) counted and used on it, which the charge then shows.
+            const string powerUp = Ui + "DragonAltarPowerUpPopup(Clone)";
             ViewTile(103, 97, "icon_spell_charge");
-            Assert.NotNull(Object.FindObjectOfType<PowerUpPopup>());
+            Assert.Equal("0/100(0.00%)", game.Find(powerUp + "/m_labelPower").GetComponent<UILabel>().text);
+            Assert.True(game.Click(powerUp + "/m_progressBar/addButton"));
+            Assert.Equal("10/100(0.00%)", game.Find(powerUp + "/m_labelPower").GetComponent<UILabel>().text);
+            var use = game.RunUntilReceived("Item:useConsumableItem", () => Assert.True(game.Click(powerUp + "/m_buttonPowerUp")));
+            Assert.Equal(new[] { 107902, 1, 105965 }, new[] { (int)use["item_id"], (int)use["amount"], (int)use["magic_id"] });
+            ViewTile(103, 97, "icon_spell_charge");
+            Assert.Equal("10/100(10.00%)", game.Find(powerUp + "/m_labelPower").GetComponent<UILabel>().text);
         }
         finally
         {

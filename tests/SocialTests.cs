@@ -319,6 +319,10 @@ public class SocialTests
             const string friend = "/UIManager/ui2DCamera/MailSelectContactPopup(Clone)/m_Grid/m_ItemPrefab/m_Toggle";
             Assert.True(game.Click(compose + "/selectContactButton"));
             Assert.True(game.RunUntil(() => game.Find(friend) != null, 60));
+            // With a contact listed the empty list's tip stays hidden, and so do the compose's row templates.
+            var composeDlg = UI.UIManager.inst.GetDlg<MailComposeDlg>("Mail/MailComposeDlg");
+            Assert.Equal(new[] { false, false, false }, new[] { UnityEngine.Object.FindObjectOfType<MailSelectionPopup>().m_Tip.gameObject.activeInHierarchy,
+                composeDlg.recipientEntry.gameObject.activeInHierarchy, composeDlg.suggestionRecipientEntry.gameObject.activeInHierarchy });
             Assert.True(game.Click(friend));
             Assert.True(game.Click("/UIManager/ui2DCamera/MailSelectContactPopup(Clone)/OnConfirm"));
             Assert.Equal("Friend104001", game.Find(compose + "/recipientParent/0/recipient").GetComponent<UILabel>().text);
