@@ -708,7 +708,7 @@ public class CitadelSystem : MonoBehaviour
                 case JobEvent.JOB_DK_FORGE:
                     jobs[item.mTrainingJobID] = TimerType.TIMER_DK_FORGE;
                     break;
-                default:
+                case JobEvent.JOB_TRAIN_TROOP:
                     jobs[item.mTrainingJobID] = item.mType == "fortress" ? TimerType.TIMER_TRAP_BUILD : TimerType.TIMER_TRAIN;
                     break;
             }

@@ -202,6 +202,8 @@ public class AccountTests
             Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/onCopyNameClick"));
             Assert.NotEqual("", GUIUtility.systemCopyBuffer);
             Assert.Equal(PlayerData.inst.userData.userName, GUIUtility.systemCopyBuffer);
+            // The buttons to another lord (alliance, comment, mail, manage) do not show on his own.
+            Assert.DoesNotContain(new[] { details.btn1, details.btn2, details.btn3, details.btn4 }, button => button.gameObject.activeInHierarchy);
 
             // Its portrait button opens the gallery: one entry a hero_profile row (portraits 1 and 2).
             Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/selfView/changePortraitBtn"));
@@ -211,6 +213,7 @@ public class AccountTests
             // The player holds no change item: buying one costs the shop item's 200 gold.
             Assert.Equal("200", dialog.mGetAndUseBtnValue.text);
             Assert.False(dialog.mGetAndUseBtn.isEnabled);
+            Assert.False(dialog.mUseBtnValue.gameObject.activeInHierarchy);
             // Its upload opens the custom portrait's upload: the device's pictures offer none here, and its close closes it.
             Assert.True(game.Click(gallery + "/mButtonUploadIcon"));
             Assert.True(game.Click("/UIManager/ui2DCamera/UpLoadCustomIconPopup(Clone)/OnPickImageClicked"));
@@ -260,7 +263,7 @@ public class AccountTests
             var popup = TypeName("Lancelot");
             // No rename item held: the popup offers to buy one for the shop row's 300 gold.
             Assert.Equal("0", popup.mPropsOwnedValue.text);
-            Assert.False(popup.mUseBtn.gameObject.activeSelf);
+            Assert.False(popup.mUseBtn.gameObject.activeSelf || popup.mUseBtnValue.gameObject.activeInHierarchy);
 
             // The player erases the name: nothing is asked and the buttons go off.
             Assert.Null(game.RunUntilReceived("City:checkCityNameAvailable", () => popup.mPlayerNameInput.value = "", 90));
@@ -359,7 +362,8 @@ public class AccountTests
 
             // The weapon's slot opens the lord's equipment dialog (the way to the forge).
             Assert.True(game.Click(Profile + "/equipment/weapon"));
-            Assert.NotNull(Object.FindObjectOfType<PlayerEquipmentDialog>());
+            // No weapon held: no piece's slot shows, neither a row nor the picked piece's.
+            Assert.DoesNotContain(Object.FindObjectOfType<PlayerEquipmentDialog>().GetComponentsInChildren<HeroItemSlot>(true), slot => slot.gameObject.activeInHierarchy);
             Assert.True(game.Click("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/BT_Back"));
             // The equipment's effect is the lord's (read by the player's uid): its popup opens, closed by its button.
             Assert.True(game.Click(Profile + "/buttonContainer/viewEquipmentEffect"));

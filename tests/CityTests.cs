@@ -350,7 +350,10 @@ public class CityTests
             Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<MilitaryTentBuildingInfoDlg>().levelLabel.text);
             // Its more info (the base dialog's right button) opens the tent's levels, closed by their button.
             Assert.True(game.Click(Dialogs + "MilitaryTentBuildingInfoDlg(Clone)/rightBtn"));
-            Assert.Equal(3, UnityEngine.Object.FindObjectOfType<BuildingInfoMoreInfoBasePopup>().elementGrid.transform.childCount);
+            var levels = UnityEngine.Object.FindObjectOfType<BuildingInfoMoreInfoBasePopup>();
+            Assert.Equal(3, levels.elementGrid.transform.childCount);
+            // The rows' and the cells' templates do not show.
+            Assert.DoesNotContain(new[] { levels.elementStyle0, levels.elementStyle1, levels.header.element }, template => template.activeInHierarchy);
             Assert.True(game.Click(Dialogs + "BuildingInfoMoreInfoBasePopup(Clone)/OnClosePressed"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingInfoMoreInfoBasePopup>());
         }
@@ -428,6 +431,11 @@ public class CityTests
             Assert.True(game.Click(Root + "farm[1]"));
             game.RunFrames(5);
             Assert.Equal("food_icon", game.Find(Root + "farm[1]/CityTouchCircle(Clone)/btnTemplate(Clone)/attatchGO/type").GetComponent<UISprite>().spriteName);
+            // One is used on the farm: its boost runs a day, and no timer bar shows it (a bar tells of a building's or a training's job).
+            var used = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Root + "farm[1]/CityTouchCircle(Clone)/btnTemplate(Clone)")));
+            Assert.Equal(30005, (int)used["building_id"]);
+            game.RunFrames(30);
+            Assert.Null(game.Find(Root + "farm[1]/CityTimerbar"));
         }
         finally
         {

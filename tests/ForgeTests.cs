@@ -101,7 +101,7 @@ public class ForgeTests
             // The sword held has a gem slot open at its enhance 0: the gem in the bag is embedded, shown in the slot;
             // then taken out by the reclaim held, by a reclaim bought, and at last destroyed.
             const string U = "/UIManager/ui2DCamera/";
-            const string Slot = U + "PlayerEquipmentDlg(Clone)/m_equipmentGemContainer/EquipmentGemItem(Clone)/grid/slotTemplate(Clone)";
+            const string Slot = U + "PlayerEquipmentDlg(Clone)/m_RightNormal/m_BenefitScrollView/m_BenefitTable/m_equipmentGemContainer/EquipmentGemItem(Clone)/grid/slotTemplate(Clone)";
             Func<string> slot = () => game.Find(Slot + "/label").GetComponent<UILabel>().text;
             Action embed = () =>
             {
@@ -256,7 +256,7 @@ public class ForgeTests
             AccountTests.OpenProfile(game);
             Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlg(Clone)/equipment/armor"));
             // The piece picked shows its benefit.
-            var benefit = game.Find("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/m_BenefitTable/m_BenefitRenderer(Clone)").GetComponent<HeroItemBenefitRenderer>();
+            var benefit = game.Find("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/m_RightNormal/m_BenefitScrollView/m_BenefitTable/m_BenefitRenderer(Clone)").GetComponent<HeroItemBenefitRenderer>();
             Assert.Equal("Infantry Health", benefit.m_Title.text);
             Assert.Contains("+5.00 %", benefit.m_Degree.text);
             HeroItemSlot row = UnityEngine.Object.FindObjectsOfType<HeroItemSlot>().First(s => s.transform.parent.name == "m_ItemGrid");
@@ -302,6 +302,8 @@ public class ForgeTests
             game.RunFrames(5);
             var popup = UnityEngine.Object.FindObjectOfType<WishWellPopup>();
             WishWellItemRenderer food = popup.m_WishWellItems[0];
+            // The wish's animation is a template that does not show before a wish.
+            Assert.False(popup.m_AnimControlPrefab.activeInHierarchy);
             Assert.True(food.gameObject.activeInHierarchy);
             Assert.Equal("1,000", food.m_Count.text);
             Assert.Equal("5", food.m_Price.text);
@@ -345,6 +347,8 @@ public class ForgeTests
             Func<string, string> label = name => ((UILabel)typeof(BuildingGloryUpgradeDlg).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).text;
             Assert.Equal("2", label("_labelButtonPropsCount"));
             Assert.Equal("3", label("_labelPropsCount"));
+            // Its benefit row's template does not show.
+            Assert.False(glory.transform.Find("_itemPrefab").gameObject.activeInHierarchy);
             var sent = PrefabParts.Click(game, ((UIButton)typeof(BuildingGloryUpgradeDlg).GetField("_buttonUpgradeGlory", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).gameObject, "City:upgradeGlory");
             Assert.Equal(102001, (long)sent["building_id"]);
             // The reply raises the forge's glory to 1 (the table's last) and takes the two stones.

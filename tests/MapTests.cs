@@ -165,7 +165,7 @@ public class MapTests
             Assert.Equal("K: 1 X: 300 Y: 400", hud.mKingdomCoordinate.text);
             Assert.Empty(thrown);
             // The city lies to the left: the home marker's arrow there takes the map back to it.
-            Assert.True(game.Click(Hud + "/CityLocationMarker/m_Arrow1"));
+            Assert.True(game.Click(Hud + "/mKingdomPart/CityLocationMarker/m_Arrow1"));
             game.RunFrames(3);
             Assert.Equal("K: 1 X: 100 Y: 100", hud.mKingdomCoordinate.text);
         }
@@ -280,7 +280,7 @@ public class MapTests
             game.OpenMarchCircle(103100);
             Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(KingdomTouchCircle.Instance.gameObject) + "/troopG/lblTargetPos"));
             game.RunFrames(30);
-            Assert.Equal("K: 1 X: 98 Y: 102", game.Find(Hud + "/mKingdomCoordinate").GetComponent<UILabel>().text);
+            Assert.Equal("K: 1 X: 98 Y: 102", game.Find(Hud + "/mKingdomPart/mKingdomCoordinate").GetComponent<UILabel>().text);
             game.OpenMarchCircle(103100);
             Assert.True(ClickCircle(0));   // troops
 

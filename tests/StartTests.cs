@@ -27,6 +27,9 @@ public class StartTests
 
         PublicHUD hud = UnityEngine.Object.FindObjectOfType<PublicHUD>();
         Assert.True(hud.mCityPart.activeInHierarchy);
+        // The map's parts show on the map only: the home marker, the map's coordinate and kingdom, its spinner.
+        Assert.DoesNotContain(new[] { hud.CityLocationMarker.gameObject, hud.mKingdomCoordinate.gameObject, hud.mKingdomName.gameObject, hud.KingdomSpin },
+            part => part.activeInHierarchy);
         Assert.Equal(Utils.FormatThousands(PlayerData.inst.userData.currency.gold.ToString()), hud.mGoldValue.text);
         Assert.Equal("50K", hud.mFood.mResourceValue.text);
         Assert.NotNull(game.Find("/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/stronghold"));
