@@ -445,6 +445,8 @@ public class HeroTests
             Assert.True(level.gameObject.activeInHierarchy);
             // The battle's report follows, won; closed, it marks the level complete and its second city beaten.
             var report = Open<MerlinTrialsWarReportPopup>();
+            // Dated today (the time alone, no date), with the player's troops: 90 of his 100 infantry back.
+            Assert.True(Label(report, "time").Length == "HH:mm".Length && Label(report.mytroopoverview, "survived") == "90", Label(report, "time"));
             Assert.NotNull(report.transform.Find("_textureBattleResult/fx_AnniversaryKingWarPopup_win(Clone)"));
             Tap(report, "OnCloseClicked");
             Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91416)._monsterKilled.activeSelf);

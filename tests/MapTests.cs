@@ -186,6 +186,8 @@ public class MapTests
             Assert.True(game.RunUntil(() => MiniMapSystem.Instance.TheCamera.Kingdom != null, 100));
             Assert.Equal(1, MiniMapSystem.Instance.TheCamera.Kingdom.WorldID);
             Assert.True(UI.UIManager.inst.publicHUD.mMiniMapPart.activeInHierarchy);
+            // The camera's centre is the kingdom's square the code loaded: no blank one with empty arrows lies under the camera.
+            Assert.Null(MiniMapSystem.Instance.TheCamera.transform.Find("Center"));
             // Kingdom 2 lies to the right: its arrow switches the mini map there; a tap on its square takes the map there.
             Assert.NotNull(game.RunUntilReceived("wonder:loadWonderMapData", () =>
                 Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap 1050 200", Console.Out))));
@@ -724,6 +726,8 @@ public class MapTests
             // It holds no attachment: no claim; its outcome shows in its header, in no labels of its own.
             var battle = UnityEngine.Object.FindObjectOfType<WarReportPopup>();
             Assert.True(battle.btnCollectionBase == null && battle.winLbl == null && battle.lossLbl == null);
+            // Not a pit report: the pit's content root stays hidden in the pit's part.
+            Assert.False(battle.contentRootForAbyss.gameObject.activeInHierarchy);
             // Its troops' detail opens over it: a row a kind of each side's troops (the dead of the player's
             // infantry, then the defender's infantry and ranged); it goes back by its button.
             Assert.True(game.Click(Report + "btnGroup/troopDetailBtn"));
