@@ -191,6 +191,8 @@ public class EventTests
             Assert.True(game.RunUntil(() => game.Find(props + "topupClaimButton") != null, 60));
             Assert.NotNull(game.RunUntilReceived("anniversary:claim", () => Assert.True(game.Click(props + "topupClaimButton"))));
             Assert.True(game.RunUntil(() => game.Find(props + "topupButton") != null, 60));
+            Assert.Equal(new[] { "Gold topped up: 2,500", "Draws taken: 250", "Draws remaining: 0" },
+                new[] { "totalTopupGoldAmount", "collectedItemCount", "remainedItemCount" }.Select(l => game.Find(props + l).GetComponent<UILabel>().text).ToArray());
             Assert.True(game.Click(props + "OnCloseBtnPressed"));
             Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryIapMainDlg(Clone)/BT_Close"));
             game.RunFrames(2);
@@ -325,6 +327,7 @@ public class EventTests
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<JackpotDlg>()) != null, 300));
             game.RunFrames(1);
             Assert.Equal("10", dlg.costGoldCount.text);
+            Assert.False(dlg.itemPrefab.activeSelf);
             Assert.True(dlg.coinsBetButton.isEnabled);
             var bet = PrefabParts.Click(game, dlg.coinsBetButton.gameObject, "jackpot:gamble");
             Assert.Equal("gold", bet["gamble_type"].ToString());
@@ -334,6 +337,9 @@ public class EventTests
             // The draw's lucky win: the reward popup's collect closes it.
             JackpotRewardPopup reward = null;
             Assert.True(game.RunUntil(() => (reward = Object.FindObjectOfType<JackpotRewardPopup>()) != null, 900));
+            // The win's frame shows its extra item, the miss's frame hidden.
+            Assert.Equal(new[] { true, false }, new[] { "_objWinRewardFrame/extraItem/_itemNameExtra", "_objNoRewardFrame/_labelNoWinTitle" }
+                .Select(part => reward.transform.Find(part).gameObject.activeInHierarchy).ToArray());
             PrefabParts.Click(game, reward.transform.Find("_buttonCollect").gameObject, null);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<JackpotRewardPopup>() == null, 60));
         }
@@ -567,6 +573,7 @@ public class EventTests
             game.RunFrames(2);
             LotteryDiyItemRendererEx[] cards = play.table.GetComponentsInChildren<LotteryDiyItemRendererEx>();
             Assert.Equal(9, cards.Length);
+            Assert.False(play.itemPrefab.activeSelf);
             // One draw for one of the lottery's props held (a VIP point item): the first card turns up the food.
             Assert.Equal("1", PrefabParts.Click(game, cards[0].itemFrame.gameObject, "casino:open")["index"].ToString());
             game.RunFrames(5);
@@ -886,6 +893,7 @@ public class EventTests
             Assert.Equal("1", PrefabParts.Click(game, one, "casino:crap")["number"].ToString());
             game.RunFrames(200);
             Assert.Equal(0, DicePayload.Instance.TempDiceData.PropsCount);
+            Assert.Equal("SCORE: 10", dlg.transform.Find("_labelScore").GetComponent<UILabel>().text);
             int throws = game.Received("casino:crap").Length;
             PrefabParts.Click(game, one, null);
             Assert.NotNull(Object.FindObjectOfType<CommonConfirmPopup>());
@@ -946,6 +954,7 @@ public class EventTests
             game.RunFrames(2);
             MarksmanRewardItemRenderer[] targets = dlg.itemParents.SelectMany(p => p.GetComponentsInChildren<MarksmanRewardItemRenderer>()).ToArray();
             Assert.Equal(3, targets.Length);
+            Assert.False(dlg.itemPrefab.activeSelf);
             // The first shot costs one of the five coins (1K wood) held; the reply opens the first target.
             Assert.Equal("1", PrefabParts.Click(game, targets[0].transform.Find("rewardFrameRootNode").gameObject, "casino:luckyOpen")["index"].ToString());
             game.RunFrames(90);

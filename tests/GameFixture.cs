@@ -33,6 +33,9 @@ public sealed class GameFixture : IDisposable
     /// <summary>The tutorial steps the start showed, in order.</summary>
     public List<string> OpeningSteps { get; }
 
+    /// <summary>Whether a talk step of the tutorial showed its click step's pointer (arrow, mask or trigger).</summary>
+    public bool OpeningTalkPointed { get; private set; }
+
     /// <summary>What a new player does first: the mine's upgrade, running at the sign-in, ends shortly after
     /// (the start's loads answer it done); a building's finish opens the beginner tutorial where this device
     /// has not finished it, and the player taps its talk box through, then closes the anniversary's packages where
@@ -45,6 +48,8 @@ public sealed class GameFixture : IDisposable
         while (TutorialManager.Instance.IsRunning && shown.Count < 20)
         {
             shown.Add(TutorialManager.Instance.DataQueue[0].name);
+            TutorialDialog talk = TutorialManager.Instance.TutorialDialogObj;
+            OpeningTalkPointed |= talk.arrow.activeInHierarchy || talk.mask.gameObject.activeInHierarchy || talk.clickTriger.gameObject.activeInHierarchy;
             Click(TutorialTalk);
             RunFrames(30);
         }

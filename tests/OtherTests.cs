@@ -68,8 +68,9 @@ public class OtherTests
         // The fixture's start was the player's first run on a new device (GameFixture.PassTheOpening): the
         // mine's upgrade, running at the sign-in, ended shortly after; its finish opened the beginner
         // tutorial (this variant's "testb_beginner") from its first step, and the player tapped its
-        // talk box through.
+        // talk box through, shown without the click steps' pointer.
         Assert.Equal(new List<string> { "Tutorial_beginner.1", "Tutorial_beginner.2", "Tutorial_beginner.3" }, game.OpeningSteps);
+        Assert.False(game.OpeningTalkPointed);
         // Each step's end was recorded for the player, the last as finished.
         var sent = game.Received("Player:setTutorial");
         Assert.Equal("{\"testb_beginner\":\"Tutorial_beginner.2\"}", (string)sent[0]["tutorial"]);

@@ -30,6 +30,9 @@ public class StartTests
         Assert.Equal(Utils.FormatThousands(PlayerData.inst.userData.currency.gold.ToString()), hud.mGoldValue.text);
         Assert.Equal("50K", hud.mFood.mResourceValue.text);
         Assert.NotNull(game.Find("/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/stronghold"));
+        // The dragon knight's mini talent bar, its slot's template and its skill's detail start hidden.
+        UnityEngine.Transform talents = hud.talentMiniDlg.transform;
+        Assert.All(new[] { talents, talents.Find("miniSlotOrg"), talents.Find("detailDlg") }, part => Assert.False(part.gameObject.activeSelf));
     }
 
     [Fact]
