@@ -5,7 +5,6 @@
 public class HostPlayer
 {
     public long uid;
-    public long VipJobId;
     public long LoginBonus;
     public long NextLoginBonus;
     public int ConsecutiveLoginDays;
@@ -52,6 +51,18 @@ public class HostPlayer
         {
             VIP_Level_Info info = VIPLevelInfo;
             return info != null ? info.Level : 0;
+        }
+    }
+
+    /// <summary>
+    /// The player's running VIP activation job, as the jobs table holds it (0 when none).
+    /// </summary>
+    public long VipJobId
+    {
+        get
+        {
+            JobHandle job = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_VIP);
+            return job != null ? job.GetJobID() : 0;
         }
     }
 

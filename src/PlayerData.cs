@@ -78,7 +78,6 @@ public class PlayerData
         DatabaseTools.UpdateData(payload, "login_bonus", ref hostPlayer.LoginBonus);
         DatabaseTools.UpdateData(payload, "next_login_bonus", ref hostPlayer.NextLoginBonus);
         DatabaseTools.UpdateData(payload, "consecutive_login_days", ref hostPlayer.ConsecutiveLoginDays);
-        DatabaseTools.UpdateData(payload, "vip_job_id", ref hostPlayer.VipJobId);
         if (payload.ContainsKey("friends_online"))
             onlineFriendsManager.Init(payload["friends_online"]);
     }

@@ -43,8 +43,10 @@ public class ShopTests
             var vip = game.Link<VIPDlg>("VIP/VIPDlg");
             Assert.Equal("0 / 100", vip.xpProgressLabel.text);
             Assert.Equal("1", vip.streakCount.text);
-            // Its levels, one row a level from the player's (0) up.
-            Assert.Equal(ConfigManager.inst.DB_VIP_Level.levelDatas.Count + 1, vip.vipLevelTable.GetComponentsInChildren<VIPLevelUIEntry>().Length);
+            // Its levels, one row a level from the player's (1) up; his level's bonus listed; the row templates hidden.
+            Assert.Equal(ConfigManager.inst.DB_VIP_Level.levelDatas.Count, vip.vipLevelTable.GetComponentsInChildren<VIPLevelUIEntry>().Length);
+            Assert.Equal(new[] { "+5%" }, vip.statTable.GetComponentsInChildren<VIPStatEntry>().Select(e => e.statBonusAmount.text));
+            Assert.False(vip.vipLevelTemplate.activeSelf || vip.statBonusTemplate.activeSelf);
 
             // Its "VIP points now" leads where the HUD's gold does: the in-app store.
             Assert.True(game.Click(EngineLoop.PathOf(vip.transform.Find("OnClickVIPPointsNow").gameObject)));
@@ -52,8 +54,11 @@ public class ShopTests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<IAPStoreDialog>());
             BackToCity(game);
 
-            // The VIP base's add-points button lists the VIP point items.
-            game.Link<VIPBacePopup>("VIP/VipBaseDlg");
+            // The VIP base compares his level's bonuses with the next's (two rows each), its row templates hidden;
+            // its add-points button lists the VIP point items.
+            var vipBase = game.Link<VIPBacePopup>("VIP/VipBaseDlg");
+            Assert.Equal(4, vipBase.entriesGrid.GetComponentsInChildren<VIPEntryRender>().Length);
+            Assert.False(vipBase.templateDark.gameObject.activeSelf || vipBase.templateBright.gameObject.activeSelf);
             Assert.True(game.Click("/UIManager/ui2DCamera/VipBaseDlg(Clone)/addVIPPointBtn"));
             var points = UnityEngine.Object.FindObjectOfType<VIPPointItemsDlg>();
             game.RunFrames(1);
@@ -81,6 +86,8 @@ public class ShopTests
             popup = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             var bought = PrefabParts.Click(game, popup.buyAndUseBt.gameObject, "Item:buyAndUseConsumableGoods");
             Assert.Equal(102102, (int)bought["goods_id"]);
+            // The VIP runs (its job): the base shows its time left, the activating button in the activate's stead.
+            Assert.True(game.RunUntil(() => vipBase.vipRemainingLabel.text.StartsWith("23h") && vipBase.activingBtn.gameObject.activeInHierarchy && !vipBase.activeBtn.gameObject.activeInHierarchy, 120));
         }
         finally
         {
@@ -155,8 +162,9 @@ public class ShopTests
         {
             // The VIP time item, none held: its popup offers to buy and use it, not to use it.
             Assert.Equal(0, DB.DBManager.inst.DB_Item.GetQuantity(102002));
-            game.Link<VIPBacePopup>("VIP/VipBaseDlg");
-            Assert.True(game.Click("/UIManager/ui2DCamera/VipBaseDlg(Clone)/activeBtn"));
+            // The base's activate button (or, while the VIP runs, its activating button) lists the VIP time items.
+            var vipBase = game.Link<VIPBacePopup>("VIP/VipBaseDlg");
+            Assert.True(game.Click(EngineLoop.PathOf((vipBase.activeBtn.gameObject.activeInHierarchy ? vipBase.activeBtn : vipBase.activingBtn).gameObject)));
             Assert.True(game.Click("/UIManager/ui2DCamera/VIPItemsDlg(Clone)/grid/itemPrefab(Clone)/buyBtn"));
             game.RunFrames(2);
             const string Popup = "/UIManager/ui2DCamera/ItemUseOrBuyPopup(Clone)/";
