@@ -591,10 +591,17 @@ public class CityTests
             // The vault's config rows: 5%, 20% and 50% over one, three and seven days.
             Assert.Equal(new[] { "5%", "20%", "50%" }, game.Screen(Dialogs + "VaultDlg(Clone)/grid").Split('\n')
                 .Where(l => l.Contains("/interestCount | label: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)));
+            var slots = UnityEngine.Object.FindObjectOfType<VaultDlg>().GetComponentsInChildren<VaultSlotItemRenderer>();
+            Assert.Equal(new[] { "1", "3", "7" }, slots.Select(r => r.dayDepositValue.text));
+            // No slot holds a deposit: none shows a deposit's bar.
+            Assert.DoesNotContain(slots, r => r.depositingProgressSlider.gameObject.activeInHierarchy);
             // The first slot, open, takes the least deposit, 100 of the 1,000 gold held.
             Assert.True(game.Click(Dialogs + "VaultDlg(Clone)/grid/itemPrefab(Clone)"));
-            // The amount's + moves its bar one gold up, its - one down again.
+            // The amount's + moves its bar one gold up, its - one down again; the slot's least and most are shown,
+            // the parts of a deposit made hidden.
             var popup = UnityEngine.Object.FindObjectOfType<VaultDepositWithdrawPopup>();
+            Assert.Equal("100 Gold", popup.depositMinAmount.text);
+            Assert.DoesNotContain(new Component[] { popup.progressSlider, popup.progressValue }, c => c.gameObject.activeInHierarchy);
             Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderPlusBtnDown"));
             Assert.Equal("101", popup.depositGoldAmountText.text);
             Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderSubtractBtnDown"));
@@ -603,6 +610,8 @@ public class CityTests
             Assert.Equal(7701, (int)sent["slot_id"]);
             Assert.Equal(100, (int)sent["gold_amount"]);
             Assert.True(game.RunUntil(() => PlayerData.inst.userData.currency.gold == 900, 100));
+            // The reply's bank: the first slot shows the deposit's bar and time left, the popup its progress.
+            Assert.True(game.RunUntil(() => slots[0].depositingProgressValue.gameObject.activeInHierarchy && popup.progressValue.gameObject.activeInHierarchy, 100));
         }
         finally
         {

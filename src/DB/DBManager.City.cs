@@ -22,8 +22,9 @@ namespace DB
             DB_Research = new ResearchDB();
             RegisterTable(ResearchDB.KEY, DB_Research.UpdateDatas, DB_Research.RemoveDatas);
             // The vault is filled from the bank that "player:loadUserBank" answers with
-            // (VaultFunHelper), not from a reply's data.
+            // (VaultFunHelper), and from a reply's "user_bank" (the deposit's).
             DB_Treasury = new TreasuryDB();
+            RegisterTable(TreasuryDB.KEY, (orgDatas, updateTime) => DB_Treasury.UpdateDatas(orgDatas as System.Collections.Hashtable, updateTime));
             DB_MonthCard = new MonthCardDB();
             RegisterTable(MonthCardDB.KEY, DB_MonthCard.UpdateDatas, DB_MonthCard.RemoveDatas);
             DB_Local_TimerChest = new LocalTimerChestDB();

@@ -3,10 +3,13 @@ using System.Collections;
 namespace DB
 {
     /// <summary>
-    /// The player's vault, from the bank that "player:loadUserBank" answers with.
+    /// The player's vault, from the bank that "player:loadUserBank" answers with, or the
+    /// "user_bank" of a reply's data.
     /// </summary>
     public class TreasuryDB
     {
+        public const string KEY = "user_bank";
+
         private TreasuryData _data;
 
         public event System.Action<TreasuryData> onDataUpdate;
