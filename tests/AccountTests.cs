@@ -101,6 +101,26 @@ public class AccountTests
             Assert.True(game.RunUntil(() => !PlayerData.inst.userData.IsSettingOn(1), 60));
             sent = game.RunUntilReceived("Player:setSetting", () => Assert.True(game.Click(Settings + "/settings/scrollView/equipmentOn")));
             Assert.Equal(1, (int)sent["setting"]["1"]);
+
+            // The game strategy opens the help page that the sign-in gave (a page of the server).
+            Assert.True(game.Click(Settings + "/backBt"));
+            var opened = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text); };
+            Application.logMessageReceived += log;
+            try
+            {
+                Assert.True(game.Click(Settings + "/menu/buttonsGrid/game_strategy"));
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.StartsWith("Application.OpenURL: http://127.0.0.1:", Assert.Single(opened));
+            // The gift exchange redeems the code typed (player:exchangeCode) and closes.
+            Assert.True(game.Click(Settings + "/menu/buttonsGrid/gift_exchange"));
+            Assert.Null(EngineLoop.Execute("type /UIManager/ui2DCamera/GiftExchangePopup(Clone)/codeInput GIFT2024", System.IO.TextWriter.Null));
+            sent = game.RunUntilReceived("player:exchangeCode", () => Assert.True(game.Click("/UIManager/ui2DCamera/GiftExchangePopup(Clone)/exchangeBtn")));
+            Assert.Equal("GIFT2024", (string)sent["code"]);
         }
         finally
         {
