@@ -106,9 +106,9 @@ public class MapTests
             Assert.True(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
             Assert.Equal(TileType.Resource1, KingdomTouchCircle.Instance.Para.tData.TileType);
             // The tile's circle tells where it is and what it holds: a farm of 30,000 food.
-            Assert.Equal("X:98,Y:102", game.Find(Circle + "lblCoord").GetComponent<UILabel>().text);
-            Assert.Equal("30,000", game.Find(Circle + "lblResCount").GetComponent<UILabel>().text);
-            Assert.Equal("food_icon", game.Find(Circle + "usResType").GetComponent<UISprite>().spriteName);
+            Assert.Equal("X:98,Y:102", game.Find(Circle + "tileG/lblCoord").GetComponent<UILabel>().text);
+            Assert.Equal("30,000", game.Find(Circle + "tileG/lblResCount").GetComponent<UILabel>().text);
+            Assert.Equal("food_icon", game.Find(Circle + "tileG/usResType").GetComponent<UISprite>().spriteName);
             Assert.True(game.Click(Circle + "addButton"));
             game.RunFrames(2);
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
@@ -248,6 +248,10 @@ public class MapTests
             var alloc = UnityEngine.Object.FindObjectOfType<MarchAllocDlg>();
             // The gather fills the march from the city's 170 troops, within the march capacity of 1,000.
             Assert.Equal("170 / 1,000", game.Find("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/troopCount").GetComponent<UILabel>().text);
+            // The dragon at home shows its panel only: neither its marching panel nor the blank skill icon template.
+            Assert.True(alloc.transform.Find("dragonSlider/inCityContainer/dragonInfo").gameObject.activeInHierarchy);
+            Assert.All(new[] { "dragonSlider/marchingContainer/marchingDragonInfo", "dragonSlider/inCityContainer/dragonInfo/skillGroup/iconPrefab" },
+                path => Assert.False(alloc.transform.Find(path).gameObject.activeInHierarchy));
             Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march"));
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) != null));
             var sent = game.Received("PVP:startMarch").Last();
@@ -272,8 +276,16 @@ public class MapTests
             // The march's circle: its troops (their detail closes the circle); no speed-up on its way (only an encamped or gathering march has it).
             game.OpenMarchCircle(103100);
             Assert.False(ClickCircle(2));
+            // The march's circle shows none of the tile's parts (they hold the last tile tapped, 98,102's food).
+            var circle = KingdomTouchCircle.Instance;
+            Assert.All(new Component[] { circle.lblCoord, circle.lblResCount, circle.usResType }, part => Assert.False(part.gameObject.activeInHierarchy));
             Assert.True(ClickCircle(0));   // troops
-            Assert.Equal("170", UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform.Find("troopsCount").GetComponent<UILabel>().text);
+            var detail = UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform;
+            Assert.Equal("170", detail.Find("troopsCount").GetComponent<UILabel>().text);
+            // A row of the player's own march shows its troops' icons, not the owner's labels nor the blank icon template.
+            Assert.Equal("100", detail.Find("table/troopPrefab(Clone)/group/table/iconPrefab(Clone)/labels1").GetComponent<UILabel>().text);
+            Assert.All(new[] { "marchOwnerRoot/marchOwnerName", "marchOwnerRoot/marchOwnerTroopsCount", "group/iconPrefab" },
+                path => Assert.False(detail.Find("table/troopPrefab(Clone)/" + path).gameObject.activeInHierarchy));
             Assert.False(KingdomTouchCircle.Instance.gameObject.activeInHierarchy);
             Assert.True(game.Click(U + "MarchDetailPopUp(Clone)/OnCloseHandler"));
             // Its target takes the map there, where it stays; the troops, off the centre now, open the circle again.
@@ -374,12 +386,20 @@ public class MapTests
             Assert.Equal("Player10001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyOwnerName").text);
             // Its target is the enemy's city.
             Assert.Equal("Enemy103001", slot.GetComponentsInChildren<UILabel>().Single(l => l.name == "rallyTargetName").text);
+            // The rally tab shows neither list's "none" label: there is a rally, and the defenses' tab is not open.
+            var hall = UnityEngine.Object.FindObjectOfType<PopupHallOfWarDlg>().transform;
+            Assert.All(new[] { "rallyContainer/noRallyLabel", "defenseContainer/noDefenseLabel" }, path => Assert.False(hall.Find(path).gameObject.activeInHierarchy));
             // Its detail: the wait left and the member, the leader with his troops; its back leads to the hall, whose back closes it.
             Assert.True(game.Click(UnityEngine.Headless.EngineLoop.PathOf(slot.gameObject) + "/BT_detail"));
             const string Rally = U + "RallyDlg(Clone)/";
             Assert.StartsWith("00:1", game.Find(Rally + "rallyLeftText").GetComponent<UILabel>().text);
-            Assert.Equal("Player10001", game.Find(Rally + "rallySlotTable/00/playerName").GetComponent<UILabel>().text);
-            Assert.Equal("170", game.Find(Rally + "rallySlotTable/00/troopCount").GetComponent<UILabel>().text);
+            Assert.Equal("Player10001", game.Find(Rally + "rallySlotTable/00/MarchInfoContainer/playerName").GetComponent<UILabel>().text);
+            Assert.Equal("170", game.Find(Rally + "rallySlotTable/00/MarchInfoContainer/troopCount").GetComponent<UILabel>().text);
+            // The next slot, locked, shows its lock and none of a member's parts: his name, his march's time left and speed-up.
+            var locked = game.Find(Rally + "rallySlotTable/01").GetComponent<RallySlotBar>();
+            Assert.Equal(DB.RallySlotInfo.RallyState.locked, locked.state);
+            Assert.All(new[] { "playerName", "troopLeftTimeSliderContainer/troopLeftTimeSlider", "troopLeftTimeSliderContainer/BT_troopsSpeedUp", "BT_SlotExpend" },
+                path => Assert.False(locked.transform.Find("MarchInfoContainer/" + path).gameObject.activeInHierarchy));
             Assert.True(game.Click(Rally + "BT_Back"));
             game.RunFrames(2);
             Assert.Null(UnityEngine.Object.FindObjectOfType<PopupRallyDlg>());
@@ -557,6 +577,10 @@ public class MapTests
             Assert.Equal(4008, (int)used["item_id"]);
             // The city stands where the server put it.
             Assert.True(game.RunUntil(() => PlayerData.inst.playerCityData.cityLocation.Equals(new Coordinate(1, 102, 102)), 100));
+            // The bag stays open over the city till its close.
+            Assert.True(game.Click(U + "ItemStoreDlg(Clone)/BT_Close"));
+            game.RunFrames(2);
+            Assert.Null(game.Find(U + "ItemStoreDlg(Clone)"));
         }
         finally
         {

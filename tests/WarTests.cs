@@ -60,6 +60,9 @@ public class WarTests
             var info = popup.contentTable.GetComponentInChildren<PlayerWithMarchInfoComponent>();
             // Only the section laid in the table shows: its template, empty, does not.
             Assert.Same(info, Assert.Single(popup.GetComponentsInChildren<PlayerWithMarchInfoComponent>()));
+            // Nor do the templates of the sections the reply holds none of.
+            Assert.All(new[] { popup.dragon, popup.resource, popup.troopCount, popup.tier, popup.reinforceTroop, popup.buildings, popup.research, popup.equipment, popup.talent, popup.oneLabel },
+                template => Assert.False(template.activeInHierarchy));
             Assert.Equal(new[] { "Raider104201", "Attack" }, new[] { info.icon.labels[0].text, info.icon.labels[2].text });
             Assert.True(game.Click("/UIManager/ui2DCamera/WatchTowerDetailPopup(Clone)/OnCloseBtnClick"));
             Assert.True(game.RunUntil(() => popup == null || !popup.gameObject.activeInHierarchy, 10));
