@@ -4,14 +4,15 @@ using UnityEngine;
 /// <summary>
 /// Reuses copies of one prefab. Initialize names the prefab and the root where released copies
 /// wait, inactive; it may be called again with the same pair without losing the pool. AddChild
-/// and Allocate hand out a waiting copy or a new one; Release gives one back; Clear destroys the
+/// and Allocate hand out a waiting copy (the first given back first, so rows released and taken again
+/// keep their order under a shared root) or a new one; Release gives one back; Clear destroys the
 /// waiting copies.
 /// </summary>
 public class GameObjectPool
 {
     private GameObject _prefab;
     private GameObject _root;
-    private readonly Stack<GameObject> _free = new Stack<GameObject>();
+    private readonly Queue<GameObject> _free = new Queue<GameObject>();
 
     public void Initialize(GameObject prefab, GameObject root)
     {
@@ -27,7 +28,7 @@ public class GameObjectPool
     {
         while (_free.Count > 0)
         {
-            GameObject go = _free.Pop();
+            GameObject go = _free.Dequeue();
             if (go != null)
             {
                 if (_prefab != null)
@@ -74,7 +75,7 @@ public class GameObjectPool
         }
         if (!_free.Contains(go))
         {
-            _free.Push(go);
+            _free.Enqueue(go);
         }
     }
 
@@ -82,7 +83,7 @@ public class GameObjectPool
     {
         while (_free.Count > 0)
         {
-            GameObject go = _free.Pop();
+            GameObject go = _free.Dequeue();
             if (go != null)
             {
                 Object.Destroy(go);

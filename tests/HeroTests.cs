@@ -38,6 +38,12 @@ public class HeroTests
         return owner.transform.Find(child).GetComponent<UILabel>().text;
     }
 
+    /// <summary>Whether an object of one of those names (a row template, a part the code hides) shows under the owner.</summary>
+    static bool Shows(Component owner, params string[] names)
+    {
+        return owner.GetComponentsInChildren<Transform>().Any(t => names.Contains(t.name));
+    }
+
     [Fact]
     public void TheLegendChamberListsTheLegendSummonsAnotherAndTheFirstDevoursIt()
     {
@@ -52,6 +58,11 @@ public class HeroTests
             // 150 xp lies between the level-2 (100) and level-3 (300) totals of legend_point.
             Assert.Equal("2", detail.legenLevel.text);
             Assert.Equal("150/300", detail.currentXp.text);
+            // Its tabs: the story's shows the story in place of the skills, the skills' brings them back.
+            game.Tap(detail.legendHistroyNormalBt);
+            Assert.True(detail.legendStroy.gameObject.activeInHierarchy && !detail.skillList.activeInHierarchy);
+            game.Tap(detail.skillListNormalBt);
+            Assert.True(detail.skillList.activeInHierarchy && !detail.legendStroy.gameObject.activeInHierarchy);
             // Its skill: the icon shows the skill's text; the upgrade (100 silver) takes it to its second, last level.
             LegendSkillItem skill = detail.skills[0];
             game.Tap(skill.skillIcon.gameObject);
@@ -59,11 +70,13 @@ public class HeroTests
             var upgrade = game.RunUntilReceived("Legend:upgradeSkill", () => game.Tap(skill.upgradeButton.gameObject));
             Assert.Equal("106302", upgrade["skill_id"].ToString());
             Assert.True(game.RunUntil(() => !skill.upgradeContent.activeSelf, 60));
+            Assert.False(Shows(skill, "sliver", "skillPoint"));
             Tap(detail, "BT_Back");
 
             // The summons: the two legends not recruited, for 1,000 and 50,000 silver; the first is summoned.
             Tap(list, "GetMoreHeroes");
             var summon = Open<LegendRecruitment>();
+            Assert.False(summon.lcTemplate.gameObject.activeInHierarchy);
             LegendCard card = Card(summon, 106002);
             var sent = game.RunUntilReceived("Legend:recruit", () => game.Tap(card.gameObject));
             Assert.Equal("106002", sent["legend_config_id"].ToString());
@@ -73,8 +86,8 @@ public class HeroTests
             Assert.Null(Card(summon, 106002));
             Tap(summon, "OpenHeroList");
             game.RunFrames(1);
-            // The free slot shows no legend's level.
-            Assert.All(list.grid.GetComponentsInChildren<LegendItem>().Where(r => !r.content.activeSelf), r => Assert.False(r.legendLevel.gameObject.activeInHierarchy));
+            // The free slot shows no legend's level, march or troops.
+            Assert.All(list.grid.GetComponentsInChildren<LegendItem>().Where(r => !r.content.activeSelf), r => Assert.False(Shows(r, "legendLevel", "marchImage", "infantry", "ranged", "cavalry", "siege")));
 
             // The first legend's experience: its devour tab offers the new one, whose 50 xp it takes.
             row = list.grid.GetComponentsInChildren<LegendItem>().Single(r => r.legendID == 106001 && r.content.activeSelf);
@@ -93,6 +106,10 @@ public class HeroTests
             // The reply: 200 xp for the first, the second gone.
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_Legend.GetLegend(106002) == null, 60));
             Assert.Equal(200, DB.DBManager.inst.DB_Legend.GetLegend(106001).Xp);
+            // Back in the list, laid again: the first legend still leads, the two free slots behind it.
+            Tap(feed, "BT_Back");
+            Tap(Open<LegendDetailDlg>(), "BT_Back");
+            Assert.Equal(new long[] { 106001, 0, 0 }, list.grid.GetChildList().Select(t => t.GetComponent<LegendItem>()).Select(r => r.content.activeSelf ? r.legendID : 0));
         }
         finally
         {
@@ -196,6 +213,8 @@ public class HeroTests
             // The owned card shows its level; the other hero shows its fragments against its quality's summon count.
             Assert.Contains(slots, s => Label(s, "_parliamentHeroItem/_LabelLevel") == "5");
             Assert.Equal("40/30", Label(summonable, "_progressText"));
+            // The heroes' tab shows nothing of the fragments' page: neither the picked fragments' part nor its hint.
+            Assert.False(Shows(dlg, "_leftHeroFragmentRoot", "_noHeroFragmentHintTextHolder"));
             // Its row shows its fragments' detail, which closes.
             game.Tap(summonable.gameObject);
             Tap(Open<HeroFragmentDetailPopup>(), "OnButtonCloseClicked");
@@ -216,6 +235,7 @@ public class HeroTests
             // A card's tap shows it with its level's benefits, the hero book's rows.
             game.Tap(dlg.GetComponentsInChildren<HeroInventorySlot>().First(s => s.transform.parent != dlg.transform && Label(s, "_parliamentHeroItem/_LabelLevel") == "5").gameObject);
             Assert.Contains(Open<HeroInventoryInfoPopup>().GetComponentsInChildren<HeroBookBenefitItem>(), b => b.name.EndsWith("(Clone)"));
+            Assert.False(Shows(Open<HeroInventoryInfoPopup>(), "_benefitItemPrefab"));
             // Level 5 of its quality's 50: none of the 600 xp to level 6 yet.
             Assert.Equal("0/600", Label(Open<HeroInventoryInfoPopup>(), "_levelProgressText"));
             // Its level-up offers the experience item held: one picked (its +) and used gives the card 100 xp.
@@ -245,6 +265,8 @@ public class HeroTests
             Assert.DoesNotContain(post.GetComponentsInChildren<UILabel>(), l => l.text.Contains("unknow"));
             game.Tap(appoint);
             Assert.True(game.RunUntil(() => dismiss.activeSelf && !appoint.activeSelf, 60));
+            // No row template, no "no hero" hint, and the appoint's text went with its button.
+            Assert.False(Shows(post, "_heroItemPrefab", "_benefitItemPrefab", "_noHeroHintNode", "_assignButtonText"));
             Assert.Equal("1", game.Received("Legend:appointLegend").Last()["position"].ToString());
             Assert.True(DB.DBManager.inst.DB_LegendCard.Get(PlayerData.inst.uid, 106101).PositionAssigned);
             game.Tap(dismiss);
@@ -334,6 +356,7 @@ public class HeroTests
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactDlg>() != null, 60));
             var kingdom = UnityEngine.Object.FindObjectOfType<ArtifactDlg>();
             Assert.Equal(2, kingdom.grid.GetComponentsInChildren<ArtifactSlotItemRenderer>().Length);
+            Assert.False(Shows(kingdom, "itemPrefab"));
             Assert.Equal(2, kingdom.artifactPrefab.transform.parent.GetComponentsInChildren<UITexture>().Count(t => t.name.StartsWith("artifactPrefab")));
             Tap(kingdom, "BT_Back");
             Tap(dlg, "BT_Back");
@@ -341,10 +364,12 @@ public class HeroTests
             // The artifact store (from the bought artifacts' inventory, the profile's bought-artifact slot): the shop's artifact for 500 gold, bought.
             Tap(Open<PlayerProfileDlg>(), "artifactTimeLimitedSlot");
             var inventory = Open<ArtifactBuyInventoryDlg>();
+            Assert.False(Shows(inventory, "itemPrefab", "template"));
             Tap(inventory, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
             Assert.Equal("1,000", store.currency.text);
+            Assert.False(Shows(store, "itemPrefab"));
             // The special sales' slots are free: none offers a buy button.
             Assert.DoesNotContain(store.specialSaleView.table.GetComponentsInChildren<UIButton>(), b => b.name.EndsWith("PriceButton"));
             ArtifactNormalSaleItemRenderer offer = store.table.GetComponentsInChildren<ArtifactNormalSaleItemRenderer>().Single();
