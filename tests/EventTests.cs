@@ -205,6 +205,8 @@ public class EventTests
             Assert.Equal(new[] { AnniversaryCatalog.CatalogType.IAP_PACKAGE, AnniversaryCatalog.CatalogType.TOURNAMENT, AnniversaryCatalog.CatalogType.COMMUNITY_EVENT },
                 sections.Select(c => c.CurrentCatalogType).ToArray());
             Assert.Null(game.Find(freeProps));
+            // The section tab's template stays hidden beside its copies.
+            Assert.False(dlg.transform.Find("_catalogItemPrefab").gameObject.activeSelf);
 
             // The package tab asks for the packages and shows them on the server's answer: 2,500 gold topped up,
             // 4 props taken, more to take; the tournament tab hides them again.
@@ -541,6 +543,8 @@ public class EventTests
             // The first tier's six prizes to pick from.
             Assert.True(dlg.tabCategories[0].value);
             Assert.Equal(new[] { 4004, 4005, 4001, 4002, 4003, 4004 }, dlg.rightTable.GetComponentsInChildren<LotteryDiyItemRenderer>().Select(r => r.RewardData.itemId).ToArray());
+            // The two row templates stay hidden beside their copies.
+            Assert.False(dlg.leftItemPrefab.activeSelf || dlg.rightItemPrefab.activeSelf);
 
             // A confirm before the nine picks sends nothing: the pick hint flashes.
             int saves = game.Received("casino:saveLottery").Length;
@@ -877,6 +881,8 @@ public class EventTests
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
             game.RunFrames(2);
             Assert.Equal(6, dlg.GetComponentsInChildren<DiceRewardSlot>().Count(r => r.transform.parent.name.StartsWith("_iconRewardNodes")));
+            // The reward slot's template stays hidden beside its copies.
+            Assert.False(dlg.transform.Find("_itemPrefab").gameObject.activeSelf);
             // The day's free refresh (casino:refreshCraps) draws new rewards; the next one costs gold.
             PrefabParts.Click(game, dlg.transform.Find("_buttonRefreshFree").gameObject, "casino:refreshCraps");
             game.RunFrames(2);

@@ -188,6 +188,8 @@ public class ShopTests
             game.RunFrames(2);
             Assert.True(store.shop.gameObject.activeSelf);
             Assert.False(store.itemStore.gameObject.activeSelf);
+            // The row template stays hidden beside its copies.
+            Assert.False(store.shop.groupPrefab.gameObject.activeSelf);
 
             ShopItemRenderer food = store.shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102104);
             Assert.Equal("20", food.priceLabel.text);
@@ -200,6 +202,9 @@ public class ShopTests
             var bought = PrefabParts.Click(game, popup.buybutton.gameObject, "Item:buyConsumableGoods");
             Assert.Equal(102104, (int)bought["goods_id"]);
             Assert.Equal(1, (int)bought["amount"]);
+            // The reply: the 10K food held, the 20 gold it cost taken.
+            Assert.True(game.RunUntil(() => store.gold.text == "980", 60));
+            Assert.Equal(1, DB.DBManager.inst.DB_Item.GetQuantity(102004));
             // The shop's second tab, the general goods: the VIP points, and not the food.
             Assert.True(game.Click("/UIManager/ui2DCamera/ItemStoreDlg(Clone)/shop/buttonBar/buttons2"));
             game.RunFrames(2);
@@ -214,6 +219,8 @@ public class ShopTests
             MagicStoreItemSlot slot = null;
             Assert.True(game.RunUntil(() => (slot = magic.GetComponentsInChildren<MagicStoreItemSlot>().FirstOrDefault(s => s.name == "item_slot_100")) != null, 120));
             Assert.Equal(3, slot.costValue);
+            // The runes' cost row template stays hidden beside its copies.
+            Assert.False(magic.transform.Find("costItemPrefab").gameObject.activeSelf);
             Assert.Contains(slot.GetComponentsInChildren<UILabel>(), l => l.text == "x 2");
             Assert.Equal(1, (int)PrefabParts.Click(game, slot.transform.Find("BT_Buy").gameObject, "magicStore:buyGoods")["slot_id"]);
             // The reply: two runes left, the two 10K food held.
@@ -246,6 +253,8 @@ public class ShopTests
         finally
         {
             BackToCity(game);
+            // The gold goes back as the server would push it: the other tests count on the 1,000 held.
+            MapTests.Push(new System.Collections.Hashtable { { "user", new System.Collections.ArrayList { Utils.Hash("uid", 10001, "currency", Utils.Hash("gold", 1000)) } } });
         }
     }
 
@@ -283,6 +292,8 @@ public class ShopTests
             Press("/entries/IAPHUD/m_RootNode");
             var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
             Assert.Equal("$9.99", recommended.m_Panel.m_Price2.text);
+            // Its reward row template stays hidden.
+            Assert.False(recommended.m_ItemPrefab.activeSelf);
             var order = PrefabParts.Click(game, recommended.m_Panel.transform.Find("buyButton").gameObject, "player:validateAndCreateOrder");
             Assert.Equal("package_starter", (string)order["package_id"]);
             Assert.Equal("group_starter", (string)order["group_id"]);

@@ -30,6 +30,8 @@ public class StartTests
         Assert.Equal(Utils.FormatThousands(PlayerData.inst.userData.currency.gold.ToString()), hud.mGoldValue.text);
         Assert.Equal("50K", hud.mFood.mResourceValue.text);
         Assert.NotNull(game.Find("/CitadelSystem/CityMapPrefabs(Clone)/BuildingRoot/stronghold"));
+        // The Christmas log-ins the server tells of running: their entry shows on the HUD and takes its tap.
+        Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/SuperLoginChristmasEntrance"));
     }
 
     [Fact]
