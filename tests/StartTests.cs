@@ -36,6 +36,8 @@ public class StartTests
         // The dragon knight's mini talent bar, its slot's template and its skill's detail start hidden.
         UnityEngine.Transform talents = hud.talentMiniDlg.transform;
         Assert.All(new[] { talents, talents.Find("miniSlotOrg"), talents.Find("detailDlg") }, part => Assert.False(part.gameObject.activeSelf));
+        // The Christmas log-ins the server tells of running: their entry shows on the HUD and takes its tap.
+        Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/SuperLoginChristmasEntrance"));
     }
 
     [Fact]
