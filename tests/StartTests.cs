@@ -36,8 +36,16 @@ public class StartTests
         // The dragon knight's mini talent bar, its slot's template and its skill's detail start hidden.
         UnityEngine.Transform talents = hud.talentMiniDlg.transform;
         Assert.All(new[] { talents, talents.Find("miniSlotOrg"), talents.Find("detailDlg") }, part => Assert.False(part.gameObject.activeSelf));
-        // The Christmas log-ins the server tells of running: their entry shows on the HUD and takes its tap.
+        // The Christmas log-ins the server tells of running: their entry shows on the HUD and its tap opens their days;
+        // day 1's claim goes, and its row shows it collected (its small chest held).
+        const string Days = "/UIManager/ui2DCamera/SuperLoginChristmasEvePopup(Clone)";
         Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/entries/SuperLoginChristmasEntrance"));
+        Assert.True(game.RunUntil(() => game.Find(Days + "/grid/itemPrefab(Clone)/claim") != null, 60), game.Screen());
+        Assert.Equal(1, (int)game.RunUntilReceived("Activity:receiveSuperLoginReward", () => Assert.True(game.Click(Days + "/grid/itemPrefab(Clone)/claim")))["day"]);
+        Assert.True(game.RunUntil(() => game.RowWhere(Days + "/grid", "state", "id_uppercase_collected") != null, 60), game.Screen(Days));
+        Assert.Equal(1, DB.DBManager.inst.DB_Item.GetQuantity(4010));
+        Assert.True(game.Click(Days + "/OnCloseButtonPressed"));
+        Assert.True(game.RunUntil(() => game.Find(Days) == null, 60));
     }
 
     [Fact]
