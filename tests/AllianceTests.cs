@@ -96,8 +96,9 @@ public class AllianceTests
             var invites = UI.UIManager.inst.GetDlg<AllianceMoreInvitesApplicantsDlg>("Alliance/AllianceMoreInvitesApplicantsDlg");
             Assert.Equal(new[] { "Silver Hawks" }, invites.mAllianceInvitesPage.mItemsTable.GetComponentsInChildren<AllianceInvitesPanel>().Select(i => i.mAllianceName.text));
             Assert.Equal("1", invites.mAllianceInvitesPage.mBadge.GetComponentInChildren<UILabel>().text);
-            // Neither page's no-data message shows: the invites' has a row, the empty sent page's lies in its hidden page.
-            Assert.Equal(new[] { false, false }, new[] { invites.mAllianceInvitesPage.mNoDataMessage.activeInHierarchy, invites.mApplicationsSentPage.mNoDataMessage.activeInHierarchy });
+            // Neither page's no-data message shows: the invites' has a row, the empty sent page's lies in its hidden page, with its scroll view.
+            Assert.Equal(new[] { false, false, true, false }, new[] { invites.mAllianceInvitesPage.mNoDataMessage.activeInHierarchy, invites.mApplicationsSentPage.mNoDataMessage.activeInHierarchy,
+                invites.mAllianceInvitesPage.mScrollView.gameObject.activeInHierarchy, invites.mApplicationsSentPage.mScrollView.gameObject.activeInHierarchy });
             Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
             // The search lists the alliances of the typed name.
             Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceJoinDlg(Clone)/m_SearchInput Iron", System.IO.TextWriter.Null));

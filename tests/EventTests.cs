@@ -260,6 +260,9 @@ public class EventTests
             Assert.Equal("100", Object.FindObjectOfType<AnniversaryKingDetailPopup>().troopCount.text);
             Assert.True(game.Click(U + "AnniversaryKingDetailPopup(Clone)/challengeBt"));
             Assert.True(game.RunUntil(() => game.Find(U + "AnniversarySendMarchDlg(Clone)/sendBt") != null, 60));
+            // Its dragon shows no labels of a dragon's owner (another's march).
+            Assert.All(new[] { "dragonOwnerName", "dragonOwnerLevel", "dragonOwnerTroopsCount" },
+                name => Assert.Null(Object.FindObjectOfType<AnniversarySendMarchDlg>().transform.Find("dragonSlider/inCityContainer/dragonInfo/" + name)));
             var challenge = game.RunUntilReceived("anniversary:challengeKing", () => Assert.True(game.Click(U + "AnniversarySendMarchDlg(Clone)/sendBt")));
             Assert.Equal("104002", challenge["kuid"].ToString());
             AnniversaryBattleResultPopup result = null;

@@ -109,7 +109,7 @@ public class MapTests
             Assert.Equal("X:98,Y:102", game.Find(Circle + "tileG/lblCoord").GetComponent<UILabel>().text);
             Assert.Equal("30,000", game.Find(Circle + "tileG/lblResCount").GetComponent<UILabel>().text);
             Assert.Equal("food_icon", game.Find(Circle + "tileG/usResType").GetComponent<UISprite>().spriteName);
-            Assert.True(game.Click(Circle + "addButton"));
+            Assert.True(game.Click(Circle + "tileG/addButton"));
             game.RunFrames(2);
             var create = UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>();
             Assert.Equal("98", create.m_X.text);
@@ -126,7 +126,7 @@ public class MapTests
 
             // A second tile is bookmarked under its own place and name.
             TapTile(96, 104);
-            Assert.True(game.Click(Circle + "addButton"));
+            Assert.True(game.Click(Circle + "tileG/addButton"));
             game.RunFrames(2);
             Type(UnityEngine.Object.FindObjectOfType<BookmarkCreatePopup>().m_Input, "Camp");
             Assert.True(game.Click(U + "BookmarkCreatePopup(Clone)/createBtn"));
@@ -135,7 +135,7 @@ public class MapTests
             Assert.Equal("Farm", DB.DBManager.inst.DB_Bookmark.Get(new Coordinate(1, 98, 102)).markName);
             // A bookmarked tile's circle edits its bookmark: another name and kind.
             TapTile(98, 102);
-            Assert.True(game.Click(Circle + "editButton"));
+            Assert.True(game.Click(Circle + "tileG/editButton"));
             var update = UnityEngine.Object.FindObjectOfType<BookmarkUpdatePopup>();
             Assert.Equal("Farm", update.m_Input.value);
             Type(update.m_Input, "Field");
@@ -188,6 +188,9 @@ public class MapTests
             Assert.True(UI.UIManager.inst.publicHUD.mMiniMapPart.activeInHierarchy);
             // The camera's centre is the kingdom's square the code loaded: no blank one with empty arrows lies under the camera.
             Assert.Null(MiniMapSystem.Instance.TheCamera.transform.Find("Center"));
+            // The landmarks' templates stay hidden at its root (each square shows its copies).
+            var system = MiniMapSystem.Instance;
+            Assert.DoesNotContain(new Component[] { system.Yourself, system.Leader, system.Member, system.Fortress }, template => template.gameObject.activeSelf);
             // Kingdom 2 lies to the right: its arrow switches the mini map there; a tap on its square takes the map there.
             Assert.NotNull(game.RunUntilReceived("wonder:loadWonderMapData", () =>
                 Assert.Null(UnityEngine.Headless.EngineLoop.Execute("tap 1050 200", Console.Out))));
@@ -258,6 +261,9 @@ public class MapTests
             Assert.True(alloc.transform.Find("dragonSlider/inCityContainer/dragonInfo").gameObject.activeInHierarchy);
             Assert.All(new[] { "dragonSlider/marchingContainer/marchingDragonInfo", "dragonSlider/inCityContainer/dragonInfo/skillGroup/iconPrefab" },
                 path => Assert.False(alloc.transform.Find(path).gameObject.activeInHierarchy));
+            // Nor the labels of a dragon's owner (another's march): the dialog has none.
+            Assert.All(new[] { "dragonOwnerName", "dragonOwnerLevel", "dragonOwnerTroopsCount" },
+                name => Assert.Null(alloc.transform.Find("dragonSlider/inCityContainer/dragonInfo/" + name)));
             Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march"));
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) != null));
             var sent = game.Received("PVP:startMarch").Last();
@@ -282,9 +288,10 @@ public class MapTests
             // The march's circle: its troops (their detail closes the circle); no speed-up on its way (only an encamped or gathering march has it).
             game.OpenMarchCircle(103100);
             Assert.False(ClickCircle(2));
-            // The march's circle shows none of the tile's parts (they hold the last tile tapped, 98,102's food).
+            // The march's circle shows none of the tile's parts (they hold the last tile tapped, 98,102's food), nor its bookmark buttons.
             var circle = KingdomTouchCircle.Instance;
-            Assert.All(new Component[] { circle.lblCoord, circle.lblResCount, circle.usResType }, part => Assert.False(part.gameObject.activeInHierarchy));
+            Assert.All(new[] { circle.lblCoord.gameObject, circle.lblResCount.gameObject, circle.usResType.gameObject, circle.addButton, circle.editButton, circle.bookmarkIcon.gameObject },
+                part => Assert.False(part.activeInHierarchy));
             Assert.True(ClickCircle(0));   // troops
             var detail = UnityEngine.Object.FindObjectOfType<MarchDetailPopUp>().transform;
             Assert.Equal("170", detail.Find("troopsCount").GetComponent<UILabel>().text);

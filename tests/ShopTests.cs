@@ -196,8 +196,8 @@ public class ShopTests
             game.RunFrames(2);
             Assert.True(store.shop.gameObject.activeSelf);
             Assert.False(store.itemStore.gameObject.activeSelf);
-            // The row template stays hidden beside its copies.
-            Assert.False(store.shop.groupPrefab.gameObject.activeSelf);
+            // The row template stays hidden beside its copies, as does the shop's icon group's template (never copied).
+            Assert.False(store.shop.groupPrefab.gameObject.activeSelf || store.shop.group.iconPrefab.gameObject.activeSelf);
 
             ShopItemRenderer food = store.shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102104);
             Assert.Equal("20", food.priceLabel.text);
