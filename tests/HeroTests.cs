@@ -365,6 +365,8 @@ public class HeroTests
             Tap(Open<PlayerProfileDlg>(), "artifactTimeLimitedSlot");
             var inventory = Open<ArtifactBuyInventoryDlg>();
             Assert.False(Shows(inventory, "itemPrefab", "template"));
+            // None picked: the picked artifact's labels and buttons stay hidden.
+            Assert.False(inventory.leftArtifactName.gameObject.activeInHierarchy || inventory.leftArtifactEquipButton.gameObject.activeInHierarchy);
             Tap(inventory, "OnArtifactStoreBtnPressed");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>() != null, 60));
             var store = UnityEngine.Object.FindObjectOfType<ArtifactSaleStoreDlg>();
@@ -372,6 +374,8 @@ public class HeroTests
             Assert.False(Shows(store, "itemPrefab"));
             // The special sales' slots are free: none offers a buy button.
             Assert.DoesNotContain(store.specialSaleView.table.GetComponentsInChildren<UIButton>(), b => b.name.EndsWith("PriceButton"));
+            Assert.Empty(store.specialSaleView.table.GetComponentsInChildren<UILabel>());
+            Assert.Empty(inventory.specialSaleView.table.GetComponentsInChildren<UILabel>());
             ArtifactNormalSaleItemRenderer offer = store.table.GetComponentsInChildren<ArtifactNormalSaleItemRenderer>().Single();
             Assert.Equal("500", Label(offer, "artifactSalePrice"));
             Tap(offer, "buyButton");
@@ -383,6 +387,8 @@ public class HeroTests
             Assert.True(game.RunUntil(() => game.Received("Artifact:buyArtifact").Length > 0, 60));
             Assert.Equal("106251", game.Received("Artifact:buyArtifact").Last()["config_id"].ToString());
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<ArtifactConfirmBuyPopup>() == null, 60));
+            // The 500 gold paid: 500 left.
+            Assert.True(game.RunUntil(() => store.currency.text == "500", 60));
             // The reply puts the bought artifact among the player's.
             Assert.True(game.RunUntil(() => PlayerData.inst.playerCityData.ArtifactsLimited.Values.Any(a => a.ArtifactId == 106202), 60));
             // Back in the inventory it lists, unexpired; picked, it is equipped in its slot, then taken off.

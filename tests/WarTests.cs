@@ -723,6 +723,8 @@ public class WarTests
             Assert.Equal(107703, (long)speedUp["march_id"]);
             // His time left halves (ten minutes).
             Assert.True(game.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(game.Find(U + "MarchSpeedUpPopup(Clone)/m_Timer").GetComponent<UILabel>().text, "^00:0[45]:"), 30));
+            // and so does his row's, from his march's job.
+            Assert.True(game.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(game.Find(RallyDetail + "itemPrefab[1]/joinItem/progressLabel").GetComponent<UILabel>().text, " 00:0[45]:"), 30));
             Assert.True(game.Click(U + "MarchSpeedUpPopup(Clone)/closeButton"));
             // On the map his march shows; HawkLord's rally on the player: ShadowFang's reinforcement on its way, sent back.
             game.CloseAll();
