@@ -104,11 +104,15 @@ public class ShopTests
             game.RunFrames(2);
             ItemRenderer food = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 4004);
             Assert.Equal("5", food.labels[0].text);
-            // No tile shows a mark of being picked, nor a cooldown (none runs).
+            // No tile shows a mark of being picked, nor a cooldown (none runs); no group its details (name, use,
+            // highlights); the top bar its tabs' chosen states.
             Assert.DoesNotContain(store.itemStore.GetComponentsInChildren<ItemRenderer>(), r => r.selectedImage.gameObject.activeInHierarchy || r.labelCdTime.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(store.itemStore.GetComponentsInChildren<ItemGroupRenderer>(), g => g.detailContent.activeSelf || g.itemName.gameObject.activeInHierarchy || g.bgs.Any(b => b.gameObject.activeInHierarchy));
+            Assert.False(store.buttonBar.buttons[1].activeSelf || store.buttonBar.buttons[3].activeSelf);
             PrefabParts.Click(game, food.gameObject, null);
             var group = food.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.detailContent.activeSelf);
+            Assert.Single(group.bgs, b => b.gameObject.activeInHierarchy);
             Assert.True(group.useBt.gameObject.activeSelf);
             // Five 1K food held: the count to use is asked first; a tap on + moves it one up, to two.
             PrefabParts.Click(game, group.useBt.gameObject, null);
@@ -130,6 +134,8 @@ public class ShopTests
             // Ten chips make two of what five compose.
             ItemRenderer chip = store.itemStore.GetComponentsInChildren<ItemRenderer>().Single(r => r.ItemID == 102005);
             PrefabParts.Click(game, chip.gameObject, null);
+            // The food's group, closed, hides its name and highlight with its details.
+            Assert.False(food.GetComponentInParent<ItemGroupRenderer>().itemName.gameObject.activeInHierarchy || food.GetComponentInParent<ItemGroupRenderer>().bgs.Any(b => b.gameObject.activeInHierarchy));
             group = chip.GetComponentInParent<ItemGroupRenderer>();
             Assert.True(group.composeBt.gameObject.activeSelf);
             PrefabParts.Click(game, group.composeBt.gameObject, null);
@@ -296,6 +302,9 @@ public class ShopTests
             var package = iap.m_Table.GetComponentsInChildren<IAPStorePackageRenderer>().Single(r => r.Package.id == "package_starter");
             Assert.Equal("50%", package.m_Panel.m_Discount.text);
             Assert.Equal("$9.99", package.m_Panel.m_Price2.text);
+            // Its rewards (ten 1-minute speed-ups, five 1K food) list in its grid, its reward template hidden.
+            Assert.False(package.m_ItemPrefab.activeSelf);
+            Assert.Equal(new[] { "10", "5" }, package.m_Grid.GetComponentsInChildren<IAPStoreContentRenderer>().Select(c => c.m_ItemCount.text));
             BackToCity(game);
             Press("/entries/IAPHUD/m_RootNode");
             var recommended = UnityEngine.Object.FindObjectOfType<IAPRecommendedPackageDialog>();
@@ -310,12 +319,14 @@ public class ShopTests
             Assert.Equal(held, PlayerData.inst.userData.currency.gold);
             BackToCity(game);
 
-            // The month card, held (till 2030): 50 prosperity on its one reward level; today's reward is collected.
+            // The month card, held (till 2030): 50 prosperity on its one reward level, its one cell; today's reward is
+            // collected.
             game.TapCircle(Map + "dock", "icon_month_card");
             game.RunFrames(1);
             var month = UnityEngine.Object.FindObjectOfType<MonthCardPopup>();
             Assert.Equal("50", month.curPoint.text);
             Assert.Equal(1f, month.process.value, 3);
+            Assert.Equal("X1", Assert.Single(month.mcitems).GetComponent<Icon>().labels[1].text);
             Assert.True(month.activeGroup.activeSelf);
             Assert.True(month.collectBtn.isEnabled);
             Assert.NotNull(PrefabParts.Click(game, month.collectBtn.gameObject, "Player:monthCardRewards"));
