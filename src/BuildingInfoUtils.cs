@@ -43,7 +43,7 @@ public static class BuildingInfoUtils
         List<string> columns = new List<string> { Utils.XLAT("id_level"), Utils.XLAT("id_power") };
         for (int i = 0; i < benefitIds.Count; i++)
         {
-            PropertyDefinition property = ConfigManager.inst.DB_Properties[benefitIds[i]];
+            PropertyDefinition property = ConfigManager.inst.DB_Properties[int.Parse(benefitIds[i])];
             columns.Add(property != null ? property.Name : benefitIds[i]);
         }
         header = columns.ToArray();
@@ -74,7 +74,7 @@ public static class BuildingInfoUtils
             : row.Benefit_ID_2 == benefitId ? row.Benefit_Value_2
             : row.Benefit_ID_3 == benefitId ? row.Benefit_Value_3
             : row.Benefit_ID_4 == benefitId ? row.Benefit_Value_4 : 0;
-        PropertyDefinition property = ConfigManager.inst.DB_Properties[benefitId];
+        PropertyDefinition property = ConfigManager.inst.DB_Properties[int.Parse(benefitId)];
         return property != null ? property.ConvertToDisplayString(value, false) : value.ToString();
     }
 }

@@ -173,7 +173,11 @@ public class TrainTroopDlg : UI.Dialog
             postData["city_id"] = CityManager.inst.GetCityID();
             postData["building_id"] = buildingId;
             postData["job_id"] = CityManager.inst.GetBuildingFromID(buildingId).mTrainingJobID;
-            MessageHub.inst.GetPortByAction(PortType.CITY_CANCEL_TRAIN).SendRequest(postData, null, true);
+            MessageHub.inst.GetPortByAction(PortType.CITY_CANCEL_TRAIN).SendRequest(postData, (ret, data) =>
+            {
+                if (ret)
+                    OnCloseBtnPressed();
+            }, true);
         }, null, buildingId);
     }
 

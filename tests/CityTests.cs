@@ -192,7 +192,7 @@ public class CityTests
             // The reply leaves 25 infantry wounded: the row and the total show them.
             Assert.True(game.RunUntil(() => heal.actionPanel.selectedCount.text == "35", 60));
 
-            var sent = Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/normalBtn")));
+            var sent = Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/toHealGameobject/normalBtn")));
             Assert.Equal("30010", (string)sent["building_id"]);
             Assert.Equal(25, (int)sent["troops"]["infantry_t1"]);
             Assert.Equal(10, (int)sent["troops"]["ranged_t1"]);
@@ -203,12 +203,13 @@ public class CityTests
             Assert.Equal("Healing 35", game.Find(Root + "hospital/CityTimerbar/mDetail").GetComponent<UILabel>().text);
             Assert.StartsWith("3m ", game.Find(Root + "hospital/CityTimerbar/mTimeLabel").GetComponent<UILabel>().text);
             // Opened again while it heals, the dialog shows the healing's part, whose cancel (after a yes) takes it back.
-            game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
+            // The heal buttons and their costs lie in the part it hides meanwhile.
+            Assert.False(game.Link<UI.HospitalHealDlg>("HospitalHealDlg").actionPanel.normalBtn.gameObject.activeInHierarchy);
             Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/OnCanelBtnClick"));
             Assert.NotNull(Sends("City:cancelHealing", () => Assert.True(game.Click(Dialogs + "CancelHealConfirmPopup(Clone)/OnYesBtnClick"))));
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) == null, 100));
             // Healed again, its timer's speed-up asks the gold for the time left, then spends it: the healing ends, the troops back in the city.
-            Assert.NotNull(Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/normalBtn"))));
+            Assert.NotNull(Sends("City:healTroops", () => Assert.True(game.Click(Dlg + "actionPanel/toHealGameobject/normalBtn"))));
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) != null, 100));
             game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
             Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/timerHUDUIItem/speedUpBt"));
@@ -352,6 +353,8 @@ public class CityTests
             Assert.True(game.Click(Dialogs + "MilitaryTentBuildingInfoDlg(Clone)/rightBtn"));
             var levels = UnityEngine.Object.FindObjectOfType<BuildingInfoMoreInfoBasePopup>();
             Assert.Equal(3, levels.elementGrid.transform.childCount);
+            // A benefit's cell is shown as its property formats it.
+            Assert.Equal("+2,000", game.Find(Dialogs + "BuildingInfoMoreInfoBasePopup(Clone)/elementGrid/elementStyle0(Clone)/element(Clone)[2]").GetComponent<UILabel>().text);
             // The rows' and the cells' templates do not show.
             Assert.DoesNotContain(new[] { levels.elementStyle0, levels.elementStyle1, levels.header.element }, template => template.activeInHierarchy);
             Assert.True(game.Click(Dialogs + "BuildingInfoMoreInfoBasePopup(Clone)/OnClosePressed"));
@@ -376,6 +379,7 @@ public class CityTests
                 var construction = UI.UIManager.inst.GetDlg<BuildingConstruction>("BuildingConstruction");
                 Assert.NotNull(construction);
                 Assert.Equal("2", construction.mTargetLevel.text);
+                Assert.False(construction.consructionInfo.unitTemplate.gameObject.activeSelf || construction.consructionInfo.researchTemplate.gameObject.activeSelf);
                 Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/BT_Close"));
                 Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingConstruction>());
             }
@@ -451,6 +455,7 @@ public class CityTests
         {
             Assert.True(game.Click(Root + "stronghold"));
             Assert.True(ClickCircle("stronghold", "icon_city_info"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<BuildingInfoStronghold>().mBuildingItemPrefab.activeSelf);
             Assert.True(game.Click(Dialogs + "BuildingInfoStronghold(Clone)/mBuildingMove"));
             game.RunFrames(2);
             // The second farm (slot 5) is picked, then the free rural Plot15.
@@ -503,6 +508,7 @@ public class CityTests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<CancelTrainPopup>());
             Assert.Equal(30011, (int)Sends("City:cancelTrain", () => Assert.True(game.Click(Dialogs + "CancelTrainPopup(Clone)/m_OkayButton")))["building_id"]);
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101031) == null, 100));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TrainTroopDlg>());
             Assert.Equal(50000, PlayerData.inst.playerCityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD));
         }
         finally

@@ -61,8 +61,8 @@ public class ForgeTests
             Assert.Equal(107301, scrolls.current.scrollInfo.internalId);
             Assert.Equal("1", scrolls.current.amount.text);
             Assert.Equal("00:01:00", scrolls.info.bottom.timeCost.text);
-            // No forging runs: its timer does not show.
-            Assert.False(scrolls.info.bottom.timerHUDUIItem.gameObject.activeInHierarchy);
+            // No forging runs: its timer does not show; nor does the benefits' row template.
+            Assert.False(scrolls.info.bottom.timerHUDUIItem.gameObject.activeInHierarchy || scrolls.info.benefitContent.template.gameObject.activeSelf);
             game.BackToCity();
             BackToCity(game);
 
@@ -76,6 +76,9 @@ public class ForgeTests
             // Its scrolls tab lists the sword's scroll held.
             Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons2"));
             Assert.Equal(107301, treasury.scrollContent.content.current.scrollInfo.internalId);
+            // Its bottom shows the forge buttons, not the forging's timer; the tabs' benefit row templates do not show.
+            Assert.True(treasury.scrollContent.content.info.bottom.normalBtn.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(new GameObject[] { treasury.scrollContent.content.info.bottom.timerHUDUIItem.gameObject, treasury.scrollContent.content.info.benefitContent.template.gameObject, treasury.equipmentContent.info.benefitContent.template.gameObject }, part => part.activeInHierarchy);
             Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons6"));
             Assert.True(treasury.gemContent.gameObject.activeSelf);
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
@@ -92,6 +95,7 @@ public class ForgeTests
             // The other gem picked is fed to it, after the confirmation: the refined gem's experience rises.
             Assert.True(game.Click(EngineLoop.PathOf(feed.toggle.gameObject)));
             Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentGemRefineDlg(Clone)/OnEnhanceConfirmClick"));
+            Assert.False(UnityEngine.Object.FindObjectOfType<GemEnhanceConfirmPopup>().template.gameObject.activeSelf);
             var fed = PrefabParts.Click(game, game.Find("/UIManager/ui2DCamera/EquipmentGemEnhanceConfirmPopup(Clone)/OnConfirmBtnClick"), "UserGem:upgradeGem");
             Assert.Equal(feed.gemData.ID, (long)fed["ate_ids"][0]);
             Assert.True(game.RunUntil(() => game.Find("/UIManager/ui2DCamera/EquipmentGemRefineDlg(Clone)/_TopInfo/_Slider/_ExpLabel").GetComponent<UILabel>().text == "30/100", 60));
@@ -106,6 +110,8 @@ public class ForgeTests
             Action embed = () =>
             {
                 Assert.True(game.Click(Slot));
+                // Gems lie in the bag: the no-gem tip does not show.
+                Assert.False(UnityEngine.Object.FindObjectOfType<EquipmentGemInsetPopup>().emptyTip.gameObject.activeInHierarchy);
                 Assert.True(game.Click(U + "EquipmentGemInsetPopup(Clone)/m_Grid/m_GemItemSlot(Clone)/m_Toggle"));
                 Assert.Equal(102901, (long)PrefabParts.Click(game, game.Find(U + "EquipmentGemInsetPopup(Clone)/OnEmbedGemPressed"), "UserGem:inlayGem")["gem_id"]);
                 Assert.True(game.RunUntil(() => slot() == "+1", 60));
@@ -238,6 +244,10 @@ public class ForgeTests
             var armory = UnityEngine.Object.FindObjectOfType<EquipmentTreasuryDlg>();
             Assert.True(armory.scrollContent.gameObject.activeSelf);
             Assert.Equal(107301, armory.scrollContent.content.current.scrollInfo.internalId);
+            // The sword held: its scroll leads to the sword's enhance, whose benefit row templates do not show.
+            Assert.True(game.Click(U + "EquipmentTreasuryDlg(Clone)/scrollContent/content/info/normal/OnGogoForgeClick"));
+            var enhance = UnityEngine.Object.FindObjectOfType<EquipmentEnhanceDlg>();
+            Assert.False(enhance.currentBenefits.template.gameObject.activeSelf || enhance.nextBenefits.template.gameObject.activeSelf);
             game.BackToCity();
         }
         finally
