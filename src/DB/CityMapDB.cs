@@ -52,12 +52,11 @@ namespace DB
                 return false;
 
             CityMapData data;
-            if (_datas.TryGetValue(key, out data))
+            bool known = _datas.TryGetValue(key, out data);
+            if (known)
             {
                 if (!data.Decode(hash, updateTime))
                     return false;
-                if (onDataUpdated != null)
-                    onDataUpdated(data);
             }
             else
             {
@@ -67,6 +66,9 @@ namespace DB
             }
             if (onDataChanged != null)
                 onDataChanged(data);
+            // After onDataChanged, so that CityManager's building item already holds the new level.
+            if (known && onDataUpdated != null)
+                onDataUpdated(data);
             return true;
         }
 
