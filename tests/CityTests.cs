@@ -701,6 +701,7 @@ public class CityTests
             // The embassy's circle opens its info, its level's room for reinforcements.
             game.TapCircle(Root + "embassy", "icon_city_info");
             Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().levelLabel.text);
+            Assert.Equal("+1,000[00ff00]+0[-]", UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().valueLabel1.text);
             Assert.True(game.Click(Dialogs + "EmbassyBuildingInfoDlg(Clone)/BT_Close"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>());
             // With no alliance, the embassy (the game's link) offers the alliances to join, and no send-all-home.

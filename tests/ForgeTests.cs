@@ -47,6 +47,7 @@ public class ForgeTests
             TapBuildingButton("forge", "icon_city_info");
             var info = UnityEngine.Object.FindObjectOfType<ForgeBuildingInfoDlg>();
             Assert.Equal("LV 1[aaaaaa]/3", info.levelLabel.text);
+            Assert.Equal(new[] { "[00ff00]+1.00 %[-]+[00ff00]1.00 %[-]", "[00ff00]+1.00 %[-]+[00ff00]1.00 %[-]" }, new[] { info.valueLabel1.text, info.valueLabel2.text });
             BackToCity(game);
 
             // The profile's helmet slot holds nothing: the forge (built) is offered in place of the armory,
