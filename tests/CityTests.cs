@@ -651,7 +651,10 @@ public class CityTests
             Assert.Equal(Utils.FormatThousands(((long)PlayerData.inst.playerCityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD)).ToString()), food.mLabels[2].text);
             // A tap on it opens its details: a row for each of the two farms.
             Assert.True(game.Click(Dialogs + "CityInfoDlg(Clone)/mFoodPanel"));
-            Assert.Equal(2, UnityEngine.Object.FindObjectOfType<CityInfoDetailDlg>().mResourcesSubPage.mBuildingItems.Count);
+            var detail = UnityEngine.Object.FindObjectOfType<CityInfoDetailDlg>();
+            Assert.Equal(2, detail.mResourcesSubPage.mBuildingItems.Count);
+            // Only the food's panel shows: the other pages' panels, figures and scroll views stay hidden.
+            Assert.All(new[] { detail.mCombatPanel, detail.mHospitalPanel, detail.mWoodPanel, detail.mSilverPanel, detail.mOrePanel, detail.mCombatBonuses.mTotalTroops.gameObject, detail.mOtherResourcesSubPage.mOverallIncome.gameObject, detail.otherResScrollView.gameObject }, part => Assert.False(part.activeInHierarchy));
             Assert.True(game.Click(Dialogs + "CityInfoDetail(Clone)/OnCloseBtnPressed"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<CityInfoDetailDlg>());
         }
