@@ -99,6 +99,8 @@ public class AllianceTests
             // Neither page's no-data message shows: the invites' has a row, the empty sent page's lies in its hidden page, with its scroll view.
             Assert.Equal(new[] { false, false, true, false }, new[] { invites.mAllianceInvitesPage.mNoDataMessage.activeInHierarchy, invites.mApplicationsSentPage.mNoDataMessage.activeInHierarchy,
                 invites.mAllianceInvitesPage.mScrollView.gameObject.activeInHierarchy, invites.mApplicationsSentPage.mScrollView.gameObject.activeInHierarchy });
+            // Neither tab's disabled look shows.
+            Assert.False(invites.transform.Find("tabs/mTabs0/mDisabled").gameObject.activeInHierarchy || invites.transform.Find("tabs/mTabs1/mDisabled").gameObject.activeInHierarchy);
             Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
             // The search lists the alliances of the typed name.
             Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceJoinDlg(Clone)/m_SearchInput Iron", System.IO.TextWriter.Null));

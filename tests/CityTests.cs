@@ -241,7 +241,8 @@ public class CityTests
             Assert.True(game.Click(Tree + "slot_1_1"));
             Assert.Equal("1m 0s", game.Find(Detail + "mConstructionTimeNormal").GetComponent<UILabel>().text);
             // No research runs: the timer and its speed-up do not show.
-            Assert.False(UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>().timerHUDUIItem.gameObject.activeInHierarchy);
+            var detail = UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>();
+            Assert.False(detail.timerHUDUIItem.gameObject.activeInHierarchy || detail.speedUpGoldLabel.gameObject.activeInHierarchy || detail.concelPanelContent.gameObject.activeInHierarchy);
             Assert.Equal("50,000/100", game.Find(Detail + "mFoodReqBtn[1]/mRequirementLabel").GetComponent<UILabel>().text);
             var sent = Sends("Research:startResearch", () => Assert.True(game.Click(Detail + "mBuildBtn")));
             Assert.Equal(101111, (int)sent["research_id"]);

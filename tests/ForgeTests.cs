@@ -62,8 +62,8 @@ public class ForgeTests
             Assert.Equal(107301, scrolls.current.scrollInfo.internalId);
             Assert.Equal("1", scrolls.current.amount.text);
             Assert.Equal("00:01:00", scrolls.info.bottom.timeCost.text);
-            // No forging runs: its timer does not show; nor does the benefits' row template.
-            Assert.False(scrolls.info.bottom.timerHUDUIItem.gameObject.activeInHierarchy || scrolls.info.benefitContent.template.gameObject.activeSelf);
+            // No forging runs: its timer, speed-up price and notice do not show; nor does the benefits' row template.
+            Assert.False(scrolls.info.bottom.timerHUDUIItem.gameObject.activeInHierarchy || scrolls.info.bottom.goldSpeedupLabel.gameObject.activeInHierarchy || scrolls.info.bottom.desLabel.gameObject.activeInHierarchy || scrolls.info.benefitContent.template.gameObject.activeSelf);
             game.BackToCity();
             BackToCity(game);
 

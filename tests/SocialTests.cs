@@ -39,6 +39,8 @@ public class SocialTests
             Assert.Same(realm, dlg.chatScrollView.channel);
             // The megaphone is off until the player turns it on: the line goes out as a plain one.
             Assert.False(dlg.inputContainer.megaphoneActive.activeSelf);
+            // The realm's tab shows none of the alliance's input parts.
+            Assert.False(dlg.inputContainer.allianceSendBt.gameObject.activeInHierarchy || dlg.inputContainer.allianDefaultText.gameObject.activeInHierarchy || dlg.inputContainer.allianceInput.gameObject.activeInHierarchy);
             Assert.True(PushManager.inst.IsConnected);
             other.AsyncConnect(null);
             game.RunFrames(2);
