@@ -632,11 +632,7 @@ public class CityTests
         {
             game.CloseAll();
             // The gold goes back as the server would push it: the alliance's usurp (AllianceTests) costs the 1,000 held.
-            MessageInfo info = MessageHub.inst.PopMsgInfo();
-            info.Data = Utils.Hash("user", new System.Collections.ArrayList { Utils.Hash("uid", 10001, "currency", Utils.Hash("gold", 1000)) });
-            info.TimeStamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            info.Ret = true;
-            MessageHub.inst.OnMessage(info);
+            MapTests.Push(Utils.Hash("user", new System.Collections.ArrayList { Utils.Hash("uid", 10001, "currency", Utils.Hash("gold", 1000)) }));
         }
     }
 
