@@ -221,7 +221,18 @@ public class EventTests
             Assert.True(game.Click(EngineLoop.PathOf(sections[2].gameObject)));
             CommunityEventsController community = Object.FindObjectOfType<CommunityEventsController>();
             Assert.Equal(new[] { "5", "10", "1" }, community.awardRenderers.Select(r => r.itemCount.text).ToArray());
+            // A prize held shows its item's tip till let go; tapped, till the next tap (the tournament's tab).
+            string prizes = EngineLoop.PathOf(community.gameObject) + "/awardRenderers";
+            Assert.True(game.Press(prizes + "1"));
+            game.RunFrames(40);
+            Assert.Equal("1,000 Wood", Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
+            Assert.True(game.Release());
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ItemTipPopup>() == null, 5));
+            Assert.True(game.Click(prizes + "2"));
+            game.RunFrames(2);
+            Assert.Equal("Small Chest", Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
             Assert.True(game.Click(EngineLoop.PathOf(sections[1].gameObject)));
+            Assert.Null(Object.FindObjectOfType<ItemTipPopup>());
             // The tournament's worship leaderboard (anniversary:getLeaderboard): its leader, and the player second.
             Assert.Equal("worship", game.RunUntilReceived("anniversary:getLeaderboard", () =>
                 Assert.True(game.Click("/UIManager/ui2DCamera/AnniversaryMainDlg(Clone)/_kingArena/OnShowWorkshipLeaderBorad")))["name"].ToString());
@@ -628,9 +639,19 @@ public class EventTests
             game.RunFrames(2);
             Assert.Equal(3, hub.festivalShop.GetComponentsInChildren<ActivityFestivalShopSlot>().Length);
             Assert.Equal("20", game.Find(shop + "/costValue").GetComponent<UILabel>().text);
+            // A good's icon held shows its item's tip till let go (no tap follows); tapped, till the next tap.
+            Assert.True(game.Press(shop + "/slotContainer/102/itemIcon"));
+            game.RunFrames(40);
+            Assert.Equal("Small Chest", Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
+            Assert.True(game.Release());
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ItemTipPopup>() == null, 5));
+            Assert.True(game.Click(shop + "/slotContainer/101/itemIcon"));
+            game.RunFrames(2);
+            Assert.Equal("1,000 Wood", Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
             // The first good for its 5 tokens (activity:exchange), then the free refresh (activity:refresh): the next costs 5.
             Assert.Equal("1", game.RunUntilReceived("activity:exchange", () => Assert.True(game.Click(shop + "/slotContainer/100/BT_Buy")))["slot_id"].ToString());
             Assert.True(game.RunUntil(() => game.Find(shop + "/costValue").GetComponent<UILabel>().text == "15", 60));
+            Assert.Null(Object.FindObjectOfType<ItemTipPopup>());
             Assert.NotNull(game.RunUntilReceived("activity:refresh", () => Assert.True(game.Click(shop + "/BT_FreeRefresh"))));
             Assert.True(game.RunUntil(() => game.Find(shop + "/BT_Refresh") != null, 60));
             Assert.Equal("5", game.Find(shop + "/LB_RefreshCost").GetComponent<UILabel>().text);
