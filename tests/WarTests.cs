@@ -163,6 +163,12 @@ public class WarTests
             Assert.Equal(new[] { "1", "2-10" }, rewards.GetComponentsInChildren<PitRewardItem>().Select(r => r.m_RankLabel.text));
             // Each item's icon reads its count.
             Assert.Equal(new[] { "x2", "x5", "x1", "x2" }, rewards.GetComponentsInChildren<Icon>().Select(icon => icon.labels[0].text));
+            // Rank 1's first item held shows its tip (the 1K ore) till it is let go.
+            Assert.True(game.Press(EngineLoop.PathOf(rewards.GetComponentsInChildren<Icon>()[0].gameObject)));
+            game.RunFrames(40);
+            Assert.Equal("1,000 Ore", Object.FindObjectOfType<ItemTipPopup>().normalInfo.itemName.text);
+            Assert.True(game.Release());
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ItemTipPopup>() == null, 5));
             Assert.True(game.Click(EngineLoop.PathOf(rewards.gameObject) + "/OnButtonCloseClicked"));
         }
         finally
