@@ -173,6 +173,8 @@ public class CityTests
         const string Dlg = "/UIManager/ui2DCamera/HospitalHealDlg(Clone)/";
         try
         {
+            // The player stands on the hospital (its gold heal heals in the building selected in the city), then opens its dialog.
+            Assert.True(game.Click(Root + "hospital"));
             var heal = game.Link<UI.HospitalHealDlg>("HospitalHealDlg");
             // The wounded of state/city.json, 30 infantry and 10 archers, one row each, all chosen.
             var rows = game.Screen(Dlg + "grid").Split('\n').Where(l => l.EndsWith("/progressBar/input/label | label: 30") || l.EndsWith("/progressBar/input/label | label: 10"));
@@ -215,6 +217,20 @@ public class CityTests
             Assert.True(game.Click(Dlg + "actionPanel/healingGameobject/busyPanel/timerHUDUIItem/speedUpBt"));
             Assert.NotNull(Sends("City:speedUpByGold", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton"))));
             Assert.True(game.RunUntil(() => JobManager.Instance.GetJob(101011) == null && CityManager.inst.MyCityData.cityTroops.GetTroopsCount("infantry_t1") == 125, 100));
+
+            // The gold heal, with the wounded back (the state as it started): on the hospital, the dialog's gold heal asks its
+            // gold, then heals the 30 infantry and 10 archers at once: the dialog closes with a toast, the city holds them, the hospital none.
+            StateAsItStarted();
+            Assert.True(game.Click(Root + "hospital"));
+            Assert.Equal("40/50", game.Link<UI.HospitalHealDlg>("HospitalHealDlg").capacityLabel.text);
+            Assert.True(game.Click(Dlg + "actionPanel/toHealGameobject/instantBtn"));
+            Assert.Equal("4", game.Find(Dialogs + "GoldConsumePopup(Clone)/LB_GOLDNUM").GetComponent<UILabel>().text);
+            var instant = Sends("City:healTroops", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton")));
+            Assert.Equal("30010 true 30 10", $"{instant["building_id"]} {instant["instant"]} {instant["troops"]["infantry_t1"]} {instant["troops"]["ranged_t1"]}");
+            Assert.True(game.RunUntil(() => !UI.UIManager.inst.IsDlgExist("HospitalHealDlg") && game.Toast() == "Troops healed.", 600));
+            Assert.Equal(130, CityManager.inst.MyCityData.cityTroops.GetTroopsCount("infantry_t1"));
+            Assert.Null(JobManager.Instance.GetJob(101011));
+            Assert.Equal("0/50", game.Link<UI.HospitalHealDlg>("HospitalHealDlg").capacityLabel.text);
         }
         finally
         {

@@ -79,7 +79,17 @@ public class DragonTests
             Assert.True(game.RunUntil(() => upgrade.levelLabel.text == "2", 60));
             Assert.Equal("106515", game.RunUntilReceived("dragon:upgradeSkill", () => game.Tap(upgrade.upgradeBtn.gameObject))["skill_id"].ToString());
             Assert.True(game.RunUntil(() => skills.container[0].table.GetComponentInChildren<DragonSkillItem>().skillLev.text == "2", 60));
-            game.Tap(upgrade.transform.Find("OnCloseButtonClick").gameObject);
+            // The popup's own reset opens the group's reset purchase (200 gold), whose button buys and uses it for the
+            // group: the reply takes the group's two levels off, the popup closes and the row is back at level 1.
+            game.Tap(upgrade.resetSkillBtn.gameObject);
+            var resetOne = Open<UseOrBuyAndUseItemPopup>();
+            Assert.Equal("dragon_skill_reset_skill_title", resetOne.titleLabel.text);
+            Assert.Equal("200", resetOne.useValueLabel.text);
+            var reset = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => game.Tap(resetOne.actionBtn.gameObject));
+            Assert.Equal("106556 106503", reset["goods_id"] + " " + reset["group_id"]);
+            Assert.True(game.RunUntil(() => Open<DragonSkillUpgradePopup>() == null && Open<UseOrBuyAndUseItemPopup>() == null, 60));
+            Assert.Equal("1", skills.container[0].table.GetComponentInChildren<DragonSkillItem>().skillLev.text);
+            Assert.Null(DB.DBManager.inst.DB_DragonSkill.GetSkillDataByGroupId(106503));
             // The reset opens the reset-all's purchase.
             game.Tap(skills.resetButton.gameObject);
             Assert.Equal("dragon_skill_reset_skill_title", Open<UseOrBuyAndUseItemPopup>().titleLabel.text);
