@@ -880,7 +880,7 @@ public class EventTests
     }
 
     [Fact]
-    public void TheDiceOpenFromTheHudAndPlayOnce()
+    public void TheDiceOpenFromTheHudAndPlayTenThenOnce()
     {
         try
         {
@@ -897,7 +897,26 @@ public class EventTests
             PrefabParts.Click(game, dlg.transform.Find("_buttonRefreshFree").gameObject, "casino:refreshCraps");
             game.RunFrames(2);
             Assert.True(dlg.transform.Find("_buttonRefresh").gameObject.activeSelf);
-            // One throw for the one dice prop held; the reply spends it, and the next throw asks for more instead.
+            // Ten throws for ten of the eleven dice props held: DiceTenWinPopup lays the reply's ten rewards, one
+            // under each of its places (the slot's template hidden), their multipliers settled once they spin;
+            // its close goes back to the dice, one prop left, the ten throws enabled again.
+            GameObject tenButton = dlg.transform.Find("_buttonPlayTen").gameObject;
+            Assert.Equal("10", PrefabParts.Click(game, tenButton, "casino:crap")["number"].ToString());
+            DiceTenWinPopup ten = null;
+            Assert.True(game.RunUntil(() => (ten = Object.FindObjectOfType<DiceTenWinPopup>()) != null, 300));
+            DiceRewardWinSlot[] won = ten.GetComponentsInChildren<DiceRewardWinSlot>();
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => "_iconRewardWinNodes" + i), won.Select(s => s.transform.parent.name));
+            Assert.False(ten.transform.Find("_itemPrefab").gameObject.activeSelf);
+            Assert.All(won, s => Assert.Equal(4004, s.GetComponentInChildren<ItemIconRenderer>().ItemId));
+            Assert.All(won, s => Assert.Equal("1", s.transform.Find("countNode/count").GetComponent<UILabel>().text));
+            Assert.True(game.RunUntil(() => won.All(s => s.WinMultiAnimPlayed && s.transform.Find("_labelRewardMultiplier").GetComponent<UILabel>().text == "x1"), 300));
+            PrefabParts.Click(game, ten.transform.Find("OnCloseBtnPressed").gameObject, null);
+            Assert.Null(Object.FindObjectOfType<DiceTenWinPopup>());
+            Assert.True(dlg.gameObject.activeInHierarchy);
+            Assert.Equal(1, DicePayload.Instance.TempDiceData.PropsCount);
+            Assert.Equal("1", dlg.transform.Find("_labelPropsCount").GetComponent<UILabel>().text);
+            Assert.True(tenButton.GetComponent<UIButton>().isEnabled);
+            // One throw for the one dice prop left; the reply spends it, and the next throw asks for more instead.
             GameObject one = dlg.transform.Find("_buttonPlayOne").gameObject;
             Assert.Equal("1", PrefabParts.Click(game, one, "casino:crap")["number"].ToString());
             game.RunFrames(200);
