@@ -357,6 +357,26 @@ public class SocialTests
             Assert.True(game.Click("/UIManager/ui2DCamera/MailMainDlg(Clone)/Message"));
             var main = UI.UIManager.inst.GetDlg<MailMainDlg>("Mail/MailMainDlg");
             MailListRender row = null;
+            // A row's tick shows the editor; its delete, confirmed, deletes the pedlar's mail (Mail:deleteMail): it leaves the list.
+            const string Mail = "/UIManager/ui2DCamera/MailMainDlg(Clone)";
+            Assert.True(game.RunUntil(() => (row = main.wc.GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.contentLable.text == "fine silks, cheap")) != null, 60));
+            Assert.True(game.Click(EngineLoop.PathOf(row.gameObject) + "/OnSelectChange"));
+            Assert.True(main.editor.activeInHierarchy && row.select.gameObject.activeSelf);
+            Assert.True(game.Click(Mail + "/editor/OnDeleteBtnClicked"));
+            int lists = game.Received("Mail:getList").Length;
+            var deleted = game.RunUntilReceived("Mail:deleteMail", () => Assert.True(game.Click("/UIManager/ui2DCamera/DoubleButtonPopup(Clone)/BTN_rightButton")));
+            Assert.Equal(new long[] { 104504 }, deleted["mail_ids"].AsArray().Select(u => (long)u));
+            Assert.True(game.RunUntil(() => game.Received("Mail:getList").Length > lists, 60));
+            game.RunFrames(5);
+            Assert.DoesNotContain(main.wc.GetComponentsInChildren<MailListRender>(), r => r.contentLable.text == "fine silks, cheap");
+            Assert.DoesNotContain(PlayerData.inst.mail.GetMailListOfType(MailCategory.Message).GetMail(), m => m.mailID == 104504);
+            Assert.False(main.editor.activeInHierarchy);
+            // Another tick shows the editor again; its hide hides it and takes the tick off.
+            var first = game.Find(Mail + "/scrollView/wc/0").GetComponent<MailListRender>();
+            Assert.True(game.Click(Mail + "/scrollView/wc/0/OnSelectChange"));
+            Assert.True(main.editor.activeInHierarchy && first.select.gameObject.activeSelf);
+            Assert.True(game.Click(Mail + "/editor/OnHideEditorBtnClicked"));
+            Assert.False(main.editor.activeInHierarchy || first.select.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => (row = main.wc.GetComponentsInChildren<MailListRender>().FirstOrDefault(r => r.contentLable.text == "a song for the feast?")) != null, 60));
             // A tap on Bard104701's mail marks it read and opens the talk with him.
             var read = game.RunUntilReceived("Mail:tagRead", () => Assert.True(game.Click(EngineLoop.PathOf(row.gameObject))));
