@@ -196,6 +196,9 @@ public class AllianceTests
             Type(Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeSlogan/m_MessageInput", "Brave hearts");
             Assert.Equal("Brave hearts", (string)game.RunUntilReceived("Alliance:setupAllianceInfo", () => Assert.True(game.Click(Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeSlogan/OnSave")))["public_message"]);
             Assert.True(game.RunUntil(() => PlayerData.inst.allianceData.publicMessage == "Brave hearts", 60));
+            // The high lord's symbol change opens the symbols, whose okay sends the one chosen.
+            Assert.True(game.Click(Ui + "AllianceCustomizeDialog(Clone)/m_ChangeSymbol"));
+            Assert.NotNull(game.RunUntilReceived("Alliance:setupAlliance", () => Assert.True(game.Click(Ui + "AllianceSymbolPopup(Clone)/okay"))));
         }
         finally
         {
@@ -324,6 +327,7 @@ public class AllianceTests
             Assert.False(main.mOverviewRoot.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>().Length == 5, 300));
             var headers = main.mMemberRoot.m_Table.GetComponentsInChildren<AllianceMemberRankHeader>();
+            Assert.False(main.mMemberRoot.m_HeaderPrefab.activeSelf || main.mMemberRoot.m_CandidatePrefab.activeSelf);
             Assert.Equal(new[] { "R5", "R4", "R3", "R2", "R1" }, headers.Select(h => h.m_RankLevel.text));
             Assert.Equal(new[] { "1", "1", "0", "0", "1" }, headers.Select(h => h.m_Members.text));
             Assert.Equal(new[] { "WolfKing" }, headers[0].m_Grid.GetComponentsInChildren<AllianceMemberItemRenderer>().Select(r => r.m_MemberName.text));
@@ -345,6 +349,9 @@ public class AllianceTests
             Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/log"));
             const string entry = Ui + "AllianceLogPopup(Clone)/logPageRender/m_ScrollView/wc/0";
             Assert.True(game.RunUntil(() => game.Find(entry) != null && game.Find(entry + "/content").GetComponent<UILabel>().text == "Wanderer joined the alliance", 60));
+            // Each tab's caption shows in one look: the members' chosen, the others' normal.
+            var log = Object.FindObjectOfType<AllianceLogPopup>();
+            Assert.Equal(new[] { false, true, true, false, true, false }, new[] { log.memberNormal, log.memberPressed, log.eventNormal, log.eventPressed, log.battleNormal, log.battlePressed }.Select(l => l.gameObject.activeInHierarchy));
             Assert.True(game.Click(entry));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceDlg>() != null && Object.FindObjectOfType<AllianceDlg>().mMemberRoot.gameObject.activeSelf, 60));
         }
@@ -517,6 +524,7 @@ public class AllianceTests
             Assert.EndsWith(" 150", hunt.tabLabels[0].text);
             Assert.EndsWith(" 2", hunt.tabLabels[2].text);
             Assert.EndsWith(" 5", hunt.tabLabels[4].text);
+            Assert.Equal(new[] { false, true, true, false, true, false }, hunt.tabLabels.Select(l => l.gameObject.activeInHierarchy));
             Assert.Equal(new[] { "100", "300", "600" }, hunt.stepReward.scores.Select(l => l.text));
             Assert.Equal("150", hunt.stepReward.currentScore.text);
             // Its rewards: a speed-up of each stage's target (items 4001-4003 of the step's row).
@@ -1050,6 +1058,7 @@ public class AllianceTests
             Assert.False(portal.button.gameObject.activeInHierarchy);
             Assert.True(game.Click(Ui + "AllianceCityDlg(Clone)/buttonBar/buttons4"));
             var store = Object.FindObjectsOfType<AllianceBuildingItem>().Single(i => i.fortressName.text == "Wolf Storehouse");
+            Assert.True(store.descLabel.gameObject.activeInHierarchy && !store.durability.gameObject.activeInHierarchy && !store.buttonLabel.gameObject.activeInHierarchy);
             Assert.True(game.Click(EngineLoop.PathOf(store.coordinatesLabel.gameObject)));
             Assert.True(game.RunUntil(() => PVPSystem.Instance.Map.CurrentKXY.Equals(new Coordinate(1, 100, 96)), 300));
             Assert.Null(Object.FindObjectOfType<AllianceCityDlg>());
