@@ -44,6 +44,8 @@ public class EventTests
         {
             ActivityMainDlg hub = OpenEventsHub();
             Icon icon = Assert.Single(hub.group.TotalIcons, i => ((IconData)i.data).Data is TimeLimtActivityUIData);
+            // The hub's icon template stays hidden beside its copies.
+            Assert.False(hub.group.iconPrefab.gameObject.activeSelf);
 
             Assert.True(game.Click(EngineLoop.PathOf(icon.gameObject)));
             game.RunFrames(3);
@@ -81,6 +83,8 @@ public class EventTests
             // The overall ranking's strongest history asks for the overall ranks.
             Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("Tab_2").gameObject)));
             Assert.NotNull(game.RunUntilReceived("activity:getTotalRank", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.totalRank.gameObject) + "/OnStrongestHistoryBtnClick"))));
+            // The views' templates stay hidden.
+            Assert.DoesNotContain(new[] { dlg.stepRequire.requireRender, dlg.stageRank.template1, dlg.stageRank.template2, dlg.totalRank.template1, dlg.totalRank.template2 }, i => i.gameObject.activeSelf);
         }
         finally
         {
@@ -459,6 +463,8 @@ public class EventTests
             game.RunFrames(3);
             Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
             Assert.Equal("0", dlg.currentPoint.text);
+            // The points' label and border templates stay hidden beside their copies.
+            Assert.False(dlg.pointLabelPrefab.gameObject.activeSelf || dlg.borderPrefab.gameObject.activeSelf);
             // The first chest lists its rewards; its item's row, tapped, shows the item's tip, which the next tap closes.
             Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/progressBarContainer/chestPrefab(Clone)"));
             var chest = Object.FindObjectOfType<DailyActiveRewardListPopup>();
@@ -524,15 +530,22 @@ public class EventTests
             game.RunFrames(2);
             SevenDaysDlg dlg = Object.FindObjectOfType<SevenDaysDlg>();
             Assert.Equal(0, dlg.daysBar.SelectedIndex);
-            // Day 1's two goods (the wood, one of five bought) and its two quests.
+            // Day 1's goods show, their tab chosen, the quests hidden: two goods (the wood, one of five bought).
+            Assert.True(dlg.stores.gameObject.activeSelf && !dlg.quests.gameObject.activeSelf);
+            Assert.Equal(new[] { false, true, true, false }, dlg.contentBar.buttons.Select(b => b.activeSelf));
             Assert.Equal(2, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Length);
-            Assert.Equal(2, dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Length);
             Assert.Equal(4, DB.DBManager.inst.DB_SevenDays.GetSaleItemDataRemain(1, 4005, 5));
             // Day 1 is earned: its reward's claim (sevenDays:welfare) takes it, and goes.
             GameObject welfare = dlg.stores.rewards.rewardbt.gameObject;
             PrefabParts.Click(game, welfare, "sevenDays:welfare");
             game.RunFrames(2);
             Assert.False(welfare.activeSelf);
+            // Its quests' tab: its two quests, the goods hidden; the goods' tab again.
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.contentBar.buttons[2])));
+            Assert.False(dlg.stores.gameObject.activeSelf);
+            Assert.Equal(2, dlg.quests.grid.GetComponentsInChildren<SevenDaysQuestRenderer>().Length);
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.contentBar.buttons[0])));
+            Assert.True(dlg.stores.gameObject.activeSelf && !dlg.quests.gameObject.activeSelf);
 
             // Day 5's tab (the bar's ninth button, its unchosen look) and the quests' tab: its quest is done, and claimed.
             Assert.True(game.Click(EngineLoop.PathOf(dlg.daysBar.buttons[8])));
@@ -708,9 +721,13 @@ public class EventTests
             Assert.EndsWith(" 2", dlg.tabLabels[0].text);
             Assert.EndsWith(" 3", dlg.tabLabels[2].text);
             Assert.True(dlg.detail.gameObject.activeSelf);
+            Assert.False(dlg.stageRank.gameObject.activeSelf);
             Assert.True(game.Click(EngineLoop.PathOf(dlg.bar.buttons[2])));
             Assert.True(dlg.stageRank.gameObject.activeSelf);
             Assert.False(dlg.detail.gameObject.activeSelf);
+            // Its first-place rewards listed, their templates hidden.
+            Assert.Single(dlg.stageRank.grid.GetComponentsInChildren<Icon>(), i => i.name == "template1(Clone)");
+            Assert.False(dlg.stageRank.template1.gameObject.activeSelf || dlg.stageRank.template2.gameObject.activeSelf);
             // Its ranking, asked of the server, lists the player third.
             Assert.NotNull(game.RunUntilReceived("activity:getSingleRank", () => Assert.True(game.Click(EngineLoop.PathOf(dlg.transform.Find("OnViewRanking").gameObject)))));
             game.RunFrames(5);

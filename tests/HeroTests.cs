@@ -467,6 +467,8 @@ public class HeroTests
             march = Open<MerlinTrialsMarchAllocDialog>();
             // Merlin:getCapacity: the trial's three troops of 1,000.
             Assert.True(game.RunUntil(() => Label(march, "_troopAmount") == "3000", 60));
+            // The skill table's icon template stays hidden.
+            Assert.False(march._skillGroup.iconPrefab.gameObject.activeSelf);
             var sent = game.RunUntilReceived("Merlin:combat", () => Tap(march, "OnMarchClick"));
             Assert.Equal("91416", sent["battleId"].ToString());
             // Won: the day's fourth battle is done; the attack show plays over the level, then leaves it.
@@ -479,6 +481,8 @@ public class HeroTests
             // Dated today (the time alone, no date), with the player's troops: 90 of his 100 infantry back.
             Assert.True(Label(report, "time").Length == "HH:mm".Length && Label(report.mytroopoverview, "survived") == "90", Label(report, "time"));
             Assert.NotNull(report.transform.Find("_textureBattleResult/fx_AnniversaryKingWarPopup_win(Clone)"));
+            // No artifact won: its icon hides with the artifact's part.
+            Assert.False(report.artifactIcon.gameObject.activeInHierarchy);
             Tap(report, "OnCloseClicked");
             Assert.True(level._cityRoot.GetComponentsInChildren<MerlinTrialCityItem>().Single(c => c.BattleId == 91416)._monsterKilled.activeSelf);
             Tap(Open<MerlinTrialsLevelCompletePopup>(), "OnConfirmClick");
@@ -503,6 +507,7 @@ public class HeroTests
             // Its troops: the player's 100 infantry, 5 dead, 5 wounded, 90 back, 50 killed; no claim nor labels of its own.
             Assert.Equal(new[] { "5", "5", "90", "50" }, new[] { "killed", "wounded", "survived", "kill" }.Select(l => Label(logged.mytroopoverview, l)));
             Assert.True(logged.btnCollectionBase == null && logged.winLbl == null && logged.lossLbl == null);
+            Assert.False(logged.artifactIcon.gameObject.activeInHierarchy);
             Tap(Open<MerlinTrialsWarReportPopup>(), "OnCloseClicked");
             Tap(Open<MerlinTrialsHistoryPopup>(), "OnClosePress");
             // The level's back leads, behind the clouds, to the trials again.
@@ -539,11 +544,24 @@ public class HeroTests
             Tap(rank, "OnNextClick");
             Assert.Equal("2/2", Label(rank, "_labelRankPageText"));
             Assert.Equal(new[] { "Knight11", "Knight12" }, RankRows(rank).Select(r => Label(r, "_labelPlayerName")));
+            // The row template stays hidden beside its copies.
+            Assert.False(rank.transform.Find("_itemPrefab").gameObject.activeSelf);
             Tap(rank, "BT_Back");
 
             Tap(dlg, "OnRedeemClick");
             var store = UnityEngine.Object.FindObjectOfType<MerlinExchangeStoreDlg>();
             MerlinExchangeSlot[] slots = store.GetComponentsInChildren<MerlinExchangeSlot>().Where(s => s.transform.parent != store.transform).ToArray();
+            Assert.Equal(2, slots.Length);
+            // The row template hidden; the category tabs: all (chosen), and the speed-up's and the chest's, the others selling nothing.
+            const string Bar = "/UIManager/ui2DCamera/MerlinExchangeStoreDlg(Clone)/_buttonBar/";
+            Assert.False(store.transform.Find("_itemPrefab").gameObject.activeSelf);
+            Assert.Equal(new[] { "all", "speedup", "chest" }, store.transform.Find("_buttonBar").Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+            Assert.True(game.Click(Bar + "chest/buttons10"));
+            game.RunFrames(2);
+            Assert.Equal(new[] { "Small Chest" }, store.GetComponentsInChildren<MerlinExchangeSlot>().Select(s => Label(s, "_labelItemName")));
+            Assert.True(game.Click(Bar + "all/buttons0"));
+            game.RunFrames(2);
+            slots = store.GetComponentsInChildren<MerlinExchangeSlot>();
             Assert.Equal(2, slots.Length);
             game.Tap(slots[0].gameObject);
             var popup = UnityEngine.Object.FindObjectOfType<MerlinExchangePopup>();
