@@ -270,16 +270,22 @@ public class EventTests
             Assert.True(game.Click(arena + "kings0/challengeBt"));
             Assert.Equal("100", Object.FindObjectOfType<AnniversaryKingDetailPopup>().troopCount.text);
             Assert.True(game.Click(U + "AnniversaryKingDetailPopup(Clone)/challengeBt"));
-            Assert.True(game.RunUntil(() => game.Find(U + "AnniversarySendMarchDlg(Clone)/sendBt") != null, 60));
+            Assert.True(game.RunUntil(() => game.Find(U + "AnniversarySendMarchDlg(Clone)/hasSlot/sendBt1") != null, 60));
+            // The look with presets unlocked (none set) shows alone, its one send button, no presets' bar, the part saying none.
+            var march = Object.FindObjectOfType<AnniversarySendMarchDlg>();
+            Assert.Equal(new[] { false, true, false, true, false }, new[] { march.normal, march.hasSlot, march.marchBar.gameObject, march.emptyMarchData, march.sendBt.gameObject }.Select(g => g.activeInHierarchy).ToArray());
             // Its dragon shows no labels of a dragon's owner (another's march).
             Assert.All(new[] { "dragonOwnerName", "dragonOwnerLevel", "dragonOwnerTroopsCount" },
                 name => Assert.Null(Object.FindObjectOfType<AnniversarySendMarchDlg>().transform.Find("dragonSlider/inCityContainer/dragonInfo/" + name)));
-            var challenge = game.RunUntilReceived("anniversary:challengeKing", () => Assert.True(game.Click(U + "AnniversarySendMarchDlg(Clone)/sendBt")));
+            var challenge = game.RunUntilReceived("anniversary:challengeKing", () => Assert.True(game.Click(U + "AnniversarySendMarchDlg(Clone)/hasSlot/sendBt1")));
             Assert.Equal("104002", challenge["kuid"].ToString());
             AnniversaryBattleResultPopup result = null;
             Assert.True(game.RunUntil(() => (result = Object.FindObjectOfType<AnniversaryBattleResultPopup>()) != null, 1200));
             Assert.Equal("event_1_year_tournament_defeat_announcement", result.announcement.text);
             Assert.True(game.Click(U + "BattleResultPopup(Clone)/OnCloseBtnClicked"));
+            // The tournament's history (anniversary:getChallengeHistory) lists its one line.
+            Assert.NotNull(game.RunUntilReceived("anniversary:getChallengeHistory", () => Assert.True(game.Click(U + "AnniversaryMainDlg(Clone)/Root/Top/Btn_histroy"))));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceMagicHistoryPopup>().container.GetComponentsInChildren<AllianceMagicHistoryItem>().Length == 1, 60));
         }
         finally
         {
@@ -301,6 +307,11 @@ public class EventTests
             Assert.Equal("x5", lot.curItemCount.text);
             // The gold of lost bids (200) drawn back: auction:returnGold, none left to draw.
             AuctionHallDlg hall = Object.FindObjectOfType<AuctionHallDlg>();
+            // The lot's template stays hidden; no lot's detail shows till one is picked, then the props' alone.
+            GameObject[] details = { hall.itemAuctionPrefab, hall.noItemDetailObj, hall.auctionItemDetailObj, hall.auctionEquipmentDetailObj, hall.auctionEquipmentScrollDetailObj, hall.auctionArtifactDetailObj };
+            Assert.Equal(new[] { false, true, false, false, false, false }, details.Select(g => g.activeInHierarchy).ToArray());
+            Assert.True(game.Click(EngineLoop.PathOf(lot.curItemTexture.gameObject)));
+            Assert.Equal(new[] { false, false, true, false, false, false }, details.Select(g => g.activeInHierarchy).ToArray());
             Assert.Equal("200", hall.returnGoldAmount.text);
             game.RunUntilReceived("auction:returnGold", () => Assert.True(game.Click(EngineLoop.PathOf(hall.returnGoldButton.gameObject))));
             Assert.True(game.RunUntil(() => hall.returnGoldAmount.text == "0", 60));
@@ -375,20 +386,24 @@ public class EventTests
             TradingHallDlg dlg = null;
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<TradingHallDlg>()) != null, 300));
             game.RunFrames(2);
-            TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
+            TradingHallCatalog catalog = Assert.Single(dlg.transform.Find("_leftTabContent/_catalogTable").GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 1);
+            // The rows' templates stay hidden, and so do a good's offers till one is picked.
+            Assert.All(new[] { "_catalogItemPrefab", "_buyItemPrefab", "_leftTabContent/_pickedGoodContent" }, part => Assert.False(dlg.transform.Find(part).gameObject.activeSelf));
             Assert.Equal(ConfigManager.inst.DB_ExchangeHallSort1.Get("exchange_sort_resources").internalId, catalog.CatalogId);
             // The catalog's goods on sale (exchange:getList), in the rows' order: the food's 5 at 100 and 3 at 110, the wood's 4 at 120.
-            TradingHallBuySlot[] rows = dlg.transform.Find("_buyTable").GetComponentsInChildren<TradingHallBuySlot>();
+            TradingHallBuySlot[] rows = dlg.transform.Find("_leftTabContent/_buyGoodsContent/_buyTable").GetComponentsInChildren<TradingHallBuySlot>();
             Assert.Equal(new[] { "23401 8", "23402 4" }, rows.Select(r => r.CurBuyGoodData.ExchangeId + " " + r.CurBuyGoodData.ItemTotalCount).ToArray());
 
             // A row tapped lists the good's prices, cheapest first; the first price's buy button opens its purchase.
             Assert.NotNull(game.RunUntilReceived("exchange:getList", () => Assert.True(game.Click(EngineLoop.PathOf(rows[0].gameObject)))));
             game.RunFrames(2);
-            Transform offers = dlg.transform.Find("_buyGoodView/_buyTable");
+            // The goods list gives its place to them.
+            Assert.False(dlg.transform.Find("_leftTabContent/_buyGoodsContent").gameObject.activeSelf);
+            Transform offers = dlg.transform.Find("_leftTabContent/_pickedGoodContent/_buyGoodView/_buyTable");
             TradingHallBuyGoodSlot[] prices = offers.GetComponentsInChildren<TradingHallBuyGoodSlot>();
             Assert.Equal(new[] { "100", "110" }, prices.Select(p => p.transform.Find("_labelItemUnitPrice").GetComponent<UILabel>().text).ToArray());
             // The good's icon, tapped, shows its item's tip; so does the purchase's, in its place.
-            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/_buyGoodView/_itemIconRenderer"));
+            Assert.True(game.Click(EngineLoop.PathOf(dlg.gameObject) + "/_leftTabContent/_pickedGoodContent/_buyGoodView/_itemIconRenderer"));
             game.RunFrames(2);
             var tip = Object.FindObjectOfType<ItemTipPopup>();
             Assert.Equal("1,000 Food", tip.normalInfo.itemName.text);
@@ -427,6 +442,8 @@ public class EventTests
             string hall = EngineLoop.PathOf(dlg.gameObject) + "/";
             Assert.True(game.Click(hall + "_tabCategories1"));
             game.RunFrames(5);
+            // The buy side goes with its tab.
+            Assert.False(dlg.transform.Find("_leftTabContent").gameObject.activeSelf);
             // The hall's goods the bag holds are offered; the first one's sale: 150 a piece, 3 (the total 450).
             PrefabParts.Click(game, game.Find(hall + "_rightTabContent/shelfGoods/_shelfGrid/_shelfItemPrefab(Clone)"), null);
             string sale = EngineLoop.PathOf(Object.FindObjectOfType<TradingHallSellPopup>().gameObject) + "/";
@@ -759,6 +776,9 @@ public class EventTests
             var tier = Assert.Single(rewards.table1.GetComponentsInChildren<FallenKnightScoreReqItemRenderer>());
             Assert.Equal(new[] { "500", "200", "5" }, tier.itemIconInfos.Take(3).Select(i => i.itemNumber.text).ToArray());
             Assert.True(tier.resultUnachieved.gameObject.activeSelf);
+            // Of each pair the code turns on one (neither points reached: the crosses); three of the eight slots are filled and shown.
+            Assert.Equal(new[] { false, false, true, true, false }, new[] { tier.tickIcon1, tier.tickIcon2, tier.crossIcon1, tier.crossIcon2, tier.resultAchieved.gameObject }.Select(g => g.activeSelf).ToArray());
+            Assert.Equal(3, tier.itemIconInfos.Count(i => i.itemName.transform.parent.gameObject.activeSelf));
             // The alliance ranking's tab: the first rank's rewards (1,000 fund, 500 honour, ten 1,000 food); all its
             // brackets (ranks 1 and 2-10), and the last invasion's ranking, Iron Wolves first.
             string path = EngineLoop.PathOf(rewards.gameObject);
@@ -767,7 +787,8 @@ public class EventTests
             // The points tab's page goes with its tab.
             Assert.False(tier.gameObject.activeInHierarchy);
             Assert.True(game.Click(path + "/ViewAllRewardsRank"));
-            Assert.Equal(2, Object.FindObjectOfType<FallenKnightRewardsPopup>().table.GetComponentsInChildren<FallenKnightRankRewardItemRenderer>().Length);
+            Assert.Equal(new[] { 3, 3 }, Object.FindObjectOfType<FallenKnightRewardsPopup>().table.GetComponentsInChildren<FallenKnightRankRewardItemRenderer>()
+                .Select(r => r.itemIconInfos.Count(i => i.itemName.transform.parent.gameObject.activeSelf)).ToArray());
             Assert.True(game.Click("/UIManager/ui2DCamera/FallenKnightRewardsPopup(Clone)/OnCloseBtnPressed"));
             Assert.True(game.Click(path + "/ViewAllianceRanking"));
             var ranking = Assert.Single(Object.FindObjectOfType<FallenKnightAllianceRankPopup>().table.GetComponentsInChildren<FallenKnightRankListItemRenderer>());
@@ -820,6 +841,8 @@ public class EventTests
             // The running panel's battle details: the alliance war's events tab.
             Assert.True(game.Click(going + "/OnBattleDetailsBtnClick"));
             Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceWarMainDlg(Clone)/Tag_Event") != null, 60));
+            // No offer to join an alliance shows to its leader.
+            Assert.Null(game.Find(Ui + "AllianceWarMainDlg(Clone)/JoinAllianceContainer"));
             Assert.True(game.Click(Ui + "AllianceWarMainDlg(Clone)/BT_Back"));
             // The knight's location takes the map there.
             Assert.True(game.RunUntil(() => game.Find(going + "/GotoFallenKnightDispatchLocation") != null, 30));
@@ -857,6 +880,7 @@ public class EventTests
             TreasureMapPopup popup = Object.FindObjectOfType<TreasureMapPopup>();
             Assert.Equal("X:120 Y:240", popup.m_Location.text);
             Assert.Equal(2, popup.m_Grid.GetComponentsInChildren<TreasureItemRenderer>().Length);
+            Assert.False(popup.m_ItemPrefab.activeSelf);
             PrefabParts.Click(game, popup.transform.Find("closeBtn").gameObject, null);
             Assert.Null(Object.FindObjectOfType<TreasureMapPopup>());
         }
@@ -912,12 +936,14 @@ public class EventTests
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DicePlayDlg>()) != null, 300));
             game.RunFrames(2);
             Assert.Equal(6, dlg.GetComponentsInChildren<DiceRewardSlot>().Count(r => r.transform.parent.name.StartsWith("_iconRewardNodes")));
-            // The reward slot's template stays hidden beside its copies.
-            Assert.False(dlg.transform.Find("_itemPrefab").gameObject.activeSelf);
+            // The reward slot's template stays hidden beside its copies, and the refresh's cost with the paid one.
+            Assert.All(new[] { "_itemPrefab", "_buttonRefresh/_labelRefreshCost" }, part => Assert.False(dlg.transform.Find(part).gameObject.activeInHierarchy));
             // The day's free refresh (casino:refreshCraps) draws new rewards; the next one costs gold.
             PrefabParts.Click(game, dlg.transform.Find("_buttonRefreshFree").gameObject, "casino:refreshCraps");
             game.RunFrames(2);
             Assert.True(dlg.transform.Find("_buttonRefresh").gameObject.activeSelf);
+            // The refresh's cost shows with the paid one only.
+            Assert.Equal(new[] { false, true }, new[] { "_buttonRefreshFree", "_buttonRefresh/_labelRefreshCost" }.Select(part => dlg.transform.Find(part).gameObject.activeInHierarchy).ToArray());
             // Ten throws for ten of the eleven dice props held: DiceTenWinPopup lays the reply's ten rewards, one
             // under each of its places (the slot's template hidden), their multipliers settled once they spin;
             // its close goes back to the dice, one prop left, the ten throws enabled again.
@@ -1004,6 +1030,8 @@ public class EventTests
             MarksmanRewardItemRenderer[] targets = dlg.itemParents.SelectMany(p => p.GetComponentsInChildren<MarksmanRewardItemRenderer>()).ToArray();
             Assert.Equal(3, targets.Length);
             Assert.False(dlg.itemPrefab.activeSelf);
+            // The give-up is free (its free button shown): the paid one's gold cost is hidden with it.
+            Assert.Equal(new[] { true, false }, new[] { dlg.freeAbandonButton.gameObject, dlg.abandonNeedGoldText.gameObject }.Select(g => g.activeInHierarchy).ToArray());
             // The first shot costs one of the five coins (1K wood) held; the reply opens the first target.
             Assert.Equal("1", PrefabParts.Click(game, targets[0].transform.Find("rewardFrameRootNode").gameObject, "casino:luckyOpen")["index"].ToString());
             game.RunFrames(90);

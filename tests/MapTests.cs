@@ -669,7 +669,8 @@ public class MapTests
             // The war tab of a member: the alliance's wars (WolfKing's rally, HawkLord's on the player, Raider104201's raid),
             // and no offer to join one shows.
             const string Dlg = "/UIManager/ui2DCamera/AllianceWarMainDlg(Clone)/";
-            Assert.True(game.RunUntil(() => game.Find(Dlg + "JoinAllianceContainer") == null, 30));
+            Assert.True(game.RunUntil(() => game.Find(Dlg + "list/Slot_1002") != null, 30));
+            Assert.Null(game.Find(Dlg + "JoinAllianceContainer"));
             Assert.True(war.gameObject.activeInHierarchy);
             Assert.NotNull(game.Find(Dlg + "Tag_Combat"));
             Assert.Null(game.Find(Dlg + "NoWarContainer"));
