@@ -60,6 +60,17 @@ public class DragonTests
                 .Where(r => r.tendencyBoost != null).ToArray();
             Assert.Equal(5, tendency.Length);
             Assert.Equal("light_1", tendency.Single(r => r.m_Active.activeSelf).tendencyBoost.ID);
+            // The icons' template stays hidden; an icon's tap opens the tendency skills' popup on that skill (the lit one):
+            // its level 1 (the dragon's) and 2, each row's bonus; a tap on another's icon shows that one, not lit.
+            Assert.False(dlg.tendencySkillBar.m_ItemPrefab.activeSelf);
+            game.Tap(tendency[3].gameObject);
+            var tendencies = Open<DragonTendencySkillsPopup>();
+            Assert.Equal("dragon_tendency_light_1 Lv.1 10% True", tendencies.m_SkillName1.text + " " + tendencies.m_SkillLevel.text + " " + tendencies.m_SkillBonus.text + " " + tendencies.m_ActivePanel.activeSelf);
+            Assert.Equal(new[] { "1 10%", "2 20%" }, tendencies.m_LevelGrid.GetComponentsInChildren<DragonTendencySkillLevelRenderer>().Select(r => r.m_SkillLevel.text + " " + r.m_Bonus.text));
+            game.Tap(tendencies.m_Grid.GetComponentsInChildren<DragonTendencySkillItemRenderer>()[0].gameObject);
+            Assert.Equal("dragon_tendency_dark_2 True", tendencies.m_SkillName1.text + " " + tendencies.m_NotActivePanel.activeSelf);
+            game.Tap(tendencies.transform.Find("OnClosePressed").gameObject);
+            Assert.Null(Open<DragonTendencySkillsPopup>());
 
             // The skills: the dark panel holds the two dark groups; the assign button opens the skill bars.
             var skills = game.Link<DragonSkillDlg>("Dragon/DragonSkillDlg");
@@ -80,7 +91,7 @@ public class DragonTests
             Assert.Equal("106515", game.RunUntilReceived("dragon:upgradeSkill", () => game.Tap(upgrade.upgradeBtn.gameObject))["skill_id"].ToString());
             Assert.True(game.RunUntil(() => skills.container[0].table.GetComponentInChildren<DragonSkillItem>().skillLev.text == "2", 60));
             // The popup's own reset opens the group's reset purchase (200 gold), whose button buys and uses it for the
-            // group: the reply takes the group's two levels off, the popup closes and the row is back at level 1.
+            // group: the reply takes the group's level 2 off, the popup closes and the row is back at level 1.
             game.Tap(upgrade.resetSkillBtn.gameObject);
             var resetOne = Open<UseOrBuyAndUseItemPopup>();
             Assert.Equal("dragon_skill_reset_skill_title", resetOne.titleLabel.text);
@@ -89,11 +100,13 @@ public class DragonTests
             Assert.Equal("106556 106503", reset["goods_id"] + " " + reset["group_id"]);
             Assert.True(game.RunUntil(() => Open<DragonSkillUpgradePopup>() == null && Open<UseOrBuyAndUseItemPopup>() == null, 60));
             Assert.Equal("1", skills.container[0].table.GetComponentInChildren<DragonSkillItem>().skillLev.text);
-            Assert.Null(DB.DBManager.inst.DB_DragonSkill.GetSkillDataByGroupId(106503));
-            // The reset opens the reset-all's purchase.
+            Assert.Equal(new long[] { 106514 }, DB.DBManager.inst.DB_DragonSkill.GetSkillDataByGroupId(106503));
+            // The reset opens the reset-all's purchase, bought: the groups learned keep their level 1.
             game.Tap(skills.resetButton.gameObject);
             Assert.Equal("dragon_skill_reset_skill_title", Open<UseOrBuyAndUseItemPopup>().titleLabel.text);
-            game.Tap(Open<UseOrBuyAndUseItemPopup>().transform.Find("OnCloseButtonClick").gameObject);
+            Assert.Equal("106555", game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => game.Tap(Open<UseOrBuyAndUseItemPopup>().actionBtn.gameObject))["goods_id"].ToString());
+            Assert.True(game.RunUntil(() => Open<UseOrBuyAndUseItemPopup>() == null, 60));
+            Assert.Equal(new long[] { 106511 }, DB.DBManager.inst.DB_DragonSkill.GetSkillDataByGroupId(106501));
             game.Tap(skills.assignButton.gameObject);
             var config = Open<DragonSkillConfigDialog>();
             game.RunFrames(1);
@@ -115,6 +128,17 @@ public class DragonTests
             Assert.Equal("[106511]", SetOnTheBar(learned)["skill_column"]["defend"].ToJsonString());
             Assert.True(game.RunUntil(() => learned.m_Equipped.activeSelf, 60));
             Assert.Equal(new[] { 106511 }, PlayerData.inst.dragonData.Skills.GetSkillBar("defend"));
+            // Its slot's detail takes it off: the emptied slot shows no level.
+            DragonSkillBarSlot slot = config.m_SkillBar.m_Slots[0];
+            game.Tap(slot.gameObject);
+            Assert.True(game.RunUntil(() => Open<DragonSkillDetailPopup>() != null, 60));
+            Assert.NotNull(game.RunUntilReceived("dragon:updateSkillColumn", () => game.Tap(Open<DragonSkillDetailPopup>().m_Undistribute.gameObject)));
+            Assert.True(game.RunUntil(() => slot.m_EmptyObject.activeSelf, 60));
+            Assert.False(slot.m_SkillLevel.gameObject.activeInHierarchy || slot.m_labelStarLevel.gameObject.activeInHierarchy);
+            // After the reset-all the enhance dialog lists the dark groups, the learned one first.
+            var enhance = game.Link<DragonSkillEnhanceDlg>("Dragon/DragonSkillEnhanceDlg");
+            game.RunFrames(1);
+            Assert.Equal(new[] { 106511, 106512 }, enhance.transform.Find("_table").GetComponentsInChildren<DragonSkillEnhanceItem>().Select(g => g.SkillId));
         }
         finally
         {
@@ -134,6 +158,15 @@ public class DragonTests
             DragonSkillEnhanceItem[] groups = enhance.transform.Find("_table").GetComponentsInChildren<DragonSkillEnhanceItem>();
             Assert.Equal(new[] { 106511, 106512 }, groups.Select(g => g.SkillId));
             Assert.Equal(new[] { true, false }, groups.Select(g => g.transform.Find("_rootUnlocked").gameObject.activeSelf));
+            // The light tab lists the light group, the dark tab the dark ones again.
+            game.Tap(enhance.transform.Find("_toggleLight").gameObject);
+            game.RunFrames(1);
+            Assert.Equal(new[] { 106514 }, enhance.transform.Find("_table").GetComponentsInChildren<DragonSkillEnhanceItem>().Select(g => g.SkillId));
+            game.Tap(enhance.transform.Find("_toggleDark").gameObject);
+            game.RunFrames(1);
+            Assert.False(enhance.transform.Find("_toggleLight").GetComponent<UIToggle>().value);
+            groups = enhance.transform.Find("_table").GetComponentsInChildren<DragonSkillEnhanceItem>();
+            Assert.Equal(new[] { 106511, 106512 }, groups.Select(g => g.SkillId));
             Assert.Equal("0%", Label(enhance, "_labelCurrentBonus"));
             Assert.Equal("5%", Label(enhance, "_labelNextBounus"));
             Assert.Equal("[ffffffff]3/2", Label(enhance, "_labelCostItemCount"));
@@ -212,6 +245,8 @@ public class DragonTests
             var treasury = Open<EquipmentTreasuryDlg>();
             game.Tap(treasury.tabBar.bar.buttons[2]);
             game.Tap(KnightsScroll(treasury, 106701));
+            // The benefit rows' templates stay hidden beside the rows made from them.
+            Assert.False(treasury.scrollContent.content.info.benefitContent.template.gameObject.activeSelf || treasury.equipmentContent.info.benefitContent.template.gameObject.activeSelf);
             Assert.True(game.Click(EngineLoop.PathOf(treasury.scrollContent.gameObject) + "/content/info/normal/OnGogoForgeClick"));
             var enhance = Open<EquipmentEnhanceDlg>();
             Assert.NotNull(game.RunUntilReceived("dragonKnight:enhanceEquip", () => game.Tap(enhance.enhanceBtn.gameObject)));
@@ -265,6 +300,7 @@ public class DragonTests
             Assert.EndsWith("3", entry.dungeonYourRank.text);
             DungeonRankItemRenderer[] ranks = entry.grid.GetComponentsInChildren<DungeonRankItemRenderer>();
             Assert.Equal(new[] { "(RT)Gawain", "Morgan" }, ranks.Select(r => r.playerName.text));
+            Assert.False(entry.itemPrefab.activeSelf);
             Assert.True(entry.dungeonEnterButton.gameObject.activeSelf);
             // No cooldown runs (its end time is past), so its panel with the speed-up is hidden.
             Assert.False(entry.dungeonEndTime.transform.parent.gameObject.activeSelf);
