@@ -596,8 +596,8 @@ public class AllianceTests
             Assert.True(game.Click(send + "/closeBtn"));
 
             // The player picks wood and asks; the request joins the list and the request box shows it is used.
-            Assert.True(game.Click(dlg + "/mRequestType/mTabs1/mNormal"));
-            var ask = game.RunUntilReceived("Alliance:askForTradeHelp", () => Assert.True(game.Click(dlg + "/mRequestBtn")));
+            Assert.True(game.Click(dlg + "/mRequestsPage/mRequestType/mTabs1/mNormal"));
+            var ask = game.RunUntilReceived("Alliance:askForTradeHelp", () => Assert.True(game.Click(dlg + "/mRequestsPage/mRequestBtn")));
             Assert.Equal("wood", (string)ask["class"]);
             Assert.True(game.RunUntil(() => rows().Length == 2, 300));
             Assert.Equal("wood_icon", rows().Single(r => r.mPlayerName.text == "Player10001").mNeedIcon.spriteName);
@@ -616,6 +616,10 @@ public class AllianceTests
             Assert.True(game.RunUntil(() => trade.mMemberTable.GetComponentsInChildren<AllianceMemberHeader>().Length == 2, 300));
             Assert.Equal("WolfKing", trade.mHighLordPanel.m_LordName.text);
             Assert.Equal("8", trade.mHighLordPanel.m_LordLevel.text);
+            // The requests' parts go with their page.
+            Assert.False(trade.mRequestTable.gameObject.activeInHierarchy);
+            Assert.False(trade.mRequestType.gameObject.activeInHierarchy);
+            Assert.False(trade.mRequestBtn.gameObject.activeInHierarchy);
             // The high lord's info button sends to him.
             Assert.True(game.Click(EngineLoop.PathOf(trade.mHighLordPanel.m_InfoButton.gameObject)));
             Assert.NotNull(game.Find(send));
@@ -643,6 +647,9 @@ public class AllianceTests
             Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
             Assert.Equal("WolfKing", game.Find(report + "/ai/labels0").GetComponent<UILabel>().text);
             Assert.Equal(new[] { "+5K", "+3K", "+0", "+0" }, game.Find(report + "/ric/grid").GetComponentsInChildren<Icon>().Select(i => i.labels[1].text));
+            // A trade mail holds no attachment: no claim button; its share takes the tap.
+            Assert.Null(game.Find(report + "/btnCollectionBase"));
+            Assert.True(game.Click(report + "/shareIcon"));
             // His place takes the map there.
             Assert.True(game.Click(report + "/OnLocationCliked"));
             Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode, 300));

@@ -121,7 +121,10 @@ public class SocialTests
             const string rooms = ChatPath + "/roomViewController";
             System.Func<ChannelBar> bards = () => UnityEngine.Object.FindObjectsOfType<ChannelBar>().FirstOrDefault(b => b.roomName.text == "Bards");
             Assert.True(game.RunUntil(() => bards() != null, 30));
-            Assert.True(game.Click(EngineLoop.PathOf(bards().gameObject)));
+            ChannelBar bardsBar = bards();
+            Assert.True(game.Click(EngineLoop.PathOf(bardsBar.gameObject)));
+            // The opened room hides the room list.
+            Assert.False(bardsBar.gameObject.activeInHierarchy);
             Assert.True(game.Click(rooms + "/BT_ChannelManager"));
             const string manage = "/UIManager/ui2DCamera/ChatRoomControllerPopUp(Clone)/chatRoomController";
             Assert.True(game.Click(manage + "/TAG_ManageUnSelected"));
@@ -133,6 +136,11 @@ public class SocialTests
             Assert.True(game.Click(ChatPath + "/tabs/room"));
             Assert.True(game.Click(EngineLoop.PathOf(UnityEngine.Object.FindObjectsOfType<ChannelBar>().First(b => b.roomName.text == "Wolves").gameObject)));
             Assert.True(game.Click(rooms + "/BT_ChannelManager"));
+            // The player's own row, the owner's, shows no silence or ban: their labels are hidden with their buttons.
+            string own = game.Screen(manage + "/memberList/owner/memberContainer/member100");
+            Assert.Contains("Player10001", own);
+            Assert.DoesNotContain("SilenceTitle", own);
+            Assert.DoesNotContain("BanTitle", own);
             Assert.True(game.Click(manage + "/TAG_ManageUnSelected"));
             const string applications = manage + "/manageList/Table/2_ApplicationContainer";
             Assert.True(game.Click(applications + "/BaseInfoContainer/Btn_expand"));
@@ -140,6 +148,11 @@ public class SocialTests
             var accepted = game.RunUntilReceived("Chat:acceptOrDenyApply", () => Assert.True(game.Click(applications + "/MemberContainer/member100/Btn_Accept")));
             Assert.Equal(104701, (long)accepted["be_uid"]);
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_room.Get(104601).members[104701].title == DB.ChatRoomMember.Title.member, 30));
+            // The members' tab shows again: his row, a member's, shows the owner's silence and ban with their labels.
+            string his = game.Screen(manage + "/memberList/member/memberContainer/member100");
+            Assert.Contains("Bard104701", his);
+            Assert.Contains("BT_Silence/SilenceTitle", his);
+            Assert.Contains("BT_Ban/BanTitle", his);
             Assert.True(game.Click("/UIManager/ui2DCamera/ChatRoomControllerPopUp(Clone)/chatRoomController/OnCloseClick"));
             // The realm input's emoji button opens the emoji picker; an emoji picked goes into the line sent.
             Assert.True(game.Click(ChatPath + "/tabs/kingdom"));
@@ -415,6 +428,8 @@ public class SocialTests
             Assert.Equal("[LNS]Lions", rows[RankEntranceItem.CATEGORY_ALLIANCE_POWER].nameText.text);
             Assert.Equal("Strong104002", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text);
             Assert.Equal("K1", rows[RankEntranceItem.CATEGORY_PLAYER_POWER].kingdomText.text);
+            // The row template stays hidden: no blank row beside the categories.
+            Assert.False(dlg.itemTemplate.activeInHierarchy);
 
             // The player power row lists its ranks, the player's own last with his rank.
             var list = game.RunUntilReceived("Player:loadUserLeaderboard", () => Assert.True(game.Click(EngineLoop.PathOf(rows[RankEntranceItem.CATEGORY_PLAYER_POWER].gameObject))));
@@ -449,6 +464,7 @@ public class SocialTests
             Assert.NotNull(game.RunUntilReceived("player:loadAllLeaderboardForGlobal", () => Assert.True(game.Click("/UIManager/ui2DCamera/LeaderRankBoardDlg(Clone)/OnButtonWorldRankClicked"))));
             var world = UI.UIManager.inst.GetDlg<RankBoardDlg>("LeaderBoard/WorldLeaderRankBoardDlg");
             Assert.True(game.RunUntil(() => world.grid.GetComponentsInChildren<RankEntranceItem>()[RankEntranceItem.CATEGORY_PLAYER_POWER].nameText.text == "Titan204001", 100));
+            Assert.False(world.itemTemplate.activeInHierarchy);
         }
         finally
         {
