@@ -260,6 +260,8 @@ public class CityTests
             var detail = UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>();
             Assert.False(detail.timerHUDUIItem.gameObject.activeInHierarchy || detail.speedUpGoldLabel.gameObject.activeInHierarchy || detail.concelPanelContent.gameObject.activeInHierarchy);
             Assert.Equal("50,000/100", game.Find(Detail + "mFoodReqBtn[1]/mRequirementLabel").GetComponent<UILabel>().text);
+            // A requirement row's label shows only with its get-more button (hidden where the requirement is met).
+            Assert.All(detail.GetComponentsInChildren<ConstructionRequirementBtn>(), b => Assert.Equal(b.mGetMoreBtn.activeInHierarchy, b.mLabel.gameObject.activeInHierarchy));
             var sent = Sends("Research:startResearch", () => Assert.True(game.Click(Detail + "mBuildBtn")));
             Assert.Equal(101111, (int)sent["research_id"]);
             Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch != null, 100));

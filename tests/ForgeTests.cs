@@ -64,6 +64,8 @@ public class ForgeTests
             Assert.Equal("00:01:00", scrolls.info.bottom.timeCost.text);
             // No forging runs: its timer, speed-up price and notice do not show; nor does the benefits' row template.
             Assert.False(scrolls.info.bottom.timerHUDUIItem.gameObject.activeInHierarchy || scrolls.info.bottom.goldSpeedupLabel.gameObject.activeInHierarchy || scrolls.info.bottom.desLabel.gameObject.activeInHierarchy || scrolls.info.benefitContent.template.gameObject.activeSelf);
+            // No blank row beside the list's (the picked one is the list's), and no goto label with no goto button.
+            Assert.True(scrolls.transform.Find("current") == null && scrolls.gotoBtnLabel == null);
             game.BackToCity();
             BackToCity(game);
 
@@ -74,9 +76,13 @@ public class ForgeTests
             Assert.True(game.Click("/UIManager/ui2DCamera/PlayerEquipmentDlg(Clone)/m_GotoArmoryButton"));
             var treasury = UnityEngine.Object.FindObjectOfType<EquipmentTreasuryDlg>();
             Assert.True(treasury.equipmentContent.gameObject.activeSelf);
+            // The gem handbook's button, with its label, shows on the gems tab only.
+            Assert.False(treasury.gemHandbookBtn.gameObject.activeInHierarchy || treasury.gemHandbookLabel.gameObject.activeInHierarchy);
             // Its scrolls tab lists the sword's scroll held.
             Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons2"));
             Assert.Equal(107301, treasury.scrollContent.content.current.scrollInfo.internalId);
+            // No blank row beside the list's; the goto label lies on its goto button.
+            Assert.True(treasury.scrollContent.content.transform.Find("current") == null && treasury.scrollContent.content.gotoBtnLabel.transform.parent.name == "OnGogoForgeClick");
             // Its bottom shows the forge buttons, not the forging's timer; the tabs' benefit row templates do not show.
             Assert.True(treasury.scrollContent.content.info.bottom.normalBtn.gameObject.activeInHierarchy);
             Assert.DoesNotContain(new GameObject[] { treasury.scrollContent.content.info.bottom.timerHUDUIItem.gameObject, treasury.scrollContent.content.info.benefitContent.template.gameObject, treasury.equipmentContent.info.benefitContent.template.gameObject }, part => part.activeInHierarchy);
@@ -155,10 +161,13 @@ public class ForgeTests
             Assert.Equal("MagicSelterDlg(Clone)", melt.name);
             FurnaceItem chips = melt.contents[0].GetComponentsInChildren<FurnaceItem>().Single();
             Assert.Equal("10", chips.count.text);
+            // No reward row shows before a pick (the rows' template is hidden); the pick shows its reward's row.
+            Assert.Empty(melt.rewards.GetComponentsInChildren<FurnaceReward>());
             PrefabParts.Click(game, chips.gameObject, null);
             var count = UnityEngine.Object.FindObjectsOfType<ItemUseOrBuyPopup>().Single(p => p.gameObject.activeInHierarchy);
             PrefabParts.Click(game, count.useBt.gameObject, null);
             Assert.True(melt.rewards.selterBt.isEnabled);
+            Assert.Equal("x1", melt.rewards.GetComponentsInChildren<FurnaceReward>().Single().itemCount.text);
             PrefabParts.Click(game, melt.rewards.selterBt.gameObject, null);
             var sure = UnityEngine.Object.FindObjectsOfType<ChooseConfirmationBox>().Single(p => p.gameObject.activeInHierarchy);
             var smelt = PrefabParts.Click(game, sure.yesButton.gameObject, "magicStore:smeltingGoods");
@@ -365,6 +374,9 @@ public class ForgeTests
             // The reply raises the forge's glory to 1 (the table's last) and takes the two stones.
             Assert.True(game.RunUntil(() => label("_labelPropsCount") == "1", 60));
             Assert.EndsWith("1/1", label("_labelLevelProgress"));
+            // Maxed: the upgrade button hides, and its cost with it.
+            Func<string, GameObject> part = name => ((Component)typeof(BuildingGloryUpgradeDlg).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(glory)).gameObject;
+            Assert.DoesNotContain(new[] { "_buttonUpgradeGlory", "_textureButtonProps", "_labelButtonPropsCount" }, name => part(name).activeInHierarchy);
             // Its help tells of the glory (help_inside's row): its title and description.
             Assert.True(game.Click("/UIManager/ui2DCamera/BuildingGloryUpgradeDlg(Clone)/OnGloryHelpBtnPressed"));
             Assert.Equal("Building Glory", game.Find("/UIManager/ui2DCamera/HelpPopup(Clone)/title").GetComponent<UILabel>().text);
@@ -374,7 +386,10 @@ public class ForgeTests
 
             // The stronghold's decorations: a gold one is bought and put on at once.
             TapBuildingButton("stronghold", "icon_decoration");
-            var shop = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>().itemsShop;
+            var decoration = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>();
+            // It opens on the city's view: only the kingdom view's button shows, not the kingdom's view.
+            Assert.Equal(new[] { false, true, false, false }, new[] { decoration.cityBt.gameObject, decoration.kingdomBt.gameObject, decoration.target, decoration.kingdomtarget }.Select(o => o.activeInHierarchy));
+            var shop = decoration.itemsShop;
             ShopItemRenderer gold = shop.GetComponentsInChildren<ShopItemRenderer>().Single(r => r.Shop_ID == 102105);
             Assert.Equal("300", gold.priceLabel.text);
             PrefabParts.Click(game, gold.buyButton.gameObject, null);
@@ -397,6 +412,8 @@ public class ForgeTests
             var unlock = UnityEngine.Object.FindObjectOfType<RuralBlockUnlockDialog>();
             Assert.Equal(new[] { "/1,000", "/1,000" }, unlock.GetComponentsInChildren<ConstructionRequirementBtn>()
                 .Where(b => b.gameObject.activeSelf).Select(b => b.mRequirementLabel.text.Substring(b.mRequirementLabel.text.IndexOf('/'))));
+            // The resources are enough: no row shows its get-more button, nor its label.
+            Assert.DoesNotContain(unlock.GetComponentsInChildren<ConstructionRequirementBtn>(), b => b.mGetMoreBtn.activeInHierarchy || b.mLabel.gameObject.activeInHierarchy);
             var sent = PrefabParts.Click(game, unlock.transform.Find("unlockBtn").gameObject, "City:blockUnlock");
             Assert.Equal(7401, (int)sent["block_id"]);
             Assert.False((bool)sent["instant"]);
