@@ -251,6 +251,9 @@ public class CityTests
             Assert.True(ClickCircle("university", "icon_research_progress"));
             // tech.json's tree 1: farming, then logging that needs it, joined by a line.
             TechSlot farming = game.Find(Tree + "slot_1_1").GetComponent<TechSlot>();
+            // The slot, line and circle templates do not show.
+            var treeDlg = UnityEngine.Object.FindObjectOfType<ResearchTreeDlg>();
+            Assert.DoesNotContain(new[] { treeDlg.ResearchTreeSlot, treeDlg.LinePrefab, treeDlg.CirclePrefab }, t => t.activeInHierarchy);
             Assert.Equal("0/2", farming.rankLabel.text);
             Assert.NotNull(game.Find(Tree + "slot_1_2"));
             Assert.Contains(game.Screen(Tree.TrimEnd('/')).Split('\n'), l => l.StartsWith(Tree + "line_"));
@@ -260,6 +263,13 @@ public class CityTests
             var detail = UnityEngine.Object.FindObjectOfType<ResearchDetailDlg>();
             Assert.False(detail.timerHUDUIItem.gameObject.activeInHierarchy || detail.speedUpGoldLabel.gameObject.activeInHierarchy || detail.concelPanelContent.gameObject.activeInHierarchy);
             Assert.Equal("50,000/100", game.Find(Detail + "mFoodReqBtn[1]/mRequirementLabel").GetComponent<UILabel>().text);
+            // A reward row's description box is hidden, shows on a tap of the row and goes on a tap of the box.
+            var power = game.Find(Detail + "mRewardPower[1]").GetComponent<ConstructionRewardBtn>();
+            Assert.False(power.mDescriptionPopup.activeInHierarchy);
+            Assert.True(game.Click(Detail + "mRewardPower[1]"));
+            Assert.True(power.mDescriptionPopup.activeInHierarchy);
+            Assert.True(game.Click(Detail + "mRewardPower[1]/mDescriptionPopup"));
+            Assert.False(power.mDescriptionPopup.activeInHierarchy);
             var sent = Sends("Research:startResearch", () => Assert.True(game.Click(Detail + "mBuildBtn")));
             Assert.Equal(101111, (int)sent["research_id"]);
             Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch != null, 100));
@@ -357,10 +367,14 @@ public class CityTests
         {
             Assert.True(game.Click(Root + "walls"));
             Assert.True(ClickCircle("walls", "icon_defend"));
+            // The cool-down's time left shows only once an increase cools down.
+            var wall = UnityEngine.Object.FindObjectOfType<WallDefense>();
+            Assert.False(wall.m_CoolDownTimer.gameObject.activeInHierarchy);
             var sent = Sends("City:addCityDefenseValue", () => Assert.True(game.Click(Dialogs + "WallDefense(Clone)/m_IncreaseDefense")));
             Assert.Equal(20001, (int)sent["city_id"]);
             // The answer raises the city's defense by the config's ten.
             Assert.True(game.RunUntil(() => game.Find(Dialogs + "WallDefense(Clone)/m_DefenseLabel").GetComponent<UILabel>().text.EndsWith("1,010/2,000"), 60));
+            Assert.True(wall.m_CoolDownTimer.gameObject.activeInHierarchy);
             game.CloseAll();
 
             Assert.True(game.Click(Root + "military_tent"));
@@ -397,6 +411,9 @@ public class CityTests
                 Assert.NotNull(construction);
                 Assert.Equal("2", construction.mTargetLevel.text);
                 Assert.False(construction.consructionInfo.unitTemplate.gameObject.activeSelf || construction.consructionInfo.researchTemplate.gameObject.activeSelf);
+                // Its reward rows show, their description boxes hidden.
+                Assert.NotEmpty(construction.GetComponentsInChildren<ConstructionRewardBtn>());
+                Assert.DoesNotContain(construction.GetComponentsInChildren<ConstructionRewardBtn>(), r => r.mDescriptionPopup.activeInHierarchy);
                 Assert.True(game.Click(Dialogs + "BuildingConstruction(Clone)/BT_Close"));
                 Assert.Null(UnityEngine.Object.FindObjectOfType<BuildingConstruction>());
             }
@@ -643,6 +660,19 @@ public class CityTests
             Assert.True(game.RunUntil(() => PlayerData.inst.userData.currency.gold == 900, 100));
             // The reply's bank: the first slot shows the deposit's bar and time left, the popup its progress.
             Assert.True(game.RunUntil(() => slots[0].depositingProgressValue.gameObject.activeInHierarchy && popup.progressValue.gameObject.activeInHierarchy, 100));
+            // Its early withdrawal asks first (the two buttons' part); its okay takes the 100 back (player:drawGold):
+            // the popup offers the deposit again, the slot holds none.
+            Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/oneButtonRootNode/withdrawButton"));
+            Assert.Null(game.Find(Dialogs + "VaultConfirmationPopup(Clone)/oneButtonRootNode"));
+            Assert.NotNull(Sends("player:drawGold", () => Assert.True(game.Click(Dialogs + "VaultConfirmationPopup(Clone)/twoButtonRootNode/okayButton"))));
+            Assert.True(game.RunUntil(() => PlayerData.inst.userData.currency.gold == 1000 && popup.depositRootNode.activeInHierarchy && !slots[0].depositingProgressValue.gameObject.activeInHierarchy, 100));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<VaultConfirmationPopup>());
+            // A locked slot's tap offers its unlock (the one button's part); the box closes.
+            Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/closeBtn"));
+            Assert.True(game.Click(Dialogs + "VaultDlg(Clone)/grid/itemPrefab(Clone)[1]"));
+            Assert.NotNull(game.Find(Dialogs + "VaultConfirmationPopup(Clone)/oneButtonRootNode/earnButton"));
+            Assert.True(game.Click(Dialogs + "VaultConfirmationPopup(Clone)/closeBtn"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<VaultConfirmationPopup>());
         }
         finally
         {
@@ -808,6 +838,10 @@ public class CityTests
             Assert.Equal("170/170", game.Find(Dialogs + "ParadeGroundDlg(Clone)/totalTroopsCount").GetComponent<UILabel>().text);
             // Its first set slot: three archers saved.
             Assert.True(game.Click(Dialogs + "ParadeGroundDlg(Clone)/slots0"));
+            // The dragon at home shows in its home part only: no marching panel, skill icon template or owner's labels.
+            const string Dragon = Dialogs + "MarchResetDlg(Clone)/dragonSlider/";
+            Assert.NotNull(game.Find(Dragon + "inCityContainer/dragonInfo/dragonIcon"));
+            Assert.Null(game.Find(Dragon + "marchingDragonInfo") ?? game.Find(Dragon + "marchingContainer/marchingDragonInfo") ?? game.Find(Dragon + "inCityContainer/dragonInfo/skillGroup/iconPrefab") ?? game.Find(Dragon + "inCityContainer/dragonInfo/dragonOwnerName"));
             TroopSlider archers = UnityEngine.Object.FindObjectOfType<MarchResetDlg>().list.Single(t => t.troopInfo.ID == "ranged_t1");
             for (int i = 0; i < 3; i++)
                 game.Tap(archers.BT_increase.gameObject);
