@@ -254,6 +254,16 @@ public class AccountTests
             Assert.Equal(2, PlayerData.inst.userData.portrait);
             Assert.True(details.gameObject.activeSelf);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
+            // The details load again (the player's state) and the lord keeps portrait 2: the gallery, dragged
+            // to it again, offers no change to the portrait he wears.
+            int basics = game.Received("Player:loadUserBasicInfo").Length;
+            Assert.True(game.RunUntil(() => game.Received("Player:loadUserBasicInfo").Length > basics, 300));
+            game.RunFrames(5);
+            Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/selfView/changePortraitBtn"));
+            dialog = Object.FindObjectOfType<PlayerProfileChangePortraitDlg>();
+            Assert.Null(EngineLoop.Execute("drag " + gallery + "/dragArea -200 0", TextWriter.Null));
+            game.RunFrames(60);
+            Assert.True(PlayerData.inst.userData.portrait == 2 && dialog.uiCenterOnChild.centeredObject.name == "2" && !dialog.mGetAndUseBtn.isEnabled);
         }
         finally
         {
@@ -319,6 +329,14 @@ public class AccountTests
             // On the reply the popup closes and the profile shows the lord's new motto.
             Assert.True(game.RunUntil(() => profile.info.mottoValue.text == "For the realm", 300));
             Assert.Null(Object.FindObjectOfType<PlayerProfileChangeMottoPopup>());
+            // The details' load (the player's state) keeps the motto, in the details and in the profile after them.
+            int basics = game.Received("Player:loadUserBasicInfo").Length;
+            Assert.True(game.Click(Profile + "/buttonContainer/moreInfo"));
+            Assert.True(game.RunUntil(() => game.Received("Player:loadUserBasicInfo").Length > basics, 300));
+            game.RunFrames(5);
+            Assert.Equal("For the realm", Object.FindObjectOfType<PlayerProfileDlgDetail>().info.mottoValue.text);
+            Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlgDetail(Clone)/BT_Back"));
+            Assert.True(game.RunUntil(() => profile.info.mottoValue.text == "For the realm" && Object.FindObjectOfType<PlayerProfileDlgDetail>() == null, 60));
         }
         finally
         {
@@ -347,6 +365,8 @@ public class AccountTests
             Assert.True(game.Click(Slots + "Talent_slot_21102/icon"));
             var enhance = Object.FindObjectOfType<TalentEnhanceDlg>();
             Assert.True(enhance.lvluppart.activeSelf);
+            // The full part's level and benefit, and the slot's template, do not show beside the level-up part.
+            Assert.DoesNotContain(new[] { enhance.fullLevel.gameObject, enhance.fullBenefit.gameObject, enhance.ts.gameObject }, part => part.activeInHierarchy);
             var spend = game.RunUntilReceived("Hero:activeSkill", () => Assert.True(game.Click("/UIManager/ui2DCamera/TalentEnhanceDlg(Clone)/lvluppart/addPointBtn")));
             Assert.Equal(21121, (int)spend["skill_list"][0]);
             // The reply owns wood level 1: the dialog rebuilds on it (level 1 to 2), and the tree behind shows

@@ -111,6 +111,9 @@ public class CityTests
             // The ten 1-minute speed-ups held are offered first, all of them: ten minutes off.
             Assert.Equal("10", popup.inputLabel.value);
             Assert.Equal("00:10:00", popup.normalTime.text);
+            // Only the first row is marked, and the artifact's view (no time hammer) does not show in the items' view.
+            Assert.Equal(new[] { true, false, false }, popup.group.TotalIcons.Select(i => ((SpeedUpItem)i).selectedImage.gameObject.activeSelf));
+            Assert.DoesNotContain(new[] { popup.artifactUsedButton.gameObject, popup.artifactName.gameObject, popup.transform.Find("artifactView/OnNormalSpeedupBtnPressed").gameObject }, part => part.activeInHierarchy);
             // The count's minus takes one off, its plus puts it back.
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/countContent/OnRemoveButtonPress"));
             Assert.Equal("9", popup.inputLabel.value);
@@ -124,6 +127,8 @@ public class CityTests
             Assert.Equal(4001, (int)sent["item_id"]);
             Assert.Equal(2, (int)sent["amount"]);
             Assert.Equal(101001, (int)sent["job_id"]);
+            // The reply leaves eight held: the popup offers them, eight minutes off.
+            Assert.True(game.RunUntil(() => popup.inputLabel.value == "8" && popup.normalTime.text == "00:08:00", 100));
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/OnCloseHandler"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>());
             // The circle's gold speed-up, confirmed, ends the upgrade: the farm stands at level 2.
@@ -334,6 +339,8 @@ public class CityTests
             Assert.True(game.Click(Root + "house"));
             Assert.True(ClickCircle("house", "icon_city_info"));
             Assert.True(game.Click(Dialogs + "ResourceBuildingInfoDlg(Clone)/leftBtn"));
+            // Half the house's build time of 10 seconds.
+            Assert.Equal("00:00:05", UnityEngine.Object.FindObjectOfType<DestroyConfirmPopup>().normalTime.text);
             Assert.True(game.Click(Dialogs + "DestroyConfirmPopup(Clone)/normalButton"));
             var sent = Sends("City:deconstructObject", () => Assert.True(game.Click(Dialogs + "DestroyFinalConfirmPopup(Clone)/yesButton")));
             Assert.Equal(30008, (int)sent["building_id"]);
@@ -341,6 +348,7 @@ public class CityTests
             // The answer's job runs on the house: its timer shows.
             Assert.True(game.RunUntil(() => game.Find(Root + "house/CityTimerbar/mTimeLabel") != null, 100));
             Assert.Equal(JobEvent.JOB_BUILDING_DECONSTRUCTION, JobManager.Instance.GetJob(101041).GetJobEvent());
+            Assert.InRange(JobManager.Instance.GetJob(101041).LeftTime(), 0, 5);
         }
         finally
         {
@@ -362,6 +370,13 @@ public class CityTests
             // The answer raises the city's defense by the config's ten.
             Assert.True(game.RunUntil(() => game.Find(Dialogs + "WallDefense(Clone)/m_DefenseLabel").GetComponent<UILabel>().text.EndsWith("1,010/2,000"), 60));
             game.CloseAll();
+            // The walls', the marketplace's and the dragon lair's info show each benefit's value.
+            foreach (string building in new[] { "walls", "marketplace", "dragon_lair" })
+            {
+                game.TapCircle(Root + building, "icon_city_info");
+                Assert.All(UnityEngine.Object.FindObjectOfType<BuildingInfoBaseDlg>().GetComponentsInChildren<UILabel>().Where(l => l.name.StartsWith("valueLabel")), l => Assert.NotEqual("", l.text));
+                game.CloseAll();
+            }
 
             Assert.True(game.Click(Root + "military_tent"));
             Assert.True(ClickCircle("military_tent", "icon_city_info"));
@@ -420,6 +435,8 @@ public class CityTests
             Assert.True(ClickCircle("barracks", "icon_city_speedup"));
             // The second item of the popup, the 5-minute speed-up, is picked and used on the training.
             Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/group/table/iconPrefab(Clone)[1]"));
+            // Its mark alone shows.
+            Assert.Equal(new[] { false, true, false }, UnityEngine.Object.FindObjectOfType<SpeedUpPopUp>().group.TotalIcons.Select(i => ((SpeedUpItem)i).selectedImage.gameObject.activeSelf));
             var sent = Sends("Item:useConsumableItem", () => Assert.True(game.Click(Dialogs + "SpeedUpPopUp(Clone)/useButton")));
             Assert.Equal(4002, (int)sent["item_id"]);
             Assert.Equal(101031, (int)sent["job_id"]);
@@ -473,6 +490,9 @@ public class CityTests
             Assert.True(game.Click(Root + "stronghold"));
             Assert.True(ClickCircle("stronghold", "icon_city_info"));
             Assert.False(UnityEngine.Object.FindObjectOfType<BuildingInfoStronghold>().mBuildingItemPrefab.activeSelf);
+            // Its two headers, the urban buildings' and the rural ones', carry their titles.
+            Assert.Equal(new[] { "stronghold_buildinfo_uppercase_bonuses_urban_building", "stronghold_buildinfo_uppercase_bonuses_rural_building" },
+                UnityEngine.Object.FindObjectOfType<BuildingInfoStronghold>().GetComponentsInChildren<LabelBinder>().Select(b => b.mLabels[0].text));
             Assert.True(game.Click(Dialogs + "BuildingInfoStronghold(Clone)/mBuildingMove"));
             game.RunFrames(2);
             // The second farm (slot 5) is picked, then the free rural Plot15.
@@ -718,6 +738,8 @@ public class CityTests
             game.TapCircle(Root + "embassy", "icon_city_info");
             Assert.Equal("LV 1[aaaaaa]/3", UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().levelLabel.text);
             Assert.Equal("+1,000[00ff00]+0[-]", UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().valueLabel1.text);
+            // And its help time and count (the configs' 60 and 5, with the embassy's 10 and 1).
+            Assert.Equal(new[] { "[00ff00]+70[-][00ff00]+10[-]", "[00ff00]+6[-][00ff00]+1[-]" }, new[] { UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().valueLabel2.text, UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>().valueLabel3.text });
             Assert.True(game.Click(Dialogs + "EmbassyBuildingInfoDlg(Clone)/BT_Close"));
             Assert.Null(UnityEngine.Object.FindObjectOfType<EmbassyBuildingInfoDlg>());
             // With no alliance, the embassy (the game's link) offers the alliances to join, and no send-all-home.
