@@ -247,6 +247,11 @@ public class DragonTests
             game.Tap(KnightsScroll(treasury, 106701));
             // The benefit rows' templates stay hidden beside the rows made from them.
             Assert.False(treasury.scrollContent.content.info.benefitContent.template.gameObject.activeSelf || treasury.equipmentContent.info.benefitContent.template.gameObject.activeSelf);
+            // No blank row beside the list's, the goto label on its button, no forging's part with none running, and
+            // the handbook's label only with its button (the gems tab's).
+            EquipmentForgeBottom bottom = treasury.scrollContent.content.info.bottom;
+            Assert.True(treasury.scrollContent.content.transform.Find("current") == null && treasury.scrollContent.content.gotoBtnLabel.transform.parent.name == "OnGogoForgeClick" && bottom.normalBtn.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(new Component[] { bottom.timerHUDUIItem, bottom.goldSpeedupLabel, bottom.desLabel, treasury.gemHandbookLabel }, part => part.gameObject.activeInHierarchy);
             Assert.True(game.Click(EngineLoop.PathOf(treasury.scrollContent.gameObject) + "/content/info/normal/OnGogoForgeClick"));
             var enhance = Open<EquipmentEnhanceDlg>();
             Assert.NotNull(game.RunUntilReceived("dragonKnight:enhanceEquip", () => game.Tap(enhance.enhanceBtn.gameObject)));
@@ -259,7 +264,10 @@ public class DragonTests
             game.Tap(treasury.tabBar.bar.buttons[2]);
             game.Tap(KnightsScroll(treasury, 106702));
             Assert.True(game.Click(EngineLoop.PathOf(treasury.scrollContent.gameObject) + "/content/info/normal/OnGogoForgeClick"));
-            Assert.NotNull(Open<EquipmentForgeDlg>());
+            // His forge: no blank row, no goto label, nor the forging's part or the benefit rows' template.
+            ScrollContent forge = Open<EquipmentForgeDlg>().scrollContent;
+            Assert.True(forge.content.transform.Find("current") == null && forge.content.gotoBtnLabel == null && forge.content.info.bottom.normalBtn.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(new Component[] { forge.content.info.bottom.timerHUDUIItem, forge.content.info.bottom.goldSpeedupLabel, forge.content.info.bottom.desLabel, forge.content.info.benefitContent.template }, part => part.gameObject.activeInHierarchy);
             game.CloseAll();
 
             // The talents: the three trees' titles, the knight's 3 points left; the knight's tree (the tab

@@ -85,7 +85,7 @@ public class ForgeTests
             Assert.True(treasury.scrollContent.content.transform.Find("current") == null && treasury.scrollContent.content.gotoBtnLabel.transform.parent.name == "OnGogoForgeClick");
             // Its bottom shows the forge buttons, not the forging's timer; the tabs' benefit row templates do not show.
             Assert.True(treasury.scrollContent.content.info.bottom.normalBtn.gameObject.activeInHierarchy);
-            Assert.DoesNotContain(new GameObject[] { treasury.scrollContent.content.info.bottom.timerHUDUIItem.gameObject, treasury.scrollContent.content.info.benefitContent.template.gameObject, treasury.equipmentContent.info.benefitContent.template.gameObject }, part => part.activeInHierarchy);
+            Assert.DoesNotContain(new GameObject[] { treasury.scrollContent.content.info.bottom.timerHUDUIItem.gameObject, treasury.scrollContent.content.info.bottom.goldSpeedupLabel.gameObject, treasury.scrollContent.content.info.bottom.desLabel.gameObject, treasury.scrollContent.content.info.benefitContent.template.gameObject, treasury.equipmentContent.info.benefitContent.template.gameObject }, part => part.activeInHierarchy);
             Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentTreasuryDlg(Clone)/tabBar/bar/buttons6"));
             Assert.True(treasury.gemContent.gameObject.activeSelf);
             Assert.Equal("20/100", treasury.gemContent.expValue.text);
