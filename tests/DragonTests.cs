@@ -267,7 +267,47 @@ public class DragonTests
             // His forge: no blank row, no goto label, nor the forging's part or the benefit rows' template.
             ScrollContent forge = Open<EquipmentForgeDlg>().scrollContent;
             Assert.True(forge.content.transform.Find("current") == null && forge.content.gotoBtnLabel == null && forge.content.info.bottom.normalBtn.gameObject.activeInHierarchy);
-            Assert.DoesNotContain(new Component[] { forge.content.info.bottom.timerHUDUIItem, forge.content.info.bottom.goldSpeedupLabel, forge.content.info.bottom.desLabel, forge.content.info.benefitContent.template }, part => part.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(new Component[] { forge.content.info.bottom.timerHUDUIItem, forge.content.info.bottom.goldSpeedupLabel, forge.content.info.bottom.desLabel, forge.content.info.bottom.equipemntTextue, forge.content.info.benefitContent.template }, part => part.gameObject.activeInHierarchy);
+            // A scroll's row held shows its tip till let go, as the lord's forge's.
+            Assert.True(game.Press(EngineLoop.PathOf(forge.content.grid.GetComponentsInChildren<EquipmentScrollComponent>()[0].gameObject)));
+            game.RunFrames(40);
+            Assert.NotNull(Open<ItemTipPopup>());
+            Assert.True(game.Release());
+            Assert.True(game.RunUntil(() => Open<ItemTipPopup>() == null, 5));
+            // His forging: its forge button (the steel lacking bought through BuildingResPopUp's) sends dragonKnight:forge,
+            // whose job closes the forge and runs its minute on the chamber's timer.
+            string forgeBottom = EngineLoop.PathOf(forge.content.info.bottom.gameObject);
+            var forged = game.RunUntilReceived("dragonKnight:forge", () =>
+            {
+                Assert.True(game.Click(forgeBottom + "/normal/normalBtn"));
+                if (game.Find("/UIManager/ui2DCamera/BuildingResPopUp(Clone)/actionBtn") != null)
+                    Assert.True(game.Click("/UIManager/ui2DCamera/BuildingResPopUp(Clone)/actionBtn"));
+            });
+            Assert.Equal(106712, (int)forged["scroll_id"]);
+            Assert.True(game.RunUntil(() => Open<EquipmentForgeDlg>() == null && game.Find(City + "dragon_knight/CityTimerbar") != null, 60));
+            // The forge opened again shows the forging's part (its timer, price, notice and the helmet's picture), not its
+            // buttons; the timer's speed-up (City:speedUpByGold) ends it and closes the forge.
+            Assert.True(TapCircle("dragon_knight", "icon_forge"));
+            treasury = Open<EquipmentTreasuryDlg>();
+            game.Tap(treasury.tabBar.bar.buttons[2]);
+            game.Tap(KnightsScroll(treasury, 106702));
+            Assert.True(game.Click(EngineLoop.PathOf(treasury.scrollContent.gameObject) + "/content/info/normal/OnGogoForgeClick"));
+            EquipmentForgeBottom forging = Open<EquipmentForgeDlg>().scrollContent.content.info.bottom;
+            Assert.All(new Component[] { forging.timerHUDUIItem, forging.goldSpeedupLabel, forging.desLabel, forging.equipemntTextue }, part => Assert.True(part.gameObject.activeInHierarchy && part.transform.parent.name == "forging"));
+            Assert.False(forging.normalBtn.gameObject.activeInHierarchy);
+            var speedUp = game.RunUntilReceived("City:speedUpByGold", () => Assert.True(game.Click(forgeBottom + "/forging/timerHUDUIItem/speedUpBt")));
+            Assert.Equal(126101, (int)speedUp["job_id"]);
+            Assert.True(game.RunUntil(() => Open<EquipmentForgeDlg>() == null && game.Find(City + "dragon_knight/CityTimerbar") == null, 60));
+            // Back from the map, the chamber's bubble holds the helmet: dragonKnight:collectEquip puts it in his bag.
+            Assert.True(game.Click("/UIManager/ui2DCamera/PublicHUD(Clone)/mKingdomBtn"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode, 600));
+            game.BackToCity();
+            Assert.True(game.RunUntil(() => game.Find(City + "dragon_knight/CollectionUI") != null, 60));
+            Assert.NotNull(game.RunUntilReceived("dragonKnight:collectEquip", () => Assert.True(game.Click(City + "dragon_knight/CollectionUI"))));
+            Assert.True(game.RunUntil(() => Open<EquipmentForgeSuccessfullyPopup>() != null, 60));
+            Assert.Equal(106702, DB.DBManager.inst.GetInventory(BagType.DragonKnight).GetMyItemByItemID(2003).internalId);
+            Assert.Null(game.Find(City + "dragon_knight/CollectionUI"));
+            Assert.True(game.Click("/UIManager/ui2DCamera/EquipmentForgeSuccessfullyPopup(Clone)/OnCloseBtnClick"));
             game.CloseAll();
 
             // The talents: the three trees' titles, the knight's 3 points left; the knight's tree (the tab
