@@ -872,14 +872,28 @@ public class AllianceTests
             Assert.Null(game.Find(Ui + "DragonAltarSkillInfoPopup(Clone)/m_Cast"));
             Assert.Equal(new[] { "Interrupt", "(SHK) Silver Hawks" }, new[] { "m_Name", "m_Attacker" }.Select(l => game.Find(Ui + "DragonAltarSkillInfoPopup(Clone)/" + l).GetComponent<UILabel>().text));
             Assert.True(game.Click(Ui + "DragonAltarSkillInfoPopup(Clone)/closeBtn"));
-            // Its log button opens the magic war log, whose view-mail opens the mail.
+            // The row shows its single target's part alone, not the alliance's nor the several players'.
+            string slot = EngineLoop.PathOf(Object.FindObjectOfType<AllianceWar_MainDlg_Skill_Defense_Slot>().gameObject);
+            Assert.DoesNotMatch("/(allianceName|allianceSysmbol|multPlayer)", game.Screen(slot));
+            // Its log button opens the magic war log (its close closes it), whose view-mail opens the mail.
+            Assert.NotNull(game.RunUntilReceived("AllianceTemple:loadHistory", () => Assert.True(game.Click(war + "/BT_MagicLog"))));
+            Assert.True(game.Click(Ui + "AllianceMagicWarLogPop(Clone)/OnCloseHandler"));
+            Assert.True(game.RunUntil(() => game.Find(Ui + "AllianceMagicWarLogPop(Clone)") == null, 10));
             Assert.NotNull(game.RunUntilReceived("AllianceTemple:loadHistory", () => Assert.True(game.Click(war + "/BT_MagicLog"))));
             Assert.True(game.Click(Ui + "AllianceMagicWarLogPop(Clone)/_viewMailButton"));
             Assert.True(game.RunUntil(() => game.Find(Ui + "MailMainDlg(Clone)") != null, 60));
+            // Back on the magic tab, the row's go-to takes the map to its target, the player's city.
+            Assert.True(game.Click(Ui + "MailMainDlg(Clone)/BT_Back"));
+            Assert.True(game.Click(war + "/OnSkillEventSelect"));
+            Assert.True(game.RunUntil(() => game.Find(slot) != null, 60));
+            Assert.True(game.Click(slot + "/singlePlayerContainer/BT_Goto"));
+            Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
+                && UI.UIManager.inst.publicHUD.mKingdomCoordinate.text == "K: 1 X: 100 Y: 100", 600));
         }
         finally
         {
             LeaveAndCloseAll();
+            game.BackToCity();
         }
     }
 
@@ -1119,10 +1133,10 @@ public class AllianceTests
             Assert.True(game.Click(Ui + "DragonAltarPowerUpPopup(Clone)/OnCloseButtonClicked"));
             AllianceWar_MainDlg_Skill_Slot chains = null;
             Assert.True(game.RunUntil(() => (chains = Object.FindObjectsOfType<AllianceWar_MainDlg_Skill_Slot>().FirstOrDefault(s => s.name.StartsWith("Slot_")
-                && s.transform.Find("skillName").GetComponent<UILabel>().text == "Chains" && s.transform.Find("singlePlayerName").GetComponent<UILabel>().text == "Enemy103001")) != null, 60));
+                && s.transform.Find("skillName").GetComponent<UILabel>().text == "Chains" && s.transform.Find("singlePlayerContainer/singlePlayerName").GetComponent<UILabel>().text == "Enemy103001")) != null, 60));
             // It reads his city's coordinates, and its go-to takes the map there (the dialog closes).
-            Assert.Equal("K:1 X:104 Y:104", chains.transform.Find("singlePlayerLocation").GetComponent<UILabel>().text);
-            Assert.True(game.Click(EngineLoop.PathOf(chains.gameObject) + "/BT_Goto"));
+            Assert.Equal("K:1 X:104 Y:104", chains.transform.Find("singlePlayerContainer/singlePlayerLocation").GetComponent<UILabel>().text);
+            Assert.True(game.Click(EngineLoop.PathOf(chains.gameObject) + "/singlePlayerContainer/BT_Goto"));
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<AllianceWar_MainDlg>() == null, 60));
             // While the alliance's spell charges, the temple's circle offers the altar's power-up: Swift Mending's
             // charge of 100, the one elixir held (10 a piece) counted and used on it, which the charge then shows.

@@ -826,6 +826,10 @@ public class MapTests
             OpenAllianceMail(1, 105104);
             game.RunFrames(2);
             Assert.Equal("WolfKing", game.Find(U + "TeleportInvitePopup(Clone)/ai/labels0").GetComponent<UILabel>().text);
+            // Its header's star marks it a favourite (Mail:tagFavorite) and the lit star takes it back; it lays no claim.
+            Assert.NotNull(game.RunUntilReceived("Mail:tagFavorite", () => Assert.True(game.Click(U + "TeleportInvitePopup(Clone)/favBaseIcon"))));
+            Assert.NotNull(game.RunUntilReceived("Mail:tagFavorite", () => Assert.True(game.Click(U + "TeleportInvitePopup(Clone)/favIcon"))));
+            Assert.Null(game.Find(U + "TeleportInvitePopup(Clone)/btnCollectionBase"));
             Assert.True(game.Click(U + "TeleportInvitePopup(Clone)/OnMailTo"));
             game.RunFrames(5);
             Assert.Equal("WolfKing", game.Find(U + "MailComposeDlg(Clone)/recipientParent/0/recipient").GetComponent<UILabel>().text);
@@ -835,6 +839,11 @@ public class MapTests
             game.RunFrames(2);
             const string Invite = U + "SystemTeleportInvitePopup(Clone)/";
             Assert.Equal("(IWF)Iron Wolves", game.Find(Invite + "m_AllianceName").GetComponent<UILabel>().text);
+            // Its delete asks first (the box's no keeps it); it lays no claim.
+            Assert.True(game.Click(Invite + "delIcon"));
+            Assert.True(game.Click(U + "DoubleButtonPopup(Clone)/BTN_leftButton"));
+            Assert.True(game.RunUntil(() => game.Find(U + "DoubleButtonPopup(Clone)") == null && game.Find(Invite + "m_TeleportButton") != null, 30));
+            Assert.Null(game.Find(Invite + "btnCollectionBase"));
             Assert.NotNull(game.RunUntilReceived("Player:loadUserBasicInfo", () => Assert.True(game.Click(Invite + "m_TeleportButton"))));
             GameObject highlight = null;
             Assert.True(game.RunUntil(() => (highlight = game.Find("/PVPSystem(Clone)/Map/TELEPORT_HIGHLIGHT(Clone)")) != null, 600), game.Screen());

@@ -770,14 +770,25 @@ public class WarTests
             Assert.True(game.Click(Hall + "rallyTable/00/BT_detail"));
             // Its fourth slot, the first locked: its unlock, with no war commission held, by gold (Rally:unlockSlot).
             Assert.True(game.Click(Rally + "rallySlotTable/03/BT_UnlockSlot"));
+            // Its labels lie in its part (the warning, the count held, the gold costs), which the unlock closes with them.
+            Assert.Equal("1 War Commission is needed to unlock this slot", game.Find(Rally + "rallyUnlockSlotWithCoinDlg/unlockSlotWithCoinWarningLabel").GetComponent<UILabel>().text);
             var unlock = game.RunUntilReceived("Rally:unlockSlot", () => Assert.True(game.Click(Rally + "rallyUnlockSlotWithCoinDlg/UnlockSlot")));
             Assert.Equal(107701, (long)unlock["rally_id"]);
+            Assert.DoesNotMatch("/(slotItem|unlockSlotWithCoinWarningLabel|unlockCostWithCoin)", game.Screen(U + "RallyDlg(Clone)"));
             Assert.True(game.RunUntil(() => game.Find(Rally + "rallySlotTable/03/BT_TapToJoin") != null, 30));
             // The defense tab: HawkLord's rally on the player; its leader's go-to.
             Assert.True(game.Click(Rally + "BT_Back"));
             Assert.True(game.Click(Hall + "normalContainer/ClickWarDefenseToggle"));
-            Assert.True(game.Click(Hall + "defenseTalbe/00/BT_detail"));
+            Assert.NotNull(game.RunUntilReceived("PVP:getReinforceList", () => Assert.True(game.Click(Hall + "defenseTalbe/00/BT_detail"))));
+            // Its reply redraws the rows.
+            game.RunFrames(30);
             Assert.Equal("HawkLord", game.Find(U + "DefenseDlg(Clone)/ownerCityName").GetComponent<UILabel>().text);
+            // Its rows' details start folded, a row's expand unfolds them; no row shows a march's time outside its part.
+            const string Rows = U + "DefenseDlg(Clone)/defenseSlotTable";
+            Assert.DoesNotContain("/detailContainer", game.Screen(Rows));
+            Assert.DoesNotMatch(@"defenseSlotTable/\d+/marchTime(Slider|LeftText)", game.Screen(Rows));
+            Assert.True(game.Click(Rows + "/100/BT_SlotExpend"));
+            Assert.True(game.RunUntil(() => game.Screen(Rows).Contains("defenseSlotTable/100/detailContainer/100/troopName"), 120), game.Screen(Rows));
             Assert.True(game.Click(U + "DefenseDlg(Clone)/OnOwnerCityGotoButtonClick"));
             Assert.True(game.RunUntil(() => GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
                 && UI.UIManager.inst.publicHUD.mKingdomCoordinate.text == "K: 1 X: 108 Y: 100", 600));
