@@ -129,7 +129,7 @@ public class PublicHUD : UI.Hud
     /// <summary>
     /// The map button: from the city to the map the player's city stands on (the pit's, at the
     /// city, as the pit's entry opens it while the player is in it, else the kingdom), from a map
-    /// back to the city, behind the cloud cover.
+    /// back to the city (the mini map, shown in the map's place, closed), behind the cloud cover.
     /// </summary>
     public void OnKingdomMapBtnPressed()
     {
@@ -153,6 +153,7 @@ public class PublicHUD : UI.Hud
         }
         UI.UIManager.inst.Cloud.CoverCloud(() =>
         {
+            if (MiniMapSystem.Instance != null) MiniMapSystem.Instance.Close();
             GameEngine.Instance.CurrentGameMode = target;
         });
     }

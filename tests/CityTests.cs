@@ -856,7 +856,7 @@ public class CityTests
         {
             // A gather's march dialog, no set saved yet, leads to the parade ground.
             openGather();
-            Assert.True(game.Click(Alloc + "emptyMarchData/OnGotoParadeGround"));
+            Assert.True(game.Click(Alloc + "hasSlot/emptyMarchData/OnGotoParadeGround"));
             Assert.True(game.RunUntil(GameFixture.InCity), game.Screen());
             Assert.True(game.Click(Root + "parade_ground"));
             Assert.Equal("170/170", game.Find(Dialogs + "ParadeGroundDlg(Clone)/totalTroopsCount").GetComponent<UILabel>().text);
@@ -876,9 +876,9 @@ public class CityTests
 
             // The march dialog's first set fills the march with them; the third set is not unlocked.
             openGather();
-            Assert.True(game.Click(Alloc + "marchBar/slot1"));
+            Assert.True(game.Click(Alloc + "hasSlot/marchBar/slot1"));
             Assert.Equal("3 / 1,000", game.Find(Alloc + "troopCount").GetComponent<UILabel>().text);
-            Assert.False(game.Find(Alloc + "marchBar/slot3").GetComponent<UIButton>().isEnabled);
+            Assert.False(game.Find(Alloc + "hasSlot/marchBar/slot3").GetComponent<UIButton>().isEnabled);
         }
         finally
         {

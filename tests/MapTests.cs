@@ -123,6 +123,15 @@ public class MapTests
             Assert.Equal(1, (int)sent["type"]);
             // The reply's toast (toast_bookmark_success) shows.
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StandardToast>().Any(t => t.gameObject.activeInHierarchy), 60));
+            // The farm's description (its circle's first button): the kingdom's info on its gather page; a tab switches the page.
+            TapTile(98, 102);
+            Assert.True(game.Click(Circle + "btnTemplate(Clone)"));
+            const string Info = U + "InfoKingdom(Clone)/";
+            Assert.Equal(new[] { false, true, true, false }, new[] { "bar/buttons0", "bar/buttons1", "bar/buttons4", "bar/buttons5" }.Select(p => game.Find(Info + p) != null).ToArray());
+            Assert.True(game.Click(Info + "bar/buttons4"));
+            Assert.Equal(2, UnityEngine.Object.FindObjectOfType<InfoKingdom>().bar.SelectedIndex);
+            Assert.All(new[] { "bar/buttons5", "info/labels0" }, p => Assert.NotNull(game.Find(Info + p)));
+            Assert.True(game.Click(Info + "closeBtn"));
 
             // A second tile is bookmarked under its own place and name.
             TapTile(96, 104);
@@ -203,6 +212,10 @@ public class MapTests
             TapCentre();
             Assert.True(game.RunUntil(() => MiniMapSystem.Instance == null && UI.UIManager.inst.publicHUD.mKingdomPart.activeInHierarchy, 300));
             Assert.Equal(2, PVPSystem.Instance.Map.CurrentKXY.K);
+            // Opened again, the HUD's map button leaves it with the map: the city, no mini map left to take its taps.
+            Assert.NotNull(game.RunUntilReceived("wonder:loadWonderMapData", () => Assert.True(game.Click(Hud + "/mKingdomPart/miniMapBtn"))));
+            Assert.True(game.Click(Hud + "/mKingdomBtn"));
+            Assert.True(game.RunUntil(() => GameFixture.InCity() && UnityEngine.Object.FindObjectOfType<MiniMapSystem>() == null, 300), game.Screen());
         }
         finally
         {
@@ -264,11 +277,19 @@ public class MapTests
             // Nor the labels of a dragon's owner (another's march): the dialog has none.
             Assert.All(new[] { "dragonOwnerName", "dragonOwnerLevel", "dragonOwnerTroopsCount" },
                 name => Assert.Null(alloc.transform.Find("dragonSlider/inCityContainer/dragonInfo/" + name)));
-            Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march"));
+            // Its check box takes the dragon out and in again (its tick follows); the look with sets unlocked (hasSlot) shows alone.
+            const string Checker = U + "MarchAllocDlg(Clone)/dragonSlider/inCityContainer/BT_Checker";
+            Assert.True(game.Click(Checker));
+            Assert.Null(game.Find(Checker + "/dragonChecker"));
+            Assert.True(game.Click(Checker));
+            Assert.NotNull(game.Find(Checker + "/dragonChecker"));
+            Assert.Equal(new[] { false, true }, new[] { "normal", "hasSlot" }.Select(p => alloc.transform.Find(p).gameObject.activeInHierarchy).ToArray());
+            Assert.True(game.Click(U + "MarchAllocDlg(Clone)/hasSlot/BT_march2"));
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103100) != null));
             var sent = game.Received("PVP:startMarch").Last();
             Assert.Equal("gather", (string)sent["march_type"]);
             Assert.Equal(100, (int)sent["troops"]["infantry_t1"]);
+            Assert.Equal(1, (int)sent["dragon"]);
             // The march the server answers is the one asked: a gather to 98,102.
             var march = DB.DBManager.inst.DB_March.Get(103100);
             Assert.Equal(DB.MarchData.MarchType.gather, march.type);
@@ -339,7 +360,7 @@ public class MapTests
             // The ally's embassy has room for 1,000: the reinforcement takes it, then marches.
             game.RunFrames(5);
             Assert.True(game.Click(U + "MarchAllocDlg(Clone)/POPUP_ReinforceCheck/BT_reinforce"));
-            var sent = Sent("PVP:startReinforce", "MarchAllocDlg(Clone)/BT_march");
+            var sent = Sent("PVP:startReinforce", "MarchAllocDlg(Clone)/hasSlot/BT_march2");
             Assert.Equal(96, (int)sent["y"]);
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103102) != null));
             Assert.Equal(DB.MarchData.MarchType.reinforce, DB.DBManager.inst.DB_March.Get(103102).type);
@@ -376,7 +397,7 @@ public class MapTests
             Assert.Null(game.Find(U + Timer + "checkers0"));
             Assert.True(game.Click(U + Timer + "BT_set"));
             Assert.Null(game.Find(U + Timer.TrimEnd('/')));
-            var sent = Sent("Rally:startRally", "MarchAllocDlg(Clone)/BT_march");
+            var sent = Sent("Rally:startRally", "MarchAllocDlg(Clone)/hasSlot/BT_march2");
             Assert.Equal(104, (int)sent["x"]);
             Assert.Equal(104, (int)sent["y"]);
             Assert.Equal(900, (int)sent["time"]);
@@ -454,7 +475,7 @@ public class MapTests
             EnterKingdom();
             TapTile(96, 104);
             Assert.True(ClickCircle(1));   // encamp
-            Sent("PVP:startMarch", "MarchAllocDlg(Clone)/BT_march");
+            Sent("PVP:startMarch", "MarchAllocDlg(Clone)/hasSlot/BT_march2");
             Assert.True(game.RunUntil(() => DB.DBManager.inst.DB_March.Get(103101) != null));
             Assert.Equal(DB.MarchData.MarchType.encamp, DB.DBManager.inst.DB_March.Get(103101).type);
             Assert.Equal(new Coordinate(1, 96, 104), DB.DBManager.inst.DB_March.Get(103101).targetLocation);

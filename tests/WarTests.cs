@@ -221,7 +221,7 @@ public class WarTests
             }
             Assert.Equal(TileType.PitMine, KingdomTouchCircle.Instance.Para.tData.TileType);
             Assert.True(ClickMapCircle(0));
-            Assert.NotNull(game.RunUntilReceived("PVP:startMarch", () => Assert.True(game.Click("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/BT_march"))));
+            Assert.NotNull(game.RunUntilReceived("PVP:startMarch", () => Assert.True(game.Click("/UIManager/ui2DCamera/MarchAllocDlg(Clone)/hasSlot/BT_march2"))));
             const string Timer = "/UIManager/timerHUD/m_Table/m_ItemPrefab(Clone)/m_Speedup";
             Assert.True(game.RunUntil(() => game.Find(Timer) != null, 60));
             Assert.True(game.Click(Timer));
@@ -343,7 +343,7 @@ public class WarTests
             Assert.Equal("1 / 1,000", MarchTroops());
             Assert.True(game.Click(Alloc + "BT_boost"));
             Assert.Equal("170 / 1,000", MarchTroops());
-            var sent = game.RunUntilReceived("PVP:startMarch", () => Assert.True(game.Click(Alloc + "BT_march")));
+            var sent = game.RunUntilReceived("PVP:startMarch", () => Assert.True(game.Click(Alloc + "hasSlot/BT_march2")));
             Assert.Equal("monster_attack", (string)sent["march_type"]);
             Assert.Equal(98, (int)sent["y"]);
             // Its timer shows over the map.
@@ -378,7 +378,7 @@ public class WarTests
             // The rally's march: its wait asked first (the first choice, 5 minutes, ticked).
             Assert.NotNull(game.Find(U + "MarchAllocDlg(Clone)/POPUP_RallyTimerSet/checkers0"));
             Assert.True(game.Click(U + "MarchAllocDlg(Clone)/POPUP_RallyTimerSet/BT_set"));
-            var sent = game.RunUntilReceived("Rally:startGveRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march")));
+            var sent = game.RunUntilReceived("Rally:startGveRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/hasSlot/BT_march2")));
             Assert.Equal(300, (int)sent["time"]);
             Assert.Equal(96, (int)sent["y"]);
             // The rally stands on the boss, its leader's march waiting its time.
@@ -719,7 +719,7 @@ public class WarTests
             Assert.True(game.Click(AskedWarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
             Assert.True(game.RunUntil(() => game.Find(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt") != null, 60));
             Assert.True(game.Click(RallyDetail + "itemPrefab[1]/emtpyItem/unlockContent/joinBt"));
-            var join = game.RunUntilReceived("Rally:joinRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/BT_march")));
+            var join = game.RunUntilReceived("Rally:joinRally", () => Assert.True(game.Click(U + "MarchAllocDlg(Clone)/hasSlot/BT_march2")));
             Assert.Equal(107701, (long)join["rally_id"]);
             // The war list asked again ten seconds on: his march in it, on its way; its speed-up, in the city.
             Assert.True(game.Click(AskedWarListRow<AllianceWar_MainDlg_City_Rally_Attack>() + "/Background/ClickIcon"));
