@@ -340,6 +340,16 @@ public class EventTests
             // The reply makes the player the leader at 1,100.
             Assert.True(game.RunUntil(() => lot.curPriceText.text.StartsWith("1,100"), 300));
             Assert.True(AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.PUBLIC_AUCTION)[0].isYourBiddingPrice);
+            // The day's record: its sold lot's tap shows that item's part alone (a prop's), the other kinds' fields and
+            // the benefits' row templates hidden.
+            game.RunUntilReceived("auction:getTodayAuction", () => Assert.True(game.Click(EngineLoop.PathOf(hall.gameObject) + "/OnAuctionDailyRecordPressed")));
+            AuctionHallRecordPopup record = null;
+            Assert.True(game.RunUntil(() => (record = Object.FindObjectOfType<AuctionHallRecordPopup>()) != null && record.table.transform.childCount > 0, 60));
+            Assert.True(game.Click(EngineLoop.PathOf(record.gameObject) + "/table/itemPrefab(Clone)"));
+            AuctionHallRecordInfoPopup info = Object.FindObjectOfType<AuctionHallRecordInfoPopup>();
+            Assert.Equal(new[] { true, true, false, false, false, false, false, false, false },
+                new Component[] { info.auctionItemName, info.auctionItemDesc, info.equipComponent, info.benefitContent.template, info.equipScrollComponent,
+                    info.equipScrollItemRenderer, info.artifactName, info.artifactDesc, info.artifactBenefitContent.template }.Select(c => c.gameObject.activeInHierarchy).ToArray());
         }
         finally
         {
@@ -810,6 +820,12 @@ public class EventTests
             Assert.True(game.Click(path + "/ViewAllianceRanking"));
             var ranking = Assert.Single(Object.FindObjectOfType<FallenKnightAllianceRankPopup>().table.GetComponentsInChildren<FallenKnightRankListItemRenderer>());
             Assert.Equal("Iron Wolves", ranking.subItemInfos[0].displayedNameLabel.text);
+            // Of its three places the two filled show, the third stays hidden; so in the individual ranking.
+            Assert.Equal(new[] { true, true, false }, ranking.subItemInfos.Select(i => i.rankNumberLabel.transform.parent.gameObject.activeSelf).ToArray());
+            Assert.True(game.Click("/UIManager/ui2DCamera/FallenKnightAllianceRankPopup(Clone)/OnCloseBtnPressed"));
+            Assert.True(game.Click(path + "/ViewIndividualRanking"));
+            ranking = Assert.Single(Object.FindObjectOfType<FallenKnightIndividualRankPopup>().table.GetComponentsInChildren<FallenKnightRankListItemRenderer>());
+            Assert.Equal(new[] { true, true, false }, ranking.subItemInfos.Select(i => i.rankNumberLabel.transform.parent.gameObject.activeSelf).ToArray());
         }
         finally
         {
