@@ -1007,6 +1007,15 @@ public class AllianceTests
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceBuildingDefendDetailDlg"));
             ViewTile(97, 97);
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("Alliance/AllianceHospitalDetailDialog"));
+            // Its injured: WolfKing's row (its template hidden), which a tap expands to his 20 infantry.
+            var hospital = Object.FindObjectOfType<AllianceHospitalDetailDialog>();
+            Assert.False(hospital.m_PlayerPrefab.activeSelf);
+            var injured = Assert.Single(hospital.m_Table.GetComponentsInChildren<AllianceHospitalDetailRenderer>());
+            Assert.Equal("WolfKing 20", injured.m_PlayerName.text + " " + injured.m_TroopCount.text);
+            Assert.True(game.Click(EngineLoop.PathOf(injured.gameObject)));
+            game.RunFrames(2);
+            Assert.True(injured.m_Expanded.activeInHierarchy);
+            Assert.Equal("20", Assert.Single(injured.m_Grid.GetComponentsInChildren<AllianceHospitalWoundedRenderer>()).m_TroopCount.text);
             // Its heal: no heal runs, so the running heal's part (its progress, time left and cost) stays hidden.
             ViewTile(97, 97, "icon_alliance_heal");
             string heal = game.Screen(Ui + "AllianceHospitalHealDlg(Clone)");
