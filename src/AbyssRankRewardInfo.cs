@@ -60,7 +60,7 @@ public class ConfigAbyssRankReward
 	private Dictionary<int, AbyssRankRewardInfo> dicByUniqueId;
 	
 	/// <summary>
-	/// Created once and never cleared, so each BuildDB call appends duplicates. Clear leaves it as
+	/// Created once and refilled by each BuildDB call. Clear leaves it as
 	/// it is.
 	/// </summary>
 	private List<AbyssRankRewardInfo> _allRankReward = new List<AbyssRankRewardInfo>();
@@ -76,6 +76,7 @@ public class ConfigAbyssRankReward
 	{
 		ConfigParse parse = new ConfigParse();
 		parse.Parse<AbyssRankRewardInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
+		_allRankReward.Clear();
 		foreach (AbyssRankRewardInfo item in datas.Values)
 		{
 			_allRankReward.Add(item);
