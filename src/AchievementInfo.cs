@@ -23,14 +23,15 @@ public class ConfigAchievement
     private Dictionary<int, AchievementInfo> dicByUniqueId;
     private ConfigParse parse = new ConfigParse();
     /// <summary>
-    /// Filled lazily on the first GetAchievementInfos call and never reset by Clear or BuildDB, so
-    /// it keeps the old rows after a reload.
+    /// Filled lazily on the first GetAchievementInfos call and reset by BuildDB, so a reload
+    /// regroups the new rows.
     /// </summary>
     private Dictionary<int, List<AchievementInfo>> group2Datas = new Dictionary<int, List<AchievementInfo>>();
 
     public void BuildDB(object res)
     {
         parse.Parse<AchievementInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
+        group2Datas.Clear();
     }
 
     public List<AchievementInfo> GetAchievementInfos(int groupId)
