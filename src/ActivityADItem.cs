@@ -52,6 +52,7 @@ public class ActivityADItem : MonoBehaviour {
                 RoundActivityUIData roundActivityUIData = _basedata as RoundActivityUIData;
                 remain = roundActivityUIData.GetTotalRemainTime();
             }
+            timePre = _basedata.TimePre;
             var args = new Dictionary<string, string>();
             args.Add("1", Utils.FormatTime(remain, true, true));
             timeLabel.text = I2.Loc.ScriptLocalization.GetWithPara(timePre, args, true);
