@@ -123,6 +123,7 @@ public class ActivityFestivalShopPopup : MonoBehaviour
         {
             DBManager.inst.DB_Item.onDataChanged -= OnItemUpdate;
         }
+        secondEvent = false;
         if (Oscillator.IsAvailable)
         {
             Oscillator.Instance.secondEvent -= OnSecond;
