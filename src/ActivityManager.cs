@@ -567,7 +567,7 @@ public class ActivityManager
     {
         if (success)
         {
-            stepRankDatas.Clear();
+            totalRankDatas.Clear();
             ParseData(result, totalRankDatas);
 
             if (handlers.ContainsKey("activity:getTotalRank"))
