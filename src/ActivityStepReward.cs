@@ -33,13 +33,13 @@ public class ActivityStepReward : MonoBehaviour
         // The items are split evenly among the target scores; with 4 items and 2 scores, times is
         // 2, so items 0–1 use score 0 and items 2–3 use score 1. An empty score list divides by
         // zero.
-        int times = itemList.Count / scoreList.Count;
+        int times = Mathf.Max(1, itemList.Count / scoreList.Count);
         int scoreIndex = 0;
         for (int i = 0; i < itemList.Count; i++)
         {
-            SetItem(i, scoreList[scoreIndex], itemList[i], rewardItems[itemList[i]]);
+            SetItem(i, scoreList[Mathf.Min(scoreIndex, scoreList.Count - 1)], itemList[i], rewardItems[itemList[i]]);
             // scoreIndex moves on after every `times` items; when the item count is not a multiple
-            // of the score count, extra items can index past the score list.
+            // of the score count, extra items use the last score.
             if ((i + 1) % times == 0)
             {
                 scoreIndex++;
