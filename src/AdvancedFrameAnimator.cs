@@ -39,7 +39,7 @@ public class AdvancedFrameAnimator : MonoBehaviour
     {
         SubmitFrame(ref _expandedFrames);
         // Starts at a random point so several copies do not animate in step.
-        _currentFrameIndex = Utils.RndRange(0, _expandedFrameCount);
+        _currentFrameIndex = UnityEngine.Random.Range(0f, mClipDuration);
     }
 
     /// <summary>
@@ -114,6 +114,10 @@ public class AdvancedFrameAnimator : MonoBehaviour
 
         // Maps clip time to a frame slot; e.g. 10 frames over 1s at 0.35s gives slot 3.
         _currentFrame = (int)Utils.GraphLerp(0f, mClipDuration, 0f, _expandedFrameCount, _currentFrameIndex);
+        if (_expandedFrameCount > 0 && _currentFrame >= _expandedFrameCount)
+        {
+            _currentFrame = _expandedFrameCount - 1;
+        }
 
         if (_currentFrame < 0 || (_currentFrame < _expandedFrames.Length && _expandedFrames[_currentFrame] < 0))
         {
