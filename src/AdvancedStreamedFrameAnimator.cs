@@ -77,8 +77,8 @@ public class AdvancedStreamedFrameAnimator : MonoBehaviour
                 _spriteNames.Add(mFramePrefix + Utils.ZeroPad(i, mZeroPadding));
 		}
 		
-		// An empty list leaves the count at zero and this division yields infinity.
-		_clipFPS = mClipDuration / (float)_expandedFrameCount;
+		// A zero clip duration makes this division yield infinity.
+		_clipFPS = (float)_expandedFrameCount / mClipDuration;
 	}
 
     public void ResetAnimation()
@@ -89,16 +89,16 @@ public class AdvancedStreamedFrameAnimator : MonoBehaviour
 	// Update is called once per frame
 	void Update() 
 	{
-        // The texture path also returns here when no sprite is assigned.
-        if (mTargetSprite == null) return;
+        // Returns here when the target for the current mode is not assigned.
+        if (isUITexture ? mTargetTexture == null : mTargetSprite == null) return;
 
 		// A pause set by a delay marker holds the current frame until it runs out.
 		if ((_waitDelay -= Time.deltaTime) > 0.0f)
 			return;		
 
-		// Advances by deltaTime * mClipDuration / count * 90 list entries, e.g. 2s over 20 entries
-		// at 60fps moves about 0.15 per update.
-		_currentFrameIndex += Time.deltaTime * _clipFPS * 90f;
+		// Advances by deltaTime * count / mClipDuration list entries, e.g. 2s over 20 entries
+		// at 60fps moves about 0.17 per update.
+		_currentFrameIndex += Time.deltaTime * _clipFPS;
 		if (mLoop)
 		{
 			if (_currentFrameIndex >= _expandedFrameCount)
