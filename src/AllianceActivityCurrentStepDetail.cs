@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -30,11 +31,12 @@ public class AllianceActivityCurrentStepDetail : MonoBehaviour
         roundData = data as RoundActivityData;
         progressSlider.value = roundData.ProgressValue;
         currentScore.text = roundData.CurrentRoundScore.ToString();
-        // There is one label per target; CurrentRoundTargetScores must have at least scores.Length
-        // entries.
+        // There is one label per target; labels without a matching entry in CurrentRoundTargetScores
+        // are left empty.
+        int targetCount = roundData.CurrentRoundTargetScores.Count();
         for (int i = 0; i < scores.Length; ++i)
         {
-            scores[i].text = roundData.CurrentRoundTargetScores[i].ToString();
+            scores[i].text = i < targetCount ? roundData.CurrentRoundTargetScores[i].ToString() : string.Empty;
         }
         containter.Refresh(data);
         init = true;
