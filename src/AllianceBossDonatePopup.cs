@@ -294,6 +294,7 @@ public class AllianceBossDonatePopup : Popup
         }
         else
         {
+            canDonate = true;
             NGUITools.SetActive(coolDownTime.gameObject, false);
             NGUITools.SetActive(coolDownDesc.gameObject, false);
         }
