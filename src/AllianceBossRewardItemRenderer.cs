@@ -71,6 +71,11 @@ public class AllianceBossRewardItemRenderer : MonoBehaviour
             });
         }
 
+        foreach (var slot in itemIconInfos)
+        {
+            slot.itemName.transform.parent.gameObject.SetActive(false);
+        }
+
         // cnt counts only the shown slots, so skipped entries leave no gaps; itemIconInfos needs
         // at least as many slots as there are shown rewards.
         for (int i = 0, cnt = 0; i < dicRankReward.Count; i++)
