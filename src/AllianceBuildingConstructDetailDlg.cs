@@ -515,8 +515,7 @@ public class AllianceBuildingConstructDetailDlg : Dialog
 	{
 		var selectedTile = PVPSystem.Instance.Map.SelectedTile;
 		long allianceId = 0;
-		// A portal is not matched here, so its allianceId stays 0 and the button stays disabled
-		// for a portal.
+		// A tile of any other type leaves allianceId at 0, so the button stays disabled for it.
 		if (selectedTile.TileType == TileType.AllianceWarehouse)
 		{
 			allianceId = selectedTile.WareHouseData.AllianceId;
@@ -529,6 +528,9 @@ public class AllianceBuildingConstructDetailDlg : Dialog
 		}else if (selectedTile.TileType == TileType.AllianceTemple)
 		{
 			allianceId = selectedTile.TempleData.allianceId;
+		}else if (selectedTile.TileType == TileType.AlliancePortal)
+		{
+			allianceId = selectedTile.PortalData.AllianceId;
 		}
 		
 		var alliance = PlayerData.inst.allianceData;
