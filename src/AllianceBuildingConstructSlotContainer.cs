@@ -58,8 +58,8 @@ public class AllianceBuildingConstructSlotContainer : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Old rows are cleared, hidden and moved under this object; Destroy gets the component, so the
-	/// row GameObjects themselves stay.
+	/// Old rows are cleared, hidden and moved under this object; Destroy then removes each row
+	/// GameObject.
 	/// </summary>
 	public void Clear()
 	{
@@ -68,7 +68,7 @@ public class AllianceBuildingConstructSlotContainer : MonoBehaviour {
 			items[i].Clear();
 			NGUITools.SetActive(items[i].gameObject,false);
 			items[i].transform.parent = this.transform;
-			Destroy(items[i]);
+			Destroy(items[i].gameObject);
 		}
 		items.Clear();
 	}
