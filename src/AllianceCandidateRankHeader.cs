@@ -24,17 +24,19 @@ public class AllianceCandidateRankHeader : MonoBehaviour, IAllianceRankHeader, I
     private Dictionary<long, IMemberItemRenderer> m_ItemDict = new Dictionary<long, IMemberItemRenderer>();
 
     /// <summary>
-    /// Only a null alliance skips listener registration; calling SetData again registers the
-    /// handlers again.
+    /// Only a null alliance skips listener registration; calling SetData again moves the
+    /// handlers to the new alliance.
     /// </summary>
     public void SetData(AllianceData allianceData, int title, bool expand, System.Action onChanged)
     {
+        UnregisterListeners();
         m_AllianceData = allianceData;
         m_IsExpanded = expand;
         m_OnChanged = onChanged;
 
 		// OnEnable runs before SetData has set the alliance, so registration is repeated here.
-		RegisterListeners();
+		if (enabled && gameObject.activeInHierarchy)
+			RegisterListeners();
 
         UpdateUI();
     }
