@@ -21,6 +21,7 @@ public class AllianceChangeNameHeader : AllianceCustomizeHeader
 
 	IEnumerator m_NameCoroutine;
 	bool m_NameOkay = false;
+	string m_PendingName;
 
 	protected override void UpdateUI()
 	{
@@ -56,6 +57,7 @@ public class AllianceChangeNameHeader : AllianceCustomizeHeader
 		m_NameBusyIcon.gameObject.SetActive(false);
 		m_NameStatus.spriteName = string.Empty;
 		m_NameOkay = false;
+		m_PendingName = null;
 		// Any edit cancels a pending check, so only the most recent text is sent to the server.
 		if (null != m_NameCoroutine)
 		{
@@ -94,9 +96,16 @@ public class AllianceChangeNameHeader : AllianceCustomizeHeader
 		yield return new WaitForSeconds(0.5f);
 		Hashtable htRequest = new Hashtable();
 		htRequest["name"] = newName;
+		m_PendingName = newName;
 		// The reply callback is not tied to this coroutine, so a reply for an older name can still
-		// land after further edits.
-		MessageHub.inst.GetPortByAction("Alliance:checkAllianceNameAvailable").SendLoader(htRequest, CheckNameCallback);
+		// land after further edits; it is applied only if its name is still the pending one.
+		MessageHub.inst.GetPortByAction("Alliance:checkAllianceNameAvailable").SendLoader(htRequest, (ret, data) =>
+		{
+			if (newName == m_PendingName)
+			{
+				CheckNameCallback(ret, data);
+			}
+		});
 		m_NameCoroutine = null;
 	}
 
