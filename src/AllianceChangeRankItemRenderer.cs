@@ -46,7 +46,7 @@ public class AllianceChangeRankItemRenderer : MonoBehaviour
 		}
 		else
 		{
-			// Checked on the trimmed text, but Name returns the untrimmed value, which is what
+			// Checked on the trimmed text, and Name returns the trimmed value, which is what
 			// gets sent.
 			m_IsOkay = Regex.IsMatch(content, @"^[\u4E00-\u9FFFA-Za-z0-9 ]+$");
 			if (m_IsOkay)
@@ -70,7 +70,7 @@ public class AllianceChangeRankItemRenderer : MonoBehaviour
 	{
 		get
 		{
-			return string.IsNullOrEmpty(m_NewName.value)?string.Empty:m_NewName.value;
+			return string.IsNullOrEmpty(m_NewName.value)?string.Empty:m_NewName.value.Trim();
 		}
 	}
 	
