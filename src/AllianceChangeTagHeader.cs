@@ -120,7 +120,7 @@ public class AllianceChangeTagHeader : AllianceCustomizeHeader
         htRequest.Add("name", newName);
         MessageHub.inst.GetPortByAction("Alliance:checkAllianceAcronymAvailable").SendLoader(
             htRequest,
-            CheckTAGCallback,
+            (ret, data) => { if (newName == m_TagInput.value) CheckTAGCallback(ret, data); },
             true, false);
         // Cleared once the request is sent, so a later edit no longer tries to stop a finished
         // coroutine.
