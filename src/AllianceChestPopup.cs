@@ -51,7 +51,7 @@ public class AllianceChestPopup : Popup
 
     public override void OnHide(UIControler.UIParameter orgParam)
     {
-        base.OnClose(orgParam);
+        base.OnHide(orgParam);
     }
 
     void UpdateUI()
