@@ -23,6 +23,7 @@ public class AllianceCreatePopup : Popup
 
     private bool m_NameOkay = false;
     private IEnumerator m_NameCoroutine;
+    private int m_NameCheckId = 0;
 
     public override void OnShow(UIControler.UIParameter orgParam)
     {
@@ -86,6 +87,7 @@ public class AllianceCreatePopup : Popup
         m_NameBusyIcon.gameObject.SetActive(false);
         m_NameStatus.spriteName = string.Empty;
         m_NameOkay = false;
+        ++m_NameCheckId;
 
         if (m_NameCoroutine != null)
         {
@@ -124,7 +126,12 @@ public class AllianceCreatePopup : Popup
         m_NameBusyIcon.RebuildSpriteList();
         yield return new WaitForSeconds(0.5f);
         System.Collections.Hashtable htRequest = new System.Collections.Hashtable() { { "name", newName } };
-        MessageHub.inst.GetPortByAction("Alliance:checkAllianceNameAvailable").SendLoader(htRequest, CheckNameCallback);
+        int checkId = m_NameCheckId;
+        MessageHub.inst.GetPortByAction("Alliance:checkAllianceNameAvailable").SendLoader(htRequest, (ret, data) =>
+        {
+            if (checkId == m_NameCheckId)
+                CheckNameCallback(ret, data);
+        });
         m_NameCoroutine = null;
     }
 
