@@ -321,9 +321,12 @@ public class AllianceDiplomacyDlg : Dialog
 			{
 				// get alliance data
 				int allianceId = (int)diplomacyData.oppAllianceId;
-				// Unlike the enemy list, there is no null check, so every friend's alliance must
-				// be in the cache.
+				// Like the enemy list, friends whose alliance is not cached are skipped.
 				AllianceData mAllianceData = DBManager.inst.DB_Alliance.Get(allianceId);
+				if (mAllianceData == null)
+				{
+					continue;
+				}
 				string name = mAllianceData.allianceName;
 				string acronym = mAllianceData.allianceAcronym;
 				int symboy = mAllianceData.allianceSymbolCode;
@@ -399,6 +402,10 @@ public class AllianceDiplomacyDlg : Dialog
 
             int allianceId = (int)diplomacyData.oppAllianceId;
             AllianceData mAllianceData = DBManager.inst.DB_Alliance.Get(allianceId);
+            if (mAllianceData == null)
+            {
+                continue;
+            }
 
             string name = mAllianceData.allianceName;
             string acronym = mAllianceData.allianceAcronym;
