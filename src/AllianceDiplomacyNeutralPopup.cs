@@ -9,6 +9,8 @@ public class AllianceDiplomacyNeutralPopup : MonoBehaviour
 	public UILabel 			mAllianceName;
 	public UILabel			mContent;
 	
+	private string			mContentTemplate;
+	
 	public System.Action	onYes;
 	public System.Action	onNo;
 	
@@ -17,9 +19,11 @@ public class AllianceDiplomacyNeutralPopup : MonoBehaviour
 		mAllianceIcon.spriteName = icon;
 		mAllianceName.text = name;
 		
-		// Replaces "..." in the current label text. After the first call the marker is gone, so
-		// reusing the popup keeps the first name.
-		string content = mContent.text;
+		// Replaces "..." in the label text captured on the first call, so reusing the popup
+		// shows the current name.
+		if (mContentTemplate == null)
+			mContentTemplate = mContent.text;
+		string content = mContentTemplate;
 		mContent.text = content.Replace("...", name);
 		
 		onYes = yes;
