@@ -162,8 +162,7 @@ public class AllianceFortressSlotContainer : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroys only the slot component, not its GameObject; the deactivated object stays parented
-    /// under this container.
+    /// Deactivates each slot, parents it under this container and destroys its GameObject.
     /// </summary>
     public void Clear()
     {
@@ -172,7 +171,7 @@ public class AllianceFortressSlotContainer : MonoBehaviour
             items[i].Clear();
             NGUITools.SetActive(items[i].gameObject, false);
             items[i].transform.parent = transform;
-            Destroy(items[i]);
+            Destroy(items[i].gameObject);
         }
         items.Clear();
     }
