@@ -75,7 +75,7 @@ public class AllianceHospitalMailPopup : BaseReportPopup
 		DrawTroops();
 		// Repositions only after DrawTroops has added its rows, so the table lays out the full
 		// content.
-		this.container.GetComponent<UITable>().Reposition();
+		this.contentTable.Reposition();
 	}
 
 	private void DrawEnemyOverView()
