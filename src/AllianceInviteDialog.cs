@@ -58,6 +58,7 @@ public class AllianceInviteDialog : Dialog
         // Removed in OnHide so repeated showings do not stack handlers.
         m_ScrollView.onDragFinished += OnDragFinished;
         m_Language = true;
+        m_Offset = 0;
         SendRequest();
 
     }
