@@ -35,6 +35,8 @@ public class AllianceInvitesPanel : MonoBehaviour {
         mMembers.text = I2.Loc.ScriptLocalization.Get("alliance_members", true) +
                         members.ToString() + "/" + maxMembers.ToString();
         mAlliancePower.text = Utils.FormatThousands(power.ToString());
+        mAllianceGiftLevel.text = giftLevel.ToString();
+        mMessage.text = message;
     }
 
     public int GetID() {
