@@ -144,6 +144,10 @@ public class AllianceJoinDlg : Dialog
                         ++m_CurrentPage;
                         m_ServerData = list;
                     }
+                    else
+                    {
+                        EndSendRequest();
+                    }
 
                     // Offset and language type come back from the server and are sent with the
                     // next page request.
@@ -171,6 +175,10 @@ public class AllianceJoinDlg : Dialog
                 {
                     ++m_CurrentPage;
                     m_ServerData = list;
+                }
+                else
+                {
+                    EndSendRequest();
                 }
             }, true);
     }
