@@ -17,6 +17,12 @@ public class AllianceJoinHUD : MonoBehaviour
         DB.DBManager.inst.DB_Alliance.onDataUpdate += OnAllianceDataUpdated;
     }
 
+    void OnDisable()
+    {
+        Oscillator.Instance.secondEvent -= OnSecondEvent;
+        DB.DBManager.inst.DB_Alliance.onDataUpdate -= OnAllianceDataUpdated;
+    }
+
     void Start()
     {
         rootNode.SetActive(false);
