@@ -44,11 +44,13 @@ public class AllianceLogPageRender : MonoBehaviour
         this.gameObject.SetActive(true);
         categoryIndex = index;
         SetLogType(categoryIndex);
+        RegisterEventHandler();
         AllianceLogManager.Instance.RequestAllianceCategoryLog(OnRequestedDataReceived, categoryIndex);
     }
 
     private void RegisterEventHandler()
     {
+        wrapContent.onInitializeItem -= InitItem;
         wrapContent.onInitializeItem += InitItem;
     }
 
@@ -175,8 +177,8 @@ public class AllianceLogPageRender : MonoBehaviour
     }
 
     /// <summary>
-    /// The scroll handler is subscribed once in Start but removed on every Hide, so after the first
-    /// hide, rows will no longer fill when the popup is shown again.
+    /// The scroll handler is removed on every Hide and subscribed again on every Show, so rows
+    /// fill each time the popup is shown.
     /// </summary>
     public void Hide()
     {
