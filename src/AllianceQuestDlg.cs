@@ -119,10 +119,10 @@ public class AllianceQuestDlg : MonoBehaviour {
     {
         // Refresh slots are 28800 s (8 h) long, offset by -14400 s (4 h). For example, at
         // timestamp 30000 the slot is 1, so the result is 57600 - 30000 - 14400 = 13200 s. Within
-        // the first 4 h of a slot the result is negative.
+        // the second 4 h of a slot the count runs to the refresh 4 h into the next slot.
         int nextTime = 28800;
         int current = NetServerTime.inst.ServerTimestamp;
-        int index = current / nextTime;
+        int index = (current + 14400) / nextTime;
         int result = (index + 1) * nextTime - NetServerTime.inst.ServerTimestamp - 14400;
         refreshTimeLabel.text = Utils.FormatTime((int)result, false, false);
     }
