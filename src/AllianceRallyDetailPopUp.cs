@@ -108,6 +108,7 @@ public class AllianceRallyDetailPopUp : Dialog
         {
             info.SetData(Data);
             container.SetData(Data);
+            RemoveEventHandler();
             AddEventHandler();
         }
     }
