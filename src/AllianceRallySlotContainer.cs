@@ -197,7 +197,7 @@ public class AllianceRallySlotContainer : MonoBehaviour
     }
 
     /// <summary>
-    /// Item components are destroyed, but their GameObjects stay deactivated under this transform.
+    /// Item GameObjects are deactivated, moved under this transform and destroyed.
     /// </summary>
     public void Clear()
     {
@@ -208,7 +208,7 @@ public class AllianceRallySlotContainer : MonoBehaviour
             items[i].Clear();
             NGUITools.SetActive(items[i].gameObject, false);
             items[i].transform.parent = this.transform;
-            UnityEngine.Object.Destroy(items[i]);
+            UnityEngine.Object.Destroy(items[i].gameObject);
         }
         items.Clear();
     }
