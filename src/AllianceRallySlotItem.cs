@@ -56,6 +56,7 @@ public class AllianceRallySlotItem : MonoBehaviour
         NGUITools.SetActive(joinedContent, false);
         this.index.text = index.ToString();
         emtpyItem.UnLock();
+        isEmpty = true;
     }
 
     public void Refresh()
