@@ -337,6 +337,7 @@ public class AllianceTechDlg : Dialog
             {
                 if (ret)
                 {
+                    _allianceDevoteRewardable = 0;
                     RefreshDevoteRewardButtonStatus(false);
                     UIManager.inst.toast.Show(Utils.XLAT("toast_alliance_tech_rewards_sent"), null, 4f, true);
                 }
