@@ -137,8 +137,12 @@ public class AllianceTechSpeedUpLogic
                 return 0;
             }
 
-            // GetJob may return null if the job is gone, and then LeftTime throws.
+            // GetJob may return null if the job is gone; nothing is left to speed up then.
             JobHandle job = JobManager.Instance.GetJob(JobId);
+            if (job == null)
+            {
+                return 0;
+            }
             int needCount = UnityEngine.Mathf.CeilToInt((float)job.LeftTime() / (float)SpeedUpUnitTime);
             needCount = UnityEngine.Mathf.Max(0, needCount);
             return UnityEngine.Mathf.Min(needCount, MaxCanUseCount);
@@ -155,7 +159,7 @@ public class AllianceTechSpeedUpLogic
         {
             return;
         }
-        if (JobId == 0)
+        if (JobId == 0 || JobManager.Instance.GetJob(JobId) == null)
         {
             mPopup.ClosePopup();
             return;
