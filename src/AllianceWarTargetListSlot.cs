@@ -21,6 +21,7 @@ public class AllianceWarTargetListSlot : MonoBehaviour {
 
     long uid;
     Coordinate location;
+    bool hasLocation;
 
     public void Setup(long uid)
     {
@@ -42,17 +43,26 @@ public class AllianceWarTargetListSlot : MonoBehaviour {
             }
             CustomIconLoader.Instance.requestCustomIcon(panel.portrait, userData.PortraitIconPath, userData.Icon);
         }
+        hasLocation = cityData != null;
         if (cityData != null)
         {
-            // The location is kept for the click handler. Without city data it keeps its previous
-            // or default value.
+            // The location is kept for the click handler. Without city data the slot has no
+            // location to jump to.
             location = cityData.cityLocation;
             panel.location.text = location.ToString();
+        }
+        else
+        {
+            panel.location.text = string.Empty;
         }
     }
 
     public void OnTargetSlotClick()
     {
+        if (!hasLocation)
+        {
+            return;
+        }
         // The dialog and all popups are closed before the jump so the map is visible at the target
         // tile.
         UIManager.inst.CloseDlg();
