@@ -12,7 +12,7 @@ public class AllianceWar_MainDlg_FallenKnight_Fortress_Attack : AllianceWar_Main
         if (parameter != null)
         {
             data.marchId = id;
-            // The march is not null-checked, and its target location is read below.
+            // The march may be missing; its target location is read below only when it is present.
             DB.MarchData marchData = DB.DBManager.inst.DB_March.Get(id);
             AllianceWarManager.KnightWarData knightData = PlayerData.inst.allianceWarManager.GetKnightWarData(id);
 
@@ -31,7 +31,7 @@ public class AllianceWar_MainDlg_FallenKnight_Fortress_Attack : AllianceWar_Main
 
             // The fortress is found by the march's target coordinate. If no fortress is there, the
             // target slot is not changed.
-            DB.AllianceFortressData allianceWarPointData = DB.DBManager.inst.DB_AllianceFortress.GetDataByCoordinate(marchData.targetLocation);
+            DB.AllianceFortressData allianceWarPointData = marchData != null ? DB.DBManager.inst.DB_AllianceFortress.GetDataByCoordinate(marchData.targetLocation) : null;
             if (allianceWarPointData != null)
             {
                 panel.targetSlot.SetFortress(allianceWarPointData.fortressId);
