@@ -39,9 +39,9 @@ public class AllianceWar_MainDlg_Fortress_March_Attack : AllianceWar_MainDlg_Mar
                 }
             }
 
-            // This second lookup is keyed by the config id rather than by the fortress. A custom
+            // The fortress found at the coordinate supplies the name. A custom
             // name on that record is used first, with the config's localized name as the fallback.
-            DB.AllianceFortressData fortressData = DB.DBManager.inst.DB_AllianceFortress.Get(allianceWarPointData.ConfigId);
+            DB.AllianceFortressData fortressData = allianceWarPointData;
             if (fortressData != null && !string.IsNullOrEmpty(fortressData.Name))
             {
                 panel.rightName.text = fortressData.Name;
