@@ -59,8 +59,8 @@ public class AllianceWar_MainDlg_Fortress_March_Defense : AllianceWar_MainDlg_Ma
                 }
             }
 
-            // A custom name on the record found by config id wins over the localized config name.
-            DB.AllianceFortressData fortressData = DB.DBManager.inst.DB_AllianceFortress.Get(allianceWarPointData.ConfigId);
+            // A custom name on the record found at the location wins over the localized config name.
+            DB.AllianceFortressData fortressData = allianceWarPointData;
             if (fortressData != null && !string.IsNullOrEmpty(fortressData.Name))
             {
                 panel.leftName.text = fortressData.Name;
