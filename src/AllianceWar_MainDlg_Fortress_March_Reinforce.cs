@@ -42,16 +42,15 @@ public class AllianceWar_MainDlg_Fortress_March_Reinforce : AllianceWar_MainDlg_
         }
             
         DB.AllianceFortressData allianceWarPointData = DB.DBManager.inst.DB_AllianceFortress.GetDataByCoordinate(location);
-        // The lookup dereferences the fortress record before the null check below, so an empty
-        // coordinate throws here.
-        AllianceBuildingStaticInfo allianceData = ConfigManager.inst.DB_AllianceBuildings.Get(allianceWarPointData.ConfigId);
+        // The config lookup runs only when a fortress record exists at the coordinate.
+        AllianceBuildingStaticInfo allianceData = allianceWarPointData != null ? ConfigManager.inst.DB_AllianceBuildings.Get(allianceWarPointData.ConfigId) : null;
         if (allianceWarPointData != null && !string.IsNullOrEmpty(allianceWarPointData.Name))
         {
             panel.rightName.text = allianceWarPointData.Name;
         }
         else
         {
-            panel.rightName.text = allianceData.LocalName;
+            panel.rightName.text = allianceData != null ? allianceData.LocalName : string.Empty;
         }
         panel.rightLocation.text = string.Format("X:{0}, Y:{1}", location.X, location.Y);
         data.rightLocation = location;
