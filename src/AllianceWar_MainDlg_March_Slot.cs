@@ -68,7 +68,9 @@ public class AllianceWar_MainDlg_March_Slot : AllianceWar_MainDlg_Slot
     {
         GameObject performer_target_go = null;
         // Returns null when the tile prefab fails to load; callers must check before use.
-        performer_target_go = Instantiate(AssetManager.Instance.HandyLoad("Prefab/Tiles/" + type, null)) as GameObject;
+        UnityEngine.Object prefab = AssetManager.Instance.HandyLoad("Prefab/Tiles/" + type, null);
+        if (prefab != null)
+            performer_target_go = Instantiate(prefab) as GameObject;
         if (performer_target_go != null)
         {
             performer_target_go.name = type;
