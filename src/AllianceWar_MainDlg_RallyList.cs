@@ -63,7 +63,10 @@ public class AllianceWar_MainDlg_RallyList : MonoBehaviour
         // Slot 0 is the owner; later slots show generic attacker or defender icons rather than
         // each member.
         if (param.memberCount > 0 && param.rallyType != Params.RallyListType.BOSS)
+        {
+            panel.portraits[0].gameObject.SetActive(true);
             BuildPortrait(panel.portraits[0], param.ownerPortrait);
+        }
 
         if (param.rallyType == Params.RallyListType.BOSS)
         {
