@@ -41,9 +41,11 @@ public class AllianceWar_MainDlg_Rally_Slot : AllianceWar_MainDlg_Slot
         UserData userData = DBManager.inst.DB_User.Get(uid);
         AllianceData alData = DBManager.inst.DB_Alliance.Get(allianceId);
 
-        // Reset first so a missing user does not inherit the previous row's portrait through the
-        // shared param.
+        // Reset first so a missing user does not inherit the previous row's portrait, name or icon
+        // through the shared param.
         AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
+        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
         if (userData != null)
         {
             if (alData != null)
@@ -67,6 +69,8 @@ public class AllianceWar_MainDlg_Rally_Slot : AllianceWar_MainDlg_Slot
         AllianceData alData = DBManager.inst.DB_Alliance.Get(allianceId);
 
         AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
+        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
         if (userData != null)
         {
             if (alData != null)
