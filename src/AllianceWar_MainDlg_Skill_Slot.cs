@@ -180,13 +180,15 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
             if (cityData != null)
             {
                 panel.singlePlayerLocation.text = cityData.cityLocation.ToString();
-                // The location is saved only when a city is found; otherwise the Goto button uses
-                // whatever location was saved before.
+                // The location is saved only when a city is found; otherwise the Goto button is
+                // disabled.
                 _data.singlePlayerLoaction = cityData.cityLocation;
+                panel.BT_Goto.isEnabled = true;
             }
             else
             {
                 panel.singlePlayerLocation.text = string.Empty;
+                panel.BT_Goto.isEnabled = false;
             }
 
         }
@@ -269,12 +271,16 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
                     _data.skillInfo.MaxDonation,
                     panel.powerProgress.value * 100f);
 
-                // Only ever disables the button and never enables it again. Because the check is
+                // Disables the button when full and enables it otherwise. Because the check is
                 // greater-than, a donation exactly equal to the maximum still leaves the button
                 // enabled.
                 if (_data.magic.Donation > _data.skillInfo.MaxDonation)
                 {
                     panel.BT_PowerUp.isEnabled = false;
+                }
+                else
+                {
+                    panel.BT_PowerUp.isEnabled = true;
                 }
             }
             else
