@@ -301,7 +301,8 @@ public class AllianceWarehouseDlg : Dialog
     }
     /// <summary>
     /// This runs once a second while the dialog is shown, so the selection follows changes in city
-    /// or warehouse stock. In Store mode any weight excess is taken from food, and then all four
+    /// or warehouse stock. In Store mode any weight excess is taken from food first, then from
+    /// wood, ore and silver in turn, never below 0, and all four
     /// amounts are capped.
     /// </summary>
     private void RefreshForCityResourceChanged(int time)
@@ -311,6 +312,13 @@ public class AllianceWarehouseDlg : Dialog
         if (m_Parameter.mode == Mode.Store)
         {
             AjustMaxValueForStore(TagFood);
+            m_food = MaxValue(0L, m_food);
+            AjustMaxValueForStore(TagWood);
+            m_wood = MaxValue(0L, m_wood);
+            AjustMaxValueForStore(TagOre);
+            m_ore = MaxValue(0L, m_ore);
+            AjustMaxValueForStore(TagSliver);
+            m_sliver = MaxValue(0L, m_sliver);
         }
         else
         {
@@ -465,12 +473,14 @@ public class AllianceWarehouseDlg : Dialog
         }
     }
     /// <summary>
-    /// Text that does not parse as a plain integer gives 0.
+    /// Characters other than digits and '-', such as separators, are ignored. Text that still does
+    /// not parse as an integer gives 0.
     /// </summary>
     protected long GetLongValueFromEdit(UIInput input)
     {
         long result = 0L;
-        long.TryParse(input.value, out result);
+        string text = input.value == null ? null : new string(Array.FindAll(input.value.ToCharArray(), c => char.IsDigit(c) || c == '-'));
+        long.TryParse(text, out result);
         return result;
     }
     protected void GetResourceValuesFromEditControl(int sliderTag)
