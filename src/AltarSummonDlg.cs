@@ -160,6 +160,9 @@ public class AltarSummonDlg : Dialog
         base.OnShow(orgParam);
         // The parameter must be an AltarSummonDlg.Parameter. Any other type, or null, throws here.
         itemId = (orgParam as Parameter).itemId;
+        selectedIds = null;
+        _claimButton.gameObject.SetActive(true);
+        _resultContainer.gameObject.SetActive(false);
         Init();
         UpdateUI();
     }
