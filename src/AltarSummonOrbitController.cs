@@ -193,6 +193,9 @@ public class AltarSummonOrbitController : MonoBehaviour
     public void Init(int itemId)
     {
         requiredSize = AltarSummonHelper.GetRequiredSize(itemId);
+        radius = startRaduis;
+        angularSpeed = startAngularSpeed;
+        gameObject.SetActive(true);
         SetupUI();
     }
     
