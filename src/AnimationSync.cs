@@ -16,6 +16,6 @@ public class AnimationSync : MonoBehaviour
         // object's world position.
         this.transform.parent.position = this.transform.position;
 
-        this.transform.localPosition = Vector3.one;
+        this.transform.localPosition = Vector3.zero;
     }
 }
