@@ -215,11 +215,11 @@ public class AnnKingArenaOpenCloseMailPopup : BaseReportPopup
     }
 
     /// <summary>
-    /// This calls base.OnClose, not base.OnHide.
+    /// This calls base.OnHide.
     /// </summary>
     public override void OnHide(UIControler.UIParameter orgParam)
     {
-        base.OnClose(orgParam);
+        base.OnHide(orgParam);
         CancelInvoke();
     }
     #endregion
