@@ -55,6 +55,8 @@ public class AnniversaryKingItem : MonoBehaviour {
 
 		if(_slotData.Uid > maxUid)
 		{
+			if (oldData != null && oldData.Uid <= maxUid)
+				_slotIndex = -1;
 			SetData(info, data.Slot);
 			return;
 		}
@@ -401,7 +403,7 @@ public class AnniversaryKingItem : MonoBehaviour {
 		{
 			GameConfigInfo gameConfigInfo = ConfigManager.inst.DB_GameConfig.GetData("anniversary_champion_worship_city_level_limit");
 			if(gameConfigInfo != null)
-				return PlayerData.inst.CityData.mStronghold.mLevel < gameConfigInfo.ValueInt;
+				return PlayerData.inst.CityData.mStronghold.mLevel >= gameConfigInfo.ValueInt;
 		}
 		
 		int cityLevel = 6;
