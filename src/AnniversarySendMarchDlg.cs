@@ -780,7 +780,7 @@ public class AnniversarySendMarchDlg : Dialog
 					int num2 = troops[list[i].troopInfo.ID];
 					// A preset count is capped by the troops currently in the city, and then by
 					// the capacity still left. Once the remaining capacity reaches zero, later
-					// types get the leftover, which may be zero or negative.
+					// types get the leftover, which is zero.
 					if (cityTroops.troops.ContainsKey(list[i].troopInfo.ID))
 					{
 						num2 = Mathf.Min(num2, cityTroops.troops[list[i].troopInfo.ID]);
@@ -789,6 +789,7 @@ public class AnniversarySendMarchDlg : Dialog
 					if (num3 <= 0)
 					{
 						num2 = num;
+						num3 = 0;
 					}
 					num = num3;
 					list[i].troopCount = num2;
