@@ -61,6 +61,7 @@ public class AnnouncementPopupController
 		// If no windows opened, show the login announcement popup.
 		if (UIManager.inst.IsDialogClear && UIManager.inst.IsPopupClear)
 		{
+			UIManager.inst.OnWindowClear += OnWindowClear;
 			OnWindowClear();
 		}
 		else
