@@ -146,7 +146,7 @@ public class ArmyFormation : MonoBehaviour
             {
                 // Walks the formation row by row; index x * curUnitFormation_y + y matches the
                 // order Rotate uses to fill units.
-                if (_unitViews[x * formationData.curUnitFormation_y + y].gameObject.activeSelf)
+                if (_unitViews[x * formationData.curUnitFormation_y + y] && _unitViews[x * formationData.curUnitFormation_y + y].gameObject.activeSelf)
                 {
                     _unitViews[x * formationData.curUnitFormation_y + y].Hide(isDisplayByLine && ArmySpeed > 0 ? deltaPos / ArmySpeed : 0);
                 }
@@ -213,7 +213,7 @@ public class ArmyFormation : MonoBehaviour
         }
         else
         {
-            for (int i = 0; i < formationData.maxUnitCount; i++)
+            for (int i = 0; i < formationData.maxUnitCount && i < _unitViews.Length; i++)
             {
                 if (null != _unitViews[i])
                 {
