@@ -201,14 +201,17 @@ public class ArmyFormationData
         }
 
         // The last formation entry sets the instance count, regardless of the current step.
-        maxUnitCount = (int)(unitsMoveFormation[unitStepCount.Length].x * unitsMoveFormation[unitStepCount.Length].y);
+        if (unitsMoveFormation != null && unitStepCount != null)
+        {
+            maxUnitCount = (int)(unitsMoveFormation[unitStepCount.Length].x * unitsMoveFormation[unitStepCount.Length].y);
+        }
 
         return unitsLength;
     }
 
     protected virtual float CalcFormationLength(int index = 0)
     {
-        if (curTroopCount == 0)
+        if (curTroopCount == 0 || unitsMoveFormation == null)
         {
             return 0;
         }
