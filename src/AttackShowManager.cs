@@ -149,6 +149,11 @@ public class AttackShowManager : MonoBehaviour
     {
         AssetManager.Instance.LoadAsync(boardpath, (Object obj, bool ret) =>
         {
+            if (!isRunning)
+            {
+                AssetManager.Instance.UnLoadAsset(boardpath);
+                return;
+            }
             GameObject go = Instantiate(obj) as GameObject;
 
             // The prefab is released right after cloning; the clone stays valid.
