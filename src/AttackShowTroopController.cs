@@ -245,18 +245,21 @@ None,
         yield return new WaitForSeconds(begintime);
         if (!needInit)
         {
-            // Troops not built at Start are built now, so the march begins before their async init
-            // completes.
+            // Troops not built at Start are built now; the march waits below until their async init
+            // has filled md.
             Init();
         }
         else
         {
             ShiftAnimator(true);
         }
+        while (md.troops == null)
+        {
+            yield return null;
+        }
         ts = TroopState.Move;
         beginMoveTime = Time.time;
-        // The path is drawn from md, which is still null if Init has not finished, so the path
-        // needs md to be set first.
+        // The path is drawn from md, which the wait above has filled.
         CreatePath();
     }
 
