@@ -712,6 +712,8 @@ public class AuctionHallDlg : Dialog
 	private void ShowTab0Content()
 	{
 		_auctionType = AuctionHelper.AuctionType.PUBLIC_AUCTION;
+		ClearData();
+		_itemPool.Initialize(itemAuctionPrefab, itemRoot);
 		AuctionHelper.Instance.LoadAuctionData(_auctionType, delegate(bool ret, object data)
 		{
 			if (ret && base.gameObject != null)
@@ -724,6 +726,8 @@ public class AuctionHallDlg : Dialog
 	private void ShowTab1Content()
 	{
 		_auctionType = AuctionHelper.AuctionType.WORLD_AUCTION;
+		ClearData();
+		_itemPool.Initialize(itemWorldAuctionPrefab, _worldAuctionTable.gameObject);
 		AuctionHelper.Instance.LoadAuctionData(_auctionType, delegate(bool ret, object data)
 		{
 			if (ret && base.gameObject != null)
