@@ -24,8 +24,8 @@ public class AutoResizeGridWidget : UIWidget
     void CalcSize()
     {
         width = (int)boundGrid.cellWidth * boundGrid.maxPerLine;
-        // Row count is (children + 1) / maxPerLine in integer division; with maxPerLine 3 and 4
-        // children that is 1 row. A zero maxPerLine divides by zero.
-        height = (int)boundGrid.cellHeight * ((boundGrid.GetChildList().Count + 1)/boundGrid.maxPerLine);
+        // Row count is (children + maxPerLine - 1) / maxPerLine in integer division; with maxPerLine 3 and 4
+        // children that is 2 rows. A zero maxPerLine divides by zero.
+        height = (int)boundGrid.cellHeight * ((boundGrid.GetChildList().Count + boundGrid.maxPerLine - 1)/boundGrid.maxPerLine);
     }
 }
