@@ -25,9 +25,9 @@ public class BarracksTimeBoostPopup : MonoBehaviour
 		mNormalTimeValue.text = Utils.ConvertSecsToString(normalTime);
 		mBoostTimeValue.text = Utils.ConvertSecsToString(boostTime);
 		
-		// Shows boost time as a share of normal time, e.g. 60 over 100 seconds gives 60; truncated
+		// Shows the decrease from normal time as a share of normal time, e.g. 60 over 100 seconds gives 40; truncated
 		// toward zero.
-		int percentDecrease = (int)((boostTime / normalTime) * 100.0f);
+		int percentDecrease = (int)(((normalTime - boostTime) / normalTime) * 100.0f);
 		mDecreasedTimeValue.text = "Resulting Time decreased: " + percentDecrease + "%";
 		mTrainingSpeedValue.text = "Total Training Speed: " + trainingSpeed + "%";
 		
