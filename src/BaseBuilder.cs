@@ -130,7 +130,7 @@ public class BaseBuilder : IBuilder
         var path = GetPath();
         if (!string.IsNullOrEmpty(path))
         {
-            AssetManager.Instance.UnLoadAsset(GetPath(), GetType());
+            AssetManager.Instance.UnLoadAsset(GetPath(), GetResourceType());
         }
 
         Clear();
