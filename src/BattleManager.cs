@@ -172,7 +172,7 @@ public class BattleManager
 
         // A round that ended while paused would never call NextRound itself, so the next one is
         // started here.
-        if (_replay.CurrentRound.IsFinish)
+        if (_replay.CurrentRound != null && _replay.CurrentRound.IsFinish)
             NextRound(-1);
     }
 
@@ -809,9 +809,12 @@ public class BattleManager
 
         RoundPlayer trigger = _aliveCombatants[playerID];
 
-        while (trigger.CanAttack(skillId) == false)
+        int attempts = _attackQueue.Count;
+        while (trigger.CanAttack(skillId) == false && attempts-- > 0)
         {
             playerID = _attackQueue.Dequeue();
+            if (_aliveCombatants.ContainsKey(playerID) == false)
+                continue;
             _attackQueue.Enqueue(playerID);
             trigger = _aliveCombatants[playerID];
             skillId = 0;
