@@ -42,6 +42,8 @@ public class BindAccountPopup : Popup
     public override void OnOpen(UIControler.UIParameter orgParam)
     {
         base.OnOpen(orgParam);
+        var param = orgParam as BindAccountPopup.Paramer;
+        this.closeCallBack = param != null ? param.closeCallBack : null;
     }
 
     public override void OnClose(UIControler.UIParameter orgParam)
