@@ -513,8 +513,9 @@ public class BlockData
         // Captures the origin at request time so that a late callback can tell whether the block
         // has been reused since.
         Coordinate requestOrigin = m_Origin;
+        string requestPath = m_JsonFilePath;
 
-        AssetManager.Instance.LoadAsync(m_JsonFilePath, (o, ret) => OnTerrainLoaded(m_JsonFilePath, o, ret, requestOrigin));
+        AssetManager.Instance.LoadAsync(requestPath, (o, ret) => OnTerrainLoaded(requestPath, o, ret, requestOrigin));
     }
 
     void OnTerrainLoaded(string path, Object o, bool ret, Coordinate requestOrigin)
@@ -527,6 +528,7 @@ public class BlockData
         // 在请求回来之后校验
         if (requestOrigin.Equals(m_Origin) == false)
         {
+            AssetManager.Instance.UnLoadAsset(path);
             return;
         }
 
