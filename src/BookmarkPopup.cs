@@ -109,9 +109,11 @@ public class BookmarkPopup : Popup
     private void OnBookmarkDataRemove(DB.Bookmark bookmark)
     {
         BookmarkItemRenderer renderer = null;
-        // Assumes the removed bookmark has a row. If it is filtered out by the current tab,
-        // renderer stays null.
-        m_ItemDict.TryGetValue(bookmark.coordinate, out renderer);
+        // A bookmark filtered out by the current tab has no row, so there is nothing to release.
+        if (!m_ItemDict.TryGetValue(bookmark.coordinate, out renderer))
+        {
+            return;
+        }
         m_ItemDict.Remove(bookmark.coordinate);
 
         var child = renderer.gameObject;
@@ -125,8 +127,10 @@ public class BookmarkPopup : Popup
     private void OnBookmarkDataUpdated(DB.Bookmark bookmark)
     {
         BookmarkItemRenderer renderer;
-        m_ItemDict.TryGetValue(bookmark.coordinate, out renderer);
-        renderer.UpdateUI();
+        if (m_ItemDict.TryGetValue(bookmark.coordinate, out renderer))
+        {
+            renderer.UpdateUI();
+        }
         UpdateTip();
     }
 
