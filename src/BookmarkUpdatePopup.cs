@@ -57,6 +57,7 @@ public class BookmarkUpdatePopup : Popup
 		// Changes the local bookmark object before the server confirms. It stays modified even if
 		// the request fails.
 		m_Bookmark.markName = m_Input.value;
+		m_SelectedIndex = GetSelectedIndex();
 		m_Bookmark.type = GetBookmarkType();
 
 		Hashtable hash = m_Bookmark.Encode();
@@ -82,8 +83,8 @@ public class BookmarkUpdatePopup : Popup
     }
 
     /// <summary>
-    /// m_SelectedIndex is set only from toggle events. The Set(true) call in UpdateUI is expected
-    /// to fire one, otherwise the type saves as 0.
+    /// m_SelectedIndex is set from toggle events and read again from the toggles on update.
+    /// If no toggle is active, the type saves as 0.
     /// </summary>
     private int GetBookmarkType()
     {
