@@ -21,6 +21,7 @@ public class BuffTipItem : MonoBehaviour
         // Calling again restarts the sequence from the beginning rather than stacking a second
         // fade.
         StopAllCoroutines();
+        gameObject.SetActive(true);
         StartCoroutine(AnimationCoroutine());
     }
 
