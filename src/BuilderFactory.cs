@@ -72,6 +72,10 @@ public class BuilderFactory : MonoBehaviour
                     
                 }
 
+                if (callBack != null)
+                {
+                    callBack.Invoke(true);
+                }
                 return null;
             }
             else if (existObjs != null && existObjs.Length > 0)
