@@ -491,8 +491,8 @@ public class BuildingConstruction : Dialog
 			t.needTimeString = Utils.FormatTime((int)speedTime, false, false);
 			t.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
 			// At least one queue item is bought; the rest is the missing seconds divided by the
-			// seconds one item adds, using integer division before the round-up, e.g. (7200 -
-			// 3000) / 3600 gives 1.
+			// seconds one item adds, rounded up, e.g. (7200 -
+			// 3000) / 3600 gives 2.
 			t.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
 			BuildQueueManager.Instance.GetMoreQueueTime(t);
         }
