@@ -43,9 +43,9 @@ public class BuildingDecoration : MonoBehaviour
             // object and starts a new load.
             if (_currentDecoration != decoration)
             {
-                _currentDecoration = decoration;
-
                 DestroyDecorationObject();
+
+                _currentDecoration = decoration;
                 string fullPath = ASSET_PATH + decoration;
                 AssetManager.Instance.LoadAsync(fullPath, OnResultHandler);
             }
@@ -77,13 +77,14 @@ public class BuildingDecoration : MonoBehaviour
             decoration = string.Format("{0}_{1}",decoration,"city");
             if (_currentDecoration != decoration)
             {
-                _currentDecoration = decoration;
-
                 DestroyDecorationObject();
+
+                _currentDecoration = decoration;
                 string fullPath = ASSET_PATH + decoration;
                 AssetManager.Instance.LoadAsync(fullPath, OnResultHandler);
             }
         }
+        flag = false;
 
         if(string.IsNullOrEmpty(_decoration))
         {
