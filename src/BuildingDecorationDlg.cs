@@ -167,6 +167,10 @@ public class BuildingDecorationDlg : Dialog
 		GameObject prefab = AssetManager.Instance.HandyLoad(prefabName, null) as GameObject;
 		if(prefab)
 		{
+			if (cityDecorationVFX != null)
+			{
+				Destroy(cityDecorationVFX.gameObject);
+			}
 			GameObject go =  Utils.DuplicateGOB(prefab, kingdomtarget.transform);
 			cityDecorationVFX = go.GetComponent<CityDecorationVFX>();
 			Vector3 s = kingdomtarget.transform.localScale;
