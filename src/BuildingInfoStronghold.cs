@@ -112,8 +112,7 @@ public class BuildingInfoStronghold : Dialog
         int maxLevel = ConfigManager.inst._DB_Building.GetMaxLevelByType("stronghold");
         mStrongholdLevel.text = string.Format("LV. {0}[aaaaaa]/{1}", currentLevel, maxLevel);
 
-        // Removed only in OnBackBtnPressed; closing the dialog any other way leaves the handler
-        // subscribed.
+        // Removed in OnHide, which runs however the dialog closes or hides.
         GameEngine.Instance.events.OnCityRenamed += OnCityRenamed;
     }
     public void OnBackBtnPressed()
@@ -203,5 +202,11 @@ public class BuildingInfoStronghold : Dialog
         string key = buildingItem.mType + "_" + buildingItem.mLevel.ToString();
         this.buildingInfo = ConfigManager.inst.DB_Building.GetData(key);
         this.Show();
+    }
+
+    public override void OnHide(UIControler.UIParameter orgParam)
+    {
+        base.OnHide(orgParam);
+        GameEngine.Instance.events.OnCityRenamed -= OnCityRenamed;
     }
 }
