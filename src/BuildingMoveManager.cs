@@ -192,6 +192,8 @@ public class BuildingMoveManager : MonoBehaviour
                         // in the response changes the building's slot.
                         int oldslotid = selectedBuilding.mBuildingItem.mSlotid;
                         MessageHub.inst.GetPortByAction("City:moveObject").SendRequest(Utils.Hash("building_id", this.selectedBuilding.mBuildingID, "slot_id", clickedcpc.SlotId), delegate (bool arg1, object arg2) {
+                            if (!arg1)
+                                return;
                             CityPlotController.SetVisible(oldslotid, true);
                             selectedBuilding.SetMapLocation(clickedcpc.SlotId);
                             VfxManager.Instance.CreateAndPlay("Prefab/VFX/fx_jianzhushengji_small", selectedBuilding.transform);
