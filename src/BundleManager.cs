@@ -74,7 +74,7 @@ public class BundleManager : MonoBehaviour
         if (null != ab)
             return;
 
-        abCache.TryGetObject(bundlename, out ab);
+        AbCache.TryGetObject(bundlename, out ab);
     }
 
     public void LoadBundle(string bundlename)
@@ -385,7 +385,7 @@ public class BundleManager : MonoBehaviour
         }
         else
         {
-            abCache.AddObject(ab.name, ab);
+            AbCache.AddObject(ab.name, ab);
         }
     }
 
@@ -425,7 +425,7 @@ public class BundleManager : MonoBehaviour
     void Start()
     {
         _instance = this;
-        abCache = new FrequencyCache<AssetBundle>(cachesize, (ab) =>
+        abCache = abCache ?? new FrequencyCache<AssetBundle>(cachesize, (ab) =>
         {
             if (null != ab)
                 ab.Unload(false);
