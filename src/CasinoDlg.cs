@@ -21,6 +21,7 @@ public class CasinoDlg : Dialog
     private int rewardHitIndex;
     private long throwTalusCount;
     private bool isSpinning;
+    private bool spinReplied;
 
     public override void OnCreate(UIControler.UIParameter orgParam = null)
     {
@@ -85,8 +86,8 @@ public class CasinoDlg : Dialog
         if (!CheckPropsCount())
             return;
 
-        // Re-enabled only in ShowCollectionEffects or DelayShowCardPanel. If the server request
-        // fails, rewardHitIndex stays -1 and the button stays disabled.
+        // Re-enabled in ShowCollectionEffects or DelayShowCardPanel, or by StartSpinRoulette when
+        // the server reply carries no result.
         spinButton.enabled = false;
         // Must run before the coroutine starts so rewardHitIndex is reset to -1 and the coroutine
         // waits for the reply.
@@ -139,12 +140,18 @@ public class CasinoDlg : Dialog
 
     private IEnumerator StartSpinRoulette()
     {
-        // Polls each frame until the "casino:play" callback sets rewardHitIndex. There is no
+        // Polls each frame until the "casino:play" callback has run. There is no
         // timeout.
-        while (rewardHitIndex == -1)
+        while (rewardHitIndex == -1 && !spinReplied)
         {
             throwTalusLabel.text = PlayerData.inst.userData.copper_coin.ToString();
             yield return null;
+        }
+
+        if (rewardHitIndex == -1)
+        {
+            spinButton.enabled = true;
+            yield break;
         }
 
         SpinRoulette();
@@ -181,10 +188,12 @@ public class CasinoDlg : Dialog
     {
         // Reset on every spin so the coroutine cannot reuse the previous result.
         rewardHitIndex = -1; //-1 means no result yet, the roulette waits.
+        spinReplied = false;
 
         //start play.
         MessageHub.inst.GetPortByAction("casino:play").SendRequest(null, (bool ret, object data) =>
             {
+                spinReplied = true;
                 if (ret)
                 {
                     Hashtable argData = data as Hashtable;
