@@ -253,9 +253,12 @@ public class ChatMiniDlg : Hud
 
             }
 
-            _curChannel.onNewMessage = SetMessage;
+            if (_curChannel != null)
+            {
+                _curChannel.onNewMessage = SetMessage;
 
-            SetMessage(_curChannel.GetLastMessage(0));
+                SetMessage(_curChannel.GetLastMessage(0));
+            }
 
             PlayerData.inst.onlineFriendsManager.onOnlineFriendStatuesChanged += OnOnlineFriendStatuesChanged;
             DBManager.inst.DB_Contacts.onDataChanged += OnContactsDataChanged;
@@ -272,9 +275,9 @@ public class ChatMiniDlg : Hud
             MessageHub.inst.GetPortByAction("chat_message").AddEvent(OnNewMessageReceive);
             MessageHub.inst.GetPortByAction("Player:mod").AddEvent(OnMod);
 
-            // The realm history is loaded whichever channel is shown, and this assumes
-            // kingdomChannel is non-null.
-            _chatManager.kingdomChannel.LoadGroupMessage();
+            // The realm history is loaded whichever channel is shown, when kingdomChannel exists.
+            if (_chatManager.kingdomChannel != null)
+                _chatManager.kingdomChannel.LoadGroupMessage();
 
         }
 
