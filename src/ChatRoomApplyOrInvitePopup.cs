@@ -135,7 +135,9 @@ public class ChatRoomApplyOrInvitePopup : Popup
        // be visited.
        for (int i = contentGrid.transform.childCount - 1; i >= 0; i--)
         {
-            GameObject.Destroy(contentGrid.transform.GetChild(i).gameObject);
+            Transform child = contentGrid.transform.GetChild(i);
+            child.parent = null;
+            GameObject.Destroy(child.gameObject);
         }
 	}
 
