@@ -197,8 +197,9 @@ public class ChatRoomManageList : MonoBehaviour
             return;
         }
 
-        // The caller must be listed among the members. Otherwise userMemberData keeps its earlier
-        // value, or stays null, and the title checks below depend on that.
+        // The caller must be listed among the members. Otherwise userMemberData stays null and the
+        // plain member's view is shown.
+        data.userMemberData = null;
         foreach (var d in data.roomData.members.Values)
         {
             if (d.uid == PlayerData.inst.uid)
@@ -210,7 +211,7 @@ public class ChatRoomManageList : MonoBehaviour
 
         // Relies on the Title enum being ordered by rank. Anything above admin gets the disband
         // wording, admins get the leave wording, and both see applicants and the invite search.
-        if (data.userMemberData.title > DB.ChatRoomMember.Title.admin)
+        if (data.userMemberData != null && data.userMemberData.title > DB.ChatRoomMember.Title.admin)
         {
             panel.messageTitle.text = Utils.XLAT("chat_edit_welcome_message_subtitle");
             panel.messageButtonText.text = Utils.XLAT("chat_uppercase_edit_button");
@@ -223,7 +224,7 @@ public class ChatRoomManageList : MonoBehaviour
             panel.applicantContainer.Setup(ChatRoomManageContainer.param);
             panel.invitePanel.panel.SetActive(true);
         }
-        else if(data.userMemberData.title > DB.ChatRoomMember.Title.member)
+        else if(data.userMemberData != null && data.userMemberData.title > DB.ChatRoomMember.Title.member)
         {
             panel.messageTitle.text = Utils.XLAT("chat_edit_welcome_message_subtitle");
             panel.messageButtonText.text = Utils.XLAT("chat_uppercase_edit_button");
