@@ -226,7 +226,7 @@ public class ChatScrollView : MonoBehaviour
 
         // If every bar was trimmed away and the user is not dragging, the view snaps back to the
         // newest message rather than staying empty.
-        if (barList.Count <= 0 && !scrollView.isDragging && channel.messages.Count > 0) {
+        if (barList.Count <= 0 && !scrollView.isDragging && channel != null && channel.messages.Count > 0) {
             SetMessageBottom(channel.messages.Count - 1);
         }
     }
@@ -407,7 +407,10 @@ public class ChatScrollView : MonoBehaviour
     /// </summary>
     void OnMod(object orgSrc)
     {
-        channel.FilterMessage();
+        if (channel != null)
+        {
+            channel.FilterMessage();
+        }
         SetMessageBottom();
     }
 }
