@@ -49,7 +49,10 @@ public class ChatTraceData
         { 
             if(datas.Count > 0)
             {
-                datas[TRACE_SPEAKER_FLAG_INDEX] = value;
+                if(datas.Count > TRACE_SPEAKER_FLAG_INDEX)
+                    datas[TRACE_SPEAKER_FLAG_INDEX] = value;
+                else
+                    datas.Add(value);
                 _isSpeaker = value;
             }
         }
