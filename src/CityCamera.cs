@@ -406,7 +406,7 @@ public class CityCamera : MonoBehaviour {
 
 				if ((_targetPosition - _cacheForm.position).sqrMagnitude < .1f)
 				{
-					_inFocusMove = false;
+					InFocusMoving = false;
 					LockInput = false;
 				}
 			}
