@@ -117,6 +117,7 @@ public class CityDecorationVFX : MonoBehaviour, IConstructionController
 		if (_decorationObject)
 			PrefabManagerEx.Instance.Destroy(_decorationObject);
 		_decorationObject = null;
+		_renderers = null;
 
 		if (_request != null)
 		{
