@@ -87,13 +87,14 @@ public class CityTouchCircleBtn : SceneUI
             }
 	    }
         // 刷新机制
+        // Only one refresh runs at a time; a new Init replaces the pending one.
+        if (refreshCoroutine != null)
+        {
+            StopCoroutine(refreshCoroutine);
+            refreshCoroutine = null;
+        }
         if (para.refreshTime != 0 && para.refreshPara != null)
         {
-            // Only one refresh runs at a time; a new Init replaces the pending one.
-            if (refreshCoroutine != null)
-            {
-                StopCoroutine(refreshCoroutine);
-            }
             refreshCoroutine = StartCoroutine(RefreshStates(para.refreshTime, para.refreshPara));
         }
         // effect
