@@ -277,7 +277,7 @@ public class ClientMailStorage : IMailStorage
 				break;
 			case MailQueryArg.MailQueryArgs.RetrievalLimit:
 				trailingArgs += " LIMIT " + arguments.retrievalLimit;
-				break;
+				continue;
 			// Paging cursor: returns only mail older than the given id, combined with the
 			// descending order above.
 			case MailQueryArg.MailQueryArgs.StartMailId:
@@ -305,8 +305,8 @@ public class ClientMailStorage : IMailStorage
 				result += ")";
 				break;
 			}
-			// Set even for RetrievalLimit, which writes no WHERE term; later filters then start
-			// with AND.
+			// Not reached for RetrievalLimit, which writes no WHERE term; later filters then start
+			// with WHERE.
 			addedArg = true;
 		}
 		return result + trailingArgs;
