@@ -47,7 +47,12 @@ public class CloudScreen : MonoBehaviour
         if (GameEngine.IsAvailable)
         {
             // Without GameEngine available the callback is dropped and never runs.
-            trigger.OnEndHandler = callBack;
+            trigger.OnEndHandler = () =>
+            {
+                _flag = false;
+                if (callBack != null)
+                    callBack();
+            };
         }
         
         _flag = true;
