@@ -324,10 +324,10 @@ public class CommonBlocker : UI.SystemBlocker {
             if ((param.displayType & PanelChangeType.ChoiceWarning) > 0)
             {
                 panel.Choice_Warning.text = param.warningText;
+                panel.Choice_Warning.gameObject.SetActive(true);
             }
             else {
-                // Once hidden, the warning label is never reactivated here, so later choices that
-                // do have a warning will not show it.
+                // The warning label is hidden here and reactivated when a later choice has a warning.
                 panel.Choice_Warning.gameObject.SetActive(false);
             }
 
