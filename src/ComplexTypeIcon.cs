@@ -73,6 +73,10 @@ public class ComplexTypeIcon : MonoBehaviour {
         if (prefab != null)
         {
             Clear();
+            for (int i = gameObjectIcon.transform.childCount - 1; i >= 0; i--)
+            {
+                Destroy(gameObjectIcon.transform.GetChild(i).gameObject);
+            }
             GameObject go = NGUITools.AddChild(gameObjectIcon, prefab);
             // The prefab has to carry a UI2DSprite, or this line throws.
             go.GetComponent<UI2DSprite>().depth = 3;
