@@ -18,7 +18,7 @@ public class ConfigDKArenaRankReward
 
 	public List<DKArenaRankReward> GetTotals()
 	{
-		// The list is built once and cached. Clear does not empty it, so it keeps the old rows
+		// The list is built once and cached. Clear empties it, so it is rebuilt
 		// after a rebuild.
 		if (_list.Count > 0)
 		{
@@ -62,6 +62,8 @@ public class ConfigDKArenaRankReward
 			dicByUniqueId.Clear();
 			dicByUniqueId = null;
 		}
+
+		_list.Clear();
 	}
 
 	/// <summary>
