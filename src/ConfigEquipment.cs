@@ -485,6 +485,7 @@ public class ConfigEquipmentScroll
 	private Dictionary<string, ConfigEquipmentScrollInfo> datas;
 	private Dictionary<int, ConfigEquipmentScrollInfo> dicByUniqueId;
 	private Dictionary<int, List<ConfigEquipmentScrollInfo>> dicByEquipmentType;
+	private BagType dicByEquipmentTypeBagType;
 	private Dictionary<int, ConfigEquipmentScrollInfo> dicByEquipmentId;
 	private Dictionary<int, ConfigEquipmentScrollInfo> dicByItemId;
 	private ConfigParse parse = new ConfigParse();
@@ -535,11 +536,12 @@ public class ConfigEquipmentScroll
 	/// <param name="bagType">Bag type.</param>
 	public List<ConfigEquipmentScrollInfo> GetScrollListByEquipmentType(int type,BagType bagType)
 	{
-		// Built once, on first call, using the bag type of that call. Later calls with a different
-		// bagType reuse the same grouping, and Clear does not reset it.
-		if (dicByEquipmentType == null)
+		// Built on first call, using the bag type of that call. A call with a different bagType
+		// rebuilds the grouping, and Clear does not reset it.
+		if (dicByEquipmentType == null || dicByEquipmentTypeBagType != bagType)
 		{
 			dicByEquipmentType = new Dictionary<int, List<ConfigEquipmentScrollInfo>>();
+			dicByEquipmentTypeBagType = bagType;
 			var iter = dicByUniqueId.GetEnumerator();
 			while (iter.MoveNext())
 			{
