@@ -74,12 +74,12 @@ public class ConfigGameConfig
 	}
 	
 	/// <summary>
-	/// Clears only datas; dicByUniqueId keeps old names, so GetData(string) can then throw
-	/// KeyNotFoundException.
+	/// Clears datas and dicByUniqueId.
 	/// </summary>
 	public void Clear()
 	{
 		if (this.datas!= null) this.datas.Clear();
+		if (this.dicByUniqueId != null) this.dicByUniqueId.Clear();
 	}
 	
 	public GameConfigInfo GetData(int internalId)
