@@ -57,7 +57,7 @@ public class ConfigLegend
     }
 
     /// <summary>
-    /// Adds to the legends list without clearing it; Clear does not empty that list either.
+    /// Adds to the legends list without clearing it; Clear empties that list.
     /// </summary>
     public void BuildDB(object res)
     {
@@ -70,6 +70,8 @@ public class ConfigLegend
 
     public void Clear()
     {
+        this.legends.Clear();
+        this.isinited = false;
         if(datas != null)
         {
             datas.Clear();
