@@ -53,8 +53,20 @@ public class ConfigLegendTower
 	{
 		ConfigParse parse = new ConfigParse();
 		parse.Parse<LegendTowerInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
-        // towerList is recreated empty on every build.
+        // towerList is rebuilt from the parsed rows on every build, grouped by type in ascending order.
         towerList = new Dictionary<string, List<LegendTowerInfo>>();
+        foreach (LegendTowerInfo info in datas.Values)
+        {
+            if (!towerList.ContainsKey(info.type))
+            {
+                towerList[info.type] = new List<LegendTowerInfo>();
+            }
+            towerList[info.type].Add(info);
+        }
+        foreach (List<LegendTowerInfo> list in towerList.Values)
+        {
+            list.Sort();
+        }
 	}
     /// <summary>
     /// Throws KeyNotFoundException for an unknown id.
