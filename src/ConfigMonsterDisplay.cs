@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class MonsterDisplayInfo
@@ -46,11 +47,11 @@ public class ConfigMonsterDisplay
                 // one, rotation to identity. For example "1,2" gives a zero offset.
                 if (os.Length == 3)
                 {
-                    // float.Parse uses the current culture, so a locale with decimal commas reads
-                    // "0.5" differently or throws.
-                    itor.Current.offsetValue.x = float.Parse(os[0]);
-                    itor.Current.offsetValue.y = float.Parse(os[1]);
-                    itor.Current.offsetValue.z = float.Parse(os[2]);
+                    // float.Parse uses the invariant culture, so "0.5" reads the same on every
+                    // locale.
+                    itor.Current.offsetValue.x = float.Parse(os[0], CultureInfo.InvariantCulture);
+                    itor.Current.offsetValue.y = float.Parse(os[1], CultureInfo.InvariantCulture);
+                    itor.Current.offsetValue.z = float.Parse(os[2], CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -59,9 +60,9 @@ public class ConfigMonsterDisplay
                 os = itor.Current.scalingOrgValue.Split(',');
                 if (os.Length == 3)
                 {
-                    itor.Current.scalingValue.x = float.Parse(os[0]);
-                    itor.Current.scalingValue.y = float.Parse(os[1]);
-                    itor.Current.scalingValue.z = float.Parse(os[2]);
+                    itor.Current.scalingValue.x = float.Parse(os[0], CultureInfo.InvariantCulture);
+                    itor.Current.scalingValue.y = float.Parse(os[1], CultureInfo.InvariantCulture);
+                    itor.Current.scalingValue.z = float.Parse(os[2], CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -71,9 +72,9 @@ public class ConfigMonsterDisplay
                 if (os.Length == 3)
                 {
                     Vector3 e = new Vector3();
-                    e.x = float.Parse(os[0]);
-                    e.y = float.Parse(os[1]);
-                    e.z = float.Parse(os[2]);
+                    e.x = float.Parse(os[0], CultureInfo.InvariantCulture);
+                    e.y = float.Parse(os[1], CultureInfo.InvariantCulture);
+                    e.z = float.Parse(os[2], CultureInfo.InvariantCulture);
                     // The three values are Euler angles in degrees, for example "0,90,0" turns 90
                     // degrees about the y axis.
                     itor.Current.rotationValue.eulerAngles = e;
