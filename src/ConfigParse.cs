@@ -421,9 +421,9 @@ public class ConfigParse
                                     System.Type arrayType = System.Type.GetType(type);
                                     value.Add(CovertValue(arrayType, data, in_attribute));
                                 }
-                                // ToArray produces an object[]. SetValue into a typed array field
-                                // such as int[] fails unless the field is object[].
-                                info.SetValue(instance, value.ToArray());
+                                // ToArray builds an array of the field's element type, so typed
+                                // array fields such as int[] receive a matching array.
+                                info.SetValue(instance, value.ToArray(info.FieldType.GetElementType()));
                             }
                         }
                     }
@@ -501,7 +501,7 @@ public class ConfigParse
                                     System.Type arrayType = System.Type.GetType(type);
                                     value.Add(CovertValue(arrayType, data, in_attribute));
                                 }
-                                info.SetValue(instance, value.ToArray());
+                                info.SetValue(instance, value.ToArray(info.FieldType.GetElementType()));
                             }
                         }
                     }
