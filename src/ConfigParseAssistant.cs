@@ -182,9 +182,8 @@ public class ConfigParseAssistant
             return default(T);
         }
 
-        // Splits on every colon, so a row containing ':' in a cell value is truncated at that
-        // colon.
-        string[] contentInfos = content.Split(':');
+        // Splits on the first colon only, so colons in cell values stay in the row.
+        string[] contentInfos = content.Split(new char[] { ':' }, 2);
 
         if (contentInfos.Length < 2)
         {
@@ -283,7 +282,7 @@ public class ConfigParseAssistant
             // characters.
             char c = content[(index + requestKey.Length + 1)];
 
-            if (c == ':')
+            if (c == ':' && index > 0 && content[index - 1] == '"')
             {
                 startIndex = index + requestKey.Length + 2;
                 endIndex = content.IndexOf(']', startIndex);
