@@ -60,10 +60,12 @@ public class ConfigPersonalActivity {
 			}
 		}
 		// When no row is above the player's level, it returns the first row of the last four. With
-		// fewer than four open rows this index is negative.
+		// fewer than four open rows it starts at zero, and an empty list gives null.
 		if (index == -1) {//升过级了，显示最大级的，
-			index = list.Count - row;
-			return list [index];
+			index = Mathf.Max(0, list.Count - row);
+			if (index < list.Count) {
+				return list [index];
+			}
 		} else {
 			int leftCount = index%row;
 			int pageIndex = index/row;
