@@ -123,8 +123,10 @@ public class ConfigPlayerProfileInfo{
 						displayContent = "+";
 					}
 				}
-				displayContent +=  propertydefinition.ConvertToDisplayStringValue(finalValue,false);
-				return displayContent;
+				if(propertydefinition!=null){
+					return displayContent + propertydefinition.ConvertToDisplayStringValue(finalValue,false);
+				}
+				return string.Empty;
 			} else {
 				// The property definition is taken from benefitID1 even when that id is 0. A null
 				// definition yields an empty string here.
