@@ -24,9 +24,8 @@ public class ConfigVerificationReward
 			List<Reward.RewardsValuePair> list = etr.Current.Rewards.GetRewards();
 			for (int i=0;i<list.Count;i++) 
 			{
-				// Dictionary.Add throws on a repeated key, so two reward rows naming the same
-				// internal ID make this method fail instead of summing or overwriting.
-				temp.Add(list[i].internalID, list[i].value);
+				// Reward rows naming the same internal ID are summed into one total.
+				temp[list[i].internalID] = (temp.ContainsKey(list[i].internalID) ? temp[list[i].internalID] : 0) + list[i].value;
 			}
 		}
 		return temp;
