@@ -242,8 +242,8 @@ public class ConfigDragonKnightTalent
     Dictionary<string, DragonKnightTalentInfo> datas;
     Dictionary<int, DragonKnightTalentInfo> dicByUniqueId;
     /// <summary>
-    /// Created in the field initializer, not in BuildDB, so rebuilding without Clear adds rows
-    /// twice; after Clear it is null and BuildDB would throw.
+    /// Created in the field initializer and again at the start of BuildDB, so each build starts
+    /// from an empty map.
     /// </summary>
     Dictionary<int, List<DragonKnightTalentInfo>> dicByTalentTreeId = new Dictionary<int, List<DragonKnightTalentInfo>>();
     ConfigParse parse = new ConfigParse();
@@ -254,6 +254,7 @@ public class ConfigDragonKnightTalent
     /// <param name="res">资源.</param>
     public void BuildDB(object res)
     {
+        dicByTalentTreeId = new Dictionary<int, List<DragonKnightTalentInfo>>();
         parse.Parse<DragonKnightTalentInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
 
         if (dicByUniqueId != null)
