@@ -113,7 +113,7 @@ public class ConstructionInfoComponent : MonoBehaviour
 
             scrollTip.SetActive(values.Count > SCROLL_TIP_SHOW_COUNT ? true : false);
 
-            if (nextBuildingInfo != null)
+            if (nextBuildingInfo != null && values.Count > 0)
             {
                 // Shows the level that unlocks something, and it reuses the troop description key.
                 status1Label.text = string.Format(Utils.XLAT("upgrade_level_unlocks_troops_description"), nextBuildingInfo.Building_Lvl);
@@ -181,7 +181,7 @@ public class ConstructionInfoComponent : MonoBehaviour
 
             scrollTip.SetActive(nextValues.Count > SCROLL_TIP_SHOW_COUNT ? true : false);
 
-            if (nextBuildingInfo != null)
+            if (nextBuildingInfo != null && nextValues.Count > 0)
             {
                 status1Label.text = string.Format(Utils.XLAT("upgrade_level_unlocks_troops_description"), nextBuildingInfo.Building_Lvl);
             }
