@@ -40,7 +40,7 @@ public class ConstructionRequirementBtn : MonoBehaviour
             // keep the existing child.
             if (iconName != this.iconName)
             {
-                for (int i = 0; i < mIcon.transform.childCount; i++)
+                for (int i = mIcon.transform.childCount - 1; i >= 0; i--)
                 {
                     Transform child = mIcon.transform.GetChild(i);
                     // Detaching first stops the destroyed child from still being counted under
@@ -138,7 +138,7 @@ public class ConstructionRequirementBtn : MonoBehaviour
 		{
 			if (iconName != this.iconName)
 			{
-				for (int i = 0; i < mIcon.transform.childCount; i++)
+				for (int i = mIcon.transform.childCount - 1; i >= 0; i--)
 				{
 					Transform child = mIcon.transform.GetChild(i);
 					child.parent = null;
