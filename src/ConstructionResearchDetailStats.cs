@@ -196,6 +196,7 @@ public class ConstructionResearchDetailStats : MonoBehaviour
     /// </summary>
     private Dictionary<string, GameObject> requirementGameobjectDic = new Dictionary<string, GameObject>();
     private Dictionary<Rewards, GameObject> rewardsGameobjectDic = new Dictionary<Rewards, GameObject>();
+    private Dictionary<string, GameObject> defaultRewardsGameobjectDic = new Dictionary<string, GameObject>();
     /// <summary>
     /// Next free y position for a row; each added row moves it down by its height, and
     /// ClearRequirements resets it.
@@ -371,9 +372,12 @@ public class ConstructionResearchDetailStats : MonoBehaviour
     public GameObject AddRewards(Rewards reward, string icon, string name, string amount)
     {
         GameObject rewGameObj = null;
-        // Rewards are cached by type alone, so two DEFAULT rewards share one object and the second
-        // overwrites the first.
-        if (rewardsGameobjectDic.ContainsKey(reward))
+        // Rewards are cached by type, except DEFAULT rewards, which are cached by property id.
+        if (reward == Rewards.DEFAULT && defaultRewardsGameobjectDic.ContainsKey(name))
+        {
+            rewGameObj = defaultRewardsGameobjectDic[name];
+        }
+        else if (reward != Rewards.DEFAULT && rewardsGameobjectDic.ContainsKey(reward))
         {
             rewGameObj = rewardsGameobjectDic[reward];
         }
@@ -391,7 +395,10 @@ public class ConstructionResearchDetailStats : MonoBehaviour
                     rewGameObj = Utils.DuplicateGOB(mRewardDefault);
                     break;
             }
-            rewardsGameobjectDic.Add(reward, rewGameObj);
+            if (reward == Rewards.DEFAULT)
+                defaultRewardsGameobjectDic.Add(name, rewGameObj);
+            else
+                rewardsGameobjectDic.Add(reward, rewGameObj);
         }
         rewGameObj.SetActive(true);
         Utils.SetLPY(rewGameObj, _rewardsY);
@@ -435,10 +442,19 @@ public class ConstructionResearchDetailStats : MonoBehaviour
     {
         foreach (GameObject child in _requirements)
         {
-            // Destroying pooled rows leaves the cache dictionaries holding destroyed objects,
-            // which later calls with the same key would reuse.
+            // Pooled rows are destroyed here and the caches are emptied below.
             GameObject.Destroy(child);
         }
+        foreach (GameObject child in requirementGameobjectDic.Values)
+            GameObject.Destroy(child);
+        foreach (GameObject child in rewardsGameobjectDic.Values)
+            GameObject.Destroy(child);
+        foreach (GameObject child in defaultRewardsGameobjectDic.Values)
+            GameObject.Destroy(child);
+        _requirements.Clear();
+        requirementGameobjectDic.Clear();
+        rewardsGameobjectDic.Clear();
+        defaultRewardsGameobjectDic.Clear();
         gameObject.SetActive(false);
     }
 
