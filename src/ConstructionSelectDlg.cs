@@ -195,7 +195,7 @@ public class ConstructionSelectDlg : Dialog
             UnityEngine.Vector3 contentcenterpos = (corners[2] + corners[0]) * 0.5f;
             UnityEngine.Vector3 renderlocalpos = paneltrans.InverseTransformPoint(render.transform.position);
             UnityEngine.Vector3 contentcenterlocalpos = paneltrans.InverseTransformPoint(contentcenterpos);
-            if (Mathf.Abs((renderlocalpos - contentcenterlocalpos).x) < 150 && currentRender.InternalID != render.InternalID && render.gameObject.activeInHierarchy)
+            if (render.gameObject.activeInHierarchy && Mathf.Abs((renderlocalpos - contentcenterlocalpos).x) < 150 && currentRender.InternalID != render.InternalID)
             {
                 currentRender = render;
                 UpdateUI();
@@ -289,11 +289,11 @@ public class ConstructionSelectDlg : Dialog
             }
         }
 
-        if (renders.Count > 0)
+        if (renderDatas.Count > 0)
         {
             // Defaults to the first render, or to the one matching the requested buildingType if
-            // present. renders also holds hidden pooled entries, so with an empty list a hidden
-            // one can still be picked.
+            // present among the shown entries. renders also holds hidden pooled entries, which
+            // are not picked.
             Transform center = renders[0].transform;
             currentRender = renders[0];
 
@@ -301,7 +301,7 @@ public class ConstructionSelectDlg : Dialog
             {
                 foreach (ConstructionBuildingRender render in renders)
                 {
-                    if (render.BuildingType == buildingType)
+                    if (render.BuildingType == buildingType && render.gameObject.activeSelf)
                     {
                         currentRender = render;
                         break;
@@ -313,6 +313,10 @@ public class ConstructionSelectDlg : Dialog
             currentRender.HighLight();
             UpdateUI();
             grid.repositionNow = true;
+        }
+        else
+        {
+            currentRender = null;
         }
     }
 
