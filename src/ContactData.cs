@@ -127,13 +127,16 @@ public class ContactData
     }
 
     /// <summary>
-    /// Skips players with uid -1 and players already blocked.
+    /// Skips players with uid -1 and players already in the requested block state.
     /// </summary>
     public void BlockUser(PlayerInfo player, bool block = true)
     {
-        if (player != null && player.uid != -1 && !blockeds.ContainsKey(player.uid))
+        if (player != null && player.uid != -1 && blockeds.ContainsKey(player.uid) != block)
         {
-            blockeds.Add(player.uid, player);
+            if (block)
+                blockeds.Add(player.uid, player);
+            else
+                blockeds.Remove(player.uid);
 
             if (friends.ContainsKey(player.uid))
                 friends.Remove(player.uid);
@@ -141,7 +144,7 @@ public class ContactData
             if (inviteds.ContainsKey(player.uid))
                 inviteds.Remove(player.uid);
 
-            // Passing block false still adds the player to the local blocked list while sending
+            // Passing block false removes the player from the local blocked list and sends
             // "unblock".
             string operate = block ? "block" : "unblock";
 
