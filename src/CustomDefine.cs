@@ -76,10 +76,10 @@ public class CustomDefine {
             return string.Empty;
         }
         string channel = string.Empty;
-        // Every iPhone build reports "apple" unless the channel is IOSCN. The switch below applies
+        // Every iPhone build reports "apple" unless the iOS China define is set. The switch below applies
         // only to other platforms.
         if(Application.platform == RuntimePlatform.IPhonePlayer) {
-            if (Channel == ChannelEnum.IOSCN) {
+            if (IsiOSCNDefine()) {
                 return "ios_cn";
             }
             return "apple";
