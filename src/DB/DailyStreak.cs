@@ -29,7 +29,8 @@ namespace DB
             if (hash == null)
                 return;
 
-            // CHEST_STATUS is not read here, so status always stays unavailable after decode.
+            // CHEST_STATUS is read by its number or name; status stays unavailable if it is missing.
+            DatabaseTools.UpdateData(hash, Params.CHEST_STATUS, ref status);
             DatabaseTools.UpdateData(hash, Params.STREAK, ref streak);
             DatabaseTools.UpdateData(hash, Params.START_TIME, ref startTime);
         }
