@@ -133,9 +133,9 @@ namespace DB {
             // not the current player's uid; otherwise the call returns false and the entry stays.
             if (_datas.ContainsKey(id) && _datas[id].CheckUpdateTime(updateTime) && id != PlayerData.inst.uid) //do not delete self
             {
-                // Removal publishes no event, so onDataRemove and onDataChanged subscribers are
-                // not told about entries removed here.
+                // Removal publishes onDataChanged and onDataRemove for entries removed here.
                 _datas.Remove(id);
+                Publish_OnDataRemove(id);
                 return true;
             }
             return false;
