@@ -48,6 +48,8 @@ public class DKArenaMainDlg : UI.Dialog
 
     private int _myRank;
 
+    private bool _isOpen;
+
     private void UpdateUI()
     {
         // A rank of zero or less means the server sent no rank, or it failed to parse, so the "no
@@ -380,6 +382,10 @@ public class DKArenaMainDlg : UI.Dialog
                     });
                 }
             }
+            else
+            {
+                UIManager.inst.HideSystemBlocker("FullScreenWait");
+            }
         }
 
     }
@@ -420,6 +426,7 @@ public class DKArenaMainDlg : UI.Dialog
     public override void OnOpen(UIControler.UIParameter orgParam)
     {
         base.OnOpen(orgParam);
+        _isOpen = true;
         this.freeLabel.text = Utils.XLAT("dragon_knight_pvp_arena_find_opponent_button");
         NGUITools.SetActive(chestBox, false);
         RequestManager.inst.SendRequest("dragonKnight:getDkArenaInfo", null, OnLoadDataCallBack);
@@ -427,7 +434,7 @@ public class DKArenaMainDlg : UI.Dialog
 
     private void OnLoadDataCallBack(bool success, object result)
     {
-        if (success)
+        if (success && _isOpen)
         {
             totalData.Clear();
             var data = result as Hashtable;
@@ -464,7 +471,10 @@ public class DKArenaMainDlg : UI.Dialog
             // All UI setup waits for the server reply. If the request fails, the dialog stays in
             // its OnOpen state with no event handlers.
             UpdateUI();
-            AddEventHandler();
+            if (_isOpen)
+            {
+                AddEventHandler();
+            }
         }
     }
 
@@ -476,6 +486,7 @@ public class DKArenaMainDlg : UI.Dialog
     public override void OnClose(UIControler.UIParameter orgParam)
     {
         base.OnClose(orgParam);
+        _isOpen = false;
         RemoveEventHandler();
         Dispose();
     }
