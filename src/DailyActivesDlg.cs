@@ -116,12 +116,14 @@ public class DailyActivesDlg : UI.Popup
         for (int i = 0; i < items.Count; i++)
         {
             items[i].Clear();
+            NGUITools.Destroy(items[i].gameObject);
         }
         items.Clear();
 
         for (int i = 0; i < chests.Count; i++)
         {
             chests[i].Clear();
+            NGUITools.Destroy(chests[i].gameObject);
         }
         chests.Clear();
 
@@ -175,6 +177,7 @@ public class DailyActivesDlg : UI.Popup
     /// </summary>
     void GetDataCallBack()
     {
+        Clear();
         AddEventHandler();
         UpdateUI();
     }
