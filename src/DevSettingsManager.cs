@@ -103,17 +103,17 @@ public class DevSettingsManager
 			foreach (var entry in a.Value)
 			{
 				// Entries missing from the file still push their value; for a newly built entry
-				// that is the type default (false, 0, null), not the field initializer.
+				// that is the value the static field held when the table was built.
 				entry.Value.PokeStaticValue();
 			}
 		}
 	}
 
 
-    // Reset, from the .cs file definitions
+    // Reset, from the static fields' current values
     public void Reset()
 	{
-		// Rebuilding the table drops every value read or set so far.
+		// Rebuilding the table takes each entry's value from its static field as it is now.
 		BuildEntryTable();
 	}
 
@@ -235,25 +235,31 @@ public class DevSettingsManager
 
                         if (field.FieldType == typeof(bool))
                         {
-                            e = new Entry_Toggle();
+                            e = new Entry_Toggle { _val = (bool)field.GetValue(null) };
                         }
                         else if (field.FieldType == typeof(int))
                         {
-                            e = new Entry_Int();
+                            e = new Entry_Int { _val = (int)field.GetValue(null) };
                         }
                         else if (field.FieldType == typeof(float))
                         {
-                            e = new Entry_Float();
+                            e = new Entry_Float { _val = (float)field.GetValue(null) };
                         }
                         else if (field.FieldType == typeof(string))
                         {
-                            e = new Entry_String();
+                            e = new Entry_String { _val = (string)field.GetValue(null) };
                         }
                         else if (field.FieldType.IsEnum)
                         {
                             // Enums are stored by name and written back as their int value in
                             // PokeStaticValue.
-                            e = new Entry_Enum(field.FieldType);
+                            object enumVal = field.GetValue(null);
+                            e = new Entry_Enum(field.FieldType)
+                            {
+                                _val = enumVal.ToString(),
+                                _valAsInt = Convert.ToInt32(enumVal),
+                                _index = Array.IndexOf(Enum.GetNames(field.FieldType), enumVal.ToString())
+                            };
                         }
                         else
                         {
