@@ -21,6 +21,12 @@ public class DiceHUD : MonoBehaviour {
 		Oscillator.Instance.secondEvent += OnSecondEvent;
 	}
 
+	void OnDisable()
+	{
+		if (Oscillator.IsAvailable)
+			Oscillator.Instance.secondEvent -= OnSecondEvent;
+	}
+
 	void Start()
 	{
 		// The badge is optional; without this child the badge update is skipped.
