@@ -79,6 +79,7 @@ public class DicePlayDlg : Dialog
 
     private Color _refreshCostTextColor;
     private Color _dicePlayCostTextColor;
+    private bool _costTextColorsCaptured = false;
     
     private Dictionary<int, DiceRewardSlot> _itemDict = new Dictionary<int, DiceRewardSlot>(); 
     private GameObjectPool _itemPool = new GameObjectPool();
@@ -122,8 +123,12 @@ public class DicePlayDlg : Dialog
         }
         // The inspector colours are captured here because ShowMainContent overwrites them with red
         // when funds are short.
-        _refreshCostTextColor = _labelRefreshCost.color;
-        _dicePlayCostTextColor = _labelPlayOneCost.color;
+        if (!_costTextColorsCaptured)
+        {
+            _costTextColorsCaptured = true;
+            _refreshCostTextColor = _labelRefreshCost.color;
+            _dicePlayCostTextColor = _labelPlayOneCost.color;
+        }
         ResetPlayTenStatus();
         UpdateUI();
     }
