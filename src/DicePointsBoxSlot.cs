@@ -59,13 +59,15 @@ public class DicePointsBoxSlot : MonoBehaviour
         }
         var rewards = box.Rewards;
         int index = 0;
-        // Items missing from config are skipped, so a render index can drift from its reward
+        // Items missing from config are hidden, so each render index still matches its reward
         // index.
         foreach (var item in rewards)
         {
             ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(item.internalID);
             if (itemInfo == null)
             {
+                UIRewards[index].gameObject.SetActive(false);
+                index++;
                 continue;
             }
             UIRewards[index].icon.SetData(item.internalID, string.Empty, true);
