@@ -36,6 +36,7 @@ public class DiceTenWinPopup : Popup
     {
         base.OnShow(orgParam);
 
+        _isPopupHide = false;
         Parameter data = orgParam as Parameter;
         if (data != null)
         {
