@@ -78,8 +78,9 @@ public class DragonAltarReportPopup : BaseReportPopup
 		if (darc.defender != null)
 		{
 			detailBtn.SetActive(true);
-			// The summary goes into a field that is never cleared, so entries from an earlier show
-			// of this popup remain.
+			// The summary goes into a fresh dictionary, so entries from an earlier show
+			// of this popup do not remain.
+			allmytroopdetail = new Dictionary<string, Dictionary<string, List<SoldierInfo.Data>>>();
 			darc.SummarizeAllTroopDetail(darc.defender, ref allmytroopdetail);
 		}
 		else
