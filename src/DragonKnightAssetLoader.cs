@@ -204,7 +204,7 @@ public class DragonKnightAssetLoader
     }
 
     /// <summary>
-    /// Restarts Initialize with the names whose state is true, resetting the retry budget.
+    /// Restarts Initialize with the names whose state is false, resetting the retry budget.
     /// </summary>
     private void Retry()
     {
@@ -212,7 +212,7 @@ public class DragonKnightAssetLoader
         List<string> files = new List<string>();
         foreach (var kv in _bundleStates)
         {
-            if (kv.Value == true)
+            if (kv.Value == false)
             {
                 files.Add(kv.Key);
             }
