@@ -57,6 +57,9 @@ public class DragonKnightDragDropItem : UIDragDropItemEx
 		{
 			base.OnDragDropRelease(surface);
 			Hashtable hashtable = new Hashtable();
+			DB.DragonKnightDungeonData dungeonData = DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData(0L);
+			Dictionary<int, int> storedSkills = (dungeonData != null && dungeonData.AssignedSkill != null) ? dungeonData.AssignedSkill.talentSkills : null;
+			Dictionary<int, int> previousSkills = (storedSkills != null) ? new Dictionary<int, int>(storedSkills) : null;
 			Hashtable hashtable2 = AssignedSkills(_originSlot, _originSlotTalentId, skillSlotIndex, slotSkillId);
 			hashtable.Add("uid", PlayerData.inst.uid);
 			hashtable.Add("skills", hashtable2);
@@ -65,11 +68,19 @@ public class DragonKnightDragDropItem : UIDragDropItemEx
 			{
 				MessageHub.inst.GetPortByAction("dragonKnight:setSkill").SendRequest(hashtable, delegate(bool ret, object data)
 				{
-					// On a failed request the drag is visually undone. The local slot map has
-					// already been edited in place by AssignedSkills.
+					// On a failed request the drag is visually undone. The local slot map, edited
+					// in place by AssignedSkills, is put back as it was.
 					if (!ret)
 					{
 						ResetDragStatus();
+						if (storedSkills != null && previousSkills != null)
+						{
+							storedSkills.Clear();
+							foreach (KeyValuePair<int, int> item in previousSkills)
+							{
+								storedSkills.Add(item.Key, item.Value);
+							}
+						}
 					}
 					BringBackward();
 					AudioManager.Instance.StopAndPlaySound("sfx_city_dragon_skill_assign");
@@ -140,7 +151,7 @@ public class DragonKnightDragDropItem : UIDragDropItemEx
 		}
 		DB.DragonKnightDungeonData dragonKnightDungeonData = DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData(0L);
 		Dictionary<int, int> dictionary = new Dictionary<int, int>();
-		dictionary = ((dragonKnightDungeonData != null) ? dragonKnightDungeonData.AssignedSkill.talentSkills : dictionary);
+		dictionary = ((dragonKnightDungeonData != null && dragonKnightDungeonData.AssignedSkill != null) ? dragonKnightDungeonData.AssignedSkill.talentSkills : dictionary);
 		// Removing first keeps a talent from sitting in two slots at once.
 		RemoveExistSkill(originSlotTalentId, ref dictionary);
 		AssignSkill(finalSlot, originSlotTalentId, ref dictionary);
