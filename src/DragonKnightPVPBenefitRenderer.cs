@@ -11,15 +11,15 @@ public class DragonKnightPVPBenefitRenderer : MonoBehaviour
 	public GameObject Down;
 
 	/// <summary>
-	/// Compares this hero's value (source) with the opponent's (target). For negative values the
-	/// arrow direction is inverted, so a smaller magnitude is the improvement.
+	/// Compares this hero's value (source) with the opponent's (target). The higher value is the
+	/// improvement, so for negative values a smaller magnitude is the improvement.
 	/// </summary>
 	public void SetData(PropertyDefinition property, float source, float target)
 	{
 		// For example, source 10 and target 5 shows Up in green. Source -10 and target -5 shows
 		// Down in red.
-		bool flag = source < 0f ? source < target : source > target;
-		bool flag2 = ((!(source < 0f)) ? (source < target) : (source > target));
+		bool flag = source < 0f ? source > target : source > target;
+		bool flag2 = ((!(source < 0f)) ? (source < target) : (source < target));
 		Up.SetActive(flag);
 		Down.SetActive(flag2);
 		m_BenefitName.text = property.Name;
