@@ -34,11 +34,18 @@ public class DragonKnightPreview : MonoBehaviour
             try
             {
                 GameObject loaded = o as GameObject;
-                m_HeroInstance = GameObject.Instantiate(loaded) as GameObject;
-                m_HeroInstance.transform.parent = gameObject.transform;
-                m_HeroInstance.transform.localPosition = Vector3.zero;
-                m_HeroInstance.transform.localRotation = Quaternion.identity;
-                m_HeroInstance.transform.localScale = Vector3.one;
+                if (m_Gender == gender)
+                {
+                    if (m_HeroInstance)
+                    {
+                        GameObject.Destroy(m_HeroInstance);
+                    }
+                    m_HeroInstance = GameObject.Instantiate(loaded) as GameObject;
+                    m_HeroInstance.transform.parent = gameObject.transform;
+                    m_HeroInstance.transform.localPosition = Vector3.zero;
+                    m_HeroInstance.transform.localRotation = Quaternion.identity;
+                    m_HeroInstance.transform.localScale = Vector3.one;
+                }
             }
             catch
             {
