@@ -28,6 +28,8 @@ public class DragonKnightSkillInfoPopup : Popup
     // final benefits
     private Benefits _skillBenefits = new Benefits();
 
+    private Vector3? _tableOriginPos;
+
     public override void OnShow(UIControler.UIParameter orgParam)
     {
         base.OnShow(orgParam);
@@ -59,10 +61,20 @@ public class DragonKnightSkillInfoPopup : Popup
 
             benefitContent.Init(_skillBenefits);
 
+            if (_tableOriginPos == null)
+                _tableOriginPos = table.transform.localPosition;
+
             // Runs a moment later so the table and scroll view lay out after the benefit list has
             // built its widgets.
             Utils.ExecuteInSecs(0.01f, () =>
             {
+                table.transform.localPosition = _tableOriginPos.Value;
+                if (_skillInfo.CurrentState != DragonKnightSkillInfo.SkillState.LOCKED)
+                {
+                    NGUITools.SetActive(additionDescText.transform.parent.gameObject, false);
+                    table.repositionNow = true;
+                    table.Reposition();
+                }
                 if (_skillInfo.CurrentState == DragonKnightSkillInfo.SkillState.LOCKED)
                 {
                     NGUITools.SetActive(additionDescText.transform.parent.gameObject,true);
@@ -94,6 +106,7 @@ public class DragonKnightSkillInfoPopup : Popup
     {
         //fetch level
         var dragonKnightData = DBManager.inst.DB_DragonKnight.GetDragonKnightData();
+        _skillBenefits.benefits.Clear();
         if (_skillInfo != null && _skillInfo.benefits != null && dragonKnightData != null)
         {
             // we need to get current state and calculate the real value
