@@ -78,6 +78,10 @@ public class DragonKnightSystem
                         }
 						
                     }
+                    else
+                    {
+                        LoadingScreenDivide.Instance.Add();
+                    }
                     AssetManager.Instance.UnLoadAsset(path);
                 });
             }
