@@ -44,7 +44,7 @@ public class DragonKnightTalentTreeDlg : Dialog
 		public List<TalentLine> lines = new List<TalentLine> ();
 
 		public Material[] lineMats;
-		public Color[] backgroundColor = new Color[] { new Color(255,74,74,141), new Color(73,255,97,141), new Color(73,81,255,141)};
+		public Color[] backgroundColor = new Color[] { new Color32(255,74,74,141), new Color32(73,255,97,141), new Color32(73,81,255,141)};
 		public int usedSlotNum;
 		public Transform slotsParent;
 		public DragonKnightTalentSlot talentSlotOrg;
