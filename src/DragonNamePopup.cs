@@ -142,10 +142,10 @@ public class DragonNamePopup :Popup
     
     public override void OnClose(UIControler.UIParameter orgParam)
     {
-        // An empty input falls back to the placeholder name, so RenameDragon never gets an empty
-        // string.
+        // An empty or invalid input falls back to the placeholder name, so RenameDragon never gets
+        // an empty string or a name outside 3 to 15 bytes.
         string str = mCityNameInput.value;
-        if (str.Length == 0)
+        if (str.Length == 0 || !CheckName())
         {
             str = Utils.XLAT("dragon_init_name_placeholder");
         }
