@@ -135,7 +135,7 @@ public class DragonSkillItem : MonoBehaviour {
 
     private bool IsForgoten()
     {
-        return PlayerData.inst.dragonData.Skills.IsSetupSkill((int)this.skill_id);
+        return PlayerData.inst.dragonData != null && PlayerData.inst.dragonData.Skills.IsSetupSkill((int)this.skill_id);
     }
 
     
@@ -245,6 +245,7 @@ public class DragonSkillItem : MonoBehaviour {
         SetChildVisable(requireLabel, false);
         SetChildVisable(lockContent, false);
         SetChildVisable(newskillLockGo, false);
+        this.skill_id = 0;
         if (rootStarLevel)
         {
             SetChildVisable(rootStarLevel, false);
