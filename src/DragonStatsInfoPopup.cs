@@ -47,7 +47,7 @@ public class DragonStatsInfoPopup : Popup
     /// </summary>
     private string ConfigBoost(string boost)
     {
-        float v = float.Parse(boost);
+        float v = float.Parse(boost, System.Globalization.CultureInfo.InvariantCulture);
         if (v >= 0)
         {
             return "[00FF00FF]" + "+" + string.Format("{0:P2}", v);
