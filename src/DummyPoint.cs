@@ -3,9 +3,14 @@ using UnityEngine;
 public class DummyPoint : MonoBehaviour, IVfxTarget
 {
     /// <summary>
-    /// Created lazily on first use and used both as the spawn template and as the default parent.
+    /// Created lazily on first use and used as the spawn template.
     /// </summary>
     public static DummyPoint Template = null;
+
+    /// <summary>
+    /// Created lazily on first use and used as the default parent.
+    /// </summary>
+    private static Transform DefaultParent = null;
 
     public static DummyPoint Create(Vector3 position, Transform parent = null)
     {
@@ -23,8 +28,12 @@ public class DummyPoint : MonoBehaviour, IVfxTarget
 
         if (parent == null)
         {
-            // With no parent given, new points sit under the template object.
-            parent = Template.transform;
+            // With no parent given, new points sit under a shared root object.
+            if (DefaultParent == null)
+            {
+                DefaultParent = new GameObject("DummyRoot").transform;
+            }
+            parent = DefaultParent;
         }
         GameObject newObject = PrefabManagerEx.Instance.Spawn(Template.gameObject, parent);
         newObject.transform.position = position;
