@@ -212,7 +212,7 @@ public class DungeonInventoryDiscardPopup : Popup
 	}
 
     /// <summary>
-    /// This runs while the user types. Unparsable text and 0 are ignored so that half-typed input
+    /// This runs while the user types. Unparsable text and values below 1 are ignored so that half-typed input
     /// survives, but larger values are still clamped to MaxCount.
     /// </summary>
     public void OnTextInputHandler()
@@ -222,7 +222,7 @@ public class DungeonInventoryDiscardPopup : Popup
         {
             return;
         }
-        if (num == 0)
+        if (num <= 0)
         {
             return;
         }
