@@ -53,8 +53,10 @@ public class EquipmentGemRefineDlg : Dialog
         mainGemData = DBManager.inst.DB_Gems.GetGemData(gemId);
         if (mainGemData == null) return;        
 
-        gemSliderList = new List<GemEnhanceItemSlideComponent>();
-        gemComponentList = new List<GemEnhanceComponent>();
+        if (gemSliderList == null)
+            gemSliderList = new List<GemEnhanceItemSlideComponent>();
+        if (gemComponentList == null)
+            gemComponentList = new List<GemEnhanceComponent>();
         selectedGemList = new List<DB.GemData>();
 
         // Both DB events are unsubscribed in Dispose, called from OnClose; leaving one out would
@@ -132,6 +134,8 @@ public class EquipmentGemRefineDlg : Dialog
         {
             NGUITools.SetActive(component.gameObject ,false);
         }
+
+        selectedGemList.Clear();
 
         int sildeCounter = 0;
         int componentCounter = 0;
