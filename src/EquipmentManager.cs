@@ -102,6 +102,10 @@ public class EquipmentManager
 			if (callBack != null)
 			{
 				callBack(ret, data);
+				if (!ret)
+				{
+					return;
+				}
 				Hashtable hashtable2 = data as Hashtable;
 				// The reply must hold equip_id; int.Parse throws if it is missing or not a number.
 				int num = int.Parse(hashtable2["equip_id"].ToString());
