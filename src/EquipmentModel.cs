@@ -285,7 +285,7 @@ public class EquipmentModel
             // The bone array keeps the same indices as the stored names, so bone weights still
             // point at the matching bones. Any missing bone fails the whole mesh without changing
             // it.
-            Transform[] meshBones = new Transform[boneNames.Length];
+            Transform[] meshBones = new Transform[boneNames != null ? boneNames.Length : 0];
             for (int j = 0; j < meshBones.Length; ++j)
             {
                 if (boneNames[j] == null || boneNames[j].Length <= 0)
