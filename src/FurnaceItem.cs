@@ -65,6 +65,7 @@ public class FurnaceItem : MonoBehaviour
 	public bool Clear()
 	{
         var myCount = ItemBag.Instance.GetItemCount(_itemId);
+        _useCount = 0;
         if (myCount <= 0)
         {
             NGUITools.SetActive(gameObject, false);
