@@ -54,6 +54,8 @@ public class GVERewardsPopup : BaseReportPopup
 		// Kill rewards scale only by the multiplier. Festival and kingdom-coin entries are
 		// appended to this same list unscaled.
 		ilcd = SummarizeRewards(bd.KillRewards.rewards, grc.rewards_multiplier);
+		if (ilcd == null)
+			ilcd = new IconListComponentData (new List<IconData> ());
 
 		// festival_rewards defaults to an empty dictionary, so a missing field just skips this
 		// block. An explicit JSON null would still throw on Count.
@@ -69,8 +71,8 @@ public class GVERewardsPopup : BaseReportPopup
 				string count =  ScriptLocalization.Get(esi.Loc_Name_Id, true);
 				IconData newData = new IconData (path, new string[]{count, "X" + itemCount});
 				newData.Data = itemId;
-				// This appends to ilcd.data, so it needs SummarizeRewards to have returned a list.
-				// That is not the case when the config has no kill rewards.
+				// This appends to ilcd.data, which holds an empty list when the config has no kill
+				// rewards.
 				ilcd.data.Add(newData);
 			}
 		}
