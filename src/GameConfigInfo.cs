@@ -1,3 +1,5 @@
+using System.Globalization;
+
 public class GameConfigInfo : IGameData
 {
 	private int _internalID;
@@ -66,7 +68,7 @@ public class GameConfigInfo : IGameData
     private double GetDoublValue()
     {
         double value = 0;
-        double.TryParse(_value, out value);
+        double.TryParse(_value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
         return value;
     }
 
