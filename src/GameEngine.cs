@@ -1101,7 +1101,7 @@ public class GameEngine : MonoBehaviour
         if (args == null || args.ExceptionObject == null)
             return;
         
-        if (args.ExceptionObject.GetType() != typeof(Exception))
+        if (!(args.ExceptionObject is Exception))
             return;
         
         Exception ex = (Exception)args.ExceptionObject;
