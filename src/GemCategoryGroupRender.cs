@@ -33,7 +33,7 @@ public class GemCategoryGroupRender : MonoBehaviour
         {
             ClearData();
             ClearGrid();
-            dataList = param.dataList;
+            dataList = new List<ConfigEquipmentGemInfo>(param.dataList);
             groupName.text = param.groupName;
             UpdateUI();
         }
@@ -116,8 +116,8 @@ public class GemCategoryGroupRender : MonoBehaviour
     }
 
     /// <summary>
-    /// dataList is cleared in place, and it is the caller's list from Parameter, so the caller's
-    /// copy is emptied too. current is not reset here.
+    /// dataList is cleared in place; it is a private copy of the list from Parameter, so the caller's
+    /// list is left intact. current is not reset here.
     /// </summary>
     public void ClearData()
     {
