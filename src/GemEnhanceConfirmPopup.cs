@@ -197,9 +197,9 @@ public class GemEnhanceItemSlideComponent : ComponentRenderBase {
                 }
             }
             if (OnSliderValueChangedHandler != null) {
-                // The handler receives the requested value, not the clamped one. After the example
-                // clamp it still gets 5.
-                OnSliderValueChangedHandler(value);
+                // The handler receives the stored value, which is the clamped one after a clamp.
+                // After the example clamp it gets 2.
+                OnSliderValueChangedHandler(_selectedCount);
             }
         }
     }
