@@ -112,6 +112,10 @@ public class GemEnhancePopup : Popup {
             gemWidgetList = new List<GemEnhanceComponent>();
         }
 
+        if (selectedGemList != null) {
+            selectedGemList.Clear();
+        }
+
         // Widgets are pooled. Extra ones are hidden rather than destroyed, and the first Count of
         // them are refilled.
         foreach (var sampleWidget in gemWidgetList) {
@@ -133,8 +137,7 @@ public class GemEnhancePopup : Popup {
             sampleWidget.FeedData(new GemEnhanceComponentData {
                 gemData = notInlaidGemDataList[i],
             });
-            // A refresh clears every toggle. selectedGemList is cleared only in OnRequestFinished,
-            // so a data change alone can leave picks that no longer show as selected.
+            // A refresh clears every toggle, matching the selectedGemList cleared above.
             sampleWidget.Select = false;
             sampleWidget.OnToggleChangedHandler = OnToggleChanged;
         }
