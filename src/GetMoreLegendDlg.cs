@@ -112,7 +112,7 @@ public class GetMoreLegendDlg : Popup
     /// </summary>
     void UNLOCKCALLBACK(bool success, object result)
     {
-        if (!success)
+        if (success)
         {
             UIManager.inst.toast.Show(ScriptLocalization.Get("toast_unlocktravernslot_success", true));
         }
