@@ -9,8 +9,13 @@ public class GoldComponent : MonoBehaviour
     {
         // Shows the current value straight away, before any update event arrives.
         current.text = Utils.FormatThousands(PlayerData.inst.hostPlayer.Currency.ToString());
-        // The handler is added on every enable and never removed here.
+        // The handler is added on every enable and removed again on disable.
         DBManager.inst.DB_User.onDataUpdate += OnPlayerStatChanged;
+    }
+
+    private void OnDisable()
+    {
+        DBManager.inst.DB_User.onDataUpdate -= OnPlayerStatChanged;
     }
 
     private void OnPlayerStatChanged(long uid)
