@@ -92,8 +92,8 @@ public class GoldConsumePopup : UI.Popup
             panel.LB_GOLDNUM.color = Color.red;
         }
 
-        // Once the price reaches zero the gold figure is swapped for the free label; nothing
-        // switches it back in this class.
+        // Once the price reaches zero the gold figure is swapped for the free label; the next
+        // OnShow switches it back.
         if (goldnum <= 0) {
             panel.freeLabel.gameObject.SetActive(true);
             panel.goldIcon.gameObject.SetActive(false);
@@ -134,6 +134,8 @@ public class GoldConsumePopup : UI.Popup
         unitprice = param.unitprice;
         // Hidden first so a reused popup does not keep the free label from an earlier showing.
         this.panel.freeLabel.gameObject.SetActive(false);
+        this.panel.goldIcon.gameObject.SetActive(true);
+        this.panel.LB_GOLDNUM.gameObject.SetActive(true);
         // Only a positive time starts the countdown; with no time left, a zero price is shown as
         // free straight away.
         if (param.lefttime > 0) {
