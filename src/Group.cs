@@ -11,9 +11,10 @@ public class Group
     {
         // The count is read once, so members added during a broadcast are not reached in that
         // pass.
-        for (int i = 0, imax = m_GroupMembers.Count; i < imax; i++)
+        GroupMember[] members = m_GroupMembers.ToArray();
+        for (int i = 0, imax = members.Length; i < imax; i++)
         {
-            GroupMember groupMember = m_GroupMembers[i];
+            GroupMember groupMember = members[i];
             groupMember.Receive(sender, data);
         }
     }
