@@ -155,8 +155,8 @@ public class GveBossDetailDialog : Dialog
 
     private void OnRally(int bossIndex)
     {
-        // When the spirit cost config is missing, the check is skipped, but the war-rally branch
-        // below still reads actConfig.ValueInt.
+        // When the spirit cost config is missing, the check is skipped and the war-rally branch
+        // below passes an energy cost of zero.
         GameConfigInfo actConfig = ConfigManager.inst._DB_GameConfig.GetData("gve_boss_spirit_cost");
         if (actConfig != null &&
             PlayerData.inst.heroData.spirit < actConfig.ValueInt)
@@ -173,7 +173,7 @@ public class GveBossDetailDialog : Dialog
             dlgParam.location = m_Parameter.tileData.Location;
             dlgParam.marchType = MarchAllocDlg.MarchType.startGveRally;
             dlgParam.bossIndex = bossIndex;
-            dlgParam.energyCost = actConfig.ValueInt;
+            dlgParam.energyCost = actConfig != null ? actConfig.ValueInt : 0;
             UIManager.inst.OpenDlg("MarchAllocDlg", dlgParam, true, true, true);
         }
         else
