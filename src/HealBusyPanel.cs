@@ -25,6 +25,7 @@ public class HealBusyPanel : MonoBehaviour
 
 	public void Dispose ()
 	{
+		Oscillator.Instance.secondEvent -= OnSecondHandler;
 	}
 
 	public void SetWaitState ()
@@ -112,7 +113,10 @@ public class HealBusyPanel : MonoBehaviour
 		
 		Hashtable table = new Hashtable ();
         JobHandle job = JobManager.Instance.GetJob(jobId);
-        // Any null check on the job here is skipped, so this assumes the job still exists.
+        // Nothing is opened if the job no longer exists.
+        if (job == null) {
+            return;
+        }
         int timeleft = job.LeftTime ();
 		int time =timeleft;
 		table.Add ("time", time);

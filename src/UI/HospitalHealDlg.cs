@@ -152,6 +152,7 @@ namespace UI
             JobManager.Instance.OnJobCreated -= JobManager_Instance_OnJobCreated;
             DBManager.inst.DB_City.onDataChanged -= OnCityDataChanged;
             CityManager.inst.onResourcesUpdated -= this.OnResourcesUpdated;
+            this.actionPanel.busyPanel.Dispose();
 
             
         }
