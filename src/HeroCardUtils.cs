@@ -146,7 +146,7 @@ public class HeroCardUtils
     /// Leaves newLevel and newExp unchanged when the card is null. Leftover XP carries over each
     /// level. Example: level 3 with 50 XP, add 200, need 100 then 120: level 5 with 30 XP. The loop
     /// stops on reaching max level. Past max level, or when config is missing, the requirement is
-    /// 0, the test always passes and the loop never ends.
+    /// 0 and the loop stops.
     /// </summary>
     public static void HeroCardAddExp(LegendCardData legendCardData, long addExp, ref int newLevel, ref long newExp)
     {
@@ -158,7 +158,12 @@ public class HeroCardUtils
         var legendId = legendCardData.LegendId;
         while (newExp >= GetRequiredExpToNextLevel(legendId, newLevel))
         {
-            newExp -= GetRequiredExpToNextLevel(legendId, newLevel);
+            var requiredExp = GetRequiredExpToNextLevel(legendId, newLevel);
+            if (requiredExp <= 0)
+            {
+                break;
+            }
+            newExp -= requiredExp;
             newLevel++;
             if (GetHeroMaxLevel(legendId) == newLevel)
             {
