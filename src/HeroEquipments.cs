@@ -65,6 +65,12 @@ public class HeroEquipments : MonoBehaviour
 
 		_animator = GetComponent<Animator>();
 		InitBaseEquipmentModel();
+		VarifyRendererProperty(baseChest, _baseSkinRenderer, SkinProperty);
+		VarifyRendererProperty(baseLeg, _baseSkinRenderer, SkinProperty);
+		VarifyRendererProperty(baseHelm, _baseSkinRenderer, SkinProperty);
+		VarifyRendererProperty(baseGloves, _baseSkinRenderer, SkinProperty);
+		VarifyRendererProperty(baseHair, _baseSkinRenderer, SkinProperty);
+		VarifyRendererProperty(baseHead, _baseSkinRenderer, SkinProperty);
 	}
 
 	void OnEnable()
