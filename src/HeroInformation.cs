@@ -50,9 +50,8 @@ public class HeroInformation : MonoBehaviour {
         {
             LegendSkillInfo skill = ConfigManager.inst.DB_LegendSkill.GetSkillInfo((int)d.Skills[i]);
 
-            // This test is on the legend, not the skill, so a skill id the config does not know
-            // would still be built with a null skill.
-            if (leg != null)
+            // A skill id the config does not know is skipped.
+            if (leg != null && skill != null)
             {
                 GameObject sk = Utils.DuplicateGOB(skillTemplate);
                 Vector3 pos = sk.transform.localPosition;
