@@ -117,8 +117,9 @@ public class HeroParliamentDialog : UI.Dialog
         if (resultList.Count > 0)
         {
             // The title template is not activated here, unlike in UpdateHeroBenefits; the final
-            // SetActive below applies only to the last row created.
+            // SetActive below shows it only when at least one suit benefit row was created.
             var benefitItem = NGUITools.AddChild(_BenefitsTable.gameObject, _BenefitTitleTemplate);
+            GameObject titleItem = benefitItem;
             benefitItem.transform.Find("Label").GetComponent<UILabel>().text = Utils.XLAT("hero_council_group_benefits_subtitle");
             int showCount = 0;
             foreach (ParliamentSuitGroupInfo item in resultList)
@@ -145,7 +146,7 @@ public class HeroParliamentDialog : UI.Dialog
                     }                    
                 }
             }
-            NGUITools.SetActive(benefitItem, showCount > 0);
+            NGUITools.SetActive(titleItem, showCount > 0);
         }
     }
 
