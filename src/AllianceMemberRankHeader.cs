@@ -28,12 +28,14 @@ public class AllianceMemberRankHeader : MonoBehaviour, IAllianceRankHeader, IOnl
 	private Dictionary<long, IMemberItemRenderer> m_ItemDict = new Dictionary<long, IMemberItemRenderer>();
 
 	public void SetData(DB.AllianceData allianceData, int title, bool expand, System.Action onChanged) {
+		UnregisterListeners();
 		m_AllianceData = allianceData;
 		m_Title = title;
 		m_IsExpanded = expand;
 		m_OnChanged = onChanged;
-		// Registers here and again in OnEnable, so the handlers can be subscribed twice.
-		RegisterListeners();
+		// Registers here only while enabled; OnEnable registers once the header is enabled later.
+		if (enabled && gameObject.activeInHierarchy)
+			RegisterListeners();
 		UpdateUI();
 	}
 
