@@ -90,6 +90,9 @@ public class AllianceBuildingConstructJoinedSlotItem : MonoBehaviour
 		}else if (selectedTile.TileType == TileType.AllianceTemple)
 		{
 			allianceId = selectedTile.TempleData.allianceId;
+		}else if (selectedTile.TileType == TileType.AlliancePortal)
+		{
+			allianceId = selectedTile.PortalData.AllianceId;
 		}
 		if (marchData.ownerAllianceId == allianceId)
 		{
@@ -128,6 +131,9 @@ public class AllianceBuildingConstructJoinedSlotItem : MonoBehaviour
 		}else if (selectedTile.TileType == TileType.AllianceTemple)
 		{
 			allianceId = selectedTile.TempleData.allianceId;
+		}else if (selectedTile.TileType == TileType.AlliancePortal)
+		{
+			allianceId = selectedTile.PortalData.AllianceId;
 		}
 		// When the player, the march or the building is outside the player's alliance, only the
 		// march owner gets "callback"; everyone else has no button.
@@ -344,6 +350,10 @@ public class AllianceBuildingConstructJoinedSlotItem : MonoBehaviour
 			else if (selectedtile.TileType == TileType.AllianceTemple)
 			{
 				buildingId = selectedtile.TempleData.templeId;
+			}
+			else if (selectedtile.TileType == TileType.AlliancePortal)
+			{
+				buildingId = selectedtile.PortalData.PortalId;
 			}
 			GameEngine.Instance.marchSystem.SendAllianceBuildingTroopHome(selectedtile.TileType, buildingId, data.ownerUid);
 		}
