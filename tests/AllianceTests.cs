@@ -294,6 +294,11 @@ public class AllianceTests
             game.RunFrames(30);
             Assert.Equal(before, game.Received("Alliance:createAlliance").Length);
             Assert.Equal(0, PlayerData.inst.allianceId);
+            // A name cut too short while its check is out: the check's answer leaves the create button disabled.
+            Assert.NotNull(game.RunUntilReceived("Alliance:checkAllianceNameAvailable", () => Type(popup + "/m_NameInput", "Braves")));
+            Type(popup + "/m_NameInput", "Wo");
+            game.RunFrames(60);
+            Assert.False(game.Find(popup + "/m_CreateGoldButton").GetComponent<UIButton>().isEnabled);
             // Its close button closes it.
             Assert.True(game.Click(popup + "/closeBtn"));
             Assert.False(UI.UIManager.inst.IsPopupExist("Alliance/AllianceCreatePopup"));
