@@ -199,6 +199,12 @@ public class AllianceTests
             // The high lord's symbol change opens the symbols, whose okay sends the one chosen.
             Assert.True(game.Click(Ui + "AllianceCustomizeDialog(Clone)/m_ChangeSymbol"));
             Assert.NotNull(game.RunUntilReceived("Alliance:setupAlliance", () => Assert.True(game.Click(Ui + "AllianceSymbolPopup(Clone)/okay"))));
+            // A tag cut to two letters while its check is out: the check's answer leaves its change disabled.
+            const string tag = Ui + "AllianceCustomizeDialog(Clone)/m_Table/changeTag";
+            Assert.NotNull(game.RunUntilReceived("Alliance:checkAllianceAcronymAvailable", () => Type(tag + "/m_TagInput", "BRV")));
+            Type(tag + "/m_TagInput", "BR");
+            game.RunFrames(60);
+            Assert.False(game.Find(tag + "/m_TagChangeFree").GetComponent<UIButton>().isEnabled);
         }
         finally
         {
