@@ -11,6 +11,8 @@ public class AllianceDiplomacyFriendPopup : MonoBehaviour
     public UILabel mAllianceName;
     public UILabel mContent;
 
+    private string mContentTemplate;
+
     public Action onYes;
     public Action onNo;
 
@@ -18,9 +20,13 @@ public class AllianceDiplomacyFriendPopup : MonoBehaviour
     {
         mAllianceIcon.spriteName = icon;
         mAllianceName.text = name;
-        string str = mContent.text;
-        // Replaces "..." in the label's current text with the name, so calling this a second time
-        // finds no "..." and keeps the first name.
+        // Replaces "..." in the label text captured on the first call, so reusing the popup
+        // shows the current name.
+        if (mContentTemplate == null)
+        {
+            mContentTemplate = mContent.text;
+        }
+        string str = mContentTemplate;
         mContent.text = str.Replace("...", name);
         onYes = yes;
         onNo = no;
