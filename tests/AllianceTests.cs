@@ -102,10 +102,16 @@ public class AllianceTests
             // Neither tab's disabled look shows.
             Assert.False(invites.transform.Find("tabs/mTabs0/mDisabled").gameObject.activeInHierarchy || invites.transform.Find("tabs/mTabs1/mDisabled").gameObject.activeInHierarchy);
             Assert.True(game.Click(Ui + "AllianceMoreInvitesApplicantsDlg(Clone)/BT_Back"));
+            // A search that finds no alliance shows the no-alliance notice in the list's place.
+            Type(Ui + "AllianceJoinDlg(Clone)/m_SearchInput", "Dragons");
+            game.RunUntilReceived("Alliance:searchAllianceByUser", () => Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/search")));
+            Assert.True(game.RunUntil(() => join.m_NoAllianceFound.activeSelf, 60));
+            Assert.False(join.m_Viewport.gameObject.activeSelf);
             // The search lists the alliances of the typed name.
             Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceJoinDlg(Clone)/m_SearchInput Iron", System.IO.TextWriter.Null));
             Assert.Equal("Iron", (string)game.RunUntilReceived("Alliance:searchAllianceByUser", () => Assert.True(game.Click(Ui + "AllianceJoinDlg(Clone)/search")))["context"]);
             Assert.True(game.RunUntil(() => join.m_Grid.GetComponentsInChildren<AllianceSearchItemRenderer>().Length == 1, 300));
+            Assert.False(join.m_NoAllianceFound.activeSelf);
             row = join.m_Grid.GetComponentInChildren<AllianceSearchItemRenderer>();
 
             Assert.True(game.Click(EngineLoop.PathOf(row.gameObject)));
