@@ -33,9 +33,11 @@ public class AllianceWar_MainDlg_City_Rally_Defense : AllianceWar_MainDlg_Rally_
         DB.UserData user = DB.DBManager.inst.DB_User.Get(uid);
         DB.AllianceData allianceData = DB.DBManager.inst.DB_Alliance.Get(allianceId);
 
-        // The portrait is reset before the lookup, so an unknown user shows portrait 0 and not the
-        // previous slot's portrait. The name and custom icon are not reset.
+        // The portrait, name and custom icon are reset before the lookup, so an unknown user does
+        // not show the previous slot's.
         AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
+        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
         if (user != null)
         {
             if (allianceData != null)
@@ -63,6 +65,8 @@ public class AllianceWar_MainDlg_City_Rally_Defense : AllianceWar_MainDlg_Rally_
         DB.AllianceData allianceData = DB.DBManager.inst.DB_Alliance.Get(allianceId);
 
         AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
+        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
         if (user != null)
         {
             if (allianceData != null)
