@@ -69,9 +69,11 @@ public class AllianceWar_MainDlg_Fortress_Rally_Defense : AllianceWar_MainDlg_Ra
         DB.UserData user = DB.DBManager.inst.DB_User.Get(uid);
         DB.AllianceData allianceData = DB.DBManager.inst.DB_Alliance.Get(allianceId);
 
-        // The portrait is reset, but the name and custom icon are set only for a known user, so an
-        // unknown user keeps the earlier name.
+        // The portrait, name and custom icon are reset, so an unknown user does not keep the
+        // earlier ones.
         AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
+        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
         if (user != null)
         {
             if (allianceData != null)
