@@ -48,9 +48,11 @@ public class AllianceWar_MainDlg_Stay_Slot : AllianceWar_MainDlg_Slot
             UserData userData = DBManager.inst.DB_User.Get(marchData.ownerUid);
             AllianceData allianceData = DBManager.inst.DB_Alliance.Get(marchData.ownerAllianceId);
 
-            // The rally list parameters are a shared static object. The portrait is reset here,
-            // but the name and icon keep earlier values when the user is not found.
+            // The rally list parameters are a shared static object. The portrait, name and icon
+            // are reset here, so a user not found does not keep earlier values.
             AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
+            AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
+            AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
             if (userData != null)
             {
                 if (allianceData != null)
