@@ -25,7 +25,8 @@ public class AllianceWar_MainDlg_Fortress_March_Reinforce : AllianceWar_MainDlg_
         // A fortress model is always built, even when the coordinate holds some other building or
         // none at all.
         var path = string.Format("{0}{1}", "Prefab/Tiles/", "tiles_alliance_fortress");
-        GameObject go = UnityEngine.Object.Instantiate<GameObject>(AssetManager.Instance.HandyLoad(path, null) as GameObject);
+        GameObject prefab = AssetManager.Instance.HandyLoad(path, null) as GameObject;
+        GameObject go = prefab != null ? UnityEngine.Object.Instantiate<GameObject>(prefab) : null;
         if (go != null)
         {
             go.name = "fortress";
