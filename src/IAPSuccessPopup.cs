@@ -160,7 +160,7 @@ public class IAPSuccessPopup : BaseReportPopup
 
 	public override void OnHide(UIControler.UIParameter orgParam)
 	{
-		base.OnClose(orgParam);
+		base.OnHide(orgParam);
 
 		RemoveEventHandlers ();
 
