@@ -481,13 +481,14 @@ public class KingdomAllotResDlg : UI.Dialog
     }
 
     /// <summary>
-    /// Unparseable or negative text becomes 0; thousands separators written by RefreshCommonUI make
-    /// the parse fail.
+    /// Characters other than digits and '-', such as the thousands separators written by
+    /// RefreshCommonUI, are ignored; text that still does not parse, or is negative, becomes 0.
     /// </summary>
     protected long GetLongValueFromEdit(UIInput input)
     {
         long value = 0;
-        long.TryParse(input.value, out value);
+        string text = input.value == null ? null : new string(Array.FindAll(input.value.ToCharArray(), c => char.IsDigit(c) || c == '-'));
+        long.TryParse(text, out value);
         if (value < 0)
         {
             value = 0;
