@@ -1061,6 +1061,10 @@ public class AllianceTests
             Assert.Equal("1,000", takeBack.m_warehouseFootCount_takeback.text);
             // A typed amount of food enables the take-back, which sends the march for it.
             Assert.False(takeBack.m_takebackButton.isEnabled);
+            // An amount typed with the thousands separator the dialog itself writes keeps its value.
+            Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceStorehouse(Clone)/m_foodCount 1,000", System.IO.TextWriter.Null));
+            Assert.Equal("1,000", takeBack.m_foodCount.value);
+            Assert.True(takeBack.m_takebackButton.isEnabled);
             Assert.Null(EngineLoop.Execute("type " + Ui + "AllianceStorehouse(Clone)/m_foodCount 400", System.IO.TextWriter.Null));
             Assert.True(takeBack.m_takebackButton.isEnabled);
             var fetch = game.RunUntilReceived("PVP:startTradeWarehouse", () => Assert.True(game.Click(Ui + "AllianceStorehouse(Clone)/m_rootTakeback/m_takebackButton")));
