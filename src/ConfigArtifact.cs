@@ -191,7 +191,7 @@ public class ArtifactInfo
             {
                 float deleteTypeValue = 0f;
                 // An unparseable param leaves 0, so the limit becomes 0 seconds.
-                float.TryParse(this.deleteTypeParam, out deleteTypeValue);
+                float.TryParse(this.deleteTypeParam, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out deleteTypeValue);
                 // Hours to seconds, truncated: 1.5 gives 5400, 0.01 gives 36.
                 float value = deleteTypeValue * 60f * 60f;
                 return (int)value;
