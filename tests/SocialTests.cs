@@ -281,6 +281,12 @@ public class SocialTests
             Assert.True(game.Click(ChatPath + "/tabs/room"));
             Assert.True(game.Click(ChatPath + "/roomViewController/content/OnInviteOrApplyClick"));
             Assert.Equal("Hunters", game.Find(popup + "/contentGrid/inviteRender(Clone)/roomIcon/labels0").GetComponent<UILabel>().text);
+            // A tab switch while the list has a row: the new tab's row takes the grid's first cell, where the old one stood.
+            UnityEngine.Vector3 firstCell = game.Find(popup + "/contentGrid/inviteRender(Clone)").transform.localPosition;
+            Assert.True(game.Click(popup + "/tabs/mTabs1/mNormal"));
+            Assert.Equal(firstCell, game.Find(popup + "/contentGrid/applyRender(Clone)").transform.localPosition);
+            Assert.True(game.Click(popup + "/tabs/mTabs0/mNormal"));
+            Assert.Equal(firstCell, game.Find(popup + "/contentGrid/inviteRender(Clone)").transform.localPosition);
             // Its accept makes the player a member: the room lists.
             var accepted = game.RunUntilReceived("Chat:acceptOrDenyInvite", () => Assert.True(game.Click(popup + "/contentGrid/inviteRender(Clone)/acceptBtn")));
             Assert.Equal("accept", (string)accepted["cmd"]);
