@@ -428,6 +428,8 @@ public class CityTests
                 Assert.NotNull(construction);
                 Assert.Equal("2", construction.mTargetLevel.text);
                 Assert.False(construction.consructionInfo.unitTemplate.gameObject.activeSelf || construction.consructionInfo.researchTemplate.gameObject.activeSelf);
+                // No level up to 30 unlocks anything, so the unlocks' panel hides rather than name level 30.
+                Assert.False(construction.consructionInfo.gameObject.activeSelf);
                 // Its reward rows show, their description boxes hidden.
                 Assert.NotEmpty(construction.GetComponentsInChildren<ConstructionRewardBtn>());
                 Assert.DoesNotContain(construction.GetComponentsInChildren<ConstructionRewardBtn>(), r => r.mDescriptionPopup.activeInHierarchy);
