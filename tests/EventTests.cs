@@ -489,6 +489,13 @@ public class EventTests
             Assert.True(game.RunUntil(() => (dlg = Object.FindObjectOfType<DailyActivesDlg>()) != null, 300));
             game.RunFrames(3);
             Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
+            // At the day's end (its countdown at its last second) the tasks load again and are listed once, as are the chests.
+            int chests = dlg.progressBarContainer.GetComponentsInChildren<DailyActivyChest>().Length;
+            typeof(DailyActivesDlg).GetField("remainTimeValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(dlg, 1);
+            Assert.NotNull(game.RunUntilReceived("activity:getIntegralActivityState", () => { }));
+            game.RunFrames(30);
+            Assert.Equal(ConfigManager.inst.DB_DailyActivies.GetTotalActivyInfos().Count, dlg.grid.GetComponentsInChildren<DailyActivyItem>().Length);
+            Assert.Equal(chests, dlg.progressBarContainer.GetComponentsInChildren<DailyActivyChest>().Length);
             Assert.Equal("0", dlg.currentPoint.text);
             // The points' label and border templates stay hidden beside their copies.
             Assert.False(dlg.pointLabelPrefab.gameObject.activeSelf || dlg.borderPrefab.gameObject.activeSelf);
