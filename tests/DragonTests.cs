@@ -409,6 +409,8 @@ public class DragonTests
         {
             // The profile's rename: the typed name is checked, then the rename item is bought with gold and used on it.
             Assert.True(TapCircle("dragon_knight", "icon_dragon_knight"));
+            UITable table = Open<DragonKnightProfileDlg>().detailTable;
+            Vector3[] rows = table.GetComponentsInChildren<Icon>().Select(i => i.transform.localPosition).ToArray();
             game.Tap(Open<DragonKnightProfileDlg>().summoned.transform.Find("OnChangeNameBtnClick").gameObject);
             var rename = Open<DragonKnightProfileRenamePopup>();
             game.RunFrames(10);
@@ -420,6 +422,9 @@ public class DragonTests
             Assert.Equal("Percival", sent["name"].ToString());
             Assert.True(game.RunUntil(() => PlayerData.inst.dragonKnightData.Name == "Percival" && Open<DragonKnightProfileRenamePopup>() == null, 60));
             Assert.True(game.RunUntil(() => Open<DragonKnightProfileDlg>().dragonKnightNameLabel.text == "Percival", 30));
+            // The table laid again for the new name: its rows where they stood, no gap left by the old ones.
+            game.RunFrames(5);
+            Assert.Equal(rows, table.GetComponentsInChildren<Icon>().Select(i => i.transform.localPosition));
         }
         finally
         {
