@@ -302,6 +302,8 @@ public class ChatMiniDlg : Hud
     }
     private void OnMod(object orgSrc)
     {
+        if (_curChannel == null)
+            return;
         _curChannel.FilterMessage();
  
         SetMessage(null);
