@@ -195,8 +195,7 @@ public class ConstructionResearchDetailStats : MonoBehaviour
     /// one object rather than cloning again.
     /// </summary>
     private Dictionary<string, GameObject> requirementGameobjectDic = new Dictionary<string, GameObject>();
-    private Dictionary<Rewards, GameObject> rewardsGameobjectDic = new Dictionary<Rewards, GameObject>();
-    private Dictionary<string, GameObject> defaultRewardsGameobjectDic = new Dictionary<string, GameObject>();
+    private Dictionary<string, GameObject> rewardsGameobjectDic = new Dictionary<string, GameObject>();
     /// <summary>
     /// Next free y position for a row; each added row moves it down by its height, and
     /// ClearRequirements resets it.
@@ -372,14 +371,11 @@ public class ConstructionResearchDetailStats : MonoBehaviour
     public GameObject AddRewards(Rewards reward, string icon, string name, string amount)
     {
         GameObject rewGameObj = null;
-        // Rewards are cached by type, except DEFAULT rewards, which are cached by property id.
-        if (reward == Rewards.DEFAULT && defaultRewardsGameobjectDic.ContainsKey(name))
+        // Rewards are cached by type, DEFAULT rewards by type and property id.
+        string key = reward == Rewards.DEFAULT ? name + reward.ToString() : reward.ToString();
+        if (rewardsGameobjectDic.ContainsKey(key))
         {
-            rewGameObj = defaultRewardsGameobjectDic[name];
-        }
-        else if (reward != Rewards.DEFAULT && rewardsGameobjectDic.ContainsKey(reward))
-        {
-            rewGameObj = rewardsGameobjectDic[reward];
+            rewGameObj = rewardsGameobjectDic[key];
         }
         else
         {
@@ -395,10 +391,7 @@ public class ConstructionResearchDetailStats : MonoBehaviour
                     rewGameObj = Utils.DuplicateGOB(mRewardDefault);
                     break;
             }
-            if (reward == Rewards.DEFAULT)
-                defaultRewardsGameobjectDic.Add(name, rewGameObj);
-            else
-                rewardsGameobjectDic.Add(reward, rewGameObj);
+            rewardsGameobjectDic.Add(key, rewGameObj);
         }
         rewGameObj.SetActive(true);
         Utils.SetLPY(rewGameObj, _rewardsY);
@@ -440,21 +433,14 @@ public class ConstructionResearchDetailStats : MonoBehaviour
 
     public void OnCloseBtnPressed()
     {
-        foreach (GameObject child in _requirements)
-        {
-            // Pooled rows are destroyed here and the caches are emptied below.
-            GameObject.Destroy(child);
-        }
+        // Every pooled row, shown or not, is in a cache: the caches' rows are destroyed and emptied.
         foreach (GameObject child in requirementGameobjectDic.Values)
             GameObject.Destroy(child);
         foreach (GameObject child in rewardsGameobjectDic.Values)
             GameObject.Destroy(child);
-        foreach (GameObject child in defaultRewardsGameobjectDic.Values)
-            GameObject.Destroy(child);
         _requirements.Clear();
         requirementGameobjectDic.Clear();
         rewardsGameobjectDic.Clear();
-        defaultRewardsGameobjectDic.Clear();
         gameObject.SetActive(false);
     }
 
