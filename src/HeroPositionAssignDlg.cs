@@ -167,6 +167,7 @@ public class HeroPositionAssignDlg : Dialog
 					_legendCardData = heroCardDataList[0];
 					_itemDict[0].RefreshUI(_legendCardData);
 					_assignButton.isEnabled = true;
+					NGUITools.SetActive(_noHeroHintNode, false);
 				}
 			}
 			else
