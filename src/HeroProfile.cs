@@ -100,6 +100,7 @@ public class ConfigHeroProfile
         ConfigParse parse = new ConfigParse();
         // Keyed by the lower-case "id" field, unlike the other configs.
         parse.Parse<HeroProfileInfo, string>(res as Hashtable, "id", out _datas, out _dicByUniqueId);
+        _heroProfileInfoList.Clear();
         // Rows with an empty id are kept out of the list but stay reachable through the
         // dictionaries.
         foreach (var heroProfileInfo in _datas.Values)
