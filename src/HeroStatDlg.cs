@@ -46,7 +46,7 @@ public class HeroStatDlg : MonoBehaviour
 	{
 		// Skips the rebuild with no hero, when already built, or while inactive. OnEnable calls
 		// Refresh again, so an inactive dialog still fills when shown.
-		if (PlayerData.inst.CurrentHero == null || _refreshed == true || gameObject.activeSelf == false)
+		if (PlayerData.inst.CurrentHero == null || _refreshed == true || gameObject.activeInHierarchy == false)
 			return;
 
 		// The panel two levels above the city container is cached on first use. If that hierarchy
