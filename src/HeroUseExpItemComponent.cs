@@ -49,7 +49,7 @@ public class HeroUseExpItemComponent : ComponentRenderBase
                 }
             }
             if (NotifyValueChanged != null)
-                NotifyValueChanged(value);
+                NotifyValueChanged(_selectedCount);
         }
     }
 
