@@ -97,10 +97,10 @@ public class IAPBuySuccessPopup : Popup
             package = m_Parameter.annvIapMainInfo.IapPackageInfo;
         }
 
-        // If annvIapMainInfo is set but its IapPackageInfo is null, package is null here and this
-        // line throws.
-        var rewardInfo = ConfigManager.inst.DB_IAPRewards.Get(package.reward_group_id);
-        var allianceRewardInfo = ConfigManager.inst.DB_IAPRewards.Get(package.alliance_reward_group);
+        // If annvIapMainInfo is set but its IapPackageInfo is null, package is null here and no
+        // rewards are listed.
+        var rewardInfo = package != null ? ConfigManager.inst.DB_IAPRewards.Get(package.reward_group_id) : null;
+        var allianceRewardInfo = package != null ? ConfigManager.inst.DB_IAPRewards.Get(package.alliance_reward_group) : null;
 
         UpdateData(rewardInfo);
         UpdateData(allianceRewardInfo);
