@@ -73,8 +73,8 @@ public class IAPStorePackageRenderer : IAPStoreRenderer
             itemObj.transform.localScale = Vector3.one;
             IAPStoreContentRenderer storeRenderer = itemObj.GetComponent<IAPStoreContentRenderer>();
             storeRenderer.SetData(itemInfo, value);
-            // Keyed by item id, so the same item in both groups throws on Add.
-            m_ItemList.Add(internalId, storeRenderer);
+            // Keyed by display slot, so the same item may appear in both groups.
+            m_ItemList.Add(m_ItemList.Count, storeRenderer);
         }
     }
 
