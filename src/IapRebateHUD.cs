@@ -34,6 +34,12 @@ public class IapRebateHUD : MonoBehaviour
         Oscillator.Instance.secondEvent += OnSecondEvent;
     }
 
+    void OnDisable()
+    {
+        if (Oscillator.IsAvailable)
+            Oscillator.Instance.secondEvent -= OnSecondEvent;
+    }
+
 
     private void OnSecondEvent(int time)
     {
