@@ -76,6 +76,10 @@ public class InteractiveTimerBar : MonoBehaviour {
 		mCancelTimerPopup.SetActive(false);
 	}
 
+	void OnDestroy() {
+		MessageHub.inst.GetPortByAction("job_complete").RemoveEvent(OnJobCompleted);
+	}
+
 
 	/// <summary>
 	/// Raises the job complete event. when job completed stop the timer bar and refresh
