@@ -233,7 +233,7 @@ public class ItemBag
             var enumer = removeList.GetEnumerator();
             while (enumer.MoveNext())
             {
-                if (_WillTakeOffShelves.Contains(enumer.Current))
+                if (_WillTakeOffShelves.Contains(enumer.Current) && NetServerTime.inst.ServerTimestamp >= enumer.Current.Limited_Sales_End_Time)
                     _WillTakeOffShelves.Remove(enumer.Current);
                 if (_WillStaleShopItems.Contains(enumer.Current))
                     _WillStaleShopItems.Remove(enumer.Current);
@@ -422,14 +422,13 @@ public class ItemBag
                 temp = int.Parse(iter.Value.ToString());
                 int leftVal = (int)cityData.resources.GetCurrentResource(cityResourceType);
                 // If the city already holds enough of this resource, no goods are bought for it.
-                // Otherwise goods are chosen to cover the full required amount, not just the
-                // shortfall.
+                // Otherwise goods are chosen to cover only the shortfall.
                 if (leftVal >= temp)
                 {
                     tempItemType = ItemType.Invalid;
                     continue;
                 }
-                AddToList(shopInfos, ref itemList, temp, ref gold_cost);
+                AddToList(shopInfos, ref itemList, temp - leftVal, ref gold_cost);
                 
                 tempItemType = ItemType.Invalid;
 
