@@ -139,9 +139,9 @@ public class ItemComposePopup : Popup
         RewardsCollectionAnimator.Instance.Clear();
         ItemStaticInfo info = ConfigManager.inst.DB_Items.GetItem((int)composeInfo.compose_result_item_id);
         ItemRewardInfo.Data showdata = new ItemRewardInfo.Data();
-        // The reward animation is queued with the selected count before the request is sent, and
-        // it plays only in the response callback.
-        showdata.count = spb.CurrentCount;
+        // The reward animation is queued with the total result count before the request is sent,
+        // and it plays only in the response callback.
+        showdata.count = (int)(spb.CurrentCount * composeInfo.compose_result_item_value);
         showdata.icon = info.ImagePath;
         RewardsCollectionAnimator.Instance.items.Add(showdata);
 
@@ -150,7 +150,12 @@ public class ItemComposePopup : Popup
         postData.Add("amount", spb.CurrentCount);
         mItemCompose.SendRequest(postData, (bool ret, object d) =>
         {
-            // The success handling runs without checking ret.
+            // The success handling runs only when ret is true.
+            if (!ret)
+            {
+                RewardsCollectionAnimator.Instance.Clear();
+                return;
+            }
             RewardsCollectionAnimator.Instance.CollectItems(false);
             UIManager.inst.ShowBasicToast("toast_event_synthesis_success");
             UIManager.inst.CloseTopPopup();
