@@ -15,6 +15,8 @@ public class ItemIconRenderer : MonoBehaviour
     private AuctionHelper.AuctionItemType _itemType;
     private bool _useWidgetSetting;
     private string _frameImagePrefix;
+    private Vector3 _textureScale = Vector3.one;
+    private bool _textureScaleSaved;
 
     /// <summary>
     /// Setting the id redraws with default arguments, which resets any frame prefix and widget
@@ -107,9 +109,13 @@ public class ItemIconRenderer : MonoBehaviour
                         FeedEquipmentData( mainInfo.ID + "_0", bagType );
                         NGUITools.SetActive( equipmentScrollItemFrame.gameObject, true );
                         BuilderFactory.Instance.HandyBuild( itemTexture, equipScrollInfo.ImagePath( bagType ), null, true, _useWidgetSetting, string.Empty );
-                        // The scroll image is drawn at 0.72 scale inside the scroll frame. It is
-                        // never reset here, so other items shown later in this renderer keep that
-                        // scale.
+                        // The scroll image is drawn at 0.72 scale inside the scroll frame. The
+                        // original scale is restored when the frames are hidden for the next item.
+                        if ( !_textureScaleSaved )
+                        {
+                            _textureScale = itemTexture.transform.localScale;
+                            _textureScaleSaved = true;
+                        }
                         itemTexture.transform.localScale = new Vector3( 0.72f, 0.72f, 1f );
                     }
                 }
@@ -173,5 +179,9 @@ public class ItemIconRenderer : MonoBehaviour
     {
         NGUITools.SetActive( equipmentItemFrame.gameObject, false );
         NGUITools.SetActive( equipmentScrollItemFrame.gameObject, false );
+        if ( _textureScaleSaved )
+        {
+            itemTexture.transform.localScale = _textureScale;
+        }
     }
 }
