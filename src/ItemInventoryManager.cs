@@ -34,16 +34,19 @@ public class ItemInventoryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only removals for the current player are handled; itemId must already be in ItemDict, or the
-    /// indexer throws.
+    /// Only removals for the current player are handled; an itemId not in ItemDict leaves the list
+    /// and dictionary untouched.
     /// </summary>
     private void OnItemDataDeleted(long uid, long itemId)
     {
         if (PlayerData.inst.uid != uid) return;
 
-        var itemData = ItemDict[itemId];
-        displayList.Remove(itemData);
-        ItemDict.Remove(itemId);
+        InventoryItemData itemData;
+        if (ItemDict.TryGetValue(itemId, out itemData))
+        {
+            displayList.Remove(itemData);
+            ItemDict.Remove(itemId);
+        }
 
         ItemSlot_New item = null;
         m_ItemSlotDict.TryGetValue(itemId, out item);
