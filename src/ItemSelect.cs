@@ -30,10 +30,15 @@ public class ItemSelect : MonoBehaviour {
 		// Fills in the gold label once from the current value, because the event only fires on
 		// later changes.
 		OnPlayerStatChanged(new Events.PlayerStatChangedArgs(Events.PlayerStat.Currency, 0, GameEngine.Instance.PlayerData.hostPlayer.Currency));
-		// This subscription is never removed in the code shown, so the handler stays attached
+		// This subscription is removed in OnDestroy, so the handler does not stay attached
 		// after this object is gone.
 		GameEngine.Instance.events.onPlayerStatChanged += OnPlayerStatChanged;
 
+	}
+
+	void OnDestroy () {
+		if (GameEngine.Instance != null)
+			GameEngine.Instance.events.onPlayerStatChanged -= OnPlayerStatChanged;
 	}
 
 	[UnityEngine.Scripting.Preserve]
