@@ -123,6 +123,7 @@ public class ItemStore : Dialog {
 					itemUI.Clear();
 					m_ItemPool.Release(itemUI.gameObject);
 				}
+				m_ItemDict.Remove(itemId);
 			}
 			
 			grid.Reposition();
