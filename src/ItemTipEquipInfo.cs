@@ -17,7 +17,7 @@ public class ItemTipEquipInfo : MonoBehaviour
 
     /// <summary>
     /// Starts as DragonKnight and is switched to Hero only when the item config says equipment. It
-    /// is never reset, so a reused instance keeps Hero.
+    /// is reset to DragonKnight on each SetData call.
     /// </summary>
     private BagType bagType = BagType.DragonKnight;
 
@@ -32,6 +32,7 @@ public class ItemTipEquipInfo : MonoBehaviour
         _equipmentId = equipmentId;
         _userId = userId;
         _enhanced = enhanced;
+        bagType = BagType.DragonKnight;
         ItemStaticInfo itemConfig = ConfigManager.inst.DB_Items.GetItem(_itemId);
         if (itemConfig != null)
         {
