@@ -17,6 +17,7 @@ public class ItemTipScrollInfo : MonoBehaviour {
 	public void SetData (int itemId)
 	{
 		_itemId = itemId;
+		bagType = BagType.DragonKnight;
 		var itemInfo = ConfigManager.inst.DB_Items.GetItem (_itemId);
 		if (itemInfo != null) {
 			if (itemInfo.Type == ItemBag.ItemType.equipment_scroll)
