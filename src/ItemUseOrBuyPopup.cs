@@ -604,5 +604,6 @@ public class ItemUseOrBuyPopup : Popup {
 		}
 		_maxCount = param.maxCount;
 		_price = param.price;
+		_useCount = 1;
 	}
 }
