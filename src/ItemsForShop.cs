@@ -180,19 +180,24 @@ public class ItemsForShop : MonoBehaviour
 		NGUITools.SetActive(this.shopItemDetail.gameObject, false);
 		CreateDatas();
 		SetView();
-		// Rows are built only on the first update; later refreshes rebuild datas but keep the rows
-		// already created.
+		// Rows already created are reused and refilled on each update; missing rows are created
+		// and rows beyond the current data are hidden.
 		if (!isInits.ContainsKey(0))
 		{
 			isInits.Add(0, true);
-			for (int i = 0; i < datas.Count; i++)
+		}
+		for (int i = 0; i < datas.Count; i++)
+		{
+			if (datas.ContainsKey(i))
 			{
-				if (datas.ContainsKey(i))
-				{
-					ShopItemGroupRenderer item = GetGroup();
-					InitGroup(item.gameObject, i);
-				}
+				ShopItemGroupRenderer item = i < groupList.Count ? groupList[i] : GetGroup();
+				NGUITools.SetActive(item.gameObject, true);
+				InitGroup(item.gameObject, i);
 			}
+		}
+		for (int i = datas.Count; i < groupList.Count; i++)
+		{
+			NGUITools.SetActive(groupList[i].gameObject, false);
 		}
 
 		content.Reposition();
