@@ -148,20 +148,26 @@ public class ItemsForShopNew : MonoBehaviour
 	{
 		CreateDatas();
 		SetView();
-		// Renderers are created only on the first update; later refreshes refill datas but not the
-		// shown items.
+		// Existing renderers are refilled, unselected, on every update; extra ones are created as
+		// needed and surplus ones are hidden.
 		if (!isInits.ContainsKey(0))
 		{
 			isInits.Add(0, true);
-			for (int i = 0; i < datas.Count; i++)
-			{
-                ShopItemRenderer item = GetGroup();
-                item.OnCustomBuy = OnBuyHandler;
-                item.OnSelectedHandler = this.OnSelectedHandler;
+		}
+		for (int i = 0; i < datas.Count; i++)
+		{
+            ShopItemRenderer item = i < groupList.Count ? groupList[i] : GetGroup();
+            item.OnCustomBuy = OnBuyHandler;
+            item.OnSelectedHandler = this.OnSelectedHandler;
+            NGUITools.SetActive(item.gameObject, true);
+            item.Selected = false;
 
-                item.FeedData(GetIconData(datas[i]));
-                
-            }
+            item.FeedData(GetIconData(datas[i]));
+            
+        }
+		for (int i = datas.Count; i < groupList.Count; i++)
+		{
+			NGUITools.SetActive(groupList[i].gameObject, false);
 		}
 
 		content.Reposition();
