@@ -368,7 +368,10 @@ public class JackpotDlg : UI.Dialog
         ShowCrystalEffect(false);
 
         // Runs after every reel has stopped, so the effects line up with the final symbols.
-        ShowItemWinEffect(winType, winRewardId, jackpotData);
+        if (jackpotData != null)
+        {
+            ShowItemWinEffect(winType, winRewardId, jackpotData);
+        }
 
         if (winType != WIN_TYPE_ROLL_DOWN)
         {
