@@ -381,6 +381,8 @@ public class JackpotPayload
             if (jackpotCounter <= 0)
             {
                 jackpotCounter = 0;
+                StopCoroutine(this.jackpotCounterCoroutine);
+                jackpotCounterCoroutine = null;
                 if (onFinished != null)
                 {
                     onFinished();
