@@ -170,6 +170,8 @@ public class KingdomBossDetailDlg: UI.Dialog {
 			NGUITools.SetActive(normalTip.gameObject, true);
 		} else {
 			attackBt.isEnabled = _tileData.Location.K == PlayerData.inst.playerCityData.cityLocation.K;
+			NGUITools.SetActive(attackBt.gameObject, true);
+			NGUITools.SetActive(normalTip.gameObject, false);
 		}
 
 		DB.KingdomBossData kingdomBossData = _tileData.KingdomBossData;
