@@ -91,7 +91,7 @@ public class KingdomBossReportPopup : BaseReportPopup
 		receiveBtn.isEnabled = warMessage.attachment_status == 1;
 		if (receiveBtn.isEnabled)
 		{
-			receiveBtn.onClick.Add(new EventDelegate(new EventDelegate.Callback(this.HandleReceiveBtnClick)));
+			EventDelegate.Add(receiveBtn.onClick, new EventDelegate.Callback(this.HandleReceiveBtnClick));
 		}
 	}
 	
@@ -129,6 +129,7 @@ public class KingdomBossReportPopup : BaseReportPopup
 		//Reward
 		Hashtable data = param.mail.data;
 		Hashtable rewardContent = data["attachment"] as Hashtable;
+		this._reward = null;
 		
 		if (rewardContent == null)
 			return;
