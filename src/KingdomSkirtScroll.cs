@@ -30,8 +30,8 @@ public class KingdomSkirtScroll : MonoBehaviour
 
     public void SetKingdom(KingdomData kingdom, float height, Boundary boundary)
     {
-        // Left and right edges reuse the width for scale, so the strip length equals the kingdom
-        // width on every side.
+        // Left and right edges use the kingdom height for scale (negated, as Dimension.height is
+        // negative), top and bottom use the width, so the strip length matches the edge it sits on.
         if (boundary == Boundary.LEFT)
         {
             transform.localPosition = new Vector3(
@@ -40,7 +40,7 @@ public class KingdomSkirtScroll : MonoBehaviour
                 -0.5f * height);
             transform.localRotation = Quaternion.Euler(0f, -90f, 90f);
 
-            transform.localScale = new Vector3(kingdom.Dimension.width, height, 1f);
+            transform.localScale = new Vector3(-kingdom.Dimension.height, height, 1f);
         }
         else if (boundary == Boundary.TOP)
         {
@@ -60,7 +60,7 @@ public class KingdomSkirtScroll : MonoBehaviour
                 -0.5f * height);
             transform.localRotation = Quaternion.Euler(0f, -90f, 90f);
 
-            transform.localScale = new Vector3(kingdom.Dimension.width, height, 1f); 
+            transform.localScale = new Vector3(-kingdom.Dimension.height, height, 1f); 
         }
         else if (boundary == Boundary.BOTTOM)
         {
