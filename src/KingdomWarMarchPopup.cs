@@ -328,7 +328,7 @@ public class KingdomWarMarchPopup : Popup
 
     private void OnWonderTowerDataUpdated(WonderTowerData wonderTowerData)
     {
-        if (tileData != null && wonderTowerData != null && tileData.TileType == TileType.WonderTower)
+        if (tileData != null && wonderTowerData != null && tileData.TileType == TileType.WonderTower && tileData.WonderTowerData == wonderTowerData)
         {
             if (wonderTowerData.CurrentTroopsCount <= 0)
             {
