@@ -154,9 +154,9 @@ public class KnightRallyInfoData : RallyInfoData
             int maxTime = marchdataValue.endTime - marchdataValue.startTime;
             int curTime = NetServerTime.inst.ServerTimestamp - marchdataValue.startTime;
             float progress = (float)curTime / (float)maxTime;
-            // Inverted, so progress falls from 1 toward 0 as the march nears arrival; a march not
-            // yet started shows as rallied.
-            progress = 1 - progress;
+            // Clamped, so progress rises from 0 toward 1 as the march nears arrival; a march past
+            // its end time shows as rallied.
+            progress = Mathf.Clamp01(progress);
             int remainTime = maxTime - curTime;
             if (progress < 1)
             {
