@@ -131,8 +131,8 @@ public class LeaderBoardDetailDlg : Dialog
         LeaderBoardDetailDlgParamer param = orgParam as LeaderBoardDetailDlgParamer;
         if (param == null)
         {
-            // Throws if no result has arrived yet, because _datas is still null.
-            m_DraggableCamera.gameObject.SetActive(_datas.Count > 0);
+            // Before the first result arrives _datas is still null and the camera stays hidden.
+            m_DraggableCamera.gameObject.SetActive(_datas != null && _datas.Count > 0);
             return;
         }
         _param = param;
@@ -219,11 +219,10 @@ public class LeaderBoardDetailDlg : Dialog
     {
         if (success)
         {
-            // ParseData must run first: GetCurrentRankData appends the player's row to _datas.
+            // ParseData must run first: GetCurrentRankData appends the player's row to _datas when missing.
             _datas = ParseData(result as Hashtable);
             currentData = GetCurrentRankData(result as Hashtable);
-            // Sorting after that append places the player's own row among the others by rank, so
-            // it can appear twice.
+            // Sorting after that append places the player's own row among the others by rank.
             _datas.Sort(CompareData);
             UpdateUI();
         }
@@ -245,7 +244,10 @@ public class LeaderBoardDetailDlg : Dialog
         RankData hostPlayerRankData = RankData.Parse(sources["mine"] as Hashtable);
         if (hostPlayerRankData != null)
         {
-            _datas.Add(hostPlayerRankData);
+            if (!_datas.Exists(d => d != null && d.Rank == hostPlayerRankData.Rank && d.UID == hostPlayerRankData.UID))
+            {
+                _datas.Add(hostPlayerRankData);
+            }
             myRank.text = hostPlayerRankData.Rank.ToString();
         }
         return hostPlayerRankData;
@@ -394,6 +396,7 @@ public class LeaderBoardDetailDlg : Dialog
             NGUITools.SetActive(emptyLabel.gameObject, _datas.Count == 0);
         }
 
+        Clear();
         CreateLegendItems();
 
         m_DraggableCamera.transform.localPosition = SCROLL_RESET_POSITION;
