@@ -119,7 +119,7 @@ public class LegendRecruitDlg : UI.Dialog
         postParam.Add("building_id", CityManager.inst.mTavern.mID);
         postParam.Add("legend_config_id", _legendConfigId);
         postParam.Add("uid", PlayerData.inst.uid);
-        // RecruiteCallBack runs with the success flag, but the flag is never read.
+        // RecruiteCallBack runs with the success flag and does nothing when it is false.
         MessageHub.inst.GetPortByAction("Legend:recruit").SendRequest(postParam, RecruiteCallBack, true);
     }
 
@@ -171,6 +171,11 @@ public class LegendRecruitDlg : UI.Dialog
 
     private void RecruiteCallBack(bool success, object result)
     {
+        if (!success)
+        {
+            return;
+        }
+
         // Goes back before reading legendName.text for the toast, so the label must still hold the
         // hero's name once the dialog is left.
         UIManager.inst.BackToPreDlg();
