@@ -340,24 +340,28 @@ public class LinkerHub : MonoBehaviour
     }
      
     /// <summary>
-    /// Only the zone is forwarded. The building type in lpbobj is not passed to FocusPlot, so the
-    /// idle-plot lookup runs with a null type.
+    /// The zone and the building type in lpbobj are forwarded to FocusPlot for the idle-plot lookup.
     /// </summary>
     public void LHGotoBuild(LPBuild lpbobj)
     {
         UIManager.inst.CloseDlg();
         LPFocusPlot lpfpobj = new LPFocusPlot();
         lpfpobj.Zone = lpbobj.zone;
+        lpfpobj.buildingType = lpbobj.buildingType;
         StartCoroutine(FocusPlot(lpfpobj));
     }
 
     /// <summary>
-    /// Switches to the kingdom map of the march's world before opening its army circle. It is not
-    /// null-safe for an unknown marchId.
+    /// Switches to the kingdom map of the march's world before opening its army circle. An unknown
+    /// marchId is ignored.
     /// </summary>
     public void LHGotoTroop(LPTroop lptobj)
     {
         var data = DBManager.inst.DB_March.Get(lptobj.marchId);
+        if (null == data)
+        {
+            return;
+        }
         if(MapUtils.IsPitWorld(data.worldId)){
             if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.PitMode)
             {
