@@ -136,6 +136,10 @@ public class LoadBundlesState : LoadBaseState
 
     private void OnBundleLoadFinished(string name, bool success)
     {
+        if (!currentBundles.ContainsKey(name))
+        {
+            return;
+        }
         current--;
         if (success)
         {
