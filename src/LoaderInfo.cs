@@ -482,8 +482,8 @@ public class LoaderInfo
 
 
     /// <summary>
-    /// Resets the state so the instance can go back to the pool. Headers, RawPostData,
-    /// RetryMaxTime, IsTimeOut, the byte counters and BlockScreen are not reset.
+    /// Resets the state so the instance can go back to the pool. RetryMaxTime, the byte
+    /// counters and BlockScreen are not reset.
     /// </summary>
     public void Dispose()
     {
@@ -509,5 +509,9 @@ public class LoaderInfo
         _onCallback = null;
         _onProgress = null;
         _forceEncrypt = false;
+        _isTimeOut = false;
+        _needResend = false;
+        Headers = null;
+        RawPostData = null;
     }
 }
