@@ -194,7 +194,7 @@ public class LoaderManager
     /// <summary>
     /// Priority order: the current stack batch (last pushed first), then the queued batches in FIFO
     /// order, then idle batches. The stack batch is kept until its dispose event, while an idle
-    /// batch is popped even if it returns no info.
+    /// batch is popped once it returns no info.
     /// </summary>
     private LoaderInfo GetLoaderInfo()
     {
@@ -222,10 +222,11 @@ public class LoaderManager
         }
 
         if (_idleBatchStack.Count > 0) {
-            LoaderInfo info = _idleBatchStack.Pop ().GetLoaderInfo ();
+            LoaderInfo info = _idleBatchStack.Peek ().GetLoaderInfo ();
             if (info != null) {
                 return info;
             }
+            _idleBatchStack.Pop ();
         }
 
         return null;
