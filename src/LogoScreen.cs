@@ -36,8 +36,9 @@ public class LogoScreen : MonoBehaviour
         gameObject.SetActive(false);
         if(m_OnHidden != null)
         {
-            m_OnHidden();
+            OnHidden onHidden = m_OnHidden;
             m_OnHidden = null;
+            onHidden();
         }
     }
 }
