@@ -68,7 +68,7 @@ public class LoopScrollView : MonoBehaviour
 				var toItem = _itemList[toIndex];
 				// Example: horizontal grid with cellWidth 100 and d = -1 gives offset (-100, 0,
 				// 0), placing the last item just before the first.
-				var offset = new Vector3(d * _posParam.x * _posParam.z, d * _posParam.y * _posParam.w, 0.0f);
+				var offset = new Vector3(d * _posParam.x * _posParam.z, -d * _posParam.y * _posParam.w, 0.0f);
 				toItem.cachedTransform.localPosition = _itemList[fromIndex].cachedTransform.localPosition + offset;
 				_itemList.RemoveAt(toIndex);
 				// Moving the item in the list too keeps the list in on-screen order for the next
