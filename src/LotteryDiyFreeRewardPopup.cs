@@ -187,11 +187,15 @@ public class LotteryDiyFreeRewardPopup : Popup
             NGUITools.SetActive(dailyRewardClaimButton.gameObject, true);
             NGUITools.SetActive(dailyRewardGotoButton.gameObject, false);
 
-            // Nothing here turns isEnabled back on, so a disabled claim button stays disabled
-            // while the popup is reused.
+            // The claim button is enabled again when the daily reward is unclaimed, so a reused
+            // popup follows the current state.
             if (LotteryDiyPayload.Instance.LotteryData.DailyIsClaim)
             {
                 dailyRewardClaimButton.isEnabled = false;
+            }
+            else
+            {
+                dailyRewardClaimButton.isEnabled = true;
             }
         }
 
