@@ -88,7 +88,10 @@ public class MagicStoreDlg : Dialog
         if (left > 0)
         {
             UpdateData();
-            InitItems();
+            if (!initialized)
+            {
+                InitItems();
+            }
             initialized = true;
         }
 
