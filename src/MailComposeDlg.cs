@@ -66,6 +66,8 @@ public class MailComposeDlg : UI.Dialog
 	{
 		recipients.Clear();
 		recipientsIDs.Clear();
+		_sendItemId = 0;
+		_sendItemCount = 1;
 
 		if (param != null)
 		{
@@ -86,6 +88,10 @@ public class MailComposeDlg : UI.Dialog
 			}
 			else if (param.isModMail)
 			{
+				inputLabel.enabled = true;
+                GreyUtility.Normal(recipientBg.gameObject);
+
+				isAlliacneMail = false;
                 isModMail = true;
                 allianceID = param.allianceID;
 			}
@@ -95,6 +101,7 @@ public class MailComposeDlg : UI.Dialog
                 GreyUtility.Normal(recipientBg.gameObject);
 
 				isAlliacneMail = false;
+				isModMail = false;
 			}
 		}
 
@@ -612,10 +619,13 @@ public class MailComposeDlg : UI.Dialog
 	}
 	/// <summary>
 	/// Events that were added are removed here so they do not pile up across repeated OnShow calls.
-	/// The select and outline buttons are left as they are.
+	/// The select and outline buttons have their added handlers removed as well.
 	/// </summary>
 	void RemoveBtnEvts()
 	{
+		EventDelegate.Remove(outLine.onClick, OnOutlineClick);
+		EventDelegate.Remove(selectContactButton.onClick, this.OnSelectContactClick);
+		EventDelegate.Remove(selectItemButton.onClick, this.OnSelectItemClick);
 		suggestionRecipientGrid.onReposition -= OnContentReposition;
 		recipientDiv.onReposition -= OnContentReposition;
 		recipientDiv.onCustomSort = RecipientTableSort;
