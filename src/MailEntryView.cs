@@ -107,6 +107,8 @@ public class MailEntryView : MonoBehaviour
                     displayOriginalContent = false;
                     UILabelPostProcess.ProcessCoordinate(contentLabel, coordinateTemple);
                     EmojiManager.Instance.ProcessEmojiLabel(contentLabel);
+                    if (onUIChanged != null)
+                        onUIChanged();
                 }
             });
         }
