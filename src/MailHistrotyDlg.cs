@@ -295,7 +295,9 @@ public class MailHistrotyDlg : Dialog
 
 	void OnMailGet (AbstractMailEntry entry)
 	{
+		mail.mailUpdated -= OnMailUpdated;
 		mail = entry;
+		mail.mailUpdated += OnMailUpdated;
 		UpdateUI();
 	}
 	
