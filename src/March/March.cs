@@ -51,9 +51,9 @@ namespace March
         // 显示 一队军队
         public void CreateView()
         {
-            // CreateView reads _marchData.state without a null check. It only gets past the mode
-            // check safely when _marchData is set, so callers check marchData first.
-            if (troopsView == null)
+            // CreateView reads _marchData.state only when _marchData is set; with no data it
+            // makes no view.
+            if (troopsView == null && _marchData != null)
             {
                 if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode
                     || GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PitMode)
