@@ -164,9 +164,9 @@ public class MarchBaseState : IMarchBaseState, IState
 			}
 			// Snaps to the target only when more than 1 unit away, avoiding a visible jump for
 			// small drift.
-			if (Vector3.Distance(this.Controler.transform.localPosition, this.StateData.moveTargetPosition) > 1f)
+			if (Vector3.Distance(this.Controler.transform.position, this.StateData.moveTargetPosition) > 1f)
 			{
-				this.Controler.transform.localPosition = this.StateData.moveTargetPosition;
+				this.Controler.transform.position = this.StateData.moveTargetPosition;
 			}
 			if (this.Controler.HasNextState())
 			{
