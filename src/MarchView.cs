@@ -185,7 +185,7 @@ public class MarchView : MonoBehaviour
 	{
 		if (base.gameObject.activeSelf && this.animator != null)
 		{
-			this.animator.SetBool(this.ACTION_COMMANDER, false);
+			this.animator.SetBool(this.ACTION_COMMANDER, true);
 		}
 	}
 
