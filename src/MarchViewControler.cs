@@ -885,7 +885,10 @@ public class MarchViewControler : MonoBehaviour
             PVPSystem.Instance.troopViewManager.ReleaseTroopView(this);
         }
         marchData = null;
-        _stateDict.Clear();
+        if (_stateDict != null)
+        {
+            _stateDict.Clear();
+        }
         if (_stateMachine != null)
         {
             initState = false;
