@@ -221,8 +221,8 @@ public class MarksmanRewardItemRenderer : MonoBehaviour
         // Blocks repeated clicks until ShowShotEffect clears the flag in its delayed callback.
         if (_isShotting) return;
         _isShotting = true;
-        // If the request fails the callback does nothing, and the busy flag is never cleared on
-        // that path.
+        // If the request fails the callback only clears the busy flag so the slot can be clicked
+        // again.
         MarksmanPayload.Instance.OpenMarksmanByIndex(_rewardData.RewardStayIndex, (ret, data) => {
             if (ret)
             {
@@ -231,6 +231,10 @@ public class MarksmanRewardItemRenderer : MonoBehaviour
                 // callback dereferences it.
                 _rewardData = MarksmanPayload.Instance.TempMarksmanData.RewardDataList.Find(x => x.RewardStayIndex == _rewardData.RewardStayIndex);   // update region info            
                 ShowShotEffect();
+            }
+            else
+            {
+                _isShotting = false;
             }
         });
     }
