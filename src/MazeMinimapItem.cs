@@ -83,10 +83,9 @@ public class MazeMinimapItem : MonoBehaviour
         {
             _enterEffect = Instantiate(_enterEffectTemplate);
             _exitEffect = Instantiate(_exitEffectTemplate);
-            // Each clone is set to its own current parent, so this call keeps it where Instantiate
-            // placed it.
-            _enterEffect.transform.SetParent(_enterEffect.transform.parent);
-            _exitEffect.transform.SetParent(_exitEffect.transform.parent);
+            // Each clone is placed under its template's parent, so it stays inside the minimap UI.
+            _enterEffect.transform.SetParent(_enterEffectTemplate.transform.parent);
+            _exitEffect.transform.SetParent(_exitEffectTemplate.transform.parent);
             _enterEffect.transform.localScale = Vector3.one;
             _enterEffect.transform.position = roomFrom.transform.position;
             _exitEffect.transform.localScale = Vector3.one;
