@@ -137,9 +137,9 @@ public class MerlinExchangePopup : Popup
             _exchangeCount = Mathf.Clamp(newVal, 1, _proxy.MaxSize + 1);
             if (_autoFix)
             {
-                // Inverse of the slider mapping; when MaxSize is 0 (only one unit affordable) this
-                // divides 0 by 0 and yields NaN.
-                _progressBar.value = (float)(_exchangeCount - 1) / (float)_proxy.MaxSize;
+                // Inverse of the slider mapping; when MaxSize is 0 (only one unit affordable) the
+                // slider is set to 0 instead of dividing by zero.
+                _progressBar.value = _proxy.MaxSize != 0 ? (float)(_exchangeCount - 1) / (float)_proxy.MaxSize : 0f;
             }
             _inputExchangeCount.value = _exchangeCount.ToString();
             _labelInputCount.text = _exchangeCount.ToString();
