@@ -84,7 +84,7 @@ public class MerlinTrialElement : ComponentRenderBase
             _vfx = null;
         }
         // Depends on active not changing between Init and Dispose, or the handler stays attached.
-        if (_elementData.active && Oscillator.IsAvailable)
+        if (_elementData != null && _elementData.active && Oscillator.IsAvailable)
             Oscillator.Instance.secondEvent -= OnSecond;
 
     }
