@@ -262,10 +262,10 @@ public class MerlinTrialsDetailPopup : Popup
         {
             _vfx.Stop();
             VfxManager.Instance.Delete(_vfx);
+            _vfx = null;
         }
         
-        // A new effect is only created for the active day; on other days _vfx still refers to the
-        // deleted effect.
+        // A new effect is only created for the active day; on other days _vfx stays null.
         if (mCurrentIndex == MerlinTrialsHelper.inst.Day)
         {
             _vfx = VfxManager.Instance.Create(info.DetailEffectPath) as SimpleVfx;
