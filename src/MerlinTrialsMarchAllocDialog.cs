@@ -55,6 +55,7 @@ public class MerlinTrialsMarchAllocDialog : Dialog
         _battleId = tmpParam.battleId;
         onBattleFinishCallback = tmpParam.onBattleFinishCallback;
         _troopTemplate.gameObject.SetActive(false);
+        _troops.Clear();
 
         // The UI is only filled once the capacity reply arrives.
         MerlinTrialsHelper.inst.RequestCapacityInfo(_battleId, OnReqeustCapacityCallback);
@@ -213,8 +214,7 @@ public class MerlinTrialsMarchAllocDialog : Dialog
                 if (int.TryParse(troopEnum.Key as string, out unitId) && int.TryParse(troopEnum.Value as string, out unitAmount))
                 {
                     Unit_StatisticsInfo unitInfo = ConfigManager.inst.DB_Unit_Statistics.GetData(unitId);
-                    // Add throws if the same unit id arrives twice, for example when the capacity
-                    // reply is handled a second time.
+                    // OnOpen empties the table, so each unit id of the reply is added once.
                     this._troops.Add(unitInfo.ID, unitAmount);
                     // Total troop count, e.g. 300 and 200 of two units give 500.
                     _totalCapacity += unitAmount;
@@ -308,8 +308,8 @@ public class MerlinTrialsMarchAllocDialog : Dialog
             itemObj.SetActive(true);
             MerlinTrialsTroopSlider troopItem = itemObj.GetComponent<MerlinTrialsTroopSlider>();
             Unit_StatisticsInfo troopUnitInfo = ConfigManager.inst.DB_Unit_Statistics.GetData(unitList[i].internalId);
-            // Unboxing throws when the server sent no amount for a unit listed in the config.
-            int amount = (int)this._troops[troopUnitInfo.ID];
+            // A unit listed in the config without an amount from the server is shown with 0.
+            int amount = this._troops.ContainsKey(troopUnitInfo.ID) ? (int)this._troops[troopUnitInfo.ID] : 0;
             UpdateTroopItem(troopItem, troopUnitInfo, amount);
         }
         _troopTable.Reposition();
