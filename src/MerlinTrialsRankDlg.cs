@@ -119,6 +119,7 @@ public class MerlinTrialsRankDlg : Dialog
 
         _selfRankData = null;
         _rankDataList.Clear();
+        _currentPageIndex = 1;
         ClearData();
     }
 
