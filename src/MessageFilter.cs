@@ -130,7 +130,7 @@ public class MessageFilter
         {
             for (int i = 0; i < duplicateIndex.Length; i ++)
             {
-                isDuplicate = fromIds.IsDuplicate(from, duplicateIndex[i]);
+                isDuplicate = duplicateIndex[i] > -1 && fromIds.IsDuplicate(from, duplicateIndex[i]);
                 if (isDuplicate)
                 {
                     break;
