@@ -111,7 +111,7 @@ public class MinimapRoomItem : MonoBehaviour
         }
 
 
-        if (_room.IsSearched)
+        if (_room != null && _room.IsSearched)
         {
             if (_room == DragonKnightSystem.Instance.RoomManager.CurrentRoom)
             {
