@@ -67,6 +67,10 @@ public class MissileSet {
 
     public void Clear()
     {
+        foreach (Missile missile in _waitList)
+        {
+            _system.DestoryMissile(missile);
+        }
         _waitList.Clear();
         OnAnimationEnd();
     }
