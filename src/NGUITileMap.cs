@@ -81,6 +81,7 @@ public class NGUITileMap : MonoBehaviour
                         if (mapdata[ty, tx] == 23)
                         {
                             screenPos = GetTilePos(ty, tx);
+                            tileCamera.transform.localPosition = screenPos;
                         }
                     }
                 }
@@ -116,7 +117,7 @@ public class NGUITileMap : MonoBehaviour
         {
             freeTileMap.Add(tileTemplate);
         }
-        updatemap();
+        updatemap(true);
         if (tileDataFunc != null)
         {
             //complete sign
@@ -125,8 +126,8 @@ public class NGUITileMap : MonoBehaviour
     }
     public void SetTileID(int tid, int y, int x, int layer = 0)
     {
-        // Reads layer 0 while the byte being replaced is chosen by layer.
-        int curdata = GetTileID(y, x, 0);
+        // Reads the whole packed value; the byte being replaced is chosen by layer.
+        int curdata = mapdata[y, x];
         mapdata[y, x] = (curdata & ~(255 << (layer * 8))) | (tid << (layer * 8));
     }
     public int GetTileID(int y, int x, int layer = 0)
