@@ -120,6 +120,7 @@ public class NetWorkDetector
         displayTip = false;
         RemoveEventHandler();
         _tipHandlers.Clear();
+        tipsHandler.Clear();
         tipIndex = 0;
         currentIndex = 0;
         loseConnectionTime = 0;
