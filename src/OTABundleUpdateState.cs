@@ -52,12 +52,12 @@ public class OTABundleUpdateState : LoadBaseState
     #endregion
     #region handler
     /// <summary>
-    /// Failures are ignored here, so a failed OTA bundle starts no next download and this state
-    /// does not finish.
+    /// A failed OTA bundle is skipped, so the next download still starts and this state can
+    /// finish.
     /// </summary>
     void OnBundleLoadFinished(string name, bool success)
     {
-        if (success)
+        // Success and failure both advance the queue.
         {
             var otaFile = name;
             var postfixIdx = name.IndexOf(".assetbundle");
@@ -101,7 +101,12 @@ public class OTABundleUpdateState : LoadBaseState
 
     void BeginUpdateOTABundle()
     {
-        // If the list is empty, nothing starts, and no completion callback will ever call Finish.
+        // If the list is empty, nothing starts, so the state finishes right away.
+        if (otaversionStack.Count == 0)
+        {
+            Finish();
+            return;
+        }
         for (int i = 0; i < maxthread; i++)
         {
             if (otaversionStack.Count > 0)
