@@ -29,6 +29,7 @@ public class OpeningDragonController : MonoBehaviour
     private MarchView _marchView;
 
     private MarchViewControler.Data md;
+    private bool mdReady = false;
 
     private TroopState ts = TroopState.None;
 
@@ -54,6 +55,11 @@ public class OpeningDragonController : MonoBehaviour
     {
         if (ts == TroopState.Move)
         {
+            if (!mdReady)
+            {
+                beginMoveTime = Time.time;
+                return;
+            }
             // Fraction of movetime elapsed; Lerp clamps it, so values above 1 hold at the stop
             // point until the exact snap below.
             double elasped = (Time.time - beginMoveTime) / movetime;
@@ -97,6 +103,7 @@ public class OpeningDragonController : MonoBehaviour
         md.moveTargetPosition = CalcPoint(md.endPosition, -1);
         md.startTime = 0;
         md.endTime = movetime;
+        mdReady = true;
 
         _marchView.Setup(md, true, () =>
         {
@@ -109,7 +116,7 @@ public class OpeningDragonController : MonoBehaviour
     }
 
     /// <summary>
-    /// Init loads asynchronously, so md may still be unset when Update starts lerping.
+    /// Init loads asynchronously, so Update waits for md before it starts lerping.
     /// </summary>
     public void BeginMove()
     {
