@@ -183,13 +183,15 @@ public class OpeningTroopController : MonoBehaviour
         if (!needInit)
         {
             Init();
+            while (md.troops == null)
+                yield return null;
         }
         else
         {
             ShiftAnimator(true);
         }
 
-        // With needInit off, Init is asynchronous, so md may still be unset while Update starts
+        // With needInit off, Init is asynchronous, so md's troops are awaited above before Update starts
         // moving.
         ts = TroopState.Move;
         beginMoveTime = Time.time;
