@@ -2284,7 +2284,7 @@ public class PVPMap : MonoBehaviour
 						para.tList.Add (pair ["demolishfortress"]);
 					}
 				} else {
-					if (atd.Troops.ContainsKey (PlayerData.inst.uid))
+					if (atd.Troops.Count > 0)
 						para.tList.Add (pair ["enemyAttack"]);
 					else
 						para.tList.Add (pair ["demolishfortress"]);
