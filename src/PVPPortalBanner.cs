@@ -112,6 +112,9 @@ public class PVPPortalBanner : SpriteBanner
             this.m_remainTimeDesc.text = Utils.FormatTime(left, true, false);
             // Sprites come from the creator so that OnDisable can destroy them all; the renderers
             // are cleared first there so they hold no destroyed sprite.
+            this.m_bossStageFrame.sprite = null;
+            this.m_bossIcon.sprite = null;
+            m_spriteCreator.DestroyAllCreated();
             this.m_bossStageFrame.sprite = m_spriteCreator.CreateSprite(allianceBossInfo.StageImagePath);
             this.m_bossIcon.sprite = m_spriteCreator.CreateSprite(allianceBossInfo.ImagePath);
         }
