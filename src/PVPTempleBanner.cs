@@ -71,9 +71,9 @@ public class PVPTempleBanner : SpriteBanner
         this.m_Status.text = s;
 
         bool hasPower = false;
-        // Uses temple_data without a null check, so this step assumes the tile carries temple
+        // Looks up the charging skill only when the tile carries temple
         // data.
-        AllianceMagicData currentSkill = DBManager.inst.DB_AllianceMagic.GetCurrentPowerUpSkillByAllianceId(temple_data.allianceId);
+        AllianceMagicData currentSkill = temple_data != null ? DBManager.inst.DB_AllianceMagic.GetCurrentPowerUpSkillByAllianceId(temple_data.allianceId) : null;
         if (currentSkill != null)
         {
             TempleSkillInfo templeSkillInfo = ConfigManager.inst.DB_TempleSkill.GetById(currentSkill.ConfigId);
