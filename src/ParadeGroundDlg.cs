@@ -383,12 +383,13 @@ public class ParadeGroundDlg : Dialog
 		}
 	
 		// The largest class takes the rounding remainder. Ties go to infantry, then cavalry, then
-		// ranged, then artyfar.
+		// ranged, then artyfar, then artyclose.
 		TroopType maxTroopType = TroopType.invalid;
 		if (count[0] == maxCount) maxTroopType = TroopType.class_infantry;
 		else if(count[2] == maxCount) maxTroopType = TroopType.class_cavalry;
 		else if(count[1] == maxCount) maxTroopType = TroopType.class_ranged;
 		else if(count[4] == maxCount) maxTroopType = TroopType.class_artyfar;
+		else if(count[3] == maxCount) maxTroopType = TroopType.class_artyclose;
 
 		// With no troops, every bar is set to zero in the else branch.
 		if (maxCount != 0 && maxTroopType != TroopType.invalid)
