@@ -171,8 +171,8 @@ public class ParliamentHeroInfo
         {
             Color result = Color.white;
             // TryGetValue sets result to default(Color), which is black, when the quality is
-            // missing. This overwrites the white set just before.
-            _QualityColor.TryGetValue(quality, out result);
+            // missing, so white is set again in that case.
+            if (!_QualityColor.TryGetValue(quality, out result)) result = Color.white;
             return result;
         }
     }
