@@ -148,17 +148,17 @@ public class PathTimeCalaculater {
 
     //数学方法判断点是否在线段上
     private static bool isPointOnLine(Vector2 p, Vector2 p1, Vector2 p2) {
-        // A zero cross product means p is collinear with the path. The box test then requires it
-        // strictly between the endpoints.
-        return VectorCross(p - p1, p - p2) == 0 && InArea(p, Mathf.Min(p1.x, p2.x), Mathf.Max(p1.x, p2.x)
+        // A zero cross product means p is collinear with the path. The box test and the endpoint
+        // checks then require it strictly between the endpoints.
+        return VectorCross(p - p1, p - p2) == 0 && p != p1 && p != p2 && InArea(p, Mathf.Min(p1.x, p2.x), Mathf.Max(p1.x, p2.x)
                 , Mathf.Min(p1.y, p2.y), Mathf.Max(p1.y, p2.y));
     }
 
     /// <summary>
-    /// Strict bounds. Here top is the smaller y and bottom the larger y.
+    /// Inclusive bounds. Here top is the smaller y and bottom the larger y.
     /// </summary>
     private static bool InArea(Vector2 p, float left, float right, float top, float bottom) {
-        return p.x > left && p.x < right && p.y > top && p.y < bottom;
+        return p.x >= left && p.x <= right && p.y >= top && p.y <= bottom;
     }
 
     //数据结构方法判断两条线段是否相交
