@@ -23,8 +23,8 @@ public class PitExploreScoreRankItemComponent : ComponentRenderBase
             return;
         SetRankBg(rankData.rank);
         _Kingdom.text = rankData.world_id.ToString();
-        // A null acronym throws here; the popup stores whatever the server sends for it.
-        if (rankData.acronym.Length > 0)
+        // The acronym may be null or empty; the popup stores whatever the server sends for it.
+        if (!string.IsNullOrEmpty(rankData.acronym))
             _Name.text = string.Format("[{0}]{1}", rankData.acronym, rankData.name);
         else
             _Name.text = rankData.name;
