@@ -531,13 +531,16 @@ public class PlayerEquipmentDialog : Dialog
 	}
 	
 	/// <summary>
-	/// Level used for equip requirements. Knight data is not null-checked here.
+	/// Level used for equip requirements. Missing knight data counts as level 0.
 	/// </summary>
 	int GetLevel()
 	{
 		if(m_Parameter.bagType == BagType.DragonKnight)
 		{
-			return PlayerData.inst.dragonKnightData.Level;
+			if(PlayerData.inst.dragonKnightData != null)
+				return PlayerData.inst.dragonKnightData.Level;
+
+			return 0;
 		}
 
 		if (m_Parameter.bagType == BagType.Hero)
