@@ -36,18 +36,23 @@ public class PlayerMessage : AbstractMailEntry
 
     public override void ApplyData(Hashtable ht)
     {
-        base.ApplyData(ht);
+        // Dropped before the base raises mailUpdated, so its listeners parse the new params.
         if (playerMessageEntries != null)
         {
             playerMessageEntries.Clear();
             playerMessageEntries = null;
         }
+        base.ApplyData(ht);
     }
 
     public List<PlayerMessageEntry> GetPlayerMessageEntries()
     {
-        // Each call rebuilds the list from params, which throws away any entries added through
-        // AddMessageEntries.
+        // The list is built from params once and cached until the next ApplyData, so entries added
+        // through AddMessageEntries are kept.
+        if (playerMessageEntries != null)
+        {
+            return playerMessageEntries;
+        }
         playerMessageEntries = new List<PlayerMessageEntry>();
 
         ArrayList bodyParams = HtBody["params"] as ArrayList;
@@ -91,7 +96,7 @@ public class PlayerMessage : AbstractMailEntry
     }
     public override string GetBodyString()
     {
-        // Shows the last message of the thread. This parses the params twice, and an empty thread
+        // Shows the last message of the thread. An empty thread
         // throws.
         return GetPlayerMessageEntries()[GetPlayerMessageEntries().Count - 1].Content;
     }
