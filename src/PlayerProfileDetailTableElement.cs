@@ -22,7 +22,7 @@ public class PlayerProfileDetailTableElement : MonoBehaviour {
 	public void UpdateUI(string title, List<NameValuePair> pairs)
 	{
 		titleLabel.text = title;
-		PlayerProfileLabelPair[] labelPairs = GetComponentsInChildren<PlayerProfileLabelPair>();
+		PlayerProfileLabelPair[] labelPairs = GetComponentsInChildren<PlayerProfileLabelPair>(true);
 		GameObject labePairPrefab = AssetManager.Instance.HandyLoad(LABEL_PAIR_PATH) as GameObject;
 		for (int i = 0; i< labelPairs.Length; i++)
 		{
