@@ -214,8 +214,7 @@ public class PlayerProfileDlgDetail:Dialog
 	public override void OnHide(UIControler.UIParameter param = null)
 	{
 		base.OnHide (param);
-		// UpdateBtns adds listeners each time it runs, so they are cleared here. Otherwise a
-		// second show would fire each handler twice.
+		// The listeners are dropped while hidden; UpdateBtns clears and adds them again.
 		btn1.onClick.Clear ();
 		btn2.onClick.Clear ();
 		btn3.onClick.Clear ();
@@ -391,6 +390,11 @@ public class PlayerProfileDlgDetail:Dialog
 		// dereference below throws.
 		DB.UserData m_UserData = DBManager.inst.DB_User.Get (uid);
 
+		btn1.onClick.Clear ();
+		btn2.onClick.Clear ();
+		btn3.onClick.Clear ();
+		btn4.onClick.Clear ();
+		btn1.isEnabled = true;
 		if (m_UserData.allianceId != 0) {
 			if (m_UserData.allianceId == PlayerData.inst.allianceId) {
 				btn1.onClick.Add (new EventDelegate (OnAllianceBtnClick));
