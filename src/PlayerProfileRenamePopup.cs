@@ -274,6 +274,11 @@ public class PlayerProfileRenamePopup : Popup
 
         ItemBag.Instance.UseItem(iID, 1, ht, ( bool ret_use_item, object data_use_item) =>
         {
+            if (!ret_use_item)
+            {
+                mUseBtn.isEnabled = true;
+                return;
+            }
             UIManager.inst.toast.Show(Utils.XLAT("toast_player_profile_name_change"), null, 4f, false);
             OnCloseBtnClick();
         });
@@ -303,6 +308,11 @@ public class PlayerProfileRenamePopup : Popup
 
 		ItemBag.Instance.BuyAndUseShopItem(COST_SHOPITEM_NAME, ht, (bool ret_buy_item, object data_buy_item) =>
 	                                       {
+            if (!ret_buy_item)
+            {
+                mGetAndUseBtn.isEnabled = true;
+                return;
+            }
             OnCloseBtnClick();
             UIManager.inst.toast.Show(Utils.XLAT("toast_player_profile_name_change"), null, 4f, false);
         },1);
