@@ -86,9 +86,13 @@ public class PopupDefenseDlg : Dialog
         RallyData rallyData = DBManager.inst.DB_Rally.Get(data.rallyId);
 
         SetupStaticInfo();
+        if (rallyData == null)
+        {
+            return;
+        }
         //send protocol to fetch latest reinforce list
         reinforceParam["uid"] = PlayerData.inst.uid;
-        // Read without a null check, unlike SetupStaticInfo, which closes the dialog on a missing
+        // Read after the null check above; SetupStaticInfo closes the dialog on a missing
         // rally.
         reinforceParam["opp_uid"] = rallyData.targetUid;
         // The reply arrives later; SetupDynamicInfo draws current local data now and march change
@@ -173,9 +177,13 @@ public class PopupDefenseDlg : Dialog
             for (int i = 0; i < ownerMarchList.Count; ++i)
             {
                 MarchData m = DBManager.inst.DB_March.Get(ownerMarchList[i]);
-                if (m != null && m.targetUid == rallyData.targetUid && m.state == MarchData.MarchState.reinforcing)
+                if (m != null && m.targetUid == rallyData.targetUid && (m.state == MarchData.MarchState.marching || m.state == MarchData.MarchState.reinforcing))
                 {
-                    marchList.Add(m.marchId);
+                    can_Reinforce = false;
+                    if (m.state == MarchData.MarchState.reinforcing)
+                    {
+                        marchList.Add(m.marchId);
+                    }
                 }
             }
             for (int i = 0; i < DBManager.inst.DB_March.othersMarch.Count; ++i)
@@ -244,12 +252,15 @@ public class PopupDefenseDlg : Dialog
         }
         panel.scrolView.ResetPosition();
 
-        // The capacity is the embassy benefit of the rally owner's city, shown as
+        // The capacity is the embassy benefit of the rally target's city, shown as
         // "reinforcing/capacity", e.g. "1,200/5,000".
-        CityData targetCity = GameEngine.Instance.DBManager.DB_City.Get(rallyData.ownerCityId);
-        BuildingInfo embassy = ConfigManager.inst.DB_Building.GetData("embassy",targetCity.buildings.level_embassy);
+        CityData targetCity = GameEngine.Instance.DBManager.DB_City.Get(rallyData.targetCityId);
+        if (targetCity != null)
+        {
+            BuildingInfo embassy = ConfigManager.inst.DB_Building.GetData("embassy",targetCity.buildings.level_embassy);
 
-        panel.reinforceTroopsCount.text = string.Format("{0}/{1}",Utils.ConvertNumberToNormalString(totalReinforceCount), Utils.ConvertNumberToNormalString((int)(embassy.Benefit_Value_1)));
+            panel.reinforceTroopsCount.text = string.Format("{0}/{1}",Utils.ConvertNumberToNormalString(totalReinforceCount), Utils.ConvertNumberToNormalString((int)(embassy.Benefit_Value_1)));
+        }
 
         panel.defenseSlotTable.repositionNow = true;
     }
@@ -378,6 +389,10 @@ public class PopupDefenseDlg : Dialog
         if (rallyData != null)
         {
             CityData _city = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
+            if (_city == null)
+            {
+                return;
+            }
             if (_city != null)
             {
                 if (!MapUtils.CanGotoTarget(_city.cityLocation.K))
@@ -406,6 +421,10 @@ public class PopupDefenseDlg : Dialog
         if (rallyData != null)
         {
             CityData _city = DBManager.inst.DB_City.Get(rallyData.targetCityId);
+            if (_city == null)
+            {
+                return;
+            }
             if (_city != null)
             {
                 if (!MapUtils.CanGotoTarget(_city.cityLocation.K))
