@@ -217,9 +217,9 @@ public class PopupEmbassyDlg : Dialog
 
         for (i = 0; i < MarchIds.Count; i++)
         {
-            // Get is dereferenced without a null check, so every id from GetTargetListByType must
-            // still be in the database.
-            if (DBManager.inst.DB_March.Get(MarchIds[i]).state == MarchData.MarchState.reinforcing)
+            // Ids from GetTargetListByType that are no longer in the database are skipped.
+            MarchData march = DBManager.inst.DB_March.Get(MarchIds[i]);
+            if (march != null && march.state == MarchData.MarchState.reinforcing)
             {
                 GameObject go = NGUITools.AddChild(panel.specificToopsTable.gameObject, panel.orgEmbassySlotBar.gameObject);
                 // Names use the march index offset by 1000, so skipped marches leave gaps but the
