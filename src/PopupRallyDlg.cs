@@ -142,9 +142,9 @@ public class PopupRallyDlg : UI.Dialog
                 panel.ownerCoordinateX.text = cityData.cityLocation.X.ToString();
                 panel.ownerCoordinateY.text = cityData.cityLocation.Y.ToString();
             }
-            // Capacity comes from the owner city's hall-of-war level; this line reads cityData
-            // without the null check used just above.
-            BuildingInfo building = ConfigManager.inst.DB_Building.GetData("war_rally", cityData.buildings.level_hallOfWar);
+            // Capacity comes from the owner city's hall-of-war level; it is only read when the
+            // owner city is known.
+            BuildingInfo building = cityData != null ? ConfigManager.inst.DB_Building.GetData("war_rally", cityData.buildings.level_hallOfWar) : null;
 
             //targetData
             {
@@ -169,7 +169,10 @@ public class PopupRallyDlg : UI.Dialog
             _rallyWaitEndTime = rallyData.waitTimeDuration.endTime;
             // Both numbers are cast to int before formatting, so the shown totals are limited to
             // the int range.
-            panel.rallyTroopsCount.text = string.Format("{0}/{1}", Utils.ConvertNumberToNormalString((int)rallyData.totalTroopsCount), Utils.ConvertNumberToNormalString((int)building.Benefit_Value_1));
+            if (building != null)
+            {
+                panel.rallyTroopsCount.text = string.Format("{0}/{1}", Utils.ConvertNumberToNormalString((int)rallyData.totalTroopsCount), Utils.ConvertNumberToNormalString((int)building.Benefit_Value_1));
+            }
             // Draws the countdown at once rather than waiting a second, and subscribes to the
             // per-second tick while the rally is still waiting.
             OnSecond(NetServerTime.inst.ServerTimestamp);
@@ -263,6 +266,10 @@ public class PopupRallyDlg : UI.Dialog
                     return;
                 }
             }
+            else
+            {
+                return;
+            }
 
             if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode)
             {
@@ -297,6 +304,10 @@ public class PopupRallyDlg : UI.Dialog
                     UIManager.inst.toast.Show(Utils.XLAT("toast_kingdom_target_different_kingdom"), null, 4.0f);
                     return;
                 }
+            }
+            else
+            {
+                return;
             }
 
             if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode)
