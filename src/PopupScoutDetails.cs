@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// Scout report page listing defending, reinforcing, trap and rallied troops, each section hidden
@@ -153,7 +154,7 @@ public class PopupScoutDetails : MonoBehaviour
                 string troopType = troopTypeIt as string;
 
                 // Types without a tier suffix are looked up as tier 1.
-                if (!troopType.Contains("_t1"))
+                if (!Regex.IsMatch(troopType, @"_t\d"))
                 {
                     troopType += "_t1";
                 }
@@ -181,7 +182,7 @@ public class PopupScoutDetails : MonoBehaviour
                 {
                     string troopType = troopTypeIt as string;
 
-                    if (!troopType.Contains("_t1"))
+                    if (!Regex.IsMatch(troopType, @"_t\d"))
                     {
                         troopType += "_t1";
                     }
