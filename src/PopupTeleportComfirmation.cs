@@ -107,10 +107,9 @@ public class PopupTeleportComfirmation : Dialog
         }
         else
         {
-            // The second operand adds nothing: the first already covers every case where it is
-            // true.
+            // The beginner teleport item serves only cities of level 5 or below.
             return (ItemBag.Instance.GetItemCountByShopID(SHOPITEM_TELEPORT) > 0)
-                || ((ItemBag.Instance.GetItemCountByShopID(SHOPITEM_TELEPORT) > 0) && myCity.level <= 5);
+                || ((ItemBag.Instance.GetItemCountByShopID(SHOPITEM_BEGINNER) > 0) && myCity.level <= 5);
         }
 
     }
@@ -138,7 +137,8 @@ public class PopupTeleportComfirmation : Dialog
             param["map_x"] = _teleportTargetLocation.X;
             param["map_y"] = _teleportTargetLocation.Y;
 
-            ShopStaticInfo shop = ConfigManager.inst.DB_Shop.GetShopData(SHOPITEM_TELEPORT);
+            string shopID = ItemBag.Instance.GetItemCountByShopID(SHOPITEM_TELEPORT) > 0 ? SHOPITEM_TELEPORT : SHOPITEM_BEGINNER;
+            ShopStaticInfo shop = ConfigManager.inst.DB_Shop.GetShopData(shopID);
             itemInternalID = shop.Item_InternalId;
 
             ItemBag.Instance.UseItem(itemInternalID, 1, param, this.TeleportCallback);
