@@ -26,11 +26,15 @@ public class PositionAutoSetter : MonoBehaviour
         get { return _originObjPosition; }
     }
 
+    void Awake()
+    {
+        _originObjPosition = transform.localPosition;
+    }
+
     void Start()
     {
         Oscillator.Instance.updateEvent -= OnTimeUpdateHandler;
         Oscillator.Instance.updateEvent += OnTimeUpdateHandler;
-        _originObjPosition = transform.localPosition;
         _autoSetter = transform.GetComponent<PositionAutoSetter>();
         // Visibility is read from the first child. A setter with no child throws here.
         _transformSelfStatus = transform.GetChild(0);
@@ -39,8 +43,8 @@ public class PositionAutoSetter : MonoBehaviour
         {
             return x.setterGroup == this.setterGroup;
         });
-        // Every member sorts by OriginObjPosition, which is still zero for any member whose Start
-        // has not run yet; the order can therefore depend on Start order.
+        // Every member sorts by OriginObjPosition, which each member saves in Awake, before any
+        // Start runs, so the order does not depend on Start order.
         _autoSetterAllList.Sort((a, b) => { return b.OriginObjPosition.x.CompareTo(a.OriginObjPosition.x); });
     }
     void OnDestroy()
