@@ -13,6 +13,13 @@ public class Preserve3dInUI : MonoBehaviour
 		_parent = transform.parent.gameObject;
 
 		transform.parent = null;
+
+		Application.onBeforeRender += LateUpdate;
+	}
+
+	void OnDestroy()
+	{
+		Application.onBeforeRender -= LateUpdate;
 	}
 
 	void LateUpdate()

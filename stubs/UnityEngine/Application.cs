@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Application (platform, paths in a working folder, quitting, log events) and its enums.
+// Stand-in for the Unity engine (UnityEngine): Application (platform, paths in a working folder, quitting, log and before-render events) and its enums.
 using System;
 using System.IO;
 
@@ -95,6 +95,10 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
+        /// <summary>Raised each frame after LateUpdate, where Unity raises it before rendering.</summary>
+        public static event Events.UnityAction onBeforeRender;
+
+        internal static void RaiseBeforeRender() { if (onBeforeRender != null) onBeforeRender(); }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {

@@ -281,6 +281,7 @@ namespace UnityEngine
             Coroutines.Run(Coroutines.Phase.Update);
             RunStarts();
             Broadcast("LateUpdate");
+            Application.RaiseBeforeRender();
             MainThread.RunPosted();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             RunDestroys();
