@@ -11,12 +11,12 @@ public class Puppet2DRender : MonoBehaviour
     bool isGrey;
 
     /// <summary>
-    /// Reloads only when both paths change. If just one changes, only the grey state is reapplied.
+    /// Reloads when either path changes. If neither changes, only the grey state is reapplied.
     /// </summary>
     public void Build(string texturePath,string animationPath, bool isGrey = false)
     {
         this.isGrey = isGrey;
-        if (this.texturePath != texturePath && this.animationPath != animationPath)
+        if (this.texturePath != texturePath || this.animationPath != animationPath)
         {
             texture.mainTexture = null;
         }
