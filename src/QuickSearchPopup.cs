@@ -81,9 +81,9 @@ public class QuickSearchPopup : Popup
 			if (ret)
 			{
 				// The response is expected to be an ArrayList of entries. Each is decoded and
-				// appended, so results from an earlier request stay unless OnHide has cleared
-				// them.
+				// appended to an emptied list, so results from an earlier request do not stay.
 				var arrList = data as System.Collections.ArrayList;
+				m_SearchedResults.Clear();
 				
 				for (int i = 0; i < arrList.Count; i++)
 				{
