@@ -233,6 +233,7 @@ public class RallySlotBar : MonoBehaviour
         data.slotIndex = slotIndex;
         data.uid = slotInfo.uid;
         data._marchId = slotInfo.marchId;
+        data.marchData = null;
 
         state = slotInfo.state;
 
