@@ -46,6 +46,7 @@ public class RebateHUD : MonoBehaviour
     {
         if (GameEngine.IsAvailable && GameEngine.IsReady() && !GameEngine.IsShuttingDown)
         {
+            Oscillator.Instance.secondEvent -= OnSecondEvent;
         }
     }
 
