@@ -42,7 +42,8 @@ public class ReportItemTooltip : MonoBehaviour
 
 		var parent = this.gameObject.transform.parent;
 		var sideArrowWidth = leftSideArrow.width;
-		Vector3 resTrans = resItem.transform.position;
+		Camera uiCam = NGUITools.FindCameraForLayer(resItem.gameObject.layer);
+		Vector3 resTrans = uiCam != null ? uiCam.WorldToScreenPoint(resItem.transform.position) : resItem.transform.position;
 		this.gameObject.transform.parent = resItem.gameObject.transform;
 		// The tooltip opens to the side of the item that faces the screen centre, with the arrow
 		// pointing back at it. It is briefly parented to the item so the offset is in the item's
