@@ -145,7 +145,10 @@ public class RequestManager : MonoBehaviour
 
     void OnDestroy()
     {
-        RequestManager.inst = null;
+        if (RequestManager.inst == this)
+        {
+            RequestManager.inst = null;
+        }
     }
 
     /// <summary>
