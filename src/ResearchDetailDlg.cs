@@ -748,7 +748,7 @@ public class ResearchDetailDlg : UI.Dialog
 		else
 		{
 			// When resources suffice, no gold is added for a normal start.
-			SendRequest (0);
+			SendRequest (instant ? instBuildAmount : 0);
 		}
 	}
 	
