@@ -106,6 +106,7 @@ public class ResearchTreeDlg : UI.Dialog {
         {
             // Scrolls so the slot under research sits near a fixed offset, then clamps the view to
             // the content bounds.
+            scrollView.ResetPosition();
             scrollView.MoveRelative(Vector3.left * (researchingSlot.transform.localPosition.x - 1200));
             scrollView.RestrictWithinBounds(false);
         }
