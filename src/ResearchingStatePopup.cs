@@ -59,6 +59,7 @@ public class ResearchingStatePopup : Popup
         }
         this.cancelResearchBtn.onClick.Clear();
         this.speedupBtn.onClick.Clear();
+        this.infoBtn.onClick.Clear();
     }
 
     protected virtual void Init()
@@ -98,7 +99,7 @@ public class ResearchingStatePopup : Popup
     {
         descriptionLabel.text = techLevel.Desc;
         titleLabel.text = techLevel.Name;
-        // Added on every show but never cleared in Clean, so repeated shows add further handlers.
+        // Added on every show and cleared again in Clean.
         infoBtn.onClick.Add(new EventDelegate(OnInfoBtnClick));
     }
     protected virtual void UpdateBonus()
