@@ -80,6 +80,8 @@ public class ResouceGenSpeedData
         baseGenSpeed = buildingInfo.GenerateInHour / ONE_HOUR;
         baseStorage = buildingInfo.Storage;
         //相关加成
+        gen_boost = 0;
+        store_boost = 0;
         foreach (InBuildingData temp in mBuildingItem.inBuildingData)
         {
            if ("gen_boost" == temp.type)
