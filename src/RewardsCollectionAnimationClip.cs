@@ -33,6 +33,9 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
     private List<Vector3> itemsPos = new List<Vector3>();
     private List<GameObject> itemsGO = new List<GameObject>();
 
+    private List<Vector3> items2Pos = new List<Vector3>();
+    private List<GameObject> items2GO = new List<GameObject>();
+
     private List<Vector3> scorePos = new List<Vector3>();
     private List<GameObject> scoreGO = new List<GameObject>();
 
@@ -99,7 +102,7 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
         {
             if (ret)
             {
-                CalculateItemsPosition(items2.Count);
+                Utils.ArrangePositionMode2(RewardsCollectionAnimator.Instance.itemsRoot.transform.localPosition, items2.Count, RewardsCollectionAnimator.Instance.itemGapX, RewardsCollectionAnimator.Instance.itemGapY, ref items2Pos, RewardsCollectionAnimator.Instance.maxnuminoneline);
                 StartCoroutine(PlayItem2CollectionAnimation(obj));
             }
         });
@@ -202,8 +205,8 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
     }
 
     /// <summary>
-    /// Shares itemsGO and itemsPos with the items path. If both batches are active in one clip,
-    /// their copies land in the same lists and get cleaned up together.
+    /// Uses its own items2GO and items2Pos, so it can run alongside the items path in one clip
+    /// without touching that path's copies.
     /// </summary>
     IEnumerator PlayItem2CollectionAnimation(UnityEngine.Object obj)
     {
@@ -220,8 +223,8 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
             }
             go.GetComponent<Item2RewardInfo>().SeedData(items2[i]);
             go.GetComponent<Animator>().Play("spread");
-            itemsGO.Add(go);
-            Hashtable param = iTween.Hash("position", itemsPos[i], "time", RewardsCollectionAnimator.Instance.spreadTime, "easetype", iTween.EaseType.linear, "islocal", true);
+            items2GO.Add(go);
+            Hashtable param = iTween.Hash("position", items2Pos[i], "time", RewardsCollectionAnimator.Instance.spreadTime, "easetype", iTween.EaseType.linear, "islocal", true);
             iTween.MoveTo(go, param);
         }
 
@@ -235,9 +238,9 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
                 param.Add("oncomplete", "OnItem2CollectComplete");
                 param.Add("oncompletetarget", gameObject);
             }
-            itemsGO[i].name = "canbedelete";
-            iTween.MoveTo(itemsGO[i], param);
-            itemsGO[i].GetComponent<Animator>().Play("fold");
+            items2GO[i].name = "canbedelete";
+            iTween.MoveTo(items2GO[i], param);
+            items2GO[i].GetComponent<Animator>().Play("fold");
         }
     }
 
@@ -282,15 +285,15 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
     /// </summary>
     public void OnItem2CollectComplete()
     {
-        foreach (var v in itemsGO)
+        foreach (var v in items2GO)
         {
             v.transform.parent = null;
             UnityEngine.Object.Destroy(v);
         }
-        itemsGO.Clear();
+        items2GO.Clear();
         items2.Clear();
         items2 = null;
-        itemsPos.Clear();
+        items2Pos.Clear();
 
         if (onItemCollectFinished != null)
             onItemCollectFinished();
