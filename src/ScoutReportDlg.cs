@@ -51,6 +51,7 @@ public class ScoutReportDlg : BaseReportPopup
     public GameObject container;
     public GameObject enemy;
     List<GameObject> pool = new List<GameObject>();
+    private GameObject overviewObj;
     public float gapX = 100f;
 
     private void Init()
@@ -231,6 +232,12 @@ public class ScoutReportDlg : BaseReportPopup
         }
         pool.Clear();
 
+        if (null != overviewObj)
+        {
+            NGUITools.Destroy(overviewObj);
+            overviewObj = null;
+        }
+
         // Every section is reset and hidden regardless of what the last report showed, so Init
         // starts from a blank state.
         troopdetailGroup.GetComponent<DefendInfo>().Reset();
@@ -259,6 +266,7 @@ public class ScoutReportDlg : BaseReportPopup
     {
         // Adds a new container under contentTable every time the window is shown.
         var cObj = NGUITools.AddChild(contentTable.gameObject, container);
+        overviewObj = cObj;
         var enemyObj = NGUITools.AddChild(cObj, enemy);
         IconData iconData = new IconData("miss", new string[] { "aa", "b", "c" });
         var user = enemyObj.transform.Find("enemyUser");
@@ -284,6 +292,7 @@ public class ScoutReportDlg : BaseReportPopup
     public override void OnShow(UIControler.UIParameter orgParam)
     {
         base.OnShow(orgParam);
+        Init();
         UpdateUI();
     }
 
