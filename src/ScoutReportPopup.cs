@@ -156,7 +156,7 @@ public class ScoutReportPopup : BaseReportPopup
 
         // Reposition runs after all sections are added so the table lays out the final set of
         // children.
-        container.GetComponent<UITable>().Reposition();
+        contentTable.Reposition();
 
         // Failed reports cannot be shared; UpdateIconState repeats this because the base class may
         // reactivate the icon.
