@@ -73,6 +73,7 @@ public class SevenDaysQuestDetail : MonoBehaviour
 		Clear();
 		_pool.Clear();
 		_init = false;
+		_day = 0;
 	}
 	
 	public void Hide()
