@@ -106,6 +106,7 @@ public class SevenDaysStoreDetail : MonoBehaviour
 		Clear();
 		_pool.Clear();
 		_init = false;
+		_day = 0;
 		rewards.Dispose();
 	}
 	
