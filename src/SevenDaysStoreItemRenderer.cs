@@ -34,12 +34,12 @@ public class SevenDaysStoreItemRenderer : MonoBehaviour
 	private bool _isDestroy = false;
 
 	/// <summary>
-	/// The same day only refreshes the status; the new data is ignored, so the rendered item keeps
-	/// its earlier SaleItemData.
+	/// The same day with the same data only refreshes the status; other data rebuilds the rendered
+	/// item from the new SaleItemData.
 	/// </summary>
 	public void SetData(int day,SaleItemData data)
 	{
-		if (_day == day)
+		if (_day == day && _data == data)
 		{
 			CheckStatus();
 			return;
@@ -137,7 +137,7 @@ public class SevenDaysStoreItemRenderer : MonoBehaviour
 		
 		NGUITools.SetActive(normal,isNormal);
 		NGUITools.SetActive(discountGo,!isNormal);
-        this.normalPrice.text = (this.price.text = _data.Discount.ToString());
+        this.normalPrice.text = (this.price.text = _data.Price.ToString());
         this.discountPrice.text = _data.NowPrice.ToString();
 		_para.Add("0",add + _data.Remain + string.Empty);
 		storageLabel.text = ScriptLocalization.GetWithPara(scriptKey,_para,true);
@@ -150,9 +150,8 @@ public class SevenDaysStoreItemRenderer : MonoBehaviour
 		if (_data.Discount > 0)
 		{
 			discountKey = "tag_percentage_off";
-			// Integer division when Price and Discount are ints, e.g. 50/100 gives 0, which rounds
-			// to 100% off.
-			int discountPercentage = Mathf.CeilToInt(_data.Price / _data.Discount * 100);
+			// Share of the price that is paid, rounded up; the rest is shown as off.
+			int discountPercentage = Mathf.CeilToInt(_data.Discount * 100);
 			discountPercentage = 100 - discountPercentage;
 			_para.Add("0",discountPercentage.ToString());
 		}
