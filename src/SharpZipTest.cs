@@ -33,6 +33,10 @@ public class SharpZipTest : MonoBehaviour {
 				
                 foreach (string file in strGropsFiles)
                 {
+                    if (Path.GetFileName(file) == "data.zip")
+                    {
+                        continue;
+                    }
                     ZipEntry entry = new ZipEntry(Path.GetFileName(file));
                     entry.DateTime = DateTime.Now;
                     s.PutNextEntry(entry);
