@@ -58,7 +58,7 @@ public class SharpZipUtil
                 s.Close();
             }
         }
-        catch (Exception) { }
+        catch (Exception) { throw; }
     }
 
     /// <summary>
