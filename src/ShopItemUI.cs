@@ -167,7 +167,8 @@ public class ShopItemUI : MonoBehaviour
             }
         }
 
-        // ownNum is dereferenced here even though the text assignment above checks it for null.
+        // ownNum is checked for null here, as in the text assignment above.
+        if (ownNum != null)
         if (q > 0)
         {
             ownNum.color = ItemStore.NonZeroColor;
