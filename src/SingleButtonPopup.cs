@@ -80,8 +80,8 @@ public class SingleButtonPopup : Popup {
         base.OnShow(orgParam);
         var param = orgParam as SingleButtonPopup.Parameter;
 
-        // Fields whose flag is unset are left untouched, so a reused popup keeps whatever was
-        // there before.
+        // Label fields whose flag is unset are left untouched, so a reused popup keeps whatever was
+        // there before; the button callback is cleared when its flag is unset.
         if ((param.setType & SetType.title) > 0)
         {
             panel.LB_title.text = param.title;
@@ -100,6 +100,10 @@ public class SingleButtonPopup : Popup {
         if ((param.setType & SetType.buttonEvent) > 0)
         {
             onButtonClick = param.buttonClickEvent;
+        }
+        else
+        {
+            onButtonClick = null;
         }
 
         // The close callback is always taken, whatever the setType flags say.
