@@ -51,7 +51,8 @@ public class SkillContainer : MonoBehaviour
     private GameObjectPool pool = new GameObjectPool();
 
     /// <summary>
-    /// True until the first Refresh; items are created only on that pass and reused after.
+    /// True until the first Refresh after start or Clear; items are created only on that pass and
+    /// reused after.
     /// </summary>
     private bool firstTime = true;
 
@@ -61,7 +62,7 @@ public class SkillContainer : MonoBehaviour
     private Dictionary<int, DragonSkillItem> items = new Dictionary<int, DragonSkillItem>();
 
     /// <summary>
-    /// Items go back to the pool but firstTime stays false, so a later Refresh finds no items.
+    /// Items go back to the pool and firstTime is reset, so a later Refresh creates them again.
     /// </summary>
     public void Clear()
     {        
@@ -80,6 +81,7 @@ public class SkillContainer : MonoBehaviour
 		}
 
         items.Clear();
+        firstTime = true;
     }
 
     private void Init()
