@@ -233,6 +233,10 @@ public class SkillEffectPlayer
 
     public virtual void Update()
     {
+        if (!_isPlaying)
+        {
+            return;
+        }
         // Exact compare against the -1 default; durations are checked only in Update.
         if (_data.time != -1f)
         {
