@@ -412,8 +412,12 @@ public class SpeedupMenu : Dialog
             return;
         }
         // Here the march id is read from the job's Data table under "marchId", not from the
-        // marchId field. If no job is found, job.Data throws.
+        // marchId field. If no job is found, nothing is done.
         var job = JobManager.Instance.GetJob(m_JobId);
+        if (job == null)
+        {
+            return;
+        }
         Hashtable rawData = job.Data as Hashtable;
         if(rawData != null && rawData.ContainsKey("marchId"))
         {
