@@ -50,6 +50,8 @@ public class SpriteView :
 
     private UnityEngine.Object _mainAsset;
 
+    private int _loadVersion = 0;
+
     // State transition
 
     private bool _inStateTransition = false;
@@ -271,7 +273,20 @@ public class SpriteView :
             else
             {
                 // asynchornous loading
-                AssetManager.Instance.LoadAsync(_viewData.mainAsset, LoadCallback);
+                var version = _loadVersion;
+                var assetPath = _viewData.mainAsset;
+                AssetManager.Instance.LoadAsync(assetPath, (asset, result) => {
+                    if (version != _loadVersion)
+                    {
+                        // The view was unloaded or reloaded meanwhile; release this asset only.
+                        if (result)
+                        {
+                            AssetManager.Instance.UnLoadAsset(assetPath);
+                        }
+                        return;
+                    }
+                    LoadCallback(asset, result);
+                });
             }
         }
         
@@ -378,6 +393,7 @@ public class SpriteView :
     
     protected virtual void OnFinalize()
     {
+        _loadVersion++;
         _viewData = null;
 
         return;
