@@ -37,6 +37,7 @@ public class StarGroup : MonoBehaviour
         {
             NGUITools.SetActive(noramls, false);
             NGUITools.SetActive(multStars, true);
+            NGUITools.SetActive(count.gameObject, true);
             count.text = "x" + currentCount.ToString();
            
         }
