@@ -197,7 +197,7 @@ public class StrongholdInfoDlg : UI.Dialog {
 		//Populate the data out for the details page
 		
 		//Total Troops
-		mDetailsCombatPanel.mTotalTroops.text = "Total Troops: " + mCombatBonuses.mTotalTroops.text;
+		mDetailsCombatPanel.mTotalTroops.text = "Total Troops: " + Utils.FormatThousands(city_data.cityTroops.totalTroopsCount.ToString());
 		
 		//Stronghold Level
 		int highest_city_level = CityManager.inst.GetHighestBuildingLevelFor("stronghold") ;
