@@ -171,11 +171,13 @@ public class TechSlot : MonoBehaviour
             long jobId = ResearchManager.inst.GetJobId(_techLevel);
             currentJobHandle = JobManager.Instance.GetJob(jobId);
             progressSlider = progress.GetComponent<UISlider>();
+            Oscillator.Instance.secondEvent -= OnSecondHandler;
             Oscillator.Instance.secondEvent += OnSecondHandler;
             // Fills the slider and time at once instead of waiting for the first tick.
             OnSecondHandler(0);
 
-            StartCoroutine(PlayAnimSprite());
+            StopCoroutine("PlayAnimSprite");
+            StartCoroutine("PlayAnimSprite");
         }
         else
         {
