@@ -395,6 +395,7 @@ public class WarReportDetail : Popup
 		}
 		this.pool.Clear();
 		HideTemplate(false);
+		this.attackerheader.SetActive(true);
 	}
 
 	private void HideTemplate(bool hide)
