@@ -612,6 +612,14 @@ public class TileData
     /// </summary>
     private void Regenerate()
     {
+        if (m_AttackCoroutine != null)
+            Utils.StopCoroutine(m_AttackCoroutine);
+        if (m_DeathCoroutine != null)
+            Utils.StopCoroutine(m_DeathCoroutine);
+        if (m_TeleportCoroutine != null)
+            Utils.StopCoroutine(m_TeleportCoroutine);
+        m_AttackCoroutine = m_DeathCoroutine = m_TeleportCoroutine = null;
+
         if (WasMonster && !IsMonster)
         {
             m_AttackCoroutine = Utils.ExecuteInSecs(10, () => 
