@@ -59,9 +59,9 @@ public class TimeLimitActivityRankContainer : MonoBehaviour
     {
         for (int i = 0; i < items.Count; i++)
         {
-            // Releases each row's loaded icon; the row GameObjects themselves are not destroyed
-            // here.
+            // Releases each row's loaded icon, then destroys the row GameObject.
             items[i].Clear();
+            NGUITools.Destroy(items[i].gameObject);
         }
         items.Clear();
     }
