@@ -44,14 +44,17 @@ public class TimerChestConfirmPopup : Popup
 
     public void OnButtonClick()
     {
-        ItemStaticInfo info = ConfigManager.inst.DB_Items.GetItem(itemInfo.internalId);
-        ItemRewardInfo.Data tmp = new ItemRewardInfo.Data();
-        tmp.count = itemCount;
-        tmp.icon = info.ImagePath;
-        // Clears the shared animator so only this item flies in.
-        RewardsCollectionAnimator.Instance.Clear();
-        RewardsCollectionAnimator.Instance.items.Add(tmp);
-        RewardsCollectionAnimator.Instance.CollectItems(true);
+        ItemStaticInfo info = itemInfo == null ? null : ConfigManager.inst.DB_Items.GetItem(itemInfo.internalId);
+        if (info != null)
+        {
+            ItemRewardInfo.Data tmp = new ItemRewardInfo.Data();
+            tmp.count = itemCount;
+            tmp.icon = info.ImagePath;
+            // Clears the shared animator so only this item flies in.
+            RewardsCollectionAnimator.Instance.Clear();
+            RewardsCollectionAnimator.Instance.items.Add(tmp);
+            RewardsCollectionAnimator.Instance.CollectItems(true);
+        }
         AudioManager.Instance.PlaySound("sfx_harvest_timed_chest", false);
         UIManager.inst.ClosePopup(ID);
     }
