@@ -46,9 +46,15 @@ public class TimerChestAnimControler
         if (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.CityMode)
             return;
         state = State.coming;
-        // Starts a coroutine by name on GameEngine, so it runs only if GameEngine itself has a
-        // coroutine method named "Arrived".
-        GameEngine.Instance.StartCoroutine("Arrived");
+        // Runs on GameEngine, since this controller is not a MonoBehaviour; moves to arrived once
+        // the animation time has passed.
+        GameEngine.Instance.StartCoroutine(ArriveAfterAnim());
+    }
+
+    private IEnumerator ArriveAfterAnim()
+    {
+        yield return new WaitForSeconds(TIME_CHEST_ANIM_TIME);
+        Arrived();
     }
 
     public void Leaving()
