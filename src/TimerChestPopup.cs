@@ -206,7 +206,7 @@ public class TimerChestPopup : Popup
             }
 
         }
-        return package;
+        return null;
     }
 
     private void OnOpenTimeChest(bool result, object originParam)
