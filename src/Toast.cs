@@ -81,8 +81,10 @@ public class Toast : MonoBehaviour
 			StopCoroutine(_CR);
         _CR = null;
 
-        if (_onClose != null)
-            _onClose();
+        Action onClose = _onClose;
+        _onClose = null;
+        if (onClose != null)
+            onClose();
     }
 
 	public void OnButtonPressed()
@@ -131,7 +133,9 @@ public class Toast : MonoBehaviour
         gameObject.SetActive(false);
         _CR = null;
 
-        if (_onClose != null)
-            _onClose();
+        Action onClose = _onClose;
+        _onClose = null;
+        if (onClose != null)
+            onClose();
     }
 }
