@@ -31,11 +31,10 @@ public class TowerStateUIData : StateUIBaseData
     {
         get
         {
-            // Reads the field rather than Tower, so the title stays empty until some other member
-            // has filled the cache.
-            if (_tower != null)
+            // Reads through Tower, so the cache is filled on first access if needed.
+            if (Tower != null)
             {
-                return _tower.Name;
+                return Tower.Name;
             }
             return string.Empty;
         }
