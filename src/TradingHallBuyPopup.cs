@@ -93,10 +93,10 @@ using UnityEngine;
                 _onBuyGoodSuccess = parameter.onBuyGoodSuccess;
             }
 
-            // The maximum is the smaller of the stock and gold divided by unit price, rounded up.
-            // For example, with 1000 gold, a price of 300 and a stock of 10 it is ceil(3.33) = 4.
+            // The maximum is the smaller of the stock and gold divided by unit price, rounded down.
+            // For example, with 1000 gold, a price of 300 and a stock of 10 it is floor(3.33) = 3.
             // A price of zero or less means the stock alone sets the limit.
-            _curBuyCount = _maxBuyCount = (long)UnityEngine.Mathf.Min(_itemCount, _itemUnitPrice > 0 ? Mathf.Ceil((float)PlayerData.inst.userData.currency.gold / (float)_itemUnitPrice) : _itemCount);
+            _curBuyCount = _maxBuyCount = (long)UnityEngine.Mathf.Min(_itemCount, _itemUnitPrice > 0 ? Mathf.Floor((float)PlayerData.inst.userData.currency.gold / (float)_itemUnitPrice) : _itemCount);
 
             if (_buyGoodData != null)
             {
