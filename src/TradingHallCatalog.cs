@@ -230,6 +230,7 @@ public class TradingHallCatalog : MonoBehaviour
             var go = _itemPool.AddChild(_subcatalogTable.gameObject);
             NGUITools.SetActive(go, true);
             var script = go.GetComponent<TradingHallCatalog>();
+            script._parentCatalog = this;
             script.SetData(catalogLevel, catalogId);
 
             return script;
