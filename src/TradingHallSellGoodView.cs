@@ -51,10 +51,11 @@ public class TradingHallSellGoodView : MonoBehaviour
 
     void OnDisable()
     {
-        // Both subscriptions are re-added by ShowSellContent. Dropping them on disable stops
-        // updates for a hidden tab.
+        // Both subscriptions and the rows are rebuilt by ShowSellContent. Dropping them on
+        // disable stops updates for a hidden tab.
         TradingHallPayload.Instance.OnSellDataUpdated -= OnSellDataUpdated;
         Oscillator.Instance.secondEvent -= OnSecondEvent;
+        ClearSellGoodData();
     }
 
     void ShowSellContent()
