@@ -34,7 +34,7 @@ public class UILabelPostProcess
 
         string pattenString = coordinateReg;
 
-        MatchCollection resultCollection = Regex.Matches(uiLabel.text, pattenString);
+        MatchCollection resultCollection = Regex.Matches(uiLabel.processedText, pattenString);
         if (template == null || resultCollection.Count < 1)
             return;
 
@@ -98,6 +98,8 @@ public class UILabelPostProcess
                 {
                     lineNum++;
                     remainWidth = labelWidth;
+                    sb.Append(factChar);
+                    continue;
                 }
 
                 //计算占位符
