@@ -102,6 +102,12 @@ public class UISpriteBuilder : BaseBuilder
             IsSuccess = false;
         }
 
+        if (uiSprite == null)
+        {
+            IsSuccess = false;
+            return;
+        }
+
         if (atlas != null && atlas.GetSprite(ImageName) == null)
         {
             uiSprite.atlas = MissingAtlas;
