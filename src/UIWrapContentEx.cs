@@ -100,7 +100,7 @@ public class UIWrapContentEx : UIWrapContent
         
         // Once the last shown index reaches the data range, the panel is clamped and no more items
         // are moved.
-        if (_lastUpdateRealIndex >= maxIndex - minIndex)
+        if (minIndex != maxIndex && _lastUpdateRealIndex >= maxIndex - minIndex)
         {
             mScroll.restrictWithinPanel = true;
             mScroll.InvalidateBounds();
