@@ -114,6 +114,11 @@ public class UseItemConfirmPopUp : Popup
 	{	
         ItemStaticInfo item = ConfigManager.inst.DB_Items.GetItem(this.itemID);
         ShopStaticInfo shopInfo = ConfigManager.inst.DB_Shop.GetShopInfoByItemInternalId(item.internalId);
+        if (shopInfo == null)
+        {
+            this.OnCloseHandler();
+            return;
+        }
         // Buys exactly one and uses it with the same parameters as a plain use.
         ItemBag.Instance.BuyAndUseShopItem(shopInfo.internalId, 1, useItemParam);
 		if (this.onUseCallBack != null)
