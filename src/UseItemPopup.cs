@@ -97,7 +97,7 @@ public class UseItemPopup: Popup {
 		// The popup closes before the use request is sent, and the caller's callback is called
 		// when the result arrives.
 		OnCloseButtonClick ();
-		ItemBag.Instance.UseItem (m_Parameter.itemStaticInfo.internalId, m_UseCount, null, (bool ret, object data) =>
+		ItemBag.Instance.UseItem (m_Parameter.itemStaticInfo.internalId, m_UseCount, m_Parameter.param, (bool ret, object data) =>
 			{
 				if (m_Parameter.callback != null)
 				{
