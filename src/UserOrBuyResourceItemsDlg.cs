@@ -261,7 +261,7 @@ public class UserOrBuyResourceItemsDlg : Dialog
 				ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem (info.Item_InternalId);
 				// Shop entries for items already listed as owned are skipped, so each item appears
 				// once.
-				if (items.IndexOf(itemInfo.internalId) > -1) {
+				if (itemInfo != null && items.IndexOf(itemInfo.internalId) > -1) {
                     continue;
                 }
 				if (itemInfo != null && itemInfo.Type == iType) {
