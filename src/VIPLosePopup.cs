@@ -55,6 +55,7 @@ public class VIPLosePopup : Popup
 
     public void UpdateUI ()
     {
+        ClearGrid();
 
         levelLabe.text = levelInfo.Level.ToString();
 
@@ -66,7 +67,7 @@ public class VIPLosePopup : Popup
                 Effect levelEffect = levelInfo.Effects [i];
                 if (Mathf.Abs (effect.Modifier) > 0) 
                 {
-                    // Rows are added under the grid on every UpdateUI and are never cleared here.
+                    // Rows are added under the grid on every UpdateUI after the old ones are cleared.
                     GameObject entry = NGUITools.AddChild(entriesGrid.gameObject, templateBright.gameObject);
                     entry.SetActive(true);
                     entry.GetComponent<VIPEntryRender>().Init (levelEffect, true);
