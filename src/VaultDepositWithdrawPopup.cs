@@ -469,7 +469,7 @@ public class VaultDepositWithdrawPopup : Popup {
 
     public void OnSliderSubtractBtnUp()
     {       
-        if (this.isCurrencyEnough() && (treasuryInfo != null && this.pickedGoldAmount != this.treasuryInfo.minGoldCount))
+        if (this.isCurrencyEnough() && !this.autoFix)
         {
             this.autoFix = true;
 
