@@ -477,9 +477,9 @@ public class VerificationPopup: Dialog
         {
             return false;
         }
-        // Compared as a string, so a lowercase x that passed the pattern never equals "X" and
-        // fails here.
-        string atVal = idCard.Substring(17, 1);
+        // Compared as a string, upper-cased first so a lowercase x that passed the pattern
+        // matches "X".
+        string atVal = idCard.Substring(17, 1).ToUpperInvariant();
         
         int[] intQuan = { 7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2 };
         string[] intLast = { "1", "0", "X", "9", "8", "7","6", "5", "4", "3", "2"};
