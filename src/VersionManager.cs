@@ -273,6 +273,11 @@ public class VersionManager
                    else
                    {
                        D.error("load assets config failed!");
+
+                       var tipTitle = ScriptLocalization.Get("data_error_title", true);
+                       var tipDescription = ScriptLocalization.Get("data_error_version_description", true);
+                       NetWorkDetector.Instance.RetryTip(LoadOrUpdateAssetsConfig, tipTitle, tipDescription);
+                       return;
                    }
                }
            }
