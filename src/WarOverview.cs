@@ -136,7 +136,7 @@ public class WarOverview : MonoBehaviour {
         // The destroyed check skips items already destroyed, for example along with their parent.
         foreach (ParliamentHeroItem item in _AllParliamentHeroItem)
         {
-            if (item.gameObject)
+            if (item != null)
             {
                 item.gameObject.transform.SetParent(null);
                 MonoBehaviour.Destroy(item.gameObject);
