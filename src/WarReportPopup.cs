@@ -20,6 +20,8 @@ public class WarReportPopup : BaseReportPopup
     /// popup does not stack duplicates.
     /// </summary>
     private List<GameObject> pool = new List<GameObject>();
+    private Vector3? infogroupOrigin;
+    private Vector3? contentRootOrigin;
     public float gapX = 100;
 
     // class variables
@@ -116,6 +118,11 @@ public class WarReportPopup : BaseReportPopup
             // Add a lost message and dash the mood of the player
             BuilderFactory.Instance.HandyBuild(headerTexture, "Texture/GUI_Textures/mail_report_loser");
             return;
+        }
+        if (infogroup != null)
+        {
+            if (!infogroupOrigin.HasValue) infogroupOrigin = infogroup.transform.localPosition;
+            infogroup.transform.localPosition = infogroupOrigin.Value;
         }
         //Show the artifact group
         if (wrc.artifact != 0)
@@ -311,7 +318,7 @@ public class WarReportPopup : BaseReportPopup
         #region Seed data
         if (headerTexture)
         {
-            string header = "Texture/GUI_Textures/mail_report_winner";
+            string header = isWinner ? "Texture/GUI_Textures/mail_report_winner" : "Texture/GUI_Textures/mail_report_loser";
             BuilderFactory.Instance.HandyBuild(headerTexture, header);
         }
 
@@ -466,6 +473,8 @@ public class WarReportPopup : BaseReportPopup
         }
         else
         {
+            if (!contentRootOrigin.HasValue) contentRootOrigin = contentRootForNotAbyss.localPosition;
+            contentRootForNotAbyss.localPosition = contentRootOrigin.Value;
 
             if (maildata.type == MailType.MAIL_TYPE_ANNI_BATTLE_REPORT)
             {
@@ -473,8 +482,7 @@ public class WarReportPopup : BaseReportPopup
                 casultObj.SetActive(true);
                 casultyDes.text = Utils.XLAT("mail_1_year_tournament_casualty_description");
                 Vector3 vv = contentRootForNotAbyss.localPosition;
-                // This is cumulative: each Init on the same instance moves the root down another
-                // Y_OFFSET.
+                // The root is moved down Y_OFFSET from its original position.
                 contentRootForNotAbyss.localPosition = new Vector3(vv.x, vv.y - Y_OFFSET, vv.z);
             }
             else
