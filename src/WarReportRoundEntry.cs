@@ -79,6 +79,7 @@ public class WarReportRoundEntry : MonoBehaviour
         positioned = false;
         foreach (var entry in _casualtyList)
         {
+            entry.transform.parent = null;
             Destroy(entry.gameObject);
         }
         _casualtyList.Clear();
