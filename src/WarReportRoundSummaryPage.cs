@@ -36,9 +36,14 @@ public class WarReportRoundSummaryPage : MonoBehaviour, WarReportDetailPage.IRep
 
         long playerUid = PlayerData.inst.uid;
 
-        foreach (var roundKey in battleLog.Keys)
+        List<object> roundKeys = new List<object>();
+        foreach (var key in battleLog.Keys)
+            roundKeys.Add(key);
+        roundKeys.Sort((x, y) => int.Parse(x.ToString()).CompareTo(int.Parse(y.ToString())));
+
+        foreach (var roundKey in roundKeys)
         {
-            // Round keys must parse as integers. Entries are created in the hashtable's key order,
+            // Round keys must parse as integers. Entries are created in numeric round order,
             // which the letter names then fix in the table.
             int round = int.Parse(roundKey.ToString());
 
