@@ -98,7 +98,7 @@ public class WatchTowerDetailPopup : UI.Popup
         DrawFailure();
         DrawBuildings();
 
-        container.GetComponent<UITable>().Reposition();
+        contentTable.Reposition();
     }
 
     void DrawEnemyOverView()
