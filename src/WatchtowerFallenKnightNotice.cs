@@ -26,9 +26,15 @@ public class WatchtowerFallenKnightNotice : MonoBehaviour {
 		label2.text = string.Format (Utils.XLAT ("watchtower_fallen_knight_next_wave_time"), ActivityManager.Intance.knightData.GetNextWaveAppearTime ());
 		label3.text = Utils.XLAT ("watchtower_fallen_knight_description");
 		btnLabel.text = Utils.XLAT ("watchtower_fallen_knight_help_button");
-		// Each call adds another subscription and nothing here removes it, so repeated calls
-		// repeat the per-second update.
+		// Any earlier subscription is removed first, so repeated calls keep a single
+		// per-second update; it is removed again when this notice is destroyed.
+		Oscillator.Instance.secondEvent -= UpdateTime;
 		Oscillator.Instance.secondEvent += UpdateTime;
+	}
+	void OnDestroy()
+	{
+		if (Oscillator.IsAvailable)
+			Oscillator.Instance.secondEvent -= UpdateTime;
 	}
 	void UpdateTime(int time)
 	{
