@@ -64,6 +64,7 @@ public class WatchtowerMarchListPanel : MonoBehaviour {
 			AddItem(entity);
 			Reposition();
 			m_NoMarchLabel.gameObject.SetActive(false);
+			ignoreAllArea.SetActive(true);
 		}
 	}
 
@@ -122,9 +123,10 @@ public class WatchtowerMarchListPanel : MonoBehaviour {
 	void RemoveItem(WatchEntity entity)
 	{
 		GameObject t_GameObj = null;
-		// The row is destroyed but its entry stays in the dictionary, so a later add of the same
-		// entity is skipped until ClearItems runs.
+		// The row is destroyed and its entry removed from the dictionary, so a later add of the same
+		// entity gets a new row.
 		m_RendererDict.TryGetValue(entity, out t_GameObj);
+		m_RendererDict.Remove(entity);
 		if(t_GameObj != null)
 		{
 			// Detaching before Destroy keeps the table from counting the row during this frame's
@@ -210,9 +212,9 @@ public class WatchtowerMarchListPanel : MonoBehaviour {
 			}
 			else
 			{
-				// Unlike marches, the rally record is used without a null check.
+				// Rally records missing from the local database are skipped, as for marches.
 				DB.RallyData rallyData = DB.DBManager.inst.DB_Rally.Get(entity.m_Id);
-				if(!uidList.Contains(rallyData.ownerUid))
+				if(rallyData != null && !uidList.Contains(rallyData.ownerUid))
 				{
 					uidList.Add(rallyData.ownerUid);
 				}
