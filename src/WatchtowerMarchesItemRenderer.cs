@@ -438,7 +438,7 @@ public class WatchtowerMarchesItemRenderer : MonoBehaviour
 
 	public void OnRepatriateBtnClick()
 	{
-		SendTroopHome(marchData.marchId);
+		SendTroopHome(marchData.ownerUid);
 	}
 
 	public void SendTroopHome(long marchUid)
