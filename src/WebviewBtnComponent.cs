@@ -17,14 +17,14 @@ public class WebviewBtnComponent : MonoBehaviour
 
         if (LocalizationManager.CurrentLanguageCode == "zh-TW" || LocalizationManager.CurrentLanguageCode == "zh-CN")
         {
-            // The format result is written back into the field, so the placeholder is gone after
-            // the first click and later clicks reuse the already-filled URL.
-            urlChinese = string.Format(urlChinese, accountIdStr);
-            WebviewSystem.Instance.Start(urlChinese);
+            // The format result is kept in a local, so the placeholder stays in the field and
+            // later clicks format the URL again with the current account.
+            string url = string.Format(urlChinese, accountIdStr);
+            WebviewSystem.Instance.Start(url);
         }
         else {
-            urlOther = string.Format(urlOther, accountIdStr);
-            WebviewSystem.Instance.Start(urlOther);
+            string url = string.Format(urlOther, accountIdStr);
+            WebviewSystem.Instance.Start(url);
         }
     }
 }
