@@ -190,7 +190,7 @@ public class WonderSettingDlg : Dialog
                 }
                 else
                 {
-                    panel.transKingPlace.gameObject.SetActive(true);
+                    panel.transKingPlace.gameObject.SetActive(false);
                 }
             }
             else
