@@ -71,8 +71,9 @@ public class WorldBossActivityUIData : ActivityBaseUIData
         // Before that, it opens straight away with no parameter.
         if (ActivityManager.Intance.worldBoss.IsStart())
         {
-            // This subscribes on every call. The handler removes itself only after the boss info
-            // is ready, so it may stay attached across several responses.
+            // Any earlier subscription is removed first, so only one stays attached. The handler removes
+            // itself only after the boss info is ready, so it may stay attached across several responses.
+            WorldBossActivityPayload.Instance.OnRequestDataReceived -= OnRequestedDataReceived;
             WorldBossActivityPayload.Instance.OnRequestDataReceived += OnRequestedDataReceived;
             WorldBossActivityPayload.Instance.RequestData(null);
         }
@@ -86,7 +87,7 @@ public class WorldBossActivityUIData : ActivityBaseUIData
     /// Responses that arrive before BossInfoReady turns non-zero are ignored and the subscription
     /// is kept. This way the dialog opens once, with real boss data.
     /// </summary>
-    private void OnRequestedDataReceived()
+    private static void OnRequestedDataReceived()
     {
         if (WorldBossActivityPayload.Instance.BossInfoReady != 0)
         {
