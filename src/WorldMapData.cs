@@ -95,7 +95,7 @@ public class WorldMapData
     {
         System.Collections.ArrayList alist = ht as System.Collections.ArrayList;
         wonderlist.Clear();
-        for (int i = 0; i < alist.Count; ++i)
+        for (int i = 0; alist != null && i < alist.Count; ++i)
         {
             WonderData wd = new WonderData();
             System.Collections.Hashtable info = alist[i] as System.Collections.Hashtable;
