@@ -106,9 +106,9 @@ public class IAPBuyConfirmPopup : Popup
             item.transform.localScale = Vector3.one;
             var content = item.GetComponent<IAPStoreContentRenderer>();
             content.SetData(itemInfo, itemCount);
-            // The dictionary is keyed by item id, so the same item appearing in both the own and
-            // the alliance rewards makes Add throw.
-            m_ItemList.Add(itemId, content);
+            // Keyed by display slot, so the same item may appear in both the own and the alliance
+            // rewards.
+            m_ItemList.Add(m_ItemList.Count, content);
         }
     }
 
