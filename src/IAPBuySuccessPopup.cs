@@ -130,9 +130,8 @@ public class IAPBuySuccessPopup : Popup
             item.transform.localScale = Vector3.one;
             var content = item.GetComponent<IAPStoreContentRenderer>();
             content.SetData(itemInfo, itemCount);
-            // The dictionary is keyed by item id, so an item that appears in both reward groups
-            // makes Add throw.
-            m_ItemList.Add(itemId, content);
+            // Keyed by display slot, so an item may appear in both reward groups.
+            m_ItemList.Add(m_ItemList.Count, content);
         }
     }
 
