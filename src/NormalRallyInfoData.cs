@@ -306,10 +306,10 @@ public class NormalRallyInfoData : RallyInfoData
 					int total_time = _MarchData.endTime - _MarchData.startTime;
 					int consume_time = NetServerTime.inst.ServerTimestamp - _MarchData.startTime;
 
-					// Reversed so the bar empties as the march goes on; once the march is overdue,
-					// progress falls below 0 and the bar stays in the marching branch.
+					// Clamped, so progress rises from 0 toward 1 as the march nears arrival; a march
+					// past its end time shows as rallied.
 					float progress = (float)consume_time / (float)total_time;
-					progress = 1 - progress;
+					progress = Mathf.Clamp01(progress);
 
 					last_time = total_time - consume_time;
 
