@@ -452,7 +452,16 @@ public class SocialTests
             Assert.True(UI.UIManager.inst.IsTheCurrentDialog("PlayerProfile/PlayerProfileDlgDetail"));
             Assert.True(game.Click("/UIManager/ui2DCamera/PlayerProfileDlgDetail(Clone)/BT_Back"));
 
-            // Back on the leaderboards, an alliance row lists the alliances.
+            // Back on the leaderboards, the individual kills, where the player himself is second, list him once.
+            Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/BT_Back"));
+            Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<RankEntranceItem>().Length == RankEntranceItem.CATEGORY_MAX, 100));
+            RankEntranceItem kills = dlg.grid.GetComponentsInChildren<RankEntranceItem>()[RankEntranceItem.CATEGORY_PLAYER_TROOPS_KILLED];
+            Assert.Equal("troops_killed", (string)game.RunUntilReceived("Player:loadUserLeaderboard", () => Assert.True(game.Click(EngineLoop.PathOf(kills.gameObject))))["category"]);
+            detail = UI.UIManager.inst.GetDlg<LeaderBoardDetailDlg>("LeaderBoard/LeaderBoardDetailDlg");
+            Assert.True(game.RunUntil(() => detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Length > 0, 100));
+            Assert.Equal(new[] { "Strong104002", "Player10001" }, detail.tabel.GetComponentsInChildren<LeaderDetailItem>().Select(i => i.Name.text));
+
+            // Back again, an alliance row lists the alliances.
             Assert.True(game.Click("/UIManager/ui2DCamera/LeaderBoardDetailDlg(Clone)/BT_Back"));
             Assert.True(game.RunUntil(() => dlg.grid.GetComponentsInChildren<RankEntranceItem>().Length == RankEntranceItem.CATEGORY_MAX, 100));
             RankEntranceItem allianceRow = dlg.grid.GetComponentsInChildren<RankEntranceItem>().First(r => r.isAllianceItem);
