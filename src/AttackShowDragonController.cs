@@ -86,6 +86,11 @@ public class AttackShowDragonController : MonoBehaviour
         #region 状态规则
         if (ts == TroopState.Move)//行军
         {
+            if (md.troops == null)
+            {
+                beginMoveTime = Time.time;
+                return;
+            }
             // Fraction of the march done; with movetime 1 and 0.25 seconds elapsed, the view sits
             // a quarter of the way along.
             double time = (Time.time - beginMoveTime) / movetime;
@@ -176,8 +181,8 @@ public class AttackShowDragonController : MonoBehaviour
 
     public void BeginMove()
     {
-        // Init runs asynchronously, yet the Move state starts at once; Update then reads md and
-        // the view before they may be ready.
+        // Init runs asynchronously, yet the Move state starts at once; Update waits for md before
+        // it starts the march.
         Init();
         ts = TroopState.Move;
         beginMoveTime = Time.time;
