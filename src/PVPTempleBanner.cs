@@ -80,6 +80,7 @@ public class PVPTempleBanner : SpriteBanner
             if (templeSkillInfo != null)
             {
                 hasPower = true;
+                m_spriteCreator.DestroyAllCreated();
                 m_SkillIcon.sprite = m_spriteCreator.CreateSprite(templeSkillInfo.IconPath);
                 // Seconds until the charge ends, e.g. 300 s left of a 600 s donation time fills
                 // half the bar.
