@@ -79,6 +79,7 @@ public class PVPKingSkillBannerPart : MonoBehaviour
                         long timeLeft = enumerator.Current.Value - NetServerTime.inst.ServerTimestamp;
                         if (timeLeft > 0)
                         {
+                            m_SpriteCreator.DestroyAllCreated();
                             m_SkillIcon.sprite = m_SpriteCreator.CreateSprite(info.ImagePath);
                             m_LeftTime.text = Utils.FormatTime((int)timeLeft, false, false);
                             // The bar shrinks as time runs out: SkillParam1 is taken as hours, so
