@@ -158,6 +158,7 @@ public class PVPTempleSkillBannerPart : MonoBehaviour
     {
         // The lists must be rebuilt before the buff and skill parts read them.
         UpdateMagicData();
+        m_spriteCreator.DestroyAllCreated();
         UpdateBuff();
         UpdateTempleSkill();
     }
