@@ -131,6 +131,7 @@ public class PVPCityBanner : SpriteBanner
             m_iconExchangeIndex = 0;
         }
         IconRefreshData iconRefreshData = m_allIconRefreshData[m_iconExchangeIndex];
+        m_spriteCreator.DestroyAllCreated();
         m_titleIcon.sprite = m_spriteCreator.CreateSprite(iconRefreshData.SpriteName);
 
         bool showKingEffect = false;
