@@ -783,6 +783,8 @@ public class WarTests
             // Its reply redraws the rows.
             game.RunFrames(30);
             Assert.Equal("HawkLord", game.Find(U + "DefenseDlg(Clone)/ownerCityName").GetComponent<UILabel>().text);
+            // The room for reinforcements is the player's embassy's (level 1), not that of HawkLord's (level 2).
+            Assert.EndsWith("/1,000", game.Find(U + "DefenseDlg(Clone)/reinforceTroopsCount").GetComponent<UILabel>().text);
             // Its rows' details start folded, a row's expand unfolds them; no row shows a march's time outside its part.
             const string Rows = U + "DefenseDlg(Clone)/defenseSlotTable";
             Assert.DoesNotContain("/detailContainer", game.Screen(Rows));
