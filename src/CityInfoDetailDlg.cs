@@ -157,7 +157,8 @@ public class CityInfoDetailDlg : Popup
 		foreach( long targetId in reinforceTargetList )
 		{
 			DB.MarchData march = DB.DBManager.inst.DB_March.Get(targetId);
-			count += march.troopsInfo.totalCount;
+			if( march != null )
+				count += march.troopsInfo.totalCount;
 		}
 		mCombatBonuses.mReinforcement.text = Utils.ConvertNumberToNormalString( count );
 		
