@@ -294,6 +294,13 @@ public class CityTests
             Assert.True(game.Click(Dialogs + "ResearchingStatePopup(Clone)/speedupBtn"));
             Assert.NotNull(Sends("City:speedUpByGold", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton"))));
             Assert.True(game.RunUntil(() => ResearchManager.inst.CurrentResearch == null && game.Find(Tree + "slot_1_1").GetComponent<TechSlot>().rankLabel.text == "1/2", 100));
+            // Its next level's instant start pays the gold that its confirmation shows.
+            Assert.True(game.Click(Tree + "slot_1_1"));
+            Assert.True(game.Click(Detail + "mInstBuidBtn"));
+            string gold = game.Find(Dialogs + "GoldConsumePopup(Clone)/LB_GOLDNUM").GetComponent<UILabel>().text;
+            Assert.NotEqual("0", gold);
+            sent = Sends("Research:startResearch", () => Assert.True(game.Click(Dialogs + "GoldConsumePopup(Clone)/confirmButton")));
+            Assert.Equal(gold + " true", $"{sent["gold"]} {sent["instant"]}");
         }
         finally
         {
