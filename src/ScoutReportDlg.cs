@@ -259,7 +259,7 @@ public class ScoutReportDlg : BaseReportPopup
     private void UpdateUI()
     {
         DrawEnemyOverView();
-        container.GetComponent<UITable>().Reposition();
+        contentTable.Reposition();
     }
 
     void DrawEnemyOverView()
