@@ -189,5 +189,6 @@ public class SevenDaysRewardDetail : MonoBehaviour
 	{
 		Clear();
 		_init = false;
+		_day = 0;
 	}
 }
