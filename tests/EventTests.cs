@@ -569,6 +569,8 @@ public class EventTests
             Assert.Equal(new[] { false, true, true, false }, dlg.contentBar.buttons.Select(b => b.activeSelf));
             Assert.Equal(2, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Length);
             Assert.Equal(4, DB.DBManager.inst.DB_SevenDays.GetSaleItemDataRemain(1, 4005, 5));
+            // Their prices (50 and 20 gold, at 0.5 and 0.8 of it), not their discounts.
+            Assert.Equal(new[] { "20", "50" }, dlg.stores.grid.GetComponentsInChildren<SevenDaysStoreItemRenderer>().Select(r => r.normalPrice.text).OrderBy(t => t));
             // Day 1 is earned: its reward's claim (sevenDays:welfare) takes it, and goes.
             GameObject welfare = dlg.stores.rewards.rewardbt.gameObject;
             PrefabParts.Click(game, welfare, "sevenDays:welfare");
