@@ -438,6 +438,11 @@ public class EventTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<TradingHallBuyPopup>() == null, 300));
             game.RunFrames(2);
             Assert.Equal(new[] { "110" }, offers.GetComponentsInChildren<TradingHallBuyGoodSlot>().Select(p => p.transform.Find("_labelItemUnitPrice").GetComponent<UILabel>().text).ToArray());
+            // The catalog's second level row (the food), tapped, lists its goods by both levels and opens its third level row.
+            TradingHallCatalog food = catalog.GetComponentsInChildren<TradingHallCatalog>().Single(c => c.CatalogLevel == 2);
+            var list = PrefabParts.Click(game, food.gameObject, "exchange:getList");
+            Assert.Equal(catalog.CatalogId + " " + food.CatalogId, list["sort_1"] + " " + list["sort_2"]);
+            Assert.Contains(food.GetComponentsInChildren<TradingHallCatalog>(), c => c.CatalogLevel == 3);
         }
         finally
         {
