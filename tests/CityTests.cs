@@ -681,6 +681,14 @@ public class CityTests
             var popup = UnityEngine.Object.FindObjectOfType<VaultDepositWithdrawPopup>();
             Assert.Equal("100 Gold", popup.depositMinAmount.text);
             Assert.DoesNotContain(new Component[] { popup.progressSlider, popup.progressValue }, c => c.gameObject.activeInHierarchy);
+            // At the least, the - moves nothing (and throws nothing).
+            string thrown = null;
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) thrown = message; };
+            Application.logMessageReceived += log;
+            Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderSubtractBtnDown"));
+            Application.logMessageReceived -= log;
+            Assert.Null(thrown);
+            Assert.Equal("100", popup.depositGoldAmountText.text);
             Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderPlusBtnDown"));
             Assert.Equal("101", popup.depositGoldAmountText.text);
             Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderSubtractBtnDown"));
@@ -698,6 +706,9 @@ public class CityTests
             Assert.NotNull(Sends("player:drawGold", () => Assert.True(game.Click(Dialogs + "VaultConfirmationPopup(Clone)/twoButtonRootNode/okayButton"))));
             Assert.True(game.RunUntil(() => PlayerData.inst.userData.currency.gold == 1000 && popup.depositRootNode.activeInHierarchy && !slots[0].depositingProgressValue.gameObject.activeInHierarchy, 100));
             Assert.Null(UnityEngine.Object.FindObjectOfType<VaultConfirmationPopup>());
+            // After the +'s and -'s, an amount typed moves the bar to it: 550 of 100 to 1,000, halfway.
+            Assert.Null(UnityEngine.Headless.EngineLoop.Execute("type " + Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/depositGoldAmount 550", System.IO.TextWriter.Null));
+            Assert.Equal(0.5f, popup.depositProgressSlider.value, 3);
             // A locked slot's tap offers its unlock (the one button's part); the box closes.
             Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/closeBtn"));
             Assert.True(game.Click(Dialogs + "VaultDlg(Clone)/grid/itemPrefab(Clone)[1]"));
