@@ -90,7 +90,7 @@ public class HeroBookPopup : Popup
         {
             // Destroying a component's object makes obj itself compare as null, so obj.gameObject
             // would throw; the list is cleared each rebuild anyway.
-            if (obj.gameObject)
+            if (obj != null)
             {
                 obj.gameObject.transform.SetParent(null);
                 Destroy(obj.gameObject);
