@@ -389,10 +389,6 @@ public class PopupDefenseDlg : Dialog
         if (rallyData != null)
         {
             CityData _city = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
-            if (_city == null)
-            {
-                return;
-            }
             if (_city != null)
             {
                 if (!MapUtils.CanGotoTarget(_city.cityLocation.K))
@@ -400,6 +396,10 @@ public class PopupDefenseDlg : Dialog
                     UIManager.inst.toast.Show(Utils.XLAT("toast_kingdom_target_different_kingdom"), null, 4f, true);
                     return;
                 }
+            }
+            else
+            {
+                return;
             }
             if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode)
             {
@@ -421,10 +421,6 @@ public class PopupDefenseDlg : Dialog
         if (rallyData != null)
         {
             CityData _city = DBManager.inst.DB_City.Get(rallyData.targetCityId);
-            if (_city == null)
-            {
-                return;
-            }
             if (_city != null)
             {
                 if (!MapUtils.CanGotoTarget(_city.cityLocation.K))
@@ -432,6 +428,10 @@ public class PopupDefenseDlg : Dialog
                     UIManager.inst.toast.Show(Utils.XLAT("toast_kingdom_target_different_kingdom"), null, 4f, true);
                     return;
                 }
+            }
+            else
+            {
+                return;
             }
             if (GameEngine.Instance.CurrentGameMode == GameEngine.GameMode.PVPMode)
             {
