@@ -8,7 +8,6 @@ using UI;
 /// </summary>
 public class ItemsForShop : MonoBehaviour
 {
-    private Dictionary<int, bool> isInits = new Dictionary<int, bool>();
     private Dictionary<int, List<int>> datas = new Dictionary<int, List<int>>();
     private bool init;
     public IconGroup group;
@@ -182,10 +181,6 @@ public class ItemsForShop : MonoBehaviour
 		SetView();
 		// Rows already created are reused and refilled on each update; missing rows are created
 		// and rows beyond the current data are hidden.
-		if (!isInits.ContainsKey(0))
-		{
-			isInits.Add(0, true);
-		}
 		for (int i = 0; i < datas.Count; i++)
 		{
 			if (datas.ContainsKey(i))

@@ -8,7 +8,6 @@ using UI;
 /// </summary>
 public class ItemsForShopNew : MonoBehaviour
 {
-    private Dictionary<int, bool> isInits = new Dictionary<int, bool>();
     private List<int> datas = new List<int>();
     private bool init;
 
@@ -150,10 +149,6 @@ public class ItemsForShopNew : MonoBehaviour
 		SetView();
 		// Existing renderers are refilled, unselected, on every update; extra ones are created as
 		// needed and surplus ones are hidden.
-		if (!isInits.ContainsKey(0))
-		{
-			isInits.Add(0, true);
-		}
 		for (int i = 0; i < datas.Count; i++)
 		{
             ShopItemRenderer item = i < groupList.Count ? groupList[i] : GetGroup();
