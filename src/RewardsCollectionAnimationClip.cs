@@ -91,7 +91,7 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
         {
             if ( ret )
             {
-                CalculateItemsPosition(items.Count);
+                CalculateItemsPosition(items.Count, ref itemsPos);
                 StartCoroutine(PlayItemCollectionAnimation(obj));
             }
         });
@@ -102,7 +102,7 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
         {
             if (ret)
             {
-                Utils.ArrangePositionMode2(RewardsCollectionAnimator.Instance.itemsRoot.transform.localPosition, items2.Count, RewardsCollectionAnimator.Instance.itemGapX, RewardsCollectionAnimator.Instance.itemGapY, ref items2Pos, RewardsCollectionAnimator.Instance.maxnuminoneline);
+                CalculateItemsPosition(items2.Count, ref items2Pos);
                 StartCoroutine(PlayItem2CollectionAnimation(obj));
             }
         });
@@ -160,9 +160,9 @@ public class RewardsCollectionAnimationClip : MonoBehaviour
         }
     }
 
-    void CalculateItemsPosition(int count)
+    void CalculateItemsPosition(int count, ref List<Vector3> positions)
     {
-        Utils.ArrangePositionMode2(RewardsCollectionAnimator.Instance.itemsRoot.transform.localPosition, count, RewardsCollectionAnimator.Instance.itemGapX, RewardsCollectionAnimator.Instance.itemGapY, ref itemsPos, RewardsCollectionAnimator.Instance.maxnuminoneline);
+        Utils.ArrangePositionMode2(RewardsCollectionAnimator.Instance.itemsRoot.transform.localPosition, count, RewardsCollectionAnimator.Instance.itemGapX, RewardsCollectionAnimator.Instance.itemGapY, ref positions, RewardsCollectionAnimator.Instance.maxnuminoneline);
     }
 
     IEnumerator PlayItemCollectionAnimation(UnityEngine.Object obj)
