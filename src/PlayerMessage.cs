@@ -96,8 +96,7 @@ public class PlayerMessage : AbstractMailEntry
     }
     public override string GetBodyString()
     {
-        // Shows the last message of the thread. An empty thread
-        // throws.
+        // Shows the last message of the thread. An empty thread throws.
         return GetPlayerMessageEntries()[GetPlayerMessageEntries().Count - 1].Content;
     }
 
