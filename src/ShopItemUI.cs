@@ -169,13 +169,8 @@ public class ShopItemUI : MonoBehaviour
 
         // ownNum is checked for null here, as in the text assignment above.
         if (ownNum != null)
-        if (q > 0)
         {
-            ownNum.color = ItemStore.NonZeroColor;
-        }
-        else
-        {
-            ownNum.color = ItemStore.ZeroColor;
+            ownNum.color = q > 0 ? ItemStore.NonZeroColor : ItemStore.ZeroColor;
         }
     }
 
