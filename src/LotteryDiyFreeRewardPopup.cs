@@ -189,14 +189,7 @@ public class LotteryDiyFreeRewardPopup : Popup
 
             // The claim button is enabled again when the daily reward is unclaimed, so a reused
             // popup follows the current state.
-            if (LotteryDiyPayload.Instance.LotteryData.DailyIsClaim)
-            {
-                dailyRewardClaimButton.isEnabled = false;
-            }
-            else
-            {
-                dailyRewardClaimButton.isEnabled = true;
-            }
+            dailyRewardClaimButton.isEnabled = !LotteryDiyPayload.Instance.LotteryData.DailyIsClaim;
         }
 
         // The top-up button shows only when no draws remain to claim.
