@@ -71,8 +71,7 @@ public class PVPTempleBanner : SpriteBanner
         this.m_Status.text = s;
 
         bool hasPower = false;
-        // Looks up the charging skill only when the tile carries temple
-        // data.
+        // Looks up the charging skill only when the tile carries temple data.
         AllianceMagicData currentSkill = temple_data != null ? DBManager.inst.DB_AllianceMagic.GetCurrentPowerUpSkillByAllianceId(temple_data.allianceId) : null;
         if (currentSkill != null)
         {
