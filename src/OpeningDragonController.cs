@@ -29,7 +29,6 @@ public class OpeningDragonController : MonoBehaviour
     private MarchView _marchView;
 
     private MarchViewControler.Data md;
-    private bool mdReady = false;
 
     private TroopState ts = TroopState.None;
 
@@ -55,7 +54,7 @@ public class OpeningDragonController : MonoBehaviour
     {
         if (ts == TroopState.Move)
         {
-            if (!mdReady)
+            if (md.marchData == null)
             {
                 beginMoveTime = Time.time;
                 return;
@@ -103,7 +102,6 @@ public class OpeningDragonController : MonoBehaviour
         md.moveTargetPosition = CalcPoint(md.endPosition, -1);
         md.startTime = 0;
         md.endTime = movetime;
-        mdReady = true;
 
         _marchView.Setup(md, true, () =>
         {
