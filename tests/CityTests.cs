@@ -682,12 +682,7 @@ public class CityTests
             Assert.Equal("100 Gold", popup.depositMinAmount.text);
             Assert.DoesNotContain(new Component[] { popup.progressSlider, popup.progressValue }, c => c.gameObject.activeInHierarchy);
             // At the least, the - moves nothing (and throws nothing).
-            string thrown = null;
-            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) thrown = message; };
-            Application.logMessageReceived += log;
-            Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderSubtractBtnDown"));
-            Application.logMessageReceived -= log;
-            Assert.Null(thrown);
+            PrefabParts.Click(game, game.Find(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderSubtractBtnDown"), null);
             Assert.Equal("100", popup.depositGoldAmountText.text);
             Assert.True(game.Click(Dialogs + "VaultDepositWithdrawPopup(Clone)/depositRootNode/OnSliderPlusBtnDown"));
             Assert.Equal("101", popup.depositGoldAmountText.text);
