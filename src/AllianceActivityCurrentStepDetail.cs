@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -33,10 +32,10 @@ public class AllianceActivityCurrentStepDetail : MonoBehaviour
         currentScore.text = roundData.CurrentRoundScore.ToString();
         // There is one label per target; labels without a matching entry in CurrentRoundTargetScores
         // are left empty.
-        int targetCount = roundData.CurrentRoundTargetScores.Count();
+        var targets = roundData.CurrentRoundTargetScores;
         for (int i = 0; i < scores.Length; ++i)
         {
-            scores[i].text = i < targetCount ? roundData.CurrentRoundTargetScores[i].ToString() : string.Empty;
+            scores[i].text = i < targets.Count ? targets[i].ToString() : string.Empty;
         }
         containter.Refresh(data);
         init = true;
