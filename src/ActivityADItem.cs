@@ -11,7 +11,6 @@ public class ActivityADItem : MonoBehaviour {
     private string pre;
     private ActivityBaseUIData _basedata;
     public GameObject timeContent;
-    private string timePre=string.Empty;
 
     public void SetData(ActivityBaseUIData basedata) {
         // When the same data is passed again, only the time is refreshed, which avoids feeding the
@@ -22,7 +21,6 @@ public class ActivityADItem : MonoBehaviour {
             return;
         }
         _basedata = basedata;
-        timePre = _basedata.TimePre;
         icon.FeedData(_basedata.GetADIconData());
         RemoveEventHandler();
         AddEventHandler();
@@ -52,10 +50,9 @@ public class ActivityADItem : MonoBehaviour {
                 RoundActivityUIData roundActivityUIData = _basedata as RoundActivityUIData;
                 remain = roundActivityUIData.GetTotalRemainTime();
             }
-            timePre = _basedata.TimePre;
             var args = new Dictionary<string, string>();
             args.Add("1", Utils.FormatTime(remain, true, true));
-            timeLabel.text = I2.Loc.ScriptLocalization.GetWithPara(timePre, args, true);
+            timeLabel.text = I2.Loc.ScriptLocalization.GetWithPara(_basedata.TimePre, args, true);
         }
         else {
             // Once time runs out, the label keeps its last text and the ticking stops.
