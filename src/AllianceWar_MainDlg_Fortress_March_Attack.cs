@@ -41,10 +41,9 @@ public class AllianceWar_MainDlg_Fortress_March_Attack : AllianceWar_MainDlg_Mar
 
             // The fortress found at the coordinate supplies the name. A custom
             // name on that record is used first, with the config's localized name as the fallback.
-            DB.AllianceFortressData fortressData = allianceWarPointData;
-            if (fortressData != null && !string.IsNullOrEmpty(fortressData.Name))
+            if (!string.IsNullOrEmpty(allianceWarPointData.Name))
             {
-                panel.rightName.text = fortressData.Name;
+                panel.rightName.text = allianceWarPointData.Name;
             }
             else
             {

@@ -60,10 +60,9 @@ public class AllianceWar_MainDlg_Fortress_March_Defense : AllianceWar_MainDlg_Ma
             }
 
             // A custom name on the record found at the location wins over the localized config name.
-            DB.AllianceFortressData fortressData = allianceWarPointData;
-            if (fortressData != null && !string.IsNullOrEmpty(fortressData.Name))
+            if (!string.IsNullOrEmpty(allianceWarPointData.Name))
             {
-                panel.leftName.text = fortressData.Name;
+                panel.leftName.text = allianceWarPointData.Name;
             }
             else
             {
