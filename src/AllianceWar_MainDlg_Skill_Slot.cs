@@ -274,14 +274,7 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
                 // Disables the button when full and enables it otherwise. Because the check is
                 // greater-than, a donation exactly equal to the maximum still leaves the button
                 // enabled.
-                if (_data.magic.Donation > _data.skillInfo.MaxDonation)
-                {
-                    panel.BT_PowerUp.isEnabled = false;
-                }
-                else
-                {
-                    panel.BT_PowerUp.isEnabled = true;
-                }
+                panel.BT_PowerUp.isEnabled = _data.magic.Donation <= _data.skillInfo.MaxDonation;
             }
             else
             {
