@@ -49,11 +49,6 @@ public class AllianceChestPopup : Popup
         _rootOpenEffect.SetActive(param.firstTime);
     }
 
-    public override void OnHide(UIControler.UIParameter orgParam)
-    {
-        base.OnHide(orgParam);
-    }
-
     void UpdateUI()
     {
         AllianceTreasuryVaultMainInfo allianceTreasuryMainInfo = ConfigManager.inst.DB_AllianceTreasuryVaultMain.GetData(_sendedChestData.configId);
