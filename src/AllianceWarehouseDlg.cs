@@ -478,10 +478,7 @@ public class AllianceWarehouseDlg : Dialog
     /// </summary>
     protected long GetLongValueFromEdit(UIInput input)
     {
-        long result = 0L;
-        string text = input.value == null ? null : new string(Array.FindAll(input.value.ToCharArray(), c => char.IsDigit(c) || c == '-'));
-        long.TryParse(text, out result);
-        return result;
+        return Utils.ParseThousands(input.value);
     }
     protected void GetResourceValuesFromEditControl(int sliderTag)
     {

@@ -486,9 +486,7 @@ public class KingdomAllotResDlg : UI.Dialog
     /// </summary>
     protected long GetLongValueFromEdit(UIInput input)
     {
-        long value = 0;
-        string text = input.value == null ? null : new string(Array.FindAll(input.value.ToCharArray(), c => char.IsDigit(c) || c == '-'));
-        long.TryParse(text, out value);
+        long value = Utils.ParseThousands(input.value);
         if (value < 0)
         {
             value = 0;
