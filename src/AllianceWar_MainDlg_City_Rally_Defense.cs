@@ -35,9 +35,7 @@ public class AllianceWar_MainDlg_City_Rally_Defense : AllianceWar_MainDlg_Rally_
 
         // The portrait, name and custom icon are reset before the lookup, so an unknown user does
         // not show the previous slot's.
-        AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
-        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
-        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ResetOwner();
         if (user != null)
         {
             if (allianceData != null)
@@ -64,9 +62,7 @@ public class AllianceWar_MainDlg_City_Rally_Defense : AllianceWar_MainDlg_Rally_
         DB.UserData user = DB.DBManager.inst.DB_User.Get(uid);
         DB.AllianceData allianceData = DB.DBManager.inst.DB_Alliance.Get(allianceId);
 
-        AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
-        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
-        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ResetOwner();
         if (user != null)
         {
             if (allianceData != null)

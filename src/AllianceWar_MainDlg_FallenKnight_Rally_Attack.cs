@@ -56,9 +56,7 @@ public class AllianceWar_MainDlg_FallenKnight_Rally_Attack : AllianceWar_MainDlg
         DB.UserData user = DB.DBManager.inst.DB_User.Get(uid);
         DB.AllianceData allianceData = DB.DBManager.inst.DB_Alliance.Get(allianceId);
 
-        AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
-        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
-        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ResetOwner();
         if (user != null)
         {
             if (allianceData != null)

@@ -71,9 +71,7 @@ public class AllianceWar_MainDlg_Fortress_Rally_Defense : AllianceWar_MainDlg_Ra
 
         // The portrait, name and custom icon are reset, so an unknown user does not keep the
         // earlier ones.
-        AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
-        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
-        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ResetOwner();
         if (user != null)
         {
             if (allianceData != null)

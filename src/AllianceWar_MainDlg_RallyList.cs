@@ -24,6 +24,14 @@ public class AllianceWar_MainDlg_RallyList : MonoBehaviour
         public int ownerPortrait;
         public string ownerCustomIconUrl;
         public int memberCount;
+
+        /// <summary>Clears the owner's portrait, name and custom icon before the next row fills them.</summary>
+        public void ResetOwner()
+        {
+            ownerPortrait = 0;
+            ownerName = string.Empty;
+            ownerCustomIconUrl = string.Empty;
+        }
     }
 
     [System.Serializable]

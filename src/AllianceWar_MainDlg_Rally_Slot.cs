@@ -43,9 +43,7 @@ public class AllianceWar_MainDlg_Rally_Slot : AllianceWar_MainDlg_Slot
 
         // Reset first so a missing user does not inherit the previous row's portrait, name or icon
         // through the shared param.
-        AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
-        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
-        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ResetOwner();
         if (userData != null)
         {
             if (alData != null)
@@ -68,9 +66,7 @@ public class AllianceWar_MainDlg_Rally_Slot : AllianceWar_MainDlg_Slot
         UserData userData = DBManager.inst.DB_User.Get(uid);
         AllianceData alData = DBManager.inst.DB_Alliance.Get(allianceId);
 
-        AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
-        AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
-        AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
+        AllianceWar_MainDlg_RallyList.param.ResetOwner();
         if (userData != null)
         {
             if (alData != null)

@@ -50,9 +50,7 @@ public class AllianceWar_MainDlg_Stay_Slot : AllianceWar_MainDlg_Slot
 
             // The rally list parameters are a shared static object. The portrait, name and icon
             // are reset here, so a user not found does not keep earlier values.
-            AllianceWar_MainDlg_RallyList.param.ownerPortrait = 0;
-            AllianceWar_MainDlg_RallyList.param.ownerName = string.Empty;
-            AllianceWar_MainDlg_RallyList.param.ownerCustomIconUrl = string.Empty;
+            AllianceWar_MainDlg_RallyList.param.ResetOwner();
             if (userData != null)
             {
                 if (allianceData != null)
