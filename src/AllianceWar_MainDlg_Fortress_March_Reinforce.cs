@@ -24,22 +24,10 @@ public class AllianceWar_MainDlg_Fortress_March_Reinforce : AllianceWar_MainDlg_
     {
         // A fortress model is always built, even when the coordinate holds some other building or
         // none at all.
-        var path = string.Format("{0}{1}", "Prefab/Tiles/", "tiles_alliance_fortress");
-        GameObject prefab = AssetManager.Instance.HandyLoad(path, null) as GameObject;
-        GameObject go = prefab != null ? UnityEngine.Object.Instantiate<GameObject>(prefab) : null;
+        GameObject go = RegenerateTargetGameObject("tiles_alliance_fortress", panel.rightIcon.transform);
         if (go != null)
         {
             go.name = "fortress";
-            // Every child must be on SmallViewport to be drawn by the small preview camera.
-            Transform[] objs = go.GetComponentsInChildren<Transform>();
-            for (int i = 0; objs != null && i < objs.Length; ++i)
-            {
-                objs[i].gameObject.layer = LayerMask.NameToLayer("SmallViewport");
-            }
-            
-            go.transform.parent = panel.rightIcon.transform;
-            go.transform.localPosition = Vector3.zero;
-            go.transform.localScale = Vector3.one;
         }
             
         DB.AllianceFortressData allianceWarPointData = DB.DBManager.inst.DB_AllianceFortress.GetDataByCoordinate(location);
