@@ -95,9 +95,7 @@ public class GoldConsumePopup : UI.Popup
         // Once the price reaches zero the gold figure is swapped for the free label; the next
         // OnShow switches it back.
         if (goldnum <= 0) {
-            panel.freeLabel.gameObject.SetActive(true);
-            panel.goldIcon.gameObject.SetActive(false);
-            panel.LB_GOLDNUM.gameObject.SetActive(false);
+            ShowFree(true);
         }
 
         string formate_time = Utils.FormatTime(lefttime);
@@ -132,24 +130,25 @@ public class GoldConsumePopup : UI.Popup
 
         freeTime = param.freetime;
         unitprice = param.unitprice;
-        // Hidden first so a reused popup does not keep the free label from an earlier showing.
-        this.panel.freeLabel.gameObject.SetActive(false);
-        this.panel.goldIcon.gameObject.SetActive(true);
-        this.panel.LB_GOLDNUM.gameObject.SetActive(true);
-        // Only a positive time starts the countdown; with no time left, a zero price is shown as
-        // free straight away.
+        // Set on every show, so a reused popup does not keep the free label from an earlier
+        // showing. Only a positive time starts the countdown; with no time left, a zero price is
+        // shown as free straight away.
+        ShowFree(param.lefttime <= 0 && goldnum <= 0);
         if (param.lefttime > 0) {
             Oscillator.Instance.secondEvent += Instance_secondEvent;
             panel.LB_LEFTTIME.gameObject.SetActive(true);
         }
         else {
             panel.LB_LEFTTIME.gameObject.SetActive(false);
-            if (goldnum <= 0) {
-                panel.freeLabel.gameObject.SetActive(true);
-                panel.goldIcon.gameObject.SetActive(false);
-                panel.LB_GOLDNUM.gameObject.SetActive(false);
-            }
         }
+    }
+
+    /// <summary>Shows the free label in the gold figure's place, or the gold figure.</summary>
+    void ShowFree(bool free)
+    {
+        panel.freeLabel.gameObject.SetActive(free);
+        panel.goldIcon.gameObject.SetActive(!free);
+        panel.LB_GOLDNUM.gameObject.SetActive(!free);
     }
 
     public override void OnHide(UI.UIControler.UIParameter orgParam)
