@@ -18,8 +18,8 @@ public class DragonKnightPVPBenefitRenderer : MonoBehaviour
 	{
 		// For example, source 10 and target 5 shows Up in green. Source -10 and target -5 shows
 		// Down in red.
-		bool flag = source < 0f ? source > target : source > target;
-		bool flag2 = ((!(source < 0f)) ? (source < target) : (source < target));
+		bool flag = source > target;
+		bool flag2 = source < target;
 		Up.SetActive(flag);
 		Down.SetActive(flag2);
 		m_BenefitName.text = property.Name;
