@@ -308,14 +308,7 @@ public class DragonKnightProfileDlg : Dialog
     private void UpdateSummonUI()
     {
         this.summoned.SetActive(true);
-        // Destroy is deferred until the end of the frame, so the children are still counted while
-        // this loop runs and the indexing stays valid. They are then detached so the rows added
-        // below are laid out without them.
-        for (int i = 0; i < this.detailTable.transform.childCount; i++)
-        {
-            UnityEngine.Object.Destroy(this.detailTable.transform.GetChild(i).gameObject);
-        }
-        this.detailTable.transform.DetachChildren();
+        UIUtils.ClearTable(this.detailTable);
         bool flag = this.nextLevelInfo != null;
         if (flag)
         {
