@@ -69,17 +69,12 @@ public class DragonKnightSkillInfoPopup : Popup
             Utils.ExecuteInSecs(0.01f, () =>
             {
                 table.transform.localPosition = _tableOriginPos.Value;
-                if (_skillInfo.CurrentState != DragonKnightSkillInfo.SkillState.LOCKED)
+                bool locked = _skillInfo.CurrentState == DragonKnightSkillInfo.SkillState.LOCKED;
+                NGUITools.SetActive(additionDescText.transform.parent.gameObject, locked);
+                table.repositionNow = true;
+                table.Reposition();
+                if (locked)
                 {
-                    NGUITools.SetActive(additionDescText.transform.parent.gameObject, false);
-                    table.repositionNow = true;
-                    table.Reposition();
-                }
-                if (_skillInfo.CurrentState == DragonKnightSkillInfo.SkillState.LOCKED)
-                {
-                    NGUITools.SetActive(additionDescText.transform.parent.gameObject,true);
-                    table.repositionNow = true;
-                    table.Reposition();
                     if(benefitContent.scrollView != null)
                         benefitContent.scrollView.ResetPosition();
                     Dictionary<string,string> para = new Dictionary<string, string>();
@@ -116,9 +111,6 @@ public class DragonKnightSkillInfoPopup : Popup
 
             for (int i = 0; i < keys.Count; ++i)
             {
-                // Remove before Add so a repeated show overwrites the key instead of throwing on a
-                // duplicate.
-                _skillBenefits.benefits.Remove(keys[i]);
                 _skillBenefits.benefits.Add(keys[i], _skillInfo.benefits.benefits[keys[i]] * actualLevel);
             }
         }
