@@ -156,13 +156,9 @@ public class HeroCardUtils
         newLevel = legendCardData.Level;
         newExp = legendCardData.CurrentLevelXP + addExp;
         var legendId = legendCardData.LegendId;
-        while (newExp >= GetRequiredExpToNextLevel(legendId, newLevel))
+        long requiredExp;
+        while ((requiredExp = GetRequiredExpToNextLevel(legendId, newLevel)) > 0 && newExp >= requiredExp)
         {
-            var requiredExp = GetRequiredExpToNextLevel(legendId, newLevel);
-            if (requiredExp <= 0)
-            {
-                break;
-            }
             newExp -= requiredExp;
             newLevel++;
             if (GetHeroMaxLevel(legendId) == newLevel)
