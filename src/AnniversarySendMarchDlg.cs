@@ -785,13 +785,8 @@ public class AnniversarySendMarchDlg : Dialog
 					{
 						num2 = Mathf.Min(num2, cityTroops.troops[list[i].troopInfo.ID]);
 					}
-					int num3 = num - num2;
-					if (num3 <= 0)
-					{
-						num2 = num;
-						num3 = 0;
-					}
-					num = num3;
+					num2 = Mathf.Min(num2, num);
+					num -= num2;
 					list[i].troopCount = num2;
 				}
 				else

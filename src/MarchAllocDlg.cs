@@ -1328,15 +1328,9 @@ public class MarchAllocDlg : Dialog
                         troopCount = Mathf.Min(troopCount, cityTroops.troops[panel.list[i].troopInfo.ID]);
                     }
                     // For example, with a cap of 1000 and 800 already used, a preset asking for
-                    // 300 leaves tlimit at -100. The count is then set to the remaining space,
-                    // which was 200, and no space is left for later types.
-                    int tlimit = troopLimtCount - troopCount;
-                    if (tlimit <= 0)
-                    {
-                        troopCount = troopLimtCount;
-                        tlimit = 0;
-                    }
-                    troopLimtCount = tlimit;
+                    // 300 gets the remaining 200, and no space is left for later types.
+                    troopCount = Mathf.Min(troopCount, troopLimtCount);
+                    troopLimtCount -= troopCount;
 
                     panel.list[i].troopCount = troopCount;
                 }
