@@ -33,7 +33,7 @@ public class GemCategoryGroupRender : MonoBehaviour
         {
             ClearData();
             ClearGrid();
-            dataList = new List<ConfigEquipmentGemInfo>(param.dataList);
+            dataList = param.dataList;
             groupName.text = param.groupName;
             UpdateUI();
         }
@@ -116,16 +116,12 @@ public class GemCategoryGroupRender : MonoBehaviour
     }
 
     /// <summary>
-    /// dataList is cleared in place; it is a private copy of the list from Parameter, so the caller's
-    /// list is left intact. current is not reset here.
+    /// dataList only lets go of the caller's list from Parameter, which is left intact. current is
+    /// not reset here.
     /// </summary>
     public void ClearData()
     {
-        if (null != dataList)
-        {
-            dataList.Clear();
-            dataList = null;
-        }
+        dataList = null;
 
         if (componentList.Count > 0)
         {
