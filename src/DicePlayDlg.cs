@@ -79,7 +79,6 @@ public class DicePlayDlg : Dialog
 
     private Color _refreshCostTextColor;
     private Color _dicePlayCostTextColor;
-    private bool _costTextColorsCaptured = false;
     
     private Dictionary<int, DiceRewardSlot> _itemDict = new Dictionary<int, DiceRewardSlot>(); 
     private GameObjectPool _itemPool = new GameObjectPool();
@@ -109,6 +108,15 @@ public class DicePlayDlg : Dialog
     /// </summary>
     private bool _canPlayTen = true;
     
+    public override void OnCreate(UIControler.UIParameter orgParam)
+    {
+        base.OnCreate(orgParam);
+        // The inspector colours are captured here, once, because ShowMainContent overwrites them
+        // with red when funds are short.
+        _refreshCostTextColor = _labelRefreshCost.color;
+        _dicePlayCostTextColor = _labelPlayOneCost.color;
+    }
+
     public override void OnShow(UIControler.UIParameter orgParam)
     {
         base.OnShow(orgParam);
@@ -120,14 +128,6 @@ public class DicePlayDlg : Dialog
             // 0..5.
             _firstLeftDiceNum = NGUITools.RandomRange(0, 5);
             _firstRightDiceNum = NGUITools.RandomRange(0, 5);
-        }
-        // The inspector colours are captured here because ShowMainContent overwrites them with red
-        // when funds are short.
-        if (!_costTextColorsCaptured)
-        {
-            _costTextColorsCaptured = true;
-            _refreshCostTextColor = _labelRefreshCost.color;
-            _dicePlayCostTextColor = _labelPlayOneCost.color;
         }
         ResetPlayTenStatus();
         UpdateUI();
