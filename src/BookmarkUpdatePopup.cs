@@ -19,14 +19,11 @@ public class BookmarkUpdatePopup : Popup
 
     private DB.Bookmark m_Bookmark;
 
-    private int m_SelectedIndex = -1;
-
     public override void OnShow(UIControler.UIParameter orgParam)
     {
         base.OnShow(orgParam);
         var param = orgParam as Parameter;
         m_Bookmark = param.bookmark;
-        m_SelectedIndex = -1;
 
         UpdateUI();
     }
@@ -49,7 +46,7 @@ public class BookmarkUpdatePopup : Popup
 
     public void OnToggleChanged()
     {
-        m_SelectedIndex = GetSelectedIndex();
+        // The prefab's toggles call this; the type is read from them in OnUpdatePressed.
     }
 
     public void OnUpdatePressed()
@@ -57,7 +54,6 @@ public class BookmarkUpdatePopup : Popup
 		// Changes the local bookmark object before the server confirms. It stays modified even if
 		// the request fails.
 		m_Bookmark.markName = m_Input.value;
-		m_SelectedIndex = GetSelectedIndex();
 		m_Bookmark.type = GetBookmarkType();
 
 		Hashtable hash = m_Bookmark.Encode();
@@ -83,12 +79,11 @@ public class BookmarkUpdatePopup : Popup
     }
 
     /// <summary>
-    /// m_SelectedIndex is set from toggle events and read again from the toggles on update.
-    /// If no toggle is active, the type saves as 0.
+    /// The type is read from the toggles on update. If no toggle is active, the type saves as 0.
     /// </summary>
     private int GetBookmarkType()
     {
-        switch(m_SelectedIndex)
+        switch(GetSelectedIndex())
         {
             case 0: return 0;
             case 1: return 1;
