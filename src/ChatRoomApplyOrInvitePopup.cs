@@ -135,9 +135,7 @@ public class ChatRoomApplyOrInvitePopup : Popup
        // be visited.
        for (int i = contentGrid.transform.childCount - 1; i >= 0; i--)
         {
-            Transform child = contentGrid.transform.GetChild(i);
-            child.parent = null;
-            GameObject.Destroy(child.gameObject);
+            NGUITools.Destroy(contentGrid.transform.GetChild(i).gameObject);
         }
 	}
 
