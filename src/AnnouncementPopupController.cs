@@ -58,15 +58,11 @@ public class AnnouncementPopupController
 	/// </summary>
 	public void ShowAnnouncementPopup()
 	{
+		UIManager.inst.OnWindowClear += OnWindowClear;
 		// If no windows opened, show the login announcement popup.
 		if (UIManager.inst.IsDialogClear && UIManager.inst.IsPopupClear)
 		{
-			UIManager.inst.OnWindowClear += OnWindowClear;
 			OnWindowClear();
-		}
-		else
-		{
-			UIManager.inst.OnWindowClear += OnWindowClear;
 		}
 	}
 
