@@ -27,7 +27,6 @@ public class BuffTipItem : MonoBehaviour
 
     private IEnumerator AnimationCoroutine()
     {
-        gameObject.SetActive(true);
         _panelRoot.alpha = 0;
         TweenAlpha.Begin(_panelRoot.gameObject, _fadeInTime, 1, 0);
         // The wait covers both the fade-in and the display time, for example 0.5 + 1.0 = 1.5
