@@ -117,7 +117,6 @@ public class BuildingInfoStronghold : Dialog
     }
     public void OnBackBtnPressed()
     {
-        GameEngine.Instance.events.OnCityRenamed -= OnCityRenamed;
         UIManager.inst.CloseDlg();
     }
 
