@@ -471,10 +471,7 @@ public class DKArenaMainDlg : UI.Dialog
             // All UI setup waits for the server reply. If the request fails, the dialog stays in
             // its OnOpen state with no event handlers.
             UpdateUI();
-            if (_isOpen)
-            {
-                AddEventHandler();
-            }
+            AddEventHandler();
         }
     }
 
