@@ -599,11 +599,11 @@ public class DebugMenu : MonoBehaviour
                 GUI.TextField(new Rect(215.0f, 252.0f, 200.0f, 20.0f), _eqpIDName);
                 GUI.TextField(new Rect(215.0f, 212.0f, 200.0f, 20.0f), _eqpTypeName);
                 GUI.Label(new Rect(215.0f, 290.0f, 200.0f, 20.0f), _eqpQualityName);
-            }
-            // Equipment is sent only when the lists are filled and errorFlag is not negative.
-            if (errorFlag >= 0 && _eqpType != null && _eqpType.Count > 0 && _eqps != null && _eqps.Count > 0)
-            {
-                AddEquipment(GetCurEquipmentInfo().ID);
+                // Equipment is sent only when errorFlag is not negative.
+                if (errorFlag >= 0)
+                {
+                    AddEquipment(GetCurEquipmentInfo().ID);
+                }
             }
         }
 
