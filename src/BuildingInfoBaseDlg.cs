@@ -337,7 +337,7 @@ public class BuildingInfoBaseDlg : Dialog {
         long id = long.Parse(ht["building_id"].ToString());
         if (id == buildingItem.mID)
         {
-            BuildingInfo latestInfo = ConfigManager.inst.DB_Building.GetData(buildingItem.mType + "_" + buildingItem.mLevel);
+            BuildingInfo latestInfo = ConfigManager.inst.DB_Building.GetData(buildingItem.mType, buildingItem.mLevel);
             if (latestInfo != null)
                 buildingInfo = latestInfo;
             UpdateUI();
