@@ -63,16 +63,12 @@ public class ConfigPersonalActivity {
 		// fewer than four open rows it starts at zero, and an empty list gives null.
 		if (index == -1) {//升过级了，显示最大级的，
 			index = Mathf.Max(0, list.Count - row);
-			if (index < list.Count) {
-				return list [index];
-			}
 		} else {
-			int leftCount = index%row;
 			int pageIndex = index/row;
 			index = pageIndex*row;
-			if(index<list.Count){
-				return list[index];
-			}
+		}
+		if(index<list.Count){
+			return list[index];
 		}
 		return null;
 	}
