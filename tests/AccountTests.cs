@@ -246,6 +246,8 @@ public class AccountTests
             Assert.Equal("2", dialog.uiCenterOnChild.centeredObject.name);
             Assert.True(dialog.mGetAndUseBtn.isEnabled);
             Assert.True(game.Click(gallery + "/mGetAndUseBtn"));
+            // The details' load after the buy is counted from here: it may reach the server before the toast shows.
+            int basics = game.Received("Player:loadUserBasicInfo").Length;
             var request = game.RunUntilReceived("Item:buyAndUseConsumableGoods", () => Assert.True(game.Click("/UIManager/ui2DCamera/GoldConsumePopup(Clone)/confirmButton")));
             Assert.Equal(100003, (int)request["goods_id"]);
             Assert.Equal(2, (int)request["portrait"]);
@@ -256,7 +258,6 @@ public class AccountTests
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<StandardToast>() != null, 300));
             // The details load again (the player's state) and the lord keeps portrait 2: the gallery, dragged
             // to it again, offers no change to the portrait he wears.
-            int basics = game.Received("Player:loadUserBasicInfo").Length;
             Assert.True(game.RunUntil(() => game.Received("Player:loadUserBasicInfo").Length > basics, 300));
             game.RunFrames(5);
             Assert.True(game.Click(EngineLoop.PathOf(details.gameObject) + "/selfView/changePortraitBtn"));
