@@ -25,10 +25,10 @@ public class ActivityFallenKnightStartPopup : Popup
 
 	public void StartFallenKnightActivity()
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("uid", PlayerData.inst.uid);
-		hashtable.Add("difficult", this.difficultyLevel);
-		MessageHub.inst.GetPortByAction("alliance:startKnightAttack").SendRequest(hashtable, new Action<bool, object>(this.OnStartKnightAttackCallback), true);
+		Hashtable postData = new Hashtable();
+		postData.Add("uid", PlayerData.inst.uid);
+		postData.Add("difficult", this.difficultyLevel);
+		MessageHub.inst.GetPortByAction("alliance:startKnightAttack").SendRequest(postData, this.OnStartKnightAttackCallback, true);
 	}
 
 	private void OnStartKnightAttackCallback(bool ret, object data)
