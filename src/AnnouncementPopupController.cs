@@ -44,13 +44,13 @@ public class AnnouncementPopupController
 
 	private void RequestData()
 	{
-		Hashtable hash = new Hashtable();
+		Hashtable postData = new Hashtable();
 
-		hash.Add ("client_platform", NativeManager.inst.GetOS());
-		hash.Add ("lang", "zh-CN");
-		hash.Add ("client_version", NativeManager.inst.AppMajorVersion);
+		postData.Add ("client_platform", NativeManager.inst.GetOS());
+		postData.Add ("lang", "zh-CN");
+		postData.Add ("client_version", NativeManager.inst.AppMajorVersion);
 
-		GameLoggedonAnnouncementPayload.Instance.RequestAnnouncement(OnRequestResponse, hash);
+		GameLoggedonAnnouncementPayload.Instance.RequestAnnouncement(OnRequestResponse, postData);
 	}
 		
 	/// <summary>
