@@ -75,25 +75,25 @@ public class DailyActiveDetailPopup : Popup
 		desc.text = dailyActivyInfo.Desc;
 		BuilderFactory.Instance.HandyBuild(icon, dailyActivyInfo.ImagePath, null);
 		// With no progress record the label shows 0 against the maximum, in the normal style.
-		float num = 0f;
+		float points = 0f;
 		NGUITools.SetActive(completeLabel.gameObject, false);
 		NGUITools.SetActive(normalLabel.gameObject, true);
 		if (dailyActivyData != null)
 		{
 			// Progress over the target, scaled by points per completion. Example: progress 3,
 			// target 5, score 10 gives 6 points; capped at MaxScore and floored.
-			num = (float)dailyActivyData.Progress / (float)dailyActivyInfo.Value;
-			num *= dailyActivyInfo.Score;
+			points = (float)dailyActivyData.Progress / dailyActivyInfo.Value;
+			points *= dailyActivyInfo.Score;
 			// Reaching the cap swaps to the complete label, which shows the same text.
-			if (num >= dailyActivyInfo.MaxScore)
+			if (points >= dailyActivyInfo.MaxScore)
 			{
-				num = dailyActivyInfo.MaxScore;
+				points = dailyActivyInfo.MaxScore;
 				NGUITools.SetActive(normalLabel.gameObject, false);
 				NGUITools.SetActive(completeLabel.gameObject, true);
 			}
-			num = Mathf.Floor(num);
+			points = Mathf.Floor(points);
 		}
-		normalLabel.text = num.ToString() + "/" + dailyActivyInfo.MaxScore.ToString();
+		normalLabel.text = points.ToString() + "/" + dailyActivyInfo.MaxScore.ToString();
 		completeLabel.text = normalLabel.text;
 		QuestLinkHUDInfo questLinkHudInfo = ConfigManager.inst.DB_QuestLinkHud.GetQuestLinkHudInfo(dailyActivyInfo.GotoId);
 		ComplexTypeIcon.ImageType imageType = ComplexTypeIcon.ImageType.None;
