@@ -33,13 +33,13 @@ public class DailyActivyItem : MonoBehaviour
         {
             DailyActivyInfo info = ConfigManager.inst.DB_DailyActivies.GetDailyActivyInfo(currentActivyId);
 
-            Dictionary<string, string> p = new Dictionary<string, string>();
+            Dictionary<string, string> para = new Dictionary<string, string>();
 
-            p.Add("num", info.UnlockLevel.ToString());
+            para.Add("num", info.UnlockLevel.ToString());
 
-            string ret = ScriptLocalization.GetWithPara("toast_daily_reward_requirement_tip", p, true);
+            string tip = ScriptLocalization.GetWithPara("toast_daily_reward_requirement_tip", para, true);
 
-            UIManager.inst.toast.Show(ret, null, 4.0f, false);
+            UIManager.inst.toast.Show(tip, null, 4.0f, false);
             return;
         }
 
@@ -116,10 +116,10 @@ public class DailyActivyItem : MonoBehaviour
             NGUITools.SetActive(requireProgressValue.gameObject, true);
             GreyUtility.Grey(icon.gameObject);
 
-            Dictionary<string, string> d = new Dictionary<string, string>();
-            d.Add("num", info.UnlockLevel.ToString());
+            Dictionary<string, string> para = new Dictionary<string, string>();
+            para.Add("num", info.UnlockLevel.ToString());
 
-            requireProgressValue.text = ScriptLocalization.GetWithPara("tavern_daily_rewards_unlock_requirement", d, true);
+            requireProgressValue.text = ScriptLocalization.GetWithPara("tavern_daily_rewards_unlock_requirement", para, true);
         }
         else
         {
@@ -132,7 +132,7 @@ public class DailyActivyItem : MonoBehaviour
             {
                 // Points earned scale progress by Score per Value and round down, capped at
                 // MaxScore. For example, Progress 7, Value 10, Score 20 gives floor(14.0) = 14.
-                value = (float)data.Progress / (float)info.Value;
+                value = (float)data.Progress / info.Value;
                 value *= info.Score;
                 value = Mathf.Floor(value);
                 if (value > maxScore)
