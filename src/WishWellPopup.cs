@@ -141,7 +141,7 @@ public class WishWellPopup : global::UI.Popup
 
     private void OnWish()
     {
-        GameObject go = Instantiate(m_AnimControlPrefab) as GameObject;
+        GameObject go = Instantiate(m_AnimControlPrefab);
         go.transform.parent = m_RootNode.transform;
         go.transform.localScale = Vector3.one;
         int quantity = 0;
