@@ -42,17 +42,17 @@ public class ActivityNotStartPopup : Popup
         BuilderFactory.Instance.HandyBuild(moreItems, Utils.GetUITextPath() + "item_mystery_box");
 
         RoundActivityData data = uiData.Data as RoundActivityData;
-        var lst = data.TotalRankTopOneItems;
-        var dict = data.TotalRankTopOneRewardItems;
+        var itemIds = data.TotalRankTopOneItems;
+        var itemCounts = data.TotalRankTopOneRewardItems;
         // Only as many rewards as there are icon slots are shown; with 3 icons and 5 items, items
         // 4 and 5 are dropped.
-        for (int i = 0; i < lst.Count; ++i)
+        for (int i = 0; i < itemIds.Count; ++i)
         {
             if (i < icons.Length)
             {
                 // Every item id in TotalRankTopOneItems must be a key in
                 // TotalRankTopOneRewardItems, or the dictionary lookup throws.
-                icons[i].FeedData(GetIconData(lst[i], dict[lst[i]]));
+                icons[i].FeedData(GetIconData(itemIds[i], itemCounts[itemIds[i]]));
                 icons[i].OnIconClickDelegate = OnIconClick;
                 icons[i].OnIconPressDelegate = OnIconPress;
                 icons[i].OnIconRelaseDelegate = OnIconRelease;
@@ -122,8 +122,8 @@ public class ActivityNotStartPopup : Popup
         data.contents[0] = item.LocName;
         data.Data = item_id;
 
-        RoundActivityData uiData = baseData.Data as RoundActivityData;
-        if (uiData.IsOpenRanking)
+        RoundActivityData activityData = baseData.Data as RoundActivityData;
+        if (activityData.IsOpenRanking)
         {
             data.contents[1] = "X " + count.ToString();
         }
