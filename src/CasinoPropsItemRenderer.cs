@@ -33,9 +33,9 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 	{
 		Clear ();
 		shop_id = shopItem;
-		ShopStaticInfo shopi = ConfigManager.inst.DB_Shop.GetShopDataByInternalId (shop_id);
-		// Throws if no shop entry exists for shop_id, because shopi is not null-checked.
-		item_id = shopi.Item_InternalId;	
+		ShopStaticInfo shopInfo = ConfigManager.inst.DB_Shop.GetShopDataByInternalId (shop_id);
+		// Throws if no shop entry exists for shop_id, because shopInfo is not null-checked.
+		item_id = shopInfo.Item_InternalId;	
 		Initialize ();
 		UpdateUI ();
 	}
@@ -43,9 +43,9 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 	public void SetItemData(int item_interId)
 	{
 		item_id = item_interId;
-		ShopStaticInfo shopi = ConfigManager.inst.DB_Shop.GetShopInfoByItemInternalId (item_interId);
-		if (shopi != null)
-			shop_id = shopi.internalId;
+		ShopStaticInfo shopInfo = ConfigManager.inst.DB_Shop.GetShopInfoByItemInternalId (item_interId);
+		if (shopInfo != null)
+			shop_id = shopInfo.internalId;
 		else
 			shop_id = 0;
 
@@ -77,16 +77,16 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 			UIManager.inst.toast.Show (content, null, 4f, false);
 			return;
 		}
-		int count = ItemBag.Instance.GetItemCount (item_id);
+		int itemCount = ItemBag.Instance.GetItemCount (item_id);
 
 
 		// A single item is used directly. With more, a popup asks how many to use.
-		if (count == 1) {
+		if (itemCount == 1) {
 			ItemBag.Instance.UseItem (item_id, 1, null, null);
 		} else {
-			ItemUseOrBuyPopup.Parameter p = new ItemUseOrBuyPopup.Parameter ();
-			p.item_id = item_id;
-			UIManager.inst.OpenPopup ("ItemUseOrBuyPopup", p);
+			ItemUseOrBuyPopup.Parameter param = new ItemUseOrBuyPopup.Parameter ();
+			param.item_id = item_id;
+			UIManager.inst.OpenPopup ("ItemUseOrBuyPopup", param);
 		}
 	}
 
@@ -101,14 +101,14 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 			UIManager.inst.toast.Show (content, null, 4f, false);
 			return;
 		}
-		int price = ItemBag.Instance.GetShopItemPrice (shop_id);
+		int shopPrice = ItemBag.Instance.GetShopItemPrice (shop_id);
 		// The buy popup opens only when the player can afford at least one.
-		if (PlayerData.inst.hostPlayer.Currency < price) {
+		if (PlayerData.inst.hostPlayer.Currency < shopPrice) {
 			Utils.ShowNotEnoughGoldTip ();
 		} else {
-			ItemUseOrBuyPopup.Parameter p = new ItemUseOrBuyPopup.Parameter ();
-			p.shop_id = shop_id;
-			UIManager.inst.OpenPopup ("ItemUseOrBuyPopup", p);
+			ItemUseOrBuyPopup.Parameter param = new ItemUseOrBuyPopup.Parameter ();
+			param.shop_id = shop_id;
+			UIManager.inst.OpenPopup ("ItemUseOrBuyPopup", param);
 		}
 	}
 
@@ -151,19 +151,19 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 		NGUITools.SetActive (buyContent, false);
 
 		count.text = itemCount.ToString();
-		int p = 0;
+		int shopPrice = 0;
 		// With no shop entry the price stays 0, and the label is hidden below.
 		if (shop_id > 0)
-			p = ItemBag.Instance.GetShopItemPrice (shop_id);
+			shopPrice = ItemBag.Instance.GetShopItemPrice (shop_id);
 
-		price.text = p.ToString();
-		if (PlayerData.inst.hostPlayer.Currency >= p)
+		price.text = shopPrice.ToString();
+		if (PlayerData.inst.hostPlayer.Currency >= shopPrice)
 			price.color = normalColor;
 		else
 		{
 			price.color = Color.red;
 		}
-		NGUITools.SetActive (price.gameObject, p > 0);
+		NGUITools.SetActive (price.gameObject, shopPrice > 0);
 
 		if (itemCount <= 0) {
 			NGUITools.SetActive (buyContent, shop_id > 0);
