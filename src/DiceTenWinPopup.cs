@@ -37,11 +37,11 @@ public class DiceTenWinPopup : Popup
         base.OnShow(orgParam);
 
         _isPopupHide = false;
-        Parameter data = orgParam as Parameter;
-        if (data != null)
+        Parameter param = orgParam as Parameter;
+        if (param != null)
         {
-            _rewardDataList = data.rewardDataList;
-            _onTenWinFinished = data.onTenWinFinished;
+            _rewardDataList = param.rewardDataList;
+            _onTenWinFinished = param.onTenWinFinished;
         }
 
         UpdateUI();
