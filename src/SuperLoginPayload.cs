@@ -133,9 +133,7 @@ public class SuperLoginPayload
 
                 // For example 90000 seconds after the start gives 90000 / 86400 = 1.04, which
                 // rounds up to day 2; exactly at the start it gives day 0.
-                int curDay = UnityEngine.Mathf.CeilToInt((float)(NetServerTime.inst.ServerTimestamp - startTime) / 86400f);
-
-                return curDay;
+                return UnityEngine.Mathf.CeilToInt((NetServerTime.inst.ServerTimestamp - startTime) / 86400f);
             }
 
             return 0;
