@@ -33,13 +33,13 @@ public class LoginErrDialog : Popup
 
         isCalledBindingInfo = true;
 
-        Hashtable ht = new Hashtable();
+        Hashtable postData = new Hashtable();
         // The Funplus ID takes the place of the account id whenever it is non-empty.
-        ht.Add("fpid", AccountManager.Instance.AccountId);
+        postData.Add("fpid", AccountManager.Instance.AccountId);
         if (!string.IsNullOrEmpty(AccountManager.Instance.FunplusID))
-            ht["fpid"] = AccountManager.Instance.FunplusID;
+            postData["fpid"] = AccountManager.Instance.FunplusID;
 
-        MessageHub.inst.GetPortByAction("call:account").SendLoader(ht, (ret, orgData) =>
+        MessageHub.inst.GetPortByAction("call:account").SendLoader(postData, (ret, orgData) =>
         {
             if (ret)
             {
