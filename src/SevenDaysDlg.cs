@@ -80,18 +80,18 @@ public class SevenDaysDlg : Dialog
 		// Day button i shows its dot for day i + 1.
 		for (int i = 0; i < btStatus.Length; i++)
 		{
-			var info = _daysbtStatus.ContainsKey(i + 1);
-			NGUITools.SetActive(btStatus[i],info);
+			var hasStatus = _daysbtStatus.ContainsKey(i + 1);
+			NGUITools.SetActive(btStatus[i],hasStatus);
 		}
 		
 		// viewStatus is indexed in the same order as the flag list: 0 for the store, 1 for quests.
 		// More than two entries would index past the list.
 		for (int i = 0; i < viewStatus.Length; i++)
 		{
-			var info = _daysbtStatus.ContainsKey(_day);
-			if (!info)
+			var hasStatus = _daysbtStatus.ContainsKey(_day);
+			if (!hasStatus)
 			{
-				NGUITools.SetActive(viewStatus[i],info);
+				NGUITools.SetActive(viewStatus[i],hasStatus);
 				continue;
 			}
 			
@@ -158,8 +158,8 @@ public class SevenDaysDlg : Dialog
 	/// </summary>
 	private void ResetTime()
 	{
-		int sevenDayID = DBManager.inst.DB_SevenDays.GetCurrentDay();
-		SevenDaysData data = DBManager.inst.DB_SevenDays.GetSevenDaysData(sevenDayID);
+		int currentDay = DBManager.inst.DB_SevenDays.GetCurrentDay();
+		SevenDaysData data = DBManager.inst.DB_SevenDays.GetSevenDaysData(currentDay);
 		int remaintime = 0;
 		if (null != data)
 		{
@@ -168,36 +168,36 @@ public class SevenDaysDlg : Dialog
 		int remaindTimeConverted = 0;
 		Color currentLabelColor = Color.red;
 		
-		if (_day == sevenDayID)
+		if (_day == currentDay)
 		{
 			remaindTimeConverted = remaintime;
 		}
 		else
 		{
 			// 86400 is one day in seconds.
-			remaindTimeConverted = (_day - sevenDayID - 1) * 86400 + remaintime;
+			remaindTimeConverted = (_day - currentDay - 1) * 86400 + remaintime;
 		}
 		
-		Dictionary<string, string> _para = new Dictionary<string, string>();
+		Dictionary<string, string> para = new Dictionary<string, string>();
 		string scriptKey = string.Empty;
 		if (remaindTimeConverted < 0)
 		{
 			scriptKey = "event_reward_expired";
 		}
-		else if (_day == sevenDayID)
+		else if (_day == currentDay)
 		{
 			scriptKey = "event_7_days_finishes_in_num";
-			_para.Add("0",Utils.FormatTime(remaindTimeConverted,true,false));
+			para.Add("0",Utils.FormatTime(remaindTimeConverted,true,false));
 		}
 		else
 		{
 			// Only future days use green; the current day and expired days stay red.
 			currentLabelColor = Color.green;
 			scriptKey = "event_7_days_starts_in_num";
-			_para.Add("0",Utils.FormatTime(remaindTimeConverted,true,false));
+			para.Add("0",Utils.FormatTime(remaindTimeConverted,true,false));
 		}
 		
-		string timeStr = ScriptLocalization.GetWithPara(scriptKey,_para,true);
+		string timeStr = ScriptLocalization.GetWithPara(scriptKey,para,true);
 		timeLabel.color = currentLabelColor;
 		timeLabel.text = timeStr;
 	}
