@@ -49,13 +49,13 @@ public class CasinoCardHistoryPopup : Popup
 	public override void OnShow (UIControler.UIParameter orgParam)
 	{
 		base.OnShow(orgParam);
-		Parameter mData = orgParam as Parameter;
-		if (null != mData)
+		Parameter param = orgParam as Parameter;
+		if (null != param)
 		{
-			uid = mData.uid;
-			currentChestId = mData.chestId;
-			openedCellList = mData.openedCellList;
-			isFromShare = mData.isFromShare;
+			uid = param.uid;
+			currentChestId = param.chestId;
+			openedCellList = param.openedCellList;
+			isFromShare = param.isFromShare;
 		}
 		ShowCardHistoryDetails ();
 	}
@@ -101,22 +101,22 @@ public class CasinoCardHistoryPopup : Popup
 
         for (int i = 0; i < cardItemInfo.Length; i++)
         {
-            CardItemInfo mCard = cardItemInfo[i];
+            CardItemInfo card = cardItemInfo[i];
             string itemPath = string.Empty;
 
             // Indexing the dictionary throws if a card slot index is missing from the chest
             // config, rather than returning null.
-            if (mCard != null && chestDic[i] != null)
+            if (card != null && chestDic[i] != null)
             {
-                mCard.itemId = -1;
-                mCard.type = chestDic[i].type;
+                card.itemId = -1;
+                card.type = chestDic[i].type;
 
                 if (chestDic[i].type == "item")
                 {
                     int rewardIndex = string.IsNullOrEmpty(chestDic[i].reward) ? -1 : int.Parse(chestDic[i].reward);
                     ItemStaticInfo item = ConfigManager.inst.DB_Items.GetItem(rewardIndex);
 
-                    mCard.itemId = rewardIndex;
+                    card.itemId = rewardIndex;
                     if (item != null)
                     {
                         itemPath = item.ImagePath;
@@ -129,13 +129,13 @@ public class CasinoCardHistoryPopup : Popup
 
                 if (!string.IsNullOrEmpty(itemPath))
                 {
-                    BuilderFactory.Instance.HandyBuild(mCard.texture, itemPath, null);
+                    BuilderFactory.Instance.HandyBuild(card.texture, itemPath, null);
                 }
 
                 // highlightIndex is 1-based while card slots are 0-based.
                 if (chestInfo.highlightIndex == i + 1)
                 {
-                    CasinoFunHelper.Instance.PlayParticles(mCard.highlight);
+                    CasinoFunHelper.Instance.PlayParticles(card.highlight);
                 }
             }
         }
@@ -156,9 +156,9 @@ public class CasinoCardHistoryPopup : Popup
 
     private void UpdateShareBtnStatus(bool enable)
     { 
-        UIButton BtnComp = this.buttonText.transform.parent.GetComponent<UIButton>();
-        BtnComp.isEnabled = enable;
-        BtnComp.UpdateColor(true);
+        UIButton shareButton = this.buttonText.transform.parent.GetComponent<UIButton>();
+        shareButton.isEnabled = enable;
+        shareButton.UpdateColor(true);
     }
 
 	private void UpdateChangedItemInfo()
@@ -196,21 +196,21 @@ public class CasinoCardHistoryPopup : Popup
 		Dictionary<int, CasinoChestInfo.RewardItemInfo> chestDic = chestInfo.GetRewardItemInfo();
 		CasinoChestInfo.RewardItemInfo curItemData = chestDic[clickedId];
 
-		CardItemInfo mCard = cardItemInfo[clickedId];
-		if (mCard != null)
+		CardItemInfo card = cardItemInfo[clickedId];
+		if (card != null)
         {
 			int rewardIndex = string.IsNullOrEmpty (curItemData.reward) ? -1 : int.Parse (curItemData.reward);
-            mCard.itemId = rewardIndex;
+            card.itemId = rewardIndex;
 
             itemPath = GetRewardItemPath(curItemData);
             if (!string.IsNullOrEmpty(itemPath))
             {
-                BuilderFactory.Instance.HandyBuild(mCard.texture, itemPath, null);
+                BuilderFactory.Instance.HandyBuild(card.texture, itemPath, null);
             }
 
 			if (chestInfo.highlightIndex == clickedId + 1)
 			{
-                CasinoFunHelper.Instance.PlayParticles(mCard.highlight);
+                CasinoFunHelper.Instance.PlayParticles(card.highlight);
 			}
         }
 
