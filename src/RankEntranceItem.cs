@@ -233,8 +233,7 @@ public class RankEntranceItem : MonoBehaviour
     {
         if (sources.ContainsKey("mine"))
         {
-            var rankData = CreateRankData(sources["mine"] as Hashtable);            
-            return rankData;
+            return CreateRankData(sources["mine"] as Hashtable);
         }
 
         return null;
@@ -245,10 +244,10 @@ public class RankEntranceItem : MonoBehaviour
         List<RankData> datas = new List<RankData>();
         if (sources.ContainsKey("ranks"))
         {
-            var data = sources["ranks"] as ArrayList;
-            for(int i =0; i < data.Count; i++)
+            var ranks = sources["ranks"] as ArrayList;
+            for(int i =0; i < ranks.Count; i++)
             {
-                var rankData = CreateRankData(data[i] as Hashtable);
+                var rankData = CreateRankData(ranks[i] as Hashtable);
                 datas.Add(rankData);
             }
         }
