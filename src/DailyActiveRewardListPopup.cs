@@ -74,10 +74,10 @@ public class DailyActiveRewardListPopup : Popup
 		{
 			while (enumerator.MoveNext())
 			{
-				DailyActivyRewardItem current = enumerator.Current;
-				current.Clear();
-				NGUITools.SetActive(current.gameObject, false);
-				UnityEngine.Object.Destroy(current.gameObject);
+				DailyActivyRewardItem item = enumerator.Current;
+				item.Clear();
+				NGUITools.SetActive(item.gameObject, false);
+				UnityEngine.Object.Destroy(item.gameObject);
 			}
 		}
 		items.Clear();
@@ -105,9 +105,9 @@ public class DailyActiveRewardListPopup : Popup
 		else
 		{
 			claimBt.isEnabled = false;
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("num", dailyActiveRewardInfo.RequrieScore.ToString());
-			normalTip.text = ScriptLocalization.GetWithPara("tavern_daily_activity_not_enough_points_description", dictionary, true);
+			Dictionary<string, string> para = new Dictionary<string, string>();
+			para.Add("num", dailyActiveRewardInfo.RequrieScore.ToString());
+			normalTip.text = ScriptLocalization.GetWithPara("tavern_daily_activity_not_enough_points_description", para, true);
 			NGUITools.SetActive(normalTip.gameObject, true);
 		}
 		CreateRewardItem();
@@ -125,75 +125,75 @@ public class DailyActiveRewardListPopup : Popup
 		RewardsCollectionAnimator.Instance.Clear();
 		if (dailyActiveRewardInfo.RewardFood > 0)
 		{
-			int num = dailyActiveRewardInfo.RewardFood;
+			int foodCount = dailyActiveRewardInfo.RewardFood;
 			if (currentRewardFactor != null)
 			{
 				// Scaled amounts are rounded up. Example: 100 food with factor 1.25 gives 125, and
 				// with factor 1.001 gives 101.
-				num = Mathf.CeilToInt((float)num * currentRewardFactor.RewardFoodFactor);
+				foodCount = Mathf.CeilToInt(foodCount * currentRewardFactor.RewardFoodFactor);
 			}
 			// A factor of zero or less can bring the amount to zero, and then the row is skipped.
-			if (num > 0)
+			if (foodCount > 0)
 			{
-				DailyActivyRewardItem item = GetItem();
-				item.SetResource("food", num);
+				DailyActivyRewardItem row = GetItem();
+				row.SetResource("food", foodCount);
 				RewardsCollectionAnimator.Instance.Ress.Add(new ResRewardsInfo.Data
 				{
-					count = num,
+					count = foodCount,
 					rt = ResRewardsInfo.ResType.Food
 				});
 			}
 		}
 		if (dailyActiveRewardInfo.RewardWood > 0)
 		{
-			int num2 = dailyActiveRewardInfo.RewardWood;
+			int woodCount = dailyActiveRewardInfo.RewardWood;
 			if (currentRewardFactor != null)
 			{
-				num2 = Mathf.CeilToInt((float)num2 * currentRewardFactor.RewardWoodFactor);
+				woodCount = Mathf.CeilToInt(woodCount * currentRewardFactor.RewardWoodFactor);
 			}
-			if (num2 > 0)
+			if (woodCount > 0)
 			{
-				DailyActivyRewardItem item2 = GetItem();
-				item2.SetResource("wood", num2);
+				DailyActivyRewardItem row = GetItem();
+				row.SetResource("wood", woodCount);
 				RewardsCollectionAnimator.Instance.Ress.Add(new ResRewardsInfo.Data
 				{
-					count = num2,
+					count = woodCount,
 					rt = ResRewardsInfo.ResType.Wood
 				});
 			}
 		}
 		if (dailyActiveRewardInfo.RewardOre > 0)
 		{
-			int num3 = dailyActiveRewardInfo.RewardOre;
+			int oreCount = dailyActiveRewardInfo.RewardOre;
 			if (currentRewardFactor != null)
 			{
-				num3 = Mathf.CeilToInt((float)num3 * currentRewardFactor.RewardOreFactor);
+				oreCount = Mathf.CeilToInt(oreCount * currentRewardFactor.RewardOreFactor);
 			}
-			if (num3 > 0)
+			if (oreCount > 0)
 			{
-				DailyActivyRewardItem item3 = GetItem();
-				item3.SetResource("ore", num3);
+				DailyActivyRewardItem row = GetItem();
+				row.SetResource("ore", oreCount);
 				RewardsCollectionAnimator.Instance.Ress.Add(new ResRewardsInfo.Data
 				{
-					count = num3,
+					count = oreCount,
 					rt = ResRewardsInfo.ResType.Ore
 				});
 			}
 		}
 		if (dailyActiveRewardInfo.RewardSilver > 0)
 		{
-			int num4 = dailyActiveRewardInfo.RewardSilver;
+			int silverCount = dailyActiveRewardInfo.RewardSilver;
 			if (currentRewardFactor != null)
 			{
-				num4 = Mathf.CeilToInt((float)num4 * currentRewardFactor.RewardSilverFactor);
+				silverCount = Mathf.CeilToInt(silverCount * currentRewardFactor.RewardSilverFactor);
 			}
-			if (num4 > 0)
+			if (silverCount > 0)
 			{
-				DailyActivyRewardItem item4 = GetItem();
-				item4.SetResource("silver", num4);
+				DailyActivyRewardItem row = GetItem();
+				row.SetResource("silver", silverCount);
 				RewardsCollectionAnimator.Instance.Ress.Add(new ResRewardsInfo.Data
 				{
-					count = num4,
+					count = silverCount,
 					rt = ResRewardsInfo.ResType.Silver
 				});
 			}
@@ -205,25 +205,25 @@ public class DailyActiveRewardListPopup : Popup
 			XPRewrds = dailyActiveRewardInfo.RewardLordExp;
 			if (currentRewardFactor != null)
 			{
-				XPRewrds = Mathf.CeilToInt((float)XPRewrds * currentRewardFactor.RewardLordEXPFactor);
+				XPRewrds = Mathf.CeilToInt(XPRewrds * currentRewardFactor.RewardLordEXPFactor);
 			}
 			if (XPRewrds > 0)
 			{
-				DailyActivyRewardItem item5 = GetItem();
-				item5.SetLordEXP(XPRewrds);
+				DailyActivyRewardItem row = GetItem();
+				row.SetLordEXP(XPRewrds);
 			}
 		}
 		if (dailyActiveRewardInfo.RewardDragonExp > 0)
 		{
-			int num5 = dailyActiveRewardInfo.RewardDragonExp;
+			int dragonExp = dailyActiveRewardInfo.RewardDragonExp;
 			if (currentRewardFactor != null)
 			{
-				num5 = Mathf.CeilToInt((float)num5 * currentRewardFactor.RewardDragonEXPFactor);
+				dragonExp = Mathf.CeilToInt(dragonExp * currentRewardFactor.RewardDragonEXPFactor);
 			}
-			if (num5 > 0)
+			if (dragonExp > 0)
 			{
-				DailyActivyRewardItem item6 = GetItem();
-				item6.SetDragonEXP(num5);
+				DailyActivyRewardItem row = GetItem();
+				row.SetDragonEXP(dragonExp);
 			}
 		}
 		// The coin reward shows as the item from the current marksman data; with no item id it is
@@ -234,91 +234,91 @@ public class DailyActiveRewardListPopup : Popup
 			int propsId = MarksmanPayload.Instance.TempMarksmanData.PropsId;
 			if (propsId > 0)
 			{
-				DailyActivyRewardItem item7 = GetItem();
-				item7.SetItem(propsId, Mathf.CeilToInt(count));
-				ItemStaticInfo item8 = ConfigManager.inst.DB_Items.GetItem(propsId);
+				DailyActivyRewardItem row = GetItem();
+				row.SetItem(propsId, Mathf.CeilToInt(count));
+				ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(propsId);
 				RewardsCollectionAnimator.Instance.items.Add(new ItemRewardInfo.Data
 				{
 					count = count,
-					icon = item8.ImagePath
+					icon = itemInfo.ImagePath
 				});
 			}
 		}
 		if (dailyActiveRewardInfo.RewardItem1 != 0)
 		{
-			float count2 = dailyActiveRewardInfo.RewardItemValue1;
+			float itemCount = dailyActiveRewardInfo.RewardItemValue1;
 			if (currentRewardFactor != null)
 			{
 				// Counts stay floats for the animator, but the row shows them rounded up to whole
 				// numbers.
-				count2 = Mathf.Ceil(count2 * currentRewardFactor.RewardItemFactor1);
+				itemCount = Mathf.Ceil(itemCount * currentRewardFactor.RewardItemFactor1);
 			}
-			if (count2 > 0f)
+			if (itemCount > 0f)
 			{
-				DailyActivyRewardItem item9 = GetItem();
-				item9.SetItem(dailyActiveRewardInfo.RewardItem1, Mathf.CeilToInt(count2));
-				ItemStaticInfo item10 = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem1);
+				DailyActivyRewardItem row = GetItem();
+				row.SetItem(dailyActiveRewardInfo.RewardItem1, Mathf.CeilToInt(itemCount));
+				ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem1);
 				RewardsCollectionAnimator.Instance.items.Add(new ItemRewardInfo.Data
 				{
-					count = count2,
-					icon = item10.ImagePath
+					count = itemCount,
+					icon = itemInfo.ImagePath
 				});
 			}
 		}
 		if (dailyActiveRewardInfo.RewardItem2 != 0)
 		{
-			float count3 = dailyActiveRewardInfo.RewardItemValue2;
+			float itemCount = dailyActiveRewardInfo.RewardItemValue2;
 			if (currentRewardFactor != null)
 			{
-				count3 = Mathf.CeilToInt(count3 * currentRewardFactor.RewardItemFactor2);
+				itemCount = Mathf.CeilToInt(itemCount * currentRewardFactor.RewardItemFactor2);
 			}
-			if (count3 > 0f)
+			if (itemCount > 0f)
 			{
-				DailyActivyRewardItem item11 = GetItem();
-				item11.SetItem(dailyActiveRewardInfo.RewardItem2, Mathf.CeilToInt(count3));
-				ItemStaticInfo item12 = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem2);
+				DailyActivyRewardItem row = GetItem();
+				row.SetItem(dailyActiveRewardInfo.RewardItem2, Mathf.CeilToInt(itemCount));
+				ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem2);
 				RewardsCollectionAnimator.Instance.items.Add(new ItemRewardInfo.Data
 				{
-					count = count3,
-					icon = item12.ImagePath
+					count = itemCount,
+					icon = itemInfo.ImagePath
 				});
 			}
 		}
 		if (dailyActiveRewardInfo.RewardItem3 != 0)
 		{
-			float count4 = dailyActiveRewardInfo.RewardItemValue3;
+			float itemCount = dailyActiveRewardInfo.RewardItemValue3;
 			if (currentRewardFactor != null)
 			{
-				count4 = Mathf.CeilToInt(count4 * currentRewardFactor.RewardItemFactor3);
+				itemCount = Mathf.CeilToInt(itemCount * currentRewardFactor.RewardItemFactor3);
 			}
-			if (count4 > 0f)
+			if (itemCount > 0f)
 			{
-				DailyActivyRewardItem item13 = GetItem();
-				item13.SetItem(dailyActiveRewardInfo.RewardItem3, Mathf.CeilToInt(count4));
-				ItemStaticInfo item14 = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem3);
+				DailyActivyRewardItem row = GetItem();
+				row.SetItem(dailyActiveRewardInfo.RewardItem3, Mathf.CeilToInt(itemCount));
+				ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem3);
 				RewardsCollectionAnimator.Instance.items.Add(new ItemRewardInfo.Data
 				{
-					count = count4,
-					icon = item14.ImagePath
+					count = itemCount,
+					icon = itemInfo.ImagePath
 				});
 			}
 		}
 		if (dailyActiveRewardInfo.RewardItem4 != 0)
 		{
-			float count5 = dailyActiveRewardInfo.RewardItemValue4;
+			float itemCount = dailyActiveRewardInfo.RewardItemValue4;
 			if (currentRewardFactor != null)
 			{
-				count5 = Mathf.CeilToInt(count5 * currentRewardFactor.RewardItemFactor4);
+				itemCount = Mathf.CeilToInt(itemCount * currentRewardFactor.RewardItemFactor4);
 			}
-			if (count5 > 0f)
+			if (itemCount > 0f)
 			{
-				DailyActivyRewardItem item15 = GetItem();
-				item15.SetItem(dailyActiveRewardInfo.RewardItem4, Mathf.CeilToInt(count5));
-				ItemStaticInfo item16 = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem4);
+				DailyActivyRewardItem row = GetItem();
+				row.SetItem(dailyActiveRewardInfo.RewardItem4, Mathf.CeilToInt(itemCount));
+				ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(dailyActiveRewardInfo.RewardItem4);
 				RewardsCollectionAnimator.Instance.items.Add(new ItemRewardInfo.Data
 				{
-					count = count5,
-					icon = item16.ImagePath
+					count = itemCount,
+					icon = itemInfo.ImagePath
 				});
 			}
 		}
@@ -329,11 +329,11 @@ public class DailyActiveRewardListPopup : Popup
 	/// </summary>
 	private DailyActivyRewardItem GetItem()
 	{
-		GameObject gameObject = NGUITools.AddChild(table.gameObject, rewardItemPrefab.gameObject);
-		DailyActivyRewardItem component = gameObject.GetComponent<DailyActivyRewardItem>();
-		items.Add(component);
-		NGUITools.SetActive(gameObject, true);
-		return component;
+		GameObject go = NGUITools.AddChild(table.gameObject, rewardItemPrefab.gameObject);
+		DailyActivyRewardItem rewardItem = go.GetComponent<DailyActivyRewardItem>();
+		items.Add(rewardItem);
+		NGUITools.SetActive(go, true);
+		return rewardItem;
 	}
 
 	/// <summary>
@@ -350,9 +350,9 @@ public class DailyActiveRewardListPopup : Popup
 		{
 			RewardsCollectionAnimator.Instance.CollectXP(XPRewrds);
 		}
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("chest_id", reward_id);
-		RequestManager.inst.SendRequest("Quest:openDailyChest", hashtable, null);
+		Hashtable postData = new Hashtable();
+		postData.Add("chest_id", reward_id);
+		RequestManager.inst.SendRequest("Quest:openDailyChest", postData, null);
 		AudioManager.Instance.PlaySound("sfx_city_daily_activity_reward", false);
 		OnCloseHandler();
 	}
