@@ -27,91 +27,91 @@ public class ActivityMainDlg : Dialog
         activityData.Clear();
 
         _adActivityData.Clear();
-        ActivityBaseUIData aud = null;
+        ActivityBaseUIData uiData = null;
 
         
 
         if (!ActivityManager.Intance.kingdomWarData.IsEmpty())
         {
-            aud = new KingdomWarActivityUIData();
-            aud.Data = ActivityManager.Intance.kingdomWarData;
-            activityData.Add(aud);
+            uiData = new KingdomWarActivityUIData();
+            uiData.Data = ActivityManager.Intance.kingdomWarData;
+            activityData.Add(uiData);
         }
 
         //火盾城
         if (ActivityManager.Intance.pitData.IsActivityShouldOpen)
         {
-            aud = new PitActivityUIData();
-            aud.Data = ActivityManager.Intance.pitData;
-            activityData.Add(aud);
-            _adActivityData.Add(aud);
+            uiData = new PitActivityUIData();
+            uiData.Data = ActivityManager.Intance.pitData;
+            activityData.Add(uiData);
+            _adActivityData.Add(uiData);
         }
         if (!ActivityManager.Intance.dkArenaActivity.IsEmpty())
         {
-            aud = new DKArenaActivityUIData();
-            aud.Data = ActivityManager.Intance.dkArenaActivity;
-            activityData.Add(aud);
-            _adActivityData.Add(aud);
+            uiData = new DKArenaActivityUIData();
+            uiData.Data = ActivityManager.Intance.dkArenaActivity;
+            activityData.Add(uiData);
+            _adActivityData.Add(uiData);
         }
         if (!ActivityManager.Intance.worldBoss.IsEmpty())
         {
-            aud = new WorldBossActivityUIData();
-            aud.Data = ActivityManager.Intance.worldBoss;
-            activityData.Add(aud);
-            _adActivityData.Add(aud);
+            uiData = new WorldBossActivityUIData();
+            uiData.Data = ActivityManager.Intance.worldBoss;
+            activityData.Add(uiData);
+            _adActivityData.Add(uiData);
         }
 
         if (!ActivityManager.Intance.personalData.IsEmpty())
         {
-            aud = new PersonalActivityUIData();
-            aud.Data = ActivityManager.Intance.personalData;
+            uiData = new PersonalActivityUIData();
+            uiData.Data = ActivityManager.Intance.personalData;
             // Personal and knight data can exist after finishing; finished ones are dropped from
             // both lists.
-            if (!aud.IsFinish())
+            if (!uiData.IsFinish())
             {
-                activityData.Add(aud);
-                _adActivityData.Add(aud);
+                activityData.Add(uiData);
+                _adActivityData.Add(uiData);
             }
         }
 
         //4.活动中心-联盟战神像
         if (ActivityManager.Intance.isPortalExist)
         {
-            aud = new AllianceBossActivityUIData();
-            activityData.Add(aud);
-            _adActivityData.Add(aud);
+            uiData = new AllianceBossActivityUIData();
+            activityData.Add(uiData);
+            _adActivityData.Add(uiData);
         }
 
         if (ActivityManager.Intance.HadAllianceActivity())
         {
-            aud = new AllianceActivityUIData();
-            aud.Data = ActivityManager.Intance.GetRoundData(ActivityBaseData.ActivityType.AllianceActivity);
-            activityData.Add(aud);
-            _adActivityData.Add(aud);
+            uiData = new AllianceActivityUIData();
+            uiData.Data = ActivityManager.Intance.GetRoundData(ActivityBaseData.ActivityType.AllianceActivity);
+            activityData.Add(uiData);
+            _adActivityData.Add(uiData);
         }
 
         if (ActivityManager.Intance.HadTimeLimitActivity())
         {
-            aud = new TimeLimtActivityUIData();
-            aud.Data = ActivityManager.Intance.GetRoundData(ActivityBaseData.ActivityType.TimeLimit);
-            activityData.Add(aud);
-            _adActivityData.Add(aud);
+            uiData = new TimeLimtActivityUIData();
+            uiData.Data = ActivityManager.Intance.GetRoundData(ActivityBaseData.ActivityType.TimeLimit);
+            activityData.Add(uiData);
+            _adActivityData.Add(uiData);
         }
         for (int i = 0; i < ActivityManager.Intance.festivals.Count; i++)
         {
-            aud = new FestivalActivityUIData();
-            aud.Data = ActivityManager.Intance.festivals[i];
-            activityData.Add(aud);
-            _adActivityData.Add(aud);
+            uiData = new FestivalActivityUIData();
+            uiData.Data = ActivityManager.Intance.festivals[i];
+            activityData.Add(uiData);
+            _adActivityData.Add(uiData);
         }
         if (ActivityManager.Intance.knightData.isContainActivity)
         {
-            aud = new KnightActivityUIData();
-            aud.Data = ActivityManager.Intance.knightData;
-            if (!aud.IsFinish())
+            uiData = new KnightActivityUIData();
+            uiData.Data = ActivityManager.Intance.knightData;
+            if (!uiData.IsFinish())
             {
-                activityData.Add(aud);
-                _adActivityData.Add(aud);
+                activityData.Add(uiData);
+                _adActivityData.Add(uiData);
             }
         }
         // Both lists use the same order so banner positions follow the list ordering.
@@ -124,11 +124,11 @@ public class ActivityMainDlg : Dialog
     /// </summary>
     int Compare(ActivityBaseUIData a, ActivityBaseUIData b)
     {
-        int ap = ConfigManager.inst.DB_ActivityPriority.GetPriority(a.EventKey);
-        int bp = ConfigManager.inst.DB_ActivityPriority.GetPriority(b.EventKey);
-        if(ap != bp)
+        int aPriority = ConfigManager.inst.DB_ActivityPriority.GetPriority(a.EventKey);
+        int bPriority = ConfigManager.inst.DB_ActivityPriority.GetPriority(b.EventKey);
+        if(aPriority != bPriority)
         {
-            return ap.CompareTo(bp);
+            return aPriority.CompareTo(bPriority);
         }
         return a.EndTime.CompareTo(b.EndTime);
     }
@@ -241,8 +241,8 @@ public class ActivityMainDlg : Dialog
         List<IconData> list = new List<IconData>();
         for (int i = 0; i < activityData.Count; i++)
         {
-            IconData icdata = activityData[i].GetNormalIconData();
-            if(icdata != null)
+            IconData iconData = activityData[i].GetNormalIconData();
+            if(iconData != null)
             {
                 list.Add(activityData[i].GetNormalIconData());
             }
