@@ -288,23 +288,23 @@ using UI;
         {
 			var paraDic = new Dictionary<string, string>();
 			// Seconds until the event window ends. The final 12 hours are taken off for the
-			// displayed "finishes" time, so days is the time left before that last stretch; e.g.
-			// 50000 s left gives 6800 s shown.
-			int endTime = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
-			int daysIn = 12 * 3600;
-			int days = endTime - daysIn;
+			// displayed "finishes" time, so shownRemainTime is the time left before that last
+			// stretch; e.g. 50000 s left gives 6800 s shown.
+			int remainTime = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
+			int twelveHours = 12 * 3600;
+			int shownRemainTime = remainTime - twelveHours;
             if (((ActivityManager.Intance.knightData.isActivity && !isInvadeFinished()) || ActivityManager.Intance.knightData.isActivityAbleToStart) && !ActivityManager.Intance.knightData.isActivityForbidden)
             {
-				if (endTime > 0) {
+				if (remainTime > 0) {
 
 					if (ActivityManager.Intance.knightData.isActivity && isJoinedInAlliance() ) {
 						// While the alliance's invasion runs, the countdown switches to the
 						// invasion's own end: its start time plus the total invade time.
-						endTime = ActivityManager.Intance.knightData.activityTime + ActivityManager.Intance.knightData.GetFallenKnightTotalInvadeTime () - NetServerTime.inst.ServerTimestamp;
-						paraDic.Add("0", Utils.FormatTime(endTime, true, false));
+						remainTime = ActivityManager.Intance.knightData.activityTime + ActivityManager.Intance.knightData.GetFallenKnightTotalInvadeTime () - NetServerTime.inst.ServerTimestamp;
+						paraDic.Add("0", Utils.FormatTime(remainTime, true, false));
 						StartedOrGoingTimeLabel.text = ScriptLocalization.GetWithPara("event_fallen_knight_siege_timer", paraDic, true);
 					} else {
-						paraDic.Add("1", Utils.FormatTime(days >= 0 ? days : 0, true, false));
+						paraDic.Add("1", Utils.FormatTime(shownRemainTime >= 0 ? shownRemainTime : 0, true, false));
 						StartedOrGoingTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", paraDic, true);
 					}
 				}
@@ -333,32 +333,32 @@ using UI;
 				// After the event is over, a time is only written while more than 12 hours remain;
 				// otherwise the label keeps its previous text.
 				if (ActivityManager.Intance.knightData.isActivityOver) {
-					if (endTime > daysIn) {
-						paraDic.Add("1", Utils.FormatTime(days, true, false));
+					if (remainTime > twelveHours) {
+						paraDic.Add("1", Utils.FormatTime(shownRemainTime, true, false));
 						UnstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", paraDic, true);
 					}
 				} else {
 					// Counts down to the start; once the start has passed it falls back to the end
 					// of the event.
-					endTime = ActivityManager.Intance.knightData.startTime - NetServerTime.inst.ServerTimestamp;
-					if (endTime < 0) {
-						endTime = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
+					remainTime = ActivityManager.Intance.knightData.startTime - NetServerTime.inst.ServerTimestamp;
+					if (remainTime < 0) {
+						remainTime = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
 					}
-					paraDic.Add("1", Utils.FormatTime(endTime, true, false));
+					paraDic.Add("1", Utils.FormatTime(remainTime, true, false));
 					if (ActivityManager.Intance.knightData.isActivity || ActivityManager.Intance.knightData.isActivityAbleToStart) {
-						if (endTime > daysIn) {
+						if (remainTime > twelveHours) {
 							// Key "1" is replaced because it was already added with the raw time
 							// above; Add on an existing key would throw.
 							paraDic.Remove("1");
-							paraDic.Add("1", Utils.FormatTime(days, true, false));
+							paraDic.Add("1", Utils.FormatTime(shownRemainTime, true, false));
 							UnstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", paraDic, true);
 						} else {
 							UnstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara("event_rewards_timer", paraDic, true);
 						}
 					} else {
-						if (endTime < 0 || (ActivityManager.Intance.knightData.isActivity && isInvadeFinished ()) || ActivityManager.Intance.knightData.isActivityForbidden) {
+						if (remainTime < 0 || (ActivityManager.Intance.knightData.isActivity && isInvadeFinished ()) || ActivityManager.Intance.knightData.isActivityForbidden) {
 							paraDic.Remove("1");
-							paraDic.Add("1", Utils.FormatTime(days >= 0 ? days : 0, true, false));
+							paraDic.Add("1", Utils.FormatTime(shownRemainTime >= 0 ? shownRemainTime : 0, true, false));
 							UnstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", paraDic, true);
 						} else {
 							UnstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara("event_starts_num", paraDic, true);
