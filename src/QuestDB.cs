@@ -126,12 +126,12 @@ public class QuestDB
     {
         get
         {
-            List<QuestData2> temp = GroupQuests;
-            for (int i = 0; i < temp.Count; ++i)
+            List<QuestData2> groupQuests = GroupQuests;
+            for (int i = 0; i < groupQuests.Count; ++i)
             {
-                if (temp[i].Status != QuestData2.QUEST_COMPLETE)
+                if (groupQuests[i].Status != QuestData2.QUEST_COMPLETE)
                 {
-                    return temp[i];
+                    return groupQuests[i];
                 }
             }
             return null;
@@ -156,27 +156,27 @@ public class QuestDB
     /// </summary>
     public bool IsGroupQuestsComplete()
     {
-        bool ret = true;
+        bool allComplete = true;
         GroupQuests.ForEach(
             delegate(QuestData2 obj)
             {
-                ret &= obj.Status == QuestData2.QUEST_COMPLETE;
+                allComplete &= obj.Status == QuestData2.QUEST_COMPLETE;
             }
         );
-        return ret;
+        return allComplete;
     }
 
     public int GroupQuestCompleteCount()
     {
-        int ret = 0;
+        int completeCount = 0;
         GroupQuests.ForEach(
             delegate(QuestData2 obj)
             {
                 if (obj.Status == QuestData2.QUEST_COMPLETE)
-                    ret++;
+                    completeCount++;
             }
         );
-        return ret;
+        return completeCount;
     }
 
 #region Events
@@ -240,8 +240,7 @@ public class QuestDB
             return false;
         }
         QuestData2 itemData = new QuestData2();
-        bool ret = itemData.Decode(hashOrgData, updateTime);
-        if (ret)
+        if (itemData.Decode(hashOrgData, updateTime))
         {
             // An id of zero or an id already present is rejected, so Add never overwrites an
             // existing record.
@@ -286,8 +285,7 @@ public class QuestDB
         }
         if (_datas.ContainsKey(internalId))
         {
-            bool ret = _datas[internalId].Decode(hashOrgData, updateTime);
-            if (ret)
+            if (_datas[internalId].Decode(hashOrgData, updateTime))
             {
                 Publish_OnDataUpdated(internalId);
                 return true;
