@@ -258,8 +258,7 @@ public class CasinoDlg : Dialog
             {
                 if (rouletteRewardList[i].groupId == index + 1)
                 {
-                    RouletteRewardItem result = rouletteRewardList[i];
-                    return result;
+                    return rouletteRewardList[i];
                 }
             }
         }
@@ -275,8 +274,7 @@ public class CasinoDlg : Dialog
             {
                 if (rouletteRewardList[i].groupId == index + 1)
                 {
-                    float result = rouletteRewardList[i].stopAngle;
-                    return result;
+                    return rouletteRewardList[i].stopAngle;
                 }
             }
         }
@@ -327,9 +325,9 @@ public class CasinoDlg : Dialog
                 case "item":
                     // rewardItemName holds a numeric item id. If it is empty, -1 is used, so no
                     // icon is found but the count is still shown.
-                    int itemIndex = string.IsNullOrEmpty(rouletteRewardItem.rewardItemName) ? -1 : int.Parse(rouletteRewardItem.rewardItemName);
+                    int itemId = string.IsNullOrEmpty(rouletteRewardItem.rewardItemName) ? -1 : int.Parse(rouletteRewardItem.rewardItemName);
                     int itemCount = rouletteRewardItem.rewardItemCount;
-                    ItemStaticInfo itemStaticInfo = ConfigManager.inst.DB_Items.GetItem(itemIndex);
+                    ItemStaticInfo itemStaticInfo = ConfigManager.inst.DB_Items.GetItem(itemId);
                     if (null != itemStaticInfo)
                         itemReward.icon = itemStaticInfo.ImagePath;
                     itemReward.count = itemCount;
