@@ -107,11 +107,11 @@ public class ActivityFallenKnightRewardDlg : Dialog
 
 	private void ClearData()
 	{
-		foreach (KeyValuePair<string, FallenKnightScoreReqItemRenderer> current in this.itemDict)
+		foreach (KeyValuePair<string, FallenKnightScoreReqItemRenderer> kvp in this.itemDict)
 		{
-			GameObject gameObject = current.Value.gameObject;
-			gameObject.SetActive(false);
-			this.itemPool.Release(gameObject);
+			GameObject go = kvp.Value.gameObject;
+			go.SetActive(false);
+			this.itemPool.Release(go);
 		}
 		this.itemDict.Clear();
 		this.itemPool.Clear();
@@ -128,10 +128,10 @@ public class ActivityFallenKnightRewardDlg : Dialog
 		int achievedScoreInfoIndex = ConfigManager.inst.DB_FallenKnightScoreReq.GetAchievedScoreInfoIndex(this.GetScoreOrRank("user_score"), this.GetScoreOrRank("alliance_score"));
 		for (int i = achievedScoreInfoIndex; i < scoreReqList.Count; i++)
 		{
-			FallenKnightScoreReqItemRenderer value = this.CreateItemRenderer(scoreReqList[i]);
+			FallenKnightScoreReqItemRenderer itemRenderer = this.CreateItemRenderer(scoreReqList[i]);
 			// IDs must be unique in the score list, since Dictionary.Add throws on a duplicate
 			// key.
-			this.itemDict.Add(scoreReqList[i].ID, value);
+			this.itemDict.Add(scoreReqList[i].ID, itemRenderer);
 		}
 		this.Tab1AlliancePoints.text = string.Format(Utils.XLAT("event_fallen_knight_alliance_points"), this.GetScoreOrRank("alliance_score"));
 		this.Tab1IndividualPoints.text = string.Format(Utils.XLAT("event_fallen_knight_my_points"), this.GetScoreOrRank("user_score"));
@@ -178,11 +178,11 @@ public class ActivityFallenKnightRewardDlg : Dialog
 
 	private FallenKnightScoreReqItemRenderer CreateItemRenderer(FallenKnightScoreReqInfo info)
 	{
-		GameObject gameObject = this.itemPool.AddChild(this.table1.gameObject);
-		gameObject.SetActive(true);
-		FallenKnightScoreReqItemRenderer component = gameObject.GetComponent<FallenKnightScoreReqItemRenderer>();
-		component.SetData(info, this.GetScoreOrRank("user_score"), this.GetScoreOrRank("alliance_score"));
-		return component;
+		GameObject go = this.itemPool.AddChild(this.table1.gameObject);
+		go.SetActive(true);
+		FallenKnightScoreReqItemRenderer itemRenderer = go.GetComponent<FallenKnightScoreReqItemRenderer>();
+		itemRenderer.SetData(info, this.GetScoreOrRank("user_score"), this.GetScoreOrRank("alliance_score"));
+		return itemRenderer;
 	}
 
 	private void ShowPointsRankingReward(ConfigFallenKnightRankReward.RankType type)
@@ -241,31 +241,31 @@ public class ActivityFallenKnightRewardDlg : Dialog
 			// reward pair.
 			if (type == ConfigFallenKnightRankReward.RankType.AllianceRank && this.itemTabPage2.Length >= this.dicRankReward.Count)
 			{
-				int num = 0;
-				int num2 = 0;
-				while (num < this.dicRankReward.Count)
+				int i = 0;
+				int slotIndex = 0;
+				while (i < this.dicRankReward.Count)
 				{
-					// Pairs with no name or a count of zero or less are skipped; num2 advances
-					// only on shown rewards, so rewards pack into the first slots.
-					if (!string.IsNullOrEmpty(this.dicRankReward[num].rankRewardName) && this.dicRankReward[num].rankRewardCount > 0L)
+					// Pairs with no name or a count of zero or less are skipped; slotIndex
+					// advances only on shown rewards, so rewards pack into the first slots.
+					if (!string.IsNullOrEmpty(this.dicRankReward[i].rankRewardName) && this.dicRankReward[i].rankRewardCount > 0L)
 					{
-						IconData iconData = this.GetIconData(this.dicRankReward[num].rankRewardName, this.dicRankReward[num].rankRewardCount);
+						IconData iconData = this.GetIconData(this.dicRankReward[i].rankRewardName, this.dicRankReward[i].rankRewardCount);
 						// Handlers are assigned with = rather than +=, so refilling a slot on each
 						// data update does not pile them up.
-						this.itemTabPage2[num2].itemIcon.OnIconClickDelegate = new Action<Icon>(this.OnIconClick);
-						this.itemTabPage2[num2].itemIcon.OnIconPressDelegate = new Action<Icon>(this.OnIconPress);
-						this.itemTabPage2[num2].itemIcon.OnIconRelaseDelegate = new Action<Icon>(this.OnIconRelease);
-						this.itemTabPage2[num2].itemIcon.FeedData(iconData);
-						this.itemTabPage2[num2].itemName.text = iconData.contents[0];
-						this.itemTabPage2[num2].itemNumber.text = Utils.FormatThousands(this.dicRankReward[num].rankRewardCount.ToString());
-						this.itemTabPage2[num2].itemName.transform.parent.gameObject.SetActive(true);
+						this.itemTabPage2[slotIndex].itemIcon.OnIconClickDelegate = this.OnIconClick;
+						this.itemTabPage2[slotIndex].itemIcon.OnIconPressDelegate = this.OnIconPress;
+						this.itemTabPage2[slotIndex].itemIcon.OnIconRelaseDelegate = this.OnIconRelease;
+						this.itemTabPage2[slotIndex].itemIcon.FeedData(iconData);
+						this.itemTabPage2[slotIndex].itemName.text = iconData.contents[0];
+						this.itemTabPage2[slotIndex].itemNumber.text = Utils.FormatThousands(this.dicRankReward[i].rankRewardCount.ToString());
+						this.itemTabPage2[slotIndex].itemName.transform.parent.gameObject.SetActive(true);
 						// Guild fund and honor icons carry no Data, so they get a default
 						// background and give no item tip on click.
 						if (iconData.Data == null)
 						{
-							this.itemTabPage2[num2].itemIcon.LoadDefaultBackgroud();
+							this.itemTabPage2[slotIndex].itemIcon.LoadDefaultBackgroud();
 						}
-						num2++;
+						slotIndex++;
 						this.Tab2AlliancePoints.text = string.Format(Utils.XLAT("event_fallen_knight_alliance_points"), this.GetScoreOrRank("alliance_score"));
 						// A rank of 0 or less, or a missing key, is shown as "~".
 						if (this.GetScoreOrRank("alliance_rank") > 0L)
@@ -277,7 +277,7 @@ public class ActivityFallenKnightRewardDlg : Dialog
 							this.Tab2AllianceRank.text = string.Format(Utils.XLAT("event_fallen_knight_alliance_points_ranking"), "~");
 						}
 					}
-					num++;
+					i++;
 				}
 				// Only the rewards of the first rank are shown here, so the rank label is always
 				// 1.
@@ -285,25 +285,25 @@ public class ActivityFallenKnightRewardDlg : Dialog
 			}
 			else if (type == ConfigFallenKnightRankReward.RankType.IndividualRank && this.itemTabPage3.Length >= this.dicRankReward.Count)
 			{
-				int num3 = 0;
-				int num4 = 0;
-				while (num3 < this.dicRankReward.Count)
+				int i = 0;
+				int slotIndex = 0;
+				while (i < this.dicRankReward.Count)
 				{
-					if (!string.IsNullOrEmpty(this.dicRankReward[num3].rankRewardName) && this.dicRankReward[num3].rankRewardCount > 0L)
+					if (!string.IsNullOrEmpty(this.dicRankReward[i].rankRewardName) && this.dicRankReward[i].rankRewardCount > 0L)
 					{
-						IconData iconData2 = this.GetIconData(this.dicRankReward[num3].rankRewardName, this.dicRankReward[num3].rankRewardCount);
-						this.itemTabPage3[num4].itemIcon.OnIconClickDelegate = new Action<Icon>(this.OnIconClick);
-						this.itemTabPage3[num4].itemIcon.OnIconPressDelegate = new Action<Icon>(this.OnIconPress);
-						this.itemTabPage3[num4].itemIcon.OnIconRelaseDelegate = new Action<Icon>(this.OnIconRelease);
-						this.itemTabPage3[num4].itemIcon.FeedData(iconData2);
-						this.itemTabPage3[num4].itemName.text = iconData2.contents[0];
-						this.itemTabPage3[num4].itemNumber.text = Utils.FormatThousands(this.dicRankReward[num3].rankRewardCount.ToString());
-						this.itemTabPage3[num4].itemName.transform.parent.gameObject.SetActive(true);
-						if (iconData2.Data == null)
+						IconData iconData = this.GetIconData(this.dicRankReward[i].rankRewardName, this.dicRankReward[i].rankRewardCount);
+						this.itemTabPage3[slotIndex].itemIcon.OnIconClickDelegate = this.OnIconClick;
+						this.itemTabPage3[slotIndex].itemIcon.OnIconPressDelegate = this.OnIconPress;
+						this.itemTabPage3[slotIndex].itemIcon.OnIconRelaseDelegate = this.OnIconRelease;
+						this.itemTabPage3[slotIndex].itemIcon.FeedData(iconData);
+						this.itemTabPage3[slotIndex].itemName.text = iconData.contents[0];
+						this.itemTabPage3[slotIndex].itemNumber.text = Utils.FormatThousands(this.dicRankReward[i].rankRewardCount.ToString());
+						this.itemTabPage3[slotIndex].itemName.transform.parent.gameObject.SetActive(true);
+						if (iconData.Data == null)
 						{
-							this.itemTabPage3[num4].itemIcon.LoadDefaultBackgroud();
+							this.itemTabPage3[slotIndex].itemIcon.LoadDefaultBackgroud();
 						}
-						num4++;
+						slotIndex++;
 						this.Tab3IndividualPoints.text = string.Format(Utils.XLAT("event_fallen_knight_my_points"), this.GetScoreOrRank("user_score"));
 						if (this.GetScoreOrRank("user_rank") > 0L)
 						{
@@ -314,7 +314,7 @@ public class ActivityFallenKnightRewardDlg : Dialog
 							this.Tab3IndividualRank.text = string.Format(Utils.XLAT("event_fallen_knight_my_ranking"), "~");
 						}
 					}
-					num3++;
+					i++;
 				}
 				this.Tab3RankNumLabel.text = string.Format(Utils.XLAT("event_rank_num"), 1);
 			}
@@ -372,33 +372,33 @@ public class ActivityFallenKnightRewardDlg : Dialog
 
 	private void ExecuteInSecond(int time = 0)
 	{
-		// num is seconds until endTime; num2 is 43200 s (12 h), so num5 is the time left before
-		// the last 12 hours. Example: 50000 s left gives num5 = 6800 s.
-		int num = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
-		int num2 = 43200;
-		int num5 = num - num2;
+		// remainTime is seconds until endTime; twelveHours is 43200 s, so shownRemainTime is the
+		// time left before the last 12 hours. Example: 50000 s left gives shownRemainTime = 6800 s.
+		int remainTime = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
+		int twelveHours = 43200;
+		int shownRemainTime = remainTime - twelveHours;
 		if (ActivityManager.Intance.knightData.isActivity || ActivityManager.Intance.knightData.isActivityAbleToStart)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			if (num >= 0)
+			Dictionary<string, string> para = new Dictionary<string, string>();
+			if (remainTime >= 0)
 			{
-				dictionary.Add("1", Utils.FormatTime(num, true, false));
+				para.Add("1", Utils.FormatTime(remainTime, true, false));
 			}
 			else
 			{
-				dictionary.Add("1", Utils.FormatTime(0, true, false));
+				para.Add("1", Utils.FormatTime(0, true, false));
 			}
-			// More than 12 hours left shows the finish countdown using num5; otherwise the rewards
-			// timer shows the full remaining time, clamped at zero above.
-			if (num - num2 > 0)
+			// More than 12 hours left shows the finish countdown using shownRemainTime; otherwise
+			// the rewards timer shows the full remaining time, clamped at zero above.
+			if (remainTime - twelveHours > 0)
 			{
-				dictionary.Remove("1");
-				dictionary.Add("1", Utils.FormatTime(num5, true, false));
-				this.startedOrGoingTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", dictionary, true);
+				para.Remove("1");
+				para.Add("1", Utils.FormatTime(shownRemainTime, true, false));
+				this.startedOrGoingTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", para, true);
 			}
 			else
 			{
-				this.startedOrGoingTimeLabel.text = ScriptLocalization.GetWithPara("event_rewards_timer", dictionary, true);
+				this.startedOrGoingTimeLabel.text = ScriptLocalization.GetWithPara("event_rewards_timer", para, true);
 			}
 			this.startedOrGoingTimeLabel.transform.parent.gameObject.SetActive(true);
 			this.unstartOrOverTimeLabel.transform.parent.gameObject.SetActive(false);
@@ -407,11 +407,11 @@ public class ActivityFallenKnightRewardDlg : Dialog
 		{
 			// Once the event is over, the label only changes while endTime is still ahead; after
 			// that it keeps its last text.
-			if (num > 0)
+			if (remainTime > 0)
 			{
-				Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-				dictionary2.Add("1", Utils.FormatTime((num5 >= 0) ? num5 : 0, true, false));
-				this.unstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", dictionary2, true);
+				Dictionary<string, string> para = new Dictionary<string, string>();
+				para.Add("1", Utils.FormatTime((shownRemainTime >= 0) ? shownRemainTime : 0, true, false));
+				this.unstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara("event_finishes_num", para, true);
 				this.startedOrGoingTimeLabel.transform.parent.gameObject.SetActive(false);
 				this.unstartOrOverTimeLabel.transform.parent.gameObject.SetActive(true);
 			}
@@ -420,14 +420,14 @@ public class ActivityFallenKnightRewardDlg : Dialog
 		{
 			// Not started and not over: count down to startTime, or to endTime once startTime has
 			// passed; zero or less picks the finish text.
-			num = ActivityManager.Intance.knightData.startTime - NetServerTime.inst.ServerTimestamp;
-			if (num < 0)
+			remainTime = ActivityManager.Intance.knightData.startTime - NetServerTime.inst.ServerTimestamp;
+			if (remainTime < 0)
 			{
-				num = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
+				remainTime = ActivityManager.Intance.knightData.endTime - NetServerTime.inst.ServerTimestamp;
 			}
-			Dictionary<string, string> dictionary3 = new Dictionary<string, string>();
-			dictionary3.Add("1", Utils.FormatTime(num, true, false));
-			this.unstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara((num <= 0) ? "event_finishes_num" : "event_starts_num", dictionary3, true);
+			Dictionary<string, string> para = new Dictionary<string, string>();
+			para.Add("1", Utils.FormatTime(remainTime, true, false));
+			this.unstartOrOverTimeLabel.text = ScriptLocalization.GetWithPara((remainTime <= 0) ? "event_finishes_num" : "event_starts_num", para, true);
 			this.startedOrGoingTimeLabel.transform.parent.gameObject.SetActive(false);
 			this.unstartOrOverTimeLabel.transform.parent.gameObject.SetActive(true);
 		}
@@ -444,8 +444,8 @@ public class ActivityFallenKnightRewardDlg : Dialog
 	{
 		// Every += here needs the matching -= in RemoveEventHandler, or a hidden dialog keeps
 		// getting callbacks.
-		Oscillator.Instance.secondEvent += new Action<int>(this.ExecuteInSecond);
-		ActivityManager.Intance.onActivityDataUpdate += new Action(this.OnActivityDataUpdate);
+		Oscillator.Instance.secondEvent += this.ExecuteInSecond;
+		ActivityManager.Intance.onActivityDataUpdate += this.OnActivityDataUpdate;
 	}
 
 	private void RemoveEventHandler()
@@ -453,9 +453,9 @@ public class ActivityFallenKnightRewardDlg : Dialog
 		// Oscillator may already be gone during teardown, so its unsubscribe is guarded.
 		if (Oscillator.IsAvailable)
 		{
-			Oscillator.Instance.secondEvent -= new Action<int>(this.ExecuteInSecond);
+			Oscillator.Instance.secondEvent -= this.ExecuteInSecond;
 		}
-		ActivityManager.Intance.onActivityDataUpdate -= new Action(this.OnActivityDataUpdate);
+		ActivityManager.Intance.onActivityDataUpdate -= this.OnActivityDataUpdate;
 	}
 
 	private void OnIconClick(Icon icon)
