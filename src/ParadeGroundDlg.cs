@@ -132,7 +132,7 @@ public class ParadeGroundDlg : Dialog
 			{
 				// Share of the whole army; with zero troops every share is 0 rather than a divide
 				// by zero.
-				float percent = allTroopsCount != 0 ? (float)troops[(TroopType)i].troopCount / (float)allTroopsCount : 0f;
+				float percent = allTroopsCount != 0 ? (float)troops[(TroopType)i].troopCount / allTroopsCount : 0f;
 				troops[(TroopType)i].troopPercent = percent;
 				if (percent > maxTroopsPercent) maxTroopsPercent = percent;
 			}
@@ -300,20 +300,19 @@ public class ParadeGroundDlg : Dialog
 		{
 			var para1 = ScriptLocalization.Get ("march_save_army_unlock_condition_1", true);
 			var key = "help_march_save_army_unlock_description";
-			Dictionary<string, string> term = new Dictionary<string, string>();
-			term.Add("0", "\n" + para1 + "\n");
-			term.Add("1", ScriptLocalization.Get ("march_save_army_unlock_condition_2", true) + "\n");
-			term.Add("2", ScriptLocalization.Get ("march_save_army_unlock_condition_3", true) + "\n");
-			string msg = ScriptLocalization.GetWithPara(key, term, true);
-			string description = msg;
+			Dictionary<string, string> para = new Dictionary<string, string>();
+			para.Add("0", "\n" + para1 + "\n");
+			para.Add("1", ScriptLocalization.Get ("march_save_army_unlock_condition_2", true) + "\n");
+			para.Add("2", ScriptLocalization.Get ("march_save_army_unlock_condition_3", true) + "\n");
+			string description = ScriptLocalization.GetWithPara(key, para, true);
 			string okText = ScriptLocalization.Get("exception_button", true);
 			string title = ScriptLocalization.Get ("help_march_save_army_unlock_title", true);
 			UIManager.inst.ShowConfirmationBox(title, description, okText, string.Empty,  ChooseConfirmationBox.ButtonState.OK_CENTER);
 			return;
 		}
-		MarchResetDlg.Parameter p = new MarchResetDlg.Parameter();
-		p.armyIndex = index;
-		UIManager.inst.OpenDlg("MarchResetDlg", (UIControler.UIParameter)p);
+		MarchResetDlg.Parameter param = new MarchResetDlg.Parameter();
+		param.armyIndex = index;
+		UIManager.inst.OpenDlg("MarchResetDlg", param);
 	}
 
 	//save march army
@@ -458,17 +457,17 @@ public class ParadeGroundDlg : Dialog
 				// Two slots per row, each row 200 high. For example, 3 units give (2/2)*200 + 200
 				// = 400.
 				panel.troopContainer[i].height = ((allTroopsData.troops[(TroopType)i].troops.Count - 1) / 2) * 200 + 200;
-				List<TroopData.InTroopData> sorTroops = new List<TroopData.InTroopData>();
+				List<TroopData.InTroopData> sortedTroops = new List<TroopData.InTroopData>();
 				foreach(var item in allTroopsData.troops[(TroopType)i].troops.Values)
 				{
-					sorTroops.Add(item);
+					sortedTroops.Add(item);
 				}
 				// Highest tier first.
-				sorTroops.Sort((TroopData.InTroopData l1, TroopData.InTroopData l2) => l2.unitInfo.Troop_Tier.CompareTo(l1.unitInfo.Troop_Tier));
-				for(int j = 0; j < sorTroops.Count; j++)
+				sortedTroops.Sort((TroopData.InTroopData l1, TroopData.InTroopData l2) => l2.unitInfo.Troop_Tier.CompareTo(l1.unitInfo.Troop_Tier));
+				for(int j = 0; j < sortedTroops.Count; j++)
 				{
-					GameObject org = panel.troopContainer[i].gameObject;
-					GameObject slot = NGUITools.AddChild(org, panel.detailSlotOrg.gameObject);
+					GameObject container = panel.troopContainer[i].gameObject;
+					GameObject slot = NGUITools.AddChild(container, panel.detailSlotOrg.gameObject);
 					slot.name = i + "_" + j + "_slot";
 					slot.SetActive(true);
 					// Even j goes in the left column and odd j in the right, with row j/2. For
@@ -480,21 +479,21 @@ public class ParadeGroundDlg : Dialog
 					int all = 0;
 					// A unit can exist in the whole army but not in the city; in that case the
 					// city count stays 0.
-					if(cityTroopsData != null && cityTroopsData.troops.ContainsKey((TroopType)i) && cityTroopsData.troops[(TroopType)i] != null && cityTroopsData.troops[(TroopType)i].troops != null && cityTroopsData.troops[(TroopType)i].troops.ContainsKey(sorTroops[j].id))
+					if(cityTroopsData != null && cityTroopsData.troops.ContainsKey((TroopType)i) && cityTroopsData.troops[(TroopType)i] != null && cityTroopsData.troops[(TroopType)i].troops != null && cityTroopsData.troops[(TroopType)i].troops.ContainsKey(sortedTroops[j].id))
 					{
-						if(cityTroopsData.troops[(TroopType)i].troops[sorTroops[j].id] != null)
+						if(cityTroopsData.troops[(TroopType)i].troops[sortedTroops[j].id] != null)
 						{
-							city = cityTroopsData.troops[(TroopType)i].troops[sorTroops[j].id].count;
+							city = cityTroopsData.troops[(TroopType)i].troops[sortedTroops[j].id].count;
 						}
 					}
-					if(allTroopsData != null && allTroopsData.troops.ContainsKey((TroopType)i) && allTroopsData.troops[(TroopType)i] != null && allTroopsData.troops[(TroopType)i].troops != null && allTroopsData.troops[(TroopType)i].troops.ContainsKey(sorTroops[j].id))
+					if(allTroopsData != null && allTroopsData.troops.ContainsKey((TroopType)i) && allTroopsData.troops[(TroopType)i] != null && allTroopsData.troops[(TroopType)i].troops != null && allTroopsData.troops[(TroopType)i].troops.ContainsKey(sortedTroops[j].id))
 					{
-						if(allTroopsData.troops[(TroopType)i].troops[sorTroops[j].id] != null)
+						if(allTroopsData.troops[(TroopType)i].troops[sortedTroops[j].id] != null)
 						{
-							all = allTroopsData.troops[(TroopType)i].troops[sorTroops[j].id].count;
+							all = allTroopsData.troops[(TroopType)i].troops[sortedTroops[j].id].count;
 						}
 					}
-					bar.SetupTroop(sorTroops[j].id, city, all);
+					bar.SetupTroop(sortedTroops[j].id, city, all);
 				}
 			}
 		}
@@ -518,8 +517,8 @@ public class ParadeGroundDlg : Dialog
 		trapsList.Sort((TroopData.InTroopData l1, TroopData.InTroopData l2) => l2.unitInfo.Troop_Tier.CompareTo(l1.unitInfo.Troop_Tier));
 		for(int i = 0; i < trapsList.Count; i++)
 		{
-			GameObject org = panel.trapContainer.gameObject;
-			GameObject slot = NGUITools.AddChild(org, panel.detailSlotOrg.gameObject);
+			GameObject container = panel.trapContainer.gameObject;
+			GameObject slot = NGUITools.AddChild(container, panel.detailSlotOrg.gameObject);
 			slot.name = 6 + "_" + i + "_slot";
 			slot.SetActive(true);
 			slot.transform.localPosition = new Vector3((i % 2 == 0 ? - 350 : 350), -100 - (i / 2) * 200, 0);
