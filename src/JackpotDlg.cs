@@ -171,13 +171,13 @@ public class JackpotDlg : UI.Dialog
         scrollView.gameObject.SetActive(true);
     }
 
-    private JackpotRankSlotRenderer CreateItemRenderer(JackpotRankInfo jri, bool showDividingLine)
+    private JackpotRankSlotRenderer CreateItemRenderer(JackpotRankInfo rankInfo, bool showDividingLine)
     {
         var newItem = itemPool.AddChild(grid.gameObject);
         newItem.SetActive(true);
 
         JackpotRankSlotRenderer slotRenderer = newItem.GetComponent<JackpotRankSlotRenderer>();
-        slotRenderer.SetData(jri, showDividingLine);
+        slotRenderer.SetData(rankInfo, showDividingLine);
         return slotRenderer;
     }
 
@@ -224,8 +224,8 @@ public class JackpotDlg : UI.Dialog
             for (int i = 0; i < infoList.Count; i++)
             {
                 // The last row gets no dividing line.
-                var render = CreateItemRenderer(infoList[i], i != infoList.Count - 1);
-                itemDict.Add(i, render);
+                var slotRenderer = CreateItemRenderer(infoList[i], i != infoList.Count - 1);
+                itemDict.Add(i, slotRenderer);
             }
         }
 
