@@ -374,11 +374,11 @@ public class CasinoPickCardDlg : Dialog
         }
         for (int j = 0; j < openedCellList.Count; j++)
         {
-            Hashtable reward = openedCellList[j] as Hashtable;
+            Hashtable openedCell = openedCellList[j] as Hashtable;
             int openId = -1;
             int configId = -1;
-            DatabaseTools.UpdateData(reward, "open_index", ref openId);
-            DatabaseTools.UpdateData(reward, "config_index", ref configId);
+            DatabaseTools.UpdateData(openedCell, "open_index", ref openId);
+            DatabaseTools.UpdateData(openedCell, "config_index", ref configId);
             if (openId != -1 && configId != -1)
             {
                 // Server indices are 1-based and are converted to 0-based card and config slots.
@@ -391,7 +391,7 @@ public class CasinoPickCardDlg : Dialog
     {
         UIManager.inst.OpenDlg("Casino/CasinoStoreDlg", new CasinoStoreDlg.Parameter()
             {
-                displayType = 1
+                displayType = (int)CasinoStoreDlg.DisplayType.Card
             }, true, true, true);
     }
 
@@ -555,20 +555,20 @@ public class CasinoPickCardDlg : Dialog
         // Shows one collected item whose count is the pending multiplier, then resets the
         // multiplier to 1.
         RewardsCollectionAnimator.Instance.Clear();
-        ItemRewardInfo.Data vo = new ItemRewardInfo.Data();
-        vo.icon = texturePath;
-        vo.count = totalMultiplier;
+        ItemRewardInfo.Data itemReward = new ItemRewardInfo.Data();
+        itemReward.icon = texturePath;
+        itemReward.count = totalMultiplier;
         totalMultiplier = 1;
-        RewardsCollectionAnimator.Instance.items.Add(vo);
+        RewardsCollectionAnimator.Instance.items.Add(itemReward);
         RewardsCollectionAnimator.Instance.CollectItems(false);
     }
 
     private void ResetTexture(UITexture texture)
     {
-        AdvancedItemIcon textureGO = texture.gameObject.GetComponentInChildren<AdvancedItemIcon>();
-        if (textureGO)
+        AdvancedItemIcon itemIcon = texture.gameObject.GetComponentInChildren<AdvancedItemIcon>();
+        if (itemIcon)
         {
-            NGUITools.Destroy(textureGO.gameObject);
+            NGUITools.Destroy(itemIcon.gameObject);
         }
     }
 
