@@ -118,10 +118,8 @@ public class AnniversarySendMarchDlg : Dialog
 			NGUITools.SetActive(sendBt1.gameObject, true);
 		}
 		// The march time shown is 0 for saving a defence and 3 for a challenge.
-		int num = ((!_isChangellen) ? 0 : 3);
-		UILabel uILabel = marchTime;
-		string text3 = (marchTime2.text = Utils.FormatTime(num));
-		uILabel.text = text3;
+		int marchSeconds = ((!_isChangellen) ? 0 : 3);
+		marchTime.text = marchTime2.text = Utils.FormatTime(marchSeconds);
 		label.text = ScriptLocalization.Get(key, true);
 		CheckSlot();
 	}
@@ -181,10 +179,10 @@ public class AnniversarySendMarchDlg : Dialog
 			// destroyed, so a rebuild keeps the player's selection.
 			for (int i = 0; i < list.Count; i++)
 			{
-				string iD = list[i].troopInfo.ID;
-				if (troops.ContainsKey(iD))
+				string troopId = list[i].troopInfo.ID;
+				if (troops.ContainsKey(troopId))
 				{
-					troops[iD].troopCount = list[i].troopCount;
+					troops[troopId].troopCount = list[i].troopCount;
 				}
 				// The handler is detached before Destroy so a destroyed slider cannot call back
 				// into this dialog.
@@ -219,9 +217,9 @@ public class AnniversarySendMarchDlg : Dialog
 		});
 		for (int j = 0; j < infos.Count; j++)
 		{
-			GameObject obj = NGUITools.AddChild(listParent.gameObject, troopItem.gameObject);
-			obj.name = "troop_" + (100 + j);
-			obj.transform.localPosition = new Vector3(0f, -250f * (float)(j + 1), 0f);
+			GameObject go = NGUITools.AddChild(listParent.gameObject, troopItem.gameObject);
+			go.name = "troop_" + (100 + j);
+			go.transform.localPosition = new Vector3(0f, -250f * (j + 1), 0f);
 			if (!troops.ContainsKey(infos[j].ID))
 			{
 				troops.Add(infos[j].ID, new TroopData
@@ -229,11 +227,11 @@ public class AnniversarySendMarchDlg : Dialog
 					troopId = infos[j].ID
 				});
 			}
-			TroopSlider component = obj.GetComponent<TroopSlider>();
-			component.onValueChange += OnTroopCountChanged;
-			this.list.Add(component);
+			TroopSlider slider = go.GetComponent<TroopSlider>();
+			slider.onValueChange += OnTroopCountChanged;
+			this.list.Add(slider);
 			// Sliders start inactive. FreshTroopList shows only the types the city actually has.
-			obj.SetActive(false);
+			go.SetActive(false);
 		}
 		noTroosText.gameObject.SetActive(this.list.Count == 0);
 		CalcTroopLimitCount();
@@ -247,12 +245,12 @@ public class AnniversarySendMarchDlg : Dialog
 		if (data != null && !_isChangellen)
 		{
 			isDragonIn = data.IsWithDragon;
-			Dictionary<string, int> troops = data.GetTroops();
+			Dictionary<string, int> savedTroops = data.GetTroops();
 			for (int i = 0; i < list.Count; i++)
 			{
-				if (troops.ContainsKey(list[i].troopInfo.ID))
+				if (savedTroops.ContainsKey(list[i].troopInfo.ID))
 				{
-					list[i].troopCount = troops[list[i].troopInfo.ID];
+					list[i].troopCount = savedTroops[list[i].troopInfo.ID];
 				}
 			}
 			dragonSlider.isSelected = isDragonIn;
@@ -271,24 +269,24 @@ public class AnniversarySendMarchDlg : Dialog
 
 	public void OnTroopCountChanged(string troopId, int count)
 	{
-		int num = 0;
+		int totalCount = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
-			num += list[i].troopCount;
+			totalCount += list[i].troopCount;
 		}
 		// When the total exceeds capacity, the whole excess is taken from the slider that just
 		// changed, so the other sliders keep their values. With capacity 1,000, a total of 1,150
 		// and troopId set to the changed slider, that slider drops by 150.
-		if (num > maxTroopCount)
+		if (totalCount > maxTroopCount)
 		{
-			int num2 = num - maxTroopCount;
+			int excess = totalCount - maxTroopCount;
 			// The scan runs from the end and stops at the first matching ID, so only one slider is
 			// reduced.
-			for (int num3 = list.Count - 1; num3 >= 0; num3--)
+			for (int i = list.Count - 1; i >= 0; i--)
 			{
-				if (list[num3].troopInfo.ID == troopId)
+				if (list[i].troopInfo.ID == troopId)
 				{
-					list[num3].troopCount -= num2;
+					list[i].troopCount -= excess;
 					break;
 				}
 			}
@@ -302,14 +300,14 @@ public class AnniversarySendMarchDlg : Dialog
 	{
 		isDragonIn = isSelected;
 		CalcTroopLimitCount();
-		int num = 0;
+		int totalCount = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
-			num += list[i].troopCount;
+			totalCount += list[i].troopCount;
 		}
 		// Removing the dragon can lower capacity below the current selection. OnQuickQueueClick
 		// then clears every slider, because the total is non-zero.
-		if (num > maxTroopCount)
+		if (totalCount > maxTroopCount)
 		{
 			OnQuickQueueClick();
 		}
@@ -363,35 +361,35 @@ public class AnniversarySendMarchDlg : Dialog
 		DB.BenefitInfo benefitInfo = DB.DBManager.inst.DB_Local_Benefit.Get(internalID);
 		// The load multiplier starts at 1 and adds the city benefit, plus the dragon's benefit
 		// when the dragon marches. A total benefit of 0.2 gives a multiplier of 1.2.
-		float num = 1f;
+		float loadMultiplier = 1f;
 		if (benefitInfo != null)
 		{
-			num += benefitInfo.total;
+			loadMultiplier += benefitInfo.total;
 		}
 		if (isDragonIn)
 		{
 			DB.DragonData dragonData = DB.DBManager.inst.DB_Dragon.Get(PlayerData.inst.uid);
 			if (dragonData != null)
 			{
-				num += dragonData.benefits.GetBenefit(internalID);
+				loadMultiplier += dragonData.benefits.GetBenefit(internalID);
 			}
 		}
-		int num2 = 0;
-		int num3 = 0;
-		int num4 = 0;
+		int totalCount = 0;
+		int totalLoad = 0;
+		int totalPower = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
-			num2 += list[i].troopCount;
+			totalCount += list[i].troopCount;
 			// Load is rounded per troop type before summing, so the total can differ slightly from
 			// rounding once. For example, 10 troops with capacity 3 and a multiplier of 1.25 give
 			// 37.5, which rounds to 38.
-			num3 += Mathf.RoundToInt((float)list[i].troopInfo.GatherCapacity * (float)list[i].troopCount * num);
-			num4 += list[i].troopInfo.Power * list[i].troopCount;
+			totalLoad += Mathf.RoundToInt((float)list[i].troopInfo.GatherCapacity * list[i].troopCount * loadMultiplier);
+			totalPower += list[i].troopInfo.Power * list[i].troopCount;
 		}
-		troopsCount.text = $"{Utils.FormatThousands(num2.ToString())} / {Utils.FormatThousands(maxTroopCount.ToString())}";
+		troopsCount.text = $"{Utils.FormatThousands(totalCount.ToString())} / {Utils.FormatThousands(maxTroopCount.ToString())}";
 		// resourceSize is 1 here, and the integer division leaves the load unchanged.
-		troopLoads.text = Utils.FormatThousands((num3 / resourceSize).ToString());
-		troopPower.text = Utils.FormatThousands(num4.ToString());
+		troopLoads.text = Utils.FormatThousands((totalLoad / resourceSize).ToString());
+		troopPower.text = Utils.FormatThousands(totalPower.ToString());
 		FreshButtons();
 	}
 
@@ -407,17 +405,17 @@ public class AnniversarySendMarchDlg : Dialog
 		{
 			return;
 		}
-		List<Unit_StatisticsInfo> list = new List<Unit_StatisticsInfo>();
+		List<Unit_StatisticsInfo> infos = new List<Unit_StatisticsInfo>();
 		Dictionary<string, int>.KeyCollection.Enumerator enumerator = totalTroops.troops.Keys.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			Unit_StatisticsInfo data = ConfigManager.inst.DB_Unit_Statistics.GetData(enumerator.Current);
 			if (data != null && !(data.Type == "trap"))
 			{
-				list.Add(data);
+				infos.Add(data);
 			}
 		}
-		list.Sort(delegate(Unit_StatisticsInfo a, Unit_StatisticsInfo b)
+		infos.Sort(delegate(Unit_StatisticsInfo a, Unit_StatisticsInfo b)
 		{
 			if (a.Troop_Tier == b.Troop_Tier)
 			{
@@ -427,37 +425,37 @@ public class AnniversarySendMarchDlg : Dialog
 		});
 		// Index j addresses both the sorted config list and the slider list. This relies on
 		// InitTroopList having used the same filter and sort over the same keys.
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < infos.Count; j++)
 		{
 			// Types with zero troops keep their slider, created inactive, so the indexes stay
 			// aligned.
-			if (totalTroops.troops[list[j].ID] > 0)
+			if (totalTroops.troops[infos[j].ID] > 0)
 			{
 				this.list[j].gameObject.SetActive(true);
 			}
-			TroopSlider obj = this.list[j];
-			obj.troopInfo = list[j];
-			obj.troopMaxCount = totalTroops.troops[list[j].ID];
+			TroopSlider slider = this.list[j];
+			slider.troopInfo = infos[j];
+			slider.troopMaxCount = totalTroops.troops[infos[j].ID];
 			// The count comes from the troops cache, which holds the values saved from the
 			// previous sliders before they were destroyed.
-			obj.troopCount = troops[list[j].ID].troopCount;
+			slider.troopCount = troops[infos[j].ID].troopCount;
 		}
 	}
 
 	private void FreshLeftTroopCount()
 	{
-		int num = 0;
+		int totalCount = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
-			num += list[i].troopCount;
+			totalCount += list[i].troopCount;
 		}
 		// The remaining capacity can be negative. Each slider's targetCount is its own count plus
 		// that remainder, e.g. capacity 1,000 with 800 selected makes a slider holding 300 target
 		// 500.
-		int num2 = maxTroopCount - num;
+		int leftCount = maxTroopCount - totalCount;
 		for (int j = 0; j < list.Count; j++)
 		{
-			list[j].targetCount = list[j].troopCount + num2;
+			list[j].targetCount = list[j].troopCount + leftCount;
 		}
 	}
 
@@ -482,19 +480,19 @@ public class AnniversarySendMarchDlg : Dialog
 
 	public void Save()
 	{
-		Hashtable hashtable = new Hashtable();
+		Hashtable selectedTroops = new Hashtable();
 		for (int i = 0; i < list.Count; i++)
 		{
 			if (list[i].troopCount > 0)
 			{
-				hashtable.Add(list[i].troopInfo.ID, list[i].troopCount);
+				selectedTroops.Add(list[i].troopInfo.ID, list[i].troopCount);
 			}
 		}
-		Hashtable hashtable2 = new Hashtable();
-		hashtable2.Add("uid", PlayerData.inst.uid);
-		hashtable2.Add("dragon", isDragonIn ? 1 : 0);
-		hashtable2.Add("troops", hashtable);
-		RequestManager.inst.SendRequest("anniversary:saveKingsConflictTroops", hashtable2, OnSaveCallBack);
+		Hashtable postData = new Hashtable();
+		postData.Add("uid", PlayerData.inst.uid);
+		postData.Add("dragon", isDragonIn ? 1 : 0);
+		postData.Add("troops", selectedTroops);
+		RequestManager.inst.SendRequest("anniversary:saveKingsConflictTroops", postData, OnSaveCallBack);
 	}
 
 	private void OnSaveCallBack(bool success, object result)
@@ -502,9 +500,9 @@ public class AnniversarySendMarchDlg : Dialog
 		if (success)
 		{
 			string description = ScriptLocalization.Get("event_1_year_tournament_benefits_description");
-			string left = ScriptLocalization.Get("id_uppercase_notice");
-			string text2 = ScriptLocalization.Get("id_uppercase_confirm");
-			UIManager.inst.ShowConfirmationBox(left, description, text2, text2);
+			string title = ScriptLocalization.Get("id_uppercase_notice");
+			string confirmText = ScriptLocalization.Get("id_uppercase_confirm");
+			UIManager.inst.ShowConfirmationBox(title, description, confirmText, confirmText);
 			AnniversaryManager.Instance.SetUp(result);
 			UIManager.inst.BackToPreDlg();
 		}
@@ -512,33 +510,33 @@ public class AnniversarySendMarchDlg : Dialog
 
 	public void SendMarch()
 	{
-		Hashtable hashtable = new Hashtable();
+		Hashtable selectedTroops = new Hashtable();
 		for (int i = 0; i < list.Count; i++)
 		{
 			if (list[i].troopCount > 0)
 			{
-				hashtable.Add(list[i].troopInfo.ID, list[i].troopCount);
+				selectedTroops.Add(list[i].troopInfo.ID, list[i].troopCount);
 			}
 		}
 		AnniversaryManager.AnniversarySlotData slotData = AnniversaryManager.Instance.GetSlotData(_slotIndex);
-		Hashtable hashtable2 = new Hashtable();
-		hashtable2.Add("uid", PlayerData.inst.uid);
-		hashtable2.Add("slot", _slotIndex);
+		Hashtable postData = new Hashtable();
+		postData.Add("uid", PlayerData.inst.uid);
+		postData.Add("slot", _slotIndex);
 		if (slotData != null)
 		{
-			hashtable2.Add("updated_at", slotData.UpdateTime);
-			hashtable2.Add("kuid", slotData.Uid);
+			postData.Add("updated_at", slotData.UpdateTime);
+			postData.Add("kuid", slotData.Uid);
 		}
 		else
 		{
 			// With no slot data, kuid is this base plus the slot index, and no updated_at is sent.
-			long num = 6000000000L;
-			num += _slotIndex;
-			hashtable2.Add("kuid", num);
+			long kuid = 6000000000L;
+			kuid += _slotIndex;
+			postData.Add("kuid", kuid);
 		}
-		hashtable2.Add("dragon", isDragonIn ? 1 : 0);
-		hashtable2.Add("troops", hashtable);
-		RequestManager.inst.SendRequest("anniversary:challengeKing", hashtable2, OnChallengeCallBack);
+		postData.Add("dragon", isDragonIn ? 1 : 0);
+		postData.Add("troops", selectedTroops);
+		RequestManager.inst.SendRequest("anniversary:challengeKing", postData, OnChallengeCallBack);
 	}
 
 	private void OnChallengeCallBack(bool success, object result)
@@ -550,13 +548,13 @@ public class AnniversarySendMarchDlg : Dialog
 			UIManager.inst.BackToPreDlg();
 			return;
 		}
-		Hashtable hashtable = result as Hashtable;
-		if (hashtable != null && hashtable.ContainsKey("battle") && hashtable["battle"] != null)
+		Hashtable resultData = result as Hashtable;
+		if (resultData != null && resultData.ContainsKey("battle") && resultData["battle"] != null)
 		{
-			Hashtable hashtable2 = hashtable["battle"] as Hashtable;
-			if (hashtable2 != null)
+			Hashtable battle = resultData["battle"] as Hashtable;
+			if (battle != null)
 			{
-				_battle = hashtable2;
+				_battle = battle;
 				ParseBattleResult();
 				AnniversaryManager.AnniversarySlotData slotData = AnniversaryManager.Instance.GetSlotData(_slotIndex);
 				attakcer.worldId = PlayerData.inst.userData.world_id;
@@ -582,15 +580,15 @@ public class AnniversarySendMarchDlg : Dialog
 		{
 			defender.Decode(_battle["defender"]);
 		}
-		long result = 0L;
+		long winnerUid = 0L;
 		if (_battle.ContainsKey("winner_uid") && _battle["winner_uid"] != null)
 		{
 			string s = _battle["winner_uid"].ToString();
-			long.TryParse(s, out result);
+			long.TryParse(s, out winnerUid);
 		}
-		// If winner_uid is missing or does not parse, the result stays 0 and counts as a loss
+		// If winner_uid is missing or does not parse, winnerUid stays 0 and counts as a loss
 		// unless the attacker's uid is 0.
-		_isWin = result == attakcer.uid;
+		_isWin = winnerUid == attakcer.uid;
 		if (_battle.ContainsKey("attacker_troop_detail") && _battle["attacker_troop_detail"] != null)
 		{
 			attackTroops = GetTroops(_battle["attacker_troop_detail"]);
@@ -603,23 +601,23 @@ public class AnniversarySendMarchDlg : Dialog
 
 	private Hashtable GetTroops(object orgData)
 	{
-		ArrayList arrayList = orgData as ArrayList;
-		Hashtable hashtable = new Hashtable();
-		if (arrayList != null)
+		ArrayList details = orgData as ArrayList;
+		Hashtable startTroops = new Hashtable();
+		if (details != null)
 		{
-			for (int i = 0; i < arrayList.Count; i++)
+			for (int i = 0; i < details.Count; i++)
 			{
-				Hashtable hashtable2 = arrayList[i] as Hashtable;
-				if (hashtable2 != null && hashtable2.ContainsKey("start_troops") && hashtable2["start_troops"] != null)
+				Hashtable detail = details[i] as Hashtable;
+				if (detail != null && detail.ContainsKey("start_troops") && detail["start_troops"] != null)
 				{
 					// Only the first entry with start_troops is used; any later entries are
 					// ignored.
-					hashtable = hashtable2["start_troops"] as Hashtable;
+					startTroops = detail["start_troops"] as Hashtable;
 					break;
 				}
 			}
 		}
-		return hashtable;
+		return startTroops;
 	}
 
 	private void ShowResult()
@@ -642,27 +640,27 @@ public class AnniversarySendMarchDlg : Dialog
 	private int GetTroopPower(Hashtable troops)
 	{
 		// The sum starts at 1, so an empty or missing table gives a power of 1, not 0.
-		int num = 1;
+		int power = 1;
 		if (troops != null)
 		{
 			IEnumerator enumerator = troops.Keys.GetEnumerator();
 			while (enumerator.MoveNext())
 			{
-				string text = enumerator.Current.ToString();
-				string text2 = troops[enumerator.Current].ToString();
-				int result = 0;
+				string unitId = enumerator.Current.ToString();
+				string countText = troops[enumerator.Current].ToString();
+				int count = 0;
 				// Counts that are not integers are skipped, as are unknown unit IDs.
-				if (int.TryParse(text2, out result))
+				if (int.TryParse(countText, out count))
 				{
-					Unit_StatisticsInfo data = ConfigManager.inst.DB_Unit_Statistics.GetData(text);
+					Unit_StatisticsInfo data = ConfigManager.inst.DB_Unit_Statistics.GetData(unitId);
 					if (data != null)
 					{
-						num += data.Power * result;
+						power += data.Power * count;
 					}
 				}
 			}
 		}
-		return num;
+		return power;
 	}
 
 	private void ShowAnimation()
@@ -671,14 +669,14 @@ public class AnniversarySendMarchDlg : Dialog
 		// only by the terminate event.
 		UIManager.inst.BackToPreDlg();
 		AttackShowPara attackShowPara = new AttackShowPara();
-		int num = defender.symbolCode;
+		int allianceCode = defender.symbolCode;
 		// A defender uid above the kuid base gets alliance code -1 in place of its symbol code.
 		if (defender.uid > 6000000000L)
 		{
-			num = -1;
+			allianceCode = -1;
 		}
 		attackShowPara.dragon = attakcer.dragon;
-		attackShowPara.targetAllianceCode = num;
+		attackShowPara.targetAllianceCode = allianceCode;
 		attackShowPara.targetLevel = defender.city_level;
 		attackShowPara.targetName = defender.Name;
 		attackShowPara.troops = attackTroops;
@@ -694,27 +692,27 @@ public class AnniversarySendMarchDlg : Dialog
 
 	private void CheckSlot()
 	{
-		int num = PlayerData.inst.playerCityData.GetSetMarchSlot();
-		if (num == 0)
+		int marchSlotCount = PlayerData.inst.playerCityData.GetSetMarchSlot();
+		if (marchSlotCount == 0)
 		{
 			NGUITools.SetActive(normal, true);
 			NGUITools.SetActive(hasSlot, false);
 			return;
 		}
-		bool flag = false;
+		bool hasMarchSet = false;
 		// Preset slots are numbered from 1. The bar is shown only if at least one of them has
 		// data.
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < marchSlotCount; i++)
 		{
 			DB.CityData.MarchSetData marchSetData = PlayerData.inst.playerCityData.GetMarchSetData(i + 1);
 			if (marchSetData != null)
 			{
-				flag = true;
+				hasMarchSet = true;
 				break;
 			}
 		}
-		NGUITools.SetActive(marchBar.gameObject, flag);
-		NGUITools.SetActive(emptyMarchData.gameObject, !flag);
+		NGUITools.SetActive(marchBar.gameObject, hasMarchSet);
+		NGUITools.SetActive(emptyMarchData.gameObject, !hasMarchSet);
 		// emptyBt is optional in the prefab, so it is checked for null before being disabled.
 		if (emptyBt != null)
 		{
@@ -723,7 +721,7 @@ public class AnniversarySendMarchDlg : Dialog
 		for (int j = 0; j < slots.Length; j++)
 		{
 			// Slot buttons beyond the unlocked count are disabled and greyed.
-			if (j + 1 > num)
+			if (j + 1 > marchSlotCount)
 			{
 				slotBts[j].isEnabled = false;
 				GreyUtility.Grey(slots[j]);
@@ -769,25 +767,25 @@ public class AnniversarySendMarchDlg : Dialog
 				isDragonIn = marchSetData.isDragonIn;
 			}
 			CalcTroopLimitCount();
-			int num = maxTroopCount;
-			Dictionary<string, int> troops = marchSetData.troops;
+			int leftCapacity = maxTroopCount;
+			Dictionary<string, int> presetTroops = marchSetData.troops;
 			DB.CityData cityData = PlayerData.inst.playerCityData;
 			DB.CityTroopsInfo cityTroops = cityData.cityTroops;
 			for (int i = 0; i < list.Count; i++)
 			{
-				if (troops.ContainsKey(list[i].troopInfo.ID))
+				if (presetTroops.ContainsKey(list[i].troopInfo.ID))
 				{
-					int num2 = troops[list[i].troopInfo.ID];
+					int count = presetTroops[list[i].troopInfo.ID];
 					// A preset count is capped by the troops currently in the city, and then by
 					// the capacity still left. Once the remaining capacity reaches zero, later
 					// types get the leftover, which is zero.
 					if (cityTroops.troops.ContainsKey(list[i].troopInfo.ID))
 					{
-						num2 = Mathf.Min(num2, cityTroops.troops[list[i].troopInfo.ID]);
+						count = Mathf.Min(count, cityTroops.troops[list[i].troopInfo.ID]);
 					}
-					num2 = Mathf.Min(num2, num);
-					num -= num2;
-					list[i].troopCount = num2;
+					count = Mathf.Min(count, leftCapacity);
+					leftCapacity -= count;
+					list[i].troopCount = count;
 				}
 				else
 				{
@@ -801,16 +799,16 @@ public class AnniversarySendMarchDlg : Dialog
 
 	public void OnQuickQueueClick()
 	{
-		int num = 0;
-		int num2 = 0;
+		int leftCapacity = 0;
+		int totalCount = 0;
 		marchBar.SelectedIndex = -1;
 		for (int i = 0; i < list.Count; i++)
 		{
-			num2 += list[i].troopCount;
+			totalCount += list[i].troopCount;
 		}
 		// This acts as a toggle: any selection is cleared, and an empty selection is filled up to
 		// capacity. The fill follows list order, so the highest tiers are filled first.
-		if (num2 != 0)
+		if (totalCount != 0)
 		{
 			for (int j = 0; j < list.Count; j++)
 			{
@@ -819,10 +817,10 @@ public class AnniversarySendMarchDlg : Dialog
 		}
 		else
 		{
-			num = maxTroopCount - num2;
+			leftCapacity = maxTroopCount - totalCount;
 			for (int k = 0; k < list.Count; k++)
 			{
-				if (num == 0)
+				if (leftCapacity == 0)
 				{
 					break;
 				}
@@ -832,14 +830,14 @@ public class AnniversarySendMarchDlg : Dialog
 				{
 					continue;
 				}
-				if (list[k].troopMaxCount - list[k].troopCount < num)
+				if (list[k].troopMaxCount - list[k].troopCount < leftCapacity)
 				{
-					num -= list[k].troopMaxCount - list[k].troopCount;
+					leftCapacity -= list[k].troopMaxCount - list[k].troopCount;
 					list[k].Max();
 					continue;
 				}
-				list[k].troopCount += num;
-				num = 0;
+				list[k].troopCount += leftCapacity;
+				leftCapacity = 0;
 				break;
 			}
 		}
@@ -850,39 +848,39 @@ public class AnniversarySendMarchDlg : Dialog
 	{
 		// The number of free march slots spreads the total available troops across marches. With
 		// no free slots, nothing changes.
-		int num = PlayerData.inst.playerCityData.marchSlot - DB.DBManager.inst.DB_March.marchOwner.Count;
+		int freeSlotCount = PlayerData.inst.playerCityData.marchSlot - DB.DBManager.inst.DB_March.marchOwner.Count;
 		marchBar.SelectedIndex = -1;
-		if (num == 0)
+		if (freeSlotCount == 0)
 		{
 			return;
 		}
-		int num2 = 0;
+		int totalCount = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
-			num2 += list[i].troopMaxCount;
+			totalCount += list[i].troopMaxCount;
 		}
 		// The per-march share is capped at capacity, then applied as a ratio to each type. For
 		// example, 3,000 troops over 2 free slots with a capacity of 1,000 gives a share of 1,000
 		// and a ratio of 1/3.
-		int num3 = Mathf.CeilToInt((float)num2 / (float)num);
-		if (num3 > maxTroopCount)
+		int marchShare = Mathf.CeilToInt((float)totalCount / freeSlotCount);
+		if (marchShare > maxTroopCount)
 		{
-			num3 = maxTroopCount;
+			marchShare = maxTroopCount;
 		}
-		float num4 = (float)num3 / (float)num2;
-		num2 = 0;
+		float ratio = (float)marchShare / totalCount;
+		totalCount = 0;
 		for (int j = 0; j < list.Count; j++)
 		{
-			int num5 = Mathf.CeilToInt(num4 * (float)list[j].troopMaxCount);
+			int count = Mathf.CeilToInt(ratio * list[j].troopMaxCount);
 			// Rounding up can overshoot, so the slider that would reach capacity takes only the
 			// remainder, and the loop stops.
-			if (num2 + num5 < maxTroopCount)
+			if (totalCount + count < maxTroopCount)
 			{
-				list[j].troopCount = num5;
-				num2 += num5;
+				list[j].troopCount = count;
+				totalCount += count;
 				continue;
 			}
-			list[j].troopCount = maxTroopCount - num2;
+			list[j].troopCount = maxTroopCount - totalCount;
 			break;
 		}
 		FreshTroopData();
