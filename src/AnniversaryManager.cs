@@ -476,10 +476,10 @@ public class AnniversaryManager
                     if (orgData.ContainsKey(tempKey) && orgData[tempKey] != null)
                     {
                         string temp = orgData[tempKey].ToString();
-                        int timestemp = 0;
-                        if (Int32.TryParse(temp, out timestemp))
+                        int timestamp = 0;
+                        if (Int32.TryParse(temp, out timestamp))
                         {
-                            _workshipTimes.Add(timestemp);
+                            _workshipTimes.Add(timestamp);
                         }
                     }
                 }
@@ -495,10 +495,10 @@ public class AnniversaryManager
                     if (orgData.ContainsKey(tempKey) && orgData[tempKey] != null)
                     {
                         string temp = orgData[tempKey].ToString();
-                        int timestemp = 0;
-                        if (Int32.TryParse(temp, out timestemp))
+                        int timestamp = 0;
+                        if (Int32.TryParse(temp, out timestamp))
                         {
-                            _challengeTimes.Add(timestemp);
+                            _challengeTimes.Add(timestamp);
                         }
                     }
                 }
@@ -533,12 +533,12 @@ public class AnniversaryManager
                     {
                         string key = itr.Current.ToString();
                         string value = troops[itr.Current].ToString();
-                        int countTemp = 0;
-                        if (Int32.TryParse(value, out countTemp))
+                        int count = 0;
+                        if (Int32.TryParse(value, out count))
                         {
                             if (_troops.ContainsKey(key) == false)
                             {
-                                _troops.Add(key, countTemp);
+                                _troops.Add(key, count);
                             }
                         }
                     }
@@ -769,19 +769,19 @@ public class AnniversaryManager
 
             UIManager.inst.toast.Show(toastMessage, null, 4f);
 
-            int rewardIndex = 0;
+            int rewardId = 0;
             // The reward table depends on whether the event is still running: the anniversary
             // reward while it runs, the regular one afterwards.
             if (!IsFinish())
             {
-                rewardIndex = championMain.AnnvWorshipRewardId;
+                rewardId = championMain.AnnvWorshipRewardId;
             }
             else
             {
-                rewardIndex = championMain.WorshipRewardId;
+                rewardId = championMain.WorshipRewardId;
             }
 
-            AnniversaryChampionRewardInfo rewardInfo = ConfigManager.inst.DB_AnniversaryChampionRewards.GetItem(rewardIndex);
+            AnniversaryChampionRewardInfo rewardInfo = ConfigManager.inst.DB_AnniversaryChampionRewards.GetItem(rewardId);
             if(rewardInfo != null)
             {
                 RewardsCollectionAnimator.Instance.Clear();
