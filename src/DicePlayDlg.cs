@@ -241,17 +241,17 @@ public class DicePlayDlg : Dialog
                         ArrayList reward = hash["reward"] as ArrayList;
                         if (reward != null)
                         {
-                            List<DiceData.RewardData> list = new List<DiceData.RewardData>();
+                            List<DiceData.RewardData> rewardDataList = new List<DiceData.RewardData>();
                             for (int i = 0; i < reward.Count; i++)
                             {
-                                list.Add(new DiceData.RewardData(reward[i] as Hashtable));
+                                rewardDataList.Add(new DiceData.RewardData(reward[i] as Hashtable));
                             }
-                            if (list.Count > 0)
+                            if (rewardDataList.Count > 0)
                             {
                                 // Only the last result drives the dice, so a ten-roll shows its
                                 // final throw. Multiple is passed as the right die face.
-                                ShowDiceAnimation(DicePayload.Instance.GetLeftDiceNum(list[list.Count - 1]), list[list.Count - 1].Multiple);
-                                StartCoroutine(ShowCollectEffect(list, playCount));
+                                ShowDiceAnimation(DicePayload.Instance.GetLeftDiceNum(rewardDataList[rewardDataList.Count - 1]), rewardDataList[rewardDataList.Count - 1].Multiple);
+                                StartCoroutine(ShowCollectEffect(rewardDataList, playCount));
                             }
                         }
                     }
