@@ -32,16 +32,14 @@ public class AllianceActivityRewardContainer : MonoBehaviour
         clone.SetActive(true);
 
         clone = clone.transform.GetChild(0).gameObject;
-        UILabel component = clone.GetComponent<UILabel>();
-        return component;
+        return clone.GetComponent<UILabel>();
     }
 
     AllianceActivityStepStatus GetStatus()
     {
         GameObject clone = NGUITools.AddChild(table.gameObject, status.gameObject);
         clone.SetActive(true);
-        AllianceActivityStepStatus component = clone.GetComponent<AllianceActivityStepStatus>();
-        return component;
+        return clone.GetComponent<AllianceActivityStepStatus>();
     }
 
     GameObject GetStatus (string name)
