@@ -227,9 +227,9 @@ public class AllianceBossDonatePopup : Popup
         displayClearCD = false;
         Hashtable param = new Hashtable();
         param.Add("uid", PlayerData.inst.uid);
-        RequestManager.inst.SendRequest("alliance:clearDonateBossCdTime", param, (bool arg1, object result) =>
+        RequestManager.inst.SendRequest("alliance:clearDonateBossCdTime", param, (bool ret, object result) =>
             {
-                if (arg1)
+                if (ret)
                 {
                     if (OnRefreshHandler != null)
                     {
@@ -275,7 +275,7 @@ public class AllianceBossDonatePopup : Popup
 
         progTextLabel.text = string.Format("{0}/{1}", Utils.FormatThousands(currentDonateCount.ToString()), Utils.FormatThousands(gameBossMaximumValue.ToString()));
         // The progress bar is a fraction of the cap, for example 60 of 120 gives 0.5.
-        progressBar.value = (float)currentDonateCount / (float)gameBossMaximumValue;
+        progressBar.value = (float)currentDonateCount / gameBossMaximumValue;
     }
 
     void OnCooldownTextUpdate(int time)
