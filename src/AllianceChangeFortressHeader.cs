@@ -81,8 +81,7 @@ public class AllianceChangeFortressHeader : AllianceCustomizeHeader
 		GameObject go = Utils.DuplicateGOB(m_FortressItemPrefab, m_Grid.transform);
 		go.SetActive(true);
 		go.transform.localScale = Vector3.one;
-		AllianceChangeFortressItemRenderer renderer = go.GetComponent<AllianceChangeFortressItemRenderer>();
-		return renderer;
+		return go.GetComponent<AllianceChangeFortressItemRenderer>();
 	}
 
 	/// <summary>
@@ -205,12 +204,12 @@ public class AllianceChangeFortressHeader : AllianceCustomizeHeader
 		if (m_allChangeNameOperation.Count > 0) {
 			ArrayList listdata = new ArrayList ();
 			foreach (var changeNameOperation in m_allChangeNameOperation) {
-				Hashtable hashtable = new Hashtable ();
-				hashtable.Add ("type", (int)changeNameOperation.tileType);
-				hashtable.Add ("building_id", changeNameOperation.buildingId);
+				Hashtable buildingNameEntry = new Hashtable ();
+				buildingNameEntry.Add ("type", (int)changeNameOperation.tileType);
+				buildingNameEntry.Add ("building_id", changeNameOperation.buildingId);
 				// Names are filtered for banned words here, when sent, not when typed.
-				hashtable.Add ("name", IllegalWordsUtils.Filter (changeNameOperation.name));
-				listdata.Add (hashtable);
+				buildingNameEntry.Add ("name", IllegalWordsUtils.Filter (changeNameOperation.name));
+				listdata.Add (buildingNameEntry);
 			}
 			Hashtable changeBuildingNameHashTable = new Hashtable ();
 			changeBuildingNameHashTable.Add ("building_names", listdata);
