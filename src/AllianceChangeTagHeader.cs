@@ -171,8 +171,8 @@ public class AllianceChangeTagHeader : AllianceCustomizeHeader
         var aInfo = DBManager.inst.DB_AllianceStats.Get(PlayerData.inst.allianceId, "edit_alliance_acronym");
         // The stat counts earlier tag renames; a missing stat is treated as 0, which makes the
         // next rename free.
-        int str = aInfo == null ? 0 : (int)aInfo.value;
-        bool isFree = (str == 0);
+        int renameCount = aInfo == null ? 0 : (int)aInfo.value;
+        bool isFree = (renameCount == 0);
         m_TagChangeFree.gameObject.SetActive(isFree);
         m_TagChangeGold.gameObject.SetActive(!isFree);
         m_TagChangeFree.isEnabled = m_TagOkay;
@@ -186,9 +186,9 @@ public class AllianceChangeTagHeader : AllianceCustomizeHeader
         var priceAddition = configAddition.ValueInt;
         var priceMax = configMax.ValueInt;
 
-        // Each earlier rename adds one step: base 100, addition 50, max 300 gives 100 for str 1,
-        // 150 for str 2, and the max of 300 from str 5 on.
-        int price = priceBase + (str - 1) * priceAddition;
+        // Each earlier rename adds one step: base 100, addition 50, max 300 gives 100 for
+        // renameCount 1, 150 for renameCount 2, and the max of 300 from renameCount 5 on.
+        int price = priceBase + (renameCount - 1) * priceAddition;
         price = Math.Min(price, priceMax);
 
         m_TagChangeGoldPrice.text = Utils.FormatThousands(price.ToString());
