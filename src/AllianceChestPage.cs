@@ -157,7 +157,7 @@ public class AllianceChestPage : MonoBehaviour
                 progress += ((index - 1) * delta);
                 int delta2 = allianceActivityChestInfo.AllRequireScore[index] - allianceActivityChestInfo.AllRequireScore[index - 1];
                 int current2 = currentScore - allianceActivityChestInfo.AllRequireScore[index-1];
-                progress += (float)current2 / (float)delta2 * delta;
+                progress += (float)current2 / delta2 * delta;
             }
             else
             {
