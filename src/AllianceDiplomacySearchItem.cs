@@ -230,7 +230,7 @@ public class AllianceDiplomacySearchItem : MonoBehaviour
                 AllianceJoinAndApplyDialog.Parameter p = new AllianceJoinAndApplyDialog.Parameter();
                 p.allianceData = DBManager.inst.DB_Alliance.Get(m_AllianceID);
                 p.justView = PlayerData.inst.allianceId > 0;
-                UIManager.inst.OpenDlg("Alliance/AllianceJoinAndApplyDialog", (UIControler.UIParameter)p, true, true, true);
+                UIManager.inst.OpenDlg("Alliance/AllianceJoinAndApplyDialog", p, true, true, true);
             }
         }, true);
 	}
