@@ -179,9 +179,9 @@ public class AllianceFortressDetailDlg : Dialog
     /// Matches on fortressId rather than reference, because the DB may raise events with a
     /// different instance.
     /// </summary>
-    private void OnFortressRemoved(DB.AllianceFortressData obj)
+    private void OnFortressRemoved(DB.AllianceFortressData fortressData)
     {
-        if(allianceFrotressData.fortressId == obj.fortressId)
+        if(allianceFrotressData.fortressId == fortressData.fortressId)
         {
             OnCloseHandler();
         }
@@ -192,9 +192,9 @@ public class AllianceFortressDetailDlg : Dialog
         DB.DBManager.inst.DB_AllianceFortress.onDataUpdate -= OnFortressUpdated;
         DB.DBManager.inst.DB_AllianceFortress.onDataRemoved -= OnFortressRemoved;
     }
-    private void OnFortressUpdated(DB.AllianceFortressData obj)
+    private void OnFortressUpdated(DB.AllianceFortressData fortressData)
     {
-        if(allianceFrotressData.fortressId == obj.fortressId)
+        if(allianceFrotressData.fortressId == fortressData.fortressId)
         {
             UpdateUI();
         }
