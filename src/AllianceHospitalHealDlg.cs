@@ -219,7 +219,7 @@ public class AllianceHospitalHealDlg : Dialog
                     {
                         // Fraction of the job already done, clamped to 0..1. With 600 s duration
                         // and 150 s left this gives 0.75.
-                        return Mathf.Clamp(1 - (float)job.LeftTime() / (float)job.Duration(), 0f, 1f);
+                        return Mathf.Clamp(1 - (float)job.LeftTime() / job.Duration(), 0f, 1f);
                     }
                 }
             }
@@ -342,7 +342,7 @@ public class AllianceHospitalHealDlg : Dialog
         m_capicityLabel.text = string.Format("{0}/{1}", TroopsInAllianceHospital, TroopsCapicityInAllianceHospital);
         // Capped at 1 because the hospital can hold more troops than capacity. A zero capacity
         // gives infinity or NaN before the cap.
-        m_capicitySlider.value = Mathf.Min((float)TroopsInAllianceHospital / (float)TroopsCapicityInAllianceHospital, 1f );
+        m_capicitySlider.value = Mathf.Min((float)TroopsInAllianceHospital / TroopsCapicityInAllianceHospital, 1f );
         
         if (!UnderHealing)
         {           
@@ -463,9 +463,9 @@ public class AllianceHospitalHealDlg : Dialog
     protected AllianceHealItem CreateHealItem()
     {
         GameObject newItem = GameObject.Instantiate<GameObject>(m_healItemTemplate.gameObject);
-        AllianceHealItem component = newItem.GetComponent<AllianceHealItem>();
-        m_allHealItems.Add(component);
-        return component; 
+        AllianceHealItem healItem = newItem.GetComponent<AllianceHealItem>();
+        m_allHealItems.Add(healItem);
+        return healItem; 
     }
 
     protected void AttachAllHealItems()
