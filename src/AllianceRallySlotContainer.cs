@@ -56,8 +56,8 @@ public class AllianceRallySlotContainer : MonoBehaviour
                 items.Add(item);
                 itemsDic.Add(marches[i].marchId, item);
             }
-            int num = Data.EmptySlot;
-            for (int i = 0; i < num; i++)
+            int emptySlotCount = Data.EmptySlot;
+            for (int i = 0; i < emptySlotCount; i++)
             {
                 count++;
                 AllianceRallySlotItem item = GetItem();
@@ -190,10 +190,10 @@ public class AllianceRallySlotContainer : MonoBehaviour
     }
     private AllianceRallySlotItem GetItem()
     {
-        GameObject item = Utils.DuplicateGOB(itemPrefab.gameObject, tabel.transform);
-        AllianceRallySlotItem it = item.GetComponent<AllianceRallySlotItem>();
-        NGUITools.SetActive(item, true);
-        return it;
+        GameObject itemObject = Utils.DuplicateGOB(itemPrefab.gameObject, tabel.transform);
+        AllianceRallySlotItem item = itemObject.GetComponent<AllianceRallySlotItem>();
+        NGUITools.SetActive(itemObject, true);
+        return item;
     }
 
     /// <summary>
