@@ -66,8 +66,8 @@ public class AllianceRecommendTip : MonoBehaviour
 		        var allianceData = DBManager.inst.DB_Alliance.Get(PlayerData.inst.allianceId);
 		        var para = new Dictionary<string, string>();
 		        para["Alliance_Name"] = allianceData.allianceName;
-		        var data1 = ConfigManager.inst.DB_Toast.GetData("toast_alliance_join");
-		        ToastArgs arg = new ToastArgs(data1, para);
+		        var toastData = ConfigManager.inst.DB_Toast.GetData("toast_alliance_join");
+		        ToastArgs arg = new ToastArgs(toastData, para);
 		        ToastManager.Instance.AddToast("BASIC_TOAST", arg);
             }
         });
