@@ -112,9 +112,9 @@ public class AllianceTechDlg : Dialog
                     _curLevel = Panel.MIN_TECH_TIER;
                 }
                 
-                Hashtable hashtable = data as Hashtable;
-                if (hashtable != null && hashtable.ContainsKey("alliance_devote_rewardable"))
-                    int.TryParse(hashtable["alliance_devote_rewardable"].ToString(), out _allianceDevoteRewardable);
+                Hashtable result = data as Hashtable;
+                if (result != null && result.ContainsKey("alliance_devote_rewardable"))
+                    int.TryParse(result["alliance_devote_rewardable"].ToString(), out _allianceDevoteRewardable);
                 
                 RefreshDlg();
             }
