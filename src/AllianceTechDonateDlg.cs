@@ -254,8 +254,8 @@ public class AllianceTechDonateDlg : Popup {
                     itemStruct = donateStruct;
                 }
                 donateItems[i].SetData(itemStruct);
-                donateItems[i].OnDonateDelegater = new System.Action<int, int>(DonateHandler);
-                donateItems[i].OnRefreshHandler = new System.Action(OnRefreshHandler);
+                donateItems[i].OnDonateDelegater = DonateHandler;
+                donateItems[i].OnRefreshHandler = OnRefreshHandler;
             }
         }
         else
@@ -267,8 +267,8 @@ public class AllianceTechDonateDlg : Popup {
                 if (donateItems.Length > i)
                 {
                     donateItems[i].SetData(donateStruct);
-                    donateItems[i].OnDonateDelegater = new System.Action<int, int>(DonateHandler);
-                    donateItems[i].OnRefreshHandler = new System.Action(OnRefreshHandler);
+                    donateItems[i].OnDonateDelegater = DonateHandler;
+                    donateItems[i].OnRefreshHandler = OnRefreshHandler;
                 }
             }
         }
@@ -466,13 +466,13 @@ public class AllianceTechDonateDlg : Popup {
     {
         // A player missing from the member list is treated as title 1; titles 4 and above count as
         // R4.
-        int title = 1;
+        int title = AllianceMemberData.TITLE_VASSAL;
         AllianceMemberData member = PlayerData.inst.allianceData.members.Get(PlayerData.inst.userData.uid);
         if (member != null)
         {
             title = member.title;
         }
-        return title >= 4;
+        return title >= AllianceMemberData.TITLE_DUKE;
     }
 
     public override void OnHide(UIControler.UIParameter orgParam)
