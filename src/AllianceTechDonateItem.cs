@@ -106,11 +106,11 @@ public class AllianceTechDonateItem : MonoBehaviour
         displayClearCD = false;
         Hashtable postData = new Hashtable();
         postData.Add("uid", PlayerData.inst.uid);
-        RequestManager.inst.SendRequest("AllianceTech:clearCdTime", postData, (bool ret, object arg1) =>
+        RequestManager.inst.SendRequest("AllianceTech:clearCdTime", postData, (bool ret, object data) =>
         {
             if (ret)
             {
-                PlayerData.inst.allianceTechManager.Update(arg1);
+                PlayerData.inst.allianceTechManager.Update(data);
                 if (OnRefreshHandler != null)
                 {
                     OnRefreshHandler();
