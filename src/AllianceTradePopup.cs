@@ -45,36 +45,36 @@ public class AllianceTradePopup : BaseReportPopup
 		List<IconData> items = new List<IconData>();
 
         // All four resources are always listed once the dictionary exists; a missing key leaves
-        // data at 0 and shows "+0".
+        // amount at 0 and shows "+0".
         if (atd.resource != null)
         {
-            IconData tmp = null;
-            long data;
+            IconData iconData = null;
+            long amount;
             string number = "0";
-            atd.resource.TryGetValue("food", out data);
-            number = Utils.FormatShortThousandsLong(data);
-            tmp = new IconData(iconpath + "food_icon", new string[] { ScriptLocalization.Get("id_food",true), "+" + number });
-            items.Add(tmp);
+            atd.resource.TryGetValue("food", out amount);
+            number = Utils.FormatShortThousandsLong(amount);
+            iconData = new IconData(iconpath + "food_icon", new string[] { ScriptLocalization.Get("id_food",true), "+" + number });
+            items.Add(iconData);
 
-            atd.resource.TryGetValue("wood", out data);
-            number = Utils.FormatShortThousandsLong(data);
-            tmp = new IconData(iconpath + "wood_icon", new string[] { ScriptLocalization.Get("id_wood", true), "+" + number });
-            items.Add(tmp);
+            atd.resource.TryGetValue("wood", out amount);
+            number = Utils.FormatShortThousandsLong(amount);
+            iconData = new IconData(iconpath + "wood_icon", new string[] { ScriptLocalization.Get("id_wood", true), "+" + number });
+            items.Add(iconData);
 
-            atd.resource.TryGetValue("ore", out data);
-            number = Utils.FormatShortThousandsLong(data);
-            tmp = new IconData(iconpath + "ore_icon", new string[] { ScriptLocalization.Get("id_ore", true), "+" + number });
-            items.Add(tmp);
+            atd.resource.TryGetValue("ore", out amount);
+            number = Utils.FormatShortThousandsLong(amount);
+            iconData = new IconData(iconpath + "ore_icon", new string[] { ScriptLocalization.Get("id_ore", true), "+" + number });
+            items.Add(iconData);
 
-            atd.resource.TryGetValue("silver", out data);
-            number = Utils.FormatShortThousandsLong(data);
-            tmp = new IconData(iconpath + "silver_icon", new string[] { ScriptLocalization.Get("id_silver", true), "+" + number });
-            items.Add(tmp);
+            atd.resource.TryGetValue("silver", out amount);
+            number = Utils.FormatShortThousandsLong(amount);
+            iconData = new IconData(iconpath + "silver_icon", new string[] { ScriptLocalization.Get("id_silver", true), "+" + number });
+            items.Add(iconData);
         }
 
         // With no resource dictionary, an empty list is passed, so the component still gets fed.
-        IconListComponentData data1 = new IconListComponentData(items);
-        ric.FeedData(data1);
+        IconListComponentData iconListData = new IconListComponentData(items);
+        ric.FeedData(iconListData);
     }
 
     public void OnLocationCliked()
