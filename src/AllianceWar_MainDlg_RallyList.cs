@@ -38,7 +38,7 @@ public class AllianceWar_MainDlg_RallyList : MonoBehaviour
     protected class Panel
     {
         /// <summary>
-        /// Must match the portrait array built in Reset, which creates exactly 6.
+        /// Number of portrait slots; Reset builds the portrait array with this many.
         /// </summary>
         public const int PORTRAIT_COUNT = 6;
         public UILabel targetName;
@@ -183,8 +183,8 @@ public class AllianceWar_MainDlg_RallyList : MonoBehaviour
         go = transform.Find("MoreMember").gameObject;
         panel.colon = go.GetComponent<Transform>();
 
-        panel.portraits = new UITexture[6];
-        for (int i = 0; i < 6; i++)
+        panel.portraits = new UITexture[Panel.PORTRAIT_COUNT];
+        for (int i = 0; i < Panel.PORTRAIT_COUNT; i++)
         {
             go = transform.Find("Portrait_" + i).gameObject;
             panel.portraits[i] = go.GetComponent<UITexture>();
