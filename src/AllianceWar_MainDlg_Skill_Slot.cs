@@ -143,7 +143,7 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
     {
         if (_data.dataExist)
         {
-            BuilderFactory.Instance.HandyBuild((UITexture)panel.skillIcon, _data.skillInfo.IconPath, null, true, false);
+            BuilderFactory.Instance.HandyBuild(panel.skillIcon, _data.skillInfo.IconPath, null, true, false);
             panel.skillName.text = _data.skillInfo.Name;
         }
     }
@@ -264,7 +264,7 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
 
                 // This is a ratio, for example 300 / 1200 = 0.25, which the text then shows as
                 // 25%.
-                panel.powerProgress.value = ((float)_data.magic.Donation / (float)_data.skillInfo.MaxDonation);
+                panel.powerProgress.value = ((float)_data.magic.Donation / _data.skillInfo.MaxDonation);
                 panel.powerText.text = string.Format("{0} {1}/{2}({3}%)",
                     Utils.XLAT("alliance_altar_spell_power"),
                     _data.magic.Donation.ToString(),
@@ -287,7 +287,7 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
             if (timeRemaining > 0)
             {
                 // Progress fills as time runs down, for example 600 s left of 2400 s gives 0.75.
-                panel.chargingTimeProgress.value = 1 - ((float)timeRemaining / (float)_data.skillInfo.DonationTime);
+                panel.chargingTimeProgress.value = 1 - ((float)timeRemaining / _data.skillInfo.DonationTime);
                 panel.chargingTimeText.text = string.Format("{0} {1}", Utils.XLAT("alliance_altar_charge_time_remaining"), Utils.FormatTime1(timeRemaining));
             }
             else
@@ -308,11 +308,11 @@ public class AllianceWar_MainDlg_Skill_Slot : AllianceWar_MainDlg_Slot
     {
         if (_data.dataExist)
         {
-            // The location's K, X and Y are cast to int to build the tile to jump to.
+            // The tile to jump to is built from the saved location's K, X and Y.
             LPTile lpTile = new LPTile();
-            lpTile.k = (int)_data.singlePlayerLoaction.K;
-            lpTile.x = (int)_data.singlePlayerLoaction.X;
-            lpTile.y = (int)_data.singlePlayerLoaction.Y;
+            lpTile.k = _data.singlePlayerLoaction.K;
+            lpTile.x = _data.singlePlayerLoaction.X;
+            lpTile.y = _data.singlePlayerLoaction.Y;
             LinkerHub.Instance.LHGotoTile(lpTile);
         }
     }
