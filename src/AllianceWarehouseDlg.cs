@@ -211,11 +211,11 @@ public class AllianceWarehouseDlg : Dialog
     {
         if (result)
         {
-            Hashtable hashtable = data as Hashtable;
-            if (hashtable != null)
+            Hashtable storeLimit = data as Hashtable;
+            if (storeLimit != null)
             {
-                DatabaseTools.UpdateData(hashtable, "daily", ref _AlreadyStoredToday);
-                DatabaseTools.UpdateData(hashtable, "total", ref _AlreadyStoredTotal);
+                DatabaseTools.UpdateData(storeLimit, "daily", ref _AlreadyStoredToday);
+                DatabaseTools.UpdateData(storeLimit, "total", ref _AlreadyStoredTotal);
             }
             UpdateUI();
         }
@@ -242,14 +242,14 @@ public class AllianceWarehouseDlg : Dialog
             //pass 1
             Vector3 min = float.MaxValue * Vector3.one;
             Vector3 max = float.MinValue * Vector3.one;
-            foreach (var i in sprites)
+            foreach (var sprite in sprites)
             {
                 // All sprites share one sorting order, so they draw at the same depth under the
                 // UI.
-                i.sortingOrder = 1;
+                sprite.sortingOrder = 1;
 
-                min = Vector3.Min(i.bounds.min, min);
-                max = Vector3.Max(i.bounds.max, max);
+                min = Vector3.Min(sprite.bounds.min, min);
+                max = Vector3.Max(sprite.bounds.max, max);
             }
             Bounds minMaxBounds = new Bounds();
             minMaxBounds.SetMinMax(min, max);
@@ -530,16 +530,16 @@ public class AllianceWarehouseDlg : Dialog
             switch (sliderTag)
             {
                 case TagFood:
-                    m_foodSlider.value = m_food <= 0L ? 0f : (float)m_food / (float)MaxDailyStoredFood;
+                    m_foodSlider.value = m_food <= 0L ? 0f : (float)m_food / MaxDailyStoredFood;
                     break;
                 case TagWood:
-                    m_woodSlider.value = m_wood <= 0L ? 0f : (float)m_wood / (float)MaxDailyStoredWood;
+                    m_woodSlider.value = m_wood <= 0L ? 0f : (float)m_wood / MaxDailyStoredWood;
                     break;
                 case TagOre:
-                    m_oreSlider.value = m_ore <= 0L ? 0f : (float)m_ore / (float)MaxDailyStoredOre;
+                    m_oreSlider.value = m_ore <= 0L ? 0f : (float)m_ore / MaxDailyStoredOre;
                     break;
                 case TagSliver:
-                    m_sliverSlider.value = m_sliver <= 0L ? 0f : (float)m_sliver / (float)MaxDailyStoredSliver;
+                    m_sliverSlider.value = m_sliver <= 0L ? 0f : (float)m_sliver / MaxDailyStoredSliver;
                     break;
                 default:
                     break;
@@ -550,16 +550,16 @@ public class AllianceWarehouseDlg : Dialog
             switch (sliderTag)
             {
                 case TagFood:
-                    m_foodSlider.value = m_food <= 0L ? 0f : (float)m_food / (float)ResourceInWarehouse.food;
+                    m_foodSlider.value = m_food <= 0L ? 0f : (float)m_food / ResourceInWarehouse.food;
                     break;
                 case TagWood:
-                    m_woodSlider.value = m_wood <= 0L ? 0f : (float)m_wood / (float)ResourceInWarehouse.wood;
+                    m_woodSlider.value = m_wood <= 0L ? 0f : (float)m_wood / ResourceInWarehouse.wood;
                     break;
                 case TagOre:
-                    m_oreSlider.value = m_ore <= 0L ? 0f : (float)m_ore / (float)ResourceInWarehouse.ore;
+                    m_oreSlider.value = m_ore <= 0L ? 0f : (float)m_ore / ResourceInWarehouse.ore;
                     break;
                 case TagSliver:
-                    m_sliverSlider.value = m_sliver <= 0L ? 0f : (float)m_sliver / (float)ResourceInWarehouse.sliver;
+                    m_sliverSlider.value = m_sliver <= 0L ? 0f : (float)m_sliver / ResourceInWarehouse.sliver;
                     break;
                 default:
                     break;
@@ -598,16 +598,16 @@ public class AllianceWarehouseDlg : Dialog
             switch (sliderTag)
             {
                 case TagFood:
-                    m_food -= Mathf.CeilToInt((float)(execessValue) / (float)WeightFood);
+                    m_food -= Mathf.CeilToInt((float)(execessValue) / WeightFood);
                     break;
                 case TagWood:
-                    m_wood -= Mathf.CeilToInt((float)(execessValue) / (float)WeightWood);
+                    m_wood -= Mathf.CeilToInt((float)(execessValue) / WeightWood);
                     break;
                 case TagOre:
-                    m_ore -= Mathf.CeilToInt((float)(execessValue) / (float)WeightOre);
+                    m_ore -= Mathf.CeilToInt((float)(execessValue) / WeightOre);
                     break;
                 case TagSliver:
-                    m_sliver -= Mathf.CeilToInt((float)(execessValue) / (float)WeightSliver);
+                    m_sliver -= Mathf.CeilToInt((float)(execessValue) / WeightSliver);
                     break;
                 default:
                     D.error("invalid sliderTag: {0}", sliderTag);
