@@ -21,7 +21,7 @@ namespace DB
 
 		public long GetMemorySize()
 		{
-			return DatabaseUtils.GetMemorySize(typeof(AllianceTempleData), (long)_datas.Count);
+			return DatabaseUtils.GetMemorySize(typeof(AllianceTempleData), _datas.Count);
 		}
 
 		/// <summary>
@@ -74,13 +74,13 @@ namespace DB
 		/// </summary>
 		private bool Add(object orgData, long updateTime)
 		{
-			System.Collections.Hashtable hashtable = orgData as System.Collections.Hashtable;
-			if (null == hashtable)
+			System.Collections.Hashtable row = orgData as System.Collections.Hashtable;
+			if (null == row)
 			{
 				return false;
 			}
 			AllianceTempleData allianceTempleData = new AllianceTempleData();
-			if (allianceTempleData.Decode(hashtable, updateTime) && !_datas.ContainsKey(allianceTempleData.templeId))
+			if (allianceTempleData.Decode(row, updateTime) && !_datas.ContainsKey(allianceTempleData.templeId))
 			{
 				_datas.Add(allianceTempleData.templeId, allianceTempleData);
 				PublishOnDataCreateEvent(allianceTempleData);
@@ -95,19 +95,19 @@ namespace DB
 		/// </summary>
 		private bool Update(object orgData, long updateTime)
 		{
-			System.Collections.Hashtable hashtable = orgData as System.Collections.Hashtable;
-			if (null == hashtable)
+			System.Collections.Hashtable row = orgData as System.Collections.Hashtable;
+			if (null == row)
 			{
 				return false;
 			}
 			// Stays 0 when the row has no "building_id", so such a row is looked up under id 0.
-			long data = 0L;
-			DatabaseTools.UpdateData(hashtable, "building_id", ref data);
-			if (_datas.ContainsKey(data))
+			long buildingId = 0L;
+			DatabaseTools.UpdateData(row, "building_id", ref buildingId);
+			if (_datas.ContainsKey(buildingId))
 			{
-				AllianceTempleData allianceTempleData = _datas[data];
+				AllianceTempleData allianceTempleData = _datas[buildingId];
 				// An update event fires only when Decode reports success.
-				if (allianceTempleData.Decode(hashtable, updateTime))
+				if (allianceTempleData.Decode(row, updateTime))
 				{
 					PublishOnDataUpdateEvent(allianceTempleData);
 					return true;
@@ -161,11 +161,11 @@ namespace DB
 			int i = 0;
 			for (int count = arrayList.Count; i < count; i++)
 			{
-				long data = 0L;
+				long buildingId = 0L;
 				// A row that isn't a Hashtable leaves the id at 0, which then removes only an
 				// entry stored under 0.
-				DatabaseTools.UpdateData(arrayList[i] as System.Collections.Hashtable, "building_id", ref data);
-				Remove(data, updateTime);
+				DatabaseTools.UpdateData(arrayList[i] as System.Collections.Hashtable, "building_id", ref buildingId);
+				Remove(buildingId, updateTime);
 			}
 		}
 
