@@ -32,16 +32,16 @@ namespace DB
 			{
 				return false;
 			}
-			System.Collections.Hashtable hashtable = orgData as System.Collections.Hashtable;
-			if (null == hashtable)
+			System.Collections.Hashtable row = orgData as System.Collections.Hashtable;
+			if (null == row)
 			{
 				return false;
 			}
 			// True when any field changed, so the caller can tell a no-op update from a real one.
-			bool flag = false;
-			flag |= identifier.Decode(hashtable);
-			flag |= DatabaseTools.UpdateData(hashtable, "expire_time", ref expireTime);
-			return flag | DatabaseTools.UpdateData(hashtable, "class", ref resourceClass);
+			bool changed = false;
+			changed |= identifier.Decode(row);
+			changed |= DatabaseTools.UpdateData(row, "expire_time", ref expireTime);
+			return changed | DatabaseTools.UpdateData(row, "class", ref resourceClass);
 		}
 	}
 }
