@@ -23,7 +23,7 @@ namespace DB
 
 		public long GetMemorySize()
 		{
-			return DatabaseUtils.GetMemorySize(typeof(AllianceWareHouseData), (long)_tableData.Count);
+			return DatabaseUtils.GetMemorySize(typeof(AllianceWareHouseData), _tableData.Count);
 		}
 
 		/// <summary>
@@ -116,10 +116,10 @@ namespace DB
 			int i = 0;
 			for (int count = arrayList.Count; i < count; i++)
 			{
-				long data = 0L;
+				long buildingId = 0L;
 				// A missing or non-Hashtable row leaves the id at 0.
-				DatabaseTools.UpdateData(arrayList[i] as Hashtable, "building_id", ref data);
-				Remove(data, updateTime);
+				DatabaseTools.UpdateData(arrayList[i] as Hashtable, "building_id", ref buildingId);
+				Remove(buildingId, updateTime);
 			}
 		}
 
@@ -134,14 +134,14 @@ namespace DB
 
 		private bool Add(object orgData, long updateTime)
 		{
-			Hashtable hashtable = orgData as Hashtable;
-			if (null == hashtable)
+			Hashtable row = orgData as Hashtable;
+			if (null == row)
 			{
 				return false;
 			}
 			AllianceWareHouseData allianceWareHouseData = new AllianceWareHouseData();
 			// Duplicate ids are rejected silently with no event.
-			if (allianceWareHouseData.Decode(hashtable, updateTime) && !_tableData.ContainsKey(allianceWareHouseData.WarehouseId))
+			if (allianceWareHouseData.Decode(row, updateTime) && !_tableData.ContainsKey(allianceWareHouseData.WarehouseId))
 			{
 				_tableData.Add(allianceWareHouseData.WarehouseId, allianceWareHouseData);
 				Publish_OnDataCreate(allianceWareHouseData);
@@ -156,17 +156,17 @@ namespace DB
 		/// </summary>
 		private bool Update(object orgData, long updateTime)
 		{
-			Hashtable hashtable = orgData as Hashtable;
-			if (hashtable == null)
+			Hashtable row = orgData as Hashtable;
+			if (row == null)
 			{
 				return false;
 			}
-			long data = 0L;
-			DatabaseTools.UpdateData(hashtable, "building_id", ref data);
-			if (_tableData.ContainsKey(data))
+			long buildingId = 0L;
+			DatabaseTools.UpdateData(row, "building_id", ref buildingId);
+			if (_tableData.ContainsKey(buildingId))
 			{
-				AllianceWareHouseData allianceWareHouseData = _tableData[data];
-				if (allianceWareHouseData.Decode(hashtable, updateTime))
+				AllianceWareHouseData allianceWareHouseData = _tableData[buildingId];
+				if (allianceWareHouseData.Decode(row, updateTime))
 				{
 					Publish_OnDataUpdate(allianceWareHouseData);
 					return true;
