@@ -363,7 +363,7 @@ public class RallySlotBar : MonoBehaviour
                     panel.troopLeftTimeSliderContainer.gameObject.SetActive(true);
                     // Progress is the elapsed fraction of the march; starting at 100 with a
                     // duration of 50, time 125 gives 0.5.
-                    panel.troopLeftTimeSlider.value = (float)(serverTime - data.marchData.startTime) / (float)data.marchData.timeDuration.duration;
+                    panel.troopLeftTimeSlider.value = (float)(serverTime - data.marchData.startTime) / data.marchData.timeDuration.duration;
 
                     panel.troopLeftTimeLabel.text = Utils.FormatTime(data.marchData.endTime - serverTime > 0 ? data.marchData.endTime - serverTime : 0, false, false);
                 }
