@@ -223,17 +223,17 @@ public class TradingHallDlg : UI.Dialog
     /// </summary>
     public void OnRefreshPickedPressed()
     {
-        int cataLog1 = -1;
-        int cataLog2 = -1;
-        int cataLog3 = -1;
+        int catalog1Id = -1;
+        int catalog2Id = -1;
+        int catalog3Id = -1;
 
-        TradingHallPayload.Instance.GetCatalogId(_curCatalog, ref cataLog1, ref cataLog2, ref cataLog3);
+        TradingHallPayload.Instance.GetCatalogId(_curCatalog, ref catalog1Id, ref catalog2Id, ref catalog3Id);
 
         if (_curPickedBuyGoodData != null)
         {
-            TradingHallPayload.Instance.GetBuyGoods(cataLog1, cataLog2, cataLog3, true, (ret1, data1) => {
+            TradingHallPayload.Instance.GetBuyGoods(catalog1Id, catalog2Id, catalog3Id, true, (ret, data) => {
 
-                if (ret1)
+                if (ret)
                 {
                     var buyGoodDataNew = TradingHallPayload.Instance.GetBuyGoodDataById(_curPickedBuyGoodData.ExchangeId);
                     if (buyGoodDataNew != null && buyGoodDataNew.ExchangeId > 0 && _buyGoodView != null)
@@ -379,19 +379,19 @@ public class TradingHallDlg : UI.Dialog
                 var slotTransform = _wc.transform.GetChild(i);
                 if (slotTransform != null)
                 {
-                    TradingHallBuySlot tradingHallSellSlot = slotTransform.GetComponent<TradingHallBuySlot>();
-                    if (tradingHallSellSlot != null)
+                    TradingHallBuySlot tradingHallBuySlot = slotTransform.GetComponent<TradingHallBuySlot>();
+                    if (tradingHallBuySlot != null)
                     {
                         // Slots kept by the wrap content after the filtered list shrinks point
                         // past its end. They are hidden so they don't show stale goods.
-                        if (_curBuyInfoList != null && tradingHallSellSlot.RealIndex < _curBuyInfoList.Count)
+                        if (_curBuyInfoList != null && tradingHallBuySlot.RealIndex < _curBuyInfoList.Count)
                         {
-                            NGUITools.SetActive(tradingHallSellSlot.gameObject, true);
-                            UpdateSpecialBuyContent(tradingHallSellSlot, tradingHallSellSlot.RealIndex);
+                            NGUITools.SetActive(tradingHallBuySlot.gameObject, true);
+                            UpdateSpecialBuyContent(tradingHallBuySlot, tradingHallBuySlot.RealIndex);
                         }
                         else
                         {
-                            NGUITools.SetActive(tradingHallSellSlot.gameObject, false);
+                            NGUITools.SetActive(tradingHallBuySlot.gameObject, false);
                         }
                     }
                 }
@@ -657,12 +657,12 @@ public class TradingHallDlg : UI.Dialog
     /// </summary>
     private void RequestBuyContent(bool blockScreen, System.Action<bool, object> callback)
     {
-        int cataLog1 = -1;
-        int cataLog2 = -1;
-        int cataLog3 = -1;
+        int catalog1Id = -1;
+        int catalog2Id = -1;
+        int catalog3Id = -1;
 
-        TradingHallPayload.Instance.GetCatalogId(_curCatalog, ref cataLog1, ref cataLog2, ref cataLog3);
-        TradingHallPayload.Instance.GetBuyGoods(cataLog1, cataLog2, cataLog3, blockScreen, (ret, data) => 
+        TradingHallPayload.Instance.GetCatalogId(_curCatalog, ref catalog1Id, ref catalog2Id, ref catalog3Id);
+        TradingHallPayload.Instance.GetBuyGoods(catalog1Id, catalog2Id, catalog3Id, blockScreen, (ret, data) => 
         {
             if(callback != null)
                 callback(ret, data);
