@@ -254,9 +254,9 @@ public class AllianceWar_MainDlg : UI.Dialog
 			}
 		}
 
-		foreach(var item in PlayerData.inst.allianceWarManager.warRallys.Keys)
+		foreach(var rallyId in PlayerData.inst.allianceWarManager.warRallys.Keys)
 		{
-			RallyData rallyData = DBManager.inst.DB_Rally.Get(item);
+			RallyData rallyData = DBManager.inst.DB_Rally.Get(rallyId);
 
 			if(rallyData == null)
 				continue;
@@ -267,33 +267,33 @@ public class AllianceWar_MainDlg : UI.Dialog
 			sortStayRallys.Add(rallyData);
 		}
 
-		int ll = 0;
-		int lr = 0;
+		int marchIndex = 0;
+		int rallyIndex = 0;
 		int count = 0;
 
 		// Every item in either list adds one whatever its start time, so the count equals the
 		// number of marches kept plus the number of rallies kept. The lists are not sorted here
 		// and do not need to be for the count.
-		while(ll < sortStayMarches.Count && lr < sortStayRallys.Count)
+		while(marchIndex < sortStayMarches.Count && rallyIndex < sortStayRallys.Count)
 		{
-			if(sortStayMarches [ll].startTime < sortStayRallys [lr].waitTimeDuration.startTime)
+			if(sortStayMarches [marchIndex].startTime < sortStayRallys [rallyIndex].waitTimeDuration.startTime)
 			{
 				count ++;
-				ll++;
+				marchIndex++;
 			}
 			else
 			{
 				count ++;
-				lr++;
+				rallyIndex++;
 			}
 		}
 
-		for(; ll < sortStayMarches.Count; ll++)
+		for(; marchIndex < sortStayMarches.Count; marchIndex++)
 		{
 			count ++;
 		}
 
-		for(; lr < sortStayRallys.Count; lr++)
+		for(; rallyIndex < sortStayRallys.Count; rallyIndex++)
 		{
 			count ++;
 		}
@@ -419,9 +419,9 @@ public class AllianceWar_MainDlg : UI.Dialog
             }
         }
 
-        foreach (var item in PlayerData.inst.allianceWarManager.warRallys.Keys)
+        foreach (var rallyId in PlayerData.inst.allianceWarManager.warRallys.Keys)
         {
-            RallyData rallyData = DBManager.inst.DB_Rally.Get(item);
+            RallyData rallyData = DBManager.inst.DB_Rally.Get(rallyId);
             if (rallyData == null)
             {
                 continue;
@@ -450,36 +450,36 @@ public class AllianceWar_MainDlg : UI.Dialog
 
         panel.NoWarContainer.SetActive(sortStayMarches.Count + sortStayRallys.Count == 0);
 
-        int ll = 0;
-        int lr = 0;
+        int marchIndex = 0;
+        int rallyIndex = 0;
 
         // This is a merge of two sorted lists. Whichever item starts earlier is placed next, and
-        // on equal start times the rally goes first. ll + lr is the item's position in the merged
-        // list.
-        while (ll < sortStayMarches.Count && lr < sortStayRallys.Count)
+        // on equal start times the rally goes first. marchIndex + rallyIndex is the item's
+        // position in the merged list.
+        while (marchIndex < sortStayMarches.Count && rallyIndex < sortStayRallys.Count)
         {
-            if (sortStayMarches[ll].startTime < sortStayRallys[lr].waitTimeDuration.startTime)
+            if (sortStayMarches[marchIndex].startTime < sortStayRallys[rallyIndex].waitTimeDuration.startTime)
             {
                 // The slot name is "Slot_" plus (1000 + index), so every index from 0 to 8999
                 // gives a four digit suffix and names sort in the same order as the indexes.
-                AddSlot(sortStayMarches[ll], ll + lr);
-                ll++;
+                AddSlot(sortStayMarches[marchIndex], marchIndex + rallyIndex);
+                marchIndex++;
             }
             else
             {
-                AddSlot(sortStayRallys[lr], ll + lr);
-                lr++;
+                AddSlot(sortStayRallys[rallyIndex], marchIndex + rallyIndex);
+                rallyIndex++;
             }
         }
 
-        for (; ll < sortStayMarches.Count; ll++)
+        for (; marchIndex < sortStayMarches.Count; marchIndex++)
         {
-            AddSlot(sortStayMarches[ll], ll + lr);
+            AddSlot(sortStayMarches[marchIndex], marchIndex + rallyIndex);
         }
 
-        for (; lr < sortStayRallys.Count; lr++)
+        for (; rallyIndex < sortStayRallys.Count; rallyIndex++)
         {
-            AddSlot(sortStayRallys[lr], ll + lr);
+            AddSlot(sortStayRallys[rallyIndex], marchIndex + rallyIndex);
         }
 
         panel.list.repositionNow = true;
