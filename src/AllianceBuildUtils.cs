@@ -228,8 +228,8 @@ public class AllianceBuildUtils
 
         for (int i = 0; i < abList.Count; ++i)
         {
-            AllianceBuildingStaticInfo temp = abList[i];
-            name = temp.LocalName;
+            AllianceBuildingStaticInfo buildingInfo = abList[i];
+            name = buildingInfo.LocalName;
             break;
         }
         AllianceFortressData afd = DBManager.inst.DB_AllianceFortress.Get(fortressId);
@@ -250,8 +250,8 @@ public class AllianceBuildUtils
 
         for (int i = 0; i < abList.Count; ++i)
         {
-            AllianceBuildingStaticInfo temp = abList[i];
-            name = temp.LocalName;
+            AllianceBuildingStaticInfo buildingInfo = abList[i];
+            name = buildingInfo.LocalName;
             break;
         }
         AllianceTempleData afd = DBManager.inst.DB_AllianceTemple.Get(fortressId);
@@ -989,20 +989,20 @@ public class AllianceBuildUtils
         RequestManager.inst.SendRequest(
             "Alliance:getAllianceBuildingCapacity",
             postData,
-            (bool arg1, object arg2) =>
+            (bool ret, object orgData) =>
             {
-                if (arg1)
+                if (ret)
                 {
-                    Hashtable hashtable = arg2 as Hashtable;
-                    string data = string.Empty;
-                    if (hashtable != null && hashtable.ContainsKey("capacity"))
+                    Hashtable result = orgData as Hashtable;
+                    string capacity = string.Empty;
+                    if (result != null && result.ContainsKey("capacity"))
                     {
-                        data = hashtable["capacity"].ToString();
+                        capacity = result["capacity"].ToString();
                     }
-                    if (afd != null && !string.IsNullOrEmpty(data))
+                    if (afd != null && !string.IsNullOrEmpty(capacity))
                     {
                         long cnt;
-                        if (long.TryParse(data, out cnt))
+                        if (long.TryParse(capacity, out cnt))
                             afd.MaxTroopsCount = cnt;
                         if (afd.MaxTroopsCount < 0)
                             afd.MaxTroopsCount = 0;
@@ -1029,24 +1029,24 @@ public class AllianceBuildUtils
         RequestManager.inst.SendRequest(
             "Alliance:getFortressCapacity",
             postData,
-            (bool arg1, object arg2) =>
+            (bool ret, object orgData) =>
             {
-                if (arg1)
+                if (ret)
                 {
-                    Hashtable hashtable = arg2 as Hashtable;
-                    string data = string.Empty;
-                    if (hashtable != null && hashtable.ContainsKey("capacity"))
+                    Hashtable result = orgData as Hashtable;
+                    string capacity = string.Empty;
+                    if (result != null && result.ContainsKey("capacity"))
                     {
-                        data = hashtable["capacity"].ToString();
+                        capacity = result["capacity"].ToString();
                     }
                     else
                     {
                         afd.MaxTroopsCount = 0;
                     }
-                    if (afd != null && !string.IsNullOrEmpty(data))
+                    if (afd != null && !string.IsNullOrEmpty(capacity))
                     {
                         int cnt;
-                        if(int.TryParse(data, out cnt))
+                        if(int.TryParse(capacity, out cnt))
                             afd.MaxTroopsCount = cnt;
                         if (afd.MaxTroopsCount < 0)
                             afd.MaxTroopsCount = 0;
@@ -1126,9 +1126,9 @@ public class AllianceBuildUtils
         RequestManager.inst.SendRequest(
                 "Alliance:getAllianceBuildingInfo",
                 postData,
-                (bool arg1, object arg2) =>
+                (bool ret, object orgData) =>
                 {
-                    if (arg1 && callback != null)
+                    if (ret && callback != null)
                     {
                         callback();
                     }
@@ -1177,16 +1177,16 @@ public class AllianceBuildUtils
         RequestManager.inst.SendRequest(
             "Alliance:getAllianceBuildingCapacity",
             postData,
-            (bool arg1, object arg2) =>
+            (bool ret, object orgData) =>
             {
-                if (arg1)
+                if (ret)
                 {
-                    Hashtable hashtable = arg2 as Hashtable;
+                    Hashtable result = orgData as Hashtable;
                     long count = 0;
-                    if (hashtable != null && hashtable.ContainsKey("capacity"))
+                    if (result != null && result.ContainsKey("capacity"))
                     {
-                        string data = hashtable["capacity"].ToString();
-                        count = long.Parse(data);
+                        string capacity = result["capacity"].ToString();
+                        count = long.Parse(capacity);
                     }
                     //information verify
                     if (count < 0)
@@ -2073,8 +2073,7 @@ public class AllianceBuildUtils
         int bearLoad = GetTroopLoad(allianceBuildingId, asmd.CurrentTroopId);
         // The gathered share grows linearly over the march duration. 300 s into a 600 s march with
         // a load of 1000 gives 500. The value is not capped once the duration has passed.
-        long result = (long)((float)(NetServerTime.inst.ServerTimestamp - marchData.startTime) / marchData.timeDuration.duration * bearLoad);
-        return result;
+        return (long)((float)(NetServerTime.inst.ServerTimestamp - marchData.startTime) / marchData.timeDuration.duration * bearLoad);
     }
 
     /// <summary>
