@@ -1150,7 +1150,7 @@ public class BuildingConstruction : Dialog
 
         // Every handler added here is removed in OnHide, so listeners do not pile up over repeated
         // shows.
-        DBManager.inst.DB_CityMap.onDataChanged += new Action<CityMapData>(OnCityDataChange);
+        DBManager.inst.DB_CityMap.onDataChanged += OnCityDataChange;
         CityManager.inst.onResourcesUpdated += OnResourcesUpdated;
         JobManager.Instance.OnJobCreated += OnJobCreate;
         JobManager.Instance.OnJobRemove += OnJobRemove;
@@ -1203,7 +1203,7 @@ public class BuildingConstruction : Dialog
     {
 		base.OnHide(orgParam);
         CitadelSystem.inst.DeleteBuildingPreview();
-        DBManager.inst.DB_CityMap.onDataChanged -= new Action<CityMapData>(OnCityDataChange);
+        DBManager.inst.DB_CityMap.onDataChanged -= OnCityDataChange;
         CityManager.inst.onResourcesUpdated -= OnResourcesUpdated;
         JobManager.Instance.OnJobCreated -= OnJobCreate;
         JobManager.Instance.OnJobRemove -= OnJobRemove;
