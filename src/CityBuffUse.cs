@@ -25,16 +25,16 @@ public class CityBuffUse : ItemBaseUse
         var content = I2.Loc.ScriptLocalization.Get("boost_replace_warning", true);
         if (isStart)
         {
-            string text1 = I2.Loc.ScriptLocalization.Get("shop_buy_yesbtlabel", true);
-            string text2 = I2.Loc.ScriptLocalization.Get("shop_buy_nobtlabel", true);
-            string text3 = I2.Loc.ScriptLocalization.Get("shop_buy_useTitle", true);
+            string yesText = I2.Loc.ScriptLocalization.Get("shop_buy_yesbtlabel", true);
+            string noText = I2.Loc.ScriptLocalization.Get("shop_buy_nobtlabel", true);
+            string titleText = I2.Loc.ScriptLocalization.Get("shop_buy_useTitle", true);
             UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter
             {
                 setType = DoubleButtonPopup.Parameter.SET_BUTTON_TEXT,
-                title = text3,
-                leftButtonText = text2,
+                title = titleText,
+                leftButtonText = noText,
                 leftButtonClickEvent = null,
-                rightButtonText = text1,
+                rightButtonText = yesText,
                 rightButtonClickEvent = () => { DirectlyUse(resultHandler); },
                 description = content,
             });
