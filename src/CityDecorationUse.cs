@@ -23,7 +23,7 @@ public class CityDecorationUse : ItemBaseUse
         parameter.yes = I2.Loc.ScriptLocalization.Get("id_uppercase_yes", true);
         parameter.no = I2.Loc.ScriptLocalization.Get("id_uppercase_no", true);
 
-        parameter.yesCallback = new Action(this.OnUseCityDecroation);
+        parameter.yesCallback = this.OnUseCityDecroation;
         parameter.noCallback = null;
         UIManager.inst.OpenPopup("MessageBoxWith2Buttons", parameter);
     }
