@@ -292,7 +292,7 @@ public class CityTouchCircle : SceneUI
             GoldConsumePopup.Parameter goldPara = new GoldConsumePopup.Parameter();
             int gold = ItemBag.CalculateCost(l, 0);
 
-            goldPara.confirmButtonClickEvent = new Action(ConFirmCallBack);
+            goldPara.confirmButtonClickEvent = ConFirmCallBack;
             goldPara.lefttime = lt;
             goldPara.goldNum = gold;
             goldPara.freetime = ft;
