@@ -118,8 +118,7 @@ public class HealBusyPanel : MonoBehaviour
             return;
         }
         int timeleft = job.LeftTime ();
-		int time =timeleft;
-		table.Add ("time", time);
+		table.Add ("time", timeleft);
 		int goldNum = ItemBag.CalculateCost (table);
 
 		para.confirmButtonClickEvent = ConFirmCallBack;
@@ -149,10 +148,10 @@ public class HealBusyPanel : MonoBehaviour
 				
 				return;
 			}
-			Hashtable hashtable = new Hashtable ();
-			hashtable.Add ("job_id", jobId);
-			hashtable.Add ("gold", goldNum);
-			RequestManager.inst.SendRequest ("City:speedUpByGold", hashtable, null, true);
+			Hashtable postData = new Hashtable ();
+			postData.Add ("job_id", jobId);
+			postData.Add ("gold", goldNum);
+			RequestManager.inst.SendRequest ("City:speedUpByGold", postData, null, true);
 		}
 	}
 }
