@@ -567,12 +567,11 @@ public class ResearchDetailDlg : UI.Dialog
 			Hashtable table = new Hashtable();
 			JobHandle job = JobManager.Instance.GetJob (jobId);
 			// The gold shown is re-priced every second from the remaining time alone.
-			int hh = job.LeftTime ();
-			int time = hh;
+			int time = job.LeftTime ();
 			table.Add("time", time);
 
-			int num = ItemBag.CalculateCost(table);
-			speedUpGoldLabel.text = num.ToString();
+			int goldCost = ItemBag.CalculateCost(table);
+			speedUpGoldLabel.text = goldCost.ToString();
 		}
 	}
 	
@@ -583,18 +582,17 @@ public class ResearchDetailDlg : UI.Dialog
         GoldConsumePopup.Parameter goldConsumeParam = new GoldConsumePopup.Parameter();
 		Hashtable table = new Hashtable();
 		JobHandle job = JobManager.Instance.GetJob (jobId);
-		int hh = job.LeftTime ();
-		int time = hh;
+		int time = job.LeftTime ();
 		table.Add("time", time);
 		
-		int num = ItemBag.CalculateCost(table);
+		int goldCost = ItemBag.CalculateCost(table);
 
         goldConsumeParam.confirmButtonClickEvent = ConFirmCallBack;
         goldConsumeParam.lefttime = time;
-        goldConsumeParam.goldNum = num;
+        goldConsumeParam.goldNum = goldCost;
         goldConsumeParam.freetime = 0;
         Dictionary<string, string> para = new Dictionary<string, string>();
-        para.Add("num", num.ToString());
+        para.Add("num", goldCost.ToString());
         goldConsumeParam.description = ScriptLocalization.GetWithPara("confirm_gold_spend_cooldown_instant_desc", para, true);
         UIManager.inst.OpenPopup("GoldConsumePopup", goldConsumeParam);
 
@@ -710,8 +708,8 @@ public class ResearchDetailDlg : UI.Dialog
 		this.instant = instant;
 		if(!techLevel.PlayerHasReqBuildingLevel )
 		{
-			string str = ScriptLocalization.Get("research_require_level_tip", true);
-			UIManager.inst.toast.Show(str, null, 4.0f);
+			string tip = ScriptLocalization.Get("research_require_level_tip", true);
+			UIManager.inst.toast.Show(tip, null, 4.0f);
 			return;
 		}
 		
