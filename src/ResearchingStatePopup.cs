@@ -81,9 +81,8 @@ public class ResearchingStatePopup : Popup
         this.progressSlider.value = 1 - (float)this.currentJobHandle.LeftTime() / (float)this.currentJobHandle.Duration();
         this.researchLeftTime.text = Utils.FormatTime(this.currentJobHandle.LeftTime());
         int time = currentJobHandle.LeftTime();
-        int finalTime = time;
         Hashtable timeObject = new Hashtable();
-        timeObject.Add("time", finalTime);
+        timeObject.Add("time", time);
         int goldCost = ItemBag.CalculateCost(timeObject);
     
         this.speedupGoldCostLabel.text = goldCost.ToString();
@@ -158,8 +157,7 @@ public class ResearchingStatePopup : Popup
 
         JobHandle job = JobManager.Instance.GetJob(jobId);
         int time = job.LeftTime();
-        int finalTime = time;
-        timeObject.Add("time", finalTime);
+        timeObject.Add("time", time);
         
         int goldNum = ItemBag.CalculateCost(timeObject);
 
