@@ -61,7 +61,7 @@ namespace UI
         {
             // When resources change, only the costs are refreshed; the selected counts stay as
             // they are.
-            actionPanel.Init(healList,new System.Action(OnQueueAllPressed));
+            actionPanel.Init(healList,OnQueueAllPressed);
         }
 
         private void OnCityDataChanged(long cityId)
@@ -160,7 +160,7 @@ namespace UI
         private void FeedData()
         {
             this.DrawHealRenders();
-            this.actionPanel.Init(healList, new System.Action(OnQueueAllPressed));
+            this.actionPanel.Init(healList, OnQueueAllPressed);
             this.SwitchStatus();
             this.DrawDapcity();
         }
@@ -227,9 +227,9 @@ namespace UI
             this.scrollView.ResetPosition();
             for (int i = 0; i < healList.Count; i++)
             {
-                GameObject obj = NGUITools.AddChild(this.grid.gameObject, this.renderTemplate.gameObject);
-                obj.SetActive(true);
-                HealUnitRender render = obj.GetComponent<HealUnitRender>();
+                GameObject renderObject = NGUITools.AddChild(this.grid.gameObject, this.renderTemplate.gameObject);
+                renderObject.SetActive(true);
+                HealUnitRender render = renderObject.GetComponent<HealUnitRender>();
                 render.onValueChanged += OnUnitRenderCountChanged;
                 render.Init(healList[i]);
                 this.renders.Add(render);
@@ -262,7 +262,7 @@ namespace UI
 
         private void OnUnitRenderCountChanged(HealUnitRender render)
         {
-            actionPanel.Init(healList,new System.Action(OnQueueAllPressed));
+            actionPanel.Init(healList,OnQueueAllPressed);
         }
 
         public void OnQueueAllPressed()
