@@ -515,13 +515,13 @@ public class ConfigParse
     {
         // The type must have a public parameterless constructor. A type that is not ICustomParse
         // is returned unparsed.
-        object obj = Activator.CreateInstance(typeinfo);
-        if (obj is ICustomParse)
+        object instance = Activator.CreateInstance(typeinfo);
+        if (instance is ICustomParse)
         {
-            ICustomParse p = (ICustomParse)obj;
+            ICustomParse p = (ICustomParse)instance;
             p.Parse(content);
         }
-        return obj;
+        return instance;
     }
 
     /// <summary>
@@ -597,12 +597,12 @@ public class ConfigParse
 
                                     try
                                     {
-                                        string a = ht[keys.Current].ToString();
+                                        string sortValue = ht[keys.Current].ToString();
                                         // A duplicate value throws and is swallowed. That key
                                         // still stays in result_array, but the sort below rebuilds
                                         // the list from unique values only.
-                                        valueAndkey.Add(a, key);
-                                        sortedKeys.Add(a);
+                                        valueAndkey.Add(sortValue, key);
+                                        sortedKeys.Add(sortValue);
                                     }
                                     catch (System.Exception)
                                     {
@@ -653,8 +653,7 @@ public class ConfigParse
 
                     }
                     else {
-                        object e = CustomParse(att.CustomType, value);
-                        return e;
+                        return CustomParse(att.CustomType, value);
                     }
 
                 }
