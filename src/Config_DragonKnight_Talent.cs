@@ -187,16 +187,16 @@ public class DragonKnightTalentInfo
     /// </summary>
     public bool IsMyself()
     {
-        bool flag = false;
+        bool isMyself = false;
         switch (activeType)
         {
             case ActiveType.DRAGON_KNIGHT_TALENT_KNIGHT_2:
             case ActiveType.KNIGHT_HEAL:
             case ActiveType.KNIGHT_DEFEND:
-                flag = true;
+                isMyself = true;
                 break;
         }
-        return flag;
+        return isMyself;
     }
 
     public bool HasDamge()
@@ -222,15 +222,15 @@ public class DragonKnightTalentInfo
     /// </summary>
     public bool IsSingleAttack()
     {
-        bool flag = true;
+        bool isSingle = true;
         switch (activeType)
         {
             case ActiveType.MAGE_AREA:
             case ActiveType.WARRIOR_SPLASH:
-                flag = false;
+                isSingle = false;
                 break;
         }
-        return flag;
+        return isSingle;
     }
 }
 
@@ -378,13 +378,13 @@ public class ConfigDragonKnightTalent
         }
         else if (type == PropertyDefinition.FormatType.Integer)
         {
-            int num = 0;
+            int sum = 0;
             for (int i = 1; i <= info.level; i++)
             {
                 DragonKnightTalentInfo temp = GetDragonKnightTalentInfo(talentId + "_" + i);
-                num = num + (int)temp.benefit.GetBenefitsPairs()[0].value;
+                sum = sum + (int)temp.benefit.GetBenefitsPairs()[0].value;
             }
-            ret = num.ToString();
+            ret = sum.ToString();
         }
 
         // Null for format types other than Percent and Integer.
