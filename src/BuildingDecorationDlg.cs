@@ -28,10 +28,10 @@ public class BuildingDecorationDlg : Dialog
 	public UIButton defaultButton;
 	public void OnViewDefault()
 	{
-		string flag = PlayerData.inst.playerCityData.decoration;
+		string decoration = PlayerData.inst.playerCityData.decoration;
 		// A player with no decoration set restores without a prompt; only an active decoration
 		// asks for confirmation first.
-		if(!string.IsNullOrEmpty(flag))
+		if(!string.IsNullOrEmpty(decoration))
 		{
 			ShowWarn();
 		}
