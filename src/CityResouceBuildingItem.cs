@@ -39,10 +39,10 @@ public class CityResouceBuildingItem : MonoBehaviour
         // GenerateSpeed is per second, so it is multiplied by 3600 for an hourly figure to compare
         // with the table's GenerateInHour.
         float actualSpeed = (float)ctr.GenerateSpeed * 3600f;
-        string flag = actualSpeed >= normalSpeed ? "+" : "-";
+        string sign = actualSpeed >= normalSpeed ? "+" : "-";
         // Shows the base rate in grey and the difference in green, e.g. base 1000 and actual 1250
         // gives "1000+250".
-        speedValue = "[B4B4B4]" + Utils.ConvertNumberToNormalString((long)normalSpeed) + "[-]" + "[54AE07]" + flag + "" + Utils.ConvertNumberToNormalString((long)Math.Abs(actualSpeed - normalSpeed)) + "[-]";
+        speedValue = "[B4B4B4]" + Utils.ConvertNumberToNormalString((long)normalSpeed) + "[-]" + "[54AE07]" + sign + "" + Utils.ConvertNumberToNormalString((long)Math.Abs(actualSpeed - normalSpeed)) + "[-]";
         speed.text = speedValue;
     }
 
