@@ -169,9 +169,9 @@ public class BuildingControllerNew : BuildingController
 					EquipmentManager.Instance.CollectEquipment(bagType, (ret, orgData) => {
 						if (ret)
 							{
-								Hashtable hashtable = orgData as Hashtable;
+								Hashtable data = orgData as Hashtable;
 								UIManager.inst.OpenPopup("Equipment/EquipmentForgeSuccessfullyPopup",
-									new EquipmentForgeSuccessfullyPopup.Parameter { bagType= bagType, equipmenItemID = int.Parse(hashtable["item_id"].ToString()) });
+									new EquipmentForgeSuccessfullyPopup.Parameter { bagType= bagType, equipmenItemID = int.Parse(data["item_id"].ToString()) });
 							}
 					});
 				}));
