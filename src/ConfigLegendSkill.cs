@@ -14,8 +14,8 @@ public class ConfigLegendSkill {
 	public object ParseDict(object rs)
 	{
 		Hashtable table = rs as Hashtable;
-		Dictionary<int,float> list = new Dictionary<int, float>();
-		if(null == table) return list;
+		Dictionary<int,float> dic = new Dictionary<int, float>();
+		if(null == table) return dic;
 		var keys = table.Keys.GetEnumerator();
 		while(keys.MoveNext())
 		{
@@ -27,16 +27,16 @@ public class ConfigLegendSkill {
 			float value;
 			success = float.TryParse(strKey,out value);
 			if(!success) continue;
-			list.Add(key,value);
+			dic.Add(key,value);
 		}
-		return list;
+		return dic;
 	}
 
     public void BuildDB(object res)
     {
 		// This has to be registered before Parse, because the Benefits columns look their parser
 		// up by this key.
-		parse.AddParseFunc("ParseBenfits",new ParseFunc(ParseDict));
+		parse.AddParseFunc("ParseBenfits",ParseDict);
         parse.Parse<LegendSkillInfo, string>(res as Hashtable, "ID", out datas, out dicByUniqueId);
     }
 	/// <summary>
