@@ -78,7 +78,7 @@ public class ConfigLegendPoint
         // At or above the top threshold, the result is the max level, with nextXp equal to the max
         // total.
         int legendLevel = this.GetLegendMaxLevel();
-        nextXp = (int)this.GetLegenMaxPoint();
+        nextXp = this.GetLegenMaxPoint();
         int count = this.pointList.Count;
         for (int i = 0; i < count; i++)
         {
