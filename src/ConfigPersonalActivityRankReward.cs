@@ -64,9 +64,9 @@ public class ConfigPersonalActivityRankReward{
 	public List<PersonalActivityRankReward> GetTotalRewardInfos()
 	{
     	List<PersonalActivityRankReward> list = new List<PersonalActivityRankReward>();
-		foreach (PersonalActivityRankReward probability in dicByUniqueId.Values)
+		foreach (PersonalActivityRankReward reward in dicByUniqueId.Values)
 		{
-			list.Add(probability);
+			list.Add(reward);
 		}
 		return list;
 	}
