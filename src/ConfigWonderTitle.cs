@@ -113,8 +113,7 @@ public class WonderTitleInfo
 	{
 		if(benefits != null)
 		{
-			List<Benefits.BenefitValuePair> benefitPair = benefits.GetBenefitsPairs();
-			return benefitPair;
+			return benefits.GetBenefitsPairs();
 		}
 		
 		return null;
@@ -216,19 +215,19 @@ public class ConfigWonderTitle
 	{
 		if(wonderTitleInfoList != null)
 		{
-			List<WonderTitleInfo> info = wonderTitleInfoList.FindAll(
+			List<WonderTitleInfo> titles = wonderTitleInfoList.FindAll(
 				delegate(WonderTitleInfo x) {
 				return x.titleType == titleType;
 			});
-			if(info != null)
+			if(titles != null)
             {
-                info.Sort(
+                titles.Sort(
                     delegate(WonderTitleInfo a, WonderTitleInfo b) {
                         return a.sort.CompareTo(b.sort);
                     }
                 );
 
-                return info;
+                return titles;
             }
 		}
 
