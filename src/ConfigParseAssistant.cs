@@ -346,19 +346,19 @@ public class ConfigParseAssistant
         while (offSet < contentLength)
         {
             //get the target character locations
-            int s1 = FindCharIndex(content, '[', index, -1, false);
-            int e1 = FindCharIndex(content, ']', index, contentLength - index, true);
-            // Starting at s1 - 2 skips the ':' before '[' and the key's closing quote, which lands
-            // on the key's opening quote.
-            s1 = FindCharIndex(content, '"', s1 - 2, -1, false);
+            int rowStart = FindCharIndex(content, '[', index, -1, false);
+            int rowEnd = FindCharIndex(content, ']', index, contentLength - index, true);
+            // Starting at rowStart - 2 skips the ':' before '[' and the key's closing quote,
+            // which lands on the key's opening quote.
+            rowStart = FindCharIndex(content, '"', rowStart - 2, -1, false);
 
-            if (s1 > -1)
+            if (rowStart > -1)
             {
-                charLength = (e1 - s1);
-                startIndex = s1;
+                charLength = (rowEnd - rowStart);
+                startIndex = rowStart;
                 string insert_content = content.Substring(startIndex, charLength + 1);
                 result.Add(insert_content);
-                offSet = e1;
+                offSet = rowEnd;
                 index = content.IndexOf(requestKey, offSet);
             }
             else
@@ -390,14 +390,14 @@ public class ConfigParseAssistant
         if (offSet < contentLength)
         {
             //get the target character locations
-            int s1 = FindCharIndex(content, '[', index, -1, false);
-            int e1 = FindCharIndex(content, ']', index, contentLength - index, true);
-            s1 = FindCharIndex(content, '"', s1 - 2, -1, false);
+            int rowStart = FindCharIndex(content, '[', index, -1, false);
+            int rowEnd = FindCharIndex(content, ']', index, contentLength - index, true);
+            rowStart = FindCharIndex(content, '"', rowStart - 2, -1, false);
 
-            if (s1 > -1)
+            if (rowStart > -1)
             {
-                charLength = (e1 - s1);
-                startIndex = s1;
+                charLength = (rowEnd - rowStart);
+                startIndex = rowStart;
                 result = content.Substring(startIndex, charLength + 1);
             }
         }
