@@ -486,15 +486,15 @@ public class BuildingConstruction : Dialog
         {
 			ShopStaticInfo shopInfo =  ConfigManager.inst.DB_Shop.GetShopData("shopitem_build_queue_middle");
 			ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(shopInfo.Item_InternalId);
-			BuildQueuePopup.Parameter t = new BuildQueuePopup.Parameter();
-			t.showLimit = true;
-			t.needTimeString = Utils.FormatTime((int)speedTime, false, false);
-			t.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
+			BuildQueuePopup.Parameter queueParam = new BuildQueuePopup.Parameter();
+			queueParam.showLimit = true;
+			queueParam.needTimeString = Utils.FormatTime((int)speedTime, false, false);
+			queueParam.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
 			// At least one queue item is bought; the rest is the missing seconds divided by the
 			// seconds one item adds, rounded up, e.g. (7200 -
 			// 3000) / 3600 gives 2.
-			t.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
-			BuildQueueManager.Instance.GetMoreQueueTime(t);
+			queueParam.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
+			BuildQueueManager.Instance.GetMoreQueueTime(queueParam);
         }
     }
 
@@ -622,12 +622,12 @@ public class BuildingConstruction : Dialog
         {
 			ShopStaticInfo shopInfo =  ConfigManager.inst.DB_Shop.GetShopData("shopitem_build_queue_middle");
 			ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(shopInfo.Item_InternalId);
-			BuildQueuePopup.Parameter t = new BuildQueuePopup.Parameter();
-			t.showLimit = true;
-			t.needTimeString = Utils.FormatTime((int)speedTime, false, false);
-			t.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
-			t.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
-			BuildQueueManager.Instance.GetMoreQueueTime(t);
+			BuildQueuePopup.Parameter queueParam = new BuildQueuePopup.Parameter();
+			queueParam.showLimit = true;
+			queueParam.needTimeString = Utils.FormatTime((int)speedTime, false, false);
+			queueParam.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
+			queueParam.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
+			BuildQueueManager.Instance.GetMoreQueueTime(queueParam);
         }
         else
         {
@@ -1048,26 +1048,26 @@ public class BuildingConstruction : Dialog
                     type = ConfigManager.inst.DB_Building.GetData(int.Parse(idStr)).Type;
                 }
 
-                BuildingInfo det1 = ConfigManager.inst.DB_Building.GetData(type + "_" + reqValue.ToString());
+                BuildingInfo requiredBuilding = ConfigManager.inst.DB_Building.GetData(type + "_" + reqValue.ToString());
 
                 int actualLevel = CityManager.inst.GetHighestBuildingLevelFor(type);
 
 				GameObject resReq =null;
 
-                string _path = "Prefab/UI/BuildingPrefab/ui_" + det1.Building_ImagePath + "_l1";
+                string _path = "Prefab/UI/BuildingPrefab/ui_" + requiredBuilding.Building_ImagePath + "_l1";
 
 				// actualLevel -1 means the player has no such building, so the button goes to a
 				// plot in the matching zone instead of focusing an existing building.
 				if(actualLevel != -1){
 					resReq = AddRequirement(Requirement.BUILDING, _path,
-					                        Utils.XLAT(det1.Building_LOC_ID),
+					                        Utils.XLAT(requiredBuilding.Building_LOC_ID),
 					                        actualLevel,
 					                        reqValue,
 					                        new EventDelegate(()=>{
                         UIManager.inst.cityCamera.UseBoundary = true;
 						OnCloseBtnPressed();
 					    LPFocusBuilding f = new LPFocusBuilding();
-						f.buildingType = det1.Building_LOC_ID.Replace("_name", string.Empty);
+						f.buildingType = requiredBuilding.Building_LOC_ID.Replace("_name", string.Empty);
 						string tempstr  = JsonWriter.Serialize(f);
 						
 						LinkerPara lp = new LinkerPara();
@@ -1078,7 +1078,7 @@ public class BuildingConstruction : Dialog
 					}));
 				}else{
 					resReq = AddRequirement(Requirement.BUILDING, _path,
-					                        Utils.XLAT(det1.Building_LOC_ID),
+					                        Utils.XLAT(requiredBuilding.Building_LOC_ID),
 					                        actualLevel,
 					                        reqValue,
 					                        new EventDelegate(()=>{
@@ -1086,8 +1086,8 @@ public class BuildingConstruction : Dialog
 						OnCloseBtnPressed();
                         LPFocusPlot f = new LPFocusPlot();
                         // Rural buildings use zone "1" and every other zone uses "2".
-                        f.zone = "rural" == det1.City_Zone ? "1" : "2";
-                        f.buildingType = det1.Type;
+                        f.zone = "rural" == requiredBuilding.City_Zone ? "1" : "2";
+                        f.buildingType = requiredBuilding.Type;
 						string tempstr  = JsonWriter.Serialize(f);
 						
 						LinkerPara lp = new LinkerPara();
