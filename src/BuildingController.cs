@@ -372,11 +372,11 @@ public class BuildingController : MonoBehaviour
 
 					GoldBoostResAttachment.GBRAData data = new GoldBoostResAttachment.GBRAData ();
 					data.remainTime = remainTime;
-					CityCircleBtnPara item4 = new CityCircleBtnPara (AtlasType.Gui_2, "gold_speed_up", "id_gold_speedup",
+					CityCircleBtnPara goldSpeedupBtn = new CityCircleBtnPara (AtlasType.Gui_2, "gold_speed_up", "id_gold_speedup",
 						new EventDelegate (CityTouchCircle.Instance, "OnUseGoldSpeedUpBtnClicked"), true, attachRes: asset, attachResData: data, forceEnable:false); 
 					ftl.Add (CCBPair ["actionSpeedup"]);
 					if (remainTime > 0) {
-						ftl.Add (item4);
+						ftl.Add (goldSpeedupBtn);
 					}
 				} else {
 					jobID = mBuildingItem.mBuildingJobID;
@@ -388,11 +388,11 @@ public class BuildingController : MonoBehaviour
 
 							GoldBoostResAttachment.GBRAData data = new GoldBoostResAttachment.GBRAData ();
 							data.remainTime = remainTime;
-							CityCircleBtnPara item4 = new CityCircleBtnPara (AtlasType.Gui_2, "gold_speed_up", "id_gold_speedup",
+							CityCircleBtnPara goldSpeedupBtn = new CityCircleBtnPara (AtlasType.Gui_2, "gold_speed_up", "id_gold_speedup",
 								new EventDelegate (CityTouchCircle.Instance, "OnUseGoldSpeedUpBtnClicked"), true, attachRes: asset, attachResData: data, forceEnable:false); 
 							ftl.Add (CCBPair ["actionSpeedup"]);
 							if (remainTime > 0) {
-								ftl.Add (item4);
+								ftl.Add (goldSpeedupBtn);
 							}
 						}
 					}
@@ -410,11 +410,11 @@ public class BuildingController : MonoBehaviour
 
 				GoldBoostResAttachment.GBRAData data = new GoldBoostResAttachment.GBRAData ();
 				data.remainTime = remainTime;
-				CityCircleBtnPara item4 = new CityCircleBtnPara (AtlasType.Gui_2, "gold_speed_up", "id_gold_speedup",
+				CityCircleBtnPara goldSpeedupBtn = new CityCircleBtnPara (AtlasType.Gui_2, "gold_speed_up", "id_gold_speedup",
 					new EventDelegate (CityTouchCircle.Instance, "OnUseGoldSpeedUpBtnClicked"), true, attachRes: asset, attachResData: data, forceEnable:false); 
 				ftl.Add (CCBPair ["actionSpeedup"]);
 				if (remainTime > 0) {
-					ftl.Add (item4);
+					ftl.Add (goldSpeedupBtn);
 				}
 			}
 
