@@ -78,16 +78,16 @@ public class BuildingControllerReception : BuildingControllerNew
     /// </summary>
     void OpenCollectionUI(Hashtable ht)
     {
-        GameObject legendhero = AssetManager.Instance.HandyLoad("Prefab/City/TimeRemainAttachment") as GameObject;
-        TimeRemainAttachment.TRAData pred = new TimeRemainAttachment.TRAData();
-        pred.remainTime = int.Parse(ht["expiration"].ToString());
-        this.remiantime = pred.remainTime;
-        pred.endTime = NetServerTime.inst.ServerTimestamp + pred.remainTime;
-        this.endtime = pred.endTime;
+        GameObject attachment = AssetManager.Instance.HandyLoad("Prefab/City/TimeRemainAttachment") as GameObject;
+        TimeRemainAttachment.TRAData attachData = new TimeRemainAttachment.TRAData();
+        attachData.remainTime = int.Parse(ht["expiration"].ToString());
+        this.remiantime = attachData.remainTime;
+        attachData.endTime = NetServerTime.inst.ServerTimestamp + attachData.remainTime;
+        this.endtime = attachData.endTime;
 
         this.cbtc = ConfigManager.inst.DB_BigTimerChest.GetData(ht["drop_id"].ToString());
 
-        CityCircleBtnPara pCCBpara = new CityCircleBtnPara(AtlasType.Gui_2, "big_timer_icon", "id_gold_speedup", new EventDelegate(OpenCollectionPopup), true, null, legendhero, pred);
+        CityCircleBtnPara pCCBpara = new CityCircleBtnPara(AtlasType.Gui_2, "big_timer_icon", "id_gold_speedup", new EventDelegate(OpenCollectionPopup), true, null, attachment, attachData);
         pCCBpara.closeAfterClick = false;
 
         // The local cui shadows the field; only a non-null result replaces this.cui.
