@@ -127,13 +127,13 @@ public class BuildingControllerVault : BuildingControllerNew
                 NGUITools.SetActive(treasury.coinEffect, false);
                 NGUITools.SetActive(treasury.doorEffect, false);
             }
-            VaultFunHelper.Instance.RequestVaultData((arg1, arg2) =>
+            VaultFunHelper.Instance.RequestVaultData((success, arg2) =>
             {
                 // Failures inside the callback are swallowed, so a callback arriving after the
                 // treasury is destroyed has no effect.
                 try
                 {
-                    if (arg1 && !isVaultBuildingHide)
+                    if (success && !isVaultBuildingHide)
                     {
                         TreasuryData data = DB.DBManager.inst.DB_Treasury.GetTreasuryData();
                         if (data != null && treasury != null && treasury.gameObject.activeInHierarchy && treasury.doorAnimator != null)
@@ -223,14 +223,14 @@ public class BuildingControllerVault : BuildingControllerNew
         });
     }
 
-    private IEnumerator ShowVaultEffect(GameObject obj, bool show, float delay)
+    private IEnumerator ShowVaultEffect(GameObject effect, bool show, float delay)
     {
         // A delay of 0 still waits one frame. The null check covers effects destroyed during the
         // wait.
         yield return new WaitForSeconds(delay);
-        if (null != obj)
+        if (null != effect)
         {
-            NGUITools.SetActive(obj, show);
+            NGUITools.SetActive(effect, show);
         }
     }
 }
