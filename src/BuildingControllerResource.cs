@@ -177,11 +177,11 @@ public class BuildingControllerResource : BuildingControllerNew
         {
             double deltatime = NetServerTime.inst.UpdateTime - lastcollectiontime;
             curRes = deltatime * GenerateSpeed;
-            double v = StorageMaxValue;
+            double maxStorage = StorageMaxValue;
 
-            if (curRes > v)
+            if (curRes > maxStorage)
             {
-                curRes = v;
+                curRes = maxStorage;
             }
             return curRes;
         }
@@ -544,10 +544,10 @@ public class BuildingControllerResource : BuildingControllerNew
         hasCollectionUI = false;
 
         // Destroy Collection instance
-        Transform t = transform.FindChild("CollectionResUI(Clone)");
-        if (null != t)
+        Transform collectionUI = transform.FindChild("CollectionResUI(Clone)");
+        if (null != collectionUI)
         {
-            Destroy(t.gameObject);
+            Destroy(collectionUI.gameObject);
         }
 
         // Reset State Of Building
@@ -598,34 +598,34 @@ public class BuildingControllerResource : BuildingControllerNew
     void BroadcastCollectionEffect() // need to be optimized (collect, update) pass in point manager
     {
         GameObject effectObj = null;
-        HUDResource cs = null;
+        HUDResource hudResource = null;
         switch (rt)
         {
             case ResType.Food:
                 effectObj = CitadelSystem.inst.foodCollectionGOB;
-                cs = CitadelSystem.inst.mPublicHUD.mFood;
+                hudResource = CitadelSystem.inst.mPublicHUD.mFood;
                 break;
             case ResType.Wood:
                 effectObj = CitadelSystem.inst.woodCollectionGOB;
-                cs = CitadelSystem.inst.mPublicHUD.mWood;
+                hudResource = CitadelSystem.inst.mPublicHUD.mWood;
                 break;
             case ResType.Ore:
                 effectObj = CitadelSystem.inst.oreCollectionGOB;
-                cs = CitadelSystem.inst.mPublicHUD.mOre;
+                hudResource = CitadelSystem.inst.mPublicHUD.mOre;
                 break;
             case ResType.Silver:
                 effectObj = CitadelSystem.inst.silverCollectionGOB;
-                cs = CitadelSystem.inst.mPublicHUD.mSilver;
+                hudResource = CitadelSystem.inst.mPublicHUD.mSilver;
                 break;
             default:
                 break;
         }
         long number = (long)CurRes;
         // UI play effect
-        cs.PlayIncreaseAnimaition(cs.transform, new Vector3(0, -170f, 0), number);
-        cs.StartCoroutine(PlayCollectionEffect(effectObj, cs.mResouceIcon.transform));
+        hudResource.PlayIncreaseAnimaition(hudResource.transform, new Vector3(0, -170f, 0), number);
+        hudResource.StartCoroutine(PlayCollectionEffect(effectObj, hudResource.mResouceIcon.transform));
         // Building play effect
-        cs.PlayIncreaseAnimaition(transform, Vector3.zero, number);
+        hudResource.PlayIncreaseAnimaition(transform, Vector3.zero, number);
 
     }
 
@@ -672,23 +672,23 @@ public class BuildingControllerResource : BuildingControllerNew
         // onFinished.
         Shooter st = gt.gameObject.AddComponent<Shooter>();
 
-        Shooter.ShooterPara take = new Shooter.ShooterPara();
-        take.go = effect;
-        take.begin = beginpos;
-        take.end = gt.transform.localPosition;
-        take.initspeed = finaldir.normalized;
-        take.onFinished = () =>
+        Shooter.ShooterPara shootPara = new Shooter.ShooterPara();
+        shootPara.go = effect;
+        shootPara.begin = beginpos;
+        shootPara.end = gt.transform.localPosition;
+        shootPara.initspeed = finaldir.normalized;
+        shootPara.onFinished = () =>
         {
             PrefabManagerEx.Instance.Destroy(effect);
             gt.GetComponent<Animation>().Play();
             Destroy(st);
         };
-        take.absorbBaseSpeed = absorbBaseSpeedBCR;
-        take.absorbAcceleration = absorbAccelerationBCR;
-        take.speedFactor = speedFactorBCR;
-        take.reductionTime = reductionTimeBCR;
+        shootPara.absorbBaseSpeed = absorbBaseSpeedBCR;
+        shootPara.absorbAcceleration = absorbAccelerationBCR;
+        shootPara.speedFactor = speedFactorBCR;
+        shootPara.reductionTime = reductionTimeBCR;
 
-        st.Shoot(take);
+        st.Shoot(shootPara);
     }
 
     // Broadcast Collection SFX
