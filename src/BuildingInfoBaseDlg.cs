@@ -326,8 +326,9 @@ public class BuildingInfoBaseDlg : Dialog {
         if (ht == null || !ht.ContainsKey("event_type") || !int.TryParse(ht["event_type"].ToString(), out code))
             return;
 
-        // Only event types 30 and 31 cause a refresh, and only for this dialog's building.
-        if (code != 30 && code != 31)
+        // Only construction and deconstruction events cause a refresh, and only for this
+        // dialog's building.
+        if (code != (int)JobEvent.JOB_BUILDING_CONSTRUCTION && code != (int)JobEvent.JOB_BUILDING_DECONSTRUCTION)
         {
             return;
         }
