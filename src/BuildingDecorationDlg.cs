@@ -82,15 +82,15 @@ public class BuildingDecorationDlg : Dialog
 			// Old items are disposed before the new building is added, which Clear does for the
 			// item lists.
 			Clear();
-			GameObject B = NGUITools.AddChild(parent, prefab);
+			GameObject building = NGUITools.AddChild(parent, prefab);
 
-			strongHoldDecoration = B.AddComponent<BuildingDecoration>();
-			UI2DSprite sprite = B.GetComponent<UI2DSprite>();
+			strongHoldDecoration = building.AddComponent<BuildingDecoration>();
+			UI2DSprite sprite = building.GetComponent<UI2DSprite>();
 			sprite.width = 512;
-			Vector3 s = B.transform.localScale;
-			s.x = 2f;
-			s.y = 2f;
-			B.transform.localScale = s;
+			Vector3 scale = building.transform.localScale;
+			scale.x = 2f;
+			scale.y = 2f;
+			building.transform.localScale = scale;
 
         }
 	}
@@ -173,9 +173,9 @@ public class BuildingDecorationDlg : Dialog
 			}
 			GameObject go =  Utils.DuplicateGOB(prefab, kingdomtarget.transform);
 			cityDecorationVFX = go.GetComponent<CityDecorationVFX>();
-			Vector3 s = kingdomtarget.transform.localScale;
-			s.x = s.y = GetScale(index);
-			kingdomtarget.transform.localScale = s;
+			Vector3 scale = kingdomtarget.transform.localScale;
+			scale.x = scale.y = GetScale(index);
+			kingdomtarget.transform.localScale = scale;
 		}
 		// Runs even when the prefab failed to load, using a component from an earlier load if
 		// there is one.
