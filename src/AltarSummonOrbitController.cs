@@ -219,13 +219,13 @@ public class AltarSummonOrbitController : MonoBehaviour
             go.transform.localPosition = pos;
             
             //初始化Item
-            AltarSummonItemComponent aaci = go.GetComponent<AltarSummonItemComponent>();
+            AltarSummonItemComponent itemComponent = go.GetComponent<AltarSummonItemComponent>();
             // The id matches the item's index, and depthDict and UpdateDepth look items up by it.
-            aaci.id = i;
-            aaci.onItemClick = OnItemClick;
+            itemComponent.id = i;
+            itemComponent.onItemClick = OnItemClick;
             // Starts every slot empty until rewards are chosen.
-            aaci.FeedData(new AltarSummonItemComponentData());
-            items.Add(aaci);
+            itemComponent.FeedData(new AltarSummonItemComponentData());
+            items.Add(itemComponent);
             
             //记录depth
             var info = new ItemDepthInfo(i);
