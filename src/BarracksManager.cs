@@ -66,22 +66,22 @@ public partial class BarracksManager
         // ID whose type must reach Requirement_Value_1. Requirement 2 is a tech level ID whose
         // research rank must reach that level. An empty ID skips its check, and a non-numeric ID
         // makes int.Parse throw.
-        Unit_StatisticsInfo tsc = ConfigManager.inst.DB_Unit_Statistics.GetData(internalID);
+        Unit_StatisticsInfo unitInfo = ConfigManager.inst.DB_Unit_Statistics.GetData(internalID);
         bool researchBlocked = false;
         bool buildingBlocked = false;
-        if (tsc.Requirement_ID_1.Length > 0)
+        if (unitInfo.Requirement_ID_1.Length > 0)
         {
             //类型来自 requirement
-            string buildingType = ConfigManager.inst.DB_Building.GetData(int.Parse(tsc.Requirement_ID_1)).Type;
+            string buildingType = ConfigManager.inst.DB_Building.GetData(int.Parse(unitInfo.Requirement_ID_1)).Type;
             //查询建筑
-            if (CityManager.inst.GetHighestBuildingLevelFor(buildingType) < tsc.Requirement_Value_1)
+            if (CityManager.inst.GetHighestBuildingLevelFor(buildingType) < unitInfo.Requirement_Value_1)
             {
                 buildingBlocked = true;
             }
         }
-        if (tsc.Requirement_ID_2.Length > 0)
+        if (unitInfo.Requirement_ID_2.Length > 0)
         {
-            TechLevel techLevel = ResearchManager.inst.GetTechLevel(int.Parse(tsc.Requirement_ID_2));
+            TechLevel techLevel = ResearchManager.inst.GetTechLevel(int.Parse(unitInfo.Requirement_ID_2));
             int level = ResearchManager.inst.Rank(techLevel.Tech);
             if (level < techLevel.Level)
             {
@@ -97,22 +97,22 @@ public partial class BarracksManager
         // This repeats the checks in IsUnitUnlocked, so a change to the unlock rules must be made
         // in both places. The result is a two-bit flag: RESEARCH=1 and BUILDING=2 combine into
         // ALL=3.
-        Unit_StatisticsInfo tsc = ConfigManager.inst.DB_Unit_Statistics.GetData(internalID);
+        Unit_StatisticsInfo unitInfo = ConfigManager.inst.DB_Unit_Statistics.GetData(internalID);
         bool researchBlocked = false;
         bool buildingBlocked = false;
-        if (tsc.Requirement_ID_1.Length > 0)
+        if (unitInfo.Requirement_ID_1.Length > 0)
         {
             //类型来自 requirement
-            string buildingType = ConfigManager.inst.DB_Building.GetData(int.Parse(tsc.Requirement_ID_1)).Type;
+            string buildingType = ConfigManager.inst.DB_Building.GetData(int.Parse(unitInfo.Requirement_ID_1)).Type;
             //查询建筑
-            if (CityManager.inst.GetHighestBuildingLevelFor(buildingType) < tsc.Requirement_Value_1)
+            if (CityManager.inst.GetHighestBuildingLevelFor(buildingType) < unitInfo.Requirement_Value_1)
             {
                 buildingBlocked = true;
             }
         }
-        if (tsc.Requirement_ID_2.Length > 0)
+        if (unitInfo.Requirement_ID_2.Length > 0)
         {
-            TechLevel techLevel = ResearchManager.inst.GetTechLevel(int.Parse(tsc.Requirement_ID_2));
+            TechLevel techLevel = ResearchManager.inst.GetTechLevel(int.Parse(unitInfo.Requirement_ID_2));
             int level = ResearchManager.inst.Rank(techLevel.Tech);
             if (level < techLevel.Level)
             {
@@ -262,13 +262,13 @@ public partial class BarracksManager
         // The first inBuildingData entry holds the finished batch: its type is the unit ID and its
         // value is the count. It is read before the request so the notice still has the numbers
         // after the server clears them.
-        CityMapData dt = DBManager.inst.DB_CityMap.Get(new CityMapKey() { uid = PlayerData.inst.uid, cityId = PlayerData.inst.cityId, buildingId = buildingID });
-        int tmpTroopCount = int.Parse(dt.inBuildingData[0].value);
+        CityMapData cityMapData = DBManager.inst.DB_CityMap.Get(new CityMapKey() { uid = PlayerData.inst.uid, cityId = PlayerData.inst.cityId, buildingId = buildingID });
+        int tmpTroopCount = int.Parse(cityMapData.inBuildingData[0].value);
 
         CityManager.BuildingItem building = CityManager.inst.GetBuildingFromID(buildingID);
-        BuildingInfo bi = ConfigManager.inst.DB_Building.GetData(building.mType, building.mLevel);
+        BuildingInfo buildingInfo = ConfigManager.inst.DB_Building.GetData(building.mType, building.mLevel);
 
-        string type = dt.inBuildingData[0].type;
+        string type = cityMapData.inBuildingData[0].type;
         Unit_StatisticsInfo unit = ConfigManager.inst.DB_Unit_Statistics.GetData(type);
 
         CityManager.BuildingItem tempBuilding = CityManager.inst.GetBuildingFromID(buildingID);
@@ -278,12 +278,12 @@ public partial class BarracksManager
 
         // Traps stay in the fortress, so only troop buildings send the walking animation. The
         // animation and sound play at once, before the server confirms the collect.
-        if (bi.Type != "fortress")
+        if (buildingInfo.Type != "fortress")
         {
-            CitadelSystem.inst.cityTroopAnimManager.SendTroops(CitadelSystem.inst.cityTroopAnimManager.cityPath, buildingBeginPosition, CitadelSystem.inst.cityTroopAnimManager.endPoint.position, new CityTroopsAnimControler.Parameter() { troopType = GetTroopTypeByBuildingType(bi.Type), troopsCount = tmpTroopCount });
+            CitadelSystem.inst.cityTroopAnimManager.SendTroops(CitadelSystem.inst.cityTroopAnimManager.cityPath, buildingBeginPosition, CitadelSystem.inst.cityTroopAnimManager.endPoint.position, new CityTroopsAnimControler.Parameter() { troopType = GetTroopTypeByBuildingType(buildingInfo.Type), troopsCount = tmpTroopCount });
         }
 
-        AudioManager.Instance.PlaySound("sfx_harvest_" + bi.Type, false);
+        AudioManager.Instance.PlaySound("sfx_harvest_" + buildingInfo.Type, false);
 
         MessageHub.inst.GetPortByAction("City:collectTroop").SendRequest(Utils.Hash("city_id", CityManager.inst.GetCityID(), "building_id", buildingID),
                                                                    (bool ret, object data) =>
@@ -292,7 +292,7 @@ public partial class BarracksManager
             {
                 // Runs only on success. The callback is not called when the request fails.
                 Shoot(buildingControler.transform, GameObject.Find("CityPower_VIP/Value").transform);
-                if (bi.Type == "fortress")
+                if (buildingInfo.Type == "fortress")
                 {
                     var dic = new Dictionary<string, string>() { { "trap_name", Utils.XLAT(unit.Troop_Name_LOC_ID) }, { "num", tmpTroopCount.ToString() } };
                     UIManager.inst.toast.Show(ScriptLocalization.GetWithPara("toast_trap_training_complete", dic, true), null, 4.0f, false);
