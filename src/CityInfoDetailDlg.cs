@@ -130,20 +130,20 @@ public class CityInfoDetailDlg : Popup
 		
 		DB.CityData city = DB.DBManager.inst.DB_City.Get( PlayerData.inst.cityId );
 		int strongholdLevel = CityManager.inst.GetHighestBuildingLevelFor( "stronghold");
-		BuildingInfo sInfo = ConfigManager.inst.DB_Building.GetData( "stronghold", strongholdLevel );
+		BuildingInfo strongholdInfo = ConfigManager.inst.DB_Building.GetData( "stronghold", strongholdLevel );
 		
 		mCombatBonuses.mTotalTroops.text = Utils.FormatThousands( DB.DBManager.inst.DB_City.Get( PlayerData.inst.cityId ).totalTroops.totalTroopsCount.ToString() );
 		// Marches and troops per march come from the stronghold's second and first benefit values,
 		// not from live march data.
-		mCombatBonuses.mTroopMarches.text = sInfo.Benefit_Value_2.ToString();
-		mCombatBonuses.mTroopsPerMarch.text = sInfo.Benefit_Value_1.ToString();
+		mCombatBonuses.mTroopMarches.text = strongholdInfo.Benefit_Value_2.ToString();
+		mCombatBonuses.mTroopsPerMarch.text = strongholdInfo.Benefit_Value_1.ToString();
 		mCombatBonuses.mMaxResourceLoad.text = city.totalTroops.totalLoad.ToString();
 		
 		int wallLevel = CityManager.inst.GetHighestBuildingLevelFor( "walls");
-		BuildingInfo wInfo = ConfigManager.inst.DB_Building.GetData( "walls", wallLevel );
+		BuildingInfo wallInfo = ConfigManager.inst.DB_Building.GetData( "walls", wallLevel );
 		// Trap capacity is the walls' second benefit value after property effects are applied,
 		// with condition "all".
-		double totalWallTrapCapacity = Property.EffectiveValue( wInfo.Benefit_Value_2, wInfo.Benefit_ID_2, 0, Effect.ConditionType.all );
+		double totalWallTrapCapacity = Property.EffectiveValue( wallInfo.Benefit_Value_2, wallInfo.Benefit_ID_2, 0, Effect.ConditionType.all );
 		long traps = DB.DBManager.inst.DB_City.Get( PlayerData.inst.cityId ).totalTroops.totalTrapsCount;
 		mCombatBonuses.mTraps.text = Utils.FormatThousands( traps.ToString() );
 		mCombatBonuses.mWallTrapCapacity.text = Utils.FormatThousands(totalWallTrapCapacity.ToString());
@@ -151,30 +151,30 @@ public class CityInfoDetailDlg : Popup
 		mCombatBonuses.mUpKeep.text = Utils.FormatThousands(city.totalTroops.totalUpkeep.ToString());
 		
 		List<long> reinforceTargetList = DB.DBManager.inst.DB_March.GetTargetListByType(DB.MarchData.MarchType.reinforce);
-		int count = 0;
+		int reinforcementCount = 0;
 		// Sums the troop counts of every reinforce march. The total is kept in an int even though
 		// the other troop totals are longs.
 		foreach( long targetId in reinforceTargetList )
 		{
 			DB.MarchData march = DB.DBManager.inst.DB_March.Get(targetId);
 			if( march != null )
-				count += march.troopsInfo.totalCount;
+				reinforcementCount += march.troopsInfo.totalCount;
 		}
-		mCombatBonuses.mReinforcement.text = Utils.ConvertNumberToNormalString( count );
+		mCombatBonuses.mReinforcement.text = Utils.ConvertNumberToNormalString( reinforcementCount );
 		
 		// Rows stack downward from the prefab's own y, one widget height apart. With the prefab at
 		// y=0 and height 40, rows sit at 0, -40, -80.
 		float y = mMyHospital.mTroopItemPrefab.transform.localPosition.y;
 		float height = mMyHospital.mTroopItemPrefab.GetComponent<UIWidget>().height; // given each item is the same height
-		GameObject troopItemPrefab = mMyHospital.mTroopItemPrefab as GameObject;
+		GameObject troopItemPrefab = mMyHospital.mTroopItemPrefab;
 		
 		// fill in the troop details from my hospital
 		foreach( KeyValuePair<string, DB.CityHealingTroopInfo> troop in city.hospitalTroops.healingTroops ) 
 		{
-			long count2 = city.hospitalTroops.GetTotalCount( troop.Key );
+			long woundedCount = city.hospitalTroops.GetTotalCount( troop.Key );
 			// Troop types with no wounded units get no row, so the row count can be smaller than
 			// the number of dictionary entries.
-			if ( count2==0 )
+			if ( woundedCount==0 )
 				continue;
 			
 			Unit_StatisticsInfo unitStats = ConfigManager.inst.DB_Unit_Statistics.GetData( troop.Key );
@@ -188,7 +188,7 @@ public class CityInfoDetailDlg : Popup
 			y -= height;
 			
 			StrongholdInfoHospitalItem item = troopUIItem.GetComponent<StrongholdInfoHospitalItem>();
-			item.SetDetails(ScriptLocalization.Get(unitStats.Troop_Name_LOC_ID, true) + ":", count2);
+			item.SetDetails(ScriptLocalization.Get(unitStats.Troop_Name_LOC_ID, true) + ":", woundedCount);
 			mMyHospital.mTroopInfo.Add( troopUIItem );
 		}
 		
@@ -339,7 +339,7 @@ public class CityInfoDetailDlg : Popup
 		Vector3 pos = mResourcesSubPage.mResourceBuildingPrefab.transform.localPosition;
 		y = pos.y;
 		float height = mResourcesSubPage.mResourceBuildingPrefab.GetComponent<UIWidget>().height; // given each item is the same height
-		GameObject farmPrefab = mResourcesSubPage.mResourceBuildingPrefab as GameObject;
+		GameObject farmPrefab = mResourcesSubPage.mResourceBuildingPrefab;
 		
 		// The list is untyped, so each element is cast to BuildingLevelInfo. An element of any
 		// other type throws here.
