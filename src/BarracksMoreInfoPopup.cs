@@ -97,9 +97,9 @@ public class BarracksMoreInfoPopup : Popup
 
         // orgParam must be a BarracksMoreInfoPopup.Parameter; otherwise tp is null and Initialize
         // throws. buildingID is passed in but not used by Initialize.
-        Parameter tp = orgParam as Parameter;
+        Parameter param = orgParam as Parameter;
         base.OnShow(orgParam);
-        Initialize(tp.TSC, tp.buildingID, tp.onClose);
+        Initialize(param.TSC, param.buildingID, param.onClose);
     }
 
 
@@ -153,21 +153,21 @@ public class BarracksMoreInfoPopup : Popup
         {
             dismissCount = Mathf.Clamp(count, 0, MAX_DISMISS_COUNT);
             dismissInputLabel.value = dismissCount.ToString();
-            dismissSlider.value = (float)dismissCount / (float)MAX_DISMISS_COUNT;
+            dismissSlider.value = (float)dismissCount / MAX_DISMISS_COUNT;
         }
     }
 
     public void OnDismissPlusClick()
     {
         dismissCount = Mathf.Min(MAX_DISMISS_COUNT, dismissCount + 1);
-        dismissSlider.value = (float)dismissCount / (float)MAX_DISMISS_COUNT;
+        dismissSlider.value = (float)dismissCount / MAX_DISMISS_COUNT;
         dismissNumLabel.text = dismissCount.ToString();
     }
 
     public void OndismissMinusClick()
     {
         dismissCount = Mathf.Max(0, dismissCount - 1);
-        dismissSlider.value = (float)dismissCount / (float)MAX_DISMISS_COUNT;
+        dismissSlider.value = (float)dismissCount / MAX_DISMISS_COUNT;
         dismissNumLabel.text = dismissCount.ToString();
     }
 
