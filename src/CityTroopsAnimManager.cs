@@ -52,14 +52,14 @@ public class CityTroopsAnimManager : MonoBehaviour
         }
 		GameObject controlerContainer = new GameObject("CityTroopAnim");
 		controlerContainer.transform.parent = wayPointGraph.transform;
-		CityTroopsAnimControler ressss = controlerContainer.AddComponent<CityTroopsAnimControler>();
-        ressss.troopReachDes += OnCityTroopsArrived;
+		CityTroopsAnimControler troopAnim = controlerContainer.AddComponent<CityTroopsAnimControler>();
+        troopAnim.troopReachDes += OnCityTroopsArrived;
         // The ID is stored before StartMoving is called, so the controller can remove itself by ID
         // when it arrives.
-        _troops.Add(troopsIDCount , ressss);
+        _troops.Add(troopsIDCount , troopAnim);
         param.ID = troopsIDCount;
         ++troopsIDCount;
-		ressss.StartMoving(wayPoints,param);
+		troopAnim.StartMoving(wayPoints,param);
         // The container is scaled by 85 (68 for infantry), so squad offsets and sprite scales are
         // in local units.
         controlerContainer.transform.localScale = new Vector3(85 ,85,1) * _GetFactorOfMovingMode(param.troopType) ;
@@ -117,14 +117,14 @@ public class CityTroopsAnimManager : MonoBehaviour
     {
         // Keys are copied first because DestoryTroops removes entries and the dictionary cannot
         // change during enumeration.
-        List<int> dics = new List<int>();
+        List<int> troopIds = new List<int>();
         foreach (var item in _troops.Keys)
         {
-            dics.Add(item);
+            troopIds.Add(item);
         }
-        for (int i = 0; i < dics.Count; i++)
+        for (int i = 0; i < troopIds.Count; i++)
         {
-            DestoryTroops(dics[i]);
+            DestoryTroops(troopIds[i]);
         }
         _troops.Clear();
 
