@@ -52,7 +52,7 @@ public class CityResouceBuildingItem : MonoBehaviour
         // Icons are cached by path and re-parented into the container rather than loaded again.
         if (buildings.ContainsKey(path))
         {
-            GameObject temp = buildings[path] as GameObject;
+            GameObject temp = buildings[path];
             temp.transform.parent = buildingContainer.transform;
             go = temp;
         }
@@ -61,8 +61,8 @@ public class CityResouceBuildingItem : MonoBehaviour
         {
             // NGUITools.AddChild instantiates a copy of the loaded prefab under the container;
             // only that copy is cached.
-            GameObject gobj = AssetManager.Instance.HandyLoad(path, null) as GameObject;
-            go = NGUITools.AddChild(buildingContainer, gobj);
+            GameObject prefab = AssetManager.Instance.HandyLoad(path, null) as GameObject;
+            go = NGUITools.AddChild(buildingContainer, prefab);
             buildings.Add(path, go);
         }
         NGUITools.SetActive(go, true);
