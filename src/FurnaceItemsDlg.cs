@@ -169,17 +169,17 @@ public class FurnaceItemsDlg : Dialog
     /// </summary>
     private void OnSelterHandler()
     {
-        bool buf = false;
+        bool needReposition = false;
         var e = totals.Values.GetEnumerator();
         while (e.MoveNext())
         {
             if (e.Current != null && !e.Current.Clear())
             {
-                buf = true;
+                needReposition = true;
             }
         }
 
-        if (buf)
+        if (needReposition)
         {
             Content.Reposition();
         }
