@@ -73,8 +73,8 @@ public class FurnaceRewards : MonoBehaviour
     /// </summary>
     void OnCommmit()
     {
-        Hashtable param = new Hashtable();
-        param.Add("uid", PlayerData.inst.uid);
+        Hashtable postData = new Hashtable();
+        postData.Add("uid", PlayerData.inst.uid);
         Hashtable goods = new Hashtable();
         foreach (var itemId in item2count.Keys)
         {
@@ -85,8 +85,8 @@ public class FurnaceRewards : MonoBehaviour
         }
         if (goods.Count > 0)
         {
-            param.Add("goods", goods);
-            RequestManager.inst.SendRequest("magicStore:smeltingGoods", param, OnCallBack, true);
+            postData.Add("goods", goods);
+            RequestManager.inst.SendRequest("magicStore:smeltingGoods", postData, OnCallBack, true);
         }
     }
 
@@ -156,11 +156,11 @@ public class FurnaceRewards : MonoBehaviour
             {
                 if (item.rewardCount > 0)
                 {
-                    var effect = new ItemRewardInfo.Data();
+                    var rewardData = new ItemRewardInfo.Data();
                     var info = ConfigManager.inst.DB_Items.GetItem(item.rewardItemId);
-                    effect.count = item.rewardCount;
-                    effect.icon = info.ImagePath;
-                    RewardsCollectionAnimator.Instance.items.Add(effect);
+                    rewardData.count = item.rewardCount;
+                    rewardData.icon = info.ImagePath;
+                    RewardsCollectionAnimator.Instance.items.Add(rewardData);
                 }
             }
             RewardsCollectionAnimator.Instance.CollectItems(true);
