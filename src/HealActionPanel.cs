@@ -57,10 +57,10 @@ public class HealActionPanel : MonoBehaviour
     {
         // A hospital with an action timer means a heal is running; then only the busy panel is
         // shown and no costs are worked out.
-        CityManager.BuildingItem bi = CityManager.inst.GetBuildingWithActionTimer("hospital");
-        this.toHealGameobject.SetActive(bi == null);
-        this.healingGameobject.SetActive(bi != null);
-        if (bi != null)
+        CityManager.BuildingItem busyHospital = CityManager.inst.GetBuildingWithActionTimer("hospital");
+        this.toHealGameobject.SetActive(busyHospital == null);
+        this.healingGameobject.SetActive(busyHospital != null);
+        if (busyHospital != null)
         {
             this.busyPanel.Init();
         }
