@@ -66,10 +66,10 @@ public class ResearchDetailDlg : UI.Dialog
 		base.OnShow(orgParam);
 		
 		//If the last building was destroyed, go back to the main lord
-        List<CityManager.BuildingItem> uList =  CityManager.inst.GetBuildingsByType("university");
+        List<CityManager.BuildingItem> universities =  CityManager.inst.GetBuildingsByType("university");
 		// Research needs a university. If the city has none, the dialog closes and the player is
 		// told to build one.
-		if(uList.Count < 1)
+		if(universities.Count < 1)
 		{
 			UIManager.inst.CloseDlg();
 			UIManager.inst.toast.Show(Utils.XLAT("vip_tip_build_university_description"), null, 4.0f);
@@ -407,9 +407,9 @@ public class ResearchDetailDlg : UI.Dialog
 		int buildingTime = techLevel.Time;
 		int fincalBuildTime = ConfigManager.inst.DB_BenefitCalc.GetFinalData(buildingTime, "calc_research_time");
 		mBuildingInfoDlg.SetActive(true);
-		ConstructionResearchDetailStats CBS = mBuildingInfoDlg.GetComponent<ConstructionResearchDetailStats>();
+		ConstructionResearchDetailStats detailStats = mBuildingInfoDlg.GetComponent<ConstructionResearchDetailStats>();
 		// The progress shows completed steps. For example, level 3 of a 10-step tech shows "2/10".
-		CBS.SetDetails(techLevel.Tech.Image, (techLevel.Level-1) + "/" + ResearchManager.inst.GetTechSteps(techLevel.Tech), buildingTime, fincalBuildTime, instBuildAmount, techLevel.Name, techLevel.Level, techLevel.ID, () => {
+		detailStats.SetDetails(techLevel.Tech.Image, (techLevel.Level-1) + "/" + ResearchManager.inst.GetTechSteps(techLevel.Tech), buildingTime, fincalBuildTime, instBuildAmount, techLevel.Name, techLevel.Level, techLevel.ID, () => {
 			mBuildingInfoDlg.SetActive(false);
 			UIManager.inst.CloseDlg();
 			return;
@@ -429,15 +429,15 @@ public class ResearchDetailDlg : UI.Dialog
 		
 		if(buildQueueCount >= ALLOWED_QUEUE)
 		{
-			info = CBS.AddRequirement(ConstructionResearchDetailStats.Requirement.QUEUE, null, null, buildQueueCount, ALLOWED_QUEUE);
+			info = detailStats.AddRequirement(ConstructionResearchDetailStats.Requirement.QUEUE, null, null, buildQueueCount, ALLOWED_QUEUE);
 			buttons.Add(info);
 			isQueueFull = true;
-			CBS.SetQueueFull();
+			detailStats.SetQueueFull();
 		}
 		
 		for (int i = 0; i < techLevel.RequiredBuildings.Count; i++)
 		{
-			if(!BuildItemRequirement(techLevel.RequiredBuildings[i], buttons, CBS))
+			if(!BuildItemRequirement(techLevel.RequiredBuildings[i], buttons, detailStats))
 			{
 				canInstBuild = false;
 			}
@@ -448,7 +448,7 @@ public class ResearchDetailDlg : UI.Dialog
 			// Prerequisites that are earlier levels of this same tech are not listed as
 			// requirements.
 			if (!ResearchManager.inst.IsTheSameTech (prerequiredLevel, techLevel)) {
-				if(!BuildResearchrequirement(techLevel.RequiredTechs[i], buttons, CBS))
+				if(!BuildResearchrequirement(techLevel.RequiredTechs[i], buttons, detailStats))
 				{
 					canInstBuild = false;
 				}
@@ -464,7 +464,7 @@ public class ResearchDetailDlg : UI.Dialog
 				if(techLevel.Costs[i].Value >0)
 				{
 					currentResource = cityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.FOOD);
-					info = CBS.AddRequirement(ConstructionResearchDetailStats.Requirement.FOOD, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
+					info = detailStats.AddRequirement(ConstructionResearchDetailStats.Requirement.FOOD, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
 					buttons.Add(info);
 				}
 				break;
@@ -472,7 +472,7 @@ public class ResearchDetailDlg : UI.Dialog
 				if(techLevel.Costs[i].Value >0)
 				{
 					currentResource = cityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.WOOD);
-					info = CBS.AddRequirement(ConstructionResearchDetailStats.Requirement.WOOD, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
+					info = detailStats.AddRequirement(ConstructionResearchDetailStats.Requirement.WOOD, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
 					buttons.Add(info);
 				}
 				break;
@@ -480,7 +480,7 @@ public class ResearchDetailDlg : UI.Dialog
 				if(techLevel.Costs[i].Value >0)
 				{
 					currentResource = cityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.SILVER);
-					info = CBS.AddRequirement(ConstructionResearchDetailStats.Requirement.SILVER, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
+					info = detailStats.AddRequirement(ConstructionResearchDetailStats.Requirement.SILVER, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
 					buttons.Add(info);
 				}
 				break;
@@ -488,14 +488,14 @@ public class ResearchDetailDlg : UI.Dialog
 				if(techLevel.Costs[i].Value >0)
 				{
 					currentResource = cityData.resources.GetCurrentResource(DB.CityResourceInfo.ResourceType.ORE);
-					info = CBS.AddRequirement(ConstructionResearchDetailStats.Requirement.ORE, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
+					info = detailStats.AddRequirement(ConstructionResearchDetailStats.Requirement.ORE, null, null, currentResource, techLevel.BenefitCost(techLevel.Costs[i].Key, techLevel.Costs[i].Value), techLevel.Costs[i].Value);
 					buttons.Add(info);
 				}
 				break;
 			}
 		}
 		int powerAdded = ResearchManager.inst.GetPowerAdded(techLevel);
-		info = CBS.AddRewards(ConstructionResearchDetailStats.Rewards.POWER, null, null, techLevel.Power.ToString());
+		info = detailStats.AddRewards(ConstructionResearchDetailStats.Rewards.POWER, null, null, techLevel.Power.ToString());
 		rewards.Add(info);
 		
 		// Only the first effect is listed as a reward, even when the level has several.
@@ -511,18 +511,18 @@ public class ResearchDetailDlg : UI.Dialog
 			{
 				description = effect.FormattedModifier;
 			}
-			info = CBS.AddRewards(ConstructionResearchDetailStats.Rewards.DEFAULT, null, effect.Property.InternalID.ToString(), description);
+			info = detailStats.AddRewards(ConstructionResearchDetailStats.Rewards.DEFAULT, null, effect.Property.InternalID.ToString(), description);
 			rewards.Add(info);
 		}
 	
 		//Determine enabled buttons
 		//设置一些按钮
-		CBS.mBuildBtn.isEnabled = techLevel.PlayerHasReqBuildingLevel && techLevel.PlayerHasReqTechLevels && !isQueueFull;
+		detailStats.mBuildBtn.isEnabled = techLevel.PlayerHasReqBuildingLevel && techLevel.PlayerHasReqTechLevels && !isQueueFull;
 		// Instant research ignores the queue and is allowed whenever prerequisites are met and the
 		// level is not already in progress.
-		CBS.mInstBuidBtn.isEnabled =  techLevel.State != TechLevel.ResearchState.InProgress && techLevel.PlayerHasReqBuildingLevel && techLevel.PlayerHasReqTechLevels;
+		detailStats.mInstBuidBtn.isEnabled =  techLevel.State != TechLevel.ResearchState.InProgress && techLevel.PlayerHasReqBuildingLevel && techLevel.PlayerHasReqTechLevels;
 		if(techLevel.State == TechLevel.ResearchState.InProgress)
-			CBS.mBuildBtn.isEnabled = false;
+			detailStats.mBuildBtn.isEnabled = false;
 		// Event-driven refreshes pass false so the scroll views keep the player's position.
 		if (resetPosition)
 		{
@@ -531,7 +531,7 @@ public class ResearchDetailDlg : UI.Dialog
 		}
 	}
 
-	private bool BuildItemRequirement(int internaoId, ArrayList buttons, ConstructionResearchDetailStats CBS)
+	private bool BuildItemRequirement(int internaoId, ArrayList buttons, ConstructionResearchDetailStats detailStats)
 	{
 		bool isFinish = true;
 		BuildingInfo data = ConfigManager.inst.DB_Building.GetData(internaoId);
@@ -541,18 +541,18 @@ public class ResearchDetailDlg : UI.Dialog
 			isFinish = false;
 		}
 		string image = "Prefab/UI/BuildingPrefab/ui_"+ data.Building_ImagePath + "_l1";
-		GameObject info = CBS.AddRequirement(ConstructionResearchDetailStats.Requirement.BUILDING, image,Utils.XLAT(data.Building_LOC_ID), level, data.Building_Lvl);
+		GameObject info = detailStats.AddRequirement(ConstructionResearchDetailStats.Requirement.BUILDING, image,Utils.XLAT(data.Building_LOC_ID), level, data.Building_Lvl);
 		buttons.Add(info);
 		return isFinish;
 	}
 	
-	private bool BuildResearchrequirement(int internalID, ArrayList buttons, ConstructionResearchDetailStats CBS)
+	private bool BuildResearchrequirement(int internalID, ArrayList buttons, ConstructionResearchDetailStats detailStats)
 	{
 		TechLevel prevTechLevel = ResearchManager.inst.GetTechLevel(internalID);
 		string image = prevTechLevel.Tech.IconPath;
 		int rank = ResearchManager.inst.Rank(prevTechLevel.Tech);
 		
-		GameObject info = CBS.AddRequirement(ConstructionResearchDetailStats.Requirement.TECH, image, prevTechLevel.Name, rank, prevTechLevel.Level);
+		GameObject info = detailStats.AddRequirement(ConstructionResearchDetailStats.Requirement.TECH, image, prevTechLevel.Name, rank, prevTechLevel.Level);
 		buttons.Add(info);
 		return rank >= prevTechLevel.Level;
 	}
@@ -625,9 +625,9 @@ public class ResearchDetailDlg : UI.Dialog
             postData.Add("job_id", jobId);
             postData.Add("gold", gold);
 
-            RequestManager.inst.SendRequest("City:speedUpByGold", postData, (bool arg1, object arg2) =>
+            RequestManager.inst.SendRequest("City:speedUpByGold", postData, (bool success, object arg2) =>
             {
-                if (arg1)
+                if (success)
                 {
                     UpdateUI();
                 }
