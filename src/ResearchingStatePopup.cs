@@ -218,12 +218,12 @@ public class ResearchingStatePopup : Popup
     void OnCancelResearchYesBtnClick() 
     {
         CityData city = DBManager.inst.DB_City.GetByUid(PlayerData.inst.uid);
-        Hashtable hash = new Hashtable();
-        hash.Add("uid", PlayerData.inst.uid);
-        hash.Add("city_id", city.cityId);
-        hash.Add("research_id", techLevel.InternalID);
+        Hashtable postData = new Hashtable();
+        postData.Add("uid", PlayerData.inst.uid);
+        postData.Add("city_id", city.cityId);
+        postData.Add("research_id", techLevel.InternalID);
         HubPort port = MessageHub.inst.GetPortByAction("Research:cancelResearch");
-        port.SendRequest(hash,CancelResearchCallback);
+        port.SendRequest(postData,CancelResearchCallback);
     }
     void CancelResearchCallback(bool ret, object data)
     {
