@@ -174,8 +174,8 @@ public class ResearchManager
             TechLevel level = _techLevels[_techLevelIDs[techLevelID]];
             // Compares the highest completed level of the same tech with this level, so finishing
             // level 3 also counts level 2 as researched.
-            int minLevel = Rank(level.Tech);
-            return minLevel >= level.Level;
+            int rank = Rank(level.Tech);
+            return rank >= level.Level;
         }
         return false;
     }
@@ -333,8 +333,7 @@ public class ResearchManager
         // which is level 2.
         if (techLevel.Level <= 1)
             return 0.0f;
-        var ret = list[techLevel.Level - 2].Effects[0].Modifier;
-        return ret;
+        return list[techLevel.Level - 2].Effects[0].Modifier;
     }
 
     public float NextRank(TechLevel techLevel)
