@@ -115,10 +115,10 @@ namespace UI
         {
             InitHealList();
             
-            CityManager.BuildingItem bi = CityManager.inst.GetBuildingWithActionTimer("hospital");
+            CityManager.BuildingItem busyHospital = CityManager.inst.GetBuildingWithActionTimer("hospital");
             // Counts are set to what resources allow only when idle; while healing, the counts
             // from the server are kept.
-            if (bi == null)
+            if (busyHospital == null)
             {
                 CalcCanHealAmount();
                 this.isInQueueAllState = false;
@@ -193,14 +193,14 @@ namespace UI
             healList = new List<HealTroopInfo>();
         
         
-            CityData citdata = DBManager.inst.DB_City.Get(PlayerData.inst.cityId);
+            CityData cityData = DBManager.inst.DB_City.Get(PlayerData.inst.cityId);
         
-            foreach (KeyValuePair<string, CityHealingTroopInfo> kam in citdata.hospitalTroops.healingTroops) 
+            foreach (KeyValuePair<string, CityHealingTroopInfo> troop in cityData.hospitalTroops.healingTroops) 
             {
                 // Troop types with no wounded are left out of the list.
-                if (kam.Value.totalCount > 0)
+                if (troop.Value.totalCount > 0)
                 {
-                    healList.Add(new HealTroopInfo(kam.Key, (int)kam.Value.totalCount, (int)kam.Value.healingCount));
+                    healList.Add(new HealTroopInfo(troop.Key, (int)troop.Value.totalCount, (int)troop.Value.healingCount));
                 }
             }
         
@@ -249,8 +249,8 @@ namespace UI
 
         private void SwitchStatus()
         {
-            CityManager.BuildingItem bi = CityManager.inst.GetBuildingWithActionTimer("hospital");
-            if (bi != null)
+            CityManager.BuildingItem busyHospital = CityManager.inst.GetBuildingWithActionTimer("hospital");
+            if (busyHospital != null)
             {
                 // Rows are only locked; they are unlocked because every refresh rebuilds them.
                 foreach (HealUnitRender render in this.renders)
