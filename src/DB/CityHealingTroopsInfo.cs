@@ -70,17 +70,17 @@ namespace DB
 
         public string ShowInfo(int tableCount)
         {
-            string table = string.Empty;
+            string indent = string.Empty;
             for (int i =0;i < tableCount;++i)
             {
-                table += "\t";
+                indent += "\t";
             }
             string res = string.Empty;
             if (healingTroops != null)
                 foreach (string name in healingTroops.Keys)
                 {
                     // Each line reads "name : total:healing", prefixed by tableCount tabs.
-                    res += table + name + " : " + healingTroops[name].totalCount + ":" + healingTroops[name].healingCount + "\n";
+                    res += indent + name + " : " + healingTroops[name].totalCount + ":" + healingTroops[name].healingCount + "\n";
                 }
 
             return res;
