@@ -322,8 +322,8 @@ public class AccountManager
     /// </summary>
     public void SetCertifyingRequired(string required)
     {
-        string flag = required == null ? string.Empty : required.Trim().ToLower();
-        _certifyingRequired = flag == "1" || flag == "true";
+        string value = required == null ? string.Empty : required.Trim().ToLower();
+        _certifyingRequired = value == "1" || value == "true";
     }
 
     public bool NeedToShowCertifying()
