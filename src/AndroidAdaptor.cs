@@ -8,15 +8,15 @@ public class AndroidAdaptor : DefaultAdaptor
 		if (UnityEngine.Screen.width >= UnityEngine.Screen.height)
 		{
 			if (UnityEngine.Screen.height > 1080 && UnityEngine.Screen.height != 0)
-			{;
-				float num = 1080f / (float)UnityEngine.Screen.height;
-				UnityEngine.Screen.SetResolution((int)((float)UnityEngine.Screen.width * num), 1080, true);
+			{
+				float scale = 1080f / UnityEngine.Screen.height;
+				UnityEngine.Screen.SetResolution((int)(UnityEngine.Screen.width * scale), 1080, true);
 			}
 		}
 		else if (UnityEngine.Screen.width > 1080 && UnityEngine.Screen.width != 0)
-		{;
-			float num2 = 1080f / (float)UnityEngine.Screen.width;
-			UnityEngine.Screen.SetResolution(1080, (int)((float)UnityEngine.Screen.height * num2), true);
+		{
+			float scale = 1080f / UnityEngine.Screen.width;
+			UnityEngine.Screen.SetResolution(1080, (int)(UnityEngine.Screen.height * scale), true);
 		}
 	}
 }
