@@ -20,15 +20,15 @@ public class MyPlayerBuffBar : MonoBehaviour
         try
         {
             HideAll();
-            // The literal 4 must stay equal to MAX_BUFFS and to the slot array length.
-            for (int i = 0; i < buffs.Count && i < 4; i++)
+            // MAX_BUFFS must stay equal to the slot array length.
+            for (int i = 0; i < buffs.Count && i < MAX_BUFFS; i++)
             {
                 DragonKnightTalentBuffInfo buffInfo = ConfigManager.inst.DBDragonKnightTalentBuff.GetData(buffs[i].BuffId);
                 m_Slots[i].SetData(buffInfo);
                 m_Slots[i].SetActive(true);
             }
 
-            m_Etc.SetActive(buffs.Count > 4);
+            m_Etc.SetActive(buffs.Count > MAX_BUFFS);
         }
         catch
         {
