@@ -53,10 +53,10 @@ public class GetMorePropsPopup : Popup
 		if (item != null)
 		{
 			// Key "0" fills the first placeholder of both localized strings with the item name.
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("0", item.LocName);
-			this.panelTitle.text = ScriptLocalization.GetWithPara("tavern_lucky_archer_not_enough_coins_title", dictionary, true);
-			this.panelContent.text = ScriptLocalization.GetWithPara("tavern_lucky_archer_not_enough_coins_description", dictionary, true);
+			Dictionary<string, string> para = new Dictionary<string, string>();
+			para.Add("0", item.LocName);
+			this.panelTitle.text = ScriptLocalization.GetWithPara("tavern_lucky_archer_not_enough_coins_title", para, true);
+			this.panelContent.text = ScriptLocalization.GetWithPara("tavern_lucky_archer_not_enough_coins_description", para, true);
 		}
 		// The icon is set even when the item is unknown, though the labels then keep their old
 		// text.
