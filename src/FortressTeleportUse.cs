@@ -41,7 +41,7 @@ public class FortressTeleportUse : ItemBaseUse
             MessageBoxWith2Buttons.Parameter parameter = new MessageBoxWith2Buttons.Parameter();
             parameter.title = I2.Loc.ScriptLocalization.Get("alliance_fortress_teleport_uppercase_title", true);
             parameter.content = I2.Loc.ScriptLocalization.Get("alliance_fortress_teleport_confirm_use_description", true);
-            parameter.yesCallback = new Action(OnUseAllianceTeleport);
+            parameter.yesCallback = OnUseAllianceTeleport;
             parameter.noCallback = null;
             UIManager.inst.OpenPopup("MessageBoxWith2Buttons", parameter);
         }
