@@ -11,8 +11,8 @@ public class OpeningSkip : MonoBehaviour
         PlayerPrefsEx.SetInt("openingcinematic", 1);
 
         // Removes only the first child of the UI camera, the dialogue or rally currently shown.
-        int child = UIManager.inst.ui2DCamera.transform.childCount;
-        if (child > 0)
+        int childCount = UIManager.inst.ui2DCamera.transform.childCount;
+        if (childCount > 0)
         {
             Transform tf = UIManager.inst.ui2DCamera.transform.GetChild(0);
             tf.parent = null;
