@@ -55,27 +55,27 @@ public class UIButtonBar : MonoBehaviour
 
     public void OnClickHandler(GameObject go)
     {
-        int sinId = -1;
+        int index = -1;
         for (int i = 0; i < buttons.Length; i++)
         {
             if (buttons[i] == go)
             {
-                sinId = i;
+                index = i;
                 break;
             }
         }
 
         // A click not in the array gives -1 here; with no lock on -1 it becomes tab 0, because -1
         // / 2 is 0 in integer division.
-        if (lockHandlers.ContainsKey(sinId))
+        if (lockHandlers.ContainsKey(index))
         {
-            lockHandlers[sinId]();
+            lockHandlers[index]();
             return;
         }
         // Maps a button index to its tab: both buttons of a pair select the same tab.
-        sinId = sinId / 2;
+        index = index / 2;
 
-        SelectedIndex = sinId;
+        SelectedIndex = index;
 
     }
 
