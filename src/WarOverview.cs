@@ -98,15 +98,15 @@ public class WarOverview : MonoBehaviour {
     {
         UnityEngine.Object _resource = AssetManager.Instance.HandyLoad("Prefab/UI/Common/ParliamentHeroItem",null );
         GameObject _HeroBookItemTemplate = (_resource as GameObject);
-        int num = 0;
+        int index = 0;
         foreach (var data in myLegend)
         {
-            ParliamentHeroItem _HeroBookItem = CreateHeroBookItem(_HeroBookItemTemplate, num);
+            ParliamentHeroItem _HeroBookItem = CreateHeroBookItem(_HeroBookItemTemplate, index);
             DB.LegendCardData newdata = new DB.LegendCardData();
             newdata.Decode(data, 0);
             _HeroBookItem.SetData(newdata, true, false);
             _HeroBookItem.ShowlabelLevel(true);
-            num++;
+            index++;
         }
 
     }
@@ -116,14 +116,14 @@ public class WarOverview : MonoBehaviour {
     /// </summary>
     protected ParliamentHeroItem CreateHeroBookItem(GameObject _HeroBookItemTemplate, int count)
     {
-        GameObject obj = GameObject.Instantiate(_HeroBookItemTemplate) as GameObject;
-        ParliamentHeroItem item = obj.GetComponent<ParliamentHeroItem>();
+        GameObject go = GameObject.Instantiate(_HeroBookItemTemplate) as GameObject;
+        ParliamentHeroItem item = go.GetComponent<ParliamentHeroItem>();
         _AllParliamentHeroItem.Add(item);
-        obj.transform.SetParent(parliaContainer.transform);
+        go.transform.SetParent(parliaContainer.transform);
         // Cards are spaced by their own width plus 30. For example, with 100-wide cards the third
         // card sits at x = 260.
-        obj.transform.localPosition = Vector3.zero + Vector3.right * (obj.GetComponent<UIWidget>().width + parliaGapX) * count;
-        obj.transform.localScale = Vector3.one;
+        go.transform.localPosition = Vector3.zero + Vector3.right * (go.GetComponent<UIWidget>().width + parliaGapX) * count;
+        go.transform.localScale = Vector3.one;
         return item;
     }
 
