@@ -16,11 +16,10 @@ public class AndroidMonitorChecker : MonoBehaviour
 
     public static AndroidMonitorChecker CreateChecker()
     {
-        var obj = new GameObject("AndroidMonitorChecker");
+        var go = new GameObject("AndroidMonitorChecker");
         // The check outlives scene loads until the reply arrives, and then removes itself.
-        DontDestroyOnLoad(obj);
-        var component = obj.AddComponent<AndroidMonitorChecker>();
-        return component;
+        DontDestroyOnLoad(go);
+        return go.AddComponent<AndroidMonitorChecker>();
     }
 
 	void Start()
@@ -83,8 +82,8 @@ public class AndroidMonitorChecker : MonoBehaviour
             string cpuInfoPath = "/proc/cpuinfo";
             if (File.Exists(cpuInfoPath))
             {
-                var array = File.ReadAllLines(cpuInfoPath);
-                foreach (var info in array)
+                var lines = File.ReadAllLines(cpuInfoPath);
+                foreach (var info in lines)
                 {
                     // Only the text between the first and second colon is kept as the value. When
                     // a key repeats, as it does once per core, the first value wins.
