@@ -182,10 +182,10 @@ public partial class ConfigManager
             return (bool)raw;
         }
         string text = raw.ToString().Trim();
-        bool flag;
-        if (bool.TryParse(text, out flag))
+        bool value;
+        if (bool.TryParse(text, out value))
         {
-            return flag;
+            return value;
         }
         return GetDouble(datas, index) != 0;
     }
