@@ -19,21 +19,21 @@ public class BenefitComparisonComponent : ComponentRenderBase
     public override void Init()
     {
         base.Init();
-        BenefitComparisonComponentData buildingComponentData = base.data as BenefitComparisonComponentData;
+        BenefitComparisonComponentData comparisonData = base.data as BenefitComparisonComponentData;
         // A null payload or dictionary leaves the panel untouched, and so does an empty one, with
         // no title set.
-        if (buildingComponentData == null || buildingComponentData.comparisonDataDic == null)
+        if (comparisonData == null || comparisonData.comparisonDataDic == null)
         {
             return;
         }
        
-        Dictionary<string, BenefitComparisonElement> dict = buildingComponentData.comparisonDataDic;
+        Dictionary<string, BenefitComparisonElement> dict = comparisonData.comparisonDataDic;
         if (dict == null || dict.Count == 0)
         {
             return;
         }
 
-        titleId = buildingComponentData.title;
+        titleId = comparisonData.title;
         elementList = new List<BenefitComparisonElement>();
         foreach(var item in dict.Values)
         {
@@ -73,29 +73,29 @@ public class BenefitComparisonComponent : ComponentRenderBase
             BenefitComparisonElement elementData = elementList[i];
             // Rows are appended to container and never cleared here, so calling Init again adds
             // duplicate rows.
-            GameObject ga = NGUITools.AddChild(container, element);
-            NGUITools.SetActive(ga, true);
+            GameObject row = NGUITools.AddChild(container, element);
+            NGUITools.SetActive(row, true);
             PropertyDefinition prop = ConfigManager.inst.DB_Properties[elementData.ID];
 
             //self
-            GameObject go = ga.transform.Find("SelfItem").gameObject;
-            NGUITools.SetActive(go, true);
-            go.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
+            GameObject selfItem = row.transform.Find("SelfItem").gameObject;
+            NGUITools.SetActive(selfItem, true);
+            selfItem.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
             // The second argument is true only for a non-zero value, so a zero value is passed
             // with false.
-            go.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value1, Mathf.Abs(elementData.value1) > float.Epsilon, true);
+            selfItem.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value1, Mathf.Abs(elementData.value1) > float.Epsilon, true);
 
             //other
-            GameObject go2 = ga.transform.Find("OtherItem").gameObject;
-            NGUITools.SetActive(go2, true);
-            go2.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
-            go2.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value2, Mathf.Abs(elementData.value2) > float.Epsilon, true);
+            GameObject otherItem = row.transform.Find("OtherItem").gameObject;
+            NGUITools.SetActive(otherItem, true);
+            otherItem.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
+            otherItem.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value2, Mathf.Abs(elementData.value2) > float.Epsilon, true);
 
             // The last row drops its separator line so the table doesn't end on a divider.
             if (i == imax - 1)
             {//hide lastline
-                NGUITools.SetActive(go.transform.Find("Line").gameObject, false);
-                NGUITools.SetActive(go2.transform.Find("Line").gameObject, false);
+                NGUITools.SetActive(selfItem.transform.Find("Line").gameObject, false);
+                NGUITools.SetActive(otherItem.transform.Find("Line").gameObject, false);
             }
 
         }
@@ -110,24 +110,24 @@ public class BenefitComparisonComponent : ComponentRenderBase
         for (int i = 0, imax = elementList.Count; i < imax; i++)
         {
             BenefitComparisonElement elementData = elementList[i];
-            GameObject ga = NGUITools.AddChild(container, element);
-            NGUITools.SetActive(ga, true);
+            GameObject row = NGUITools.AddChild(container, element);
+            NGUITools.SetActive(row, true);
             PropertyDefinition prop = ConfigManager.inst.DB_Properties[elementData.ID];
 
             //self
-            GameObject go = ga.transform.Find("SelfItem").gameObject;
+            GameObject selfItem = row.transform.Find("SelfItem").gameObject;
             // Only the other column is filled; the self item is hidden on each row.
-            NGUITools.SetActive(go, false);
+            NGUITools.SetActive(selfItem, false);
 
             //other
-            GameObject go2 = ga.transform.Find("OtherItem").gameObject;
-            NGUITools.SetActive(go2, true);
-            go2.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
-            go2.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value2, Mathf.Abs(elementData.value2) > float.Epsilon, true);
+            GameObject otherItem = row.transform.Find("OtherItem").gameObject;
+            NGUITools.SetActive(otherItem, true);
+            otherItem.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
+            otherItem.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value2, Mathf.Abs(elementData.value2) > float.Epsilon, true);
 
             if (i == imax - 1)
             {//hide lastline
-                NGUITools.SetActive(go2.transform.Find("Line").gameObject, false);
+                NGUITools.SetActive(otherItem.transform.Find("Line").gameObject, false);
             }
 
         }
@@ -141,24 +141,24 @@ public class BenefitComparisonComponent : ComponentRenderBase
         for (int i = 0, imax = elementList.Count; i < imax; i++)
         {
             BenefitComparisonElement elementData = elementList[i];
-            GameObject ga = NGUITools.AddChild(container, element);
-            NGUITools.SetActive(ga, true);
+            GameObject row = NGUITools.AddChild(container, element);
+            NGUITools.SetActive(row, true);
             PropertyDefinition prop = ConfigManager.inst.DB_Properties[elementData.ID];
 
             //self
-            GameObject go = ga.transform.Find("SelfItem").gameObject;
-            NGUITools.SetActive(go, true);
-            go.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
-            go.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value1, Mathf.Abs(elementData.value1) > float.Epsilon, true);
+            GameObject selfItem = row.transform.Find("SelfItem").gameObject;
+            NGUITools.SetActive(selfItem, true);
+            selfItem.transform.Find("Benefit").GetComponent<UILabel>().text = prop.Name;
+            selfItem.transform.Find("Value").GetComponent<UILabel>().text = prop.ConvertToDisplayString(elementData.value1, Mathf.Abs(elementData.value1) > float.Epsilon, true);
 
             //other
-            GameObject go2 = ga.transform.Find("OtherItem").gameObject;
+            GameObject otherItem = row.transform.Find("OtherItem").gameObject;
             // Mirrors the self-empty case: only the self column is filled, so only its line is
             // hidden on the last row.
-            NGUITools.SetActive(go2, false);
+            NGUITools.SetActive(otherItem, false);
             if (i == imax - 1)
             {//hide lastline
-                NGUITools.SetActive(go.transform.Find("Line").gameObject, false);
+                NGUITools.SetActive(selfItem.transform.Find("Line").gameObject, false);
             }
 
         }
