@@ -55,10 +55,10 @@ public class MazeRoomBuffItem : MonoBehaviour, IRoomEventProcessor
         if (_dungeonBuffInfo != null)
         {
             string imagePath = _dungeonBuffInfo.ImageFullPath ;
-            UnityEngine.Object obj = AssetManager.Instance.Load(imagePath);
-            if (obj)
+            UnityEngine.Object prefab = AssetManager.Instance.Load(imagePath);
+            if (prefab)
             {
-                _gameObjectNpc = UnityEngine.Object.Instantiate(obj) as GameObject;
+                _gameObjectNpc = UnityEngine.Object.Instantiate(prefab) as GameObject;
                 _gameObjectNpc.transform.SetParent(this.transform);
                 _gameObjectNpc.transform.localScale = Vector3.one;
                 _gameObjectNpc.transform.localPosition = Vector3.zero;
@@ -121,8 +121,7 @@ public class MazeRoomBuffItem : MonoBehaviour, IRoomEventProcessor
     {
         if (!string.IsNullOrEmpty(_dungeonBuffInfo.Dialog1))
         {
-            string text = I2.Loc.ScriptLocalization.Get(_dungeonBuffInfo.Dialog1);
-            _labelTalk.text = text;
+            _labelTalk.text = I2.Loc.ScriptLocalization.Get(_dungeonBuffInfo.Dialog1);
             _rootTalk.SetActive(true);
         }
         else
@@ -144,8 +143,7 @@ public class MazeRoomBuffItem : MonoBehaviour, IRoomEventProcessor
     {
         if (!string.IsNullOrEmpty(_dungeonBuffInfo.Dialog2))
         {
-            string text = I2.Loc.ScriptLocalization.Get(_dungeonBuffInfo.Dialog2);
-            _labelTalk.text = text;
+            _labelTalk.text = I2.Loc.ScriptLocalization.Get(_dungeonBuffInfo.Dialog2);
             _rootTalk.SetActive(true);
         }
         else
