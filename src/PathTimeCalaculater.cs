@@ -44,8 +44,8 @@ public class PathTimeCalaculater {
             return rt;
         }
 
-        Vector2[] list = new Vector2[2];
-        int num = 0;
+        Vector2[] points = new Vector2[2];
+        int pointCount = 0;
 
         for (int i = 0; i < LINE_COUNT; i++)
         {
@@ -64,8 +64,8 @@ public class PathTimeCalaculater {
             // also keeps GetPoint from dividing by a zero determinant.
             if (CrossCheck(v1, v2, vp1, vp2, vq, vp))
             {
-                list[num++] = GetPoint(p1, p2, vertexs[startPoints[i]], vertexs[endPoints[i]]);
-                if (num >= 2)
+                points[pointCount++] = GetPoint(p1, p2, vertexs[startPoints[i]], vertexs[endPoints[i]]);
+                if (pointCount >= 2)
                 {
                     break;
                 }
@@ -77,12 +77,12 @@ public class PathTimeCalaculater {
                 // neighbouring edge.
                 if (isPointOnLine(q1, p1, p2))
                 {
-                    list[num++] = q1;
+                    points[pointCount++] = q1;
                 }
             }
         }
 
-        switch (num)
+        switch (pointCount)
         {
             // One crossing means one end lies inside the diamond. The fraction uses x unless the
             // path is vertical. Example: (640,1278) to (740,1318) meets edge x+y=1982 at t≈0.457.
@@ -90,11 +90,11 @@ public class PathTimeCalaculater {
                 //朝上，下走计算
                 if (p1.x != p2.x)
                 {
-                    rt[0] = (list[0].x - p1.x) / (p2.x - p1.x);
+                    rt[0] = (points[0].x - p1.x) / (p2.x - p1.x);
                 }
                 else
                 {
-                    rt[0] = (list[0].y - p1.y) / (p2.y - p1.y);
+                    rt[0] = (points[0].y - p1.y) / (p2.y - p1.y);
                 }
                 rt[1] = rt[2] = 1;
                 break;
@@ -105,29 +105,29 @@ public class PathTimeCalaculater {
                 //朝上，下走计算
                 if (p1.x != p2.x)
                 {
-                    if (Mathf.Abs(list[0].x - p1.x) < Mathf.Abs(list[1].x - p1.x))
+                    if (Mathf.Abs(points[0].x - p1.x) < Mathf.Abs(points[1].x - p1.x))
                     {
-                        rt[0] = (list[0].x - p1.x) * divX;
-                        rt[1] = (list[1].x - p1.x) * divX;
+                        rt[0] = (points[0].x - p1.x) * divX;
+                        rt[1] = (points[1].x - p1.x) * divX;
                     }
                     else
                     {
-                        rt[0] = (list[1].x - p1.x) * divX;
-                        rt[1] = (list[0].x - p1.x) * divX;
+                        rt[0] = (points[1].x - p1.x) * divX;
+                        rt[1] = (points[0].x - p1.x) * divX;
                     }
                 }
                 else
                 {
                     float divY = 1 / (p2.y - p1.y);
-                    if (Mathf.Abs(list[0].y - p1.y) < Mathf.Abs(list[1].y - p1.y))
+                    if (Mathf.Abs(points[0].y - p1.y) < Mathf.Abs(points[1].y - p1.y))
                     {
-                        rt[0] = (list[0].y - p1.y) * divY;
-                        rt[1] = (list[1].y - p1.y) * divY;
+                        rt[0] = (points[0].y - p1.y) * divY;
+                        rt[1] = (points[1].y - p1.y) * divY;
                     }
                     else
                     {
-                        rt[0] = (list[1].y - p1.y) * divY;
-                        rt[1] = (list[0].y - p1.y) * divY;
+                        rt[0] = (points[1].y - p1.y) * divY;
+                        rt[1] = (points[0].y - p1.y) * divY;
                     }
                 }
                 rt[2] = 1;
