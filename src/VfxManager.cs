@@ -113,9 +113,7 @@ public class VfxManager
         if (string.IsNullOrEmpty(uri))
             return null;
 
-        UnityEngine.Object obj = AssetManager.Instance.HandyLoad(uri, null);
-
-        GameObject prefab = obj as GameObject;
+        GameObject prefab = AssetManager.Instance.HandyLoad(uri, null) as GameObject;
 
         // The id is taken before spawning, so a failed spawn uses up an id without registering it.
         var guid = ClientIdCreater.CreateLongId(ClientIdCreater.IdType.EFFECT);
