@@ -169,9 +169,9 @@ public class QuickSearchPopup : Popup
 
     private QuickSearchItemRenderer CreateItemRenderer(int index, QuickSearchResultDB sr)
     {
-        GameObject obj = m_ItemPool.AddChild(m_Grid.gameObject);
-		obj.SetActive(true);
-        QuickSearchItemRenderer item = obj.GetComponent<QuickSearchItemRenderer>();
+        GameObject go = m_ItemPool.AddChild(m_Grid.gameObject);
+		go.SetActive(true);
+        QuickSearchItemRenderer item = go.GetComponent<QuickSearchItemRenderer>();
 
         item.SetData(index, sr);
 
@@ -204,9 +204,9 @@ public class QuickSearchPopup : Popup
 		// behind as children.
 		foreach (KeyValuePair<Coordinate, QuickSearchItemRenderer> render in m_ItemDict)
 		{
-			GameObject obj = render.Value.gameObject;
-			obj.SetActive(false);
-			m_ItemPool.Release(obj);
+			GameObject go = render.Value.gameObject;
+			go.SetActive(false);
+			m_ItemPool.Release(go);
 		}
 		
 		m_ItemDict.Clear();
