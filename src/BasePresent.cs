@@ -96,7 +96,6 @@ public class BasePresent
     public string GetRewardIcon()
     {
         // Data.RewardIcon is set only for quests, so achievements return null here.
-        string defaultPath = string.Empty;
         return Data.RewardIcon;
     }
 
@@ -153,7 +152,7 @@ public class BasePresent
         if(count > totalCount){
             count = totalCount;
         }
-        ProgressValue = (float)(count)/(float)(totalCount);
+        ProgressValue = (float)(count)/totalCount;
         ProgressContent = count + "/" + totalCount;
     }
 
