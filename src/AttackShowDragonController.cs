@@ -134,14 +134,14 @@ public class AttackShowDragonController : MonoBehaviour
 
                 //数据
                 Unit_StatisticsInfo statisticsData = ConfigManager.inst.DB_Unit_Statistics.GetData(id);
-                var num = troops[key].ToString();
+                var countText = troops[key].ToString();
 
-                int numInt = 0;
+                int count = 0;
                 // Unknown unit ids and counts that do not parse as int are skipped rather than
                 // failing the show.
-                if (statisticsData != null && int.TryParse(num, out numInt))
+                if (statisticsData != null && int.TryParse(countText, out count))
                 {
-                    Unit troop = new Unit(statisticsData.Type, statisticsData.Troop_Tier, numInt);
+                    Unit troop = new Unit(statisticsData.Type, statisticsData.Troop_Tier, count);
                     // Add throws if two keys map to the same statistics ID.
                     ti.troops.Add(statisticsData.ID, troop);
                 }
@@ -203,11 +203,9 @@ public class AttackShowDragonController : MonoBehaviour
 
     private Vector3 CalcPoint(Vector3 point, int dir)
     {
-        Vector3 result;
         float radius = 0;
         var deltaDir = GetDeltaPosition(ref radius);
-        result = point + dir * deltaDir;
-        return result;
+        return point + dir * deltaDir;
     }
 
     private Vector3 GetDeltaPosition(ref float radius)
@@ -217,9 +215,7 @@ public class AttackShowDragonController : MonoBehaviour
         Vector3 dir = md.endPosition - md.startPosition;
         dir.Normalize();
         radius = CITY_RADIUS;
-        Vector3 res = dir * radius;
-
-        return res;
+        return dir * radius;
     }
     #endregion
 
