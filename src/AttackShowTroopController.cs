@@ -173,12 +173,12 @@ None,
 
                 //数据
                 Unit_StatisticsInfo statisticsData = ConfigManager.inst.DB_Unit_Statistics.GetData(id);
-                var num = troops[key].ToString();
+                var countText = troops[key].ToString();
 
-                int numInt = 0;
-                if (statisticsData != null && int.TryParse(num, out numInt))
+                int count = 0;
+                if (statisticsData != null && int.TryParse(countText, out count))
                 {
-                    Unit troop = new Unit(statisticsData.Type, statisticsData.Troop_Tier, numInt);
+                    Unit troop = new Unit(statisticsData.Type, statisticsData.Troop_Tier, count);
                     ti.troops.Add(statisticsData.ID, troop);
                 }
             }
@@ -279,11 +279,9 @@ None,
 
     private Vector3 CalcPoint(Vector3 point, int dir)
     {
-        Vector3 result;
         float radius = 0;
         var deltaDir = GetDeltaPosition(ref radius);
-        result = point + dir * deltaDir;
-        return result;
+        return point + dir * deltaDir;
     }
 
     private Vector3 GetDeltaPosition(ref float radius)
@@ -291,9 +289,7 @@ None,
         Vector3 dir = md.endPosition - md.startPosition;
         dir.Normalize();
         radius = CITY_RADIUS;
-        Vector3 res = dir * radius;
-
-        return res;
+        return dir * radius;
     }
     #endregion
 
@@ -339,7 +335,7 @@ None,
 
         // Unity's bool conversion turns false once this object is destroyed, so no path attaches
         // to a dead troop.
-        if (!((bool)base.gameObject))
+        if (!base.gameObject)
         {
             return;
         }
