@@ -117,12 +117,12 @@ public class DefenseSlotBar : MonoBehaviour
                     int end = _marchData.troopsInfo.troops.Count;
                     for (int i = start; i < end; ++i)
                     {
-                        GameObject obj = NGUITools.AddChild(panel.detailContainer.gameObject, panel.detailBarOrg.gameObject);
+                        GameObject go = NGUITools.AddChild(panel.detailContainer.gameObject, panel.detailBarOrg.gameObject);
                         // Each new bar sits one bar height lower than the previous one, starting
                         // one height below the container top.
-                        obj.transform.localPosition = new Vector3(0, -(i + 1) * panel.detailBarOrgWidget.height, 0);
-                        obj.name = string.Format("{0}", 100 + i);
-                        RallySlotBarDetail detail = obj.GetComponent<RallySlotBarDetail>();
+                        go.transform.localPosition = new Vector3(0, -(i + 1) * panel.detailBarOrgWidget.height, 0);
+                        go.name = string.Format("{0}", 100 + i);
+                        RallySlotBarDetail detail = go.GetComponent<RallySlotBarDetail>();
                         _details.Add(detail);
                     }
                 }
@@ -146,7 +146,7 @@ public class DefenseSlotBar : MonoBehaviour
                 panel.detailContainer.transform.localPosition = new Vector3(0, -panel.basicContainerHalfHeight, 0);
                 // The height grows by detailSlotPadding for each visible troop, e.g. a title of 40
                 // with 3 troops gives 40 + 600 + 60 = 700.
-                panel.detailContainer.height = (int)panel.detailsTitle.height + j * panel.detailSlotPadding + panel.detailOffset;
+                panel.detailContainer.height = panel.detailsTitle.height + j * panel.detailSlotPadding + panel.detailOffset;
 
                 // Every setup starts collapsed; if the bar was already collapsed, no tween plays.
                 detailExpended = false;
