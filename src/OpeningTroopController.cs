@@ -69,11 +69,11 @@ public class OpeningTroopController : MonoBehaviour
 
     public void Init()
     {
-        GameObject gob = new GameObject();
-        gob.transform.parent = _modelsParent;
-        gob.transform.localPosition = Vector3.zero;
-        _marchView = gob.AddComponent<ArmyView>();
-        gob.name = "army";
+        GameObject go = new GameObject();
+        go.transform.parent = _modelsParent;
+        go.transform.localPosition = Vector3.zero;
+        _marchView = go.AddComponent<ArmyView>();
+        go.name = "army";
         _marchView.Init(() =>
         {
             GenerateTroops();
@@ -163,12 +163,12 @@ public class OpeningTroopController : MonoBehaviour
             return;
         }
 
-        Animator[] ais = GetComponentsInChildren<Animator>();
-        if (ais != null)
+        Animator[] animators = GetComponentsInChildren<Animator>();
+        if (animators != null)
         {
-            foreach (Animator ai in ais)
+            foreach (Animator animator in animators)
             {
-                ai.enabled = sts;
+                animator.enabled = sts;
             }
         }
     }
@@ -211,14 +211,10 @@ public class OpeningTroopController : MonoBehaviour
 
     private Vector3 CalcPoint(Vector3 point, int dir)
     {
-        Vector3 tpoint;
-
         float radius = 0;
         Vector3 deltaPos = GetDeltaPosition(out radius);
 
-        tpoint = point + dir * deltaPos;
-
-        return tpoint;
+        return point + dir * deltaPos;
     }
 
     private Vector3 GetDeltaPosition(out float radius)
@@ -227,9 +223,7 @@ public class OpeningTroopController : MonoBehaviour
         delta.Normalize();
 
         radius = CITY_RADIUS;
-        Vector3 dir = delta * radius;
-
-        return dir;
+        return delta * radius;
     }
 
     public void CreatePath()
