@@ -163,10 +163,10 @@ public class SplashScreen : MonoBehaviour {
     string GetNextTip() {
         // Alternates between the two tip pools on every call, starting with the quote pool.
         type = type == 1 ? 0 : 1;
-        string tStr = tip_pre;
+        string prefix = tip_pre;
         int max = TIP_MAX_SIZE;
         if (type == 1) {
-            tStr = tip_joke;
+            prefix = tip_joke;
             max = TIP_JOKE_SIZE;
         }
 
@@ -176,7 +176,7 @@ public class SplashScreen : MonoBehaviour {
 
         // Random.Range with ints excludes the upper bound, so this picks keys 1 to max - 1.
         int randomNumber = Random.Range(1, max);
-        string tip = tStr + randomNumber;
+        string tip = prefix + randomNumber;
         tip = I2.Loc.ScriptLocalization.Get(tip, true);
 
         return tip;
