@@ -61,7 +61,6 @@ public class RtmPushSystem : IPushSystem {
         // The socket client is built once and reused. ResetRtm clears it, so the next connect
         // picks a node again.
         if (_sc == null) {
-            bool flag = false;
             string nodeUrl = NetApi.inst.RTM_URL;
             ArrayList psNodes = NetApi.inst.PushSystemNodes;
             if (psNodes != null && psNodes.Count > 0) {
@@ -77,7 +76,6 @@ public class RtmPushSystem : IPushSystem {
                     _sc.Timeout = NetApi.inst.PushSystemTimeout;
                     // The chosen node is written back only after the socket client was created.
                     NetApi.inst.RTM_URL = nodeUrl;
-                    flag = true;
                 }
                 catch (Exception e) {
                     NetApi.inst.RTM_Status = NetApi.RTMSTATE.ConnectionFail;
@@ -94,7 +92,7 @@ public class RtmPushSystem : IPushSystem {
             return;
         }
         if (_rtmProcess == null) {
-            _rtmProcess = new RtmCallback.Rtm_Process (Disconnect);
+            _rtmProcess = Disconnect;
         }
         if (_rtmc == null) {
             _rtmc = new TRtmClient (_sc, _rtmProcess, NetApi.inst.PushSystemTimeout, 5000, NetApi.inst.PushSystemPingTimeout);
@@ -131,7 +129,7 @@ public class RtmPushSystem : IPushSystem {
     private void Auth () {
         if (_rtmc != null) {
             NetApi.inst.RTM_Status = NetApi.RTMSTATE.InAuth;
-            _rtmc.client.Auth (NetApi.inst.PushSystemId, _userChannel, NetApi.inst.RtmToken, RtmCallback.PopRtm_Auth (new Action<bool> (AuthCallback)));
+            _rtmc.client.Auth (NetApi.inst.PushSystemId, _userChannel, NetApi.inst.RtmToken, RtmCallback.PopRtm_Auth (AuthCallback));
             // Taken when the auth request is sent, not when it is answered.
             _lastMsgOnAuth = RtmCallback.LastTimeMark;
         }
@@ -215,8 +213,8 @@ public class RtmPushSystem : IPushSystem {
         }
     }
 
-    private void AsyncConnectCallback (bool flag, string msg) {
-        if (flag) {
+    private void AsyncConnectCallback (bool connected, string msg) {
+        if (connected) {
             NetApi.inst.RTM_Status = NetApi.RTMSTATE.ConnectionSuccess;
             Auth ();
         }
