@@ -230,11 +230,11 @@ public class TutorialManager : MonoBehaviour
                 bit_opening.key = "opening"; 
                 bit_opening.value = OpeningCinematicManager.Instance.Resolution.ToString();
 
-                BIFormat tempF = new BIFormat();
-                tempF.d_c1 = bits_action;
-                tempF.d_c2 = bits_name;
-                tempF.d_c3 = bit_opening;
-                string content = Pathfinding.Serialization.JsonFx.JsonWriter.Serialize(tempF);
+                BIFormat biEvent = new BIFormat();
+                biEvent.d_c1 = bits_action;
+                biEvent.d_c2 = bits_name;
+                biEvent.d_c3 = bit_opening;
+                string content = Pathfinding.Serialization.JsonFx.JsonWriter.Serialize(biEvent);
                 Ixnelix.IxnelixBi.Instance.TraceEvent("tutorial", content);
 
                 if ("Tutorial_military_tent.1" == DataQueue[0].name)
@@ -312,16 +312,16 @@ public class TutorialManager : MonoBehaviour
         if (NewTutorial.skipTutorial)
             return true;
         // Each A/B variant keeps its own beginner pipeline, and only "finished" counts.
-        string p = string.Empty;
+        string recordPoint = string.Empty;
         if (Instance.Resolution == ABTestType.Basic)
         {
-            p = NewTutorial.Instance.GetRecordPoint("beginner");
+            recordPoint = NewTutorial.Instance.GetRecordPoint("beginner");
         }
         else
         {
-            p = NewTutorial.Instance.GetRecordPoint("testb_beginner");
+            recordPoint = NewTutorial.Instance.GetRecordPoint("testb_beginner");
         }
 
-        return "finished" == p;
+        return "finished" == recordPoint;
     }
 }
