@@ -53,8 +53,8 @@ public class MiniMapSystem : MonoBehaviour {
     /// </summary>
     public static void Init()
     {
-        GameObject theObj = AssetManager.Instance.HandyLoad(MINI_MAP_PATH + "MiniMapSystem", null) as GameObject;
-        GameObject.Instantiate(theObj);
+        GameObject prefab = AssetManager.Instance.HandyLoad(MINI_MAP_PATH + "MiniMapSystem", null) as GameObject;
+        GameObject.Instantiate(prefab);
 
         if (WorldMapData.Instance.Wonderlist != null && WorldMapData.Instance.Wonderlist.Count == 0)
         {
