@@ -272,14 +272,14 @@ public class MiniMapController : MonoBehaviour
 		DB.AllianceData allianceData = DB.DBManager.inst.DB_Alliance.Get( PlayerData.inst.allianceId );
 		if( allianceData != null )
 		{
-			foreach( DB.AllianceMemberData memeber in allianceData.members.datas.Values )
+			foreach( DB.AllianceMemberData member in allianceData.members.datas.Values )
 			{
-				if( memeber.uid != PlayerData.inst.uid )
+				if( member.uid != PlayerData.inst.uid )
 				{
-					DB.CityData city = DB.DBManager.inst.DB_City.GetByUid( memeber.uid );
+					DB.CityData city = DB.DBManager.inst.DB_City.GetByUid( member.uid );
 					// R4 and R5 members get the leader flag; every other title falls through to
 					// the member flag.
-					switch( memeber.title )
+					switch( member.title )
 					{
 					case (int)AllianceManager.Title.R4:
 					case (int)AllianceManager.Title.R5:
@@ -293,10 +293,10 @@ public class MiniMapController : MonoBehaviour
 			}
 		}
 
-		AllianceFortressData fdata = DB.DBManager.inst.DB_AllianceFortress.GetMyMainFortress();
-		if( fdata != null )
+		AllianceFortressData fortressData = DB.DBManager.inst.DB_AllianceFortress.GetMyMainFortress();
+		if( fortressData != null )
 		{
-            PlotFlag(fdata.Location, MiniMapFlag.Fortress);
+            PlotFlag(fortressData.Location, MiniMapFlag.Fortress);
 		}
 	}
 
@@ -353,8 +353,8 @@ public class MiniMapController : MonoBehaviour
 
 	void MoveGameObject( Coordinate location, GameObject go )
 	{
-		Vector2 lp = ConvertXYToWorldPoint( location.X, location.Y );
-		go.transform.position = lp;
+		Vector2 worldPoint = ConvertXYToWorldPoint( location.X, location.Y );
+		go.transform.position = worldPoint;
 		go.transform.rotation = Quaternion.identity;
 		go.transform.localScale = Vector3.one;
 	}
