@@ -212,8 +212,8 @@ public class PopupEmbassyDlg : Dialog
         }
 
         int yOffset = 0;
-        UIWidget temp = panel.orgEmbassySlotBar.GetComponent<UIWidget>();
-        yOffset = (int)(temp.height * 0.5f);
+        UIWidget slotWidget = panel.orgEmbassySlotBar.GetComponent<UIWidget>();
+        yOffset = (int)(slotWidget.height * 0.5f);
 
         for (i = 0; i < MarchIds.Count; i++)
         {
