@@ -155,11 +155,11 @@ public class BaseReportPopup : Popup
         {
             // Remaining wait in whole minutes, never less than 1: with offset 20 the wait is
             // (60-20)/60+1 = 0+1 = 1.
-            var replaceDialog_dict = new Dictionary<string, string>
+            var para = new Dictionary<string, string>
 			{
 				{"0", ((timelast - offset) / timelast + 1).ToString()}
 			};
-            string toast = ScriptLocalization.GetWithPara("toast_battle_report_share_wait", replaceDialog_dict, true);
+            string toast = ScriptLocalization.GetWithPara("toast_battle_report_share_wait", para, true);
 
             UIManager.inst.toast.Show(toast, null, 4f, true);
             canShare = false;
@@ -250,10 +250,10 @@ public class BaseReportPopup : Popup
     {
         // Throws if param.mail.data has no "attachment" key, because the value is read through the
         // indexer.
-        Hashtable att = param.mail.data["attachment"] as Hashtable;
-        if (att == null)
+        Hashtable attachment = param.mail.data["attachment"] as Hashtable;
+        if (attachment == null)
             return;
-        string strData = Utils.Object2Json(att);
+        string strData = Utils.Object2Json(attachment);
         RewardData rd = JsonReader.Deserialize<RewardData>(strData);
 
         List<IconData> rewardList = new List<IconData>();
@@ -392,10 +392,10 @@ public class BaseReportPopup : Popup
 
     protected IconListComponentData AnalyzeCollectedRewards()
     {
-        Hashtable att = param.mail.data["attachment"] as Hashtable;
-        if (att == null)
+        Hashtable attachment = param.mail.data["attachment"] as Hashtable;
+        if (attachment == null)
             return null;
-        string strData = Utils.Object2Json(att);
+        string strData = Utils.Object2Json(attachment);
         RewardData rd = JsonReader.Deserialize<RewardData>(strData);
         return AnalyzeRewards(rd);
     }
