@@ -308,12 +308,12 @@ public class WarReportDetail : Popup
 		// Leaves a fixed 20-unit gap before the defender header.
 		maxY -= 20;
 
-		Vector3 pos2 = this.defenderheader.transform.localPosition;
-		pos2.y = maxY;
-		this.defenderheader.transform.localPosition = pos2;
+		Vector3 headerPos = this.defenderheader.transform.localPosition;
+		headerPos.y = maxY;
+		this.defenderheader.transform.localPosition = headerPos;
 		maxY -= NGUIMath.CalculateRelativeWidgetBounds(this.defenderheader.transform).size.y;
 
-		float _maxY = maxY;
+		float defenderY = maxY;
 		bool updatetroopdetail = true;
 		// A single defender with an empty soldier list counts as no defending troops. In that case
 		// the "no troop" label is shown instead of an item.
@@ -333,7 +333,7 @@ public class WarReportDetail : Popup
 				this.pool.Add(newobj);
 
 				Vector3 pos = this.troopDetailItem.transform.localPosition;
-				pos.y = _maxY;
+				pos.y = defenderY;
 				newobj.transform.localPosition = pos;
 
 				TroopDetailItem.Data itemdata = new TroopDetailItem.Data();
@@ -353,7 +353,7 @@ public class WarReportDetail : Popup
 				item.SeedData(itemdata);
 
 				float height = NGUIMath.CalculateRelativeWidgetBounds(newobj.transform).size.y;
-				_maxY -= height + 10;
+				defenderY -= height + 10;
 			}
 			this.notroop.gameObject.SetActive(false);
 		}
@@ -361,7 +361,7 @@ public class WarReportDetail : Popup
 		{
 			this.notroop.gameObject.SetActive(true);
 			Vector3 pos = this.notroop.transform.localPosition;
-			pos.y = _maxY - 50;
+			pos.y = defenderY - 50;
 			this.notroop.transform.localPosition = pos;
 		}
 		// Resizes the collider to the content's new measured height. This keeps the scroll area
