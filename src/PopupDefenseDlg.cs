@@ -176,25 +176,25 @@ public class PopupDefenseDlg : Dialog
             List<long> ownerMarchList = DBManager.inst.DB_March.GetOwnerListByType(MarchData.MarchType.reinforce);
             for (int i = 0; i < ownerMarchList.Count; ++i)
             {
-                MarchData m = DBManager.inst.DB_March.Get(ownerMarchList[i]);
-                if (m != null && m.targetUid == rallyData.targetUid && (m.state == MarchData.MarchState.marching || m.state == MarchData.MarchState.reinforcing))
+                MarchData march = DBManager.inst.DB_March.Get(ownerMarchList[i]);
+                if (march != null && march.targetUid == rallyData.targetUid && (march.state == MarchData.MarchState.marching || march.state == MarchData.MarchState.reinforcing))
                 {
                     can_Reinforce = false;
-                    if (m.state == MarchData.MarchState.reinforcing)
+                    if (march.state == MarchData.MarchState.reinforcing)
                     {
-                        marchList.Add(m.marchId);
+                        marchList.Add(march.marchId);
                     }
                 }
             }
             for (int i = 0; i < DBManager.inst.DB_March.othersMarch.Count; ++i)
             {
-                MarchData m = DBManager.inst.DB_March.Get(DBManager.inst.DB_March.othersMarch[i]);
-                if (m != null && (m).type == MarchData.MarchType.reinforce && (m).targetUid == rallyData.targetUid)
+                MarchData march = DBManager.inst.DB_March.Get(DBManager.inst.DB_March.othersMarch[i]);
+                if (march != null && march.type == MarchData.MarchType.reinforce && march.targetUid == rallyData.targetUid)
                 {
-                    marchList.Add(m.marchId);
+                    marchList.Add(march.marchId);
                     // A reinforce march of the player found among other marches disables the
                     // button, allowing one reinforcement per ally.
-                    if(m.ownerUid == PlayerData.inst.uid)
+                    if(march.ownerUid == PlayerData.inst.uid)
                     {
                         can_Reinforce = false;
                     }
@@ -211,13 +211,13 @@ public class PopupDefenseDlg : Dialog
         //create new defense slot if needed
         for (int i = slots.Count; i < marchList.Count; ++i)
         {
-            GameObject s = NGUITools.AddChild(panel.defenseSlotTable.gameObject, panel.orgDefenseSlot.gameObject);
-            s.name = string.Format("{0}", 100 + i);
-            s.SetActive(false);
+            GameObject go = NGUITools.AddChild(panel.defenseSlotTable.gameObject, panel.orgDefenseSlot.gameObject);
+            go.name = string.Format("{0}", 100 + i);
+            go.SetActive(false);
 
-            s.transform.localPosition = new Vector3(0, -350 * i, 0);
+            go.transform.localPosition = new Vector3(0, -350 * i, 0);
 
-            DefenseSlotBar defenseSlotBar = s.GetComponent<DefenseSlotBar>();
+            DefenseSlotBar defenseSlotBar = go.GetComponent<DefenseSlotBar>();
 
             defenseSlotBar.Setup(i + 1, data.rallyId);
 
@@ -388,10 +388,10 @@ public class PopupDefenseDlg : Dialog
         RallyData rallyData = DBManager.inst.DB_Rally.Get(data.rallyId);
         if (rallyData != null)
         {
-            CityData _city = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
-            if (_city != null)
+            CityData city = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
+            if (city != null)
             {
-                if (!MapUtils.CanGotoTarget(_city.cityLocation.K))
+                if (!MapUtils.CanGotoTarget(city.cityLocation.K))
                 {
                     UIManager.inst.toast.Show(Utils.XLAT("toast_kingdom_target_different_kingdom"), null, 4f, true);
                     return;
@@ -420,10 +420,10 @@ public class PopupDefenseDlg : Dialog
         RallyData rallyData = DBManager.inst.DB_Rally.Get(data.rallyId);
         if (rallyData != null)
         {
-            CityData _city = DBManager.inst.DB_City.Get(rallyData.targetCityId);
-            if (_city != null)
+            CityData city = DBManager.inst.DB_City.Get(rallyData.targetCityId);
+            if (city != null)
             {
-                if (!MapUtils.CanGotoTarget(_city.cityLocation.K))
+                if (!MapUtils.CanGotoTarget(city.cityLocation.K))
                 {
                     UIManager.inst.toast.Show(Utils.XLAT("toast_kingdom_target_different_kingdom"), null, 4f, true);
                     return;
