@@ -331,15 +331,15 @@ public class VersionManager
                        var content = Utils.ByteArray2String(loadInfo.ResData);
 
                        var logList = JsonReader.Deserialize<Dictionary<string, string>>(content);
-                       foreach (var i1 in logList)
+                       foreach (var entry in logList)
                        {
                            // Stops at the first key already known, so every entry after it in that
                            // list is skipped, not just the duplicate.
-                           if(newversionlist.ContainsKey(i1.Key))
+                           if(newversionlist.ContainsKey(entry.Key))
                            {
                                break;
                            }
-                           if (i1.Key.ToLower().Equals("assetsconfig.json".ToLower()))
+                           if (entry.Key.ToLower().Equals("assetsconfig.json".ToLower()))
                            {
                                // The version of "assetsconfig.json" (case-insensitive) is stored
                                // under that channel's config name, so the R and G entries do not
@@ -350,13 +350,13 @@ public class VersionManager
                            {
                                versionBundleName = string.Empty;
                            }
-                           newversionlist.Add(string.IsNullOrEmpty(versionBundleName) ? i1.Key : versionBundleName, i1.Value);
-                           if (i1.Key.Contains(".assetbundle"))
+                           newversionlist.Add(string.IsNullOrEmpty(versionBundleName) ? entry.Key : versionBundleName, entry.Value);
+                           if (entry.Key.Contains(".assetbundle"))
                            {
                                // Remembers which channel version each .assetbundle belongs to;
                                // GetBundleVersionHead reads it back. A name that is already
                                // present throws.
-                               bundleVersionDict.Add(i1.Key, bundleVersions[i]);
+                               bundleVersionDict.Add(entry.Key, bundleVersions[i]);
                            }
 
 
@@ -396,14 +396,14 @@ public class VersionManager
                        }
                        // If parsing failed and the cached file no longer exists, logList is null
                        // here.
-                       foreach (var i1 in logList)
+                       foreach (var entry in logList)
                        {
 
-                           if (newversionlist.ContainsKey(i1.Key))
+                           if (newversionlist.ContainsKey(entry.Key))
                            {
                                break;
                            }
-                           if (i1.Key.ToLower().Equals("assetsconfig.json".ToLower()))
+                           if (entry.Key.ToLower().Equals("assetsconfig.json".ToLower()))
                            {
                                versionBundleName = assetConfigVersions[i];
                            }
@@ -411,10 +411,10 @@ public class VersionManager
                            {
                                versionBundleName = string.Empty;
                            }
-                           newversionlist.Add(string.IsNullOrEmpty(versionBundleName) ? i1.Key : versionBundleName, i1.Value);
-                           if (i1.Key.Contains(".assetbundle"))
+                           newversionlist.Add(string.IsNullOrEmpty(versionBundleName) ? entry.Key : versionBundleName, entry.Value);
+                           if (entry.Key.Contains(".assetbundle"))
                            {
-                               bundleVersionDict.Add(i1.Key, bundleVersions[i]);
+                               bundleVersionDict.Add(entry.Key, bundleVersions[i]);
                            }
 
 
