@@ -154,7 +154,7 @@ public class LoaderHttp
 
         int startTimeOut = 0;
         int bytes = 0;
-        float tmp = 0;
+        float wwwProgress = 0;
 
         // Kept across retries so that CanResend can measure the whole retry window from the first
         // attempt.
@@ -164,11 +164,11 @@ public class LoaderHttp
         bool isCanTimeOut = true;
         while (!www.isDone)
         {
-            tmp = www.progress;
+            wwwProgress = www.progress;
             isCanTimeOut = true;
             // A stall is timed from the first frame where progress stops changing. Any movement
             // resets the timer, so TimeOut limits idle time, not total time.
-            if(Progress == tmp && isCanTimeOut){
+            if(Progress == wwwProgress && isCanTimeOut){
                 if(startTimeOut == 0){
                     startTimeOut = Now;
                 }else{
@@ -179,12 +179,12 @@ public class LoaderHttp
                         // skipped, but the loop keeps waiting for isDone.
                         if (!trash.Contains(www) && !_recycles.ContainsKey(www))
                         {
-                            bool re = false;
+                            bool isCurrent = false;
                             if (_seqNum == -1)
                             {
                                 if (wwwToken == _info.Action)
                                 {
-                                    re = true;
+                                    isCurrent = true;
                                     
                                 }
                             }
@@ -192,13 +192,13 @@ public class LoaderHttp
                             {
                                 if (wwwToken == _info.Action + "_" + _seqNum)
                                 {
-                                    re = true;
+                                    isCurrent = true;
                                 }
                             }
 
                             // The timeout counts only if the WWW still belongs to the current
                             // action and seq. A stale WWW is left alone.
-                            if (re)
+                            if (isCurrent)
                             {
                                 _sendTime = 0;
                                 _info.IsTimeOut = true;
@@ -235,7 +235,7 @@ public class LoaderHttp
                 }
             }else{
                 startTimeOut = 0;
-                Progress = tmp;
+                Progress = wwwProgress;
                 ProgressHandler();
             }
             yield return null;
