@@ -80,10 +80,10 @@ public class TutorialDialog : MonoBehaviour, ITutorial
         {
             Oscillator.Instance.secondEvent -= OnUpdate;
             // Step names are "group.index"; any name without exactly one dot skips the hint.
-            string[] temp = Data.name.Split('.');
-            if (temp.Length != 2)
+            string[] nameParts = Data.name.Split('.');
+            if (nameParts.Length != 2)
                 return;
-            if(temp[0] =="Tutorial_activity_center")
+            if(nameParts[0] =="Tutorial_activity_center")
             {
                 // Add hint and tip count for this step
                 ShowDragonSoulHint();
@@ -114,15 +114,15 @@ public class TutorialDialog : MonoBehaviour, ITutorial
             arrow.transform.localScale = Data.arrowScale;
             mask.width = (int)Data.maskSize.x;
             mask.height = (int)Data.maskSize.y;
-            Hashtable ht = iTween.Hash("from", 0, "to", scalesize, "time", scaletime, "easetype", iTween.EaseType.linear, "looptype", iTween.LoopType.pingPong, "onupdate", "ScaleAnimation");
-            iTween.ValueTo(this.gameObject, ht);
+            Hashtable args = iTween.Hash("from", 0, "to", scalesize, "time", scaletime, "easetype", iTween.EaseType.linear, "looptype", iTween.LoopType.pingPong, "onupdate", "ScaleAnimation");
+            iTween.ValueTo(this.gameObject, args);
             
             // Snaps the tap group onto the target's screen spot, then forces z to -1 so it draws
             // in front of the overlay.
             NGUIMath.OverlayPosition(clickGroup.transform, CurTarget);
-            Vector3 V = clickGroup.transform.localPosition;
-            V.z = -1;
-            clickGroup.transform.localPosition = V;
+            Vector3 pos = clickGroup.transform.localPosition;
+            pos.z = -1;
+            clickGroup.transform.localPosition = pos;
 
             clickTriger.transform.localPosition = Data.ctPos;
             clickTriger.width = (int)Data.ctSize.x;
@@ -188,9 +188,9 @@ public class TutorialDialog : MonoBehaviour, ITutorial
         if (curMode == Mode.CLICK)
         {
             NGUIMath.OverlayPosition(clickGroup.transform, CurTarget);
-            Vector3 V = clickGroup.transform.localPosition;
-            V.z = -1;
-            clickGroup.transform.localPosition = V;
+            Vector3 pos = clickGroup.transform.localPosition;
+            pos.z = -1;
+            clickGroup.transform.localPosition = pos;
         }
     }
 
@@ -227,16 +227,16 @@ public class TutorialDialog : MonoBehaviour, ITutorial
         while (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.PVPMode)
             yield return null;
         
-        var cor = PlayerData.inst.playerCityData.cityLocation;
-        var td = PVPMapData.MapData.GetSingleNearFarmOrSwamill(cor);
-        if(td != null)
+        var cityLocation = PlayerData.inst.playerCityData.cityLocation;
+        var tile = PVPMapData.MapData.GetSingleNearFarmOrSwamill(cityLocation);
+        if(tile != null)
         {
-            PVPSystem.Instance.Map.GotoLocation(td.Location, false);
+            PVPSystem.Instance.Map.GotoLocation(tile.Location, false);
             // The tile view only gets its asset after the map move, so the wait happens after
             // GotoLocation.
-            while(null == td.TileView.TileAsset)
+            while(null == tile.TileView.TileAsset)
                 yield return null;
-            CurTarget = td.TileView.TileAsset.transform;
+            CurTarget = tile.TileView.TileAsset.transform;
             Init(0.0f);
         }
         else
@@ -252,14 +252,14 @@ public class TutorialDialog : MonoBehaviour, ITutorial
         while (GameEngine.Instance.CurrentGameMode != GameEngine.GameMode.PVPMode)
             yield return null;
 
-        var cor = PlayerData.inst.playerCityData.cityLocation;
-        var td = PVPMapData.MapData.GetSingleNearMonster(cor);
-        if (td != null)
+        var cityLocation = PlayerData.inst.playerCityData.cityLocation;
+        var tile = PVPMapData.MapData.GetSingleNearMonster(cityLocation);
+        if (tile != null)
         {
-            PVPSystem.Instance.Map.GotoLocation(td.Location, false);
-            while (null == td.TileView.TileAsset)
+            PVPSystem.Instance.Map.GotoLocation(tile.Location, false);
+            while (null == tile.TileView.TileAsset)
                 yield return null;
-            CurTarget = td.TileView.TileAsset.transform;
+            CurTarget = tile.TileView.TileAsset.transform;
             Init(0.0f);
         }
         else
@@ -302,14 +302,14 @@ public class TutorialDialog : MonoBehaviour, ITutorial
             // tap hit a control that acts on it.
             var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             bool hasOnClick = false;
-            var allM = UICamera.hoveredObject.GetComponents<MonoBehaviour>();
-            foreach (var m in allM)
+            var behaviours = UICamera.hoveredObject.GetComponents<MonoBehaviour>();
+            foreach (var behaviour in behaviours)
             {
-                var t = m.GetType();
-                var methods = t.GetMethods(flags);
-                foreach (var mi in methods)
+                var type = behaviour.GetType();
+                var methods = type.GetMethods(flags);
+                foreach (var method in methods)
                 {
-                    if ("OnClick" == mi.Name)
+                    if ("OnClick" == method.Name)
                     {
                         hasOnClick = true;
                     }
@@ -381,11 +381,11 @@ public class TutorialDialog : MonoBehaviour, ITutorial
         }
         else
         {
-            var cc = UIManager.inst.cityCamera;
-            var uicamera = cc.GetComponent<UICamera>();
+            var cityCamera = UIManager.inst.cityCamera;
+            var uicamera = cityCamera.GetComponent<UICamera>();
             // Scales smoothTime by 121/361 (11²/19²); a smoothTime of 1 gives about 0.335.
-            cc.zoomSmoothFactor = Data.smoothTime * 121 / 19 / 19; 
-            cc.TargetZoom = Data.cityCameraZoom;
+            cityCamera.zoomSmoothFactor = Data.smoothTime * 121 / 19 / 19; 
+            cityCamera.TargetZoom = Data.cityCameraZoom;
             var move = TweenPosition.Begin(uicamera.gameObject, Data.smoothTime, Data.cameraPos);
 
             // Clears callbacks so a reused tween doesn't also run a callback left by an earlier
@@ -408,25 +408,25 @@ public class TutorialDialog : MonoBehaviour, ITutorial
     /// </summary>
     void ForceSkipProcess()
     {
-        string[] temp = Data.name.Split('.');
-        if (temp.Length != 2)
+        string[] nameParts = Data.name.Split('.');
+        if (nameParts.Length != 2)
             return;
-        foreach (var l in NewTutorial.Instance.DataSource.pipeline)
+        foreach (var entry in NewTutorial.Instance.DataSource.pipeline)
         {
-            for (int i = 0; i < l.Value.Count; i++)
+            for (int i = 0; i < entry.Value.Count; i++)
             {
-                if (!l.Value[i].Contains(temp[0]))
+                if (!entry.Value[i].Contains(nameParts[0]))
                     continue;
                 string next = "finished";
                 var newRd = NewTutorial.Instance.GetNewRecord();
 
-                if (newRd.currentProcess.ContainsKey(l.Key))
+                if (newRd.currentProcess.ContainsKey(entry.Key))
                 {
-                    newRd.currentProcess[l.Key] = next;
+                    newRd.currentProcess[entry.Key] = next;
                 }
                 else
                 {
-                    newRd.currentProcess.Add(l.Key, next);
+                    newRd.currentProcess.Add(entry.Key, next);
                 }
                 newRd.DebugLog();
                 NewTutorial.Instance.SetTutorialProgress(newRd);
@@ -441,30 +441,30 @@ public class TutorialDialog : MonoBehaviour, ITutorial
     /// </summary>
     private void NewRecordProgress()
     {
-        foreach (var l in NewTutorial.Instance.DataSource.pipeline)
+        foreach (var entry in NewTutorial.Instance.DataSource.pipeline)
         {
-            if (l.Value.Contains(Data.name))
+            if (entry.Value.Contains(Data.name))
             {
-                int index = l.Value.IndexOf(Data.name);
+                int index = entry.Value.IndexOf(Data.name);
                 
                 string next = null;
-                if (index == l.Value.Count - 1)
+                if (index == entry.Value.Count - 1)
                 {
                     next = "finished";
                 }
                 else
                 {
-                    next = l.Value[index + 1];
+                    next = entry.Value[index + 1];
                 }
                 var newRd = NewTutorial.Instance.GetNewRecord();
 
-                if (newRd.currentProcess.ContainsKey(l.Key))
+                if (newRd.currentProcess.ContainsKey(entry.Key))
                 {
-                    newRd.currentProcess[l.Key] = next;
+                    newRd.currentProcess[entry.Key] = next;
                 }
                 else
                 {
-                    newRd.currentProcess.Add(l.Key, next);
+                    newRd.currentProcess.Add(entry.Key, next);
                 }
                 newRd.DebugLog();
                 NewTutorial.Instance.SetTutorialProgress(newRd);
@@ -484,9 +484,9 @@ public class TutorialDialog : MonoBehaviour, ITutorial
             
             // Colliders are turned off during the fade so taps can't start a second close;
             // OnFadeoutComplete turns them back on.
-            Hashtable ht = iTween.Hash("from", 1, "to", 0, "time", npcmovetime, "easetype", "Linear",
+            Hashtable args = iTween.Hash("from", 1, "to", 0, "time", npcmovetime, "easetype", "Linear",
                    "onupdate", "NPCGroupFadeout", "oncomplete", "OnFadeoutComplete");
-            iTween.ValueTo(this.gameObject, ht);
+            iTween.ValueTo(this.gameObject, args);
         }
         else if (curMode == Mode.CLICK)
         {
@@ -496,28 +496,28 @@ public class TutorialDialog : MonoBehaviour, ITutorial
 
     void ShiftNpcGroupBoxCollider(bool v)
     {
-        BoxCollider[] bcs = npcGroup.GetComponentsInChildren<BoxCollider>();
-        foreach (BoxCollider b in bcs)
+        BoxCollider[] colliders = npcGroup.GetComponentsInChildren<BoxCollider>();
+        foreach (BoxCollider boxCollider in colliders)
         {
-            b.enabled = v;
+            boxCollider.enabled = v;
         }
     }
 
     void ShiftClickGroupBoxCollider(bool v)
     {
-        BoxCollider[] bcs = clickGroup.GetComponentsInChildren<BoxCollider>();
-        foreach (BoxCollider b in bcs)
+        BoxCollider[] colliders = clickGroup.GetComponentsInChildren<BoxCollider>();
+        foreach (BoxCollider boxCollider in colliders)
         {
-            b.enabled = v;
+            boxCollider.enabled = v;
         }
     }
 
     void NPCGroupFadeout(float value)
     {
-        var uiws = npcGroup.GetComponentsInChildren<UIWidget>();
-        foreach (var uiw in uiws)
+        var widgets = npcGroup.GetComponentsInChildren<UIWidget>();
+        foreach (var widget in widgets)
         {
-            uiw.alpha = value;
+            widget.alpha = value;
         }
     }
 
