@@ -115,8 +115,8 @@ public class InitUserDataState : LoadBaseState
         }
         else
         {
-            var t = ScriptLocalization.Get("network_error_title", true);
-            var d = ScriptLocalization.Get("network_error_login_fail_description", true);
+            var title = ScriptLocalization.Get("network_error_title", true);
+            var description = ScriptLocalization.Get("network_error_login_fail_description", true);
             // The error report is skipped once a restart is already pending, so one failure is not
             // reported repeatedly.
             if (!NetWorkDetector.Instance.IsReadyRestart())
@@ -127,7 +127,7 @@ public class InitUserDataState : LoadBaseState
                         TorlaZoSdkManager.Instance.GID, TorlaZoSdkManager.Instance.PID,
                         TorlaZoSdkManager.Instance.Refer));
             }
-            NetWorkDetector.Instance.RestartOrQuitGame(d, t);
+            NetWorkDetector.Instance.RestartOrQuitGame(description, title);
             return;
         }
         
@@ -254,10 +254,10 @@ public class InitUserDataState : LoadBaseState
         if (result.Contains("ok"))
             ok = result["ok"].ToString();
         
-        long v = 0;
+        long serverTime = 0;
         if (result.ContainsKey("time") && result["time"] != null)
         {
-            v = long.Parse(result["time"].ToString());
+            serverTime = long.Parse(result["time"].ToString());
         }
         
         Hashtable payload = null;
@@ -315,7 +315,7 @@ public class InitUserDataState : LoadBaseState
                                                      && payload.ContainsKey(type) && payload[type] != null)
                 {
                     var name = payload[accountName].ToString();
-                    var tp = payload[type].ToString();
+                    var typeName = payload[type].ToString();
                     int lastLoginTimestamp = 0;
                     // Indexing a Hashtable with a missing key yields null, so an absent mtime
                     // leaves the timestamp at 0.
@@ -325,7 +325,7 @@ public class InitUserDataState : LoadBaseState
                         int.TryParse(timestamp, out lastLoginTimestamp);
                     }
 
-                    AccountManager.Instance.AddAccount(name, tp, lastLoginTimestamp);
+                    AccountManager.Instance.AddAccount(name, typeName, lastLoginTimestamp);
                 }
             }
 
@@ -345,20 +345,20 @@ public class InitUserDataState : LoadBaseState
                 {
                     if (mailConstraint.ContainsKey("enabled") && mailConstraint["enabled"] != null)
                     {
-                        bool b = false;
-                        string flag = mailConstraint["enabled"].ToString();
-                        flag = flag.Trim();
-                        flag = flag.ToLower();
-                        if (flag == "true")
+                        bool isEnabled = false;
+                        string enabledText = mailConstraint["enabled"].ToString();
+                        enabledText = enabledText.Trim();
+                        enabledText = enabledText.ToLower();
+                        if (enabledText == "true")
                         {
-                            b = true;
+                            isEnabled = true;
                         }
                         else
                         {
-                            b = false;
+                            isEnabled = false;
                         }
 
-                        ChatAndMailConstraint.Instance.SwitchState = b;
+                        ChatAndMailConstraint.Instance.SwitchState = isEnabled;
                     }
 
                     if (mailConstraint.ContainsKey("level") && mailConstraint["level"] != null)
@@ -432,11 +432,11 @@ public class InitUserDataState : LoadBaseState
         // Login counts as successful only when ok is "1", the server time is non-zero, and
         // payload, data and kingdom are all present; everything else falls through to the error
         // branch.
-        if (ok == "1" && v != 0 && token != null && payload != null && userDataSource != null  && kingdom != null)
+        if (ok == "1" && serverTime != 0 && token != null && payload != null && userDataSource != null  && kingdom != null)
         {
             // The server time arrives in milliseconds; for example 1700000000000 becomes
             // 1700000000 seconds.
-            NetServerTime.inst.SetServerTime((double)v/1000);
+            NetServerTime.inst.SetServerTime((double)serverTime/1000);
             NetServerTime.inst.StartSyncTime();
             Funplus.FunplusPayment.Instance.SetCurrencyWhitelist(null);
             NetApi.inst.Token = token;
@@ -450,7 +450,7 @@ public class InitUserDataState : LoadBaseState
                 Debug.LogError("token decode fail!!!");
             }    
             
-            DBManager.inst.LoadDatas(userDataSource, v);
+            DBManager.inst.LoadDatas(userDataSource, serverTime);
             PlayerData.inst.InitData(payload);
             PlayerData.inst.moderatorInfo.InitFromHashtable(userDataSource as Hashtable);
             if (payload.ContainsKey("annv_data") && payload["annv_data"]!= null)
@@ -496,8 +496,8 @@ public class InitUserDataState : LoadBaseState
             if (result.Contains("msg"))
                 msg = result["msg"].ToString();
             
-            var t = ScriptLocalization.Get("data_error_title", true);
-            var d = ScriptLocalization.Get("data_error_initialization3_description", true);
+            var title = ScriptLocalization.Get("data_error_title", true);
+            var description = ScriptLocalization.Get("data_error_initialization3_description", true);
             // A server message means a restart prompt; without one the player is offered a retry
             // of the same request.
             if (!string.IsNullOrEmpty(msg))
@@ -508,12 +508,12 @@ public class InitUserDataState : LoadBaseState
                         "InitUserDataFail", msg);
                 }
 
-                NetWorkDetector.Instance.RestartOrQuitGame(d, t);
+                NetWorkDetector.Instance.RestartOrQuitGame(description, title);
             }
             else
             {
-                d = ScriptLocalization.Get("data_error_initialization1_description", true);
-                NetWorkDetector.Instance.RetryTip(Retry, t, d);   
+                description = ScriptLocalization.Get("data_error_initialization1_description", true);
+                NetWorkDetector.Instance.RetryTip(Retry, title, description);   
             }
         }
     }
