@@ -154,8 +154,8 @@ public class LoadBaseState : IState {
 
     protected bool CheckResult(LoaderInfo info)
     {
-        string str = Encryptor.LoaderDecode(info);
-        Hashtable ht = Utils.Json2Object(str, true) as Hashtable;
+        string json = Encryptor.LoaderDecode(info);
+        Hashtable ht = Utils.Json2Object(json, true) as Hashtable;
         return CheckResult(ht, info);
     }
 
@@ -197,10 +197,10 @@ public class LoadBaseState : IState {
     /// 登录过期，请求loading/info失败
     /// </summary>
     private bool HandleException7(Hashtable ht) {
-        string err7 = "check session fail";
+        string errorMessage = "check session fail";
         if (ht.ContainsKey("msg"))
         {
-            err7 = ht["msg"].ToString();
+            errorMessage = ht["msg"].ToString();
         }
 
         string title = I2.Loc.ScriptLocalization.Get("data_error_title", true);
@@ -209,7 +209,7 @@ public class LoadBaseState : IState {
         // The restart error is sent only when no restart is already pending, to avoid a duplicate
         // report.
         if (!NetWorkDetector.Instance.IsReadyRestart())
-            NetWorkDetector.Instance.SendRestartGameError2RUM(NetWorkDetector.RestartErrorType.CheckSessionError, "call init", err7);
+            NetWorkDetector.Instance.SendRestartGameError2RUM(NetWorkDetector.RestartErrorType.CheckSessionError, "call init", errorMessage);
 
         string retry = I2.Loc.ScriptLocalization.Get("network_error_reestablish_connection_button", true);
         string cannel = I2.Loc.ScriptLocalization.Get("network_error_exit_game", true);
@@ -280,11 +280,11 @@ public class LoadBaseState : IState {
             }
             // Whenever seconds > 0, this block replaces the title, message and button chosen above
             // with a start-date message, so only this last text is shown.
-            DateTime d = Utils.ServerTime2DateTime(seconds);
+            DateTime startDate = Utils.ServerTime2DateTime(seconds);
             replace.Clear();
-            replace.Add("0", d.Month.ToString());
-            replace.Add("1", d.Day.ToString());
-            replace.Add("2", d.ToString("t"));
+            replace.Add("0", startDate.Month.ToString());
+            replace.Add("1", startDate.Day.ToString());
+            replace.Add("2", startDate.ToString("t"));
             title = I2.Loc.ScriptLocalization.Get("server_maintenance_time_title", true);
             message = I2.Loc.ScriptLocalization.GetWithPara("load_event_37wan_start_date", replace, true);
             buttonTitle = null;
@@ -369,12 +369,12 @@ public class LoadBaseState : IState {
         {
             TorlaZoSdkManager.Instance.Service37Url = ht["service_37"] as string;
         }
-        UI.Popup err7 = UI.UIManager.inst.OpenPopup("Account/LoginErrPopup", new LoginErrDialog.Parameter() { username = username, reason = reason, timestamp = timestamp });
+        UI.Popup popup = UI.UIManager.inst.OpenPopup("Account/LoginErrPopup", new LoginErrDialog.Parameter() { username = username, reason = reason, timestamp = timestamp });
         // When a loading announcement exists, the popup's blocker is hidden, presumably so the
         // announcement can still be reached.
         if (GameLoadingAnnouncementPayload.Instance.AnnouncementContent != null)
         {
-            var mask = err7.transform.FindChild("z_Blocker");
+            var mask = popup.transform.FindChild("z_Blocker");
             if (mask != null)
                 mask.gameObject.SetActive(false);
         }
@@ -499,18 +499,18 @@ public class LoadBaseState : IState {
             if (path.Contains(ZIP_MARK))
             {
                 Utils.WriteFile(path, bytes);
-                string str = path.Substring(0, path.IndexOf(ZIP_MARK));
+                string unzippedPath = path.Substring(0, path.IndexOf(ZIP_MARK));
                 SevenZip.Compression.LZMA.Decoder coder = new SevenZip.Compression.LZMA.Decoder();
                 FileStream inFile = new FileStream(path, FileMode.Open);
-                FileStream outFile = new FileStream(str, FileMode.Create);
+                FileStream outFile = new FileStream(unzippedPath, FileMode.Create);
                 // The LZMA header is 5 bytes of coder properties followed by an 8-byte
                 // little-endian unpacked length.
-                byte[] properties2 = new byte[5];
-                inFile.Read(properties2, 0, 5);
+                byte[] properties = new byte[5];
+                inFile.Read(properties, 0, 5);
                 byte[] fileLengthBytes = new byte[8];
                 inFile.Read(fileLengthBytes, 0, 8);
                 Int64 fileLength = System.BitConverter.ToInt64(fileLengthBytes, 0);
-                coder.SetDecoderProperties(properties2);
+                coder.SetDecoderProperties(properties);
                 coder.Code(inFile, outFile, inFile.Length, fileLength, null);
                 outFile.Flush();
                 outFile.Close();
@@ -566,11 +566,11 @@ public class LoadBaseState : IState {
         BIStep b3 = new BIStep();
         b3.value = SplashDataConfig.GetTipFromPhaseKey(CurrentPhase);
         b3.key = "loading_step";
-        BIDataFormat pd = new BIDataFormat();
-        pd.d_c1 = b1;
-        pd.d_c2 = b3;
-        pd.d_c3 = b2;
-        var payload = Utils.Object2Json(pd);
+        BIDataFormat biData = new BIDataFormat();
+        biData.d_c1 = b1;
+        biData.d_c2 = b3;
+        biData.d_c3 = b2;
+        var payload = Utils.Object2Json(biData);
         NetWorkDetector.Instance.PushBI("loading", payload);
     }
 
