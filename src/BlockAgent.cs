@@ -142,9 +142,9 @@ public class BlockAgent
         // Neighbours are one block width or height away in pixel space, with y growing upward. For
         // example, a centre at (400, 300) with PixelsPerBlock (100, 50) gives TopLeft (300, 350)
         // and BottomRight (500, 250).
-        Vector3 p = m_MapData.ConvertWorldCoordinateToPixelPosition(worldCoords);
-        float x = p.x;
-        float y = p.y;
+        Vector3 pixelPosition = m_MapData.ConvertWorldCoordinateToPixelPosition(worldCoords);
+        float x = pixelPosition.x;
+        float y = pixelPosition.y;
         float left = x - m_MapData.PixelsPerBlock.x;
         float right = x + m_MapData.PixelsPerBlock.x;
         float up = y + m_MapData.PixelsPerBlock.y;
@@ -196,17 +196,17 @@ public class BlockAgent
         GetCenters(worldCoords, ref BottomLeft, ref Bottom, ref BottomRight, ref Right, ref TopRight,
             ref Top, ref TopLeft, ref Left, ref Middle);
         
-        bool flag = false;
-        flag |= NeedRequest(Middle);
-        flag |= NeedRequest(Left);
-        flag |= NeedRequest(Right);
-        flag |= NeedRequest(Top);
-        flag |= NeedRequest(Bottom);
-        flag |= NeedRequest(BottomLeft);
-        flag |= NeedRequest(BottomRight);
-        flag |= NeedRequest(TopRight);
-        flag |= NeedRequest(TopLeft);
-        return flag;
+        bool needsRequest = false;
+        needsRequest |= NeedRequest(Middle);
+        needsRequest |= NeedRequest(Left);
+        needsRequest |= NeedRequest(Right);
+        needsRequest |= NeedRequest(Top);
+        needsRequest |= NeedRequest(Bottom);
+        needsRequest |= NeedRequest(BottomLeft);
+        needsRequest |= NeedRequest(BottomRight);
+        needsRequest |= NeedRequest(TopRight);
+        needsRequest |= NeedRequest(TopLeft);
+        return needsRequest;
     }
 
     /// <summary>
@@ -560,7 +560,7 @@ public class BlockAgent
     /// </summary>
     System.Collections.Hashtable GenerateRequest()
     {
-        System.Collections.Hashtable data = new System.Collections.Hashtable();
+        System.Collections.Hashtable postData = new System.Collections.Hashtable();
 
         System.Collections.ArrayList leaveReqeustList = new System.Collections.ArrayList();
         System.Collections.ArrayList enterReqeustList = new System.Collections.ArrayList();
@@ -587,11 +587,11 @@ public class BlockAgent
             }
         }
 
-        data["leave"] = leaveReqeustList;
-        data["enter"] = enterReqeustList;
-        data["city_id"] = PlayerData.inst.cityId;
+        postData["leave"] = leaveReqeustList;
+        postData["enter"] = enterReqeustList;
+        postData["city_id"] = PlayerData.inst.cityId;
 
-        return data;
+        return postData;
     }
 
     /// <summary>
