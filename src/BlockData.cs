@@ -422,10 +422,10 @@ public class BlockData
         {
             for (int j = 0; j < tall; j++)
             {
-                var block = m_Tiles[i, j];
-                if (null == block) continue;
+                var tile = m_Tiles[i, j];
+                if (null == tile) continue;
 
-                Coordinate tileLocation = block.Location;
+                Coordinate tileLocation = tile.Location;
 
                 // The city footprint is four tiles: this tile, its two diagonal neighbours one row
                 // down, and the tile two rows down.
@@ -445,14 +445,14 @@ public class BlockData
                 var neighborData3 = m_MapData.GetReferenceAt(neighborLocation3);
 
                 if (null != neighborData1 && null != neighborData2 && null != neighborData3 &&
-                    CanTeleport(block, ignoreWonderArea) && CanTeleport(neighborData1, ignoreWonderArea) &&
+                    CanTeleport(tile, ignoreWonderArea) && CanTeleport(neighborData1, ignoreWonderArea) &&
                     CanTeleport(neighborData2, ignoreWonderArea) && CanTeleport(neighborData3, ignoreWonderArea))
                 {
-                    WorldCoordinate tileWorldCoord = m_MapData.ConvertTileKXYToWorldCoordinate(block.Location);
+                    WorldCoordinate tileWorldCoord = m_MapData.ConvertTileKXYToWorldCoordinate(tile.Location);
                     float sqrDist = WorldCoordinate.DistanceSquared(targetWorldCoord, tileWorldCoord);
                     if (sqrDist < minSqrDist)
                     {
-                        targetTileData = block;
+                        targetTileData = tile;
                         minSqrDist = sqrDist;
                     }
                 }
@@ -613,8 +613,7 @@ public class BlockData
         int blockY = mapData.GetBlockYIndexByTileY(tileY);
         // IDs are 1-based and row-major within a kingdom. For example, with 8 blocks per row,
         // block (3,2) gets ID 8*2+3+1 = 20.
-        int blockID = (int)mapData.BlocksPerKingdom.x * blockY + blockX + 1;
-        return blockID;
+        return (int)mapData.BlocksPerKingdom.x * blockY + blockX + 1;
     }
 
     // 使用静态条件编译符号端减少虚函数调用开销
@@ -624,8 +623,7 @@ public class BlockData
         // toward zero into the wrong block.
         int blockX = tileX / tilesPerBlockX;
         int blockY = tileY / tilesPerBlockY;
-        int blockID = blocksPerKingdomX * blockY + blockX + 1;
-        return blockID;
+        return blocksPerKingdomX * blockY + blockX + 1;
     }
 
     public static Coordinate CalculateBlockOrigin(Coordinate location, DynamicMapData mapData)
