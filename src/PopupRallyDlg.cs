@@ -184,14 +184,14 @@ public class PopupRallyDlg : UI.Dialog
             for (int i = slots.Count; i < PopupRallyDlg.Panel.MAX_SLOT_COUNT; ++i)
             {
                 {
-                    GameObject obj = NGUITools.AddChild(panel.rallySlotTable.gameObject, panel.orgRallySlot.gameObject);
+                    GameObject go = NGUITools.AddChild(panel.rallySlotTable.gameObject, panel.orgRallySlot.gameObject);
                     // Zero-padded names such as "07" keep UITable's name-based ordering in slot
                     // order for indices below 100.
-                    obj.name = string.Format("{0}{1}", i < 10 ? "0" : string.Empty, i);
-                    obj.SetActive(true);
-                    obj.transform.localPosition = new Vector3(0, -350 * i, 0);
+                    go.name = string.Format("{0}{1}", i < 10 ? "0" : string.Empty, i);
+                    go.SetActive(true);
+                    go.transform.localPosition = new Vector3(0, -350 * i, 0);
 
-                    RallySlotBar bar = obj.GetComponent<RallySlotBar>();
+                    RallySlotBar bar = go.GetComponent<RallySlotBar>();
                     bar.Setup(i + 1, RallySlotInfo.LockedSlot(), _rallyId);
                     bar.onUnlockSlotClick += OnUnlockSlotClick;
                     bar.onJoinSlotClick += OnJoinButtonClick;
@@ -257,10 +257,10 @@ public class PopupRallyDlg : UI.Dialog
         RallyData rallyData = DBManager.inst.DB_Rally.Get(_rallyId);
         if (rallyData != null)
         {
-            CityData abc = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
-            if (abc != null)
+            CityData city = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
+            if (city != null)
             {
-                if (!MapUtils.CanGotoTarget(abc.cityLocation.K))
+                if (!MapUtils.CanGotoTarget(city.cityLocation.K))
                 {
                     UIManager.inst.toast.Show(Utils.XLAT("toast_kingdom_target_different_kingdom"), null, 4.0f);
                     return;
@@ -296,10 +296,10 @@ public class PopupRallyDlg : UI.Dialog
         RallyData rallyData = DBManager.inst.DB_Rally.Get(_rallyId);
         if (rallyData != null)
         {
-            CityData abc = DBManager.inst.DB_City.Get(rallyData.targetCityId);
-            if (abc != null)
+            CityData city = DBManager.inst.DB_City.Get(rallyData.targetCityId);
+            if (city != null)
             {
-                if (!MapUtils.CanGotoTarget(abc.cityLocation.K))
+                if (!MapUtils.CanGotoTarget(city.cityLocation.K))
                 {
                     UIManager.inst.toast.Show(Utils.XLAT("toast_kingdom_target_different_kingdom"), null, 4.0f);
                     return;
@@ -469,11 +469,11 @@ public class PopupRallyDlg : UI.Dialog
     public void OnJoinButtonClick()
     {
         RallyData rallyData = GameEngine.Instance.DBManager.DB_Rally.Get(_rallyId);
-        CityData data = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
+        CityData city = DBManager.inst.DB_City.Get(rallyData.ownerCityId);
         UIManager.inst.OpenDlg("MarchAllocDlg", new MarchAllocDlg.Parameter()
         {
             marchType = MarchAllocDlg.MarchType.joinRally,
-            location = data.cityLocation,
+            location = city.cityLocation,
             rallyId = _rallyId
         }, true, true, true);
     }
@@ -563,7 +563,7 @@ public class PopupRallyDlg : UI.Dialog
             // Skips the progress update when start equals end, which would divide by zero.
             if (_rallyWaitEndTime != _rallyWaitStartTime)
             {
-                panel.rallyLeftTimeSlider.value = 1.0f - Mathf.Clamp01((float)(_rallyWaitEndTime - serverTime) / (float)(_rallyWaitEndTime - _rallyWaitStartTime));
+                panel.rallyLeftTimeSlider.value = 1.0f - Mathf.Clamp01((float)(_rallyWaitEndTime - serverTime) / (_rallyWaitEndTime - _rallyWaitStartTime));
             }
 
             // secondFlag keeps the tick handler subscribed at most once; it is removed once the
