@@ -199,9 +199,9 @@ public class RequestManager : MonoBehaviour
         param["params"] = postData;
         LoaderInfo loader = LoaderManager.inst.PopInfo();
         loader.Action = action;
-        // Type 2 marks loader batches. On failure they post a failed message instead of the
+        // TYPE_LOADER marks loader batches. On failure they post a failed message instead of the
         // restart prompt, and OnRequestFinished ignores them.
-        loader.Type = 2;
+        loader.Type = LoaderManager.TYPE_LOADER;
         loader.TimeOut = MAX_TIME_OUT;
         loader.AutoRetry = autoRetry;
         loader.URL = NetApi.inst.BuildApiUrl(string.Empty);
@@ -284,9 +284,9 @@ public class RequestManager : MonoBehaviour
         param["params"] = args;
         param["race_mode"] = PlayerPrefsEx.GetInt("RaceMode", 0);
         loader.Action = action;
-        // Type 1 marks queued requests. Only these free the queue in OnRequestFinished and trigger
+        // TYPE_REQUEST marks queued requests. Only these free the queue in OnRequestFinished and trigger
         // the restart prompt on failure.
-        loader.Type = 1;
+        loader.Type = LoaderManager.TYPE_REQUEST;
         // A positive TimeOut already on the popped info is kept. Only zero or negative falls back
         // to MAX_TIME_OUT.
         if (loader.TimeOut <= 0)
@@ -402,10 +402,10 @@ public class RequestManager : MonoBehaviour
         }        
     }
 
-    void OnRequestFinished(LoaderBatch obj)
+    void OnRequestFinished(LoaderBatch batch)
     {
         //WARNING ONLY call Batch is accept by Advance coding
-        if (obj.Type == 1)
+        if (batch.Type == LoaderManager.TYPE_REQUEST)
         {
             LoaderManager.inst.ReuqestDone();
 
@@ -416,7 +416,7 @@ public class RequestManager : MonoBehaviour
                 startBlock = false;
                 assistant.CancelBlock();
             }
-            assistant.HideSystemBlocker(obj);
+            assistant.HideSystemBlocker(batch);
 			if (LoaderManager.inst.RequestEnAble && requestQueue.Count != 0)
 			{
 				LoaderManager.inst.RequestStart (requestQueue.Dequeue());
@@ -526,9 +526,9 @@ public class RequestManager : MonoBehaviour
             return;
         }
 
-        if(info.Type == 1)
+        if(info.Type == LoaderManager.TYPE_REQUEST)
         {
-            // A Type 1 failure with neither a timeout nor an ErrorMsg produces nothing here.
+            // A TYPE_REQUEST failure with neither a timeout nor an ErrorMsg produces nothing here.
             if (info.IsTimeOut || info.ErrorMsg != null)
             {
                 ShowRetry(info.Action, info.ErrorMsg);
@@ -671,19 +671,19 @@ public class RequestManager : MonoBehaviour
 	bool HandleException2(Hashtable ht)
 	{
         Dictionary<string, string> replaceItem = new Dictionary<string, string>();
-        int minutesRemained = 0;
+        int openTime = 0;
 
         if (ht.ContainsKey("msg"))
         {
-            string ms = ht["msg"].ToString();
-            int.TryParse(ms, out minutesRemained);
+            string openTimeText = ht["msg"].ToString();
+            int.TryParse(openTimeText, out openTime);
         }
         int secondseRemained = 0;
-        if(minutesRemained > 0)
+        if(openTime > 0)
         {
             // msg holds a server time in Unix seconds. The remaining time is rounded up to whole
             // minutes: 150 s left gives 2 min rem 30, shown as 3.
-            secondseRemained = (int)(minutesRemained - Utils.ClientSideUnixUTCSeconds);
+            secondseRemained = (int)(openTime - Utils.ClientSideUnixUTCSeconds);
 
             if (secondseRemained > 0)
             {
@@ -712,11 +712,11 @@ public class RequestManager : MonoBehaviour
             errorMessage = ScriptLocalization.GetWithPara("toast_server_not_open_yet", replaceItem);
             btnText = ScriptLocalization.Get("event_server_ready_login");
         }
-        var info = Utils.ServerTime2DateTime(minutesRemained);
+        var startDate = Utils.ServerTime2DateTime(openTime);
         replaceItem.Clear();
-        replaceItem.Add("0", info.Month.ToString());
-        replaceItem.Add("1", info.Day.ToString());
-        replaceItem.Add("2", info.ToString("t"));
+        replaceItem.Add("0", startDate.Month.ToString());
+        replaceItem.Add("1", startDate.Day.ToString());
+        replaceItem.Add("2", startDate.ToString("t"));
         errorTitle = ScriptLocalization.Get("server_maintenance_time_title");
         errorMessage = ScriptLocalization.GetWithPara("load_event_teltatix_start_date", replaceItem);
         btnText = null;
