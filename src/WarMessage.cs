@@ -159,13 +159,13 @@ public class WarMessage : AbstractMailEntry
     {
         get
         {
-            string opppenentName = string.Empty;
+            string opponentName = string.Empty;
             if (IsAttacker)
             {
                 Hashtable hash = body["defender"] as Hashtable;
                 if (hash != null)
                 {
-                    opppenentName = hash["name"] as string;
+                    opponentName = hash["name"] as string;
                 }
             }
             else
@@ -173,10 +173,10 @@ public class WarMessage : AbstractMailEntry
                 Hashtable hash = body["attacker"] as Hashtable;
                 if (hash != null)
                 {
-                    opppenentName = hash["name"] as string;
+                    opponentName = hash["name"] as string;
                 }
             }
-            return opppenentName;
+            return opponentName;
         }
     }
 
@@ -606,10 +606,10 @@ public class WarMessage : AbstractMailEntry
             int needLevel = gameConfigInfo.ValueInt;
             if (needLevel > CityManager.inst.mStronghold.mLevel)
             {
-                Dictionary<string, string> p = new Dictionary<string, string>();
-                p.Add("num", needLevel.ToString());
+                Dictionary<string, string> para = new Dictionary<string, string>();
+                para.Add("num", needLevel.ToString());
 
-                string text = ScriptLocalization.GetWithPara("toast_item_requirement_tip", p, true);
+                string text = ScriptLocalization.GetWithPara("toast_item_requirement_tip", para, true);
                 UIManager.inst.toast.Show(text, null);
                 return;
             }
