@@ -367,7 +367,7 @@ public class SpriteView :
         
         if (_animationEventHandler != null)
         {
-            _animationEventHandler.OnAnimationEvent -= new Action<AnimationEvent>(AnimationEventCallback);
+            _animationEventHandler.OnAnimationEvent -= AnimationEventCallback;
             UnityEngine.GameObject.Destroy(_animationEventHandler);
             _animationEventHandler = null;
         }
