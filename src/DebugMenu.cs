@@ -138,17 +138,17 @@ public class DebugMenu : MonoBehaviour
             return false;
         }
 
-        int _count = 0;
+        int stationaryCount = 0;
 
         foreach (var item in Input.touches)
         {
             if (item.phase == TouchPhase.Stationary)
             {
-                _count++;
+                stationaryCount++;
             }
         }
 
-        return _count == MAX_COUNT;
+        return stationaryCount == MAX_COUNT;
     }
 
     public static char[] SERVER_URL_SPLIT_CHARS = new char[] { ' ', '\t' };
@@ -564,10 +564,10 @@ public class DebugMenu : MonoBehaviour
             int errorFlag = 0;
             if (_eqpType != null && _eqpType.Count > 0 && _eqps != null && _eqps.Count > 0)
             {
-                int tmpType = -1;
-                if ((tmpType = _eqpType.IndexOf(_eqpTypeName)) >= 0)
+                int typeIndex = -1;
+                if ((typeIndex = _eqpType.IndexOf(_eqpTypeName)) >= 0)
                 {
-                    _eqpTypeIndex = tmpType;
+                    _eqpTypeIndex = typeIndex;
                 }
                 else
                 {
