@@ -69,8 +69,7 @@ public class DragonKnightProfileDlg : Dialog
         this.preview.transform.localScale = Vector3.one;
         // With no knight summoned yet, a gender has to be selected so the unsummoned preview and
         // the summon request have one.
-        bool flag = this.dragonKnightData == null;
-        if (flag)
+        if (this.dragonKnightData == null)
         {
             this.maleToggle.Set(true);
         }
@@ -102,8 +101,7 @@ public class DragonKnightProfileDlg : Dialog
     /// </summary>
     private void Update()
     {
-        bool flag = this.needRefresh;
-        if (flag)
+        if (this.needRefresh)
         {
             this.needRefresh = false;
             this.Refresh();
@@ -115,16 +113,14 @@ public class DragonKnightProfileDlg : Dialog
     /// </summary>
     private DragonKnightGender GetGender()
     {
-        bool value = this.maleToggle.value;
         DragonKnightGender result;
-        if (value)
+        if (this.maleToggle.value)
         {
             result = DragonKnightGender.Male;
         }
         else
         {
-            bool value2 = this.femaleToggle.value;
-            if (value2)
+            if (this.femaleToggle.value)
             {
                 result = DragonKnightGender.Female;
             }
@@ -149,19 +145,17 @@ public class DragonKnightProfileDlg : Dialog
         GameConfigInfo limitConfig = ConfigManager.inst.DB_GameConfig.GetData("dragon_knight_summon_limit");
         // Summoning is refused with no dragon, or when the dragon is below the configured level.
         // If the config entry is missing, any existing dragon is enough.
-        bool flag = PlayerData.inst.dragonData == null || (limitConfig != null && PlayerData.inst.dragonData.Level < limitConfig.ValueInt);
-        if (flag)
+        if (PlayerData.inst.dragonData == null || (limitConfig != null && PlayerData.inst.dragonData.Level < limitConfig.ValueInt))
         {
             Utils.ShowException(2041080);
         }
         else
         {
-            Hashtable hashtable = new Hashtable();
-            hashtable["gender"] = this.GetGenderString();
-            MessageHub.inst.GetPortByAction("DragonKnight:summon").SendRequest(hashtable, delegate (bool ret, object data)
+            Hashtable postData = new Hashtable();
+            postData["gender"] = this.GetGenderString();
+            MessageHub.inst.GetPortByAction("DragonKnight:summon").SendRequest(postData, delegate (bool ret, object data)
         {
-            bool flag2 = ret;
-            if (flag2)
+            if (ret)
             {
                 AudioManager.Instance.StopAndPlaySound("sfx_dragon_knight_summon_spirit");
                 IVfx vfx = VfxManager.Instance.Create("Prefab/VFX/fx_dragon_rider_advance1");
@@ -169,23 +163,20 @@ public class DragonKnightProfileDlg : Dialog
                 // The effect is created at its design size, so on screens narrower than 16:9 it is
                 // shrunk to match.
                 DragonKnightProfileDlg.ScaleShurikenSystems(vfx.gameObject, DragonKnightProfileDlg.AdjustResolution());
-                Animator componentInChildren = this.preview.GetComponentInChildren<Animator>();
+                Animator animator = this.preview.GetComponentInChildren<Animator>();
                 // Unity's implicit bool conversion on Object; false when no Animator is found or
                 // it has been destroyed.
-                bool flag3 = componentInChildren;
-                if (flag3)
+                if (animator)
                 {
-                    componentInChildren.CrossFade("Attack", 0.01f);
+                    animator.CrossFade("Attack", 0.01f);
                 }
                 this.Refresh();
-                bool skipTutorial = NewTutorial.skipTutorial;
-                if (!skipTutorial)
+                if (!NewTutorial.skipTutorial)
                 {
                     // The pre-rider tutorial is started only while its record point is anything
                     // other than "finished", resuming from that point.
                     string recordPoint = NewTutorial.Instance.GetRecordPoint("Tutorial_pre_dragon_rider");
-                    bool flag4 = "finished" != recordPoint;
-                    if (flag4)
+                    if ("finished" != recordPoint)
                     {
                         NewTutorial.Instance.InitTutorial("Tutorial_pre_dragon_rider");
                         NewTutorial.Instance.LoadTutorialData(recordPoint);
@@ -202,14 +193,13 @@ public class DragonKnightProfileDlg : Dialog
     /// </summary>
     private static float AdjustResolution()
     {
-        float num = (float)Screen.width * 1f / (float)Screen.height;
-        float num2 = num / DEFAULT_DESIGN_RATIO;
-        bool flag = num >= DEFAULT_DESIGN_RATIO;
-        if (flag)
+        float aspectRatio = Screen.width * 1f / Screen.height;
+        float scale = aspectRatio / DEFAULT_DESIGN_RATIO;
+        if (aspectRatio >= DEFAULT_DESIGN_RATIO)
         {
-            num2 = 1f;
+            scale = 1f;
         }
-        return num2;
+        return scale;
     }
 
     /// <summary>
@@ -219,21 +209,19 @@ public class DragonKnightProfileDlg : Dialog
     /// </summary>
     private static void ScaleShurikenSystems(GameObject go, float scaleFactor)
     {
-        ParticleSystemRenderer[] componentsInChildren = go.GetComponentsInChildren<ParticleSystemRenderer>();
-        ParticleSystemRenderer[] array = componentsInChildren;
-        for (int i = 0; i < array.Length; i++)
+        ParticleSystemRenderer[] renderers = go.GetComponentsInChildren<ParticleSystemRenderer>();
+        for (int i = 0; i < renderers.Length; i++)
         {
-            ParticleSystemRenderer particleSystemRenderer = array[i];
+            ParticleSystemRenderer particleSystemRenderer = renderers[i];
             particleSystemRenderer.cameraVelocityScale *= scaleFactor;
             particleSystemRenderer.lengthScale *= scaleFactor;
             particleSystemRenderer.velocityScale *= scaleFactor;
         }
         // Passing true also includes inactive child systems.
-        ParticleSystem[] componentsInChildren2 = go.GetComponentsInChildren<ParticleSystem>(true);
-        ParticleSystem[] array2 = componentsInChildren2;
-        for (int j = 0; j < array2.Length; j++)
+        ParticleSystem[] particleSystems = go.GetComponentsInChildren<ParticleSystem>(true);
+        for (int j = 0; j < particleSystems.Length; j++)
         {
-            ParticleSystem particleSystem = array2[j];
+            ParticleSystem particleSystem = particleSystems[j];
             particleSystem.Stop();
             particleSystem.startSpeed *= scaleFactor;
             particleSystem.startSize *= scaleFactor;
@@ -272,12 +260,10 @@ public class DragonKnightProfileDlg : Dialog
     private void InitData()
     {
         this.dragonKnightData = DBManager.inst.DB_DragonKnight.GetDragonKnightData(0L);
-        bool flag = this.dragonKnightData != null;
-        if (flag)
+        if (this.dragonKnightData != null)
         {
             this.currentLevelInfo = ConfigManager.inst.DB_DragonKnightLevel.GetByLevel(this.dragonKnightData.Level);
-            bool flag2 = this.dragonKnightData.Level < ConfigManager.inst.DB_DragonKnightLevel.DragonKnightMaxLevel;
-            if (flag2)
+            if (this.dragonKnightData.Level < ConfigManager.inst.DB_DragonKnightLevel.DragonKnightMaxLevel)
             {
                 this.nextLevelInfo = ConfigManager.inst.DB_DragonKnightLevel.GetByLevel(this.dragonKnightData.Level + 1);
             }
@@ -294,8 +280,7 @@ public class DragonKnightProfileDlg : Dialog
         this.summoned.SetActive(false);
         this.unSummon.SetActive(false);
         this.preview.SetLightEnable(this.dragonKnightData != null);
-        bool flag = this.dragonKnightData == null;
-        if (flag)
+        if (this.dragonKnightData == null)
         {
             this.UpdateUnSummonUI();
         }
@@ -309,25 +294,24 @@ public class DragonKnightProfileDlg : Dialog
     {
         this.summoned.SetActive(true);
         UIUtils.ClearTable(this.detailTable);
-        bool flag = this.nextLevelInfo != null;
-        if (flag)
+        if (this.nextLevelInfo != null)
         {
             // Progress within the current level is measured against cumulative totals. For
             // example, XP 1500, current total 1000 and next total 2000 gives "500/1000" and a
             // slider of 0.5.
-            long num = this.dragonKnightData.XP - this.currentLevelInfo.totalExperience;
-            long num2 = this.nextLevelInfo.totalExperience - this.currentLevelInfo.totalExperience;
-            this.xpComponent.xpValue.text = num + "/" + num2;
-            this.xpComponent.slider.value = (float)num / (float)num2;
+            long xpInLevel = this.dragonKnightData.XP - this.currentLevelInfo.totalExperience;
+            long xpForLevel = this.nextLevelInfo.totalExperience - this.currentLevelInfo.totalExperience;
+            this.xpComponent.xpValue.text = xpInLevel + "/" + xpForLevel;
+            this.xpComponent.slider.value = (float)xpInLevel / (float)xpForLevel;
         }
         else
         {
             this.xpComponent.slider.value = 1f;
             // At max level the bar shows the size of the last level's span as full, e.g. totals
             // 9000 and 12000 give "3000/3000". This needs a level-1 entry to exist.
-            DragonKnightLevelInfo byLevel = ConfigManager.inst.DB_DragonKnightLevel.GetByLevel(this.dragonKnightData.Level - 1);
-            long num3 = this.currentLevelInfo.totalExperience - byLevel.totalExperience;
-            this.xpComponent.xpValue.text = num3 + "/" + num3;
+            DragonKnightLevelInfo previousLevelInfo = ConfigManager.inst.DB_DragonKnightLevel.GetByLevel(this.dragonKnightData.Level - 1);
+            long lastLevelXp = this.currentLevelInfo.totalExperience - previousLevelInfo.totalExperience;
+            this.xpComponent.xpValue.text = lastLevelXp + "/" + lastLevelXp;
         }
         this.dragonKnightLevel.text = this.dragonKnightData.Level.ToString();
         this.talentPointLabel.text = ScriptLocalization.GetWithMultyContents("dragon_knight_talent_points_num", true, new string[]
@@ -362,9 +346,9 @@ public class DragonKnightProfileDlg : Dialog
         for (int i = 0; i < dragonKnightProfileInfoByCategory.Count; i++)
         {
             ConfigDragonKnightProfileInfo configDragonKnightProfileInfo = dragonKnightProfileInfoByCategory[i];
-            GameObject gameObject = NGUITools.AddChild(this.detailTable.gameObject, this.contentTemplate.gameObject);
-            gameObject.SetActive(true);
-            gameObject.GetComponent<Icon>().FeedData(new IconData(null, new string[]
+            GameObject row = NGUITools.AddChild(this.detailTable.gameObject, this.contentTemplate.gameObject);
+            row.SetActive(true);
+            row.GetComponent<Icon>().FeedData(new IconData(null, new string[]
             {
             configDragonKnightProfileInfo.Name,
             this.DisplayContent(configDragonKnightProfileInfo)
@@ -379,14 +363,12 @@ public class DragonKnightProfileDlg : Dialog
     /// </summary>
     private string DisplayContent(ConfigDragonKnightProfileInfo info)
     {
-        bool isBenefit = info.isBenefit;
         string result;
-        if (isBenefit)
+        if (info.isBenefit)
         {
-            bool flag = !string.IsNullOrEmpty(info.attribute);
-            if (flag)
+            if (!string.IsNullOrEmpty(info.attribute))
             {
-                DragonKnightAttibute.Type type = (DragonKnightAttibute.Type)((int)Enum.Parse(typeof(DragonKnightAttibute.Type), info.attribute));
+                DragonKnightAttibute.Type type = (DragonKnightAttibute.Type)Enum.Parse(typeof(DragonKnightAttibute.Type), info.attribute);
                 result = AttributeCalcHelper.Instance.CalcDragonKnightAttribute(type, null).ToString();
             }
             else
@@ -396,29 +378,25 @@ public class DragonKnightProfileDlg : Dialog
         }
         else
         {
-            bool flag2 = info.ID == "dragon_knight_attack";
-            if (flag2)
+            if (info.ID == "dragon_knight_attack")
             {
                 result = AttributeCalcHelper.Instance.DragonKnightOutBattleAttackAttribute.ToString();
             }
             else
             {
-                bool flag3 = info.ID == "dragon_knight_defence";
-                if (flag3)
+                if (info.ID == "dragon_knight_defence")
                 {
                     result = AttributeCalcHelper.Instance.DragonKnightOutBattleDefenceAttribute.ToString();
                 }
                 else
                 {
-                    bool flag4 = info.ID == "dragon_knight_health";
-                    if (flag4)
+                    if (info.ID == "dragon_knight_health")
                     {
                         result = AttributeCalcHelper.Instance.DragonKnightOutBattleHealthAttribute.ToString();
                     }
                     else
                     {
-                        bool flag5 = info.ID == "dragon_knight_magic";
-                        if (flag5)
+                        if (info.ID == "dragon_knight_magic")
                         {
                             result = AttributeCalcHelper.Instance.DragonKnightOutBattleMagicAttackAttribute.ToString();
                         }
@@ -435,9 +413,9 @@ public class DragonKnightProfileDlg : Dialog
 
     private void AddInfoTitle(string title)
     {
-        GameObject gameObject = NGUITools.AddChild(this.detailTable.gameObject, this.titleTemplate.gameObject);
-        gameObject.SetActive(true);
-        gameObject.GetComponent<Icon>().FeedData(new IconData(null, new string[]
+        GameObject titleRow = NGUITools.AddChild(this.detailTable.gameObject, this.titleTemplate.gameObject);
+        titleRow.SetActive(true);
+        titleRow.GetComponent<Icon>().FeedData(new IconData(null, new string[]
         {
             Utils.XLAT(string.Format("lord_details_{0}_subtitle", title))
         }));
@@ -446,25 +424,23 @@ public class DragonKnightProfileDlg : Dialog
     public void OnButtonViewEquipmentEffectClicked()
     {
         DragonKnightData dragonKnightData = DBManager.inst.DB_DragonKnight.GetDragonKnightData(0L);
-        bool flag = dragonKnightData != null;
-        if (flag)
+        if (dragonKnightData != null)
         {
             DB.HeroEquipments equipments = dragonKnightData.equipments;
             List<int> allEquipments = equipments.GetAllEquipments();
-            List<InventoryItemData> list = new List<InventoryItemData>();
+            List<InventoryItemData> inventoryItems = new List<InventoryItemData>();
             // Inventory lookups are added as returned, so the list is parallel to the equipment
             // list. The artifact list is passed empty.
-            foreach (int num in allEquipments)
+            foreach (int equipmentId in allEquipments)
             {
-                InventoryItemData myItemByItemID = DBManager.inst.GetInventory(BagType.DragonKnight).GetMyItemByItemID(num);
-                list.Add(myItemByItemID);
+                inventoryItems.Add(DBManager.inst.GetInventory(BagType.DragonKnight).GetMyItemByItemID(equipmentId));
             }
-            List<ArtifactData> list2 = new List<ArtifactData>();
+            List<ArtifactData> artifacts = new List<ArtifactData>();
             EquipmentEffectPopup.Parameter parameter = new EquipmentEffectPopup.Parameter
             {
                 BagType = BagType.DragonKnight,
-                AllInventoryItemData = list,
-                AllArtifactData = list2
+                AllInventoryItemData = inventoryItems,
+                AllArtifactData = artifacts
             };
             UIManager.inst.OpenPopup("Equipment/EquipmentEffectPopup", parameter);
         }
