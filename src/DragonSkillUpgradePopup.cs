@@ -76,21 +76,21 @@ public class DragonSkillUpgradePopup : Popup
     public void OnGetMoreLightPointClick()
     {
         ShopStaticInfo shopData = ConfigManager.inst.DB_Shop.GetShopData("shopitem_dragon_light_small");
-        ItemUseOrBuyPopup.Parameter detailDialog = new ItemUseOrBuyPopup.Parameter();
-        detailDialog.shop_id = shopData.internalId;
-        detailDialog.type = ItemUseOrBuyPopup.Parameter.Type.UseItem;
-        detailDialog.onUseOrBuyCallBack = this.useItemCallBack;
-        UIManager.inst.OpenPopup("ItemUseOrBuyPopup", detailDialog);
+        ItemUseOrBuyPopup.Parameter param = new ItemUseOrBuyPopup.Parameter();
+        param.shop_id = shopData.internalId;
+        param.type = ItemUseOrBuyPopup.Parameter.Type.UseItem;
+        param.onUseOrBuyCallBack = this.useItemCallBack;
+        UIManager.inst.OpenPopup("ItemUseOrBuyPopup", param);
     }
 
     public void OnGetMoreDarkPointClick()
     {
         ShopStaticInfo shopData = ConfigManager.inst.DB_Shop.GetShopData("shopitem_dragon_dark_small");
-        ItemUseOrBuyPopup.Parameter detailDialog = new ItemUseOrBuyPopup.Parameter();
-        detailDialog.shop_id = shopData.internalId;
-        detailDialog.type = ItemUseOrBuyPopup.Parameter.Type.UseItem;
-        detailDialog.onUseOrBuyCallBack = this.useItemCallBack;
-        UIManager.inst.OpenPopup("ItemUseOrBuyPopup", detailDialog);
+        ItemUseOrBuyPopup.Parameter param = new ItemUseOrBuyPopup.Parameter();
+        param.shop_id = shopData.internalId;
+        param.type = ItemUseOrBuyPopup.Parameter.Type.UseItem;
+        param.onUseOrBuyCallBack = this.useItemCallBack;
+        UIManager.inst.OpenPopup("ItemUseOrBuyPopup", param);
     }
     
     public void OnGetMoreItemsClick()
@@ -126,12 +126,12 @@ public class DragonSkillUpgradePopup : Popup
     private void Dispose()
     {
         RemoveEventListener();
-        BuilderFactory.Instance.Release((UIWidget)iconTexture);
+        BuilderFactory.Instance.Release(iconTexture);
         for (int i = 0, len = items.Length; i < len; ++i)
         {
-            BuilderFactory.Instance.Release((UIWidget)items[i].iconTexture);
+            BuilderFactory.Instance.Release(items[i].iconTexture);
         }
-        BuilderFactory.Instance.Release((UIWidget)reward0.iconTextrue);
+        BuilderFactory.Instance.Release(reward0.iconTextrue);
     }
 
     /// <summary>
@@ -262,7 +262,7 @@ public class DragonSkillUpgradePopup : Popup
 
         desLabel.text = Utils.XLAT(skillGroupInfo.localization_description);
 
-        BuilderFactory.Instance.HandyBuild((UIWidget)iconTexture, skillGroupInfo.IconPath, null);
+        BuilderFactory.Instance.HandyBuild(iconTexture, skillGroupInfo.IconPath, null);
 
         // Any artifact bonus raises the displayed level by exactly one, whatever extralPoint is.
         // For example, level 3 with extralPoint 2 shows the bonus of level 4 and "+2".
@@ -360,7 +360,7 @@ public class DragonSkillUpgradePopup : Popup
                                         nextMainInfo.item_count3 };
         int current = 0;
         DragonSkillRequire req = items[current++];
-        BuilderFactory.Instance.HandyBuild((UIWidget)req.iconTexture, DragonUtils.GetDragonIconPath(0, nextMainInfo.req_dragon_level), null);
+        BuilderFactory.Instance.HandyBuild(req.iconTexture, DragonUtils.GetDragonIconPath(0, nextMainInfo.req_dragon_level), null);
         req.contentLabel.text = string.Format(Utils.XLAT("dragon_dragon_lv_num"), nextMainInfo.req_dragon_level);
         NGUITools.SetActive(req.confirmGameobjcet, levelConfirm);
         NGUITools.SetActive(req.unconfirmGameobject, !levelConfirm);
@@ -376,7 +376,7 @@ public class DragonSkillUpgradePopup : Popup
             if (itemCounts[i] > 0)
             {
                 ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(itemIDs[i]);
-                BuilderFactory.Instance.HandyBuild((UIWidget)req.iconTexture, itemInfo.ImagePath, null);
+                BuilderFactory.Instance.HandyBuild(req.iconTexture, itemInfo.ImagePath, null);
                 int countInBag = ItemBag.Instance.GetItemCount(itemIDs[i]);
                 req.contentLabel.text = ConfigColor(itemsConfirm[i], countInBag) + "/" + itemCounts[i];
                 NGUITools.SetActive(req.confirmGameobjcet, itemsConfirm[i]);
@@ -394,7 +394,7 @@ public class DragonSkillUpgradePopup : Popup
         if (requireLightPoint > 0)
         {
 
-            BuilderFactory.Instance.HandyBuild((UIWidget)req.iconTexture, "Texture/Dragon/icon_dragon_power_light", null);
+            BuilderFactory.Instance.HandyBuild(req.iconTexture, "Texture/Dragon/icon_dragon_power_light", null);
             req.contentLabel.text = ConfigColor(lightPoitnConfirm, myDragon.LightPoint) + "/" + requireLightPoint;
             NGUITools.SetActive(req.confirmGameobjcet, lightPoitnConfirm);
             NGUITools.SetActive(req.unconfirmGameobject, !lightPoitnConfirm);
@@ -407,7 +407,7 @@ public class DragonSkillUpgradePopup : Popup
         NGUITools.SetActive(req.gameObject, requireDarkPoint > 0);
         if (requireDarkPoint > 0)
         {
-            BuilderFactory.Instance.HandyBuild((UIWidget)req.iconTexture, "Texture/Dragon/icon_dragon_power_dark", null);
+            BuilderFactory.Instance.HandyBuild(req.iconTexture, "Texture/Dragon/icon_dragon_power_dark", null);
             req.contentLabel.text = ConfigColor(darkPointConfirm, myDragon.DarkPoint) + "/" + requireDarkPoint;
             NGUITools.SetActive(req.confirmGameobjcet, darkPointConfirm);
             NGUITools.SetActive(req.unconfirmGameobject, !darkPointConfirm);
@@ -432,7 +432,7 @@ public class DragonSkillUpgradePopup : Popup
 
     private void DrawReward()
     {
-        BuilderFactory.Instance.HandyBuild((UIWidget)reward0.iconTextrue, "Texture/Reward/icon_power", null);
+        BuilderFactory.Instance.HandyBuild(reward0.iconTextrue, "Texture/Reward/icon_power", null);
         reward0.contentLabel.text = Utils.XLAT("id_power");
         reward0.valueLabel.text = nextMainInfo.power.ToString();
     }
@@ -457,12 +457,12 @@ public class DragonSkillUpgradePopup : Popup
     {
         var shopData = ConfigManager.inst.DB_Shop.GetShopData(RESET_SINGLE_SHOP_ID);
         // The group id passes through the item popup to the reset request as its payload.
-        Hashtable hashtable = Utils.Hash("group_id", dragonSkillGroupID);
+        Hashtable postData = Utils.Hash("group_id", dragonSkillGroupID);
 
         UseOrBuyAndUseItemPopup.Parameter param = new UseOrBuyAndUseItemPopup.Parameter();
         param.titleText = Utils.XLAT("dragon_skill_reset_skill_title");
         param.btnText = Utils.XLAT("dragon_skill_reset_skill_button");
-        param.param = hashtable;
+        param.param = postData;
         param.itemStaticInfo = ConfigManager.inst.DB_Items.GetItem(shopData.Item_InternalId);
         param.callback = OnHandlePayload;
         param.goldNotEnoughCallback = this.OnGoldNotEnough;
