@@ -62,8 +62,7 @@ public class DragonKnightProfileRenamePopup : Popup
     {
         base.OnOpen(orgParam);
         DragonKnightProfileRenamePopup.Parameter parameter = orgParam as DragonKnightProfileRenamePopup.Parameter;
-        bool flag = parameter != null;
-        if (flag)
+        if (parameter != null)
         {
             this.closeCallBack = parameter.closeCallBack;
         }
@@ -73,8 +72,7 @@ public class DragonKnightProfileRenamePopup : Popup
     public override void OnClose(UIControler.UIParameter orgParam)
     {
         base.OnClose(orgParam);
-        bool flag = this.closeCallBack != null;
-        if (flag)
+        if (this.closeCallBack != null)
         {
             // The callback runs before it is cleared, so it fires at most once per open.
             this.closeCallBack();
@@ -109,8 +107,7 @@ public class DragonKnightProfileRenamePopup : Popup
         ShopStaticInfo shopData = ConfigManager.inst.DB_Shop.GetShopData("shopitem_dragon_knight_rename");
         ItemStaticInfo item = ConfigManager.inst.DB_Items.GetItem(shopData.Item_InternalId);
         this.mPropsOwnedValue.text = this._itemsAvailable.ToString();
-        bool flag = this._itemsAvailable > 0;
-        if (flag)
+        if (this._itemsAvailable > 0)
         {
             this.mUseBtn.gameObject.SetActive(true);
             this.mGetAndUseBtn.gameObject.SetActive(false);
@@ -122,7 +119,7 @@ public class DragonKnightProfileRenamePopup : Popup
         }
         this.mUseBtnValue.text = "1";
         Utils.SetPriceToLabel(this.mGetAndUseBtnValue, shopItemPrice);
-        this.mCharsRemainingValue.text = "0/" + 10;
+        this.mCharsRemainingValue.text = "0/" + MAX_LETTER_NUM;
         this.mStatusSprite.spriteName = "red_cross";
         this.mBusySprite.gameObject.SetActive(false);
         // Both buttons start disabled until a name check succeeds.
@@ -131,14 +128,13 @@ public class DragonKnightProfileRenamePopup : Popup
         this.mCharsRemainingValue.gameObject.SetActive(false);
         this.mStatusSprite.gameObject.SetActive(false);
         this.mErrorMsg.gameObject.SetActive(false);
-        this.mPlayerNameInput.onValidate = new UIInput.OnValidate(this.InputValidator);
+        this.mPlayerNameInput.onValidate = this.InputValidator;
     }
 
     private char InputValidator(string text, int charIndex, char addedChar)
     {
-        bool flag = this.isValidateCharacter(addedChar);
         char result;
-        if (flag)
+        if (this.isValidateCharacter(addedChar))
         {
             result = addedChar;
         }
@@ -165,8 +161,7 @@ public class DragonKnightProfileRenamePopup : Popup
 
     public void OnInputChanged()
     {
-        bool ignoreInput = this._ignoreInput;
-        if (!ignoreInput)
+        if (!this._ignoreInput)
         {
             this.mCharsRemainingValue.gameObject.SetActive(true);
             this.mStatusSprite.gameObject.SetActive(true);
@@ -180,15 +175,14 @@ public class DragonKnightProfileRenamePopup : Popup
             this.mStatusSprite.spriteName = "red_cross";
             // The count shown is UTF-8 bytes, not characters, so one CJK character counts as 3
             // against the 10.
-            this.mCharsRemainingValue.text = string.Format("{0}/" + 10, bytes.Length);
+            this.mCharsRemainingValue.text = string.Format("{0}/" + MAX_LETTER_NUM, bytes.Length);
             this.mCharsRemainingValue.gameObject.SetActive(false);
             this.mUseBtn.isEnabled = false;
             this.mGetAndUseBtn.isEnabled = false;
             this.mErrorMsg.gameObject.SetActive(false);
             // A newer edit cancels the pending check, so only the last input within 1 second
             // reaches the server.
-            bool flag = this._CR != null;
-            if (flag)
+            if (this._CR != null)
             {
                 base.StopCoroutine(this._CR);
             }
@@ -201,8 +195,7 @@ public class DragonKnightProfileRenamePopup : Popup
         this.mStatusSprite.spriteName = "red_cross";
         // This checks the label, not the input value. An empty name stops here without a request
         // and leaves both buttons disabled.
-        bool flag = this.mPlayerNameInputLabel.text == string.Empty;
-        if (flag)
+        if (this.mPlayerNameInputLabel.text == string.Empty)
         {
             this.mCharsRemainingValue.gameObject.SetActive(false);
             this.mStatusSprite.gameObject.SetActive(false);
@@ -230,15 +223,13 @@ public class DragonKnightProfileRenamePopup : Popup
 
     private void CheckCityCallback(bool ret, object data)
     {
-        bool flag = ret;
-        if (flag)
+        if (ret)
         {
             this.mStatusSprite.gameObject.SetActive(true);
             this.mBusySprite.gameObject.SetActive(false);
             this.mStatusSprite.spriteName = "green_tick";
             // Only the visible button is enabled, matching the choice made in SetDetails.
-            bool flag2 = this._itemsAvailable > 0;
-            if (flag2)
+            if (this._itemsAvailable > 0)
             {
                 this.mUseBtn.isEnabled = true;
             }
