@@ -77,8 +77,8 @@ public class DKArenaMainDlg : UI.Dialog
         rewardNum.text = rewardCount.ToString();
 
         var dkData = DBManager.inst.DB_DragonKnight.GetDragonKnightData(PlayerData.inst.uid);
-        var str = dkData.Gender == DragonKnightGender.Male ? "dk_portrait_male" : "dk_portrait_female";
-        BuilderFactory.Instance.HandyBuild(this.userIcon, "Texture/DragonKnight/Portrait/" + str);
+        var portraitName = dkData.Gender == DragonKnightGender.Male ? "dk_portrait_male" : "dk_portrait_female";
+        BuilderFactory.Instance.HandyBuild(this.userIcon, "Texture/DragonKnight/Portrait/" + portraitName);
         score.text = userData.score.ToString();
         var titleStr = ConfigManager.inst.DB_DKArenaTitleReward.GetTitleImage(userData.score);
         BuilderFactory.Instance.Build(titleIcon, titleStr);
@@ -140,9 +140,9 @@ public class DKArenaMainDlg : UI.Dialog
             {
                 costStr = string.Empty;
             }
-            var str2 = Utils.XLAT("dragon_knight_pvp_arena_find_opponent_button") + costStr;
-            buttonLabel.text = str2;
-            freeLabel.text = str2;
+            var buttonText = Utils.XLAT("dragon_knight_pvp_arena_find_opponent_button") + costStr;
+            buttonLabel.text = buttonText;
+            freeLabel.text = buttonText;
             if (ConfigManager.inst.DB_DKArenaParticipateReward.GetReward(_currentTime)!=null)
             {
                 needToShowReward = true;
@@ -177,13 +177,13 @@ public class DKArenaMainDlg : UI.Dialog
         RewardsCollectionAnimator.Instance.Clear();
         if(data.Count > 0)
         {
-            foreach(var i in data.Keys)
+            foreach(var itemId in data.Keys)
             {
-                var config = ConfigManager.inst.DB_Items.GetItem(i);
-                ItemRewardInfo.Data d = new ItemRewardInfo.Data();
-                d.icon = config.ImagePath;
-                d.count = data[i];
-                RewardsCollectionAnimator.Instance.items.Add(d);
+                var itemInfo = ConfigManager.inst.DB_Items.GetItem(itemId);
+                ItemRewardInfo.Data itemData = new ItemRewardInfo.Data();
+                itemData.icon = itemInfo.ImagePath;
+                itemData.count = data[itemId];
+                RewardsCollectionAnimator.Instance.items.Add(itemData);
             }
             AudioManager.Instance.PlaySound("sfx_ui_signin", false);
             RewardsCollectionAnimator.Instance.CollectItems(false);
@@ -233,19 +233,19 @@ public class DKArenaMainDlg : UI.Dialog
             Dictionary<string, string> p = new Dictionary<string, string>();
             var timeFormat = Utils.FormatTime(time, true, true);
             p.Add("1", timeFormat);
-            var title = "event_finishes_num";
+            var remainTimeKey = "event_finishes_num";
             if(!ActivityManager.Intance.dkArenaActivity.IsStart())
             {
-                title = "event_starts_num";
+                remainTimeKey = "event_starts_num";
             }
-            remainTime.text = I2.Loc.ScriptLocalization.GetWithPara(title, p, true);
+            remainTime.text = I2.Loc.ScriptLocalization.GetWithPara(remainTimeKey, p, true);
             if (!ActivityManager.Intance.dkArenaActivity.IsStart())
             {
                 p.Clear();
                 p.Add("0", timeFormat);
-                var str = I2.Loc.ScriptLocalization.GetWithPara("dragon_knight_pvp_arena_next_season_start_time", p, true);
-                buttonLabel.text = str;
-                freeLabel.text = str;
+                var nextSeasonText = I2.Loc.ScriptLocalization.GetWithPara("dragon_knight_pvp_arena_next_season_start_time", p, true);
+                buttonLabel.text = nextSeasonText;
+                freeLabel.text = nextSeasonText;
             }
         }
         else
@@ -441,8 +441,8 @@ public class DKArenaMainDlg : UI.Dialog
             // TryParse writes 0 on failure, which shows as "no rank".
             if (data.ContainsKey("rank") && data["rank"] != null)
             {
-                string strUid = data["rank"].ToString();
-                Int32.TryParse(strUid, out _myRank);
+                string strRank = data["rank"].ToString();
+                Int32.TryParse(strRank, out _myRank);
             }
             if (data.ContainsKey("top_n") && data["top_n"] != null)
             {
