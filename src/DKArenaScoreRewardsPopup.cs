@@ -26,12 +26,12 @@ public class DKArenaScoreRewardsPopup : Popup
 	{
 		title.text = ScriptLocalization.Get("event_uppercase_score_rewards", true);
 		List<DKArenaTitleReward> totals = ConfigManager.inst.DB_DKArenaTitleReward.GetTotals();
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		Dictionary<string, string> para = new Dictionary<string, string>();
 		// The current score is only displayed; rows below receive maxScore, so a milestone stays
 		// reached after the score drops.
-		long score = DBManager.inst.DB_DKArenaDB.GetCurrentData().score;
-		dictionary.Add("0", score.ToString());
-		this.score.text = ScriptLocalization.GetWithPara("event_current_score_num", dictionary, true);
+		long currentScore = DBManager.inst.DB_DKArenaDB.GetCurrentData().score;
+		para.Add("0", currentScore.ToString());
+		this.score.text = ScriptLocalization.GetWithPara("event_current_score_num", para, true);
 		long maxScore = DBManager.inst.DB_DKArenaDB.GetCurrentData().maxScore;
 		for (int i = 0; i < totals.Count; i++)
 		{
@@ -60,12 +60,12 @@ public class DKArenaScoreRewardsPopup : Popup
 	/// </summary>
 	private DKArenaScoreRewardItem GetItem()
 	{
-		GameObject gameObject = NGUITools.AddChild(grid.gameObject, itemPrefab.gameObject);
-		DKArenaScoreRewardItem component = gameObject.GetComponent<DKArenaScoreRewardItem>();
-		component.OnRefreshDelegate = OnRefresh;
-		NGUITools.SetActive(gameObject, true);
-		list.Add(component);
-		return component;
+		GameObject go = NGUITools.AddChild(grid.gameObject, itemPrefab.gameObject);
+		DKArenaScoreRewardItem item = go.GetComponent<DKArenaScoreRewardItem>();
+		item.OnRefreshDelegate = OnRefresh;
+		NGUITools.SetActive(go, true);
+		list.Add(item);
+		return item;
 	}
 
 	/// <summary>
