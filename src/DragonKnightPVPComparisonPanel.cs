@@ -44,48 +44,48 @@ public class DragonKnightPVPComparisonPanel : MonoBehaviour
 		// An empty key set shows a single placeholder row instead.
 		if (benefits.Count == 0)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_NoBenefit);
-			gameObject.SetActive(true);
-			gameObject.transform.parent = m_Table.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localRotation = Quaternion.identity;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject placeholder = UnityEngine.Object.Instantiate(m_NoBenefit);
+			placeholder.SetActive(true);
+			placeholder.transform.parent = m_Table.transform;
+			placeholder.transform.localPosition = Vector3.zero;
+			placeholder.transform.localRotation = Quaternion.identity;
+			placeholder.transform.localScale = Vector3.one;
 			Reposition();
 		}
 		else
 		{
-			Dictionary<string, float> benefits2 = yourDK.Benefits;
-			Dictionary<string, float> benefits3 = otherDK.Benefits;
+			Dictionary<string, float> yourBenefits = yourDK.Benefits;
+			Dictionary<string, float> otherBenefits = otherDK.Benefits;
 			// The final row uses a separate prefab, presumably without the trailing separator;
 			// with one key, only that prefab is used.
-			int num = benefits.Count - 1;
-			int num2 = 0;
+			int lastIndex = benefits.Count - 1;
+			int index = 0;
 			foreach (KeyValuePair<string, string> benefit in benefits)
 			{
-				GameObject gameObject2 = null;
-				if (num2 == num)
+				GameObject row = null;
+				if (index == lastIndex)
 				{
-					gameObject2 = UnityEngine.Object.Instantiate(m_ItemPrefabLast);
+					row = UnityEngine.Object.Instantiate(m_ItemPrefabLast);
 				}
 				else
 				{
-					gameObject2 = UnityEngine.Object.Instantiate(m_ItemPrefab);
+					row = UnityEngine.Object.Instantiate(m_ItemPrefab);
 				}
-				gameObject2.SetActive(true);
-				gameObject2.transform.parent = m_Table.transform;
-				gameObject2.transform.localPosition = Vector3.zero;
-				gameObject2.transform.localRotation = Quaternion.identity;
-				gameObject2.transform.localScale = Vector3.one;
+				row.SetActive(true);
+				row.transform.parent = m_Table.transform;
+				row.transform.localPosition = Vector3.zero;
+				row.transform.localRotation = Quaternion.identity;
+				row.transform.localScale = Vector3.one;
 				string key = benefit.Key;
 				// A benefit that only the other hero has shows as 0 on this side.
-				float num3 = benefits2.ContainsKey(key) ? benefits2[key] : 0f;
-				float num4 = benefits3.ContainsKey(key) ? benefits3[key] : 0f;
-				string IDByShortKey = ConfigManager.inst.DB_Properties.GetIDByShortKey(key);
+				float yourValue = yourBenefits.ContainsKey(key) ? yourBenefits[key] : 0f;
+				float otherValue = otherBenefits.ContainsKey(key) ? otherBenefits[key] : 0f;
+				string propertyId = ConfigManager.inst.DB_Properties.GetIDByShortKey(key);
 				// Keys are short ids and are mapped to a property id before the definition is
 				// looked up.
-				PropertyDefinition property = ConfigManager.inst.DB_Properties[IDByShortKey];
-				gameObject2.GetComponent<DragonKnightPVPBenefitRenderer>().SetData(property, num3, num4);
-				num2++;
+				PropertyDefinition property = ConfigManager.inst.DB_Properties[propertyId];
+				row.GetComponent<DragonKnightPVPBenefitRenderer>().SetData(property, yourValue, otherValue);
+				index++;
 			}
 			Reposition();
 		}
