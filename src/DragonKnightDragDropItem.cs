@@ -56,17 +56,17 @@ public class DragonKnightDragDropItem : UIDragDropItemEx
 		if (IsAvailabeSlot(skillSlotIndex))
 		{
 			base.OnDragDropRelease(surface);
-			Hashtable hashtable = new Hashtable();
+			Hashtable postData = new Hashtable();
 			DB.DragonKnightDungeonData dungeonData = DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData(0L);
 			Dictionary<int, int> storedSkills = (dungeonData != null && dungeonData.AssignedSkill != null) ? dungeonData.AssignedSkill.talentSkills : null;
 			Dictionary<int, int> previousSkills = (storedSkills != null) ? new Dictionary<int, int>(storedSkills) : null;
-			Hashtable hashtable2 = AssignedSkills(_originSlot, _originSlotTalentId, skillSlotIndex, slotSkillId);
-			hashtable.Add("uid", PlayerData.inst.uid);
-			hashtable.Add("skills", hashtable2);
+			Hashtable skills = AssignedSkills(_originSlot, _originSlotTalentId, skillSlotIndex, slotSkillId);
+			postData.Add("uid", PlayerData.inst.uid);
+			postData.Add("skills", skills);
 			// A null or empty map means there was no talent to assign, so no request is sent.
-			if (hashtable2 != null && hashtable2.Count > 0)
+			if (skills != null && skills.Count > 0)
 			{
-				MessageHub.inst.GetPortByAction("dragonKnight:setSkill").SendRequest(hashtable, delegate(bool ret, object data)
+				MessageHub.inst.GetPortByAction("dragonKnight:setSkill").SendRequest(postData, delegate(bool ret, object data)
 				{
 					// On a failed request the drag is visually undone. The local slot map, edited
 					// in place by AssignedSkills, is put back as it was.
@@ -121,21 +121,21 @@ public class DragonKnightDragDropItem : UIDragDropItemEx
 	/// </summary>
 	private int GetSkillSlotIndex(string surfaceParentName)
 	{
-		string text = surfaceParentName.Replace("AssignedSkill_", string.Empty);
+		string slotText = surfaceParentName.Replace("AssignedSkill_", string.Empty);
 		int result = 0;
-		int.TryParse(text, out result);
+		int.TryParse(slotText, out result);
 		return result;
 	}
 
 	private int GetSlotSkillId(int slotIndex)
 	{
-		int value = 0;
+		int skillId = 0;
 		DB.DragonKnightDungeonData dragonKnightDungeonData = DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData(0L);
 		if (dragonKnightDungeonData != null && dragonKnightDungeonData.AssignedSkill != null)
 		{
-			dragonKnightDungeonData.AssignedSkill.talentSkills.TryGetValue(slotIndex, out value);
+			dragonKnightDungeonData.AssignedSkill.talentSkills.TryGetValue(slotIndex, out skillId);
 		}
-		return value;
+		return skillId;
 	}
 
 	/// <summary>
@@ -150,19 +150,19 @@ public class DragonKnightDragDropItem : UIDragDropItemEx
 			return null;
 		}
 		DB.DragonKnightDungeonData dragonKnightDungeonData = DB.DBManager.inst.DB_DragonKnightDungeon.GetDragonKnightDungeonData(0L);
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
-		dictionary = ((dragonKnightDungeonData != null && dragonKnightDungeonData.AssignedSkill != null) ? dragonKnightDungeonData.AssignedSkill.talentSkills : dictionary);
+		Dictionary<int, int> assignedSkills = new Dictionary<int, int>();
+		assignedSkills = ((dragonKnightDungeonData != null && dragonKnightDungeonData.AssignedSkill != null) ? dragonKnightDungeonData.AssignedSkill.talentSkills : assignedSkills);
 		// Removing first keeps a talent from sitting in two slots at once.
-		RemoveExistSkill(originSlotTalentId, ref dictionary);
-		AssignSkill(finalSlot, originSlotTalentId, ref dictionary);
+		RemoveExistSkill(originSlotTalentId, ref assignedSkills);
+		AssignSkill(finalSlot, originSlotTalentId, ref assignedSkills);
 		// Only a slot-to-slot drag swaps. A drag from outside the slots simply replaces the
 		// target's talent.
 		if (IsAvailabeSlot(originSlot))
 		{
-			RemoveExistSkill(finalSlotTalentId, ref dictionary);
-			AssignSkill(originSlot, finalSlotTalentId, ref dictionary);
+			RemoveExistSkill(finalSlotTalentId, ref assignedSkills);
+			AssignSkill(originSlot, finalSlotTalentId, ref assignedSkills);
 		}
-		return ConvertDict2Hash(dictionary);
+		return ConvertDict2Hash(assignedSkills);
 	}
 
 	private Hashtable ConvertDict2Hash(Dictionary<int, int> dict)
