@@ -60,11 +60,11 @@ public class MerlinTrialsRankDlg : Dialog
 
         ShowMainContent();
 
-        Hashtable res = new Hashtable();
+        Hashtable postData = new Hashtable();
         // This builds the same request as MerlinTrialsPayload.GetLeaderBoard, with TOTAL sending
         // "total" and SINGLE sending the group id.
-        res.Add("groupId", (_rankType == RankType.TOTAL) ? "total" : _groupId.ToString());
-        MessageHub.inst.GetPortByAction("Merlin:getLeaderBoard").SendRequest(res, (ret, data) =>
+        postData.Add("groupId", (_rankType == RankType.TOTAL) ? "total" : _groupId.ToString());
+        MessageHub.inst.GetPortByAction("Merlin:getLeaderBoard").SendRequest(postData, (ret, data) =>
             {
                 if (ret)
                 {
@@ -82,12 +82,12 @@ public class MerlinTrialsRankDlg : Dialog
 
                         if (ht.ContainsKey("rank"))
                         {
-                            ArrayList array = ht["rank"] as ArrayList;
-                            if (array != null)
+                            ArrayList rankList = ht["rank"] as ArrayList;
+                            if (rankList != null)
                             {
-                                for (int i = 0; i < array.Count; i++)
+                                for (int i = 0; i < rankList.Count; i++)
                                 {
-                                    Hashtable hashRank = array[i] as Hashtable;
+                                    Hashtable hashRank = rankList[i] as Hashtable;
                                     if (hashRank != null)
                                     {
                                         // The list is never cleared before adding, so it relies on
