@@ -82,20 +82,20 @@ public class TalentEnhanceDlg : UI.Popup
 
     private void Init()
     {
-        ConfigPlayerTalent tepc = ConfigManager.inst.DB_PlayerTalent;
+        ConfigPlayerTalent talentConfig = ConfigManager.inst.DB_PlayerTalent;
 
         // The node unlocks if it has no requirements or if any one required talent is owned; it
         // does not need all of them.
         bool showlock = true;
-        Requirements rr = tepc.GetRequirementsByTalentTreeId(curtalentTreeId);
-        if (rr.requires.Count == 0)
+        Requirements requirements = talentConfig.GetRequirementsByTalentTreeId(curtalentTreeId);
+        if (requirements.requires.Count == 0)
         {
             showlock = false;
         }
 
-        foreach (KeyValuePair<string, int> kvp in rr.requires)
+        foreach (KeyValuePair<string, int> kvp in requirements.requires)
         {
-            PlayerTalentInfo pi = tepc.GetPlayerTalentInfo(int.Parse(kvp.Key));
+            PlayerTalentInfo pi = talentConfig.GetPlayerTalentInfo(int.Parse(kvp.Key));
 
             bool bAvailable = DBManager.inst.DB_Talent.IsTalentOwned(pi.internalId);
             if (bAvailable)
@@ -104,9 +104,9 @@ public class TalentEnhanceDlg : UI.Popup
             }
         }
 
-        PlayerTalentInfo cur = tepc.GetCurrentLevelTalentByTalentTreeId(curtalentTreeId);
+        PlayerTalentInfo cur = talentConfig.GetCurrentLevelTalentByTalentTreeId(curtalentTreeId);
         PlayerTalentInfo current = cur;
-        PlayerTalentInfo max = tepc.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
+        PlayerTalentInfo max = talentConfig.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
         // When no level is owned yet, the max level entry stands in for ids and texts.
         if (cur == null)
         {
@@ -135,10 +135,10 @@ public class TalentEnhanceDlg : UI.Popup
 
         title.text = max.Title_name;
 
-        Dictionary<string, string> paramter = new Dictionary<string, string>();
-        paramter.Add("active_time", max.ActiveTimeInMinutes.ToString());
-        paramter.Add("active_value", max.activeValue);
-        paramter.Add("cd_time", max.CdTimeInHour.ToString());
+        Dictionary<string, string> para = new Dictionary<string, string>();
+        para.Add("active_time", max.ActiveTimeInMinutes.ToString());
+        para.Add("active_value", max.activeValue);
+        para.Add("cd_time", max.CdTimeInHour.ToString());
         if (max.benefit != null && max.benefit.benefits != null && max.benefit.benefits.Count > 0)
         {
             Dictionary<string, float>.ValueCollection.Enumerator enumerator = max.benefit.benefits.Values.GetEnumerator();
@@ -146,22 +146,22 @@ public class TalentEnhanceDlg : UI.Popup
             {
                 // Only the first benefit is used, shown to one decimal: -0.1234 becomes 123 / 10 =
                 // 12.3%.
-                paramter.Add("benefit_value_1", string.Format("{0}%", (int)(Mathf.Abs(enumerator.Current) * 1000) / 10.0f));
+                para.Add("benefit_value_1", string.Format("{0}%", (int)(Mathf.Abs(enumerator.Current) * 1000) / 10.0f));
                 break;
             }
         }
 
-        des.text = ScriptLocalization.GetWithPara(max.description, paramter, true);
+        des.text = ScriptLocalization.GetWithPara(max.description, para, true);
 
-        GameObject ttspbj = Utils.DuplicateGOB(ts.gameObject, this.transform);
+        GameObject slotObject = Utils.DuplicateGOB(ts.gameObject, this.transform);
 
-        TalentSlot tts = ttspbj.GetComponent<TalentSlot>();
-        ttspbj.transform.localPosition = tspos.transform.localPosition;
+        TalentSlot slot = slotObject.GetComponent<TalentSlot>();
+        slotObject.transform.localPosition = tspos.transform.localPosition;
 
-        tts.talentTreeId = curtalentTreeId;
-        tts.ToggleBoxcollider(false);
-        tts.hideTitle = true;
-        pool.Add(ttspbj);
+        slot.talentTreeId = curtalentTreeId;
+        slot.ToggleBoxcollider(false);
+        slot.hideTitle = true;
+        pool.Add(slotObject);
 
         
         lockpart.SetActive(false);
@@ -172,24 +172,24 @@ public class TalentEnhanceDlg : UI.Popup
         {
             lockpart.SetActive(true);
 
-            Dictionary<string, int> requires = rr.requires;
+            Dictionary<string, int> requires = requirements.requires;
             List<Vector3> pos = new List<Vector3>();
             Utils.ArrangePosition(tspivot.transform.localPosition, requires.Count, gapX, 0f, ref pos);
 
             int index = 0;
             foreach (KeyValuePair<string, int> kvp in requires)
             {
-                GameObject ttsp = Utils.DuplicateGOB(ts.gameObject, tspivot.transform.parent);
-                ttsp.transform.localPosition = pos[index];
+                GameObject requireSlotObject = Utils.DuplicateGOB(ts.gameObject, tspivot.transform.parent);
+                requireSlotObject.transform.localPosition = pos[index];
 
-                PlayerTalentInfo pi = tepc.GetPlayerTalentInfo(int.Parse(kvp.Key));
-                TalentSlot tts1 = ttsp.GetComponent<TalentSlot>();
+                PlayerTalentInfo pi = talentConfig.GetPlayerTalentInfo(int.Parse(kvp.Key));
+                TalentSlot requireSlot = requireSlotObject.GetComponent<TalentSlot>();
 
-                tts1.talentTreeId = pi.talentTreeInternalId;
-                tts1.ToggleBoxcollider(false);
-                tts1.hideTitle = true;
-                tts1.panel.talentLevel.text = ScriptLocalization.Get("id_lv",true) + pi.level;
-                pool.Add(ttsp);
+                requireSlot.talentTreeId = pi.talentTreeInternalId;
+                requireSlot.ToggleBoxcollider(false);
+                requireSlot.hideTitle = true;
+                requireSlot.panel.talentLevel.text = ScriptLocalization.Get("id_lv",true) + pi.level;
+                pool.Add(requireSlotObject);
                 index++;
             }
         }
@@ -202,13 +202,13 @@ public class TalentEnhanceDlg : UI.Popup
             int talentlevel = 0;
             if (cur != null)
             {
-                talentlevel = tepc.GetPlayerTalentInfo(lvlstringId).level;
+                talentlevel = talentConfig.GetPlayerTalentInfo(lvlstringId).level;
             }
 
             curLevel.text = ScriptLocalization.Get("id_lv",true) + talentlevel;
             nextLevel.text = ScriptLocalization.Get("id_lv",true) + ((talentlevel+1).ToString());
 
-            string curb = "0";
+            string curBenefitValue = "0";
             PropertyDefinition.FormatType type = PropertyDefinition.FormatType.Invalid;
 
             // The next level id is the tree string id plus "_" and the level number; OnSpendPoint
@@ -217,42 +217,42 @@ public class TalentEnhanceDlg : UI.Popup
             if (cur != null)
             {
                 string talentTreeStringId = ConfigManager.inst.DB_TalentTree.GetTalentTreeInfo(cur.talentTreeInternalId).ID;
-                curb = tepc.GetBenefitByStringId(cur.ID);
-                type = tepc.GetBenefitTypeByStringId(cur.ID);
+                curBenefitValue = talentConfig.GetBenefitByStringId(cur.ID);
+                type = talentConfig.GetBenefitTypeByStringId(cur.ID);
             }
             else
             {
-                type = tepc.GetBenefitTypeByStringId(nextlevelinternalid);
+                type = talentConfig.GetBenefitTypeByStringId(nextlevelinternalid);
             }
                 
             // Any format other than Percent or Integer leaves the old label text in place.
             if (type == PropertyDefinition.FormatType.Percent)
             {
-                curBenefit.text = float.Parse(curb) * 100 + "%";
+                curBenefit.text = float.Parse(curBenefitValue) * 100 + "%";
             }
             else if (type == PropertyDefinition.FormatType.Integer)
             {
-                curBenefit.text = curb;
+                curBenefit.text = curBenefitValue;
             }
 
-            string incb = tepc.GetIncreaseBenefitByStringId(nextlevelinternalid);
+            string incBenefitValue = talentConfig.GetIncreaseBenefitByStringId(nextlevelinternalid);
 
             if (type == PropertyDefinition.FormatType.Percent)
             {
-                incBenefit.text = "+" + float.Parse(incb) * 100 + "%";
+                incBenefit.text = "+" + float.Parse(incBenefitValue) * 100 + "%";
             }
             else if (type == PropertyDefinition.FormatType.Integer)
             {
-                incBenefit.text = "+" + incb;
+                incBenefit.text = "+" + incBenefitValue;
             }
                 
                 
-            string allb = tepc.GetBenefitByStringId(max.ID);
+            string maxBenefitValue = talentConfig.GetBenefitByStringId(max.ID);
             
             // Bar widths scale to the max level's total benefit: 0.1 of 0.5 gives 1265 * 0.2 = 253
             // pixels.
-            curBene.width = (int)((float.Parse(curb) / float.Parse(allb)) * processMaxLength);
-            incBene.width = (int)(((float.Parse(incb) + float.Parse(curb)) / float.Parse(allb)) * processMaxLength);
+            curBene.width = (int)((float.Parse(curBenefitValue) / float.Parse(maxBenefitValue)) * processMaxLength);
+            incBene.width = (int)(((float.Parse(incBenefitValue) + float.Parse(curBenefitValue)) / float.Parse(maxBenefitValue)) * processMaxLength);
 
             DB.HeroData playerHero = DBManager.inst.DB_hero.Get(PlayerData.inst.uid);
             if (playerHero.skill_points < 1)
@@ -283,17 +283,17 @@ public class TalentEnhanceDlg : UI.Popup
 
             fullLevel.text = ScriptLocalization.Get("id_lv",true) + max.level;
 
-            string allb = tepc.GetBenefitByStringId(max.ID);
+            string maxBenefitValue = talentConfig.GetBenefitByStringId(max.ID);
 
             // Reads cur, which is never null here, because FULLLVL needs an owned level.
-            PropertyDefinition.FormatType type = tepc.GetBenefitTypeByStringId(cur.ID);
+            PropertyDefinition.FormatType type = talentConfig.GetBenefitTypeByStringId(cur.ID);
             if (type == PropertyDefinition.FormatType.Percent)
             {
-                fullBenefit.text = float.Parse(allb) * 100 + "%";
+                fullBenefit.text = float.Parse(maxBenefitValue) * 100 + "%";
             }
             else if (type == PropertyDefinition.FormatType.Integer)
             {
-                fullBenefit.text = allb;
+                fullBenefit.text = maxBenefitValue;
             }
 
             if (max.type == 0)
@@ -309,23 +309,23 @@ public class TalentEnhanceDlg : UI.Popup
 
     public void OnSpendPoint()
     {
-        List<int> lst = new List<int>();
+        List<int> skillIds = new List<int>();
 
         PlayerTalentInfo pi = ConfigManager.inst.DB_PlayerTalent.GetPlayerTalentInfo(nextlevelinternalid);
-        lst.Add(pi.internalId);
+        skillIds.Add(pi.internalId);
 
-        Hashtable request = new Hashtable();
-        request.Add("skill_list", lst.ToArray());
-        MessageHub.inst.GetPortByAction("Hero:activeSkill").SendRequest(request, ActiveSkillCallBack, true);
+        Hashtable postData = new Hashtable();
+        postData.Add("skill_list", skillIds.ToArray());
+        MessageHub.inst.GetPortByAction("Hero:activeSkill").SendRequest(postData, ActiveSkillCallBack, true);
 
         // Both buttons stay disabled until the reply rebuilds the dialog, which stops double
         // spending.
         addPointBtn.GetComponent<UIButton>().isEnabled = false;
         addMaxPointBtn.GetComponent<UIButton>().isEnabled = false;
 
-        ConfigPlayerTalent cpt = ConfigManager.inst.DB_PlayerTalent;
+        ConfigPlayerTalent talentConfig = ConfigManager.inst.DB_PlayerTalent;
 
-        PlayerTalentInfo max = cpt.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
+        PlayerTalentInfo max = talentConfig.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
 
         // The full level notice fires as soon as the request is sent, before the server confirms
         // it.
@@ -333,8 +333,8 @@ public class TalentEnhanceDlg : UI.Popup
         {
             if (onTalentLvlUpFull != null)
             {
-                TalentTreeInfo tti = ConfigManager.inst.DB_TalentTree.GetTalentTreeInfo(max.talentTreeInternalId);                
-                onTalentLvlUpFull(max.internalId, tti.tree);
+                TalentTreeInfo treeInfo = ConfigManager.inst.DB_TalentTree.GetTalentTreeInfo(max.talentTreeInternalId);                
+                onTalentLvlUpFull(max.internalId, treeInfo.tree);
             }
         }
     }
@@ -353,20 +353,20 @@ public class TalentEnhanceDlg : UI.Popup
 
         int skillpoint = playerHero.skill_points;
 
-        ConfigPlayerTalent cpt = ConfigManager.inst.DB_PlayerTalent;
+        ConfigPlayerTalent talentConfig = ConfigManager.inst.DB_PlayerTalent;
 
-        PlayerTalentInfo cur = cpt.GetCurrentLevelTalentByTalentTreeId(curtalentTreeId);
-        PlayerTalentInfo max = cpt.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
+        PlayerTalentInfo cur = talentConfig.GetCurrentLevelTalentByTalentTreeId(curtalentTreeId);
+        PlayerTalentInfo max = talentConfig.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
 
         int curlvl = 0;
         if (cur != null)
         {
-            curlvl = cpt.GetPlayerTalentInfo(cur.ID).level;
+            curlvl = talentConfig.GetPlayerTalentInfo(cur.ID).level;
         }
 
         int maxlvl = max.level;
 
-        List<int> lst = new List<int>();
+        List<int> skillIds = new List<int>();
         PlayerTalentInfo pi = cur;
 
         // Stops when points run out or the max level is reached; with no points the list is empty
@@ -375,12 +375,12 @@ public class TalentEnhanceDlg : UI.Popup
         {
             nextlevelinternalid = ConfigManager.inst.DB_TalentTree.GetTalentTreeInfo(max.talentTreeInternalId).ID + "_" + (curlvl + 1).ToString();
             pi = ConfigManager.inst.DB_PlayerTalent.GetPlayerTalentInfo(nextlevelinternalid);
-            lst.Add(pi.internalId);
+            skillIds.Add(pi.internalId);
         }
 
-        Hashtable request = new Hashtable();
-        request.Add("skill_list", lst.ToArray());
-        MessageHub.inst.GetPortByAction("Hero:activeSkill").SendRequest(request, ActiveSkillCallBack, true);
+        Hashtable postData = new Hashtable();
+        postData.Add("skill_list", skillIds.ToArray());
+        MessageHub.inst.GetPortByAction("Hero:activeSkill").SendRequest(postData, ActiveSkillCallBack, true);
         addPointBtn.GetComponent<UIButton>().isEnabled = false;
         addMaxPointBtn.GetComponent<UIButton>().isEnabled = false;
 
@@ -389,20 +389,20 @@ public class TalentEnhanceDlg : UI.Popup
 
             if (onTalentLvlUpFull != null)
             {
-                TalentTreeInfo tti = ConfigManager.inst.DB_TalentTree.GetTalentTreeInfo(max.talentTreeInternalId);
-                onTalentLvlUpFull(max.internalId, tti.tree);
+                TalentTreeInfo treeInfo = ConfigManager.inst.DB_TalentTree.GetTalentTreeInfo(max.talentTreeInternalId);
+                onTalentLvlUpFull(max.internalId, treeInfo.tree);
             }
         }
     }
 
-    private void ActiveSkillCallBack(bool arg1, object arg2)
+    private void ActiveSkillCallBack(bool ret, object data)
     {
-        if (arg1)
+        if (ret)
         {
-            ConfigPlayerTalent cpt = ConfigManager.inst.DB_PlayerTalent;
+            ConfigPlayerTalent talentConfig = ConfigManager.inst.DB_PlayerTalent;
 
-            PlayerTalentInfo cur = cpt.GetCurrentLevelTalentByTalentTreeId(curtalentTreeId);
-            PlayerTalentInfo max = cpt.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
+            PlayerTalentInfo cur = talentConfig.GetCurrentLevelTalentByTalentTreeId(curtalentTreeId);
+            PlayerTalentInfo max = talentConfig.GetMaxLevelTalentByTalentTreeId(curtalentTreeId);
 
             // Closes the popup once the tree is maxed; otherwise it rebuilds with fresh data.
             if (cur != null && cur.level == max.level)
@@ -418,11 +418,11 @@ public class TalentEnhanceDlg : UI.Popup
 
     private void Reset()
     {
-        foreach (GameObject tts in pool)
+        foreach (GameObject copy in pool)
         {
             // Unparented first because Destroy only takes effect at the end of the frame.
-            tts.transform.parent = null;
-            GameObject.Destroy(tts);
+            copy.transform.parent = null;
+            GameObject.Destroy(copy);
         }
 
         pool.Clear();
