@@ -114,8 +114,8 @@ public class LegendDetailDlg : Dialog
     {
 		if(success)
 		{
-	        string s = ScriptLocalization.Get("toast_addskillpoint_success", true);
-            UIManager.inst.toast.Show(s);
+	        string message = ScriptLocalization.Get("toast_addskillpoint_success", true);
+            UIManager.inst.toast.Show(message);
 		}
     }
 
@@ -154,10 +154,10 @@ public class LegendDetailDlg : Dialog
         string description = ScriptLocalization.Get("hero_altar_dismis_hero_description", true);
         string confirmLabel = ScriptLocalization.Get("confirm_disband_yesbtlabel", true);
         string cancelLabel = ScriptLocalization.Get("confirm_disband_notlabel", true);
-        string title = ScriptLocalization.Get("hero_altar_uppercase_dismiss_hero", true);
+        string titleText = ScriptLocalization.Get("hero_altar_uppercase_dismiss_hero", true);
         UIManager.inst.OpenPopup("DoubleButtonPopup", new DoubleButtonPopup.Parameter {
             setType = DoubleButtonPopup.SetType.title | DoubleButtonPopup.SetType.leftButtonText | DoubleButtonPopup.SetType.rightButtonText | DoubleButtonPopup.SetType.leftButtonEvent | DoubleButtonPopup.SetType.rightButtonEvent | DoubleButtonPopup.SetType.description,
-			title = title,
+			title = titleText,
             leftButtonText = cancelLabel,
             leftButtonClickEvent = null,
             rightButtonText = confirmLabel,
@@ -208,11 +208,11 @@ public class LegendDetailDlg : Dialog
             string description = ScriptLocalization.Get("legend_no_recruit", true);
 
             string confirmity = ScriptLocalization.Get("legend_detail_oklabel", true);
-                string title = ScriptLocalization.Get("legend_detail_titlelabel", true);
+                string titleText = ScriptLocalization.Get("legend_detail_titlelabel", true);
                 UIManager.inst.OpenPopup("SingleButtonPopup", new SingleButtonPopup.Parameter
             {
                 setType = SingleButtonPopup.SetType.title | SingleButtonPopup.SetType.description | SingleButtonPopup.SetType.buttonText | SingleButtonPopup.SetType.buttonEvent,
-                title = title,
+                title = titleText,
                 buttonText = confirmity,
                 description = description
             });
@@ -243,8 +243,8 @@ public class LegendDetailDlg : Dialog
     {
         if(success)
         {
-			string s = ScriptLocalization.Get("toast_legendupgradeskill_success", true);
-            UIManager.inst.toast.Show(s);
+			string message = ScriptLocalization.Get("toast_legendupgradeskill_success", true);
+            UIManager.inst.toast.Show(message);
         }
     }
 
@@ -395,22 +395,22 @@ public class LegendDetailDlg : Dialog
             NGUITools.SetActive(recoverContainer, false);
         }
         legendName.text = legendInfo.Loc_Name;
-        int rxp = 0;
-        int rLevel = ConfigManager.inst.DB_LegendPoint.GetLegendLevelByXP(_legendData.Xp,out rxp);
-        legenLevel.text = rLevel.ToString();
+        int levelUpXp = 0;
+        int legendLevel = ConfigManager.inst.DB_LegendPoint.GetLegendLevelByXP(_legendData.Xp,out levelUpXp);
+        legenLevel.text = legendLevel.ToString();
         // With no next-level threshold (0 or less), the current XP is used as the bar maximum, so
         // the bar shows full.
-        if (rxp <= 0)
+        if (levelUpXp <= 0)
         {
-            rxp = (int)_legendData.Xp;
+            levelUpXp = (int)_legendData.Xp;
         }
-        float p = 0.0f;
-        if(rxp > 0)
+        float progress = 0.0f;
+        if(levelUpXp > 0)
         {
-            p = (float)_legendData.Xp / rxp;
+            progress = (float)_legendData.Xp / levelUpXp;
         }
-        upgradeProgressBar.value = p;
-        currentXp.text = _legendData.Xp.ToString() + "/" + rxp.ToString() ;
+        upgradeProgressBar.value = progress;
+        currentXp.text = _legendData.Xp.ToString() + "/" + levelUpXp.ToString() ;
         power.text = (_legendData.Power).ToString();
 
         NGUITools.SetActive(infantry,(legendInfo.Infantry > 0));
