@@ -108,18 +108,18 @@ public class DragonKnightPVPResultPopup : Popup
 				// A draw (2) also plays the lose sound.
 				AudioManager.Instance.StopAndPlaySound("sfx_dragon_knight_pvp_lose");
 			}
-			string text = string.Empty;
+			string resultPath = string.Empty;
 			switch (m_Parameter.win)
 			{
 			// A draw leaves the path empty, so no win or lose banner image is requested.
 			case 0:
-				text = "Texture/DragonKnight/DungeonTexture/dragon_knight_pvp_result_lose";
+				resultPath = "Texture/DragonKnight/DungeonTexture/dragon_knight_pvp_result_lose";
 				break;
 			case 1:
-				text = "Texture/DragonKnight/DungeonTexture/dragon_knight_pvp_result_win";
+				resultPath = "Texture/DragonKnight/DungeonTexture/dragon_knight_pvp_result_win";
 				break;
 			}
-			BuilderFactory.Instance.HandyBuild(m_Result, text, null, false);
+			BuilderFactory.Instance.HandyBuild(m_Result, resultPath, null, false);
 			m_LeftPanel.SetData(m_Parameter.source, m_Parameter.sourceAlliance, m_Parameter.sourceDK, m_Parameter.sourceDamage, m_Parameter.sourceHeal, m_Parameter.score, m_Parameter.win);
 			// The right panel gets the opponent's view of the outcome, so a win here shows as a
 			// loss there.
@@ -134,11 +134,11 @@ public class DragonKnightPVPResultPopup : Popup
 			m_NewScore.text = m_Parameter.score.ToString();
 			// For example, 1200 to 1180 gives -20, shown as "20" in red with the down arrow. A
 			// zero change also shows red and down.
-			long num = m_Parameter.score - m_Parameter.oldSocre;
-			m_ScoreDiff.text = Math.Abs(num).ToString();
-			m_ScoreDiff.color = ((num > 0) ? Color.green : Color.red);
-			m_Up.gameObject.SetActive(num > 0);
-			m_Down.gameObject.SetActive(num <= 0);
+			long scoreDiff = m_Parameter.score - m_Parameter.oldSocre;
+			m_ScoreDiff.text = Math.Abs(scoreDiff).ToString();
+			m_ScoreDiff.color = ((scoreDiff > 0) ? Color.green : Color.red);
+			m_Up.gameObject.SetActive(scoreDiff > 0);
+			m_Down.gameObject.SetActive(scoreDiff <= 0);
 			// The tier-up check is deferred to Update, so it runs on the next frame instead of
 			// inside OnOpen.
 			m_PlayVFX = true;
