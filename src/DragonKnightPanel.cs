@@ -26,13 +26,13 @@ public class DragonKnightPanel : MonoBehaviour
 		}
 		if (bigPortrait)
 		{
-			string text = ((dkData.Gender == DragonKnightGender.Female) ? "dragon_knight_image_1" : "dragon_knight_image_0");
-			BuilderFactory.Instance.HandyBuild(m_DKPortrait, "Texture/DragonKnight/DungeonTexture/" + text, null, false);
+			string imageName = ((dkData.Gender == DragonKnightGender.Female) ? "dragon_knight_image_1" : "dragon_knight_image_0");
+			BuilderFactory.Instance.HandyBuild(m_DKPortrait, "Texture/DragonKnight/DungeonTexture/" + imageName, null, false);
 		}
 		else
 		{
-			string text2 = ((dkData.Gender == DragonKnightGender.Female) ? "dk_portrait_female" : "dk_portrait_male");
-			BuilderFactory.Instance.HandyBuild(m_DKPortrait, "Texture/DragonKnight/Portrait/" + text2, null, false);
+			string portraitName = ((dkData.Gender == DragonKnightGender.Female) ? "dk_portrait_female" : "dk_portrait_male");
+			BuilderFactory.Instance.HandyBuild(m_DKPortrait, "Texture/DragonKnight/Portrait/" + portraitName, null, false);
 		}
 		m_DKName.text = Utils.XLAT(dkData.Name);
 		if (m_DKLevel != null)
