@@ -49,15 +49,15 @@ public class DragonNamePopup :Popup
     /// </summary>
     public void OnInputChanged()
     {
-        string text = mCityNameInputLabel.text;
-        int num = 0;
-        if (text.Length > 0)
+        string inputText = mCityNameInputLabel.text;
+        int byteCount = 0;
+        if (inputText.Length > 0)
         {
             var utf8Encoding = System.Text.Encoding.UTF8;
-            var utf8EncodingBytes = utf8Encoding.GetBytes(text);
-            num = utf8EncodingBytes.Length;
+            var utf8EncodingBytes = utf8Encoding.GetBytes(inputText);
+            byteCount = utf8EncodingBytes.Length;
         }
-        mCharsRemainingValue.text = string.Format("{0}/15", num);
+        mCharsRemainingValue.text = string.Format("{0}/15", byteCount);
         if (CheckName())
         {
             mStatusSprite.spriteName = "green_tick";
@@ -76,15 +76,14 @@ public class DragonNamePopup :Popup
     /// </summary>
     private bool CheckName()
     {
-        string text = mCityNameInputLabel.text;
-        if (text.Length == 0)
+        string inputText = mCityNameInputLabel.text;
+        if (inputText.Length == 0)
         {
             return false;
         }
         var utf8Encoding = System.Text.Encoding.UTF8;
-        var utf8EncodingBytes = utf8Encoding.GetBytes(text);
-        bool flag = utf8EncodingBytes.Length >= 3 && utf8EncodingBytes.Length <= 15;
-        return flag;
+        var utf8EncodingBytes = utf8Encoding.GetBytes(inputText);
+        return utf8EncodingBytes.Length >= 3 && utf8EncodingBytes.Length <= 15;
     }
 
     public void OnOKBtnPressed()
@@ -144,12 +143,12 @@ public class DragonNamePopup :Popup
     {
         // An empty or invalid input falls back to the placeholder name, so RenameDragon never gets
         // an empty string or a name outside 3 to 15 bytes.
-        string str = mCityNameInput.value;
-        if (str.Length == 0 || !CheckName())
+        string dragonName = mCityNameInput.value;
+        if (dragonName.Length == 0 || !CheckName())
         {
-            str = Utils.XLAT("dragon_init_name_placeholder");
+            dragonName = Utils.XLAT("dragon_init_name_placeholder");
         }
-        PlayerData.inst.dragonController.RenameDragon(str);
+        PlayerData.inst.dragonController.RenameDragon(dragonName);
         base.OnClose(orgParam);
 
         ReleaseDragon();

@@ -78,28 +78,27 @@ public class DragonRenamePopup : Popup
             mUseBtn.isEnabled = false;
             mGetAndUseBtn.isEnabled = false;
         }
-        string text = mCityNameInputLabel.text;
-        int num = 0;
-        if (text.Length > 0)
+        string inputText = mCityNameInputLabel.text;
+        int byteCount = 0;
+        if (inputText.Length > 0)
         {
             var utf8Encoding = System.Text.Encoding.UTF8;
-            var utf8EncodingBytes = utf8Encoding.GetBytes(text);
-            num = utf8EncodingBytes.Length;
+            var utf8EncodingBytes = utf8Encoding.GetBytes(inputText);
+            byteCount = utf8EncodingBytes.Length;
         }
-        mCharsRemainingValue.text = string.Format("{0}/15", num);
+        mCharsRemainingValue.text = string.Format("{0}/15", byteCount);
     }
 
     private bool CheckName()
     {
-        string text = mCityNameInputLabel.text;
-        if (text.Length == 0)
+        string inputText = mCityNameInputLabel.text;
+        if (inputText.Length == 0)
         {
             return false;
         }
         var utf8Encoding = System.Text.Encoding.UTF8;
-        var utf8EncodingBytes = utf8Encoding.GetBytes(text);
-        bool flag = utf8EncodingBytes.Length >= 3 && utf8EncodingBytes.Length <= 15;
-        return flag;
+        var utf8EncodingBytes = utf8Encoding.GetBytes(inputText);
+        return utf8EncodingBytes.Length >= 3 && utf8EncodingBytes.Length <= 15;
     }
 
     public void OnUseBtnPressed()
