@@ -74,7 +74,7 @@ public class HeroUseExpItemComponent : ComponentRenderBase
 
         // The handler is added on every Init and never removed here, so each repeated Init adds
         // another one.
-        _ProcessBar.onValueChanged += new System.Action<int>(OnValueChanged);
+        _ProcessBar.onValueChanged += OnValueChanged;
     }
 
     public void OnValueChanged(int count)
