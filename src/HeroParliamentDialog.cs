@@ -33,14 +33,14 @@ public class HeroParliamentDialog : UI.Dialog
 
     private void RegisterEvents()
     {
-        DB.DBManager.inst.DB_LegendCard.onDataChanged += new Action<LegendCardData>(OnLegendDataChanged);
+        DB.DBManager.inst.DB_LegendCard.onDataChanged += OnLegendDataChanged;
     }
 
     private void UnregisterEvents()
     {
-        // Removing a new delegate of the same method and target matches the one added in
+        // Removing the same method on the same target matches the one added in
         // RegisterEvents.
-        DB.DBManager.inst.DB_LegendCard.onDataChanged -= new Action<LegendCardData>(OnLegendDataChanged);
+        DB.DBManager.inst.DB_LegendCard.onDataChanged -= OnLegendDataChanged;
     }
 
     public void OnLegendDataChanged(LegendCardData lengendData)
