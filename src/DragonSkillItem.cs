@@ -173,26 +173,26 @@ public class DragonSkillItem : MonoBehaviour {
     public void Empty(string type)
     {
         NormalHide();
-        string str = IMAGE_PATH;
+        string iconPath = IMAGE_PATH;
         switch (type)
         {
             case "attack":
-                str += "icon_dragon_skill_attack";
+                iconPath += "icon_dragon_skill_attack";
                 break;
             case "defend":
-                str += "icon_dragon_skill_defense";
+                iconPath += "icon_dragon_skill_defense";
                 break;
             case "gather":
-                str += "icon_dragon_skill_gather";
+                iconPath += "icon_dragon_skill_gather";
                 break;
             case "attack_monster":
-                str += "icon_dragon_skill_monster";
+                iconPath += "icon_dragon_skill_monster";
                 break;
         }
 
 
         SetChildVisable(emptyIcon, true);
-        BuilderFactory.Instance.HandyBuild(emptyIcon, str , null);
+        BuilderFactory.Instance.HandyBuild(emptyIcon, iconPath , null);
     }
 
     /// <summary>
