@@ -126,10 +126,10 @@ public class LegendListDlg : Dialog
         Clear();
         var hereos = DBManager.inst.DB_Legend.GetTotalUnderRecruitLegends();
         title.text =  ScriptLocalization.Get("hero_altar_uppercase_hero_chamber", true);
-        int ownheroCount = (int)hereos.Count;
+        int ownheroCount = hereos.Count;
         hereos.Sort(new LengendSortRule());
         // One pooled item is made per owned slot, empty or not.
-        totalNum = (int)(DBManager.inst.DB_Legend.GetSlotNum());
+        totalNum = DBManager.inst.DB_Legend.GetSlotNum();
         if (ownheroCount > totalNum)
         {
             // This English string is used as the localization key.
@@ -144,22 +144,22 @@ public class LegendListDlg : Dialog
         }
         for (int i = 0; i < totalNum; i++)
         {
-            var obj = m_ItemPool.AddChild(grid.gameObject);
-            obj.SetActive(true);
-            LegendItem uiItem = obj.GetComponent<LegendItem>();
+            var itemObject = m_ItemPool.AddChild(grid.gameObject);
+            itemObject.SetActive(true);
+            LegendItem uiItem = itemObject.GetComponent<LegendItem>();
             uiItem.Clear();
             uiItem.HideContent();
             lstItemUI.Add(uiItem);
         }
 
-        int ii = 0;
+        int slotIndex = 0;
         foreach (LegendData pair in hereos)
         {
             // Heroes beyond the slot count are not shown, though they are still counted in
             // ownLegend.
-            if (ii < totalNum)
+            if (slotIndex < totalNum)
             {
-                LegendItem uiItem = lstItemUI[ii++];
+                LegendItem uiItem = lstItemUI[slotIndex++];
                 uiItem.LegendClickHandler = (value) => { OnLegendItemClick(value); };
 
                 LegendInfo legendInfo = ConfigManager.inst.DB_Legend.GetLegendInfo(pair.LegendID);
