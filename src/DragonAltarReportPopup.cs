@@ -27,9 +27,9 @@ public class DragonAltarReportPopup : BaseReportPopup
 			{
 				if(!allmytroopdetail.ContainsKey(item.name))
 				{
-					Dictionary<string, List<SoldierInfo.Data>> sds = new Dictionary<string, List<SoldierInfo.Data>>();
-					item.SummarizeTroopDetail(ref sds);
-					allmytroopdetail.Add(item.name, sds);
+					Dictionary<string, List<SoldierInfo.Data>> troopSummary = new Dictionary<string, List<SoldierInfo.Data>>();
+					item.SummarizeTroopDetail(ref troopSummary);
+					allmytroopdetail.Add(item.name, troopSummary);
 				}
 			}
 		}
@@ -52,21 +52,21 @@ public class DragonAltarReportPopup : BaseReportPopup
 	{
 		BuilderFactory.Instance.HandyBuild (headerTexture, "Texture/GUI_Textures/mail_report_alliance_hospital");
 
-		TempleSkillInfo tsi = ConfigManager.inst.DB_TempleSkill.GetById(darc.spell_id);
-		string des = ConfigManager.inst.DB_TempleSkill.GetSkillDescription(darc.spell_id);
+		TempleSkillInfo skillInfo = ConfigManager.inst.DB_TempleSkill.GetById(darc.spell_id);
+		string description = ConfigManager.inst.DB_TempleSkill.GetSkillDescription(darc.spell_id);
 		// With an unknown spell id, the header is set but the skill, donation and detail widgets
 		// keep their previous state.
-		if (tsi == null) 
+		if (skillInfo == null) 
 			return;
 
-		skilldetail.SetData(tsi.IconPath,new string[]{tsi.Name, des});
-		if(tsi.NeedDonation != 0)
+		skilldetail.SetData(skillInfo.IconPath,new string[]{skillInfo.Name, description});
+		if(skillInfo.NeedDonation != 0)
 		{
 			donategroup.SetActive(true);
 			// Donation rate as a 0–1 fraction. For example, 250 of 1000 gives "250/1000 (25.0%)"
 			// and a bar value of 0.25.
-			var rate = (float)darc.mana_donation / (float)tsi.MaxDonation;
-			donateprocess.text = darc.mana_donation.ToString()+ "/"+tsi.MaxDonation + " (" + (rate* 100f).ToString("F1")+"%)";
+			var rate = (float)darc.mana_donation / (float)skillInfo.MaxDonation;
+			donateprocess.text = darc.mana_donation.ToString()+ "/"+skillInfo.MaxDonation + " (" + (rate* 100f).ToString("F1")+"%)";
 			bar.value = rate;
 		}
 		else
@@ -94,10 +94,10 @@ public class DragonAltarReportPopup : BaseReportPopup
 	/// </summary>
 	public void OnLoadTroopDetail()
 	{
-		WarReportDetail.Parameter param2 = new WarReportDetail.Parameter();
-		param2.pdefendertroopdetail = allmytroopdetail;
-		param2.mail = param.mail;
-		UIManager.inst.OpenPopup("Report/WarReportDetail", param2);
+		WarReportDetail.Parameter detailParam = new WarReportDetail.Parameter();
+		detailParam.pdefendertroopdetail = allmytroopdetail;
+		detailParam.mail = param.mail;
+		UIManager.inst.OpenPopup("Report/WarReportDetail", detailParam);
 	}
 
 	public override void OnShareBtnClicked ()
@@ -106,8 +106,8 @@ public class DragonAltarReportPopup : BaseReportPopup
 		if (canShare)
 		{
 			// This assumes the spell id still resolves; a null result throws here.
-			TempleSkillInfo tsi = ConfigManager.inst.DB_TempleSkill.GetById(darc.spell_id);
-			string skillname = tsi.NameKey;
+			TempleSkillInfo skillInfo = ConfigManager.inst.DB_TempleSkill.GetById(darc.spell_id);
+			string skillname = skillInfo.NameKey;
 
 			if (darc.is_attacker == 1)
 			{
