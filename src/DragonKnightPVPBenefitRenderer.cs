@@ -18,17 +18,17 @@ public class DragonKnightPVPBenefitRenderer : MonoBehaviour
 	{
 		// For example, source 10 and target 5 shows Up in green. Source -10 and target -5 shows
 		// Down in red.
-		bool flag = source > target;
-		bool flag2 = source < target;
-		Up.SetActive(flag);
-		Down.SetActive(flag2);
+		bool sourceHigher = source > target;
+		bool sourceLower = source < target;
+		Up.SetActive(sourceHigher);
+		Down.SetActive(sourceLower);
 		m_BenefitName.text = property.Name;
 		m_BenefitValue.text = Utils.GetBenefitValueString(property.Format, source);
-		if (flag)
+		if (sourceHigher)
 		{
 			m_BenefitValue.color = new Color32(67, 224, 36, byte.MaxValue);
 		}
-		else if (flag2)
+		else if (sourceLower)
 		{
 			m_BenefitValue.color = new Color32(byte.MaxValue, 38, 16, byte.MaxValue);
 		}
