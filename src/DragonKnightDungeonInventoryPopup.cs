@@ -67,20 +67,20 @@ public class DragonKnightDungeonInventoryPopup : Popup
 
         // Rounds down to whole rows and adds two more. For example, 12 slots gives (12/5+2)*5 = 20
         // cells, and 10 gives 15.
-        int count = (Mathf.Max(bagSize, bagData.Count) / ITEM_COUNT + 2) * ITEM_COUNT;
+        int cellCount = (Mathf.Max(bagSize, bagData.Count) / ITEM_COUNT + 2) * ITEM_COUNT;
 
-        List<DragonKnightDungeonData.BagInfo> list = new List<DragonKnightDungeonData.BagInfo>();
+        List<DragonKnightDungeonData.BagInfo> bagItems = new List<DragonKnightDungeonData.BagInfo>();
 
         // Items fill cells in the dictionary's enumeration order, not by key.
         foreach (var kvp in bagData)
         {
-            list.Add(kvp.Value);
+            bagItems.Add(kvp.Value);
         }
         
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < cellCount; i++)
         {
             DungenItemRender render;
-            DragonKnightDungeonData.BagInfo data = (i < list.Count) ? list[i] : null;
+            DragonKnightDungeonData.BagInfo data = (i < bagItems.Count) ? bagItems[i] : null;
 
             if (i >= displayList.Count)
             {
