@@ -81,28 +81,28 @@ public class DragonKnightPVPComparisonPopup : Popup
 		}
 		// The dictionary serves as an ordered set holding the union of both heroes' benefit keys.
 		// Indexer assignment avoids exceptions on duplicate keys.
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		Dictionary<string, float> benefits = m_Parameter.sourceDK.Benefits;
-		Dictionary<string, float> benefits2 = m_Parameter.targetDK.Benefits;
-		foreach (KeyValuePair<string, float> item in benefits)
+		Dictionary<string, string> benefitKeys = new Dictionary<string, string>();
+		Dictionary<string, float> sourceBenefits = m_Parameter.sourceDK.Benefits;
+		Dictionary<string, float> targetBenefits = m_Parameter.targetDK.Benefits;
+		foreach (KeyValuePair<string, float> item in sourceBenefits)
 		{
 			if (BenefitFilter(item.Key))
 			{
-				dictionary[item.Key] = item.Key;
+				benefitKeys[item.Key] = item.Key;
 			}
 		}
-		foreach (KeyValuePair<string, float> item2 in benefits2)
+		foreach (KeyValuePair<string, float> item in targetBenefits)
 		{
-			if (BenefitFilter(item2.Key))
+			if (BenefitFilter(item.Key))
 			{
-				dictionary[item2.Key] = item2.Key;
+				benefitKeys[item.Key] = item.Key;
 			}
 		}
 		m_SourceDKPanel.SetData(m_Parameter.sourceDK, false, m_Parameter.sourceScore);
 		m_TargetDKPanel.SetData(m_Parameter.targetDK, false, m_Parameter.targetScore);
-		m_SourcePanel.SetData(m_Parameter.source, m_Parameter.sourceDK, m_Parameter.targetDK, dictionary, m_Parameter.sourceEquipments, m_Parameter.sourceTalent1, m_Parameter.sourceTalent2, m_Parameter.sourceTalent3);
+		m_SourcePanel.SetData(m_Parameter.source, m_Parameter.sourceDK, m_Parameter.targetDK, benefitKeys, m_Parameter.sourceEquipments, m_Parameter.sourceTalent1, m_Parameter.sourceTalent2, m_Parameter.sourceTalent3);
 		// Arguments are mirrored, so each panel compares its own hero against the other.
-		m_TargetPanel.SetData(m_Parameter.target, m_Parameter.targetDK, m_Parameter.sourceDK, dictionary, m_Parameter.targetEquipments, m_Parameter.targetTalent1, m_Parameter.targetTalent2, m_Parameter.targetTalent3);
+		m_TargetPanel.SetData(m_Parameter.target, m_Parameter.targetDK, m_Parameter.sourceDK, benefitKeys, m_Parameter.targetEquipments, m_Parameter.targetTalent1, m_Parameter.targetTalent2, m_Parameter.targetTalent3);
 	}
 
 	public void OnClosePressed()
