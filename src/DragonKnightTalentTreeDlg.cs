@@ -75,9 +75,9 @@ public class DragonKnightTalentTreeDlg : Dialog
 			titleCurIndex = titleIndex;
 		}
 
-		private void TweenBackgroundImage(int titleIndex, bool imd = true)
+		private void TweenBackgroundImage(int titleIndex, bool immediate = true)
 		{
-			if(imd)
+			if(immediate)
 			{
 				backgroundCircle.color = backgroundColor[titleIndex];
 				backgroundImage.color = backgroundColor[titleIndex];
@@ -159,20 +159,20 @@ public class DragonKnightTalentTreeDlg : Dialog
 		}
 	}
 
-	private void ChangeTag(int treeIndex)
+	private void ChangeTag(int tabIndex)
 	{
-		if (tagIndex == treeIndex)
+		if (tagIndex == tabIndex)
 		{
 			return;
 		}
-		tagIndex = treeIndex;
-		PlayerPrefsEx.SetInt ("dragon_knight_talent_tree_index", treeIndex);
+		tagIndex = tabIndex;
+		PlayerPrefsEx.SetInt ("dragon_knight_talent_tree_index", tabIndex);
 		PlayerPrefsEx.Save ();
 		panel.SetTitleIndex (tagIndex);
 		FreshTreeData (tagIndex);
 	}
 
-	private void FreshTreeData(int tmpTreeIndex = 0, bool scollBack = true)
+	private void FreshTreeData(int tabIndex = 0, bool scollBack = true)
 	{
 		needUpdate = false;
 		panel.Init ();
@@ -185,7 +185,7 @@ public class DragonKnightTalentTreeDlg : Dialog
 		if (dkData != null) {
 			panel.talentLeftPoint.text = string.Format ("{0}: {1}", Utils.XLAT("player_profile_skill_points"), dkData.TalentPoint);
 		}
-		List<DragonKnightTalentTreeInfo> allTalents = ConfigManager.inst.DB_DragonKnightTalentTree.GetTalentsByTreeIndex (tmpTreeIndex + 1);
+		List<DragonKnightTalentTreeInfo> allTalents = ConfigManager.inst.DB_DragonKnightTalentTree.GetTalentsByTreeIndex (tabIndex + 1);
 
 		if (allTalents != null) {
 			panel.usedSlotNum = allTalents.Count;
@@ -201,7 +201,7 @@ public class DragonKnightTalentTreeDlg : Dialog
 
 		// The unlock marker is consumed once the tree it came from has been redrawn, so the effect
 		// plays only once.
-		if (tmpTreeIndex + 1 == treeIndex) {
+		if (tabIndex + 1 == treeIndex) {
 			reqId = INVALID_FLAG;
 			treeIndex = INVALID_FLAG;
 		}
@@ -278,9 +278,9 @@ public class DragonKnightTalentTreeDlg : Dialog
 			lineObj.SetActive(false);
 		}
 		DragonKnightTalentTreeInfo startTreeInfo = ConfigManager.inst.DB_DragonKnightTalentTree.GetTalentTreeInfo(ConfigManager.inst.DB_DragonKnightTalent.GetDragonKnightTalentInfo (startTalentId).talentTreeInternalId);
-		DragonKnightTalentTreeInfo endreeInfo = ConfigManager.inst.DB_DragonKnightTalentTree.GetTalentTreeInfo(endTalentTreeId);
+		DragonKnightTalentTreeInfo endTreeInfo = ConfigManager.inst.DB_DragonKnightTalentTree.GetTalentTreeInfo(endTalentTreeId);
 		panel.lines [panel.usedLineNum].gameObject.SetActive (true);
-		panel.lines [panel.usedLineNum].SetPosition(endreeInfo.tier, endreeInfo.row, startTreeInfo.tier, startTreeInfo.row, active);
+		panel.lines [panel.usedLineNum].SetPosition(endTreeInfo.tier, endTreeInfo.row, startTreeInfo.tier, startTreeInfo.row, active);
 		panel.usedLineNum++;
 	}
 
@@ -349,10 +349,10 @@ public class DragonKnightTalentTreeDlg : Dialog
 	{
 		DragonKnightTalentEnhancePopup.Parameter param = new DragonKnightTalentEnhancePopup.Parameter ();
 		param.talentTreeId = talentTreeId;
-		var tmpGo = UIManager.inst.OpenPopup("DragonKnight/DragonKnightTalentEnhancePopup", param) as DragonKnightTalentEnhancePopup;
+		var popup = UIManager.inst.OpenPopup("DragonKnight/DragonKnightTalentEnhancePopup", param) as DragonKnightTalentEnhancePopup;
 		// The popup reports a talent that reached full level so the next refresh can play the
 		// unlock effect.
-		tmpGo.onTalentLvlUpFull += NeedShowEffect;
+		popup.onTalentLvlUpFull += NeedShowEffect;
 	}
 
 	private void NeedShowEffect(int internalId,int tree)
