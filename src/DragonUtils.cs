@@ -119,16 +119,16 @@ public static class DragonUtils
     public static List<IconData> GetSkillIconData(string skillType, long dragonId, bool useArtifact = true)
     {
         // Always returns a list, empty when the dragon or its skill bar for this type is missing.
-        List<IconData> list = new List<IconData>();
+        List<IconData> icons = new List<IconData>();
         DB.DragonData dragonData = DB.DBManager.inst.DB_Dragon.Get(dragonId);
         if (dragonData == null)
         {
-            return list;
+            return icons;
         }
         List<int> skillBar = dragonData.Skills.GetSkillBar(skillType);
         if (skillBar == null)
         {
-            return list;
+            return icons;
         }
         for (int i = 0; i < skillBar.Count; i++)
         {
@@ -157,9 +157,9 @@ public static class DragonUtils
             // Texts are level, artifact bonus, star count in that order; the single flag is true
             // only when the group has at least one star.
             IconData skillIcon = new IconData(iconPath, new[] {star > 0  }, new [] { _skillDetails.level.ToString(), strExtarLevel,star.ToString()});
-            list.Add(skillIcon);
+            icons.Add(skillIcon);
         }
 
-        return list;
+        return icons;
     }
 }
