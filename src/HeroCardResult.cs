@@ -48,8 +48,8 @@ public class HeroCardResult : MonoBehaviour
 			h["0"] = hero.Name;
 			h["1"] = itemInfo.LocName;
 			h["2"] = m_HeroPayload.num.ToString();
-			string profile = ScriptLocalization.GetWithPara("toast_hero_summon_duplicate_description", h, true);
-			UIManager.inst.toast.Show(profile, null, 4f, false);
+			string message = ScriptLocalization.GetWithPara("toast_hero_summon_duplicate_description", h, true);
+			UIManager.inst.toast.Show(message, null, 4f, false);
 			// Quality 3 heroes get the particle effect.
 			if (hero != null && hero.quality == 3)
 			{

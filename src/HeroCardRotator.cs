@@ -110,8 +110,8 @@ public class HeroCardRotator : MonoBehaviour
 			h["0"] = hero.Name;
 			h["1"] = itemInfo.LocName;
 			h["2"] = m_HeroPayload.num.ToString();
-			string profile = ScriptLocalization.GetWithPara("toast_hero_summon_duplicate_description", h, true);
-			UIManager.inst.toast.Show(profile, null, 4f, false);
+			string message = ScriptLocalization.GetWithPara("toast_hero_summon_duplicate_description", h, true);
+			UIManager.inst.toast.Show(message, null, 4f, false);
 			if (hero != null && hero.quality == 3)
 			{
 				PlayVFX();
