@@ -117,14 +117,14 @@ public class HeroEquipments : MonoBehaviour
 			// A missing hand bone falls back to this object's own transform.
 			root = rightHand ? rightHand : transform;
 			if(baseRightWeaponPrefab[i] == null) continue;
-			GameObject obj = GameObject.Instantiate(baseRightWeaponPrefab[i]) as GameObject;
-			if(obj)
+			GameObject weapon = GameObject.Instantiate(baseRightWeaponPrefab[i]) as GameObject;
+			if(weapon)
 			{
-				obj.transform.parent = root;
-				obj.transform.localPosition = Vector3.zero;
-				obj.transform.localRotation = Quaternion.identity;
-				obj.transform.localScale = Vector3.one;
-				_baseWeapons[index] = obj;
+				weapon.transform.parent = root;
+				weapon.transform.localPosition = Vector3.zero;
+				weapon.transform.localRotation = Quaternion.identity;
+				weapon.transform.localScale = Vector3.one;
+				_baseWeapons[index] = weapon;
 			}
 			// Advanced even when instantiation fails, leaving a null entry in that slot.
 			index++;
@@ -133,14 +133,14 @@ public class HeroEquipments : MonoBehaviour
 		{
 			root = leftHand ? leftHand : transform;
 			if(baseLeftWeaponPrefab[i] == null) continue;
-			GameObject obj = GameObject.Instantiate(baseLeftWeaponPrefab[i]) as GameObject;
-			if(obj)
+			GameObject weapon = GameObject.Instantiate(baseLeftWeaponPrefab[i]) as GameObject;
+			if(weapon)
 			{
-				obj.transform.parent = root;
-				obj.transform.localPosition = Vector3.zero;
-				obj.transform.localRotation = Quaternion.identity;
-				obj.transform.localScale = Vector3.one;
-				_baseWeapons[index] = obj;
+				weapon.transform.parent = root;
+				weapon.transform.localPosition = Vector3.zero;
+				weapon.transform.localRotation = Quaternion.identity;
+				weapon.transform.localScale = Vector3.one;
+				_baseWeapons[index] = weapon;
 			}
 			index++;
 		}
@@ -190,10 +190,10 @@ public class HeroEquipments : MonoBehaviour
 		for(int i = 0, count = inBase.Length; i < count; i ++)
 		{
 			// Every entry must be non-null, or GetComponent throws.
-			Renderer r = inBase[i].GetComponent<Renderer>();
-			if(r && r.sharedMaterial && r.sharedMaterial.HasProperty(inProperty))
+			Renderer render = inBase[i].GetComponent<Renderer>();
+			if(render && render.sharedMaterial && render.sharedMaterial.HasProperty(inProperty))
 			{
-				ioList.Add(r);
+				ioList.Add(render);
 			}
 		}
 	}
@@ -208,7 +208,6 @@ public class HeroEquipments : MonoBehaviour
 		{
 			return null;
 		}
-		EquipmentModel inst = null;
-		return inst;
+		return null;
 	}
 }
