@@ -191,7 +191,7 @@ public class HeroInventoryDlg : Dialog
         ClearAllData();
         List<ParliamentHeroInfo> allParliamentHeroInfo = ConfigManager.inst.DB_ParliamentHero.GetParliamentHeroInfoList();
         List<ParliamentHeroInfo> parliamentHeroInfos = heroTitlePosition<=0?allParliamentHeroInfo:allParliamentHeroInfo.FindAll(x => x.ParliamentPosition==heroTitlePosition);
-        List<LegendCardData> lists = DBManager.inst.DB_LegendCard.GetLegendCardDataListByUid(PlayerData.inst.uid);
+        List<LegendCardData> legendCards = DBManager.inst.DB_LegendCard.GetLegendCardDataListByUid(PlayerData.inst.uid);
         
         if (parliamentHeroInfos != null)
         {
@@ -200,7 +200,7 @@ public class HeroInventoryDlg : Dialog
                 var heroInfo = parliamentHeroInfos[i];
                 // Owned heroes take priority; an unowned hero appears only when ChipCount is
                 // positive, and heroes with neither are skipped.
-                LegendCardData hero = lists != null ? lists.Find(x => x.LegendId == heroInfo.internalId) : null;
+                LegendCardData hero = legendCards != null ? legendCards.Find(x => x.LegendId == heroInfo.internalId) : null;
                 if (hero != null)
                 {
                     HeroInventorySlot slot = CreateItemRenderer(hero);
