@@ -131,8 +131,8 @@ public class HeroInventoryInfoPopup : Popup
             ConfigParliamentHeroStar config = ConfigManager.inst.DB_ParliamentHeroStar;
             // The current star count is used as the config key, so the entry fetched is the one
             // for the next star; a missing entry makes the click do nothing.
-            int maxStar = HeroCardUtils.GetCurrentStars(_legendCardData.LegendId);
-            ParliamentHeroStarInfo nextStar = config.Get(maxStar.ToString());
+            int currentStars = HeroCardUtils.GetCurrentStars(_legendCardData.LegendId);
+            ParliamentHeroStarInfo nextStar = config.Get(currentStars.ToString());
             if (nextStar != null)
             {
                 // The level check comes before the fragment check, so a hero lacking both only
