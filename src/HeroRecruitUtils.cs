@@ -48,9 +48,9 @@ public static class HeroRecruitUtils
         {
             // Only group "3" is read here, so a missing group "3" or a missing activity hero entry
             // would throw.
-            ParliamentHeroSummonGroupInfo temInfo = ConfigManager.inst.DB_ParliamentHeroSummonGroup.Get("3");
-            ParliamentHeroInfo heroInfo = ConfigManager.inst.DB_ParliamentHero.Get(temInfo.activityHero);
-            long endTime = Utils.DateTime2ServerTime(temInfo.activityEndTime,"_");
+            ParliamentHeroSummonGroupInfo summonGroupInfo = ConfigManager.inst.DB_ParliamentHeroSummonGroup.Get("3");
+            ParliamentHeroInfo heroInfo = ConfigManager.inst.DB_ParliamentHero.Get(summonGroupInfo.activityHero);
+            long endTime = Utils.DateTime2ServerTime(summonGroupInfo.activityEndTime,"_");
 
             // While the activity is running, the hint names the activity hero; after it ends, the
             // generic hint is used instead.
@@ -93,8 +93,7 @@ public static class HeroRecruitUtils
     /// <returns></returns>
     public static ParliamentHeroSummonGroupInfo GetSummonGroupInfo(int type)
     {
-        ParliamentHeroSummonGroupInfo groupInfo = ConfigManager.inst.DB_ParliamentHeroSummonGroup.Get(type.ToString());
-        return groupInfo;
+        return ConfigManager.inst.DB_ParliamentHeroSummonGroup.Get(type.ToString());
     }
 
     /// <summary>
