@@ -108,9 +108,9 @@ public class LegendRecruitDlg : UI.Dialog
                 return;
             }
 
-            GetMoreLegendDlg.GetMoreSlotDialogParamer data = new GetMoreLegendDlg.GetMoreSlotDialogParamer();
+            GetMoreLegendDlg.GetMoreSlotDialogParamer slotParam = new GetMoreLegendDlg.GetMoreSlotDialogParamer();
 
-            UIManager.inst.OpenPopup("GetMoreLegend", data);
+            UIManager.inst.OpenPopup("GetMoreLegend", slotParam);
             return;
         }
 
@@ -180,9 +180,9 @@ public class LegendRecruitDlg : UI.Dialog
         // hero's name once the dialog is left.
         UIManager.inst.BackToPreDlg();
 
-        string info = ScriptLocalization.Get("toast_summon_success", true);
-        info = string.Format(info, legendName.text);
-        UIManager.inst.toast.Show(info, null, 4f, false);
+        string message = ScriptLocalization.Get("toast_summon_success", true);
+        message = string.Format(message, legendName.text);
+        UIManager.inst.toast.Show(message, null, 4f, false);
     }
 
     private void Clear()
