@@ -113,10 +113,10 @@ public class DragonKnightPVPResultPopup : Popup
 			{
 			// A draw leaves the path empty, so no win or lose banner image is requested.
 			case 0:
-				resultPath = "Texture/DragonKnight/DungeonTexture/dragon_knight_pvp_result_lose";
+				resultPath = LOSE_IMAGE;
 				break;
 			case 1:
-				resultPath = "Texture/DragonKnight/DungeonTexture/dragon_knight_pvp_result_win";
+				resultPath = WIN_IMAGE;
 				break;
 			}
 			BuilderFactory.Instance.HandyBuild(m_Result, resultPath, null, false);
@@ -150,13 +150,13 @@ public class DragonKnightPVPResultPopup : Popup
 		if (m_PlayVFX)
 		{
 			m_PlayVFX = false;
-			DKArenaTitleReward titleRewardByScore = ConfigManager.inst.DB_DKArenaTitleReward.GetTitleRewardByScore(m_Parameter.oldSocre);
-			DKArenaTitleReward titleRewardByScore2 = ConfigManager.inst.DB_DKArenaTitleReward.GetTitleRewardByScore(m_Parameter.score);
+			DKArenaTitleReward oldTitleReward = ConfigManager.inst.DB_DKArenaTitleReward.GetTitleRewardByScore(m_Parameter.oldSocre);
+			DKArenaTitleReward newTitleReward = ConfigManager.inst.DB_DKArenaTitleReward.GetTitleRewardByScore(m_Parameter.score);
 			// The effect plays only when the new tier lies entirely above the old one's range,
 			// meaning a rank-up. Staying in the same tier or dropping plays nothing.
-			if (titleRewardByScore != null && titleRewardByScore2 != null && titleRewardByScore2.ScoreMin > titleRewardByScore.ScoreMax)
+			if (oldTitleReward != null && newTitleReward != null && newTitleReward.ScoreMin > oldTitleReward.ScoreMax)
 			{
-				m_VFX.SetData(titleRewardByScore.ImagePath, titleRewardByScore2.ImagePath);
+				m_VFX.SetData(oldTitleReward.ImagePath, newTitleReward.ImagePath);
 				m_VFX.Play();
 			}
 		}
