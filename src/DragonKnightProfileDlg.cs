@@ -233,7 +233,7 @@ public class DragonKnightProfileDlg : Dialog
 
     public void OnChangeNameBtnClick()
     {
-        UIManager.inst.OpenPopup("DragonKnight/DragonKnightProfileRenamePopup", null);
+        UIManager.inst.OpenPopup(DragonKnightProfileRenamePopup.POPUP_TYPE, null);
     }
 
     public void OnTalentBtnClidk()
