@@ -66,18 +66,18 @@ public class EquipmentManager
 
 	public void ForgeEquipment(BagType bagType, int scrollID, bool instant, int gold, Action<bool, object> callback = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("scroll_id", scrollID);
-		hashtable.Add("instant", instant);
-		hashtable.Add("gold", gold);
+		Hashtable postData = new Hashtable();
+		postData.Add("scroll_id", scrollID);
+		postData.Add("instant", instant);
+		postData.Add("gold", gold);
 		// Only the hero forge is a citadel building, so only hero requests carry a building_id.
 		if (bagType == BagType.Hero)
 		{
-			hashtable.Add("building_id", CitadelSystem.inst.GetForge().mBuildingID);
+			postData.Add("building_id", CitadelSystem.inst.GetForge().mBuildingID);
 		}
 		// Any bag type other than DragonKnight goes to the Blacksmith action.
 		string action = ((bagType != BagType.DragonKnight) ? "Blacksmith:forge" : "dragonKnight:forge");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			if (callback != null)
 			{
@@ -88,14 +88,14 @@ public class EquipmentManager
 
 	public void CollectEquipment(BagType bagType, Action<bool, object> callBack = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("uid", PlayerData.inst.uid);
+		Hashtable postData = new Hashtable();
+		postData.Add("uid", PlayerData.inst.uid);
 		if (bagType == BagType.Hero)
 		{
-			hashtable.Add("building_id", CitadelSystem.inst.GetForge().mBuildingID);
+			postData.Add("building_id", CitadelSystem.inst.GetForge().mBuildingID);
 		}
 		string action = ((bagType != BagType.DragonKnight) ? "Blacksmith:collect" : "dragonKnight:collectEquip");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			// The chat broadcast runs only when a callback is given, and it runs after that
 			// callback has been called.
@@ -106,18 +106,18 @@ public class EquipmentManager
 				{
 					return;
 				}
-				Hashtable hashtable2 = data as Hashtable;
+				Hashtable result = data as Hashtable;
 				// The reply must hold equip_id; int.Parse throws if it is missing or not a number.
-				int num = int.Parse(hashtable2["equip_id"].ToString());
+				int equipInternalId = int.Parse(result["equip_id"].ToString());
 				ConfigEquipmentMain equipmentMain = ConfigManager.inst.GetEquipmentMain(bagType);
-				ConfigEquipmentMainInfo data2 = equipmentMain.GetData(num);
+				ConfigEquipmentMainInfo configEquipmentMainInfo = equipmentMain.GetData(equipInternalId);
 				if (bagType == BagType.Hero)
 				{
-					ChatMessageManager.SendForgeSuccessMessage(data2.LocNameId, data2.quality, num, 0);
+					ChatMessageManager.SendForgeSuccessMessage(configEquipmentMainInfo.LocNameId, configEquipmentMainInfo.quality, equipInternalId, 0);
 				}
 				else
 				{
-					ChatMessageManager.SendForgeDKSuccessMessage(data2.LocNameId, data2.quality, num, 0);
+					ChatMessageManager.SendForgeDKSuccessMessage(configEquipmentMainInfo.LocNameId, configEquipmentMainInfo.quality, equipInternalId, 0);
 				}
 			}
 		});
@@ -125,11 +125,11 @@ public class EquipmentManager
 
 	public void CombinScroll(BagType bagType, int chipID, int amount, Action<bool, object> callback = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("chip_id", chipID);
-		hashtable.Add("amount", amount);
+		Hashtable postData = new Hashtable();
+		postData.Add("chip_id", chipID);
+		postData.Add("amount", amount);
 		string action = ((bagType != BagType.DragonKnight) ? "Blacksmith:combineScroll" : "dragonKnight:combineScroll");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			if (callback != null)
 			{
@@ -140,33 +140,33 @@ public class EquipmentManager
 
 	public void Enhance(BagType bagType, long equipID, Action<bool, object> callback = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("item_id", equipID);
+		Hashtable postData = new Hashtable();
+		postData.Add("item_id", equipID);
 		string action = ((bagType != BagType.DragonKnight) ? "Blacksmith:enhance" : "dragonKnight:enhanceEquip");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			// On failure the toast and chat message are skipped, but the callback still runs so
 			// the caller can react.
 			if (ret)
 			{
-				Hashtable hashtable2 = data as Hashtable;
-				int num = int.Parse(hashtable2["equip_id"].ToString());
+				Hashtable result = data as Hashtable;
+				int equipInternalId = int.Parse(result["equip_id"].ToString());
 				ConfigEquipmentMain equipmentMain = ConfigManager.inst.GetEquipmentMain(bagType);
-				ConfigEquipmentMainInfo configEquipmentMainInfo = equipmentMain.GetData(num);
+				ConfigEquipmentMainInfo configEquipmentMainInfo = equipmentMain.GetData(equipInternalId);
 				InventoryItemData myItemByItemID = DBManager.inst.GetInventory(bagType).GetMyItemByItemID(equipID);
 				// Builds the coloured item name, with the enhance level appended when above zero,
 				// e.g. a name with enhanced 3 reads "Name+3". The result is not used afterwards.
-				string text = Utils.GetColoredString(configEquipmentMainInfo.LocName + ((myItemByItemID.enhanced > 0) ? ("+" + myItemByItemID.enhanced) : string.Empty), EquipmentConst.QULITY_COLOR_MAP[configEquipmentMainInfo.quality]);
+				string coloredName = Utils.GetColoredString(configEquipmentMainInfo.LocName + ((myItemByItemID.enhanced > 0) ? ("+" + myItemByItemID.enhanced) : string.Empty), EquipmentConst.QULITY_COLOR_MAP[configEquipmentMainInfo.quality]);
 				// Chat only announces enhance levels above zero.
 				if (myItemByItemID.enhanced > 0)
 				{
 					if (bagType == BagType.Hero)
 					{
-						ChatMessageManager.SendEquiomentEnhance(configEquipmentMainInfo.LocNameId, configEquipmentMainInfo.quality, myItemByItemID.enhanced.ToString(), num, myItemByItemID.enhanced);
+						ChatMessageManager.SendEquiomentEnhance(configEquipmentMainInfo.LocNameId, configEquipmentMainInfo.quality, myItemByItemID.enhanced.ToString(), equipInternalId, myItemByItemID.enhanced);
 					}
 					else
 					{
-						ChatMessageManager.SendEquiomentEnhanceDK(configEquipmentMainInfo.LocNameId, configEquipmentMainInfo.quality, myItemByItemID.enhanced.ToString(), num, myItemByItemID.enhanced);
+						ChatMessageManager.SendEquiomentEnhanceDK(configEquipmentMainInfo.LocNameId, configEquipmentMainInfo.quality, myItemByItemID.enhanced.ToString(), equipInternalId, myItemByItemID.enhanced);
 					}
 				}
 				UIManager.inst.ShowBasicToast("toast_equipment_enhance_success");
@@ -180,10 +180,10 @@ public class EquipmentManager
 
 	public void Disassemble(BagType bagType, long itemId, Action<bool, object> callback = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("item_id", itemId);
+		Hashtable postData = new Hashtable();
+		postData.Add("item_id", itemId);
 		string action = ((bagType != BagType.DragonKnight) ? "Blacksmith:disassemble" : "dragonKnight:disassambleEquip");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			if (callback != null)
 			{
@@ -194,12 +194,12 @@ public class EquipmentManager
 
 	public void Equip(BagType bagType, long itemID, Action<bool, object> callback = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("item_id", itemID);
+		Hashtable postData = new Hashtable();
+		postData.Add("item_id", itemID);
 		// Equip, unequip and replace test for Hero instead, so any bag type that is not Hero goes
 		// to dragonKnight actions.
 		string action = ((bagType != BagType.Hero) ? "dragonKnight:equip" : "Hero:equip");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			if (ret)
 			{
@@ -214,10 +214,10 @@ public class EquipmentManager
 
 	public void UnEquip(BagType bagType, long itemID, Action<bool, object> callback = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("item_id", itemID);
+		Hashtable postData = new Hashtable();
+		postData.Add("item_id", itemID);
 		string action = ((bagType != BagType.Hero) ? "dragonKnight:unequip" : "Hero:unequip");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			if (ret)
 			{
@@ -232,11 +232,11 @@ public class EquipmentManager
 
 	public void ReplaceEquipment(BagType bagType, long oldItemID, long newItemID, Action<bool, object> callback = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("old_item_id", oldItemID);
-		hashtable.Add("new_item_id", newItemID);
+		Hashtable postData = new Hashtable();
+		postData.Add("old_item_id", oldItemID);
+		postData.Add("new_item_id", newItemID);
 		string action = ((bagType != BagType.Hero) ? "dragonKnight:replaceEquipment" : "Hero:replaceEquipment");
-		MessageHub.inst.GetPortByAction(action).SendRequest(hashtable, delegate(bool ret, object data)
+		MessageHub.inst.GetPortByAction(action).SendRequest(postData, delegate(bool ret, object data)
 		{
 			if (ret)
 			{
@@ -283,13 +283,13 @@ public class EquipmentManager
 	{
 		if (bagType == BagType.Hero)
 		{
-			JobHandle singleJobByClass = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_FORGE);
-			return (singleJobByClass == null) ? 1 : 0;
+			JobHandle forgeJob = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_FORGE);
+			return (forgeJob == null) ? 1 : 0;
 		}
 		if (bagType == BagType.DragonKnight)
 		{
-			JobHandle singleJobByClass2 = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_DK_FORGE);
-			return (singleJobByClass2 == null) ? 1 : 0;
+			JobHandle dkForgeJob = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_DK_FORGE);
+			return (dkForgeJob == null) ? 1 : 0;
 		}
 		return 0;
 	}
