@@ -192,10 +192,10 @@ public class AuctionHallDlg : Dialog
 
 	public void OnDrawReturnPressed()
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("uid", PlayerData.inst.uid);
-		hashtable.Add("type", (int)_auctionType);
-		MessageHub.inst.GetPortByAction("auction:returnGold").SendRequest(hashtable, delegate(bool ret, object data)
+		Hashtable postData = new Hashtable();
+		postData.Add("uid", PlayerData.inst.uid);
+		postData.Add("type", (int)_auctionType);
+		MessageHub.inst.GetPortByAction("auction:returnGold").SendRequest(postData, delegate(bool ret, object data)
 		{
 			if (ret)
 			{
@@ -265,7 +265,7 @@ public class AuctionHallDlg : Dialog
 			SetNpc("npc_store_character");
 			break;
 		}
-		int num = ((AuctionHelper.Instance.GetReturnGoldAmount(AuctionHelper.AuctionType.WORLD_AUCTION) > 0) ? 1 : 0);
+		int worldAuctionItemCount = ((AuctionHelper.Instance.GetReturnGoldAmount(AuctionHelper.AuctionType.WORLD_AUCTION) > 0) ? 1 : 0);
 		List<AuctionItemInfo> auctionItemInfoList = AuctionHelper.Instance.GetAuctionItemInfoList(AuctionHelper.AuctionType.WORLD_AUCTION);
 		if (auctionItemInfoList != null)
 		{
@@ -273,14 +273,14 @@ public class AuctionHallDlg : Dialog
 		}
 		if (auctionItemInfoList != null)
 		{
-			num += auctionItemInfoList.Count;
+			worldAuctionItemCount += auctionItemInfoList.Count;
 		}
-		_labelWorldAuctionItemCount.text = num.ToString();
-		NGUITools.SetActive(_labelWorldAuctionItemCount.gameObject, num > 0);
+		_labelWorldAuctionItemCount.text = worldAuctionItemCount.ToString();
+		NGUITools.SetActive(_labelWorldAuctionItemCount.gameObject, worldAuctionItemCount > 0);
 		NGUITools.SetActive(_worldAuctionHasGold, AuctionHelper.Instance.GetReturnGoldAmount(_auctionType) > 0);
 		curGoldAmount.text = Utils.FormatThousands(PlayerData.inst.userData.currency.gold.ToString());
 		returnGoldAmount.text = Utils.FormatThousands(AuctionHelper.Instance.GetReturnGoldAmount(_auctionType).ToString());
-		returnGoldButton.isEnabled = ((AuctionHelper.Instance.GetReturnGoldAmount(_auctionType) > 0) ? true : false);
+		returnGoldButton.isEnabled = AuctionHelper.Instance.GetReturnGoldAmount(_auctionType) > 0;
 	}
 
 	private void SetNpc(string image)
@@ -338,9 +338,9 @@ public class AuctionHallDlg : Dialog
 			item.Value.onAuctionBiddingFinished -= OnAuctionBiddingFinished;
 			item.Value.onAuctionItemPressed -= OnAuctionItemPressed;
 			item.Value.ClearData();
-			GameObject gameObject = item.Value.gameObject;
-			gameObject.SetActive(false);
-			_itemPool.Release(gameObject);
+			GameObject go = item.Value.gameObject;
+			go.SetActive(false);
+			_itemPool.Release(go);
 		}
 		_itemDict.Clear();
 		_itemPool.Clear();
@@ -366,14 +366,14 @@ public class AuctionHallDlg : Dialog
 	private AuctionItemRenderer CreateItemRenderer(AuctionItemInfo itemInfo)
 	{
 		GameObject parent = ((_auctionType == AuctionHelper.AuctionType.WORLD_AUCTION) ? _worldAuctionTable.gameObject : table.gameObject);
-		GameObject gameObject = _itemPool.AddChild(parent);
-		gameObject.SetActive(true);
-		AuctionItemRenderer component = gameObject.GetComponent<AuctionItemRenderer>();
-		component.SetData(_auctionType, itemInfo);
-		component.onAuctionBiddingSuccessed += OnAuctionBiddingSuccessed;
-		component.onAuctionBiddingFinished += OnAuctionBiddingFinished;
-		component.onAuctionItemPressed += OnAuctionItemPressed;
-		return component;
+		GameObject go = _itemPool.AddChild(parent);
+		go.SetActive(true);
+		AuctionItemRenderer itemRenderer = go.GetComponent<AuctionItemRenderer>();
+		itemRenderer.SetData(_auctionType, itemInfo);
+		itemRenderer.onAuctionBiddingSuccessed += OnAuctionBiddingSuccessed;
+		itemRenderer.onAuctionBiddingFinished += OnAuctionBiddingFinished;
+		itemRenderer.onAuctionItemPressed += OnAuctionItemPressed;
+		return itemRenderer;
 	}
 
 	private void OnAuctionItemPressed(AuctionItemInfo itemInfo)
@@ -597,14 +597,14 @@ public class AuctionHallDlg : Dialog
 
 	private void OnPushAuctionUpdate(object orgData)
 	{
-		Hashtable hashtable = orgData as Hashtable;
-		if (hashtable["type"] != null)
+		Hashtable data = orgData as Hashtable;
+		if (data["type"] != null)
 		{
-			int result = 0;
-			int.TryParse(hashtable["type"].ToString(), out result);
-			if (result == (int)_auctionType)
+			int auctionType = 0;
+			int.TryParse(data["type"].ToString(), out auctionType);
+			if (auctionType == (int)_auctionType)
 			{
-				AuctionHelper.Instance.UpdateData(_auctionType, hashtable, false, true);
+				AuctionHelper.Instance.UpdateData(_auctionType, data, false, true);
 				UpdateUI();
 				StartCoroutine(HideAuctionItemDetail(0.01f));
 			}
@@ -645,14 +645,14 @@ public class AuctionHallDlg : Dialog
 		ConfigEquipmentMainInfo data = ConfigManager.inst.GetEquipmentMain(bagType).GetData(equipmentId);
 		if (data != null && data.suitGroup != 0)
 		{
-			GameObject gameObject = Object.Instantiate(AssetManager.Instance.HandyLoad("Prefab/UI/Common/EquipmentSuitItem")) as GameObject;
-			gameObject.transform.SetParent(parent, true);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.SetActive(true);
-			EquipmentSuitItem component = gameObject.GetComponent<EquipmentSuitItem>();
-			component.SetData(bagType, data.suitGroup);
-			allEquipmentSuitItem.Add(component);
+			GameObject go = Object.Instantiate(AssetManager.Instance.HandyLoad("Prefab/UI/Common/EquipmentSuitItem")) as GameObject;
+			go.transform.SetParent(parent, true);
+			go.transform.localScale = Vector3.one;
+			go.transform.localPosition = Vector3.zero;
+			go.SetActive(true);
+			EquipmentSuitItem suitItem = go.GetComponent<EquipmentSuitItem>();
+			suitItem.SetData(bagType, data.suitGroup);
+			allEquipmentSuitItem.Add(suitItem);
 		}
 	}
 
@@ -669,14 +669,14 @@ public class AuctionHallDlg : Dialog
 	private void UpdateEquipmentGem(BagType bagType, int equipmentInternalId, Transform parent, UIScrollView scrollView)
 	{
 		ClearEquipmentGemItem();
-		GameObject gameObject = Object.Instantiate(AssetManager.Instance.HandyLoad("Prefab/UI/Common/EquipmentGemItem")) as GameObject;
-		gameObject.transform.SetParent(parent, true);
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.SetActive(true);
-		EquipmentGemItem component = gameObject.GetComponent<EquipmentGemItem>();
-		component.SetData(bagType, equipmentInternalId, scrollView);
-		_allEquipmentGemItem.Add(component);
+		GameObject go = Object.Instantiate(AssetManager.Instance.HandyLoad("Prefab/UI/Common/EquipmentGemItem")) as GameObject;
+		go.transform.SetParent(parent, true);
+		go.transform.localScale = Vector3.one;
+		go.transform.localPosition = Vector3.zero;
+		go.SetActive(true);
+		EquipmentGemItem gemItem = go.GetComponent<EquipmentGemItem>();
+		gemItem.SetData(bagType, equipmentInternalId, scrollView);
+		_allEquipmentGemItem.Add(gemItem);
 	}
 
 	public void OnTabToggleUpdate()
