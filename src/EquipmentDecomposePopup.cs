@@ -38,8 +38,8 @@ public class EquipmentDecomposePopup : Popup
 		inventory = DBManager.inst.GetInventory(bagType).GetMyItemByItemID(itemID);
 		int enhanced = inventory.enhanced;
 		equipmentComponent.FeedData(new EquipmentComponentData(info.internalId, enhanced, bagType, inventory.itemId));
-		int num = 0;
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
+		int steelCount = 0;
+		Dictionary<int, int> returnedItems = new Dictionary<int, int>();
 		// Steel and materials are summed for every level from 0 up to and including the current
 		// one, e.g. an item at +2 adds levels 0, 1 and 2.
 		for (int i = 0; i <= enhanced; i++)
@@ -47,7 +47,7 @@ public class EquipmentDecomposePopup : Popup
 			ConfigEquipmentPropertyInfo dataByEquipIDAndEnhanceLevel = ConfigManager.inst.GetEquipmentProperty(bagType).GetDataByEquipIDAndEnhanceLevel(info.internalId, i);
 			// Each level's steel goes through the benefit calculation and is rounded up before
 			// being added, so rounding happens per level.
-			num += Mathf.CeilToInt(ConfigManager.inst.DB_BenefitCalc.GetFinalData(dataByEquipIDAndEnhanceLevel.steelValue, "calc_crafting_steel_cost"));
+			steelCount += Mathf.CeilToInt(ConfigManager.inst.DB_BenefitCalc.GetFinalData(dataByEquipIDAndEnhanceLevel.steelValue, "calc_crafting_steel_cost"));
 			if (dataByEquipIDAndEnhanceLevel.Materials == null)
 			{
 				continue;
@@ -55,54 +55,54 @@ public class EquipmentDecomposePopup : Popup
 			List<Materials.MaterialElement> materials = dataByEquipIDAndEnhanceLevel.Materials.GetMaterials();
 			for (int j = 0; j < materials.Count; j++)
 			{
-				AddMaterialElement(materials[j], dictionary);
+				AddMaterialElement(materials[j], returnedItems);
 			}
 		}
 		// The scroll that forged the item also returns its materials.
 		ConfigEquipmentScrollInfo dataByEquipmentID = ConfigManager.inst.GetEquipmentScroll(bagType).GetDataByEquipmentID(info.internalId);
-		GameObject gameObject = NGUITools.AddChild(grid.gameObject, template.gameObject);
-		gameObject.SetActive(true);
-		gameObject.GetComponent<Icon>().FeedData(new IconData("Texture/BuildingConstruction/steel_icon", new string[2]
+		GameObject steelIcon = NGUITools.AddChild(grid.gameObject, template.gameObject);
+		steelIcon.SetActive(true);
+		steelIcon.GetComponent<Icon>().FeedData(new IconData("Texture/BuildingConstruction/steel_icon", new string[2]
 		{
 			Utils.XLAT("id_uppercase_steel"),
-			num.ToString()
+			steelCount.ToString()
 		}));
 		// Cleared first so rewards from an earlier popup do not carry over into this one.
 		RewardsCollectionAnimator.Instance.Clear();
-		ResRewardsInfo.Data data = new ResRewardsInfo.Data();
-		data.count = num;
-		data.rt = ResRewardsInfo.ResType.Steel;
-		RewardsCollectionAnimator.Instance.Ress.Add(data);
-		List<Materials.MaterialElement> materials2 = dataByEquipmentID.Materials.GetMaterials();
-		for (int k = 0; k < materials2.Count; k++)
+		ResRewardsInfo.Data steelReward = new ResRewardsInfo.Data();
+		steelReward.count = steelCount;
+		steelReward.rt = ResRewardsInfo.ResType.Steel;
+		RewardsCollectionAnimator.Instance.Ress.Add(steelReward);
+		List<Materials.MaterialElement> scrollMaterials = dataByEquipmentID.Materials.GetMaterials();
+		for (int k = 0; k < scrollMaterials.Count; k++)
 		{
-			AddMaterialElement(materials2[k], dictionary);
+			AddMaterialElement(scrollMaterials[k], returnedItems);
 		}
 		List<GemData> allGemData = inventory.inlaidGems.GetAllGemData();
 		// Each inlaid gem comes back as one copy of its item; equal gems add up under one key.
 		foreach (GemData item in allGemData)
 		{
-			ConfigEquipmentGemInfo data2 = ConfigManager.inst.DB_EquipmentGem.GetData(item.ConfigId);
-			AddGemElement(data2.itemID, 1, dictionary);
+			ConfigEquipmentGemInfo gemInfo = ConfigManager.inst.DB_EquipmentGem.GetData(item.ConfigId);
+			AddGemElement(gemInfo.itemID, 1, returnedItems);
 		}
 		// Materials and gems share one dictionary keyed by item id, so each item shows as a single
 		// icon with its total.
-		foreach (int key in dictionary.Keys)
+		foreach (int key in returnedItems.Keys)
 		{
-			int num2 = dictionary[key];
-			ItemStaticInfo item2 = ConfigManager.inst.DB_Items.GetItem(key);
-			GameObject gameObject2 = NGUITools.AddChild(grid.gameObject, template.gameObject);
-			gameObject2.SetActive(true);
-			gameObject2.GetComponent<Icon>().FeedData(new IconData(item2.ImagePath, new string[2]
+			int amount = returnedItems[key];
+			ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(key);
+			GameObject itemIcon = NGUITools.AddChild(grid.gameObject, template.gameObject);
+			itemIcon.SetActive(true);
+			itemIcon.GetComponent<Icon>().FeedData(new IconData(itemInfo.ImagePath, new string[2]
 			{
-				item2.LocName,
-				num2.ToString()
+				itemInfo.LocName,
+				amount.ToString()
 			}));
-			ItemStaticInfo item3 = ConfigManager.inst.DB_Items.GetItem(key);
-			ItemRewardInfo.Data data3 = new ItemRewardInfo.Data();
-			data3.icon = item3.ImagePath;
-			data3.count = num2;
-			RewardsCollectionAnimator.Instance.items.Add(data3);
+			ItemStaticInfo rewardItemInfo = ConfigManager.inst.DB_Items.GetItem(key);
+			ItemRewardInfo.Data itemReward = new ItemRewardInfo.Data();
+			itemReward.icon = rewardItemInfo.ImagePath;
+			itemReward.count = amount;
+			RewardsCollectionAnimator.Instance.items.Add(itemReward);
 		}
 		grid.Reposition();
 	}
@@ -162,9 +162,9 @@ public class EquipmentDecomposePopup : Popup
 		// Only an equipped item changes stats when destroyed, so an unequipped one is passed as
 		// null.
 		Utils.GetEquipmentBenefitChangedInfo(bagType, null, (!inventory.isEquipped) ? null : inventory, out allRemovedBenefit, out allAddedBenifit, out addEquipmentSuitEnhance, out delEquipmentSuitEnhance);
-		EquipmentManager.Instance.Disassemble(bagType, inventory.itemId, delegate(bool arg1, object arg2)
+		EquipmentManager.Instance.Disassemble(bagType, inventory.itemId, delegate(bool ret, object data)
 		{
-			if (arg1)
+			if (ret)
 			{
 				// Rewards are animated only after the server confirms, then the popup closes
 				// before the benefit tip shows.
