@@ -86,12 +86,12 @@ public class RewardDetailPopUp : Popup
 		{
 			while (enumerator.MoveNext())
 			{
-				Icon current = enumerator.Current;
-				current.Dispose();
-				NGUITools.SetActive(current.gameObject, false);
+				Icon icon = enumerator.Current;
+				icon.Dispose();
+				NGUITools.SetActive(icon.gameObject, false);
 				// Deactivated first so the icon disappears this frame; Destroy only takes effect
 				// at the end of the frame.
-				UnityEngine.Object.Destroy(current.gameObject);
+				UnityEngine.Object.Destroy(icon.gameObject);
 			}
 		}
 		items.Clear();
@@ -119,23 +119,23 @@ public class RewardDetailPopUp : Popup
 		{
 			while (enumerator.MoveNext())
 			{
-				Icon item = GetItem();
+				Icon icon = GetItem();
 				// Every id must exist in the item config; its image and the count "X" plus the
 				// number form the icon.
-				ItemStaticInfo item2 = ConfigManager.inst.DB_Items.GetItem(enumerator.Current);
-				int num = _items[enumerator.Current];
-				IconData iconData = new IconData(item2.ImagePath, new string[1]
+				ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(enumerator.Current);
+				int count = _items[enumerator.Current];
+				IconData iconData = new IconData(itemInfo.ImagePath, new string[1]
 				{
-					"X" + num.ToString()
+					"X" + count.ToString()
 				});
 				// The item id is stored on the icon so click and press handlers can look up the
 				// tip.
 				iconData.Data = enumerator.Current;
-				item.StopAutoFillName();
-				item.OnIconClickDelegate = OnIconClick;
-				item.OnIconPressDelegate = OnIconPress;
-				item.OnIconRelaseDelegate = OnIconRelease;
-				item.FeedData(iconData);
+				icon.StopAutoFillName();
+				icon.OnIconClickDelegate = OnIconClick;
+				icon.OnIconPressDelegate = OnIconPress;
+				icon.OnIconRelaseDelegate = OnIconRelease;
+				icon.FeedData(iconData);
 			}
 		}
 	}
@@ -167,11 +167,11 @@ public class RewardDetailPopUp : Popup
 
 	private Icon GetItem()
 	{
-		GameObject gameObject = NGUITools.AddChild(table.gameObject, rewardItemPrefab.gameObject);
-		Icon component = gameObject.GetComponent<Icon>();
-		items.Add(component);
-		NGUITools.SetActive(gameObject, true);
-		return component;
+		GameObject go = NGUITools.AddChild(table.gameObject, rewardItemPrefab.gameObject);
+		Icon icon = go.GetComponent<Icon>();
+		items.Add(icon);
+		NGUITools.SetActive(go, true);
+		return icon;
 	}
 
 	/// <summary>
