@@ -35,21 +35,21 @@ public class ChestItemDetailPopup : Popup
         title.text = ScriptLocalization.Get("id_open_chest_title", true);
         // The result is expected to be a Hashtable of item id to quantity; anything else leaves
         // the list empty.
-        Hashtable hashtable = this.result as Hashtable;
-        if (hashtable != null && hashtable.Count > 0)
+        Hashtable items = this.result as Hashtable;
+        if (items != null && items.Count > 0)
         {
-            IEnumerator enumerator = hashtable.Keys.GetEnumerator();
+            IEnumerator enumerator = items.Keys.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                string text = enumerator.Current.ToString();
+                string key = enumerator.Current.ToString();
                 int itemInternalId = 0;
                 // Keys that are not integers are skipped.
-                if (int.TryParse(text, out itemInternalId))
+                if (int.TryParse(key, out itemInternalId))
                 {
                     DB.ConsumableItemData consumableItemData = new DB.ConsumableItemData();
                     consumableItemData.internalId = itemInternalId;
                     int quantity = 0;
-                    object quantityValue = hashtable[enumerator.Current];
+                    object quantityValue = items[enumerator.Current];
                     // A quantity that fails to parse stays 0 and the item is still listed.
                     int.TryParse(quantityValue.ToString(), out quantity);
                     consumableItemData.quantity = quantity;
@@ -58,7 +58,7 @@ public class ChestItemDetailPopup : Popup
             }
         }
         // Sort ascending by configured Priority, so a lower value shows first.
-        list.Sort(new Comparison<DB.ConsumableItemData>(CompareShopItem));
+        list.Sort(CompareShopItem);
         List<IconData> costData = new List<IconData>();
         for (int i = 0; i < list.Count; i++)
         {
