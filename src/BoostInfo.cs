@@ -50,18 +50,18 @@ public class BoostInfo : MonoBehaviour
 		this.name.text = d.name;
 		// A positive value gets "+"; zero or a negative value gets a space, and a negative value
 		// keeps its own minus sign.
-		string text = (d.enhance <= 0f) ? " " : "+";
+		string sign = (d.enhance <= 0f) ? " " : "+";
 		if (d.ispercent)
 		{
-			string text2 = d.enhance.ToString("P");
+			string percent = d.enhance.ToString("P");
 			// The "P" format gives two decimals, so 0.15 shows as "15.00 %" and then as "15 %".
 			// 0.155 stays "15.50 %".
-			text2 = text2.Replace(".00", string.Empty);
-			this.enhance.text = text + text2;
+			percent = percent.Replace(".00", string.Empty);
+			this.enhance.text = sign + percent;
 		}
 		else
 		{
-			this.enhance.text = text + d.enhance;
+			this.enhance.text = sign + d.enhance;
 		}
 		this.SetHigherArrow(d.isHigher, d.showArrow);
 	}
@@ -70,15 +70,15 @@ public class BoostInfo : MonoBehaviour
 	{
 		
 		// Either arrow child may be missing; when showing is off, both arrows are hidden.
-		Transform transform = base.transform.Find("arrow");
-		if (transform)
+		Transform arrow = base.transform.Find("arrow");
+		if (arrow)
 		{
-			NGUITools.SetActive(transform.gameObject, isHigher && isShow);
+			NGUITools.SetActive(arrow.gameObject, isHigher && isShow);
 		}
-		transform = base.transform.Find("arrow_down");
-		if (transform)
+		arrow = base.transform.Find("arrow_down");
+		if (arrow)
 		{
-			NGUITools.SetActive(transform.gameObject, !isHigher && isShow);
+			NGUITools.SetActive(arrow.gameObject, !isHigher && isShow);
 		}
 	}
 }
