@@ -89,7 +89,7 @@ public class BoostContainerData
     {
         TempleSkillInfo info = ConfigManager.inst.DB_TempleSkill.GetBySkillType(skillType);
         BuffFromAllianceTempleData data = new BuffFromAllianceTempleData();
-        data.Data = (object)info.internalId;
+        data.Data = info.internalId;
         data.Refresh();
         if (data.IsRunning())
         {
