@@ -144,9 +144,9 @@ public class BoostsItemsDlg : UI.Dialog
         // The pool clones the prefab, so it is made active for the clone and made inactive again
         // afterwards.
         itemPrefab.gameObject.SetActive(true);
-        GameObject obj = pools.AddChild(grid.gameObject);
+        GameObject go = pools.AddChild(grid.gameObject);
 
-        BoostsListItem item = NGUITools.AddMissingComponent<BoostsListItem>(obj);
+        BoostsListItem item = NGUITools.AddMissingComponent<BoostsListItem>(go);
         item.SetShopItem(shopInfo);
         item.SetItem(info);
         item.owner = this;
