@@ -179,19 +179,19 @@ public class IAPStoreDialog : Dialog
     }
 
     private void PushBIOnPaymentSuccess(object result) {
-        Hashtable hashtable = result as Hashtable;
-        IAPPackagePurchaseBIItem iAPPackagePurchaseBIItem = new IAPPackagePurchaseBIItem();
+        Hashtable resultTable = result as Hashtable;
+        IAPPackagePurchaseBIItem biItem = new IAPPackagePurchaseBIItem();
         String paramJson = string.Empty;
         // Without "package_id", paramJson stays empty, yet the event is still sent when the SDK is
         // installed.
-        if (hashtable != null && hashtable.ContainsKey("package_id")) {
-            iAPPackagePurchaseBIItem.d_c1 = new IAPPackagePurchaseBICell();
-            iAPPackagePurchaseBIItem.d_c1.key = "package_id";
-            iAPPackagePurchaseBIItem.d_c1.value = hashtable["package_id"].ToString();
-            iAPPackagePurchaseBIItem.d_c2 = new IAPPackagePurchaseBICell();
-            iAPPackagePurchaseBIItem.d_c2.key = "enterSource";
-            iAPPackagePurchaseBIItem.d_c2.value = m_EnterSource;
-            paramJson = Utils.Object2Json(iAPPackagePurchaseBIItem);
+        if (resultTable != null && resultTable.ContainsKey("package_id")) {
+            biItem.d_c1 = new IAPPackagePurchaseBICell();
+            biItem.d_c1.key = "package_id";
+            biItem.d_c1.value = resultTable["package_id"].ToString();
+            biItem.d_c2 = new IAPPackagePurchaseBICell();
+            biItem.d_c2.key = "enterSource";
+            biItem.d_c2.value = m_EnterSource;
+            paramJson = Utils.Object2Json(biItem);
             // In the editor, the event is only skipped when package_id is present; without it, the
             // trace call is still reached.
             if (Application.isEditor) return;
