@@ -88,9 +88,9 @@ public class IapRebateHUD : MonoBehaviour
     public void OnIapRebateBtnPressed()
     {
         // The popup opens only after fresh data arrives and decodes successfully.
-        IapRebatePayload.Instance.RequestServerData((arg1, arg2) =>
+        IapRebatePayload.Instance.RequestServerData((ret, data) =>
         {
-            if (arg1)
+            if (ret)
             {
                 UIManager.inst.OpenPopup("IAP/LimitedTimeRebatePopup", null);
             }
