@@ -347,10 +347,10 @@ public class ItemStoreDlg : MonoBehaviour
 
 	private int CompareShopItem(ConsumableItemData a, ConsumableItemData b)
 	{
-			ItemStaticInfo staticInfo1 = ConfigManager.inst.DB_Items.GetItem(a.internalId);
-			ItemStaticInfo staticInfo2 = ConfigManager.inst.DB_Items.GetItem(b.internalId);
+			ItemStaticInfo aInfo = ConfigManager.inst.DB_Items.GetItem(a.internalId);
+			ItemStaticInfo bInfo = ConfigManager.inst.DB_Items.GetItem(b.internalId);
 			// The order is by Priority ascending; List.Sort is not stable, so entries with equal
 			// priority can appear in any order.
-			return staticInfo1.Priority.CompareTo(staticInfo2.Priority);
+			return aInfo.Priority.CompareTo(bInfo.Priority);
 	}
 }
