@@ -49,7 +49,7 @@ public class EquipmentScrollComponent : ComponentRenderBase
             {
                 // The "new" state lives on the item's DB record, so it is only read when the
                 // player owns at least one.
-                DB.ConsumableItemData consumableItemData = DB.DBManager.inst.DB_Item.Datas[scrollComponentData.ItemInfo.internalId] as DB.ConsumableItemData;
+                DB.ConsumableItemData consumableItemData = DB.DBManager.inst.DB_Item.Datas[scrollComponentData.ItemInfo.internalId];
                 if (consumableItemData != null)
                 {
                     newFlag.SetActive(consumableItemData.isNew);
@@ -101,7 +101,7 @@ public class EquipmentScrollComponent : ComponentRenderBase
                 {
 					if(count > 0)
 					{
-	                    DB.ConsumableItemData consumableItemData = DB.DBManager.inst.DB_Item.Datas[scrollComponentData.ItemInfo.internalId] as DB.ConsumableItemData;
+	                    DB.ConsumableItemData consumableItemData = DB.DBManager.inst.DB_Item.Datas[scrollComponentData.ItemInfo.internalId];
 	                    if (consumableItemData != null)
 	                    {
 	                        consumableItemData.isNew = false;
