@@ -48,15 +48,15 @@ public class ItemInventoryManager : MonoBehaviour
             ItemDict.Remove(itemId);
         }
 
-        ItemSlot_New item = null;
-        m_ItemSlotDict.TryGetValue(itemId, out item);
-        if (item != null)
+        ItemSlot_New slot = null;
+        m_ItemSlotDict.TryGetValue(itemId, out slot);
+        if (slot != null)
         {
             // The slot is hidden before going back to the pool, and the grid is repositioned.
             // Toggling the scroll view off and on makes it re-evaluate its bounds after the layout
             // change.
-            item.gameObject.SetActive(false);
-            m_GameObjectPool.Release(item.gameObject);
+            slot.gameObject.SetActive(false);
+            m_GameObjectPool.Release(slot.gameObject);
             m_ItemSlotDict.Remove(itemId);
             slotGrid.Reposition();
             scrollView.gameObject.SetActive(false);
