@@ -55,7 +55,7 @@ public class IAPDailyRechargePackage
         // it into the typed info.
         if (data.ContainsKey("rewards"))
         {
-            string rewardJson = Utils.Object2Json(data["rewards"]) as string;
+            string rewardJson = Utils.Object2Json(data["rewards"]);
             rewards = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<IAPDailyPackageRewardsInfo>(rewardJson);
             ResortRewards(data, rewards, "reward_ids");
         }
@@ -66,7 +66,7 @@ public class IAPDailyRechargePackage
         {
             if (data.ContainsKey("sub_rewards"))
             {
-                string subRewardJson = Utils.Object2Json(data["sub_rewards"]) as string;
+                string subRewardJson = Utils.Object2Json(data["sub_rewards"]);
                 sub_rewards = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<IAPDailyPackageRewardsInfo>(subRewardJson);
                 ResortRewards(data, sub_rewards, "sub_reward_ids");
             }
