@@ -245,7 +245,7 @@ public class ItemsWarehouse : MonoBehaviour
 			// Odd clip heights are rounded down to even so the half height is whole, e.g. 601
 			// gives 600 and hy 300.
 			if ((offset & 1) != 0) --offset;
-			float hy = (int)offset * 0.5f;
+			float hy = offset * 0.5f;
 			hy = Mathf.Round(hy);
 			if (scrollView.panel.clipping == UIDrawCall.Clipping.SoftClip) hy -= scrollView.panel.clipSoftness.y;
 			
