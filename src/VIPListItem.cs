@@ -120,7 +120,7 @@ public class VIPListItem : MonoBehaviour
 		if(item == null)
 			item = ConfigManager.inst.DB_Items .GetItem(shopInfo.Item_InternalId);
         ConsumableItemData ownItem = DBManager.inst.DB_Item.Get(item.internalId);
-        int ownAmount = (int)ItemBag.Instance.GetItemCount(item.internalId);
+        int ownAmount = ItemBag.Instance.GetItemCount(item.internalId);
         ownNum.text = string.Format("x{0}", ownAmount);
         string name = ScriptLocalization.Get(item.Loc_Name_Id);
         string description = ScriptLocalization.Get(item.Loc_Description_Id);
