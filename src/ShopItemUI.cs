@@ -119,11 +119,11 @@ public class ShopItemUI : MonoBehaviour
         {
             data = this._data;
         }
-        int q = 0;
+        int quantity = 0;
         if (data != null)
-            q = data.quantity;
+            quantity = data.quantity;
         if (ownNum != null)
-            ownNum.text = string.Format("x{0}", q);
+            ownNum.text = string.Format("x{0}", quantity);
         
         itemName.text = ScriptLocalization.Get(info.Loc_Name_Id, true);
 
@@ -170,7 +170,7 @@ public class ShopItemUI : MonoBehaviour
         // ownNum is checked for null here, as in the text assignment above.
         if (ownNum != null)
         {
-            ownNum.color = q > 0 ? ItemStore.NonZeroColor : ItemStore.ZeroColor;
+            ownNum.color = quantity > 0 ? ItemStore.NonZeroColor : ItemStore.ZeroColor;
         }
     }
 
