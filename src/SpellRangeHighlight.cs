@@ -77,9 +77,9 @@ public class SpellRangeHighlight : MonoBehaviour
     {
         get
         {
-            foreach (TileData current in this.m_allSelectedTiles)
+            foreach (TileData tile in this.m_allSelectedTiles)
             {
-                if (current != null && current.CurrentSpellAbleState == TileData.SpellAbleState.SpellAbleTrue)
+                if (tile != null && tile.CurrentSpellAbleState == TileData.SpellAbleState.SpellAbleTrue)
                 {
                     return true;
                 }
@@ -90,9 +90,9 @@ public class SpellRangeHighlight : MonoBehaviour
 
     public void ClearSelectedTiles()
     {
-        foreach (TileData current in this.m_allSelectedTiles)
+        foreach (TileData tile in this.m_allSelectedTiles)
         {
-            current.CurrentSpellAbleState = TileData.SpellAbleState.SpellAbleNone;
+            tile.CurrentSpellAbleState = TileData.SpellAbleState.SpellAbleNone;
         }
         this.m_allSelectedTiles.Clear();
     }
@@ -105,30 +105,30 @@ public class SpellRangeHighlight : MonoBehaviour
         Coordinate coordinate = PVPMapData.MapData.ConvertWorldCoordinateToKXY(this.m_WorldLocation);
         int targetArea = this.m_TempleSkillInfo.TargetArea;
         // Half the side plus one: the scan starts this many rows below the centre, so for
-        // TargetArea 3 (num 2) the rows begin at Y-2 and step up one per column.
-        int num = targetArea / 2 + 1;
+        // TargetArea 3 (rowOffset 2) the rows begin at Y-2 and step up one per column.
+        int rowOffset = targetArea / 2 + 1;
         int x = coordinate.X;
-        int num2 = coordinate.Y - num;
+        int startY = coordinate.Y - rowOffset;
         // Walks a diamond of TargetArea by TargetArea tiles: i moves left along X, j moves
-        // diagonally (+1 X, +1 Y), and num2 shifts the start up one row per i. For TargetArea 3 at
+        // diagonally (+1 X, +1 Y), and startY shifts the start up one row per i. For TargetArea 3 at
         // (10,20) the first column visits (10,18), (11,19), (12,20).
         for (int i = x; i > x - targetArea; i--)
         {
             for (int j = 0; j < targetArea; j++)
             {
-                TileData referenceAt = PVPMapData.MapData.GetReferenceAt(coordinate.K, i + j, num2 + j);
+                TileData tile = PVPMapData.MapData.GetReferenceAt(coordinate.K, i + j, startY + j);
                 // Skips tiles outside the map and tiles already collected, so a tile reached twice
                 // is checked and added once.
-                if (referenceAt != null && !this.m_allSelectedTiles.Contains(referenceAt))
+                if (tile != null && !this.m_allSelectedTiles.Contains(tile))
                 {
                     // m_errorString is overwritten by each check, so after the loop it holds
                     // whatever the last check wrote.
-                    bool flag = Utils.CanSpellToTargetTile(this.m_TempleSkillInfo, referenceAt, ref this.m_errorString);
-                    referenceAt.CurrentSpellAbleState = (flag ? TileData.SpellAbleState.SpellAbleTrue : TileData.SpellAbleState.SpellAbleFalse);
-                    this.m_allSelectedTiles.Add(referenceAt);
+                    bool canSpell = Utils.CanSpellToTargetTile(this.m_TempleSkillInfo, tile, ref this.m_errorString);
+                    tile.CurrentSpellAbleState = (canSpell ? TileData.SpellAbleState.SpellAbleTrue : TileData.SpellAbleState.SpellAbleFalse);
+                    this.m_allSelectedTiles.Add(tile);
                 }
             }
-            num2++;
+            startY++;
         }
     }
 
@@ -148,14 +148,14 @@ public class SpellRangeHighlight : MonoBehaviour
     {
         int targetArea = this.m_TempleSkillInfo.TargetArea;
         // The grid is shifted down by half the side in tile rows so it is centred on the
-        // transform; for TargetArea 5, num is 2 and the start y is -300.
-        int num = targetArea / 2;
+        // transform; for TargetArea 5, halfSide is 2 and the start y is -300.
+        int halfSide = targetArea / 2;
         // The drag and overlap box is TargetArea cells of 214 units square; for TargetArea 3 it is
         // 642 by 642.
-        float num2 = (float)targetArea * 214f;
-        this.Response.size = new Vector2(num2, num2);
-        Vector2 vector = Vector2.zero;
-        vector.y -= (float)num * 2f * 75f;
+        float boxSize = targetArea * RESPONSE_CELL_SIZE;
+        this.Response.size = new Vector2(boxSize, boxSize);
+        Vector2 rowStart = Vector2.zero;
+        rowStart.y -= halfSide * 2f * HALF_TILE_HEIGHT;
         for (int i = 0; i < targetArea; i++)
         {
             for (int j = 0; j < targetArea; j++)
@@ -216,21 +216,21 @@ public class SpellRangeHighlight : MonoBehaviour
                         }
                     }
                 }
-                Vector2 vector2 = vector;
+                Vector2 gridPosition = rowStart;
                 // Each step in j moves one tile up-left (-150, +75), each step in i moves one tile
                 // up-right (+150, +75), giving the isometric diamond.
-                vector2.x -= 150f * (float)j;
-                vector2.y += 75f * (float)j;
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.GridPrefab);
-                gameObject.SetActive(true);
-                gameObject.transform.parent = this.GridRoot;
+                gridPosition.x -= HALF_TILE_WIDTH * j;
+                gridPosition.y += HALF_TILE_HEIGHT * j;
+                GameObject grid = UnityEngine.Object.Instantiate<GameObject>(this.GridPrefab);
+                grid.SetActive(true);
+                grid.transform.parent = this.GridRoot;
                 // z of 1 keeps the grids behind the overlay at the same depth.
-                gameObject.transform.localPosition = new Vector3(vector2.x, vector2.y, 1f);
-                gameObject.transform.localScale = Vector3.one;
-                gameObject.GetComponent<SpellGrid>().setPosition(position);
+                grid.transform.localPosition = new Vector3(gridPosition.x, gridPosition.y, 1f);
+                grid.transform.localScale = Vector3.one;
+                grid.GetComponent<SpellGrid>().setPosition(position);
             }
-            vector.x += 150f;
-            vector.y += 75f;
+            rowStart.x += HALF_TILE_WIDTH;
+            rowStart.y += HALF_TILE_HEIGHT;
         }
     }
 
@@ -262,39 +262,39 @@ public class SpellRangeHighlight : MonoBehaviour
             UIManager.inst.toast.Show(I2.Loc.ScriptLocalization.Get("toast_spell_area_no_valid_target", true), null, 4f, true);
             return;
         }
-        Hashtable hashtable = new Hashtable();
-        hashtable["x"] = coordinate.X;
-        hashtable["y"] = coordinate.Y;
-        Hashtable hashtable2 = new Hashtable();
-        hashtable2["config_id"] = this.m_TempleSkillInfo.internalId;
-        hashtable2["target"] = hashtable;
-        ArrayList arrayList = new ArrayList();
+        Hashtable center = new Hashtable();
+        center["x"] = coordinate.X;
+        center["y"] = coordinate.Y;
+        Hashtable postData = new Hashtable();
+        postData["config_id"] = this.m_TempleSkillInfo.internalId;
+        postData["target"] = center;
+        ArrayList allTarget = new ArrayList();
         // Only tiles marked castable are sent in all_target; x and y in target are the centre the
         // overlay sits on.
         using (List<TileData>.Enumerator enumerator = this.m_allSelectedTiles.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                TileData current = enumerator.Current;
-                if (current.CurrentSpellAbleState == TileData.SpellAbleState.SpellAbleTrue)
+                TileData tile = enumerator.Current;
+                if (tile.CurrentSpellAbleState == TileData.SpellAbleState.SpellAbleTrue)
                 {
-                    arrayList.Add(new Hashtable
+                    allTarget.Add(new Hashtable
                     {
                         {
                             "x",
-                            current.Location.X
+                            tile.Location.X
                         },
 
                         {
                             "y",
-                            current.Location.Y
+                            tile.Location.Y
                         }
                     });
                 }
             }
         }
-        hashtable2["all_target"] = arrayList;
-        MessageHub.inst.GetPortByAction("AllianceTemple:castSpell").SendRequest(hashtable2, delegate(bool result, object param)
+        postData["all_target"] = allTarget;
+        MessageHub.inst.GetPortByAction("AllianceTemple:castSpell").SendRequest(postData, delegate(bool result, object param)
         {
             // The sound plays only after a successful reply and only for spells with NeedDonation
             // equal to 0.
@@ -321,8 +321,8 @@ public class SpellRangeHighlight : MonoBehaviour
 
     public bool IsCollide(WorldCoordinate location)
     {
-        Vector3 vector = PVPMapData.MapData.ConvertWorldCoordinateToWorldPosition(location);
-        return this.Response.OverlapPoint(new Vector2(vector.x, vector.y));
+        Vector3 worldPosition = PVPMapData.MapData.ConvertWorldCoordinateToWorldPosition(location);
+        return this.Response.OverlapPoint(new Vector2(worldPosition.x, worldPosition.y));
     }
 
     public void StartDragging(DragGesture gesture)
@@ -342,20 +342,20 @@ public class SpellRangeHighlight : MonoBehaviour
             return;
         }
         Vector3 worldHitPoint = this.m_TileCamera.GetWorldHitPoint(gesture.Position);
-        float num = Vector3.Distance(this.m_LastScreenPosition, gesture.Position);
+        float moveDistance = Vector3.Distance(this.m_LastScreenPosition, gesture.Position);
         // Ignores moves under 0.001 screen units so jitter does not shift the overlay or the
         // camera.
-        if (num <= 0.001f)
+        if (moveDistance <= MOVEMENT_TOLERANCE)
         {
             return;
         }
         this.m_LastScreenPosition = gesture.Position;
-        Vector3 b = worldHitPoint - this.m_LastCursorPosition;
+        Vector3 delta = worldHitPoint - this.m_LastCursorPosition;
         this.m_LastCursorPosition = worldHitPoint;
         // While the box touches the viewport margin, the overlay moves at WALK_CROSS_FACTOR of the
         // finger movement, which slows it as the camera follows.
-        float d = this.IsWalkCross ? this.WALK_CROSS_FACTOR : 1f;
-        base.transform.position += d * b;
+        float speedFactor = this.IsWalkCross ? this.WALK_CROSS_FACTOR : 1f;
+        base.transform.position += speedFactor * delta;
         // Clamp first, then refresh tiles and camera, so both use the clamped position.
         this.ClampPosition();
         this.UpdateGrids();
@@ -377,31 +377,31 @@ public class SpellRangeHighlight : MonoBehaviour
     {
         Rect viewport = this.GetViewport();
         Rect rect = this.CalculateRange();
-        Vector3 b = Vector3.zero;
-        float x = viewport.min.x;
-        float x2 = viewport.max.x;
-        float y = viewport.min.y;
-        float y2 = viewport.max.y;
+        Vector3 cameraOffset = Vector3.zero;
+        float minX = viewport.min.x;
+        float maxX = viewport.max.x;
+        float minY = viewport.min.y;
+        float maxY = viewport.max.y;
         // Only the overflowing amount is moved: the camera is translated just far enough to bring
         // the box back inside the viewport. If the box is larger than the viewport, the max side
         // wins.
-        if (rect.min.x < x)
+        if (rect.min.x < minX)
         {
-            b.x = rect.min.x - x;
+            cameraOffset.x = rect.min.x - minX;
         }
-        if (rect.max.x > x2)
+        if (rect.max.x > maxX)
         {
-            b.x = rect.max.x - x2;
+            cameraOffset.x = rect.max.x - maxX;
         }
-        if (rect.min.y < y)
+        if (rect.min.y < minY)
         {
-            b.y = rect.min.y - y;
+            cameraOffset.y = rect.min.y - minY;
         }
-        if (rect.max.y > y2)
+        if (rect.max.y > maxY)
         {
-            b.y = rect.max.y - y2;
+            cameraOffset.y = rect.max.y - maxY;
         }
-        this.m_TileCamera.Translate(b);
+        this.m_TileCamera.Translate(cameraOffset);
     }
 
     private bool IsWalkCross
@@ -410,13 +410,13 @@ public class SpellRangeHighlight : MonoBehaviour
         {
             Rect viewport = this.GetViewport();
             Rect rect = this.CalculateRange();
-            float x = viewport.min.x;
-            float x2 = viewport.max.x;
-            float y = viewport.min.y;
-            float y2 = viewport.max.y;
+            float minX = viewport.min.x;
+            float maxX = viewport.max.x;
+            float minY = viewport.min.y;
+            float maxY = viewport.max.y;
             // Uses the same 0.001 inset as a tolerance, so a box resting exactly on the edge still
             // counts as crossing.
-            return rect.min.x < x + 0.001f || rect.max.x > x2 - 0.001f || rect.min.y < y + 0.001f || rect.max.y > y2 - 0.001f;
+            return rect.min.x < minX + POSITION_TOLERANCE || rect.max.x > maxX - POSITION_TOLERANCE || rect.min.y < minY + POSITION_TOLERANCE || rect.max.y > maxY - POSITION_TOLERANCE;
         }
     }
 
@@ -429,12 +429,12 @@ public class SpellRangeHighlight : MonoBehaviour
             Rect viewport = this.m_TileCamera.GetViewport();
             // The VIEWPORT_ fields shrink the camera viewport on each side, giving the margin that
             // triggers camera moves.
-            float x = viewport.min.x + this.VIEWPORT_LEFT;
-            float x2 = viewport.max.x - this.VIEWPORT_RIGHT;
-            float y = viewport.min.y + this.VIEWPORT_BOTTOM;
-            float y2 = viewport.max.y - this.VIEWPORT_TOP;
-            result.min = new Vector2(x, y);
-            result.max = new Vector2(x2, y2);
+            float minX = viewport.min.x + this.VIEWPORT_LEFT;
+            float maxX = viewport.max.x - this.VIEWPORT_RIGHT;
+            float minY = viewport.min.y + this.VIEWPORT_BOTTOM;
+            float maxY = viewport.max.y - this.VIEWPORT_TOP;
+            result.min = new Vector2(minX, minY);
+            result.max = new Vector2(maxX, maxY);
         }
         return result;
     }
@@ -473,18 +473,18 @@ public class SpellRangeHighlight : MonoBehaviour
         // (1279,2559) of that kingdom.
         location.X = 1;
         location.Y = 1;
-        Vector3 vector = PVPMapData.MapData.ConvertTileKXYToWorldPosition(location);
+        Vector3 nearCorner = PVPMapData.MapData.ConvertTileKXYToWorldPosition(location);
         location.X = 1279;
         location.Y = 2559;
-        Vector3 vector2 = PVPMapData.MapData.ConvertTileKXYToWorldPosition(location);
+        Vector3 farCorner = PVPMapData.MapData.ConvertTileKXYToWorldPosition(location);
         // yMin comes from the far corner and yMax from (1,1), because world y falls as tile
         // coordinates grow.
         return new Rect
         {
-            xMin = vector.x,
-            xMax = vector2.x,
-            yMin = vector2.y,
-            yMax = vector.y
+            xMin = nearCorner.x,
+            xMax = farCorner.x,
+            yMin = farCorner.y,
+            yMax = nearCorner.y
         };
     }
 
