@@ -529,34 +529,34 @@ public class WonderSettingDlg : Dialog
         int index = 0;
         for (int i = 0; i < allWorldFlagInfo.Count; i++)
         {
-            WorldFlagInfo current = allWorldFlagInfo[i];
+            WorldFlagInfo flagInfo = allWorldFlagInfo[i];
             // Flag "26" is listed only when the player's country is "TW"; skipped flags leave no
             // gap because index advances only for placed slots.
             string country = PlayerData.inst.Country;
             if (country != null)
             {
-                if (!country.Equals("TW") && current.ID.Equals("26"))
+                if (!country.Equals("TW") && flagInfo.ID.Equals("26"))
                 {
                     continue;
                 }
             }
             else
             {
-                if (current.ID.Equals("26"))
+                if (flagInfo.ID.Equals("26"))
                 {
                     continue;
                 }
             }
-            GameObject gameObject = NGUITools.AddChild(panel.flagRoot.gameObject, panel.orgFlagSlot.gameObject);
-            gameObject.SetActive(true);
+            GameObject go = NGUITools.AddChild(panel.flagRoot.gameObject, panel.orgFlagSlot.gameObject);
+            go.SetActive(true);
             // Grid of 6 columns at 340 by 230; e.g. the eighth placed flag (index 7) sits at x
             // 340, y -230.
-            gameObject.transform.localPosition = new Vector3((float)(index % 6 * 340), (float)(-(float)(index / 6) * 230), 0f);
-            WonderSettingFlagSlot component = gameObject.GetComponent<WonderSettingFlagSlot>();
-            component.onButtonClick += new Action<int>(this.SetFlag);
-            component.Selected(false);
-            component.Setup(current.ServerStoredId, current.SpriteName);
-            panel.flags.Add(component);
+            go.transform.localPosition = new Vector3(index % 6 * 340, -(float)(index / 6) * 230, 0f);
+            WonderSettingFlagSlot flagSlot = go.GetComponent<WonderSettingFlagSlot>();
+            flagSlot.onButtonClick += this.SetFlag;
+            flagSlot.Selected(false);
+            flagSlot.Setup(flagInfo.ServerStoredId, flagInfo.SpriteName);
+            panel.flags.Add(flagSlot);
             index++;
         }
         // Height uses the full config count, including any skipped flag; e.g. 13 flags give 319 +
@@ -568,16 +568,16 @@ public class WonderSettingDlg : Dialog
     {
         for (int i = 0; i < count; i++)
         {
-            GameObject gameObject = NGUITools.AddChild(panel.cityRoot.gameObject, panel.orgCitySlot.gameObject);
-            gameObject.SetActive(true);
+            GameObject go = NGUITools.AddChild(panel.cityRoot.gameObject, panel.orgCitySlot.gameObject);
+            go.SetActive(true);
             // Grid of 4 columns at 520 by 400; slot i gets index i + 1 and texture
             // worldmap_stronghold_(i + 1).
-            gameObject.transform.localPosition = new Vector3((float)(i % 4 * 520), (float)(-(float)(i / 4) * 400), 0f);
-            WonderSettingCitySlot component = gameObject.GetComponent<WonderSettingCitySlot>();
-            component.onButtonClick += new Action<int>(this.SetCity);
-            component.Selected(false);
-            component.Setup(i + 1, "Texture/WorldMap/worldmap_stronghold_" + (i + 1));
-            panel.citys.Add(component);
+            go.transform.localPosition = new Vector3(i % 4 * 520, -(float)(i / 4) * 400, 0f);
+            WonderSettingCitySlot citySlot = go.GetComponent<WonderSettingCitySlot>();
+            citySlot.onButtonClick += this.SetCity;
+            citySlot.Selected(false);
+            citySlot.Setup(i + 1, "Texture/WorldMap/worldmap_stronghold_" + (i + 1));
+            panel.citys.Add(citySlot);
         }
         // With count 0, (count - 1) / 4 truncates toward zero, giving a height of 459.
         panel.changeCityExpand.SetDetailHeight(459 + (count - 1) / 4 * 400);
