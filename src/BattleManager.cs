@@ -405,10 +405,10 @@ public class BattleManager
                         {
                             // The opponent is taken as the first player in the room list.
                             long uid = DragonKnightSystem.Instance.RoomManager.CurrentRoom.AllPlayer[0];
-                            Hashtable hashtabl = new Hashtable();
-                            hashtabl["opp_uid"] = uid;
+                            Hashtable postData = new Hashtable();
+                            postData["opp_uid"] = uid;
                            
-                            MessageHub.inst.GetPortByAction("dragonKnight:getPvpCompareInfo").SendRequest(hashtabl, delegate (bool ret, object orgData)
+                            MessageHub.inst.GetPortByAction("dragonKnight:getPvpCompareInfo").SendRequest(postData, delegate (bool ret, object orgData)
                             {
                                 if (ret)
                                 {
@@ -436,10 +436,10 @@ public class BattleManager
                                     pvpResultParam.targetHeal = evilHeal;
                                     pvpResultParam.targetDamage = myHurt;
 
-                                    Hashtable hashtable = orgData as Hashtable;
-                                    if (hashtable != null && hashtable.ContainsKey("talent"))
+                                    Hashtable compareInfo = orgData as Hashtable;
+                                    if (compareInfo != null && compareInfo.ContainsKey("talent"))
                                     {
-                                        Hashtable talent = hashtable["talent"] as Hashtable;
+                                        Hashtable talent = compareInfo["talent"] as Hashtable;
                                         if (talent != null)
                                         {
                                             DatabaseTools.UpdateData(talent, "1", ref pvpResultParam.targetTalent1);
