@@ -193,20 +193,20 @@ public class DungeonInventoryDiscardPopup : Popup
 	/// </summary>
 	public void OnTextInputCommit()
 	{
-		int num = 1;
-		if (!int.TryParse(TextInput.value, out num))
+		int count = 1;
+		if (!int.TryParse(TextInput.value, out count))
 		{
-			num = 1;
+			count = 1;
 		}
-		if (num <= 0)
+		if (count <= 0)
 		{
-			num = 1;
+			count = 1;
 		}
-		if (num > MaxCount)
+		if (count > MaxCount)
 		{
-			num = MaxCount;
+			count = MaxCount;
 		}
-		_useCount = num;
+		_useCount = count;
 		autoFix = false;
 		RefreshProgressBar(autoFixProgressBar);
 	}
@@ -217,20 +217,20 @@ public class DungeonInventoryDiscardPopup : Popup
     /// </summary>
     public void OnTextInputHandler()
     {
-        int num = 1;
-        if (!int.TryParse(TextInput.value, out num))
+        int count = 1;
+        if (!int.TryParse(TextInput.value, out count))
         {
             return;
         }
-        if (num <= 0)
+        if (count <= 0)
         {
             return;
         }
-        if (num > MaxCount)
+        if (count > MaxCount)
         {
-            num = MaxCount;
+            count = MaxCount;
         }
-        _useCount = num;
+        _useCount = count;
         autoFix = false;
         RefreshProgressBar(autoFixProgressBar);
     }
