@@ -377,8 +377,8 @@ public class ScoutReportPopup : BaseReportPopup
                 
                 for (int i = sortedKeyList.Count - 1; i >= 0; i--)
                 {   
-                    TierComponentData data1 = new TierComponentData(sortedKeyList[i], t[sortedKeyList[i]] as Hashtable); 
-                    tiers.Add(data1);
+                    TierComponentData tierData = new TierComponentData(sortedKeyList[i], t[sortedKeyList[i]] as Hashtable); 
+                    tiers.Add(tierData);
                 }
             }
             // Each player row is added to contentTable but given the tier table as its parent
