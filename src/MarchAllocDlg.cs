@@ -1204,7 +1204,7 @@ public class MarchAllocDlg : Dialog
             if (panel.list[i].troopCount > 0)
                 troops.Add(panel.list[i].troopInfo.ID, panel.list[i].troopCount);
         }
-        bool confirm2 = false;
+        bool needPeaceShieldWarning = false;
         switch (_data.marchType)
         {
             case MarchType.cityAttack:
@@ -1219,12 +1219,12 @@ public class MarchAllocDlg : Dialog
             case MarchType.digAttack:
             case MarchType.startRally:
             case MarchType.joinRally:
-                confirm2 = true;
+                needPeaceShieldWarning = true;
                 break;
         }
         // Hostile marches, and joining or occupying a wonder, first go through the peace-shield
         // warning. The march is sent only from its confirm callback.
-        if (confirm2)
+        if (needPeaceShieldWarning)
         {
             BoostManager.Instance.ShowPeaceShieldWarning(() =>
             {
@@ -1421,7 +1421,7 @@ public class MarchAllocDlg : Dialog
             singleMarchLimitCount = _data.maxTroopCount;
         }
 
-        float boosterLimitPercent = (float)singleMarchLimitCount / (float)totalCount;
+        float boosterLimitPercent = (float)singleMarchLimitCount / totalCount;
 
         totalCount = 0;
         for (int i = 0; i < panel.list.Count; i++)
@@ -1506,11 +1506,11 @@ public class MarchAllocDlg : Dialog
             DatabaseTools.CheckAndParseOrgData(orgData, out Hashtable data);
             if (data.ContainsKey("forced"))
             {
-                data["forced"] = (int)1;
+                data["forced"] = 1;
             }
             else
             {
-                data.Add("forced", (int)1);
+                data.Add("forced", 1);
             }
 
             // If the server asks for confirmation, the march is sent again with the forced flag,
@@ -1539,13 +1539,13 @@ public class MarchAllocDlg : Dialog
         }
         else
         {
-            Hashtable hashtable = orgData as Hashtable;
-            if (hashtable != null && hashtable.ContainsKey("errno"))
+            Hashtable data = orgData as Hashtable;
+            if (data != null && data.ContainsKey("errno"))
             {
-                int num = 0;
-                int.TryParse(hashtable["errno"].ToString(), out num);
+                int errno = 0;
+                int.TryParse(data["errno"].ToString(), out errno);
                 // For this error code the target block is refreshed before the dialog closes.
-                switch (num)
+                switch (errno)
                 {
                     case 1200080:
                         Utils.RefreshBlock(_data.targetLocation);
@@ -1569,7 +1569,7 @@ public class MarchAllocDlg : Dialog
             {
 
                 // The GvE resend sets "force" to 1, not "forced" as the march resend does.
-                data["force"] = (int)1;
+                data["force"] = 1;
                 UIManager.inst.OpenPopup(PopupEnum.DoubleButtonPopup, new DoubleButtonPopup.Parameter()
                 {
                     title = Utils.XLAT("id_uppercase_warning"),
