@@ -253,25 +253,25 @@ public class MarksmanData
 			// stays.
 			if (data["rewards"] != null)
 			{
-				Hashtable hashtable = data["rewards"] as Hashtable;
-				if (hashtable != null)
+				Hashtable rewards = data["rewards"] as Hashtable;
+				if (rewards != null)
 				{
 					this._rewardDataList.Clear();
 					// Declared outside the loop, so a slot missing "config_id" or "open_index"
 					// keeps the previous slot's value.
 					int rewardConfigId = 0;
 					int rewardOpenedStep = 0;
-					IEnumerator enumerator = hashtable.Keys.GetEnumerator();
+					IEnumerator enumerator = rewards.Keys.GetEnumerator();
 					while (enumerator.MoveNext())
 					{
-						Hashtable hashtable2 = hashtable[enumerator.Current.ToString()] as Hashtable;
+						Hashtable reward = rewards[enumerator.Current.ToString()] as Hashtable;
 						int rewardStayIndex = 0;
 						// A key that is not an integer gets slot index 0.
 						int.TryParse(enumerator.Current.ToString(), out rewardStayIndex);
-						if (hashtable2 != null)
+						if (reward != null)
 						{
-							DB.DatabaseTools.UpdateData(hashtable2, "config_id", ref rewardConfigId);
-							DB.DatabaseTools.UpdateData(hashtable2, "open_index", ref rewardOpenedStep);
+							DB.DatabaseTools.UpdateData(reward, "config_id", ref rewardConfigId);
+							DB.DatabaseTools.UpdateData(reward, "open_index", ref rewardOpenedStep);
 							// Slots with a config id of 0 or less are left out.
 							if (rewardConfigId > 0)
 							{
