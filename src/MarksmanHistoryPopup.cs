@@ -47,8 +47,8 @@ public class MarksmanHistoryPopup : Popup
 		{
 			for (int i = 0; i < rewardDataList.Count; i++)
 			{
-				MarksmanRewardItemRenderer value = this.CreateItemRenderer(rewardDataList[i], MarksmanData.RewardType.RECORD);
-				this._itemDict.Add(i, value);
+				MarksmanRewardItemRenderer itemRenderer = this.CreateItemRenderer(rewardDataList[i], MarksmanData.RewardType.RECORD);
+				this._itemDict.Add(i, itemRenderer);
 			}
 		}
 
@@ -57,11 +57,11 @@ public class MarksmanHistoryPopup : Popup
 
 	private void ClearData()
 	{
-		foreach (KeyValuePair<int, MarksmanRewardItemRenderer> current in this._itemDict)
+		foreach (KeyValuePair<int, MarksmanRewardItemRenderer> entry in this._itemDict)
 		{
-			GameObject gameObject = current.Value.gameObject;
-			gameObject.SetActive(false);
-			this._itemPool.Release(gameObject);
+			GameObject go = entry.Value.gameObject;
+			go.SetActive(false);
+			this._itemPool.Release(go);
 		}
 		this._itemDict.Clear();
 		// The pool is cleared after releasing, so items are not reused between opens.
@@ -80,10 +80,10 @@ public class MarksmanHistoryPopup : Popup
 
 	private MarksmanRewardItemRenderer CreateItemRenderer(MarksmanData.RewardData rewardData, MarksmanData.RewardType rewardType)
 	{
-		GameObject gameObject = this._itemPool.AddChild(this.grid.gameObject);
-		gameObject.SetActive(true);
-		MarksmanRewardItemRenderer component = gameObject.GetComponent<MarksmanRewardItemRenderer>();
-		component.SetData(rewardData, rewardType);
-		return component;
+		GameObject go = this._itemPool.AddChild(this.grid.gameObject);
+		go.SetActive(true);
+		MarksmanRewardItemRenderer itemRenderer = go.GetComponent<MarksmanRewardItemRenderer>();
+		itemRenderer.SetData(rewardData, rewardType);
+		return itemRenderer;
 	}
 }
