@@ -157,7 +157,7 @@ public class MarksmanPayload
         // the server rather than a stale copy.
         RequestServerData((ret, data) =>
         {
-            if ((bool)ret)
+            if (ret)
             {
                 if (TempMarksmanData.OncePlayFinished)
                 {
@@ -179,13 +179,13 @@ public class MarksmanPayload
         {
             // State is decoded only on success; the callback still runs on failure so callers can
             // react.
-            if ((bool)ret)
+            if (ret)
             {
                 this.Decode(data as Hashtable);
             }
             if (callback != null)
             {
-                callback((bool)ret, data);
+                callback(ret, data);
             }
         });
     }
@@ -197,13 +197,13 @@ public class MarksmanPayload
         hash.Add("index", index);
         MessageHub.inst.GetPortByAction("casino:luckyOpen").SendRequest(hash, (ret, data) =>
         {
-            if ((bool)ret)
+            if (ret)
             {
                 this.Decode(data as Hashtable);
             }
             if (callback != null)
             {
-                callback((bool)ret, data);
+                callback(ret, data);
             }
         });
     }
@@ -214,13 +214,13 @@ public class MarksmanPayload
         hash.Add("uid", PlayerData.inst.uid);
         MessageHub.inst.GetPortByAction("casino:luckyRefresh").SendRequest(hash, (ret, data) =>
         {
-            if ((bool)ret)
+            if (ret)
             {
                 this.Decode(data as Hashtable);
             }
             if (callback != null)
             {
-                callback((bool)ret, data);
+                callback(ret, data);
             }
         });
     }
@@ -236,13 +236,13 @@ public class MarksmanPayload
         {
             MessageHub.inst.GetPortByAction("casino:getLuckyInfo").SendRequest(hash, (ret, data) =>
             {
-                if ((bool)ret)
+                if (ret)
                 {
                     this.Decode(data as Hashtable);
                 }
                 if (callback != null)
                 {
-                    callback((bool)ret, data);
+                    callback(ret, data);
                 }
             });
         }
@@ -250,7 +250,7 @@ public class MarksmanPayload
         {
             MessageHub.inst.GetPortByAction("casino:getLuckyInfo").SendLoader(hash,(ret, data) =>
             {
-                if ((bool)ret)
+                if (ret)
                 {
                     this.Decode(data as Hashtable);
                 }

@@ -79,7 +79,7 @@ public class MarksmanPickDlg : UI.Dialog
 
         MarksmanPayload.Instance.StartMarksman((ret, data) =>
         {
-            if ((bool)ret)
+            if (ret)
             {
                 // ShowFirstMarksmanScene fetches again and then opens the play or pick dialog
                 // according to the new state.
@@ -94,7 +94,7 @@ public class MarksmanPickDlg : UI.Dialog
 
         MarksmanPayload.Instance.RefreshMarksmanRewards((ret, data) =>
         {
-            if ((bool)ret)
+            if (ret)
             {
                 UpdateRefreshUI();
                 UpdateUI();
