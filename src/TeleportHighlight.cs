@@ -617,8 +617,7 @@ public class TeleportHighlight : MonoBehaviour
 
     private static Boolean HasAdvanceTeleport()
     {
-        bool result = ItemBag.Instance.GetItemCountByShopID(SHOPITEM_TELEPORT) > 0;
-        return result;
+        return ItemBag.Instance.GetItemCountByShopID(SHOPITEM_TELEPORT) > 0;
     }
 
     private static Boolean HasArtifactTeleport()
@@ -634,20 +633,17 @@ public class TeleportHighlight : MonoBehaviour
 
     public static Boolean HasAllianceTeleport()
     {
-        bool result = ItemBag.Instance.GetItemCount(ALLIANCE_TELEPORT) > 0;
-        return result;
+        return ItemBag.Instance.GetItemCount(ALLIANCE_TELEPORT) > 0;
     }
 
     private static bool HasKingdomTeleportBack()
     {
-        bool result = ItemBag.Instance.GetItemCountByShopID(KINGDOM_TELEPORT_BACK) > 0;
-        return result;
+        return ItemBag.Instance.GetItemCountByShopID(KINGDOM_TELEPORT_BACK) > 0;
     }
 
     public static Boolean HasFortressTeleport()
     {
-        bool result = ItemBag.Instance.GetItemCount(FORTRESS_TELEPORT) > 0;
-        return result;
+        return ItemBag.Instance.GetItemCount(FORTRESS_TELEPORT) > 0;
     }
 
     private static Boolean CanBuyAdvancedTeleport()
@@ -835,16 +831,16 @@ public class TeleportHighlight : MonoBehaviour
         param.Okay = I2.Loc.ScriptLocalization.Get("id_uppercase_confirm");
         param.OkayCallback = () =>
         {
-            Hashtable hashtable = new Hashtable();
-            hashtable["world_id"] = targetLocation.K;
-            hashtable["map_x"] = targetLocation.X;
-            hashtable["map_y"] = targetLocation.Y;
-            hashtable["uid"] = PlayerData.inst.uid;
+            Hashtable postData = new Hashtable();
+            postData["world_id"] = targetLocation.K;
+            postData["map_x"] = targetLocation.X;
+            postData["map_y"] = targetLocation.Y;
+            postData["uid"] = PlayerData.inst.uid;
 
             var artifact = PlayerData.inst.playerCityData.GetSpecificArtifact("space_sword");
-            hashtable["artifact_id"] = artifact;
+            postData["artifact_id"] = artifact;
             // send request to server
-            RequestManager.inst.SendRequest("Artifact:castSkill", hashtable, (bool ret, object data) =>
+            RequestManager.inst.SendRequest("Artifact:castSkill", postData, (bool ret, object data) =>
             {
                  OnTeleportCallback(ret, data);
             }, true);
@@ -1170,9 +1166,9 @@ public class TeleportHighlight : MonoBehaviour
 
         if (error.ContainsKey("teleport"))
         {
-            int num ;
-            int.TryParse(error["teleport"].ToString(), out num);
-            PitExplorePayload.Instance.PitTeleportTimes = num;
+            int teleportTimes ;
+            int.TryParse(error["teleport"].ToString(), out teleportTimes);
+            PitExplorePayload.Instance.PitTeleportTimes = teleportTimes;
         }
     }
 
