@@ -53,8 +53,7 @@ public class HallOfKingDlg : Dialog
         {
             // Looked up by the player's world id on every access, so it reflects the latest loaded
             // data.
-            DB.HallOfKingData data = DB.DBManager.inst.DB_HallOfKing.Get(PlayerData.inst.userData.world_id);
-            return data;
+            return DB.DBManager.inst.DB_HallOfKing.Get(PlayerData.inst.userData.world_id);
         }
     }
 
