@@ -54,11 +54,11 @@ public class KingdomBossReportPopup : BaseReportPopup
 		if(kbrc.defender.original_total_troops == 0) kbrc.defender.original_total_troops = kbrc.defender.start_total_troops;
 		// The fill is the share of the boss's original troops still alive after this fight, e.g.
 		// 300 left of 1000 gives 0.3, shown as "30.00%".
-		float value = (float)kbrc.defender.end_total_troops/(float)kbrc.defender.original_total_troops;
+		float value = (float)kbrc.defender.end_total_troops/kbrc.defender.original_total_troops;
 		damageSlider.value = value;
 		// Width of the bar marking where this fight began, scaled to 574 units for a full bar,
 		// e.g. 600 of 1000 at the start gives 344.
-		float begindamage = (float)kbrc.defender.start_total_troops /(float)kbrc.defender.original_total_troops * 574;
+		float begindamage = (float)kbrc.defender.start_total_troops /kbrc.defender.original_total_troops * 574;
 		begintroops.width = (int)begindamage;
 		progressDesc.text = string.Format("{0:0.00%}",value);
 		
@@ -91,7 +91,7 @@ public class KingdomBossReportPopup : BaseReportPopup
 		receiveBtn.isEnabled = warMessage.attachment_status == 1;
 		if (receiveBtn.isEnabled)
 		{
-			EventDelegate.Add(receiveBtn.onClick, new EventDelegate.Callback(this.HandleReceiveBtnClick));
+			EventDelegate.Add(receiveBtn.onClick, this.HandleReceiveBtnClick);
 		}
 	}
 	
@@ -384,8 +384,8 @@ public class KingdomBossReportPopup : BaseReportPopup
 		base.OnShow(orgParam);
 		// The mail is kept for its category, id and attachment status, which the claim uses.
 		warMessage = param.mail as WarMessage;
-		string content1 = Utils.Object2Json(param.hashtable);
-		kbrc = JsonReader.Deserialize<KingdomBossReportContent>(content1);
+		string json = Utils.Object2Json(param.hashtable);
+		kbrc = JsonReader.Deserialize<KingdomBossReportContent>(json);
 		// Rewards must be parsed before Init, which reads _reward through UpdateReward.
 		ConfigReward();
 		Init();
