@@ -97,7 +97,7 @@ public class MarchBaseState : IMarchBaseState, IState
 		{
 			// Prepare runs as the setup callback, after the view is ready, and the returned troop
 			// length is stored on the state data.
-			this._stateData.troopLength = this.Controler.SetUpMarchView(this.StateData, new Action(this.Prepare));
+			this._stateData.troopLength = this.Controler.SetUpMarchView(this.StateData, this.Prepare);
 		}
 		else
 		{
