@@ -86,14 +86,14 @@ public class RoundActivityData : ActivityBaseData, IRankUIRewardData
         if (source == null)
             return;
         base.Decode(source);
-        bool flag = false;
-        flag |= DatabaseTools.UpdateData(source, Params.TOTAL_ROUND, ref _totalRounds);
-        flag |= DatabaseTools.UpdateData(source, Params.CURRENT_ROUND, ref _currentRound);
-        flag |= DatabaseTools.UpdateData(source, Params.CURRENT_ROUND_SCORE, ref _currentRoundScore);
-        flag |= DatabaseTools.UpdateData(source, Params.CURRENT_ROUND_RANK, ref _currentRoundRank);
-        flag |= DatabaseTools.UpdateData(source, Params.ACTIVITY_RANK, ref _activityRank);
-        flag |= DatabaseTools.UpdateData(source, Params.STRONGHOLD_LEVEL, ref _stronghold_level);
-        flag |= DatabaseTools.UpdateData(source, Params.IS_OPEN_RANKING, ref _isOpenRanking);
+        bool haveChange = false;
+        haveChange |= DatabaseTools.UpdateData(source, Params.TOTAL_ROUND, ref _totalRounds);
+        haveChange |= DatabaseTools.UpdateData(source, Params.CURRENT_ROUND, ref _currentRound);
+        haveChange |= DatabaseTools.UpdateData(source, Params.CURRENT_ROUND_SCORE, ref _currentRoundScore);
+        haveChange |= DatabaseTools.UpdateData(source, Params.CURRENT_ROUND_RANK, ref _currentRoundRank);
+        haveChange |= DatabaseTools.UpdateData(source, Params.ACTIVITY_RANK, ref _activityRank);
+        haveChange |= DatabaseTools.UpdateData(source, Params.STRONGHOLD_LEVEL, ref _stronghold_level);
+        haveChange |= DatabaseTools.UpdateData(source, Params.IS_OPEN_RANKING, ref _isOpenRanking);
 
         // Rounds are rebuilt only when a round count is known; otherwise the earlier Rounds are
         // kept.
