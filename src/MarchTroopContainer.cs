@@ -54,14 +54,14 @@ public class MarchTroopContainer : MonoBehaviour
         {
             if (marchOwnerName != null)
             {
-                var data1 = DBManager.inst.DB_User.Get(marchData.ownerUid);
-                marchOwnerName.text = data1 != null ? data1.userName : string.Empty;
+                var ownerUser = DBManager.inst.DB_User.Get(marchData.ownerUid);
+                marchOwnerName.text = ownerUser != null ? ownerUser.userName : string.Empty;
             }
 
             if (marchOwnerLevel != null)
             {
-                var data2 = DBManager.inst.DB_hero.Get(marchData.ownerUid);
-                marchOwnerLevel.text = data2 != null ? Utils.XLAT("id_lv") + data2.level : string.Empty;
+                var ownerHero = DBManager.inst.DB_hero.Get(marchData.ownerUid);
+                marchOwnerLevel.text = ownerHero != null ? Utils.XLAT("id_lv") + ownerHero.level : string.Empty;
             }
 
             if (marchOwnerTroopsCount != null)
@@ -80,7 +80,7 @@ public class MarchTroopContainer : MonoBehaviour
         //show the troops 
 		List<IconData> list = new List<IconData>();
 
-        Dictionary<Unit_StatisticsInfo, int> dictionary = new Dictionary<Unit_StatisticsInfo, int>();
+        Dictionary<Unit_StatisticsInfo, int> troopCounts = new Dictionary<Unit_StatisticsInfo, int>();
         List<Unit_StatisticsInfo> listUnitStatistics = new List<Unit_StatisticsInfo>();
         
 		foreach (var key in marchData.troopsInfo.troops.Keys) {
@@ -92,7 +92,7 @@ public class MarchTroopContainer : MonoBehaviour
             int count = marchData.troopsInfo.troops[key].Count;
             // Add throws on a duplicate key, so two troop keys resolving to the same statistics
             // entry would fail here.
-            dictionary.Add(d, count);
+            troopCounts.Add(d, count);
             listUnitStatistics.Add(d);
 		}
 
@@ -105,7 +105,7 @@ public class MarchTroopContainer : MonoBehaviour
         for (int i = 0; i < listUnitStatistics.Count; i++)
         {
             Unit_StatisticsInfo d = listUnitStatistics[i];
-            int count = dictionary[d];
+            int count = troopCounts[d];
             IconData data = new IconData();
             data.image = string.Format("{0}{1}", TEXTURE_PATH_PRE, d.Image);
             data.contents = new string[3];
