@@ -195,15 +195,15 @@ public class TroopDetailItem : MonoBehaviour, IRecycle {
         foreach (var item in ss)
         {
             myheight -= soldierInfoHeight / 2;
-            GameObject go2 =  PrefabManagerEx.Instance.Spawn(soldierInfo.gameObject, soldierInfo.transform.parent);
-            go2.gameObject.SetActive(true);
-            pool.Add(go2);
-            Vector3 pos2 = soldierInfo.transform.localPosition;
-            pos2.y = myheight;
-            go2.transform.localPosition = pos2;
+            GameObject infoGo =  PrefabManagerEx.Instance.Spawn(soldierInfo.gameObject, soldierInfo.transform.parent);
+            infoGo.gameObject.SetActive(true);
+            pool.Add(infoGo);
+            Vector3 infoPos = soldierInfo.transform.localPosition;
+            infoPos.y = myheight;
+            infoGo.transform.localPosition = infoPos;
             myheight -= soldierInfoHeight / 2;
 
-            SoldierInfo info = go2.GetComponent<SoldierInfo>();
+            SoldierInfo info = infoGo.GetComponent<SoldierInfo>();
             info.SeedData(item);
         }
     }
@@ -251,10 +251,10 @@ public class TroopDetailItem : MonoBehaviour, IRecycle {
         // found.
         if (d.showLegend == false)
         {
-            Transform transform = this.transform.FindChild("LegendTitle");
-            if (transform)
+            Transform legendTitle = this.transform.FindChild("LegendTitle");
+            if (legendTitle)
             {
-                transform.gameObject.SetActive(false);
+                legendTitle.gameObject.SetActive(false);
             }
         }
     }
