@@ -86,8 +86,8 @@ public class GVERewardsPopup : BaseReportPopup
 		killilc.FeedData(ilcd);
 		// The required item's name is looked up for both branches, so advanced_req_id must exist
 		// even when no advanced rewards were earned.
-		ItemStaticInfo item2 = ConfigManager.inst.DB_Items.GetItem (bd.advanced_req_id);
-		paramDic = new Dictionary<string, string> () { { "0", item2.LocName} };
+		ItemStaticInfo requiredItem = ConfigManager.inst.DB_Items.GetItem (bd.advanced_req_id);
+		paramDic = new Dictionary<string, string> () { { "0", requiredItem.LocName} };
 		if (grc.has_advanced_rewards == 1) 
 		{
 			ShowLimitRewards (true);
