@@ -136,8 +136,8 @@ public class PVEMonsterTile : PVETile
             if (this.m_SkinnedMeshRenderers != null)
             {
                 int id = this.calculator.GetSortingLayerID();
-                int num = this.m_SkinnedMeshRenderers.Length;
-                for (int i = 0; i < num; ++i)
+                int rendererCount = this.m_SkinnedMeshRenderers.Length;
+                for (int i = 0; i < rendererCount; ++i)
                 {
                     this.m_SkinnedMeshRenderers[i].sortingLayerID = id;
                 }
