@@ -340,11 +340,9 @@ public class MarchViewControler : MonoBehaviour
     /// </summary>
     private Vector3 CalcPoint(Vector3 point, int dir, MarchData marchData)
     {
-        Vector3 result;
         float radius = 0f;
-        Vector3 v3 = GetDeltaPosition(ref radius, marchData);
-        result = point + dir * v3;
-        return result;
+        Vector3 deltaPosition = GetDeltaPosition(ref radius, marchData);
+        return point + dir * deltaPosition;
     }
 
     public void SetRallyAttackDone()
