@@ -791,13 +791,13 @@ public class PVPController : MonoBehaviour
                 }, true);
                 break;
             case TileType.WonderTower:
-                var tileData2 = m_MapData.GetReferenceAt(target);
-                var param2 = new Hashtable();
+                var towerTileData = m_MapData.GetReferenceAt(target);
+                var towerParam = new Hashtable();
                 // A tower is identified by both world id and tower id. Otherwise it follows the
                 // same capacity flow as the wonder.
-                param2.Add("world_id", tileData2.WonderTowerData.WORLD_ID);
-                param2.Add("tower_id", tileData2.WonderTowerData.TOWER_ID);
-                RequestManager.inst.SendRequest("wonder:getWonderCapacity", param2, (arg1, arg2) =>
+                towerParam.Add("world_id", towerTileData.WonderTowerData.WORLD_ID);
+                towerParam.Add("tower_id", towerTileData.WonderTowerData.TOWER_ID);
+                RequestManager.inst.SendRequest("wonder:getWonderCapacity", towerParam, (arg1, arg2) =>
                 {
                     if (arg1)
                     {
@@ -808,17 +808,17 @@ public class PVPController : MonoBehaviour
                             capacity = setParam["capacity"].ToString();
                         }
 
-                        if (tileData2.WonderTowerData != null && !string.IsNullOrEmpty(capacity))
+                        if (towerTileData.WonderTowerData != null && !string.IsNullOrEmpty(capacity))
                         {
                             int cap = 0;
                             if (int.TryParse(capacity, out cap))
                             {
-                                tileData2.WonderTowerData.MaxTroopsCount = cap;
+                                towerTileData.WonderTowerData.MaxTroopsCount = cap;
                             }
 
-                            if (tileData2.WonderTowerData.MaxTroopsCount < 0)
+                            if (towerTileData.WonderTowerData.MaxTroopsCount < 0)
                             {
-                                tileData2.WonderTowerData.MaxTroopsCount = 0;
+                                towerTileData.WonderTowerData.MaxTroopsCount = 0;
                             }
                         }
                     }
@@ -826,7 +826,7 @@ public class PVPController : MonoBehaviour
                     UIManager.inst.OpenDlg("MarchAllocDlg", new MarchAllocDlg.Parameter()
                     {
                         location = target,
-                        desTroopCount = (int)(tileData2.WonderTowerData.MaxTroopsCount == 0 ? -1 : tileData2.WonderTowerData.MaxTroopsCount - tileData2.WonderTowerData.CurrentTroopsCount),
+                        desTroopCount = (int)(towerTileData.WonderTowerData.MaxTroopsCount == 0 ? -1 : towerTileData.WonderTowerData.MaxTroopsCount - towerTileData.WonderTowerData.CurrentTroopsCount),
                         marchType = MarchAllocDlg.MarchType.wonderReinforce
                     }, true, true, true);
                 }, true);
