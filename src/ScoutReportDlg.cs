@@ -96,34 +96,34 @@ public class ScoutReportDlg : BaseReportPopup
             return;
         }
 
-        DefendTroopDetail tmp = null;
-        if (src.troops.TryGetValue("defending_troops", out tmp))
+        DefendTroopDetail defendingTroops = null;
+        if (src.troops.TryGetValue("defending_troops", out defendingTroops))
         {
             troopdetailGroup.SetActive(true);
             DefendInfo.Data did = new DefendInfo.Data();
-            tmp.SummarizeDefendTroop(ref did);
+            defendingTroops.SummarizeDefendTroop(ref did);
             DefendInfo di = troopdetailGroup.GetComponent<DefendInfo>();
             di.SeedData(ScriptLocalization.Get("scout_report_section_uppercase_troops", true), did);
             // Folding or unfolding a section changes its height, so the groups below it must be
             // re-stacked.
             di.toggleDefendInfo += ArrangeLayout;
         }
-        DefendTroopDetail tmp2 = null;
-        if (src.troops.TryGetValue("traps", out tmp2))
+        DefendTroopDetail traps = null;
+        if (src.troops.TryGetValue("traps", out traps))
         {
             trapsGroup.SetActive(true);
             DefendInfo.Data did = new DefendInfo.Data();
-            tmp2.SummarizeDefendTrap(ref did);
+            traps.SummarizeDefendTrap(ref did);
             DefendInfo di = trapsGroup.GetComponent<DefendInfo>();
             di.SeedData(ScriptLocalization.Get("scout_report_section_uppercase_traps", true), did);
             di.toggleDefendInfo += ArrangeLayout;
         }
-        DefendTroopDetail tmp3 = null;
-        if (src.troops.TryGetValue("reinforcing_troops", out tmp3))
+        DefendTroopDetail reinforcingTroops = null;
+        if (src.troops.TryGetValue("reinforcing_troops", out reinforcingTroops))
         {
             reinforceGroup.SetActive(true);
             DefendInfo.Data did = new DefendInfo.Data();
-            tmp3.SummarizeDefendReinforcement(ref did);
+            reinforcingTroops.SummarizeDefendReinforcement(ref did);
             DefendInfo di = reinforceGroup.GetComponent<DefendInfo>();
             di.SeedData(ScriptLocalization.Get("scout_report_section_uppercase_reinforcement", true), did);
             di.toggleDefendInfo += ArrangeLayout;
