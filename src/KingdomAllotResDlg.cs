@@ -531,16 +531,16 @@ public class KingdomAllotResDlg : UI.Dialog
         switch (sliderTag)
         {
             case TagFood:
-                m_foodSlider.value = m_food <= 0 ? 0f : (float)m_food / (float)FoodMax;
+                m_foodSlider.value = m_food <= 0 ? 0f : (float)m_food / FoodMax;
                 break;
             case TagWood:
-                m_woodSlider.value = m_wood <= 0 ? 0f : (float)m_wood / (float)WoodMax;
+                m_woodSlider.value = m_wood <= 0 ? 0f : (float)m_wood / WoodMax;
                 break;
             case TagOre:
-                m_oreSlider.value = m_ore <= 0 ? 0f : (float)m_ore / (float)OreMax;
+                m_oreSlider.value = m_ore <= 0 ? 0f : (float)m_ore / OreMax;
                 break;
             case TagSliver:
-                m_sliverSlider.value = m_sliver <= 0 ? 0f : (float)m_sliver / (float)SliverMax;
+                m_sliverSlider.value = m_sliver <= 0 ? 0f : (float)m_sliver / SliverMax;
                 break;
         }
     }
