@@ -225,7 +225,7 @@ public class MarchSpeedUpPopup : Popup
 			int timeLeft = m_Parameter.marchData.endTime - NetServerTime.inst.ServerTimestamp;
 			int timeLength = m_Parameter.marchData.endTime - m_Parameter.marchData.startTime;
 			// Fraction elapsed. For example, 40 s left of 160 s gives 0.75.
-			m_Progress.value = 1f - ((float)timeLeft / (float)timeLength);
+			m_Progress.value = 1f - ((float)timeLeft / timeLength);
 			m_Timer.text = Utils.FormatTime(timeLeft);
 		}
 		// Keeps the tile camera on the troops, and syncs the map's current K/X/Y to where the
