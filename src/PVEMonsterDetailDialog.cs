@@ -225,7 +225,7 @@ public class PVEMonsterDetailDialog : Dialog
                 spirit.color = Color.white;
             }
             Dictionary<string, string> param = new Dictionary<string, string>();
-            param.Add("num", (int)(PlayerData.inst.userData.monster_level + 1) + "");
+            param.Add("num", (PlayerData.inst.userData.monster_level + 1) + "");
             normalTip.text = I2.Loc.ScriptLocalization.GetWithPara("monster_attack_recommended_monster_level_description", param, true);
             NGUITools.SetActive(attackBt.gameObject, _open);
             NGUITools.SetActive(normalTip.gameObject, !_open);
