@@ -36,7 +36,7 @@ public class PVPEncounterBanner : SpriteBanner
 			m_Level = tile.Level;
 			
 			if (tile.TileType == TileType.Encounter) {
-				WorldEncounterData war = ConfigManager.inst.DB_WorldEncount.GetData ((long)tile.ResourceId);
+				WorldEncounterData war = ConfigManager.inst.DB_WorldEncount.GetData (tile.ResourceId);
 				if (war != null) {
 					this.Level = war.level;
 					this.Name = ScriptLocalization.Get (war.Name, false); 
