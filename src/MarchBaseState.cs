@@ -164,7 +164,7 @@ public class MarchBaseState : IMarchBaseState, IState
 			}
 			// Snaps to the target only when more than 1 unit away, avoiding a visible jump for
 			// small drift.
-			if (Vector3.Distance(this.Controler.transform.position, this.StateData.moveTargetPosition) > 1f)
+			if (Vector3.Distance(this.Controler.transform.position, this.StateData.moveTargetPosition) > MIN_DISTANCE)
 			{
 				this.Controler.transform.position = this.StateData.moveTargetPosition;
 			}
