@@ -116,9 +116,9 @@ public class WonderHallOfFameDetail : MonoBehaviour
         {
             // Each key is the ruler's time; a key that fails to parse gives time 0.
             string key = keys.Current.ToString();
-            object obj = data[keys.Current] as object;
+            object entry = data[keys.Current];
             WonderKingUIData d = new WonderKingUIData();
-            if (d.Decode(obj))
+            if (d.Decode(entry))
             {
                 long time = 0;
                 long.TryParse(key, out time);
