@@ -191,11 +191,11 @@ public class ChatMenuPopup : Popup
     {
         UIManager.inst.ClosePopup(ID);
         HubPort getPlayerInfoPort = MessageHub.inst.GetPortByAction("Player:loadUserBasicInfo");
-        Hashtable param = new Hashtable();
-        param["target_uid"] = _personalUid;
+        Hashtable postData = new Hashtable();
+        postData["target_uid"] = _personalUid;
         // The callback ignores the success flag, so the mute popup opens even when the request
         // fails.
-        getPlayerInfoPort.SendRequest(param, (bool arg1, object arg2) =>
+        getPlayerInfoPort.SendRequest(postData, (bool arg1, object arg2) =>
         {
             UIManager.inst.OpenPopup("Chat/ChatMutePopup", new ChatMutePopup.Paramer()
             {
@@ -211,12 +211,10 @@ public class ChatMenuPopup : Popup
     protected void OnConfirmReportIcon()
     {
 
-        Hashtable parameter;
-        Hashtable args = new Hashtable();
-        args.Add("report_uid", _personalUid);
-        parameter = args;
+        Hashtable postData = new Hashtable();
+        postData.Add("report_uid", _personalUid);
 
-        RequestManager.inst.SendRequest("Player:reportIcon", parameter, OnReportCallback);
+        RequestManager.inst.SendRequest("Player:reportIcon", postData, OnReportCallback);
     }
 
     protected void OnReportCallback(bool result, object data)
@@ -261,9 +259,9 @@ public class ChatMenuPopup : Popup
 
     public void OnModMail()
     {
-        List<string> list = new List<string>();
-        list.Add(_personalName);
-        PlayerData.inst.mail.SendModMail(_personalUid, list);
+        List<string> names = new List<string>();
+        names.Add(_personalName);
+        PlayerData.inst.mail.SendModMail(_personalUid, names);
 
         UI.UIManager.inst.CloseTopPopup();
     }
