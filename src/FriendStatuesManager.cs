@@ -99,14 +99,14 @@ public class FriendStatuesManager
 		
 	void UpdateOnlineStatues(object orgdata)
 	{
-		Hashtable hashtable;
+		Hashtable data;
 		// Payload entries overwrite or add flags, and flags for uids that are absent are left as
 		// they were. The count is then recomputed from scratch rather than adjusted.
-		if (DatabaseTools.CheckAndParseOrgData (orgdata, out hashtable)) {
-			foreach (var key in hashtable.Keys) {
+		if (DatabaseTools.CheckAndParseOrgData (orgdata, out data)) {
+			foreach (var key in data.Keys) {
 				var uid = long.Parse (key.ToString ());
 				// Parsing throws if a key is not a number or a value is not true or false.
-				var state = bool.Parse (hashtable [key].ToString ());
+				var state = bool.Parse (data [key].ToString ());
 				if (friendStatues.ContainsKey (uid)) {
 					friendStatues [uid] = state;
 				} else {
@@ -147,13 +147,13 @@ public class FriendStatuesManager
 
 	private long CheckUserId(object orgdata)
 	{
-		Hashtable hashtable;
-		if (!DatabaseTools.CheckAndParseOrgData (orgdata, out hashtable))
+		Hashtable data;
+		if (!DatabaseTools.CheckAndParseOrgData (orgdata, out data))
 			return 0;
 		long uid;
 		// An indexer on a missing "uid" key returns null, so ToString then throws instead of
 		// yielding zero.
-		if (!long.TryParse (hashtable ["uid"].ToString (), out uid))
+		if (!long.TryParse (data ["uid"].ToString (), out uid))
 			return 0;
 		return uid;
 	}
