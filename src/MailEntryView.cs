@@ -95,13 +95,13 @@ public class MailEntryView : MonoBehaviour
     {
         if(displayOriginalContent)
         {
-            NLPUtils.Instance.TranslateAsyc( currentEntry.content, Language.TranslateTarget, "en", currentEntry.fromUID.ToString(), "mail", ( bool arg1, string arg2, string arg3 )=>
+            NLPUtils.Instance.TranslateAsyc( currentEntry.content, Language.TranslateTarget, "en", currentEntry.fromUID.ToString(), "mail", ( bool success, string translatedText, string sourceLanguage )=>
             {
-                if (arg1)
+                if (success)
                 {
-                    machineTargetText = arg2;
-                    contentLabel.text = (currentEntry.sendToAll ? Utils.XLAT("mail_message_type_sent_to_all") : string.Empty) + I2.Loc.ScriptLocalization.Get( arg2, true);
-                    translateTip.text = I2.Loc.ScriptLocalization.GetWithMultyContents("chat_original_lang_description", true, new[] { Utils.XLAT("translated_lang_" + arg3) });
+                    machineTargetText = translatedText;
+                    contentLabel.text = (currentEntry.sendToAll ? Utils.XLAT("mail_message_type_sent_to_all") : string.Empty) + I2.Loc.ScriptLocalization.Get( translatedText, true);
+                    translateTip.text = I2.Loc.ScriptLocalization.GetWithMultyContents("chat_original_lang_description", true, new[] { Utils.XLAT("translated_lang_" + sourceLanguage) });
                     // The flag only flips when translation succeeds, so a failed translation
                     // leaves the original text showing and the next tap tries again.
                     displayOriginalContent = false;
