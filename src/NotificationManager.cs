@@ -45,17 +45,17 @@ public class NotificationManager
 
 	public void SetConfig(object result)
 	{;
-		Hashtable hashtable = result as Hashtable;
-		if (hashtable != null)
+		Hashtable config = result as Hashtable;
+		if (config != null)
 		{;
 			// Cleared before refilling, so any type the server leaves out goes back to on. Keys
 			// and values must be integer strings or int.Parse throws.
 			this.settings.Clear();
-			IEnumerator enumerator = hashtable.Keys.GetEnumerator();
+			IEnumerator enumerator = config.Keys.GetEnumerator();
 			while (enumerator.MoveNext())
 			{;
 				int key = int.Parse(enumerator.Current.ToString());
-				int value = int.Parse(hashtable[enumerator.Current].ToString());
+				int value = int.Parse(config[enumerator.Current].ToString());
 				this.settings.Add(key, value);
 			}
 		}
@@ -65,14 +65,14 @@ public class NotificationManager
 	{
 		if (this.sendCount.ContainsKey(id))
 		{;
-			int num = 1;
+			int increment = 1;
 			if (this.sendTime.ContainsKey(id))
 			{;
-				this.sendTime[id] += num;
+				this.sendTime[id] += increment;
 			}
 			else
 			{;
-				this.sendTime.Add(id, num);
+				this.sendTime.Add(id, increment);
 			}
 		}
 	}
@@ -135,33 +135,33 @@ public class NotificationManager
 
 	public void SaveSetting(int type, bool isOpen)
 	{
-		int num = isOpen ? 1 : 0;
+		int value = isOpen ? 1 : 0;
 		if (this.settings.ContainsKey(type))
 		{;
-			this.settings[type] = num;
+			this.settings[type] = value;
 		}
 		else
 		{;
-			this.settings.Add(type, num);
+			this.settings.Add(type, value);
 		}
-		Hashtable hashtable = new Hashtable();
-		Hashtable hashtable2 = new Hashtable();
+		Hashtable postData = new Hashtable();
+		Hashtable config = new Hashtable();
 		// The server always receives types 1 to 10, with unset ones as 1. Types outside that range
 		// are kept locally but never sent.
 		for (int i = 1; i <= 10; i++)
 		{
 			if (this.settings.ContainsKey(i))
 			{;
-				hashtable2.Add(i.ToString(), this.settings[i]);
+				config.Add(i.ToString(), this.settings[i]);
 			}
 			else
 			{;
-				hashtable2.Add(i.ToString(), 1);
+				config.Add(i.ToString(), 1);
 			}
 		}
-		hashtable.Add("config", hashtable2);
-		hashtable.Add("uid", PlayerData.inst.uid);
-		RequestManager.inst.SendRequest("player:setNotificationConfig", hashtable, null, false);
+		postData.Add("config", config);
+		postData.Add("uid", PlayerData.inst.uid);
+		RequestManager.inst.SendRequest("player:setNotificationConfig", postData, null, false);
 	}
 
 	public void Initialize()
@@ -172,7 +172,7 @@ public class NotificationManager
 		if (this.needToGoto)
 		{;
 			this.needToGoto = false;
-			UIManager.inst.OnWindowClear += new Action(this.OnWindowClear);
+			UIManager.inst.OnWindowClear += this.OnWindowClear;
 		}
 		if (this.isInit)
 		{
@@ -213,7 +213,7 @@ public class NotificationManager
 		}
 		else
 		{;
-			UIManager.inst.OnWindowClear += new Action(this.OnWindowClear);
+			UIManager.inst.OnWindowClear += this.OnWindowClear;
 		}
 	}
 
@@ -235,7 +235,7 @@ public class NotificationManager
 	private void OnWindowClear()
 	{;
 		// One-shot handler that unsubscribes itself before navigating.
-		UIManager.inst.OnWindowClear -= new Action(this.OnWindowClear);
+		UIManager.inst.OnWindowClear -= this.OnWindowClear;
 		this.GotoFromNotificationData();
 	}
 
@@ -325,23 +325,23 @@ public class NotificationManager
 		{
 			return;
 		}
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				string text = androidJavaObject.Call<string>("getNotificationData", new object[0]);
+				string localJson = activity.Call<string>("getNotificationData", new object[0]);
 				// A local notification payload wins over a push payload. Either way the activity
 				// data is cleared so the same tap is not handled twice.
-				if (string.IsNullOrEmpty(text))
+				if (string.IsNullOrEmpty(localJson))
 				{
-					string json = androidJavaObject.Call<string>("getGCMNotificationData", new object[0]);;
+					string json = activity.Call<string>("getGCMNotificationData", new object[0]);;
 					this.ReviceGCM(json);
-					androidJavaObject.Call("clearNotificationData", new object[0]);
+					activity.Call("clearNotificationData", new object[0]);
 				}
 				else
 				{;
-					this.OnReviceNotificationData(text);
-					androidJavaObject.Call("clearNotificationData", new object[0]);
+					this.OnReviceNotificationData(localJson);
+					activity.Call("clearNotificationData", new object[0]);
 				}
 			}
 		}
@@ -353,31 +353,31 @@ public class NotificationManager
 		{
 			return;
 		}
-		Hashtable hashtable = Utils.Json2Object(json, true) as Hashtable;
-		if (hashtable != null)
+		Hashtable payload = Utils.Json2Object(json, true) as Hashtable;
+		if (payload != null)
 		{
-			if (hashtable.ContainsKey("acme") && hashtable["acme"] != null)
+			if (payload.ContainsKey("acme") && payload["acme"] != null)
 			{;
-				string text = hashtable["acme"].ToString();
-				string text2 = string.Empty;
+				string code = payload["acme"].ToString();
+				string buildingType = string.Empty;
 				// Any other code leaves no target, and nothing is opened.
-				switch (text)
+				switch (code)
 				{
-				case "1":
-					text2 = "valut";
+				case NotificationData.VALUT:
+					buildingType = "valut";
 					break;
-				case "2":
-					text2 = "reception";
+				case NotificationData.RECEPTION:
+					buildingType = "reception";
 					break;
-				case "3":
-					text2 = "black_market";
+				case NotificationData.BLACK_MARKET:
+					buildingType = "black_market";
 					break;
 				}
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(buildingType))
 				{;
 					// Same shape that OnReviceNotificationData builds: classname plus a
 					// JSON-encoded content string.
-					string content = "{\"classname\":\"LPFocusConstantBuilding\",\"content\":\"{\\\"buildingType\\\":\\\"" + text2 + "\\\"}\"}";
+					string content = "{\"classname\":\"LPFocusConstantBuilding\",\"content\":\"{\\\"buildingType\\\":\\\"" + buildingType + "\\\"}\"}";
 					this.SetGotoParam(content);
 				}
 			}
@@ -386,21 +386,21 @@ public class NotificationManager
 
 	public void SendReturnBackNotification()
 	{;
-		int num = 30;
-		int num2 = 172800;
+		int reminderCount = 30;
+		int firstDelay = 172800;
 		string message = ScriptLocalization.Get("notification_call_back", true);
 		NotificationData notificationData = new NotificationData();
 		notificationData.Message = message;
-		notificationData.RemainTime = num2;
+		notificationData.RemainTime = firstDelay;
 		this.Send(notificationData);
-		int num3 = 86400;
+		int secondsPerDay = 86400;
 		// Reminders fall every 5 days: 86400 * (i + 1) * 5 gives 5, 10, … 150 days for i = 0 … 29.
 		// One more is added at 172800 s.
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < reminderCount; i++)
 		{;
 			notificationData = new NotificationData();
 			notificationData.Message = message;
-			notificationData.RemainTime = num3 * (i + 1) * 5;
+			notificationData.RemainTime = secondsPerDay * (i + 1) * 5;
 			this.Send(notificationData);
 		}
 	}
@@ -409,53 +409,53 @@ public class NotificationManager
 	{
 		if (this.CheckIDCanSend("build_finish"))
 		{;
-			Dictionary<long, JobHandle> dictionary = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_BUILDING_CONSTRUCTION);
-			if (dictionary != null)
+			Dictionary<long, JobHandle> jobs = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_BUILDING_CONSTRUCTION);
+			if (jobs != null)
 			{;
-				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = dictionary.Values.GetEnumerator();
+				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = jobs.Values.GetEnumerator();
 				while (enumerator.MoveNext())
 				{;
-					JobHandle current = enumerator.Current;
-					if (current != null)
+					JobHandle job = enumerator.Current;
+					if (job != null)
 					{
-						Hashtable hashtable = current.Data as Hashtable;
-						if (hashtable == null)
+						Hashtable jobData = job.Data as Hashtable;
+						if (jobData == null)
 						{
 							continue;
 						}
-						string a = string.Empty;
-						if (hashtable.ContainsKey("building_id") && hashtable["building_id"] != null)
+						string buildingIdText = string.Empty;
+						if (jobData.ContainsKey("building_id") && jobData["building_id"] != null)
 						{
-							a = hashtable["building_id"].ToString();
+							buildingIdText = jobData["building_id"].ToString();
 						}
-						if (string.IsNullOrEmpty(a))
+						if (string.IsNullOrEmpty(buildingIdText))
 						{
 							continue;
 						}
-						long num = 0L;
+						long buildingId = 0L;
 						// Jobs whose building_id is missing, not a number, or not a known building
 						// are skipped.
-						if (!long.TryParse(a, out num))
+						if (!long.TryParse(buildingIdText, out buildingId))
 						{
 							continue;
 						}
-						CityManager.BuildingItem buildingFromID = CityManager.inst.GetBuildingFromID(num);
+						CityManager.BuildingItem buildingFromID = CityManager.inst.GetBuildingFromID(buildingId);
 						if (buildingFromID == null)
 						{
 							continue;
 						}
-						BuildingInfo data = ConfigManager.inst.DB_Building.GetData(buildingFromID.mType, buildingFromID.mLevel);
+						BuildingInfo buildingInfo = ConfigManager.inst.DB_Building.GetData(buildingFromID.mType, buildingFromID.mLevel);
 						if (buildingFromID != null)
 						{
-							string paramString = ScriptLocalization.Get(data.Building_LOC_ID, false);
-							NotificationData notificationData = NotificationFactory.Instance.CreateData("build_finish", current.LeftTime(), new string[]
+							string paramString = ScriptLocalization.Get(buildingInfo.Building_LOC_ID, false);
+							NotificationData notificationData = NotificationFactory.Instance.CreateData("build_finish", job.LeftTime(), new string[]
 							{
 								paramString
 							});
 							notificationData.Data = this.GetNotificationExtraData(notificationData.ID, "LPFocusSpecificBuilding", new string[]
 							{
 								"id",
-								num.ToString(),
+								buildingId.ToString(),
 								"buildingType",
 								buildingFromID.mType
 							});
@@ -486,10 +486,10 @@ public class NotificationManager
 	{
 		if (this.CheckIDCanSend("protection_time_up"))
 		{;
-			JobHandle singleJobByClass = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_PEACE_SHIELD);
-			if (singleJobByClass != null)
+			JobHandle job = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_PEACE_SHIELD);
+			if (job != null)
 			{;
-				NotificationData data = NotificationFactory.Instance.CreateData("protection_time_up", singleJobByClass.LeftTime(), new string[0]);
+				NotificationData data = NotificationFactory.Instance.CreateData("protection_time_up", job.LeftTime(), new string[0]);
 				this.Send(data);
 			}
 		}
@@ -532,20 +532,19 @@ public class NotificationManager
 	{
 		if (this.CheckIDCanSend("equip_produced"))
 		{;
-			JobHandle singleJobByClass = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_FORGE);
-			if (singleJobByClass != null)
+			JobHandle job = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_FORGE);
+			if (job != null)
 			{
-				Hashtable hashtable = singleJobByClass.Data as Hashtable;
-				if (hashtable == null || !hashtable.ContainsKey("item_property_id") || hashtable["item_property_id"] == null)
+				Hashtable jobData = job.Data as Hashtable;
+				if (jobData == null || !jobData.ContainsKey("item_property_id") || jobData["item_property_id"] == null)
 				{
 					return;
 				}
-				string text = hashtable["item_property_id"].ToString();
-				int id = int.Parse(text);
-				ConfigEquipmentMainInfo data = ConfigManager.inst.GetEquipmentMain(BagType.Hero).GetData(id);
-				NotificationData data2 = NotificationFactory.Instance.CreateData("equip_produced", singleJobByClass.LeftTime(), new string[]
+				int id = int.Parse(jobData["item_property_id"].ToString());
+				ConfigEquipmentMainInfo equipmentInfo = ConfigManager.inst.GetEquipmentMain(BagType.Hero).GetData(id);
+				NotificationData notificationData = NotificationFactory.Instance.CreateData("equip_produced", job.LeftTime(), new string[]
 				{
-					data.LocName
+					equipmentInfo.LocName
 				});
 				CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType("forge");
 				if (buildingFromType == null)
@@ -553,14 +552,14 @@ public class NotificationManager
 					D.error("Can not find build from type =forge", new object[0]);
 					return;
 				}
-				data2.Data = this.GetNotificationExtraData(data2.ID, "LPFocusSpecificBuilding", new string[]
+				notificationData.Data = this.GetNotificationExtraData(notificationData.ID, "LPFocusSpecificBuilding", new string[]
 				{
 					"id",
 					buildingFromType.mID.ToString(),
 					"buildingType",
 					"forge"
 				});
-				this.Send(data2);
+				this.Send(notificationData);
 			}
 		}
 	}
@@ -592,23 +591,23 @@ public class NotificationManager
 			List<CityManager.BuildingItem> buildingsByType = CityManager.inst.GetBuildingsByType("farm");
 			CityManager.BuildingItem buildingItem = null;
 			// Starts at float.MaxValue so that any farm wins. With no farms nothing is sent.
-			float num = 3.40282347E+38f;
+			float earliestFullTime = float.MaxValue;
 			for (int i = 0; i < buildingsByType.Count; i++)
 			{;
 				ResouceGenSpeedData resouceGenSpeedData = new ResouceGenSpeedData();
 				resouceGenSpeedData.SetData(buildingsByType[i]);
 				float fullLeftTime = resouceGenSpeedData.GetFullLeftTime();
-				if (fullLeftTime < num)
+				if (fullLeftTime < earliestFullTime)
 				{
 					buildingItem = buildingsByType[i];
-					num = fullLeftTime;
+					earliestFullTime = fullLeftTime;
 				}
 			}
 			if (buildingItem != null)
 			{;
 				// Only the farm that fills first is reported. The float is truncated to whole
 				// seconds.
-				NotificationData notificationData = NotificationFactory.Instance.CreateData("resource_building_full", (int)num, new string[0]);
+				NotificationData notificationData = NotificationFactory.Instance.CreateData("resource_building_full", (int)earliestFullTime, new string[0]);
 				notificationData.Data = this.GetNotificationExtraData(notificationData.ID, "LPFocusSpecificBuilding", new string[]
 				{
 					"id",
@@ -659,43 +658,43 @@ public class NotificationManager
 	{
 		if (this.CheckIDCanSend("train_finish"))
 		{;
-			Dictionary<long, JobHandle> dictionary = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_TRAIN_TROOP);
-			if (dictionary != null)
+			Dictionary<long, JobHandle> jobs = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_TRAIN_TROOP);
+			if (jobs != null)
 			{;
-				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = dictionary.Values.GetEnumerator();
+				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = jobs.Values.GetEnumerator();
 				while (enumerator.MoveNext())
 				{;
-					JobHandle current = enumerator.Current;
-					if (current != null)
+					JobHandle job = enumerator.Current;
+					if (job != null)
 					{
-						Hashtable hashtable = current.Data as Hashtable;
-						if (hashtable == null)
+						Hashtable jobData = job.Data as Hashtable;
+						if (jobData == null)
 						{
 							continue;
 						}
-						string text = string.Empty;
-						if (hashtable.ContainsKey("troop_class"))
+						string troopClass = string.Empty;
+						if (jobData.ContainsKey("troop_class"))
 						{
-							text = hashtable["troop_class"].ToString();
+							troopClass = jobData["troop_class"].ToString();
 						}
-						if (string.IsNullOrEmpty(text))
+						if (string.IsNullOrEmpty(troopClass))
 						{
 							continue;
 						}
-						Unit_StatisticsInfo data = ConfigManager.inst.DB_Unit_Statistics.GetData(text);
+						Unit_StatisticsInfo unitInfo = ConfigManager.inst.DB_Unit_Statistics.GetData(troopClass);
 						// The first pass covers non-trap units and the second pass covers traps.
 						// Each pass is gated by its own setting and walks the same job list.
-						if (data != null && !(data.Type == "trap"))
+						if (unitInfo != null && !(unitInfo.Type == "trap"))
 						{;
-							string paramString = ScriptLocalization.Get(string.Format("{0}{1}", data.ID, "_name"), false);
-							NotificationData notificationData = NotificationFactory.Instance.CreateData("train_finish", current.LeftTime(), new string[]
+							string paramString = ScriptLocalization.Get(string.Format("{0}{1}", unitInfo.ID, "_name"), false);
+							NotificationData notificationData = NotificationFactory.Instance.CreateData("train_finish", job.LeftTime(), new string[]
 							{
 								paramString
 							});
-							CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType(data.FromBuildingType);
+							CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType(unitInfo.FromBuildingType);
 							if (buildingFromType == null)
 							{;
-								D.error("Can not find build from type =" + data.FromBuildingType, new object[0]);
+								D.error("Can not find build from type =" + unitInfo.FromBuildingType, new object[0]);
 								// A return here also skips every remaining job and the whole trap
 								// pass.
 								return;
@@ -705,7 +704,7 @@ public class NotificationManager
 								"id",
 								buildingFromType.mID.ToString(),
 								"buildingType",
-								data.FromBuildingType
+								unitInfo.FromBuildingType
 							});
 							this.Send(notificationData);
 						}
@@ -715,41 +714,41 @@ public class NotificationManager
 		}
 		if (this.CheckIDCanSend("train_trap_finish"))
 		{;
-			Dictionary<long, JobHandle> dictionary2 = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_TRAIN_TROOP);
-			if (dictionary2 != null)
+			Dictionary<long, JobHandle> jobs = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_TRAIN_TROOP);
+			if (jobs != null)
 			{;
-				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator2 = dictionary2.Values.GetEnumerator();
-				while (enumerator2.MoveNext())
+				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = jobs.Values.GetEnumerator();
+				while (enumerator.MoveNext())
 				{;
-					JobHandle current2 = enumerator2.Current;
-					if (current2 != null)
+					JobHandle job = enumerator.Current;
+					if (job != null)
 					{
-						Hashtable hashtable2 = current2.Data as Hashtable;
-						if (hashtable2 == null)
+						Hashtable jobData = job.Data as Hashtable;
+						if (jobData == null)
 						{
 							continue;
 						}
-						string text2 = string.Empty;
-						if (hashtable2.ContainsKey("troop_class"))
+						string troopClass = string.Empty;
+						if (jobData.ContainsKey("troop_class"))
 						{
-							text2 = hashtable2["troop_class"].ToString();
+							troopClass = jobData["troop_class"].ToString();
 						}
-						if (string.IsNullOrEmpty(text2))
+						if (string.IsNullOrEmpty(troopClass))
 						{
 							continue;
 						}
-						Unit_StatisticsInfo data2 = ConfigManager.inst.DB_Unit_Statistics.GetData(text2);
-						if (data2 != null && !(data2.Type != "trap"))
+						Unit_StatisticsInfo unitInfo = ConfigManager.inst.DB_Unit_Statistics.GetData(troopClass);
+						if (unitInfo != null && !(unitInfo.Type != "trap"))
 						{;
-							string paramString = ScriptLocalization.Get(string.Format("{0}{1}", data2.ID, "_name"), false);
-							NotificationData notificationData = NotificationFactory.Instance.CreateData("train_trap_finish", current2.LeftTime(), new string[]
+							string paramString = ScriptLocalization.Get(string.Format("{0}{1}", unitInfo.ID, "_name"), false);
+							NotificationData notificationData = NotificationFactory.Instance.CreateData("train_trap_finish", job.LeftTime(), new string[]
 							{
 								paramString
 							});
-							CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType(data2.FromBuildingType);
+							CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType(unitInfo.FromBuildingType);
 							if (buildingFromType == null)
 							{;
-								D.error("Can not find build from type =" + data2.FromBuildingType, new object[0]);
+								D.error("Can not find build from type =" + unitInfo.FromBuildingType, new object[0]);
 								return;
 							}
 							notificationData.Data = this.GetNotificationExtraData(notificationData.ID, "LPFocusSpecificBuilding", new string[]
@@ -757,7 +756,7 @@ public class NotificationManager
 								"id",
 								buildingFromType.mID.ToString(),
 								"buildingType",
-								data2.FromBuildingType
+								unitInfo.FromBuildingType
 							});
 							this.Send(notificationData);
 						}
@@ -787,7 +786,7 @@ public class NotificationManager
 		}
 		else if (GameEngine.IsReady())
 		{;
-			UIManager.inst.OnWindowClear += new Action(this.OnWindowClear);
+			UIManager.inst.OnWindowClear += this.OnWindowClear;
 		}
 		else
 		{;
@@ -801,37 +800,36 @@ public class NotificationManager
 		{
 			return;
 		}
-		Hashtable hashtable = null;
+		Hashtable notification = null;
 		try
 		{;
-			hashtable = (Utils.Json2Object(data, true) as Hashtable);
+			notification = (Utils.Json2Object(data, true) as Hashtable);
 		}
 		catch (Exception)
 		{;
 			D.error("ReviceNotificationData is Illegal Json , data is " + data, new object[0]);
 		}
-		if (hashtable == null)
+		if (notification == null)
 		{
 			return;
 		}
-		if (hashtable.ContainsKey("data") && hashtable["data"] != null)
+		if (notification.ContainsKey("data") && notification["data"] != null)
 		{;
-			Hashtable hashtable2 = hashtable["data"] as Hashtable;
+			Hashtable target = notification["data"] as Hashtable;
 			// Only payloads that name a buildingType replace the target. They are re-wrapped as
 			// classname plus JSON content for LinkerHub.
-			if (hashtable2.ContainsKey("buildingType") && hashtable2["buildingType"] != null)
+			if (target.ContainsKey("buildingType") && target["buildingType"] != null)
 			{
-				Dictionary<string, string> dictionary = new Dictionary<string, string>();
-				dictionary.Add("classname", hashtable2["classname"].ToString());
-				Hashtable hashtable3 = new Hashtable();
-				hashtable3.Add("buildingType", hashtable2["buildingType"].ToString());
-				if (hashtable2.ContainsKey("id") && hashtable2["id"] != null)
+				Dictionary<string, string> linkData = new Dictionary<string, string>();
+				linkData.Add("classname", target["classname"].ToString());
+				Hashtable content = new Hashtable();
+				content.Add("buildingType", target["buildingType"].ToString());
+				if (target.ContainsKey("id") && target["id"] != null)
 				{
-					hashtable3.Add("id", hashtable2["id"].ToString());
+					content.Add("id", target["id"].ToString());
 				}
-				dictionary.Add("content", Utils.Object2Json(hashtable3));
-				string gotoParam = Utils.Object2Json(dictionary);
-				this._gotoParam = gotoParam;
+				linkData.Add("content", Utils.Object2Json(content));
+				this._gotoParam = Utils.Object2Json(linkData);
 			}
 			if (this.CanGoto)
 			{
@@ -839,7 +837,7 @@ public class NotificationManager
 			}
 			else if (GameEngine.IsReady())
 			{;
-				UIManager.inst.OnWindowClear += new Action(this.OnWindowClear);
+				UIManager.inst.OnWindowClear += this.OnWindowClear;
 			}
 			else
 			{;
@@ -863,13 +861,13 @@ public class NotificationManager
 	{;
 		if (pitActivityData != null && pitActivityData.CurSignupData != null)
 		{;
-			int num = 300;
+			int alertLead = 300;
 			// The alert fires 300 s before the start. For example, start 10000 and now 9000 give
 			// 700 s. A start less than 300 s away is skipped.
-			int num2 = pitActivityData.CurSignupData.StartTime - NetServerTime.inst.ServerTimestamp - num;
-			if (num2 > 0)
+			int remainTime = pitActivityData.CurSignupData.StartTime - NetServerTime.inst.ServerTimestamp - alertLead;
+			if (remainTime > 0)
 			{;
-				NotificationData data = NotificationFactory.Instance.CreateData("abyss_start", num2, new string[0]);
+				NotificationData data = NotificationFactory.Instance.CreateData("abyss_start", remainTime, new string[0]);
 				this.Send(data);
 				return true;
 			}
