@@ -140,16 +140,16 @@ public class PlayerArtifactDialog : Dialog
         }
 
         var artifacts = cityData.Artifacts;
-        foreach (var one in artifacts)
+        foreach (var artifactId in artifacts)
         {
             // An id is skipped if either the player record or the config entry is missing, so it
             // never produces an item.
-            var artifactData = DBManager.inst.DB_Artifact.Get(PlayerData.inst.userData.world_id, one);
+            var artifactData = DBManager.inst.DB_Artifact.Get(PlayerData.inst.userData.world_id, artifactId);
             if (artifactData == null)
             {
                 continue;
             }
-            ArtifactInfo artifactInfo = ConfigManager.inst.DB_Artifact.Get(one);
+            ArtifactInfo artifactInfo = ConfigManager.inst.DB_Artifact.Get(artifactId);
             if (artifactInfo == null)
             {
                 continue;
@@ -413,9 +413,9 @@ public class PlayerArtifactDialog : Dialog
 
     public void OnButtonGotoArtifactRankClicked()
     {
-        Hashtable param = new Hashtable();
-        param.Add("world_id", PlayerData.inst.userData.world_id);
-        RequestManager.inst.SendRequest("Artifact:loadArtifact", param, (bool ret, object data) =>
+        Hashtable postData = new Hashtable();
+        postData.Add("world_id", PlayerData.inst.userData.world_id);
+        RequestManager.inst.SendRequest("Artifact:loadArtifact", postData, (bool ret, object data) =>
         {
             if (ret)
             {
