@@ -259,10 +259,10 @@ public class PlayerEquipmentDialog : Dialog
 
 	void ClearEquipmentSuitItem()
 	{
-		foreach (EquipmentSuitItem EquipmentSuitItem in m_AllEquipmentSuitItem)
+		foreach (EquipmentSuitItem suitItem in m_AllEquipmentSuitItem)
 		{
-			EquipmentSuitItem.transform.parent = null;
-			GameObject.Destroy(EquipmentSuitItem.gameObject);
+			suitItem.transform.parent = null;
+			GameObject.Destroy(suitItem.gameObject);
 		}
 		m_AllEquipmentSuitItem.Clear();
 	}
