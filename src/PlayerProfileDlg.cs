@@ -130,9 +130,9 @@ public class PlayerProfileDlg : UI.Dialog
         // otherwise the click does nothing.
         if (freeWonder != null && freeWonder.State == "protected")
         {
-            Hashtable param = new Hashtable();
-            param.Add("target_world_id", userData.world_id);
-            MessageHub.inst.GetPortByAction("wonder:loadTitleInfo").SendRequest(param, (bool ret, object data) =>
+            Hashtable postData = new Hashtable();
+            postData.Add("target_world_id", userData.world_id);
+            MessageHub.inst.GetPortByAction("wonder:loadTitleInfo").SendRequest(postData, (bool ret, object data) =>
             {
                 if(ret)
                 {
@@ -210,7 +210,7 @@ public class PlayerProfileDlg : UI.Dialog
                 // this level and 1500 for the next, the bar shows 200/500 = 0.4.
                 var cur_level_xp = ConfigManager.inst.DB_Hero_Point[profile.level].ExperienceRequired;
                 var next_level_xp = ConfigManager.inst.DB_Hero_Point[profile.level + 1].ExperienceRequired;
-                expSlider.slider.value = ((float)profile.xp - (float)cur_level_xp) / (next_level_xp - cur_level_xp);
+                expSlider.slider.value = ((float)profile.xp - cur_level_xp) / (next_level_xp - cur_level_xp);
                 expSlider.contextLable.text = (profile.xp - cur_level_xp).ToString() + "/" + (next_level_xp - cur_level_xp).ToString();
             }
         }
@@ -240,7 +240,7 @@ public class PlayerProfileDlg : UI.Dialog
             return;
 
         vitSlider.contextLable.text = profile.spirit + "/" + spiritMax;
-        vitSlider.slider.value = (float)profile.spirit / (float)spiritMax;
+        vitSlider.slider.value = (float)profile.spirit / spiritMax;
         if(profile.spirit < spiritMax)
         {
             // Time left is the server-side recovery timestamp minus the current server time, so
@@ -284,8 +284,8 @@ public class PlayerProfileDlg : UI.Dialog
     {
         if (_isDestroy)
             return;
-        if (result is Hashtable hashtable)
-            DatabaseTools.UpdateData(hashtable, "ios_exchange_switch", ref _iOSExchangeSwitch);
+        if (result is Hashtable data)
+            DatabaseTools.UpdateData(data, "ios_exchange_switch", ref _iOSExchangeSwitch);
         UpdateUI();
         // Subscribed here, not in OnShow, on the first show so the per-second refresh starts only
         // once the UI has data.
