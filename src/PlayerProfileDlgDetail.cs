@@ -245,9 +245,9 @@ public class PlayerProfileDlgDetail:Dialog
 	/// </summary>
 	public void OnRenameBtnClick ()
 	{
-		PlayerProfileRenamePopup.Parameter popupParam1 = new PlayerProfileRenamePopup.Parameter ();
-		popupParam1.closeCallBack = OnRenamePopupClose;
-		UIManager.inst.OpenPopup("PlayerProfileRenamePopup",popupParam1);
+		PlayerProfileRenamePopup.Parameter popupParam = new PlayerProfileRenamePopup.Parameter ();
+		popupParam.closeCallBack = OnRenamePopupClose;
+		UIManager.inst.OpenPopup("PlayerProfileRenamePopup",popupParam);
 	}
 
 	public void OnNominateBtnClick(){
@@ -257,10 +257,10 @@ public class PlayerProfileDlgDetail:Dialog
 		if (ud != null) {
 			DB.WonderData wd = DBManager.inst.DB_Wonder.Get (ud.world_id);
 			if (wd != null && wd.State == "protected") {
-				Hashtable param = new Hashtable ();
-				param.Add ("target_world_id", ud.world_id);
+				Hashtable postData = new Hashtable ();
+				postData.Add ("target_world_id", ud.world_id);
 
-				MessageHub.inst.GetPortByAction ("wonder:loadTitleInfo").SendRequest (param, (result, data) => {
+				MessageHub.inst.GetPortByAction ("wonder:loadTitleInfo").SendRequest (postData, (result, data) => {
 					if (result) {
 						if (data != null) {
 							ConfigManager.inst.DB_WonderTitle.UpdateWonderTitleData (data as Hashtable, true);
@@ -388,23 +388,23 @@ public class PlayerProfileDlgDetail:Dialog
 	{
 		// Reads from the local user cache, which must already hold this uid. Otherwise the
 		// dereference below throws.
-		DB.UserData m_UserData = DBManager.inst.DB_User.Get (uid);
+		DB.UserData userData = DBManager.inst.DB_User.Get (uid);
 
 		btn1.onClick.Clear ();
 		btn2.onClick.Clear ();
 		btn3.onClick.Clear ();
 		btn4.onClick.Clear ();
 		btn1.isEnabled = true;
-		if (m_UserData.allianceId != 0) {
-			if (m_UserData.allianceId == PlayerData.inst.allianceId) {
+		if (userData.allianceId != 0) {
+			if (userData.allianceId == PlayerData.inst.allianceId) {
 				btn1.onClick.Add (new EventDelegate (OnAllianceBtnClick));
 			} else {
 				btn1.onClick.Add (new EventDelegate (OnOtherAllianceBtnClick));
 			}  
 			btnLabel1.text = Utils.XLAT("id_uppercase_alliance");
 		} else if (PlayerData.inst.allianceId != 0) {
-			AllianceMemberData m = PlayerData.inst.allianceData.members.Get (PlayerData.inst.uid);
-			if (m.title >= 4)
+			AllianceMemberData member = PlayerData.inst.allianceData.members.Get (PlayerData.inst.uid);
+			if (member.title >= AllianceMemberData.TITLE_DUKE)
 				btn1.onClick.Add (new EventDelegate (OnInviteAllianceBtnClick));
 			else
 				btn1.isEnabled = false;
@@ -423,7 +423,7 @@ public class PlayerProfileDlgDetail:Dialog
 
 		// The wonder-gift button is shown only to a king, and only when viewing a player in the
 		// same kingdom.
-		if (m_UserData.world_id == PlayerData.inst.userData.world_id && PlayerData.inst.userData.IsKing) {
+		if (userData.world_id == PlayerData.inst.userData.world_id && PlayerData.inst.userData.IsKing) {
 			NGUITools.SetActive (btnSendWonderGift.gameObject, true);
 		} else {
 			NGUITools.SetActive (btnSendWonderGift.gameObject, false);
@@ -439,13 +439,13 @@ public class PlayerProfileDlgDetail:Dialog
 
 		// Visible only when the kingdom is protected and the viewer is king, or the target already
 		// holds a title.
-		bool flag = wd != null && wd.State == "protected" && (PlayerData.inst.userData.IsKing || ud.Title > 0);
-		NGUITools.SetActive (nominateButton.gameObject, flag);
+		bool canNominate = wd != null && wd.State == "protected" && (PlayerData.inst.userData.IsKing || ud.Title > 0);
+		NGUITools.SetActive (nominateButton.gameObject, canNominate);
 		NGUITools.SetActive (titleSprite.gameObject, ud.Title <= 0);
 		NGUITools.SetActive (titleTexture.gameObject, ud.Title > 0);
 		titleText.text = ud.Title > 0 ? titleInfo.Name : Utils.XLAT ("id_titles");
 
-		if (flag && titleInfo != null) {
+		if (canNominate && titleInfo != null) {
 			BuilderFactory.Instance.HandyBuild (titleTexture, "Texture/Kingdom/" + titleInfo.icon);
 		}
 	}
@@ -456,16 +456,16 @@ public class PlayerProfileDlgDetail:Dialog
 	/// <param name="args">玩家信息</param>
 	private void UpdateTable(Hashtable args)
 	{
-		Transform tran = detailTable.transform;
+		Transform table = detailTable.transform;
 
 		// Each child is detached before Destroy because Destroy only takes effect at frame end. If
 		// the child stayed attached, the Reposition below would still lay it out with the new
 		// rows.
-		while (tran.childCount > 0) {
-			Transform temp = tran.GetChild (0);
-			temp.gameObject.SetActive (false);
-			temp.transform.parent = null;
-			GameObject.Destroy (temp.gameObject);
+		while (table.childCount > 0) {
+			Transform child = table.GetChild (0);
+			child.gameObject.SetActive (false);
+			child.transform.parent = null;
+			GameObject.Destroy (child.gameObject);
 		}
 
 		// Your own profile lists six categories, in this order. Another player's lists combat
@@ -499,11 +499,11 @@ public class PlayerProfileDlgDetail:Dialog
 			return x.oder.CompareTo(y.oder);
 		});
 		for (int i=0, size = list.Count; i<size; ++i) {
-			ConfigPlayerProfileInfo info = list [i];
+			ConfigPlayerProfileInfo profileInfo = list [i];
 			GameObject item = NGUITools.AddChild (detailTable.gameObject, contentTemplate.gameObject);
 			item.SetActive(true);
 			//特殊处理非城市建筑战斗力字段
-			item.GetComponent<Icon>().FeedData(new IconData(null,  new[] { info.Name, args.ContainsKey(info.ID) ? args [info.ID].ToString():info.ID }));
+			item.GetComponent<Icon>().FeedData(new IconData(null,  new[] { profileInfo.Name, args.ContainsKey(profileInfo.ID) ? args [profileInfo.ID].ToString():profileInfo.ID }));
 		}
 
 		//更新击杀数字段
@@ -533,10 +533,10 @@ public class PlayerProfileDlgDetail:Dialog
 			return x.oder.CompareTo(y.oder);
 		});
 		for (int i=0, size = list.Count; i<size; ++i) {
-			ConfigPlayerProfileInfo info = list [i];
+			ConfigPlayerProfileInfo profileInfo = list [i];
 			GameObject item = NGUITools.AddChild (detailTable.gameObject, contentTemplate.gameObject);
 			item.SetActive(true);
-			item.GetComponent<Icon>().FeedData(new IconData(null,  new[] { info.Name, info.DisplayContent }));
+			item.GetComponent<Icon>().FeedData(new IconData(null,  new[] { profileInfo.Name, profileInfo.DisplayContent }));
 		}
 	}
 
@@ -581,10 +581,10 @@ public class PlayerProfileDlgDetail:Dialog
 	private void UpdateSymbol ()
 	{
 		DB.UserData lordProfile = DBManager.inst.DB_User.Get (uid);
-		AllianceData a = DBManager.inst.DB_Alliance.Get (lordProfile.allianceId);
-		if (a != null) {
+		AllianceData alliance = DBManager.inst.DB_Alliance.Get (lordProfile.allianceId);
+		if (alliance != null) {
 			mAllianceSymbol.gameObject.SetActive (true);
-			mAllianceSymbol.SetSymbols (a.allianceSymbolCode);
+			mAllianceSymbol.SetSymbols (alliance.allianceSymbolCode);
 		} else {
 			mAllianceSymbol.gameObject.SetActive (false);
 		}
@@ -597,14 +597,14 @@ public class PlayerProfileDlgDetail:Dialog
 	{
 		DB.UserData lordProfile = DBManager.inst.DB_User.Get (uid);
 		equipmentPanel.SetData (lordProfile);
-		AllianceData a = DBManager.inst.DB_Alliance.Get (lordProfile.allianceId);
+		AllianceData alliance = DBManager.inst.DB_Alliance.Get (lordProfile.allianceId);
 
 		info.name.text = I2.Loc.ScriptLocalization.Get ("player_profile_playername")+":";
 		info.nameValue.text = lordProfile.userName;
 		
 		info.alliance.text = I2.Loc.ScriptLocalization.Get ("player_profile_alliance")+":";
-		if (a != null) {
-			info.allianceValue.text = a.allianceFullName;
+		if (alliance != null) {
+			info.allianceValue.text = alliance.allianceFullName;
 		} else {
 			info.allianceValue.text = "--";
 		}
@@ -665,8 +665,7 @@ public class PlayerProfileDlgDetail:Dialog
 	{
 		// The reply can arrive after the dialog is closed and destroyed; it is ignored then.
 		if (result && this != null) {
-			Hashtable m_Parameter = args as Hashtable;
-			UpdateTable (m_Parameter);
+			UpdateTable (args as Hashtable);
 		}
 	}
 
