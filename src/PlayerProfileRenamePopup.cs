@@ -266,13 +266,13 @@ public class PlayerProfileRenamePopup : Popup
         }
 
         bool buy = false;
-        int iID = ConfigManager.inst.DB_Shop.GetShopData(COST_SHOPITEM_NAME).Item_InternalId;      // ID of rename card in inventory
+        int renameItemId = ConfigManager.inst.DB_Shop.GetShopData(COST_SHOPITEM_NAME).Item_InternalId;      // ID of rename card in inventory
         // Disabled before the request so a double tap does not spend two items; OnClose re-enables
         // it.
         mUseBtn.isEnabled = false;
-        Hashtable ht = Utils.Hash("buy", buy, "name", mPlayerNameInput.value);
+        Hashtable postData = Utils.Hash("buy", buy, "name", mPlayerNameInput.value);
 
-        ItemBag.Instance.UseItem(iID, 1, ht, ( bool ret_use_item, object data_use_item) =>
+        ItemBag.Instance.UseItem(renameItemId, 1, postData, ( bool ret_use_item, object data_use_item) =>
         {
             if (!ret_use_item)
             {
