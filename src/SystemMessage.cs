@@ -132,8 +132,8 @@ public class SystemMessage : AbstractMailEntry
             // Reset before summing so re-applying data does not add onto an older value.
             targetVersion = 0;
             // A missing "version" key throws here, and a non-numeric part throws in int.Parse.
-            string m_target = ht["version"].ToString();
-            string[] split = m_target.Split('.');
+            string version = ht["version"].ToString();
+            string[] split = version.Split('.');
             // Walks from the last part, so the rightmost part gets weight 10^0 and each part to
             // its left gets 10^5 more.
             for (int i = split.Length - 1; i >= 0; i--)
@@ -302,8 +302,8 @@ public class SystemMessage : AbstractMailEntry
     public double GetCurrentVersion()
     {
         double currentVersion = 0;
-        string c = NativeManager.inst.AppMajorVersion;
-        string[] split = c.Split('.');
+        string appVersion = NativeManager.inst.AppMajorVersion;
+        string[] split = appVersion.Split('.');
         for (int i = split.Length - 1; i >= 0; i--)
         {
             currentVersion += (Math.Pow(10, (split.Length - i - 1) * 5) * int.Parse(split[i]));
