@@ -446,22 +446,22 @@ public class VerificationPopup: Dialog
     {
         if(idCard.Length ==15)
         {
-            // Weights for the 17 leading digits; the check character is intLast[sum % 11], e.g. a
-            // remainder of 2 gives "X".
-            int[] intQuan = { 7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2 };
-            string[] intLast = { "1", "0", "X", "9", "8", "7","6", "5", "4", "3", "2"};
+            // Weights for the 17 leading digits; the check character is checkCharacters[sum % 11],
+            // e.g. a remainder of 2 gives "X".
+            int[] weights = { 7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2 };
+            string[] checkCharacters = { "1", "0", "X", "9", "8", "7","6", "5", "4", "3", "2"};
             int sum = 0;
             idCard = idCard.Substring(0, 6) + "19" + idCard.Substring(6, idCard.Length - 6);
             for (int i = 0; i < 17; i++)
             {
-                string atVal = idCard.Substring(i, 1);
-                int tmpVal = 0;
-                if(int.TryParse(atVal,out tmpVal))
+                string digitText = idCard.Substring(i, 1);
+                int digit = 0;
+                if(int.TryParse(digitText,out digit))
                 {
-                    sum += tmpVal * intQuan[i];
+                    sum += digit * weights[i];
                 }
             }
-            idCard += intLast[sum % 11];
+            idCard += checkCharacters[sum % 11];
             return idCard;
         }
         return idCard;
@@ -479,26 +479,26 @@ public class VerificationPopup: Dialog
         }
         // Compared as a string, upper-cased first so a lowercase x that passed the pattern
         // matches "X".
-        string atVal = idCard.Substring(17, 1).ToUpperInvariant();
+        string checkCharacter = idCard.Substring(17, 1).ToUpperInvariant();
         
-        int[] intQuan = { 7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2 };
-        string[] intLast = { "1", "0", "X", "9", "8", "7","6", "5", "4", "3", "2"};
+        int[] weights = { 7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2 };
+        string[] checkCharacters = { "1", "0", "X", "9", "8", "7","6", "5", "4", "3", "2"};
 
         int sum = 0;
         for (int i = 0; i < 17; i++)
         {
-            string jatAt = idCard.Substring(i, 1);
-            int jiAtVal = 0;
-            if(int.TryParse(jatAt,out jiAtVal))
+            string digitText = idCard.Substring(i, 1);
+            int digit = 0;
+            if(int.TryParse(digitText,out digit))
             {
-                sum += jiAtVal * intQuan[i];
+                sum += digit * weights[i];
             }
         }
 
         // A 15-digit card gets its check character from the same formula, so it always passes this
         // step.
-        string verifyNumberList = intLast[sum % 11];
-        return (verifyNumberList == atVal);
+        string expectedCheckCharacter = checkCharacters[sum % 11];
+        return (expectedCheckCharacter == checkCharacter);
     }
     
     private bool CheckCardBirthday(string card)
