@@ -95,7 +95,7 @@ public class BarracksMoreInfoPopup : Popup
     public override void OnShow(UIControler.UIParameter orgParam)
     {
 
-        // orgParam must be a BarracksMoreInfoPopup.Parameter; otherwise tp is null and Initialize
+        // orgParam must be a BarracksMoreInfoPopup.Parameter; otherwise param is null and Initialize
         // throws. buildingID is passed in but not used by Initialize.
         Parameter param = orgParam as Parameter;
         base.OnShow(orgParam);
