@@ -486,15 +486,15 @@ public class BuildingConstruction : Dialog
         {
 			ShopStaticInfo shopInfo =  ConfigManager.inst.DB_Shop.GetShopData("shopitem_build_queue_middle");
 			ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(shopInfo.Item_InternalId);
-			BuildQueuePopup.Parameter queueParam = new BuildQueuePopup.Parameter();
-			queueParam.showLimit = true;
-			queueParam.needTimeString = Utils.FormatTime((int)speedTime, false, false);
-			queueParam.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
+			BuildQueuePopup.Parameter t = new BuildQueuePopup.Parameter();
+			t.showLimit = true;
+			t.needTimeString = Utils.FormatTime((int)speedTime, false, false);
+			t.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
 			// At least one queue item is bought; the rest is the missing seconds divided by the
 			// seconds one item adds, rounded up, e.g. (7200 -
 			// 3000) / 3600 gives 2.
-			queueParam.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
-			BuildQueueManager.Instance.GetMoreQueueTime(queueParam);
+			t.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
+			BuildQueueManager.Instance.GetMoreQueueTime(t);
         }
     }
 
@@ -622,12 +622,12 @@ public class BuildingConstruction : Dialog
         {
 			ShopStaticInfo shopInfo =  ConfigManager.inst.DB_Shop.GetShopData("shopitem_build_queue_middle");
 			ItemStaticInfo itemInfo = ConfigManager.inst.DB_Items.GetItem(shopInfo.Item_InternalId);
-			BuildQueuePopup.Parameter queueParam = new BuildQueuePopup.Parameter();
-			queueParam.showLimit = true;
-			queueParam.needTimeString = Utils.FormatTime((int)speedTime, false, false);
-			queueParam.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
-			queueParam.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
-			BuildQueueManager.Instance.GetMoreQueueTime(queueParam);
+			BuildQueuePopup.Parameter t = new BuildQueuePopup.Parameter();
+			t.showLimit = true;
+			t.needTimeString = Utils.FormatTime((int)speedTime, false, false);
+			t.remainTimeString =  Utils.FormatTime(BuildQueueManager.Instance.GetRemainQueueTime(),false,false);
+			t.buyCount = Mathf.Max(1,Mathf.CeilToInt(((int)speedTime - BuildQueueManager.Instance.GetRemainQueueTime())/itemInfo.Value));
+			BuildQueueManager.Instance.GetMoreQueueTime(t);
         }
         else
         {
