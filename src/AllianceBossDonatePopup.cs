@@ -227,9 +227,9 @@ public class AllianceBossDonatePopup : Popup
         displayClearCD = false;
         Hashtable param = new Hashtable();
         param.Add("uid", PlayerData.inst.uid);
-        RequestManager.inst.SendRequest("alliance:clearDonateBossCdTime", param, (bool ret, object result) =>
+        RequestManager.inst.SendRequest("alliance:clearDonateBossCdTime", param, (bool arg1, object result) =>
             {
-                if (ret)
+                if (arg1)
                 {
                     if (OnRefreshHandler != null)
                     {
