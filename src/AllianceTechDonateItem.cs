@@ -106,11 +106,11 @@ public class AllianceTechDonateItem : MonoBehaviour
         displayClearCD = false;
         Hashtable postData = new Hashtable();
         postData.Add("uid", PlayerData.inst.uid);
-        RequestManager.inst.SendRequest("AllianceTech:clearCdTime", postData, (bool ret, object data) =>
+        RequestManager.inst.SendRequest("AllianceTech:clearCdTime", postData, (bool ret, object arg1) =>
         {
             if (ret)
             {
-                PlayerData.inst.allianceTechManager.Update(data);
+                PlayerData.inst.allianceTechManager.Update(arg1);
                 if (OnRefreshHandler != null)
                 {
                     OnRefreshHandler();
