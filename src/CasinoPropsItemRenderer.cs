@@ -101,14 +101,14 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 			UIManager.inst.toast.Show (content, null, 4f, false);
 			return;
 		}
-		int shopPrice = ItemBag.Instance.GetShopItemPrice (shop_id);
+		int price = ItemBag.Instance.GetShopItemPrice (shop_id);
 		// The buy popup opens only when the player can afford at least one.
-		if (PlayerData.inst.hostPlayer.Currency < shopPrice) {
+		if (PlayerData.inst.hostPlayer.Currency < price) {
 			Utils.ShowNotEnoughGoldTip ();
 		} else {
-			ItemUseOrBuyPopup.Parameter param = new ItemUseOrBuyPopup.Parameter ();
-			param.shop_id = shop_id;
-			UIManager.inst.OpenPopup ("ItemUseOrBuyPopup", param);
+			ItemUseOrBuyPopup.Parameter p = new ItemUseOrBuyPopup.Parameter ();
+			p.shop_id = shop_id;
+			UIManager.inst.OpenPopup ("ItemUseOrBuyPopup", p);
 		}
 	}
 
@@ -151,19 +151,19 @@ public class CasinoPropsItemRenderer : MonoBehaviour
 		NGUITools.SetActive (buyContent, false);
 
 		count.text = itemCount.ToString();
-		int shopPrice = 0;
+		int p = 0;
 		// With no shop entry the price stays 0, and the label is hidden below.
 		if (shop_id > 0)
-			shopPrice = ItemBag.Instance.GetShopItemPrice (shop_id);
+			p = ItemBag.Instance.GetShopItemPrice (shop_id);
 
-		price.text = shopPrice.ToString();
-		if (PlayerData.inst.hostPlayer.Currency >= shopPrice)
+		price.text = p.ToString();
+		if (PlayerData.inst.hostPlayer.Currency >= p)
 			price.color = normalColor;
 		else
 		{
 			price.color = Color.red;
 		}
-		NGUITools.SetActive (price.gameObject, shopPrice > 0);
+		NGUITools.SetActive (price.gameObject, p > 0);
 
 		if (itemCount <= 0) {
 			NGUITools.SetActive (buyContent, shop_id > 0);
