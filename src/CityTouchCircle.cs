@@ -272,7 +272,7 @@ public class CityTouchCircle : SceneUI
 
         if (null != timerBar && null != job)
         {
-            int freeTime = CityManager.inst.GetFreeSpeedUpTime();
+            int ft = CityManager.inst.GetFreeSpeedUpTime();
             // Only build, upgrade and destruct timers get the free window deducted from the
             // charged time.
             if (timerBar.timerType == TimerType.TIMER_HEAL
@@ -282,20 +282,20 @@ public class CityTouchCircle : SceneUI
                 || timerBar.timerType == TimerType.TIMER_DK_FORGE
                 || timerBar.timerType == TimerType.TIMER_TRAP_BUILD)
             {
-                freeTime = 0;
+                ft = 0;
             }
 
-            int leftTime = job.LeftTime();
+            int lt = job.LeftTime();
             // Charged seconds, e.g. 600 s left with a 300 s free window charges for 300 s.
-            int chargedTime = leftTime - freeTime;
+            int l = lt - ft;
 
             GoldConsumePopup.Parameter goldPara = new GoldConsumePopup.Parameter();
-            int gold = ItemBag.CalculateCost(chargedTime, 0);
+            int gold = ItemBag.CalculateCost(l, 0);
 
-            goldPara.confirmButtonClickEvent = ConFirmCallBack;
-            goldPara.lefttime = leftTime;
+            goldPara.confirmButtonClickEvent = new Action(ConFirmCallBack);
+            goldPara.lefttime = lt;
             goldPara.goldNum = gold;
-            goldPara.freetime = freeTime;
+            goldPara.freetime = ft;
 
             Dictionary<string, string> para = new Dictionary<string, string>();
             para.Add("num", gold.ToString());
@@ -324,14 +324,14 @@ public class CityTouchCircle : SceneUI
 
         if (timerBar != null && job != null)
         {
-            int leftTime = job.LeftTime();
+            int lt = job.LeftTime();
             // Local-only jobs have no server id, so the local id is sent instead.
             long jobId = job.ServerJobID;
             if (jobId <= 0)
             {
                 jobId = job.GetJobID();
             }
-            int freeTime = CityManager.inst.GetFreeSpeedUpTime();
+            int ft = CityManager.inst.GetFreeSpeedUpTime();
             if (timerBar.timerType == TimerType.TIMER_HEAL
                 || timerBar.timerType == TimerType.TIMER_TRAIN
                 || timerBar.timerType == TimerType.TIMER_RESEARCH
@@ -339,23 +339,23 @@ public class CityTouchCircle : SceneUI
                 || timerBar.timerType == TimerType.TIMER_DK_FORGE
                 || timerBar.timerType == TimerType.TIMER_TRAP_BUILD)
             {
-                freeTime = 0;
+                ft = 0;
             }
             
             // When the free window already covers the time left, no gold is spent and the free
             // path is used.
-            if (leftTime - freeTime > 0)
+            if (lt - ft > 0)
             {
-                int gold = ItemBag.CalculateCost(leftTime - freeTime, 0);
+                int gold = ItemBag.CalculateCost(lt - ft, 0);
 
                 Hashtable postData = new Hashtable();
 
                 postData.Add("job_id", jobId);
                 postData.Add("gold", gold);
 
-                RequestManager.inst.SendRequest("City:speedUpByGold", postData, (success, arg2) =>
+                RequestManager.inst.SendRequest("City:speedUpByGold", postData, (arg1, arg2) =>
                 {
-                    if (success && bc != null) bc.UpgradeFinished(true);
+                    if (arg1 && bc != null) bc.UpgradeFinished(true);
                 }, true);
             }
             else
