@@ -515,10 +515,10 @@ public class ConstructionResearchDetailStats : MonoBehaviour
         int lefttime = job_handle == null ? 0 : job_handle.LeftTime();
         speedData.Add("time", lefttime);
         int gold = ItemBag.CalculateCost(speedData);
-        Hashtable postData = new Hashtable();
-        postData.Add("job_id", research_jobid);
-        postData.Add("gold", gold);
-		RequestManager.inst.SendRequest("City:speedUpByGold", postData);
+        Hashtable data = new Hashtable();
+        data.Add("job_id", research_jobid);
+        data.Add("gold", gold);
+		RequestManager.inst.SendRequest("City:speedUpByGold", data);
     }
 
     public void OnQueueSpeedUpClosed()
