@@ -118,7 +118,8 @@ public class HealBusyPanel : MonoBehaviour
             return;
         }
         int timeleft = job.LeftTime ();
-		table.Add ("time", timeleft);
+		int time =timeleft;
+		table.Add ("time", time);
 		int goldNum = ItemBag.CalculateCost (table);
 
 		para.confirmButtonClickEvent = ConFirmCallBack;
