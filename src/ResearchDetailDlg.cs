@@ -582,17 +582,18 @@ public class ResearchDetailDlg : UI.Dialog
         GoldConsumePopup.Parameter goldConsumeParam = new GoldConsumePopup.Parameter();
 		Hashtable table = new Hashtable();
 		JobHandle job = JobManager.Instance.GetJob (jobId);
-		int time = job.LeftTime ();
+		int hh = job.LeftTime ();
+		int time = hh;
 		table.Add("time", time);
 		
-		int goldCost = ItemBag.CalculateCost(table);
+		int num = ItemBag.CalculateCost(table);
 
         goldConsumeParam.confirmButtonClickEvent = ConFirmCallBack;
         goldConsumeParam.lefttime = time;
-        goldConsumeParam.goldNum = goldCost;
+        goldConsumeParam.goldNum = num;
         goldConsumeParam.freetime = 0;
         Dictionary<string, string> para = new Dictionary<string, string>();
-        para.Add("num", goldCost.ToString());
+        para.Add("num", num.ToString());
         goldConsumeParam.description = ScriptLocalization.GetWithPara("confirm_gold_spend_cooldown_instant_desc", para, true);
         UIManager.inst.OpenPopup("GoldConsumePopup", goldConsumeParam);
 
