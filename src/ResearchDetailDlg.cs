@@ -626,9 +626,9 @@ public class ResearchDetailDlg : UI.Dialog
             postData.Add("job_id", jobId);
             postData.Add("gold", gold);
 
-            RequestManager.inst.SendRequest("City:speedUpByGold", postData, (bool success, object arg2) =>
+            RequestManager.inst.SendRequest("City:speedUpByGold", postData, (bool arg1, object arg2) =>
             {
-                if (success)
+                if (arg1)
                 {
                     UpdateUI();
                 }
