@@ -157,7 +157,8 @@ public class ResearchingStatePopup : Popup
 
         JobHandle job = JobManager.Instance.GetJob(jobId);
         int time = job.LeftTime();
-        timeObject.Add("time", time);
+        int finalTime = time;
+        timeObject.Add("time", finalTime);
         
         int goldNum = ItemBag.CalculateCost(timeObject);
 
