@@ -114,7 +114,7 @@ public class TradingHallData
 		/// </summary>
 		public BuyGoodData (Hashtable data)
 		{
-			if (data == null) {
+			if ((object)data == null) {
 				return;
 			}
 			DB.DatabaseTools.UpdateData (data, "exchange_id", ref this._exchangeId);
@@ -124,7 +124,7 @@ public class TradingHallData
 			if (data.ContainsKey ("price_and_quantity")) {
 				this._itemSaleUnitPrices.Clear ();
 				Hashtable unitPriceHash = data ["price_and_quantity"] as Hashtable;
-				if (unitPriceHash != null) {
+				if ((object)unitPriceHash != null) {
 					IEnumerator ie = unitPriceHash.Keys.GetEnumerator ();
 					while (ie.MoveNext ()) {
 						int price = 0;
