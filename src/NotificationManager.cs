@@ -36,24 +36,24 @@ public class NotificationManager
 			// Lazily created and not locked, so it is meant to be reached from the main thread
 			// only.
 			if (NotificationManager._instance == null)
-			{;
-				NotificationManager._instance = new NotificationManager();;
+			{
+				NotificationManager._instance = new NotificationManager();
 			}
 			return NotificationManager._instance;
 		}
 	}
 
 	public void SetConfig(object result)
-	{;
+	{
 		Hashtable config = result as Hashtable;
 		if (config != null)
-		{;
+		{
 			// Cleared before refilling, so any type the server leaves out goes back to on. Keys
 			// and values must be integer strings or int.Parse throws.
 			this.settings.Clear();
 			IEnumerator enumerator = config.Keys.GetEnumerator();
 			while (enumerator.MoveNext())
-			{;
+			{
 				int key = int.Parse(enumerator.Current.ToString());
 				int value = int.Parse(config[enumerator.Current].ToString());
 				this.settings.Add(key, value);
@@ -64,14 +64,14 @@ public class NotificationManager
 	private void AddSendTimeCount(string id)
 	{
 		if (this.sendCount.ContainsKey(id))
-		{;
+		{
 			int increment = 1;
 			if (this.sendTime.ContainsKey(id))
-			{;
+			{
 				this.sendTime[id] += increment;
 			}
 			else
-			{;
+			{
 				this.sendTime.Add(id, increment);
 			}
 		}
@@ -83,10 +83,10 @@ public class NotificationManager
 	private bool CanSend(NotificationData data)
 	{
 		if (data.RemainTime <= 0)
-		{;
+		{
 			return false;
 		}
-		return this.CheckIDCanSend(data.ID);;
+		return this.CheckIDCanSend(data.ID);
 	}
 
 	private bool CheckIDCanSend(string id)
@@ -137,11 +137,11 @@ public class NotificationManager
 	{
 		int value = isOpen ? 1 : 0;
 		if (this.settings.ContainsKey(type))
-		{;
+		{
 			this.settings[type] = value;
 		}
 		else
-		{;
+		{
 			this.settings.Add(type, value);
 		}
 		Hashtable postData = new Hashtable();
@@ -151,11 +151,11 @@ public class NotificationManager
 		for (int i = 1; i <= 10; i++)
 		{
 			if (this.settings.ContainsKey(i))
-			{;
+			{
 				config.Add(i.ToString(), this.settings[i]);
 			}
 			else
-			{;
+			{
 				config.Add(i.ToString(), 1);
 			}
 		}
@@ -170,7 +170,7 @@ public class NotificationManager
 		// Runs on every call, even after the first, so a tap recorded before the engine was ready
 		// is handled once windows clear.
 		if (this.needToGoto)
-		{;
+		{
 			this.needToGoto = false;
 			UIManager.inst.OnWindowClear += this.OnWindowClear;
 		}
@@ -182,14 +182,14 @@ public class NotificationManager
 		this.Clear();
 		GameConfigInfo data = ConfigManager.inst.DB_GameConfig.GetData("notification_delay_time");
 		if (data != null)
-		{;
+		{
 			this.delayTime = data.ValueInt;
 		}
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 		}
 		else if (Application.platform == RuntimePlatform.Android && this.nativeObj == null)
-		{;
+		{
 			this.nativeObj = new AndroidJavaObject("com.ixnelix.notification.NotificationServiceBridge", new object[0]);
 			this.nativeObj.Call("startNotificationSerivce", new object[0]);
 			// The code is read again after the service starts, so Clear can cancel alarms left by
@@ -212,18 +212,18 @@ public class NotificationManager
 			this.GotoFromNotificationData();
 		}
 		else
-		{;
+		{
 			UIManager.inst.OnWindowClear += this.OnWindowClear;
 		}
 	}
 
 	private void GotoFromNotificationData()
-	{;
+	{
 		if (!string.IsNullOrEmpty(this._gotoParam))
 		{
 			// A pending target is dropped, not kept, if the tutorial is running.
 			if (TutorialManager.Instance.IsRunning)
-			{;
+			{
 				this._gotoParam = string.Empty;
 				return;
 			}
@@ -233,19 +233,19 @@ public class NotificationManager
 	}
 
 	private void OnWindowClear()
-	{;
+	{
 		// One-shot handler that unsubscribes itself before navigating.
 		UIManager.inst.OnWindowClear -= this.OnWindowClear;
 		this.GotoFromNotificationData();
 	}
 
 	public void PushLocalNotification(NotificationData data)
-	{;
+	{
 		this.localCaches.Add(data);
 	}
 
 	public void PushLocalNotification(string configId, int finishTime, params string[] values)
-	{;
+	{
 		NotificationData data = NotificationFactory.Instance.CreateData(configId, finishTime, values);
 		this.PushLocalNotification(data);
 	}
@@ -255,7 +255,7 @@ public class NotificationManager
 		// Queued notifications are sent first. LoadNotifications then runs once per Clear, guarded
 		// by flag.
 		foreach (NotificationData current in this.localCaches)
-		{;
+		{
 			this.Send(current);
 		}
 		this.localCaches.Clear();
@@ -263,14 +263,14 @@ public class NotificationManager
 	}
 
 	protected void Send(NotificationData data)
-	{;
+	{
 		switch (Application.platform)
 		{
 		case RuntimePlatform.IPhonePlayer:
-			break;;
+			break;
 		case RuntimePlatform.Android:
 			this._AndroidSend(data);
-			break;;
+			break;
 		}
 	}
 
@@ -296,7 +296,7 @@ public class NotificationManager
 	}
 
 	public static DateTime GetTime(string timeStamp)
-	{;
+	{
 		// The epoch is shifted into local time, so the result is a local DateTime.
 		DateTime d = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 		// Appending seven zeros turns seconds into 100 ns ticks: "60" gives 600000000 ticks, which
@@ -307,7 +307,7 @@ public class NotificationManager
 	}
 
 	public static int ConvertDateTimeInt(DateTime time)
-	{;
+	{
 		DateTime d = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 		TimeSpan timeSpan = time - d;
 		// Inverse of GetTime. Fractional seconds are truncated by the int cast.
@@ -334,12 +334,12 @@ public class NotificationManager
 				// data is cleared so the same tap is not handled twice.
 				if (string.IsNullOrEmpty(localJson))
 				{
-					string json = activity.Call<string>("getGCMNotificationData", new object[0]);;
+					string json = activity.Call<string>("getGCMNotificationData", new object[0]);
 					this.ReviceGCM(json);
 					activity.Call("clearNotificationData", new object[0]);
 				}
 				else
-				{;
+				{
 					this.OnReviceNotificationData(localJson);
 					activity.Call("clearNotificationData", new object[0]);
 				}
@@ -357,7 +357,7 @@ public class NotificationManager
 		if (payload != null)
 		{
 			if (payload.ContainsKey("acme") && payload["acme"] != null)
-			{;
+			{
 				string code = payload["acme"].ToString();
 				string buildingType = string.Empty;
 				// Any other code leaves no target, and nothing is opened.
@@ -374,7 +374,7 @@ public class NotificationManager
 					break;
 				}
 				if (!string.IsNullOrEmpty(buildingType))
-				{;
+				{
 					// Same shape that OnReviceNotificationData builds: classname plus a
 					// JSON-encoded content string.
 					string content = "{\"classname\":\"LPFocusConstantBuilding\",\"content\":\"{\\\"buildingType\\\":\\\"" + buildingType + "\\\"}\"}";
@@ -385,7 +385,7 @@ public class NotificationManager
 	}
 
 	public void SendReturnBackNotification()
-	{;
+	{
 		int reminderCount = 30;
 		int firstDelay = 172800;
 		string message = ScriptLocalization.Get("notification_call_back", true);
@@ -397,7 +397,7 @@ public class NotificationManager
 		// Reminders fall every 5 days: 86400 * (i + 1) * 5 gives 5, 10, … 150 days for i = 0 … 29.
 		// One more is added at 172800 s.
 		for (int i = 0; i < reminderCount; i++)
-		{;
+		{
 			notificationData = new NotificationData();
 			notificationData.Message = message;
 			notificationData.RemainTime = secondsPerDay * (i + 1) * 5;
@@ -408,13 +408,13 @@ public class NotificationManager
 	private void CreateBuildFinish()
 	{
 		if (this.CheckIDCanSend("build_finish"))
-		{;
+		{
 			Dictionary<long, JobHandle> jobs = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_BUILDING_CONSTRUCTION);
 			if (jobs != null)
-			{;
+			{
 				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = jobs.Values.GetEnumerator();
 				while (enumerator.MoveNext())
-				{;
+				{
 					JobHandle job = enumerator.Current;
 					if (job != null)
 					{
@@ -470,7 +470,7 @@ public class NotificationManager
 	private void CreateTimeChest()
 	{
 		if (this.CheckIDCanSend("timer_chest"))
-		{;
+		{
 			// A chest time already past gives a RemainTime of 0 or less, and CanSend drops it.
 			NotificationData notificationData = NotificationFactory.Instance.CreateData("timer_chest", DBManager.inst.DB_Local_TimerChest.chestUpdateTime - NetServerTime.inst.ServerTimestamp, new string[0]);
 			notificationData.Data = this.GetNotificationExtraData(notificationData.ID, "LPFocusConstantBuilding", new string[]
@@ -485,10 +485,10 @@ public class NotificationManager
 	private void CreateProtectedTime()
 	{
 		if (this.CheckIDCanSend("protection_time_up"))
-		{;
+		{
 			JobHandle job = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_PEACE_SHIELD);
 			if (job != null)
-			{;
+			{
 				NotificationData data = NotificationFactory.Instance.CreateData("protection_time_up", job.LeftTime(), new string[0]);
 				this.Send(data);
 			}
@@ -504,14 +504,14 @@ public class NotificationManager
 				long jobId = ResearchManager.inst.GetJobId(ResearchManager.inst.CurrentResearch);
 				JobHandle job = JobManager.Instance.GetJob(jobId);
 				if (job != null)
-				{;
+				{
 					NotificationData data = NotificationFactory.Instance.CreateData("research_finish", job.LeftTime(), new string[]
 					{
 						ResearchManager.inst.CurrentResearch.Name
 					});
 					CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType("university");
 					if (buildingFromType == null)
-					{;
+					{
 						D.error("Can not find build from type =university", new object[0]);
 						return;
 					}
@@ -531,7 +531,7 @@ public class NotificationManager
 	private void CreateForgeFinish()
 	{
 		if (this.CheckIDCanSend("equip_produced"))
-		{;
+		{
 			JobHandle job = JobManager.Instance.GetSingleJobByClass(JobEvent.JOB_FORGE);
 			if (job != null)
 			{
@@ -548,7 +548,7 @@ public class NotificationManager
 				});
 				CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType("forge");
 				if (buildingFromType == null)
-				{;
+				{
 					D.error("Can not find build from type =forge", new object[0]);
 					return;
 				}
@@ -587,13 +587,13 @@ public class NotificationManager
 	private void CheckResFull()
 	{
 		if (this.CheckIDCanSend("resource_building_full"))
-		{;
+		{
 			List<CityManager.BuildingItem> buildingsByType = CityManager.inst.GetBuildingsByType("farm");
 			CityManager.BuildingItem buildingItem = null;
 			// Starts at float.MaxValue so that any farm wins. With no farms nothing is sent.
 			float earliestFullTime = float.MaxValue;
 			for (int i = 0; i < buildingsByType.Count; i++)
-			{;
+			{
 				ResouceGenSpeedData resouceGenSpeedData = new ResouceGenSpeedData();
 				resouceGenSpeedData.SetData(buildingsByType[i]);
 				float fullLeftTime = resouceGenSpeedData.GetFullLeftTime();
@@ -604,7 +604,7 @@ public class NotificationManager
 				}
 			}
 			if (buildingItem != null)
-			{;
+			{
 				// Only the farm that fills first is reported. The float is truncated to whole
 				// seconds.
 				NotificationData notificationData = NotificationFactory.Instance.CreateData("resource_building_full", (int)earliestFullTime, new string[0]);
@@ -657,13 +657,13 @@ public class NotificationManager
 	private void CreateTroopNotification()
 	{
 		if (this.CheckIDCanSend("train_finish"))
-		{;
+		{
 			Dictionary<long, JobHandle> jobs = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_TRAIN_TROOP);
 			if (jobs != null)
-			{;
+			{
 				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = jobs.Values.GetEnumerator();
 				while (enumerator.MoveNext())
-				{;
+				{
 					JobHandle job = enumerator.Current;
 					if (job != null)
 					{
@@ -685,7 +685,7 @@ public class NotificationManager
 						// The first pass covers non-trap units and the second pass covers traps.
 						// Each pass is gated by its own setting and walks the same job list.
 						if (unitInfo != null && !(unitInfo.Type == "trap"))
-						{;
+						{
 							string paramString = ScriptLocalization.Get(string.Format("{0}{1}", unitInfo.ID, "_name"), false);
 							NotificationData notificationData = NotificationFactory.Instance.CreateData("train_finish", job.LeftTime(), new string[]
 							{
@@ -693,7 +693,7 @@ public class NotificationManager
 							});
 							CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType(unitInfo.FromBuildingType);
 							if (buildingFromType == null)
-							{;
+							{
 								D.error("Can not find build from type =" + unitInfo.FromBuildingType, new object[0]);
 								// A return here also skips every remaining job and the whole trap
 								// pass.
@@ -713,13 +713,13 @@ public class NotificationManager
 			}
 		}
 		if (this.CheckIDCanSend("train_trap_finish"))
-		{;
+		{
 			Dictionary<long, JobHandle> jobs = JobManager.Instance.GetJobDictByClass(JobEvent.JOB_TRAIN_TROOP);
 			if (jobs != null)
-			{;
+			{
 				Dictionary<long, JobHandle>.ValueCollection.Enumerator enumerator = jobs.Values.GetEnumerator();
 				while (enumerator.MoveNext())
-				{;
+				{
 					JobHandle job = enumerator.Current;
 					if (job != null)
 					{
@@ -739,7 +739,7 @@ public class NotificationManager
 						}
 						Unit_StatisticsInfo unitInfo = ConfigManager.inst.DB_Unit_Statistics.GetData(troopClass);
 						if (unitInfo != null && !(unitInfo.Type != "trap"))
-						{;
+						{
 							string paramString = ScriptLocalization.Get(string.Format("{0}{1}", unitInfo.ID, "_name"), false);
 							NotificationData notificationData = NotificationFactory.Instance.CreateData("train_trap_finish", job.LeftTime(), new string[]
 							{
@@ -747,7 +747,7 @@ public class NotificationManager
 							});
 							CityManager.BuildingItem buildingFromType = CityManager.inst.GetBuildingFromType(unitInfo.FromBuildingType);
 							if (buildingFromType == null)
-							{;
+							{
 								D.error("Can not find build from type =" + unitInfo.FromBuildingType, new object[0]);
 								return;
 							}
@@ -776,7 +776,7 @@ public class NotificationManager
 	}
 
 	public void SetGotoParam(string content)
-	{;
+	{
 		this._gotoParam = content;
 		// Three paths: go now, wait for windows to clear, or set needToGoto so Initialize
 		// subscribes once the engine is ready.
@@ -785,11 +785,11 @@ public class NotificationManager
 			this.GotoFromNotificationData();
 		}
 		else if (GameEngine.IsReady())
-		{;
+		{
 			UIManager.inst.OnWindowClear += this.OnWindowClear;
 		}
 		else
-		{;
+		{
 			this.needToGoto = true;
 		}
 	}
@@ -802,11 +802,11 @@ public class NotificationManager
 		}
 		Hashtable notification = null;
 		try
-		{;
+		{
 			notification = (Utils.Json2Object(data, true) as Hashtable);
 		}
 		catch (Exception)
-		{;
+		{
 			D.error("ReviceNotificationData is Illegal Json , data is " + data, new object[0]);
 		}
 		if (notification == null)
@@ -814,7 +814,7 @@ public class NotificationManager
 			return;
 		}
 		if (notification.ContainsKey("data") && notification["data"] != null)
-		{;
+		{
 			Hashtable target = notification["data"] as Hashtable;
 			// Only payloads that name a buildingType replace the target. They are re-wrapped as
 			// classname plus JSON content for LinkerHub.
@@ -836,11 +836,11 @@ public class NotificationManager
 				this.GotoFromNotificationData();
 			}
 			else if (GameEngine.IsReady())
-			{;
+			{
 				UIManager.inst.OnWindowClear += this.OnWindowClear;
 			}
 			else
-			{;
+			{
 				this.needToGoto = true;
 			}
 		}
@@ -858,15 +858,15 @@ public class NotificationManager
 	}
 
 	private bool CreatePitNotifycation(PitActivityData pitActivityData)
-	{;
+	{
 		if (pitActivityData != null && pitActivityData.CurSignupData != null)
-		{;
+		{
 			int alertLead = 300;
 			// The alert fires 300 s before the start. For example, start 10000 and now 9000 give
 			// 700 s. A start less than 300 s away is skipped.
 			int remainTime = pitActivityData.CurSignupData.StartTime - NetServerTime.inst.ServerTimestamp - alertLead;
 			if (remainTime > 0)
-			{;
+			{
 				NotificationData data = NotificationFactory.Instance.CreateData("abyss_start", remainTime, new string[0]);
 				this.Send(data);
 				return true;
@@ -876,7 +876,7 @@ public class NotificationManager
 	}
 
 	public void CreateDragonNotification()
-	{;
+	{
 		// Only schedules while dragonData is null.
 		if (PlayerData.inst.dragonData != null)
 		{
@@ -889,10 +889,10 @@ public class NotificationManager
 		}
 		long mTrainingJobID = buildingFromType.mTrainingJobID;
 		if (mTrainingJobID > 0L)
-		{;
+		{
 			JobHandle unfinishedJob = JobManager.Instance.GetUnfinishedJob(mTrainingJobID);
 			if (unfinishedJob != null)
-			{;
+			{
 				int remainTime = unfinishedJob.LeftTime();
 				string message = ScriptLocalization.Get("notification_dragon_finish", false);
 				NotificationData notificationData = new NotificationData();
