@@ -37,7 +37,7 @@ public class AchievementDlg : Dialog
 		var rendererA = a.gameObject.GetComponent<AchievementItemRenderer> ();
 		var rendererB = b.gameObject.GetComponent<AchievementItemRenderer> ();
 		var dataA = DBManager.inst.DB_Achievements.Get(rendererA.AchievementId);
-		var dataB = DBManager.inst.DB_Achievements.Get(rendererB.AchievementId);;
+		var dataB = DBManager.inst.DB_Achievements.Get(rendererB.AchievementId);
 		// Math.Sign keeps the result at -1, 0 or 1. A lower priority value sorts first.
 		return Math.Sign(dataA.GetAchievementPriority(dataA.State) - dataB.GetAchievementPriority(dataB.State));
 	}

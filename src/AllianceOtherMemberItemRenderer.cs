@@ -72,7 +72,7 @@ public class AllianceOtherMemberItemRenderer : MonoBehaviour, IMemberItemRendere
 		BuilderFactory.Instance.HandyBuild(m_MemberCrown, imagePath, null, true, false, string.Empty);
 		BuilderFactory.Instance.HandyBuild(m_MemberPortrait, m_UserData.PortraitPath, null, true, false, string.Empty);
 		m_MemberName.text = m_UserData.userName;
-		m_MemberPower.text = Utils.FormatThousands(m_UserData.power.ToString());;
+		m_MemberPower.text = Utils.FormatThousands(m_UserData.power.ToString());
 	}
 	
 	GameObject IOnlineUpdateable.gameObject {

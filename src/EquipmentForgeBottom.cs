@@ -113,7 +113,7 @@ public class EquipmentForgeBottom : MonoBehaviour
                 hasEquipment.SetActive(false);
                 double leftTime = forgingJob == null ? 0 : forgingJob.LeftTime();
                 double totalTime = forgingJob == null ? 0 : forgingJob.Duration();
-                double freetimeSeconds = 0;;
+                double freetimeSeconds = 0;
 
                 timerHUDUIItem.mJobID = forgingJob.GetJobID();
                 timerHUDUIItem.mFreeTimeSecs = freetimeSeconds;

@@ -63,7 +63,7 @@ public class KingdomTreasuryRecordPopup : Popup {
 		}
 		else
 		{
-			panelTitle.text = Utils.XLAT("throne_treasury_uppercase_tax_history");;
+			panelTitle.text = Utils.XLAT("throne_treasury_uppercase_tax_history");
 		}
 
 		ClearData();
