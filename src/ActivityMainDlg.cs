@@ -259,9 +259,9 @@ public class ActivityMainDlg : Dialog
         {
             loop.OnItemInHandler += OnAdItemInit;
             ActivityManager.Intance.OnTimeLimitActivityFinish += OnFinishHandler;
-            // Detached while open and reattached on close, so activity refreshes reach this
-            // handler only while the dialog is closed.
-            ActivityManager.Intance.OnActivtyRefresh -= OnRefreshHandler;
+            // Attached while open and detached on close, so activity refreshes reach this
+            // handler only while the dialog is open.
+            ActivityManager.Intance.OnActivtyRefresh += OnRefreshHandler;
             init = true;
         }
         
@@ -292,7 +292,7 @@ public class ActivityMainDlg : Dialog
         init = false;
         loop.OnItemInHandler -= OnAdItemInit;
         ActivityManager.Intance.OnTimeLimitActivityFinish -= OnFinishHandler;
-        ActivityManager.Intance.OnActivtyRefresh += OnRefreshHandler;
+        ActivityManager.Intance.OnActivtyRefresh -= OnRefreshHandler;
     }
 
     public void OnCloseHandler()
