@@ -47,8 +47,8 @@ public class PersonalActivityDetailDlg : UI.Dialog
         base.OnOpen(orgParam);
         Parameter param = orgParam as Parameter;
         _data = param.data;
-        UpdateUI();
         bar.OnSelectedHandler += OnSelectedChange;
+        UpdateUI();
         // Process runs once per second to keep the remaining-time label current; UpdateUI has
         // already written the first value.
         Oscillator.Instance.secondEvent += Process;
