@@ -74,13 +74,13 @@ public class RoundActivityUIData : ActivityBaseUIData
 		}
 	}
 	/// <summary>
-	/// Taken from CurrentRoundRank and shown as the stage number.
+	/// The current round's number, shown as the stage number.
 	/// </summary>
 	protected int RoundIndex
 	{
 		get 
 		{
-			return Activty.CurrentRoundRank;
+			return CurrentRound.index;
 		}
 	}
 	
