@@ -512,13 +512,10 @@ public class AllianceCityDlg:UI.Dialog
     {
         base.OnOpen(orgParam);
 
+        // Set before UpdateUI, which builds the list at once when Start has already run.
+        m_Parameter = orgParam as Parameter;
         UpdateUI();
         addEventHandler();
-
-        // Set after UpdateUI has already run, so the first list built while opening gets the
-        // previous (or null) parameter; UpdateUI normally defers to Start, which runs later and
-        // sees this value.
-        m_Parameter = orgParam as Parameter;
     }
 
 
