@@ -113,9 +113,6 @@ public class AllianceTreasuryVaultPayload
 
         RequestManager.inst.SendRequest("Alliance:getAllianceTreasuryPoint", postData, (bool ret, object data) =>
         {
-            // This also empties the chest list, so ChestLibraryPage loses its rows until the next
-            // LoadTreasuryList.
-            _allSendedChestData.Clear();
             if (ret)
             {
                 Hashtable hash = data as Hashtable;

@@ -492,6 +492,27 @@ public class AllianceTests
     }
 
     [Fact]
+    public void TheAllianceChestsScoreLoadedAgainKeepsTheLibrarysChests()
+    {
+        try
+        {
+            JoinIronWolves();
+            AllianceButton<AllianceDlg>();
+            Assert.True(game.Click(Ui + "AllianceDlg(Clone)/mOverviewRoot/_rootAllianceChestButton"));
+            Assert.NotNull(game.RunUntilReceived("TreasuryVault:getTreasuryVaultList", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ToggleChestLibrary"))));
+            Assert.True(game.RunUntil(() => AllianceTreasuryVaultPayload.Instance.AllSendedChestData.Count == 1, 30));
+            // Back on the alliance chests' tab its score is asked anew: WolfKing's chest stays in the library's list.
+            Assert.NotNull(game.RunUntilReceived("Alliance:getAllianceTreasuryPoint", () => Assert.True(game.Click(Ui + "AllianceChestDialog(Clone)/_ToggleAllianceChest"))));
+            game.RunFrames(30);
+            Assert.Equal(105721L, AllianceTreasuryVaultPayload.Instance.AllSendedChestData.Single().id);
+        }
+        finally
+        {
+            LeaveAndCloseAll();
+        }
+    }
+
+    [Fact]
     public void TheEventsHubOpensTheBossPortalsDonationsAndTheAllianceEventsStage()
     {
         try
