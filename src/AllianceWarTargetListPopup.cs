@@ -58,8 +58,6 @@ public class AllianceWarTargetListPopup : Popup {
                 slot.transform.SetParent(panel.table.transform);
                 panel.slots.Add(slot);
             }
-            // New slots are laid out once, straight after they are created.
-            panel.table.Reposition();
         }
 
         for (int i = 0; i < uids.Count; i++)
@@ -71,6 +69,9 @@ public class AllianceWarTargetListPopup : Popup {
         {
             panel.slots[i].gameObject.SetActive(false);
         }
+        // Laid out once the slots are shown: the table places active children only, and slots
+        // cloned from the hidden template start inactive.
+        panel.table.Reposition();
         // The list scrolls back to the top each time it is refilled.
         panel.scrollView.ResetPosition();
     }
