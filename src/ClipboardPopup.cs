@@ -51,9 +51,9 @@ public class ClipboardPopup : Popup
 
     protected void UpdateUI()
     {
-        // The report group is always hidden; translation reports are offered only when there is a
-        // machine translation.
-        reportRoot.SetActive(false);
+        // The report group shows only when the caller allows a report; translation reports are
+        // offered only when there is a machine translation.
+        reportRoot.SetActive(reportAble);
         reportTranslateBtn.SetActive(!string.IsNullOrEmpty(machineTargetText));
 
         buttonContainer.repositionNow = true;
