@@ -7,7 +7,7 @@ using System;
 public class PopupConfirmDialog : MonoBehaviour
 {
     /// <summary>
-    /// Handlers are single-use: after either button fires its handler, both events are cleared, so
+    /// Handlers are single-use: after either button is clicked, both events are cleared, so
     /// subscribe again before each Show.
     /// </summary>
     public event Action onCloseButtonClick;
@@ -49,13 +49,12 @@ public class PopupConfirmDialog : MonoBehaviour
     /// </summary>
     public void OnCloseButtonClick()
     {
-        // The dialog hides whether or not a handler is set; handlers are dropped only when this
-        // button's handler exists.
+        // The dialog hides and drops both handlers whether or not this button's handler is set.
         if (onCloseButtonClick != null)
         {
             onCloseButtonClick();
-            Dispose();
         }
+        Dispose();
 
         gameObject.SetActive(false);
     }
@@ -67,8 +66,8 @@ public class PopupConfirmDialog : MonoBehaviour
         if (onOkeyButtonClick != null)
         {
             onOkeyButtonClick();
-            Dispose();
         }
+        Dispose();
 
         gameObject.SetActive(false);
     }
