@@ -43,17 +43,17 @@ public class RewardRender : MonoBehaviour
 
     public void Feed(ItemReward reward)
     {
-        // _itemId and the icon are set only when the item exists, but info is also read below, so
-        // an unknown id throws there.
+        // _itemId, the icon, the name and the quality styling are set only when the item exists;
+        // an unknown id shows its amount alone.
         ItemStaticInfo info = ConfigManager.inst.DB_Items.GetItem(reward.internalID);
         if (info != null)
         {
             _itemId = reward.internalID;
             BuilderFactory.Instance.HandyBuild(texture, info.ImagePath, null);
+            description.text = Utils.XLAT(info.Loc_Name_Id);
+            Utils.SetItemNormalName(description, info.Quality);
+            Utils.SetItemNormalBackground(background, info.Quality);
         }
-        description.text = Utils.XLAT(info.Loc_Name_Id);
-        Utils.SetItemNormalName(description, info.Quality);
-        Utils.SetItemNormalBackground(background, info.Quality);
         amount.text = Utils.FormatShortThousands(reward.amount);
     }
 
