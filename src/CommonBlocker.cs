@@ -12,9 +12,9 @@ public class CommonBlocker : UI.SystemBlocker {
         /// </summary>
         public const int DEFUALT_DISPLAY_TYPE_ALL_DISPLAY = 128;
         /// <summary>
-        /// 6 sets bits 1 and 2: icon and error title, but not the description.
+        /// 14 sets bits 1 to 3: icon, error title and description.
         /// </summary>
-        public const int DEFUALT_ERROR_WARNING_TYPE = 6;
+        public const int DEFUALT_ERROR_WARNING_TYPE = 14;
         /// <summary>
         /// 6 sets bits 1 and 2: description and button callback, but not the button text.
         /// </summary>
