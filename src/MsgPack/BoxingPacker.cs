@@ -147,6 +147,7 @@ namespace MsgPack
 				}
 				return;
 			}
+			throw new NotSupportedException ();
 		}
 
 		public object Unpack ( Stream strm )
