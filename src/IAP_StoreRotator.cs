@@ -255,7 +255,6 @@ public class IAPStoreRotator : MonoBehaviour
 
         // The position is reset before children are rebuilt so wrapping starts from the origin.
         m_WrapContent.transform.localPosition = Vector3.zero;
-        m_WrapContent.SortBasedOnScrollMovement();
 
         // Knobs are created in the same order as the packages so their indexes match.
         for (int i = 0; i < m_Packages.Count; i++)
@@ -283,6 +282,7 @@ public class IAPStoreRotator : MonoBehaviour
             m_ItemPackageList.Add(itemRenderer);
         }
 
+        m_WrapContent.SortBasedOnScrollMovement();
         m_Center.onCenter = OnCenter;
         m_PackageGrid.Reposition();
         m_PackageScrollView.ResetPosition();
