@@ -273,9 +273,9 @@ public class Preloader
     {
         if(_isRestart == false)
         {
-            _isRestart = true;
             _fullLoad = full;
             Dispose();
+            _isRestart = true;
         }
     }
 
