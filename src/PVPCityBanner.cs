@@ -67,6 +67,7 @@ public class PVPCityBanner : SpriteBanner
     public void OnEnable()
     {
         Oscillator.Instance.threeSecondEvent += OnTimerExchangeIcon;
+        Oscillator.Instance.secondEvent += RefreshLeftProtectTime;
     }
 
     public void OnDisable()
@@ -74,6 +75,7 @@ public class PVPCityBanner : SpriteBanner
         if (Oscillator.IsAvailable)
         {
             Oscillator.Instance.threeSecondEvent -= OnTimerExchangeIcon;
+            Oscillator.Instance.secondEvent -= RefreshLeftProtectTime;
         }
         m_spriteCreator.DestroyAllCreated();
     }

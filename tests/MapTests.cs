@@ -185,6 +185,33 @@ public class MapTests
     }
 
     [Fact]
+    public void ACityBannersProtectedArtifactCountsItsProtectionDown()
+    {
+        try
+        {
+            EnterKingdom();
+            // The player's city comes to hold a second artifact, 106202 (its first, 106201, in the store's place, shows no icon),
+            // protected for 100 seconds more.
+            Push(new System.Collections.Hashtable {
+                { "artifact", new System.Collections.ArrayList { new System.Collections.Hashtable { { "world_id", 1 }, { "artifact_id", 106202 }, { "uid", 10001 }, { "protected_end_time", NetServerTime.inst.ServerTimestamp + 100 } } } } });
+            Push(new System.Collections.Hashtable {
+                { "city", new System.Collections.ArrayList { new System.Collections.Hashtable { { "city_id", 20001 }, { "uid", 10001 }, { "artifacts", new System.Collections.ArrayList { 106201, 106202 } } } } } });
+            game.RunFrames(2);
+            PVPCityBanner banner = UnityEngine.Object.FindObjectsOfType<PVPCityBanner>().Single(b => b.m_NameLabel.text == Utils.XLAT("id_my_city"));
+            Assert.True(banner.m_leftProtectTimeRoot.activeSelf);
+            // Its banner counts the protection's time left down each second.
+            Assert.True(game.RunUntil(() => banner.m_textLeftProtectTime.text == Utils.FormatTime(DB.DBManager.inst.DB_Artifact.Get(1, 106202).ProtectedLeftTime), 300), banner.m_textLeftProtectTime.text);
+        }
+        finally
+        {
+            // The city holds its one artifact again, as the server's state has it.
+            Push(new System.Collections.Hashtable {
+                { "city", new System.Collections.ArrayList { new System.Collections.Hashtable { { "city_id", 20001 }, { "uid", 10001 }, { "artifacts", new System.Collections.ArrayList { 106201 } } } } } });
+            game.BackToCity();
+        }
+    }
+
+    [Fact]
     public void TheMapsMiniMapButtonOpensTheMiniMapOnTheKingdom()
     {
         try
