@@ -138,7 +138,7 @@ public class CityTouchCircleBtn : SceneUI
             // gives height 160.
             float height = (float)useUS.width / (float)sd.width * sd.height;
             useUS.height = (int)height;
-            useUS.transform.localScale = new Vector3(1, (float)useUS.width / (float)useUS.height,1);
+            useUS.transform.localScale = new Vector3(1, 1, 1);
         }
 
     }

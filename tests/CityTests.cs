@@ -623,6 +623,41 @@ public class CityTests
     }
 
     [Fact]
+    public void ACircleButtonsIconKeepsItsSpritesAspect()
+    {
+        UISpriteData sprite = null;
+        int width = 0, height = 0;
+        try
+        {
+            Func<UISprite> icon = () => game.Find(Root + "farm").GetComponentsInChildren<UISprite>().Single(s => s.spriteName == "icon_city_info" && s.GetComponentInParent<CityTouchCircleBtn>() != null);
+            Assert.True(game.Click(Root + "farm"));
+            // Its info's icon is a tall one, 50 by 80, when the circle opens again.
+            sprite = icon().atlas.GetSprite("icon_city_info");
+            width = sprite.width;
+            height = sprite.height;
+            sprite.width = 50;
+            sprite.height = 80;
+            CitadelSystem.inst.OnCityMapClicked();
+            game.RunFrames(2);
+            Assert.True(game.Click(Root + "farm"));
+            game.RunFrames(5);
+            // It shows at that aspect, drawn 1.6 times as tall as wide.
+            UISprite shown = icon();
+            Assert.Equal(1.6f, shown.height * shown.transform.localScale.y / (shown.width * shown.transform.localScale.x), 2);
+        }
+        finally
+        {
+            if (sprite != null)
+            {
+                sprite.width = width;
+                sprite.height = height;
+            }
+            CitadelSystem.inst.OnCityMapClicked();
+            game.CloseAll();
+        }
+    }
+
+    [Fact]
     public void TappingTheHUDsWoodOffersTheItemsThatGiveWoodAndOneIsUsed()
     {
         try
