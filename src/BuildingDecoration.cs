@@ -165,6 +165,11 @@ public class BuildingDecoration : MonoBehaviour
             string fullPath = ASSET_PATH+_currentDecoration;
             AssetManager.Instance.UnLoadAsset(fullPath, null, null);
         }
+        else
+        {
+            // A load of it still pending is dropped, so its result cannot attach after the next one.
+            AssetManager.Instance.UnLoadAsset(ASSET_PATH + _currentDecoration, null, OnResultHandler);
+        }
 
         _decorationObject = null;
     }

@@ -357,6 +357,28 @@ public class ForgeTests
     }
 
     [Fact]
+    public void AStrongholdsLookPreviewedAndReplacedInTheSameFrameLeavesOnlyTheLast()
+    {
+        try
+        {
+            TapBuildingButton("stronghold", "icon_decoration");
+            var decoration = UnityEngine.Object.FindObjectOfType<BuildingDecorationDlg>();
+            BuildingDecoration stronghold = CitadelSystem.inst.MStronghold.GetComponent<BuildingDecoration>();
+            stronghold.PreView("");
+            game.RunFrames(2);
+            // The gold look is picked, and before it has loaded the city's own look, none, is shown again.
+            decoration.OnItemSelected(102007);
+            stronghold.PreView("");
+            game.RunFrames(5);
+            Assert.Null(game.Find(Buildings + "stronghold/decoration_gold_city"));
+        }
+        finally
+        {
+            BackToCity(game);
+        }
+    }
+
+    [Fact]
     public void ABuildingsGloryRisesTheStrongholdIsDecoratedAndARuralBlockUnlocks()
     {
         try
